@@ -1,0 +1,11 @@
+namespace NordeRen.Scripts.FightHandler
+{
+	/// <summary>
+	/// None is 0 and the default.
+	/// </summary>
+	public enum DebuffApplyChance
+	{
+		None,
+		DebuffOdds
+	}
+}

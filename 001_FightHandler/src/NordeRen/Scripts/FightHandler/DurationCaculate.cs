@@ -1,0 +1,13 @@
+namespace NordeRen.Scripts.FightHandler
+{
+	/// <summary>
+	/// None is 0 and the default.
+	/// </summary>
+	public enum DurationCaculate
+	{
+		None,
+		BuffDuration,
+		Buff2Duration,
+		DebuffDuration
+	}
+}

@@ -1,0 +1,7 @@
+namespace NordeRen.Scripts.FightHandler
+{
+	/// <summary>
+	/// Called with the hero the event concerns.
+	/// </summary>
+	public delegate void FightControllerEventHandler(HeroController hero);
+}

@@ -1,0 +1,7 @@
+namespace NordeRen.Scripts.FightHandler
+{
+	public interface IFightTip
+	{
+		void DestroyTip();
+	}
+}

@@ -1,0 +1,11 @@
+namespace NordeRen.Scripts.FightHandler
+{
+	/// <summary>
+	/// Linear is 0 and the default.
+	/// </summary>
+	public enum MoveType
+	{
+		Linear,
+		Parabola
+	}
+}

@@ -1,0 +1,7 @@
+namespace NordeRen.Scripts.FightHandler
+{
+	/// <summary>
+	/// Called with the skill data of the finished debuff.
+	/// </summary>
+	public delegate void OnDebuffDone(SkillData skillData);
+}

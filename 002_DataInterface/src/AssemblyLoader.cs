@@ -1,0 +1,87 @@
+using System;
+using UnityEngine;
+using System.Reflection;
+using System.Threading;
+using System.Security.Policy;
+
+
+
+/// <summary>
+/// A lazy singleton owning a separate AppDomain. Unload drops both the domain and the instance, so
+/// the next Instance access builds a fresh one.
+/// </summary>
+class AssemblyLoader
+{
+
+    private AppDomain appDomain;
+    private RemoteLoader remoteLoader;  //加载程序集的类，后面说明
+   
+    private Assembly assembly;
+    public AssemblyLoader()
+    {
+        //当前线程所在的应用程序域
+        string appBaseName = Thread.GetDomain().FriendlyName;
+        Debug.Log(appBaseName);
+        string assemblyName = System.Reflection.Assembly.GetExecutingAssembly().FullName;
+        Debug.Log(assemblyName);
+
+        //程序集默认的访问文件夹
+        AppDomainSetup domainSetup = new AppDomainSetup();
+        // The new domain resolves assemblies from the current directory plus PrivateBinPath.
+        domainSetup.ApplicationBase = Environment.CurrentDirectory;
+        domainSetup.PrivateBinPath = "C:/Users/devuser/Desktop/test_Data/Managed"; // 这个路径是用来指定你要加载的程序集。
+        domainSetup.DisallowBindingRedirects = false;   //允许版本绑定重定向
+        domainSetup.DisallowCodeDownload = true;        //不允许下载程序集
+        domainSetup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+
+        //创建应用程序域
+        appDomain = AppDomain.CreateDomain("AD #2" , null, domainSetup);
+       
+    }
+
+
+    static AssemblyLoader instance = null;
+    public static AssemblyLoader Instance
+    {
+        get {
+            if(instance == null)
+                instance = new AssemblyLoader();
+            return instance;
+        }
+    }
+
+    public Assembly LoadAssembly(byte[] bytes)
+    {//加载程序集
+        // The returned assembly is also kept in the field, and each call replaces it.
+        assembly = Assembly.Load(bytes);
+        return assembly;
+    }
+
+    public void Unload()
+    {//卸载应用程序域
+        // Call at most once per instance, since appDomain is null afterwards.
+        AppDomain.Unload(appDomain);
+        appDomain = null;
+        instance = null;
+    }
+}
+
+
+
+
+//  这个类是关键，用于访问要加载的程序集.
+public class RemoteLoader : MarshalByRefObject   //继承自MarshalByRefObject跨应用应用程序域访问对象
+{
+    public Assembly assembly;
+    public void LoadAssembly(byte[] bytes)
+    {
+        // ReflectionOnlyLoad allows inspecting types but not running their code. FullName needs
+        // LoadAssembly to have run first.
+        assembly = System.Reflection.Assembly.ReflectionOnlyLoad(bytes);   //指定加载程序集 ReflectionOnlyLoad：只进行反射。
+    }
+
+    public string FullName
+    {
+        get { return assembly.FullName; }
+    }
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Status codes for a city; NotOpened has the default value 0.
+/// </summary>
+public static class CityStatus
+{
+    public static readonly int NotOpened;
+    public static readonly int HasOpened = 1;
+    public static readonly int NoGuard = 2;
+    public static readonly int HasGuard = 3;
+}
+
+/// <summary>
+/// These are the string keys used for city fields in server data.
+/// </summary>
+public static class CityProperty
+{
+    public static readonly string status = "1";
+    public static readonly string GuardID = "2";
+    public static readonly string CurSilver = "4";
+    public static readonly string LastSilverTime = "5";
+}
+public class CityData
+{
+    public int CityID;
+    public int status;
+    public long GuardID;
+    public int CurSilver;
+    public int LastSilverTime;
+    public int StorageVolume;
+    public bool CanTaleSilver;
+    public string CityName;
+    public string GuardName;
+    public dfControl prefab;
+    public GameObject effect;
+}

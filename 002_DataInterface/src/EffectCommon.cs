@@ -1,0 +1,7 @@
+using UnityEngine;
+using PathologicalGames;
+
+/// <summary>
+/// Receives the frame index and the node the animation event belongs to.
+/// </summary>
+public delegate void RealTimeAnimationEventHandler(int index, GameObject node);

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// This has no members; it is only a component type.
+/// </summary>
+public class InvokeTimer : MonoBehaviour
+{
+}

@@ -1,0 +1,2 @@
+using Com.Game.Module;
+using UnityEngine;

@@ -1,0 +1,11 @@
+namespace NordeRen.UI.Tollgate
+{
+	/// <summary>
+	/// MainLevel is 0, the default for an unset field.
+	/// </summary>
+	public enum LevelControlType
+	{
+		MainLevel,
+		SubLevel
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class SkillConfigList : ScriptableObject
+{
+	public List<SkillConfig> Config;
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Takes the player id and name as they stand.
+/// </summary>
+internal delegate void SiLiaoInit(long PlayerID, string PlayerName);
