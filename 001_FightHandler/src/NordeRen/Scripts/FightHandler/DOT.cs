@@ -1,5 +1,4 @@
 using System;
-using NordeRen.Scripts.UI;
 
 namespace NordeRen.Scripts.FightHandler
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NordeRen.FightEditor;
 using NordeRen.Scripts.FightHandler;
 
 namespace NordeRen.Scripts.FightHandler

@@ -1,4 +1,3 @@
-using NordeRen.Scripts.UI;
 
 namespace NordeRen.Scripts.FightHandler
 {

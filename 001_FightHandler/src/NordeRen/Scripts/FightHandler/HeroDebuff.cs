@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using NordeRen.Project;
-using NordeRen.Scripts.Fight.Pvx;
 
 namespace NordeRen.Scripts.FightHandler
 {
