@@ -1,0 +1,218 @@
+// Stands in for Unity's engine (UnityEngine): Application, Resources, PlayerPrefs, Screen, Input and SystemInfo.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        internal static LogCallback logCallback;
+
+        public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
+
+        public static string dataPath { get { return Path.Combine(Player.DataRoot, "Data"); } }
+        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+        public static string persistentDataPath
+        {
+            get
+            {
+                string p = Path.Combine(Player.DataRoot, "Persistent");
+                Directory.CreateDirectory(p);
+                return p;
+            }
+        }
+
+        public static bool isPlaying { get { return true; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static string loadedLevelName { get; internal set; } = "";
+        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        public static RuntimePlatform platform
+        {
+            get
+            {
+                if (OperatingSystem.IsWindows()) return RuntimePlatform.WindowsPlayer;
+                return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+            }
+        }
+
+        public static void LoadLevel(string name) { Player.RequestLevel(name, null); }
+        public static AsyncOperation LoadLevelAsync(string levelName)
+        {
+            AsyncOperation op = new AsyncOperation();
+            Player.RequestLevel(levelName, op);
+            return op;
+        }
+        public static void Quit() { Player.QuitRequested = true; }
+    }
+
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+
+    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+
+    // Text files under Player.ResourcesRoot load as TextAssets; any other path is missing art and loads as a blank placeholder.
+    public static class Resources
+    {
+        static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".xml", ".bytes", ".html", ".htm", ".yaml", ".fnt" };
+        static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+
+        public static Object Load(string path)
+        {
+            Object o;
+            if (cache.TryGetValue(path, out o) && o != null) return o;
+            o = LoadText(path);
+            if (o == null) o = Placeholder(path);
+            cache[path] = o;
+            return o;
+        }
+
+        static TextAsset LoadText(string path)
+        {
+            foreach (string ext in textExtensions)
+            {
+                string file = Path.Combine(Player.ResourcesRoot, path + ext);
+                if (File.Exists(file)) return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
+            }
+            return null;
+        }
+
+        internal static GameObject Placeholder(string path)
+        {
+            GameObject g = new GameObject(path.Substring(path.LastIndexOf('/') + 1), false);
+            g.placeholder = true;
+            return g;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            List<T> list = new List<T>();
+            string dir = Path.Combine(Player.ResourcesRoot, path);
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return list.ToArray();
+            string[] files = Directory.GetFiles(dir);
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string f in files)
+                if (Array.IndexOf(textExtensions, Path.GetExtension(f)) >= 0)
+                    list.Add((T)Load(path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(f)));
+            return list.ToArray();
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (KeyValuePair<string, Object> p in new List<KeyValuePair<string, Object>>(cache))
+                if (ReferenceEquals(p.Value, assetToUnload)) cache.Remove(p.Key);
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        internal TextAsset(string name, byte[] data) { this.name = name; this.data = data; }
+        public byte[] bytes { get { return data; } }
+        public string text
+        {
+            get { using (StreamReader r = new StreamReader(new MemoryStream(data), Encoding.UTF8, true)) return r.ReadToEnd(); }
+        }
+    }
+
+    // Kept in persistentDataPath/PlayerPrefs.json, written on every change.
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> values;
+        static string file;
+
+        static Dictionary<string, string> Values
+        {
+            get
+            {
+                string f = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+                if (values == null || f != file)
+                {
+                    file = f;
+                    values = File.Exists(f) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(f)) : new Dictionary<string, string>();
+                }
+                return values;
+            }
+        }
+
+        static void Set(string key, string value) { Values[key] = value; Save(); }
+        static string Get(string key, char kind)
+        {
+            string v;
+            return Values.TryGetValue(key, out v) && v.Length > 0 && v[0] == kind ? v.Substring(1) : null;
+        }
+
+        public static void SetInt(string key, int value) { Set(key, "i" + value.ToString(CultureInfo.InvariantCulture)); }
+        public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString("R", CultureInfo.InvariantCulture)); }
+        public static void SetString(string key, string value) { Set(key, "s" + value); }
+        public static int GetInt(string key) { string v = Get(key, 'i'); return v == null ? 0 : int.Parse(v, CultureInfo.InvariantCulture); }
+        public static float GetFloat(string key) { string v = Get(key, 'f'); return v == null ? 0f : float.Parse(v, CultureInfo.InvariantCulture); }
+        public static string GetString(string key) { return Get(key, 's') ?? ""; }
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void Save()
+        {
+            Dictionary<string, string> v = Values;
+            File.WriteAllText(file, JsonSerializer.Serialize(v));
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
+        public static int sleepTimeout { get; set; } = -2;
+    }
+
+    public static class Input
+    {
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Touch[] touches { get { return new Touch[0]; } }
+        public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; internal set; }
+        public Vector2 position { get; internal set; }
+        public Vector2 deltaPosition { get; internal set; }
+        public float deltaTime { get; internal set; }
+        public TouchPhase phase { get; internal set; }
+    }
+
+    public enum TouchPhase { Began = 0, Moved = 1, Ended = 3 }
+
+    public enum KeyCode { None = 0, Escape = 27 }
+
+    public enum DeviceOrientation { Unknown = 0 }
+
+    public class TouchScreenKeyboard
+    {
+        public static bool visible { get { return false; } }
+    }
+
+    public enum TouchScreenKeyboardType { NumberPad = 4, NamePhonePad = 6 }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "StandIn"; } }
+        public static string deviceName { get { return "StandIn"; } }
+        public static string deviceUniqueIdentifier { get { return "standin-device-0001"; } }
+        public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+        public static string operatingSystem { get { return "StandIn OS"; } }
+        public static int systemMemorySize { get { return 2048; } }
+    }
+
+    public enum DeviceType { Unknown = 0, Handheld = 1, Desktop = 3 }
+
+    public static class Profiler
+    {
+        public static uint GetMonoUsedSize() { return (uint)GC.GetTotalMemory(false); }
+    }
+}
