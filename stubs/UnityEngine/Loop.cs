@@ -20,7 +20,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
         static string pendingLevel;
         static AsyncOperation pendingOp;
-        static float fixedTime;
+        static double clock, fixedClock;
 
         // Called with the scene name by Application.LoadLevel/LoadLevelAsync, after the old scene's objects are gone.
         public static Action<string> SceneLoader;
@@ -61,12 +61,13 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.deltaTime = deltaTime * Time.timeScale;
-            Time.time += Time.deltaTime;
+            clock += (double)deltaTime * Time.timeScale;
+            Time.time = (float)clock;
             RunStarts();
             float frameDelta = Time.deltaTime;
-            while (fixedTime + Time.fixedDeltaTime <= Time.time)
+            while (fixedClock + Time.fixedDeltaTime <= clock + 1e-6)
             {
-                fixedTime += Time.fixedDeltaTime;
+                fixedClock += Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 Send("FixedUpdate");
                 StepCoroutines(0);
