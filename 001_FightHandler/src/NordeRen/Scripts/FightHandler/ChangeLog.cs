@@ -23,7 +23,7 @@ namespace NordeRen.Scripts.FightHandler
         /// A pooled entry has its fields cleared before it is returned, and the reason, source and
         /// skill arguments are not written into it. Only a newly created log carries them.
         /// </summary>
-        public static ChangeLog GetChangeLog(ModifyReason reason, HeroController source, SkillData skill)
+        public static ChangeLog GetChangeLog(ModifyReason reason, HeroController source = null, SkillData skill = null)
         {
             for (int i = 0; i < changeLogList.Count; i++)
             {

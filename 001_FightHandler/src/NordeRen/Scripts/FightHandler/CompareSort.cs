@@ -7,6 +7,7 @@ namespace NordeRen.Scripts.FightHandler
 	{
 		None,
 		Greater,
-		Less
+		Less,
+		Random
 	}
 }

@@ -6,6 +6,7 @@ namespace NordeRen.Scripts.FightHandler
 	public enum DurationCaculate
 	{
 		None,
+		NoCalculate = None,
 		BuffDuration,
 		Buff2Duration,
 		DebuffDuration

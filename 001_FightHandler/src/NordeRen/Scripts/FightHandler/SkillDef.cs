@@ -55,6 +55,7 @@ namespace NordeRen.Scripts.FightHandler
     public enum ValueCalculate
     {
         None,
+        NoCalculate = None,
         //CalDamage*fValue-value
         CalDamage = 1,
         //根据skill和buff获取伤害
