@@ -9,7 +9,7 @@ namespace UnityEngine
 
         public static void Log(object message) { Write(message, LogType.Log, ""); }
         public static void LogWarning(object message) { Write(message, LogType.Warning, ""); }
-        public static void LogError(object message) { Write(message, LogType.Error, new System.Diagnostics.StackTrace(1, true).ToString()); }
+        public static void LogError(object message) { Write(message, LogType.Error, new System.Diagnostics.StackTrace(1, false).ToString()); }
         internal static void LogException(Exception e) { Write(e.GetType().FullName + ": " + e.Message, LogType.Exception, e.StackTrace ?? ""); }
 
         static void Write(object message, LogType type, string stackTrace)

@@ -158,6 +158,20 @@ namespace UnityEngine
             float tan = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Ray(t.position, Quaternion.Rotate(t.rotation, new Vector3(nx * tan * aspect, ny * tan, 1f)));
         }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            float aspect = pixelWidth / pixelHeight;
+            Vector3 p = Quaternion.Rotate(transform.rotation.Inverse(), position - transform.position);
+            float hx, hy;
+            if (isOrthoGraphic) { hy = orthographicSize; hx = hy * aspect; }
+            else
+            {
+                float tan = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+                hy = p.z * tan; hx = hy * aspect;
+            }
+            return new Vector3((p.x / hx + 1f) * 0.5f * pixelWidth, (p.y / hy + 1f) * 0.5f * pixelHeight, p.z);
+        }
     }
 
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }

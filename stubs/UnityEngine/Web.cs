@@ -66,7 +66,10 @@ namespace UnityEngine
         public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? err : null; } }
         public byte[] bytes { get { return isDone && data != null ? data : new byte[0]; } }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
+        public string text
+        {
+            get { using (StreamReader r = new StreamReader(new MemoryStream(bytes), Encoding.UTF8, true)) return r.ReadToEnd(); }
+        }
         public AssetBundle assetBundle
         {
             get { return isDone && err == null ? new AssetBundle(Path.GetFileNameWithoutExtension(url)) : null; }
