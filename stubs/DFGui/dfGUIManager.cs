@@ -1,0 +1,153 @@
+// Stands in for the Daikon Forge GUI (modified build): the GUI manager (a root for controls, nothing drawn),
+// atlas, render data, gestures, and a listing of the visible controls for the host to print.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+public class dfGUIManager : MonoBehaviour, IDFControlHost
+{
+    private static readonly List<dfGUIManager> activeManagers = new List<dfGUIManager>();
+    private Camera renderCamera;
+
+    public static dfControl ActiveControl { get; internal set; }
+    public static IEnumerable<dfGUIManager> ActiveManagers { get { return activeManagers; } }
+
+    // The virtual screen the screens are laid out for.
+    public int FixedWidth = 1280;
+    public int FixedHeight = 720;
+
+    public Camera RenderCamera
+    {
+        get { return renderCamera != null ? renderCamera : (renderCamera = GetComponentInChildren<Camera>()); }
+        set { renderCamera = value; }
+    }
+
+    protected void OnEnable()
+    {
+        if (!activeManagers.Contains(this)) activeManagers.Add(this);
+    }
+
+    protected void OnDisable()
+    {
+        activeManagers.Remove(this);
+    }
+
+    // Forgets the managers and the focused control before a scene change; live managers register
+    // again when they are enabled.
+    public static void Clear()
+    {
+        activeManagers.Clear();
+        ActiveControl = null;
+        dfRenderData.FlushObjectPool();
+    }
+
+    // Nothing is drawn, so there is nothing to rebuild.
+    public static void RefreshAll(bool force) { }
+
+    public Vector2 GetScreenSize()
+    {
+        return new Vector2(FixedWidth, FixedHeight);
+    }
+
+    // Screen pixels (origin bottom left) to GUI units (origin top left).
+    public Vector2 ScreenToGui(Vector2 position)
+    {
+        float sx = Screen.width > 0 ? (float)FixedWidth / Screen.width : 1f;
+        float sy = Screen.height > 0 ? (float)FixedHeight / Screen.height : 1f;
+        return new Vector2(position.x * sx, (Screen.height - position.y) * sy);
+    }
+
+    public T AddControl<T>() where T : dfControl
+    {
+        return (T)AddControl(typeof(T));
+    }
+
+    public dfControl AddControl(Type controlType)
+    {
+        var go = new GameObject(controlType.Name);
+        go.transform.parent = transform;
+        return (dfControl)go.AddComponent(controlType);
+    }
+
+    public void AddControl(dfControl child)
+    {
+        child.transform.parent = transform;
+    }
+
+    public dfControl AddPrefab(GameObject prefab)
+    {
+        var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+        go.transform.parent = transform;
+        return go.GetComponent<dfControl>();
+    }
+
+    // Host side: one line per visible control under root, as "path <type> "text" [state]"; the path is
+    // relative to root (root.transform.Find(path) gets it back).
+    public static List<string> ListVisibleControls(GameObject root)
+    {
+        var lines = new List<string>();
+        if (root == null || !root.activeInHierarchy) return lines;
+        var self = root.GetComponent<dfControl>();
+        if (self != null && !self.IsVisibleInHierarchy) return lines;
+        ListVisible(root.transform, "", lines);
+        return lines;
+    }
+
+    private static void ListVisible(Transform t, string path, List<string> lines)
+    {
+        for (int i = 0; i < t.childCount; i++)
+        {
+            var child = t.GetChild(i);
+            if (!child.gameObject.activeSelf) continue;
+            var c = child.GetComponent<dfControl>();
+            if (c != null && !c.IsVisible) continue;
+            var p = path.Length == 0 ? child.name : path + "/" + child.name;
+            if (c != null) lines.Add(Describe(c, p));
+            ListVisible(child, p, lines);
+        }
+    }
+
+    private static string Describe(dfControl c, string path)
+    {
+        var sb = new StringBuilder(path).Append(" <").Append(c.GetType().Name).Append('>');
+        string text = null;
+        if (c is dfLabel) text = ((dfLabel)c).Text;
+        else if (c is dfButton) text = ((dfButton)c).Text;
+        else if (c is dfTextbox) text = ((dfTextbox)c).Text;
+        else if (c is dfRichTextLabel) text = ((dfRichTextLabel)c).Text;
+        if (!string.IsNullOrEmpty(text)) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+        if (c is dfCheckbox) sb.Append(((dfCheckbox)c).IsChecked ? " [x]" : " [ ]");
+        if (c is dfTabstrip) sb.Append(" [tab ").Append(((dfTabstrip)c).SelectedIndex).Append(']');
+        if (c is dfScrollPanel) sb.Append(" [scroll ").Append(((dfScrollPanel)c).ScrollPosition.y).Append(']');
+        if (c is dfProgressBar) sb.Append(" [value ").Append(((dfProgressBar)c).Value).Append(']');
+        if (!c.IsEnabled) sb.Append(" [disabled]");
+        if (c.IsGray) sb.Append(" [gray]");
+        return sb.ToString();
+    }
+}
+
+public class dfAtlas : MonoBehaviour { }
+
+public class dfTouchInfo { }
+
+public abstract class dfGestureBase : MonoBehaviour
+{
+    public dfGestureState State { get; set; }
+    public Vector2 StartPosition { get; set; }
+    public Vector2 CurrentPosition { get; set; }
+}
+
+public class dfRenderData : IDisposable
+{
+    private static readonly Queue<dfRenderData> pool = new Queue<dfRenderData>();
+
+    public static void FlushObjectPool() { pool.Clear(); }
+
+    public void Dispose() { pool.Enqueue(this); }
+}
+
+public class dfList<T> : List<T>, IDisposable
+{
+    public void Dispose() { Clear(); }
+}
