@@ -1,6 +1,5 @@
 // Stands in for the Daikon Forge GUI (modified build): the concrete controls. They keep their values and
 // raise their events; nothing is drawn.
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -130,7 +129,7 @@ public class dfScrollPanel : dfControl
         get { return scrollPosition; }
         set
         {
-            if (value == scrollPosition) return;
+            if (value.x == scrollPosition.x && value.y == scrollPosition.y) return;
             scrollPosition = value;
             if (ScrollPositionChanged != null) ScrollPositionChanged(this, value);
         }
@@ -162,7 +161,7 @@ public class dfScrollPanel : dfControl
         if (DisableScroll) return false;
         var max = MaxScrollPosition;
         var p = scrollPosition + delta;
-        ScrollPosition = new Vector2(Mathf.Clamp(p.x, 0, max.x), Mathf.Clamp(p.y, 0, max.y));
+        ScrollPosition = new Vector2(Mathf.Min(Mathf.Max(p.x, 0), max.x), Mathf.Min(Mathf.Max(p.y, 0), max.y));
         if ((delta.y > 0 && scrollPosition.y >= max.y) || (delta.x > 0 && scrollPosition.x >= max.x)) RaiseScrollEnd();
         return true;
     }

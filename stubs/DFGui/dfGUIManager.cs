@@ -17,9 +17,14 @@ public class dfGUIManager : MonoBehaviour, IDFControlHost
     public int FixedWidth = 1280;
     public int FixedHeight = 720;
 
+    // Unless set, the camera on a direct child of the manager.
     public Camera RenderCamera
     {
-        get { return renderCamera != null ? renderCamera : (renderCamera = GetComponentInChildren<Camera>()); }
+        get
+        {
+            for (int i = 0; renderCamera == null && i < transform.childCount; i++) renderCamera = transform.GetChild(i).GetComponent<Camera>();
+            return renderCamera;
+        }
         set { renderCamera = value; }
     }
 

@@ -57,7 +57,7 @@ public abstract class dfTweenComponentBase : dfTweenPlayableBase
         if (!IsPlaying) return;
         elapsed += deltaTime;
         if (elapsed < 0f) return;
-        float t = Length > 0f ? Mathf.Clamp01(elapsed / Length) : 1f;
+        float t = Length > 0f ? Mathf.Min(elapsed / Length, 1f) : 1f;
         Evaluate(t);
         if (t < 1f) return;
         IsPlaying = false;
@@ -88,17 +88,23 @@ public class dfTweenFloat : dfTweenComponent<float>
 
 public class dfTweenVector2 : dfTweenComponent<Vector2>
 {
-    protected override Vector2 Lerp(Vector2 a, Vector2 b, float t) { return Vector2.Lerp(a, b, t); }
+    protected override Vector2 Lerp(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
 }
 
 public class dfTweenVector3 : dfTweenComponent<Vector3>
 {
-    protected override Vector3 Lerp(Vector3 a, Vector3 b, float t) { return Vector3.Lerp(a, b, t); }
+    protected override Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
 }
 
 public class dfTweenRotation : dfTweenComponent<Quaternion>
 {
-    protected override Quaternion Lerp(Quaternion a, Quaternion b, float t) { return Quaternion.Lerp(a, b, t); }
+    protected override Quaternion Lerp(Quaternion a, Quaternion b, float t)
+    {
+        if (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+        var q = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+        float n = Mathf.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+        return n > 0f ? new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n) : b;
+    }
 }
 
 // Plays its Tweens together (the tweens on its own GameObject when the list is empty) and completes when
