@@ -1,4 +1,3 @@
-using CommonUI;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System;
-using Net;
 
 //*************Enum define*************** 
 public enum cortegePropertyDef

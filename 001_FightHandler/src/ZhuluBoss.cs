@@ -3,15 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using NordeRen.Proxy;
-using MsgPbattle;
-using Priveza;
 using Newtonsoft.Json.Linq;
-using MsgSkill;
-using NordeRen.Proxy.Audio;
-using NordeRen.Proxy.Map;
 using NordeRen;
-using NordeRen.Proxy.Fight;
 using NordeRen.Scripts.FightHandler;
 
 public class ZhuluBoss : MonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Com.Ralvobex.SiLiao;
 
 public delegate void CallBackVoid();
 public delegate void Callback();

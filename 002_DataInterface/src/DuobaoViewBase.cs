@@ -1,5 +1,4 @@
 using UnityEngine;
-using NordeRen.Scripts.Socket;
 using System.Collections;
 using System.Collections.Generic;
 using NordeRen.Scripts.FightHandler;

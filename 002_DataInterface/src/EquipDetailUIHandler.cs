@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Holoville.HOTween;
-using Holoville.HOTween.Plugins;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Holoville.HOTween;
 using System.IO;
 
 public partial class EquipMainUIHandler : MonoBehaviour

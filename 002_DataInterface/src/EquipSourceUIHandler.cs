@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using JSONClass;
 using Newtonsoft.Json.Linq;
 
 /// <summary>

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Com.Game.Module;
-using PigeonCoopToolkit.Effects.Trails;
-using Com.Game.Data;
 using PathologicalGames;
 using NordeRen.Scripts.FightHandler;
 

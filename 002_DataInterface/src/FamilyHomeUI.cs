@@ -1,5 +1,4 @@
 using System;
-using LuaInterface;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DaFuWeng.Log;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DaFuWeng.Log;
 using UnityEngine;
 
 /// <summary>

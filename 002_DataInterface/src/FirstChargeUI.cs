@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using DaoJuBiao;
 using Newtonsoft.Json.Linq;
 
 /// <summary>

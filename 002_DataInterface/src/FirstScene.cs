@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using com.ootii.Messages;
-using com.DalvoMex.Framework;
 using UnityEngine;
 using NordeRen.Scripts.FightHandler;
 using Object = UnityEngine.Object;

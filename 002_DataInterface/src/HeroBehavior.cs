@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using NordeRen.Scripts.FightHandler;
-using QuavaVan;
-using Module.Log;
 
 public class HeroBehavior : MonoBehaviour, IHeroBehavior
 {

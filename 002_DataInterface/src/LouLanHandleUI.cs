@@ -4,8 +4,6 @@ using System.IO;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
-using NordeRen.Common;
-using TeldeFen_Common.Render;
 using NordeRen.Scripts.FightHandler;
 
 public class LouLanUIHandle : MonoBehaviour {

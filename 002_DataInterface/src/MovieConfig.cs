@@ -1,4 +1,3 @@
-using MyCompany.Common;
 using System.Xml.Serialization;
 
 /// <summary>

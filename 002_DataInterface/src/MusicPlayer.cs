@@ -1,2 +1,1 @@
-using Com.Game.Module;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Assets.Script.Common;
 
 
 public class MysteriousBuisnessmanGoTO : MonoBehaviour {

@@ -1,5 +1,4 @@
 using System;
-using MyCompany.Common;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 

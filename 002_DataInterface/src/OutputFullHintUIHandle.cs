@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MyCompany.Common;
 using UnityEngine;
 
 public class OutputFullHintUIHandle : MonoBehaviour

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using com.DalvoMex.Framework.Localization;
-using com.ootii.Messages;
 using UnityEngine;
 
 /// <summary>

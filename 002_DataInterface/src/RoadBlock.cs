@@ -1,4 +1,3 @@
-using quarolia;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

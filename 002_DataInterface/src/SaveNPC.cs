@@ -1,4 +1,3 @@
-using quarolia;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,7 +5,6 @@ using System.Text;
 using UnityEngine;
 using NordeRen.Project.FightEditor;
 using NordeRen.Scripts.FightHandler;
-using NordeRen.Scripts.Net;
 
 /// <summary>
 /// 救烈马

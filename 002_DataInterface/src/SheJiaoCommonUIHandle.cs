@@ -1,7 +1,6 @@
 using DataInterface;
 using System;
 using System.Collections.Generic;
-using ApplicationObject;
 using UnityEngine;
 using NordeRen.Scripts.FightHandler;
 

@@ -1,15 +1,9 @@
-using bbproto;
-using Distributedinterface;
-using Ionic.Zlib;
-using ModelStatic;
-using MyCard.Unity;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using Norviro.Utils;
 
 //play framwork 
 public class ThirdPartyAPI : MonoBehaviour

@@ -8,7 +8,6 @@ using System.Text;
 using NordeRen.UI.Tollgate;
 using System.Linq;
 using NordeRen.Scripts.FightHandler;
-using NordeRen.Resource;
 
 public class TollgateUIHandle : MonoBehaviour {
 	private dfSprite _tollgateTipSprite;

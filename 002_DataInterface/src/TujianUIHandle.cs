@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Util_Common;
-using Util_FSM;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

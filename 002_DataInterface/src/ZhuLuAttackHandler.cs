@@ -1,4 +1,3 @@
-using Engine.Utility;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using NordeRen.Scripts.FightHandler;

@@ -1,4 +1,3 @@
-using quarolia;
 using System;
 using System.Collections;
 using System.Collections.Generic;
