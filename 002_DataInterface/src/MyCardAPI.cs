@@ -151,7 +151,7 @@ public class MyCardAPI : MonoBehaviour
 		WWWForm form = new WWWForm();
 		// The order id is URL-escaped since it goes into the query string; the empty form makes
 		// this a POST.
-		WWW getdata = new WWW("https://pay.example/tw_mc_a/get_trade_statu?order_id=" + WWW.EscapeURL(orderID), form);
+		WWW getdata = new WWW("https://" + LoginConfig.server_host + "/tw_mc_a/get_trade_statu?order_id=" + WWW.EscapeURL(orderID), form);
 		yield return getdata;
 		JObject data = JObject.Parse(getdata.text);
 		if (((object)data["retcode"]).ToInt() == 0)
