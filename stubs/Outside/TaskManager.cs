@@ -1,5 +1,5 @@
 // Stands in for the community TaskManager script that Task.cs wraps: coroutine tasks that can be
-// paused and stopped, run on one hidden host object's coroutines.
+// paused and stopped, run on one host object's coroutines.
 using System.Collections;
 using UnityEngine;
 
