@@ -19,6 +19,14 @@ public enum FightType
     eliteBossTaishouFight = 14,
     clanSafeGuardFight = 15,
     clanSevenGroupFight = 16,
+    // Names the fight scene uses. 17 to 20 are fight kinds no server type above stands for.
+    manyiFight = manyizhiluanFight,
+    singleBattle = tollgateFight,
+    eFightType_InvitePK = guoguanzhanjiangFight,
+    MultiAthletics = 17,
+    RealtimeMultiplayer = 18,
+    escortFight = 19,
+    loopFight = 20,
 }
 
 /// <summary>
@@ -106,6 +114,52 @@ public enum HuoDongType
     ChongZRank = 23,
     ChongDouble = 24,
     MysteriousBusinessman = 1001,
+    // Names the activity screens use for the members above; one activity, one number.
+    Empty = None,
+    HUODONG_TYPE_NONE = None,
+    SHENJI_LIBAO = DengJiLiBao,
+    QIANDAO = QianDao,
+    TOUZI_JIJIN = ChengZhangJiJin,
+    PK_REWARD = MaLaChuanCai,
+    CHUANCAI = MaLaChuanCai,
+    VIP_GIFT = VipTeHui,
+    VIPTeHui = VipTeHui,
+    HUOGUO_ZHAOJIANG = ZhenYingZhaoJiang,
+    ZYZJ = ZhenYingZhaoJiang,
+    CHONGZHI_HAOLI = ShouChongYouLi,
+    JIYIN_YUEKA = ChaoZhiYueKa,
+    CHONGZHI_LEIJI = ChongZhiLeiJi,
+    XIAOFEI_LEIJI = XiaoFeiLeiJi,
+    DUIHUAN_LIBAO = XianShiDuiHuan,
+    ROULETTE = Roulette,
+    FORTUNE_WHEEL = FortuneWheel,
+    HUODONG_TYPE_BROWSE = FortuneWheel,
+    XingYunLunPan = FortuneWheel,
+    TURNTABLE = TopShengWangFanBei,
+    ZHANLIPHB = TopShengWangFanBei,
+    ZHULUKINGDOM = TopShengWangFanBei,
+    TeamBuySale = TopShengWangFanBei,
+    LANSHAN = ScdbTiaoZhanFanBei,
+    SHACHANG = ScdbTiaoZhanFanBei,
+    ZHANSHACHANG = ScdbTiaoZhanFanBei,
+    SingleBuySale = ScdbTiaoZhanFanBei,
+    ZILONGZIYUN = ZlzyLianBingFanBei,
+    ZHULU = ZlzyLianBingFanBei,
+    FIGHTKING = ZlzyLianBingFanBei,
+    LimitedTimeBuySale = ZlzyLianBingFanBei,
+    LOGIN_GIFT = DengLuJiangLi,
+    LOGIN_PRIZE = DengLuJiangLi,
+    LoginPrize = DengLuJiangLi,
+    MID_AUTUMN = MidAutumn,
+    GROUP_BUYING = GroupBuying,
+    LOGIN_REWARD = TreasureHunt,
+    QuanMinXunBao = TreasureHunt,
+    WELLCOME_FAN = DailyCharge,
+    CHONGZHI_RANK = ChongZRank,
+    RechargeRank = ChongZRank,
+    CHONGZHI_DOUBLE = ChongDouble,
+    BUSSINESSMAN_GIFT = MysteriousBusinessman,
+    QIREN = MysteriousBusinessman,
 }
 
 public enum ItemCanUseType
@@ -293,6 +347,30 @@ public enum ItemSubType
     vipBag = 13,
     selectBag = 14,
     pseudoRandomBag = 15,
+    // Names the equipment screens use: the five equip slots (4 is the belt) and horse 6, book 7,
+    // jewellery 8. The talisman attack one is the book, defence the horse (their exp and refine items).
+    WEAPON = weapon,
+    Weapon = weapon,
+    ARMOR_HEAD = weapon,
+    HELMET = armet,
+    Helmet = armet,
+    ARMOR_ARM = armet,
+    ARMOUR = clothing,
+    Clothes = clothing,
+    ARMOR_CLOTH = clothing,
+    SHIELD = necklace,
+    Belt = necklace,
+    ARMOR_BELT = necklace,
+    BOOT = shoes,
+    Boots = shoes,
+    ARMOR_SHOE = shoes,
+    TALISMAN_DEFENSE = horse,
+    ITEM_SUBTYPE_TALISMAN_DEFENCE = horse,
+    TALISMAN_ATTACK = book,
+    ITEM_SUBTYPE_TALISMAN_ATTACK = book,
+    rune_duobao = book,
+    Jewellery = jewellery,
+    TALISMAN_JEWELRY = jewellery,
 }
 
 /// <summary>
@@ -433,6 +511,9 @@ public enum NameSysType
     liangcan = 2,
     qixiong = 3,
     kuafu = 4,
+    eNameSys_exam = exam,
+    eNameSys_liang_cang_jun = liangcan,
+    eNameSys_qi_nu = qixiong,
 }
 
 /// <summary>
@@ -460,6 +541,33 @@ public enum ObjectType
     talismanSkill = 100,
     itemBag = 101,
     equipBag = 102,
+    // Names the reward and shop screens use. 20 to 24 have no member above: a lineup entry and a
+    // worn equip (shown as hero and item), equipment beside item, and the two wine currencies.
+    英雄 = cortege,
+    ENTITY_CORTEGE = cortege,
+    OBJ_TUPO = cortege,
+    CARD = cortege,
+    Mount = cortege,
+    ITEM = item,
+    ENTITY_ITEM = item,
+    OBJ_ITEM = item,
+    ENTITY_AGATE = agate,
+    ENTITY_ROLE_PROPERTY_CONST = role,
+    OBJ_PROPERTY_ROLE = role,
+    OBJ_HUN = cortegeDebris,
+    FRAGMENT = cortegeDebris,
+    OBJ_BAOWU = itemDebris,
+    ENTITY_COIN1 = goldCoin,
+    GEM = goldCoin,
+    ENTITY_COIN2 = silverCoin,
+    COIN = silverCoin,
+    CRISTAL = silverCoin,
+    ENTITY_GRAIN = junliang,
+    ENTITY_CHANNELING_TEAM = 20,
+    ENTITY_EQUIPED = 21,
+    EQUIPMENT = 22,
+    OBJ_JIU_GUI = 23,
+    OBJ_JIU_BI = 24,
 }
 
 /// <summary>
@@ -607,6 +715,60 @@ public enum PlatformType
     sy_renwantanga = 1023,
     sy_toutiaoa_dt = 1024,
     sy_toutiaoa_xt = 1025,
+    // Names the login, payment and SDK code uses. The ranges end one past their last member; the
+    // SDK names with no member above take 113 to 131 (below 1000: from 1000 on counts as an sy_ advert).
+    GarsatecAdvert = sy_testa,
+    CpsIosFrom = cps_pgy_i,
+    CpsIosTo = cps_523_i + 1,
+    CpsAndroidFrom = cps_yy_a,
+    CpsAndroidTo = cps_724_a + 1,
+    IOS = ios,
+    vivo = vivo_a,
+    junlewan = p360_a,
+    xiao_mi = xm_a,
+    lenovo = lenovo_a,
+    anzhi = az_a,
+    gfan = gfan_a,
+    yyh = yyh_a,
+    load_baidu = baidu_a,
+    uc = uc_a,
+    UC91 = uc_a,
+    ucloud = uc_a,
+    meizu = mz_a,
+    m4399 = m4399_a,
+    yyb_android = yyb_WX_a,
+    yyb = yyb_QQ_a,
+    YYB = yyb_QQ_a,
+    PlatformTypeQQ = yyb_QQ_a,
+    Yt = yt_a,
+    kugou_a = kg_a,
+    PP25 = pp_i,
+    ITOOLS = itools_i,
+    Xy = xy_i,
+    nd_91 = bd91_i,
+    tw = taiwan_i,
+    my_card = tw_mc_a,
+    google_play = tw_gp_a,
+    Test = 113,
+    GoogleEn = 114,
+    Android = 115,
+    android = Android,
+    HTV = 116,
+    Tp = 117,
+    ANDROID_OTHER = 118,
+    PlatformTypeMowanqq = 119,
+    android3 = 120,
+    android_hjw = 121,
+    ios_hjw = 122,
+    ios_ovr = 123,
+    android_changxiang = 124,
+    handjoy = 125,
+    quickSDK_a = 126,
+    r2game = 127,
+    samsung_a = 128,
+    samsung_i = 129,
+    samsung_new = 130,
+    zsqd = 131,
 }
 
 public enum RecoveryObjectType
@@ -629,6 +791,9 @@ public enum RoleGenders
 {
     Male = 0,
     Famale = 1,
+    RoleGender_Male = Male,
+    RoleGender_Female = Famale,
+    Female = Famale,
 }
 
 public enum RoleLearnedSkillEffectType
@@ -775,6 +940,20 @@ public enum RolePropertyDef
     xiaofei_time = 179,
     xiaofei_count = 180,
     xiaofei_prize = 181,
+    // Names the main screens use for the members above; 头像 (the head icon) is showType.
+    // Level has no member above (the role's level is its hero's): 182 is unused.
+    Level = 182,
+    vipLev = vipLevel,
+    ROLE_VIP_LEVEL = vipLevel,
+    eRolePropertyType_VipLevel = vipLevel,
+    当前VIP等级 = vipLevel,
+    ROLE_DIAMOND = goldCoin,
+    金币 = goldCoin,
+    银币 = silverCoin,
+    当前体力 = strength,
+    当前精力 = energy,
+    战斗力 = teamFightCapacity,
+    头像 = showType,
 }
 
 /// <summary>
@@ -785,6 +964,9 @@ public enum ScopeType
     _short = 1,
     _middle = 2,
     _long = 3,
+    Scope_Short = _short,
+    Scope_MidRange = _middle,
+    Scope_Long = _long,
 }
 
 /// <summary>
@@ -862,6 +1044,11 @@ public enum TokenType
     Contribution = 3,
     Silver = 4,
     Gold = 5,
+    TYPE_REPUTATION = Reputation,
+    TYPE_TOKEN = Exploit,
+    TYPE_EXPLOIT = Contribution,
+    TYPE_SILVER = Silver,
+    TYPE_GOLD = Gold,
 }
 
 public enum TopOrderPrizeStatus
@@ -876,6 +1063,9 @@ public enum UpgradeItemList
     low = 1500,
     mid = 4500,
     high = 20000,
+    LOW = low,
+    MID = mid,
+    HIGH = high,
 }
 
 /// <summary>
@@ -924,6 +1114,14 @@ public enum VipProperty
     qmxbFreeSeekCount = 38,
     buyTuangouCount = 39,
     tiaozhanling = 40,
+    // Names the buy and shop screens use for the columns above.
+    strengthItemBuyCountLimit = strengthBuyLimit,
+    energyItemBuyCountLimit = energyBuyLimit,
+    changeGoldCountPerDay = changeSilverCount,
+    SHACHANGDIANBING_COUNT = shachangdianbingBuyCount,
+    QuickFightLevel = fightSpeedRate,
+    powerCoinBuyCountLimit = MysticalTokenLimit,
+    MeridiansCamp = SpiritTokenLimit,
 }
 
 public enum channelType

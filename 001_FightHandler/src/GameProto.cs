@@ -244,6 +244,43 @@ public enum cortegePropertyDef
    officialMagicAttackPlus = 363, //int 官印属性加成 
    officialPhysicalDefencePlus = 364, //int 官印属性加成 
    officialMagicDefencePlus = 365, //int 官印属性加成 
+   /// <summary>
+   /// Names GameData uses when it fills a companion from a message (AwakeLevel is advance_level).
+   /// </summary>
+   TypeID = typeId,
+   TalentSkillID = talentSkillId,
+   AwakeSkillID = awakeSkillId,
+   TalentSkillLevel = talentSkillLevel,
+   AwakeSkillLevel = awakeSkillLevel,
+   BigAttackSkillID = bigAttackSkillId,
+   BigAttackSkillLevel = bigAttackSkillLevel,
+   BigDefenceSkillID = bigDefenceSkillId,
+   BigDefenceSkillLevel = bigDefenceSkillLevel,
+   BigAllSkillID = bigAllSkillId,
+   BigAllSkillLevel = bigAllSkillLevel,
+   Level = level,
+   EquipOrder = equipOrder,
+   CheerOrder = cheerOrder,
+   AwakeLevel = advanceLevel,
+   HpMax = maxHp,
+   PhysicalAttack = physicalAttack,
+   PhysicalDefence = physicalDefence,
+   MagicAttack = magicAttack,
+   MagicDefence = magicDefence,
+   AbsoluteDamage = absoluteDamage,
+   AbsoluteDefence = absoluteDefence,
+   Duck = duck,
+   Veracity = veracity,
+   EruptValue = eruptValue,
+   AgainstEruptValue = againstEruptValue,
+   EruptRate = eruptRate,
+   AgainstEruptRate = againstEruptRate,
+   EruptDamage = eruptDamage,
+   EruptTenacity = eruptTenacity,
+   CureEffect = cureEffect,
+   CureEffectRate = cureEffectRate,
+   DuckRate = duckRate,
+   VeracityRate = veracityRate,
 }
 public enum dailyTaskStatus
 {
@@ -267,6 +304,8 @@ public enum eHeroAnimationType
 Cast2 = 3, //另一种技能
 Cast3 = 4,//扩展技能
 Cast4 = 5, //扩展技能2
+  AT_attack1 = Attack,
+  HERO_ANI_ATTACK_BIG = Cast,
 };
 public enum eMsgEventID
 {

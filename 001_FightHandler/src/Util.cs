@@ -59,6 +59,19 @@ public enum ActivityType
     /// 14 is not assigned.
     /// </summary>
     exam = 15,  //科举考试
+    // TYPEn is the activity numbered n above.
+    TYPE2 = 2,
+    TYPE4 = 4,
+    TYPE5 = 5,
+    TYPE6 = 6,
+    TYPE7 = 7,
+    TYPE8 = 8,
+    TYPE9 = 9,
+    TYPE10 = 10,
+    TYPE11 = 11,
+    TYPE12 = 12,
+    TYPE13 = 13,
+    TYPE15 = 15,
 }
 
 public enum AgateColor
@@ -306,7 +319,12 @@ public enum FaceConfig
     Win,
     Lose,
     Stunned,
-    Cute
+    Cute,
+    // Names the fight uses: the same textures as Ouch, Win and Lose; LV is the end-of-fight face.
+    Pained = Ouch,
+    Happy = Win,
+    Failed = Lose,
+    LV = Win,
 }
 
 public enum FamilyJobType

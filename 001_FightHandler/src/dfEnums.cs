@@ -50,6 +50,8 @@ public enum dfGestureState
    Ended = 4,
    Cancelled = 5,
    Failed = 6,
+   Ready = 7,
+   Detecting = 8,
 }
 public enum dfIntersectionType
 {

@@ -260,5 +260,23 @@ public enum eMsgResponseType
 	feedback_reply_success,
 	feedback_reply_system_error,
 	feedback_question_has_finished,
-	feedback_reply_no_question
+	feedback_reply_no_question,
+	/// <summary>
+	/// Names the screens use. The success names are all 0; 281 and 282 are new, unused codes.
+	/// </summary>
+	eSuccess = success,
+	eResponseSuccess = success,
+	eResponseSucceed = success,
+	eResponse_Success = success,
+	eMR_Success = success,
+	eMRE_NoErr = success,
+	eMRT_NORMAL = success,
+	EMRT_Common = success,
+	Response_Ok = success,
+	eGameServer_response_success = success,
+	eMbMsg_Response_Success = success,
+	eMsgResponseType_Success = success,
+	eResponseExist = registerAccountExist,
+	eChangePswdFail = 281,
+	eRegisterAccountFail = 282
 }

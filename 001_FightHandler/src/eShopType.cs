@@ -8,5 +8,12 @@ public enum eShopType
 	SpiritShop,
 	TokenShop,
 	ExploitShop,
-	VipShop
+	VipShop,
+	// Names the shop screens use. Gun reads the mystical columns of the VIP table, DragonSoul the
+	// exploit ones and Meridians the spirit ones.
+	MysticalShop = MysteriousShop,
+	Gun = MysteriousShop,
+	eExploitShop = ExploitShop,
+	DragonSoul = ExploitShop,
+	Meridians = SpiritShop,
 }

@@ -6,5 +6,8 @@ public enum eTimeFormatType
 {
 	FullDateTime,
 	DateOnly,
-	TimeOnly
+	TimeOnly,
+	Simple = FullDateTime,
+	MMdd = DateOnly,
+	HOUR_MIN_SEC = TimeOnly,
 }

@@ -99,6 +99,9 @@ public enum eSourceType
     Activity = 2,
     Shop = 3,
     Count = 3,
+    eSourceType_Tollgate = Tollgate,
+    eSourceType_Activity = Activity,
+    eSourceType_Shop = Shop,
 }
 
 public enum RecycleControlType

@@ -29,7 +29,11 @@ public enum TriggerType
 {
     Jump,
     Eat,
-    JumpEnd
+    JumpEnd,
+    // Trigger types the tutorial sends with eMsgCommonTriggerInfoRequest (28 names the role).
+    TRIGGER_TYPE_NONE = 0,
+    TRIGGER_TYPE_EXTRA = 3,
+    MILLION_TERRITORY_1 = 4,
 }
 public interface IModelTouch
 {

@@ -29,6 +29,7 @@ namespace DataInterface
 		TalismanIntensifyToSilverCoin,
 		TalismanIntensifyToItem,
 		EquipExpectation,
-		EquipIntensifyRate
+		EquipIntensifyRate,
+		expectation = EquipExpectation
 	}
 }

@@ -7,6 +7,7 @@ namespace NordeRen.UI.Tollgate
 	{
 		Ban,
 		NotPass,
-		Pass
+		Pass,
+		Undiscovered = Ban
 	}
 }
