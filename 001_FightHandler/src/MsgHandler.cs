@@ -59,6 +59,17 @@ public  class MsgHandler
         RequestFunc[RequestType] = RequestFunc[RequestType] - fun;
     }
 
+    // Some screens pass the request type as an int.
+    public static void RegistRequestFun(int RequestType, MsgEventHandler fun)
+    {
+        RegistRequestFun((eMsgRequestType)RequestType, fun);
+    }
+
+    public static void UnRegistRequestFun(int RequestType, MsgEventHandler fun)
+    {
+        UnRegistRequestFun((eMsgRequestType)RequestType, fun);
+    }
+
     //调度_主动消息
     public static void DispatchEvent(eMsgEventID EventID, Dictionary<string, object> msg, string msgBody)
     {
@@ -101,7 +112,7 @@ public  class MsgHandler
     //首次初始化所有函数字典
     public static void RegistAllFun()
     {
-        // Makes repeated calls harmless. Without it, a second run would throw on duplicate Add.
+        // A second call keeps the handlers already registered.
         if (EventFunc.Count > 0)
         {
             return;
@@ -109,16 +120,18 @@ public  class MsgHandler
 
         //一级协议
         Array eventIDArr = Enum.GetValues(typeof(eMsgEventID));
+        // A name that shares its number with another (the screens' names) is listed again, so
+        // the entry is set, not added.
         foreach (eMsgEventID val in eventIDArr)
         {
-            EventFunc.Add(val, _emptyEventHandler);
+            EventFunc[val] = _emptyEventHandler;
         }
 
         //二级协议
         Array requestTypeArr = Enum.GetValues(typeof(eMsgRequestType));
         foreach (eMsgRequestType val in requestTypeArr)
         {
-            RequestFunc.Add(val, _emptyRequestHandler);
+            RequestFunc[val] = _emptyRequestHandler;
         }
 
         //协议分发
