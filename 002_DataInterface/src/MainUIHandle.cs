@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using Scripts.UI.福利;
 
 public class MainUIHandle : MonoBehaviour
 {

@@ -1,0 +1,4 @@
+public enum TableType
+{
+    TAISHOU = (int)ObjectType.cortege,
+}

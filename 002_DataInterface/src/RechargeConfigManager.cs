@@ -1,0 +1,7 @@
+public class RechargeConfigManager
+{
+    public enum PropertyType
+    {
+        Contribution = (int)TokenType.Contribution,
+    }
+}
