@@ -7,8 +7,8 @@ public class ItemConfig
 {
     public enum eSubType
     {
-        ITEM_STUFF = 9,
-        ITEM_PROP = 10,
+        ITEM_STUFF = (int)ItemSubType.material,
+        ITEM_PROP = (int)ItemSubType.prop,
         ITEM_PROP_CONSUMABLE_XUANYUANDAN = 16,
         ITEM_PROP_CONSUMABLE_XINGDUDAN = 17,
         ITEM_PROP_CONSUMABLE_ERSHUANGDAN = 18,

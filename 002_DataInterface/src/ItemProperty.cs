@@ -10,16 +10,16 @@ public class ItemProperty
 {
     public enum SubType
     {
-        Weapon = 1,
-        Helmet = 2,
-        Armour = 3,
+        Weapon = (int)ItemSubType.weapon,
+        Helmet = (int)ItemSubType.armet,
+        Armour = (int)ItemSubType.clothing,
         Shoes = 4,
         Shield = 5,
-        Mount = 6,
-        Book = 7,
-        Jewellery = 8,
-        SourceItem = 9,
-        Equipment = 10,
+        Mount = (int)ItemSubType.horse,
+        Book = (int)ItemSubType.book,
+        Jewellery = (int)ItemSubType.jewellery,
+        SourceItem = (int)ItemSubType.material,
+        Equipment = (int)ItemSubType.prop,
         JewelStone = 20,
         AgateItem = 21,
     }
