@@ -3,6 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using Games.GlobalDefine;
+using Games.LogicObj;
                                                      
 public class QianghuaUIHandle : MonoBehaviour {
     public delegate void Callback();
