@@ -84,11 +84,11 @@ public class NetTCPClient
 	private void ConnectionCallback(IAsyncResult ar)
 	{
 		NetBitStream _bitStream = new NetBitStream ();
-		UnityEngine.Debug.Log("ConnectionCallback _socket:"+_socket.Handle);
 
 		_bitStream._socket = (Socket)ar.AsyncState;
 		try
 		{
+			UnityEngine.Debug.Log("ConnectionCallback _socket:"+_socket.Handle);
 			_bitStream._socket.EndConnect(ar);
 			_bitStream._socket.ReceiveBufferSize = _revBufSize;
 			_socketStatus = eSocketStatus.Connected;
@@ -175,9 +175,9 @@ public class NetTCPClient
 			_bitStream.CurrentLength += read;
 			if (read < 1)
 			{
+				PushPacket (2,string.Empty);//断线
 				Disconnect();
 				UnityEngine.Debug.Log("ReceiveBody read < 1 CONNECTION_LOST errorCode:"+errorCode + " _socket:"+_bitStream._socket.Handle);
-				PushPacket (2,string.Empty);//断线
 				return;
 			}
 
@@ -265,6 +265,11 @@ public class NetTCPClient
 	}
 	private void PushPacket(ushort msgid,string exception)
 	{
+		NetPacket packet = new NetPacket();
+		packet.SetIDOnly(msgid);
+		packet._error = exception;
+		packet._peer = _socket;
+		_netMgr.AddPacket(packet);
 	}
 
 	private void PushPacket2(NetBitStream stream)
