@@ -1,3 +1,17 @@
+using UnityEngine;
+using RakNet;
+using Com.Game.Module;
+using Com.Game.Message;
+using Com.Game.Module.HotUpdate;
+using Com.Game.Manager;
+using Peldetec.Effect;
+using AppDevice;
+using LuaInterface;
+
+
+
+using Com.Ralvobex.SiLiao;
+
 /// <summary>
 /// Values follow the login order: connect to LS, verify, connect to GS, then enter the game.
 /// </summary>
