@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using dfxControlExtension;
 using MyCompany.Common;
 using MyCompany.Data;
 using UnityEngine;

@@ -306,7 +306,12 @@ public static class dfControlExtension
             return;
         }
         Vector2 max = panel.MaxScrollPosition;
-        panel.ScrollPosition = new Vector2(max.x * Mathf.Clamp01(x), max.y * Mathf.Clamp01(y));
+        panel.ScrollPosition = new Vector2(max.x * Fraction(x), max.y * Fraction(y));
+    }
+
+    static float Fraction(float f)
+    {
+        return Math.Max(0f, Math.Min(1f, f));
     }
 
     /// <summary>Shifts the content horizontally by offset.</summary>
