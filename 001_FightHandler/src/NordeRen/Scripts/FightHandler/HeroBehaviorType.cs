@@ -6,11 +6,13 @@ namespace NordeRen.Scripts.FightHandler
 	public enum HeroBehaviorType
 	{
 		Normal,
+		Hero = Normal,
 		RoadBlock,
 		Reinforcement,
 		PreEnterEnemy,
 		ManYi,
 		ManYiNPC,
-		NewEnemy
+		NewEnemy,
+		D6
 	}
 }

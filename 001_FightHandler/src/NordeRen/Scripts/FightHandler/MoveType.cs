@@ -6,6 +6,7 @@ namespace NordeRen.Scripts.FightHandler
 	public enum MoveType
 	{
 		Linear,
+		Horizontal = Linear,
 		Parabola
 	}
 }
