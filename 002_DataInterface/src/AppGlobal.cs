@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Com.Ralvobex.SiLiao;
 
 public delegate void CallBackVoid();
 public delegate void Callback();
@@ -99,6 +98,9 @@ public enum eSourceType
     Activity = 2,
     Shop = 3,
     Count = 3,
+    eSourceType_Tollgate = Tollgate,
+    eSourceType_Activity = Activity,
+    eSourceType_Shop = Shop,
 }
 
 public enum RecycleControlType
