@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathologicalGames;
 
 /// <summary>
 /// Receives the frame index and the node the animation event belongs to.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PathologicalGames;
 using NordeRen.Scripts.FightHandler;
 
 public delegate void FightEventStart();
