@@ -308,7 +308,7 @@ public enum eBuyItemType
 
 public enum CardType
 {
-    DEBRIS = (int)RolePropertyDef.spiritCoin,
+    DEBRIS = 110000000,
 }
 
 public enum GoodsType
