@@ -39,16 +39,6 @@ public class eInfoType
     public const int CORTEGE = (int)ObjectType.cortege;
 }
 
-/// <summary>
-/// Tutorial ids: extra tutorials (777 level-up plays, 7 sangumaolu) and scenarios of Tutorial.cs.
-/// </summary>
-public class EventId
-{
-    public const int ExamProcess = 777;
-    public const int WorldBossOpen = 7;
-    public const int UseFirstUlt = 100;
-}
-
 public class eEvent
 {
     public const int ShowLevelGift = 32;
