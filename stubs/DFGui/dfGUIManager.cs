@@ -38,11 +38,10 @@ public class dfGUIManager : MonoBehaviour, IDFControlHost
         activeManagers.Remove(this);
     }
 
-    // Forgets the managers and the focused control before a scene change; live managers register
-    // again when they are enabled.
+    // Frees the GUI's caches before a scene change (called beside the pool and GC clean-up) and drops
+    // the focused control; managers leave the list themselves when disabled.
     public static void Clear()
     {
-        activeManagers.Clear();
         ActiveControl = null;
         dfRenderData.FlushObjectPool();
     }
