@@ -107,6 +107,11 @@ public class dfCheckbox : dfControl
         }
     }
 
+    public void RaiseCheckChanged()
+    {
+        if (CheckChanged != null) CheckChanged(this, isChecked);
+    }
+
     protected override void OnClicked(dfMouseEventArgs args)
     {
         IsChecked = !IsChecked;
