@@ -87,7 +87,7 @@ public static class FightCalculate
         // here.
         long damage = (long)(skillconfig.damage +
                              (_damage / (src.PhysicalDamage + 30 * des.MagicDefence) +
-                              (2 - src.CurrentHP / src.MaxHP) * skillconfig.damagePlus * level * level *
+                              (2 - (float)src.CurrentHP / src.MaxHP) * skillconfig.damagePlus * level * level *
                               3000f / (level * 3000 + 1000 +
                                                           des.MagicDefence)) *
                              (100.0f + src.Data.TalismanAbsoluteDamageRate - des.Data.TalismanAbsoluteDefenceRate) /
@@ -315,7 +315,7 @@ public static class FightCalculate
 
         // A base of 70%, plus up to 30% from the hit/dodge ratio, plus the flat chance difference.
         // It is not clamped to 0..100%.
-        float n = ((src.HitValue + 1) / (src.HitValue + 1 + ((des.DodgeValue + 1) / 6)) * 100 *
+        float n = ((src.HitValue + 1f) / (src.HitValue + 1 + ((des.DodgeValue + 1) / 6)) * 100 *
                    0.3f + 70f + (src.HitChance - des.DodgeChance));
 
         return (int)(n * 10);

@@ -224,7 +224,7 @@ namespace NordeRen.Scripts.FightHandler
 			deposeHandler = new BuffDeposeHandler((value)=>
 			{
 				
-				_owner.AbsorbDamage -= (int)value;
+				_owner.AbsorbDamage = System.Math.Max(0, _owner.AbsorbDamage - (int)value);
                 _owner.AbsorbEndEvent -= BuffIsDone;
                 RemoveBuff();
 			});
@@ -1039,6 +1039,7 @@ namespace NordeRen.Scripts.FightHandler
                 _owner = owner;
                 _skillData = processSkill;
                 _buffBlock = bBlock;
+                _applyCount = bBlock.applyCount;
                 TheType = bBlock.type;
                 // OnCreate fires before the handlers are chosen and before any effect is applied.
                 if (OnCreate != null)

@@ -1039,9 +1039,8 @@ namespace NordeRen.Scripts.FightHandler
                 }
 
 
-                // This reassigns hit and discards the dodge result from above, so the apply-chance
-                // roll alone decides whether damage lands.
-                hit = SkillHitSuccess(mBlock, target);
+                // The apply-chance roll is always made, so a dodged hit still uses it; a dodge stops the damage.
+                hit = SkillHitSuccess(mBlock, target) && hit;
                 if (hit)
                 {
                     //加成伤害效果在ApplyDamage 也就是反弹伤害不计算，hp dot不计算

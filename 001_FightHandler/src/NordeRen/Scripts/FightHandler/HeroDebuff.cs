@@ -196,10 +196,10 @@ namespace NordeRen.Scripts.FightHandler
                 var beforeValue = _owner.PhysicalDefence;
                 _owner.PhysicalDefence -= (int)value;
 
-                // Value is overwritten with the amount actually removed, read back after the
-                // setter runs. If the PhysicalDefence setter clamps, say defence 30 and value 50
-                // leaving 0, Value becomes 30 and depose restores exactly 30.
-                Value = beforeValue - _owner.PhysicalDefence;
+                // Value loses what the setter could not remove, read back after it runs. If the
+                // PhysicalDefence setter clamps, say defence 30 and value 50 leaving 0, Value
+                // becomes 30 and depose restores exactly 30; a stacked amount keeps the earlier one.
+                Value += (beforeValue - _owner.PhysicalDefence) - (int)value;
             };
 
             deposeHandler = (value) =>
@@ -221,7 +221,7 @@ namespace NordeRen.Scripts.FightHandler
                 // really removed.
                 var beforeDefence=_owner.MagicDefence;
                 _owner.MagicDefence -= (int)value;
-                Value = beforeDefence - _owner.MagicDefence;
+                Value += (beforeDefence - _owner.MagicDefence) - (int)value;
             };
 
             deposeHandler = (value) =>
