@@ -1,0 +1,149 @@
+// The scenes the game loads, as the Unity scene files held them: root objects, tags and components.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Debug = UnityEngine.Debug;
+using Object = UnityEngine.Object;
+
+static class Scenes
+{
+    // MainCity's buildings and their titles, found by path under City (MainView.Start).
+    static readonly string[] city =
+    {
+        "zhucheng_bingying/bingying", "zhucheng_bingying/spriteTitle/spriteTitle",
+        "zhucheng_jianzu 1/zhucheng_richanghuodong/richanghuodong", "zhucheng_jianzu 1/zhucheng_richanghuodong/spriteTitle/spriteTitle",
+        "shangcheng/shangcheng/spriteTitle/spriteTitle", "jiuguan/jiuguan", "jiuguan/spriteTitle/spriteTitle/ChouJiangTip/3DText",
+        "zhucheng_chengmen/chengmen/chengmen", "pijingzhanji/pijingzhanji", "pijingzhanji/spriteTitle/spriteTitle",
+        "zhucheng_diaoxiang/zhuchengdiaoxiang", "zhucheng_diaoxiang/spriteTitle/spriteTitle",
+    };
+
+    static List<GameObject> made;
+
+    // Player.SceneLoader: builds the scene's objects inactive, then wakes them in order, as a scene load does.
+    public static void Load(string scene)
+    {
+        made = new List<GameObject>();
+        Debug.Log("host: load scene " + scene);
+        switch (scene)
+        {
+            case "boot":
+                Obj("GameSetting", null, "GameSetting");
+                Obj("VersionController", null, "VersionController");
+                GameObject boot = Obj("VersionManager", null);
+                GameObject ui = UiRoot(boot.transform);
+                ui.SetActive(false);
+                Component vm = boot.AddComponent("VersionManager");
+                Set(vm, "camera", ui.transform.Find("Camera").GetComponent<Camera>());
+                Set(vm, "loadingTip", Child(ui, "LoadingTip").AddComponent<dfLabel>());
+                Set(vm, "LoadBar", Child(ui, "LoadBar").AddComponent<dfSprite>());
+                break;
+            case "Loading":
+                Obj("LoadManager", null, "LoadManager");
+                break;
+            case "Login":
+                UiRoot(null);
+                Object.DontDestroyOnLoad(Obj("GameController", "GameController", "GameController", "GameData", "Tutorial", "HashIDs"));
+                Obj("LoginManager", null, "LoginManager");
+                break;
+            case "FirstScene":
+                UiRoot(null);
+                MainCamera();
+                Battlefield();
+                Obj("SelectRole", "SelectRole");
+                Obj("FirstScene", "FirstScene", "FirstSceneProxy");
+                break;
+            case "MainCity":
+                UiRoot(null);
+                MainCamera();
+                GameObject main = Obj("MainManager", null, "MainManager");
+                foreach (string path in city) Child(main, "City/" + path);
+                break;
+            default:
+                // A fight scene (qiuling, changcheng, ... or a tollgate's sceneName).
+                UiRoot(null);
+                MainCamera();
+                Battlefield();
+                Obj("FightController", "FightController", "FightProcessProxy");
+                break;
+        }
+        foreach (GameObject g in made) g.SetActive(true);
+    }
+
+    static GameObject Obj(string name, string tag, params string[] components)
+    {
+        GameObject g = new GameObject(name);
+        g.SetActive(false);
+        if (tag != null) g.tag = tag;
+        foreach (string c in components) g.AddComponent(c);
+        made.Add(g);
+        return g;
+    }
+
+    // Makes (or walks) a path of plain children under g.
+    static GameObject Child(GameObject g, string path)
+    {
+        Transform t = g.transform;
+        foreach (string part in path.Split('/'))
+        {
+            Transform next = null;
+            for (int i = 0; i < t.childCount && next == null; i++) if (t.GetChild(i).name == part) next = t.GetChild(i);
+            if (next == null)
+            {
+                next = new GameObject(part).transform;
+                next.parent = t;
+            }
+            t = next;
+        }
+        return t.gameObject;
+    }
+
+    // The df GUI root every screen is added to, with its camera.
+    static GameObject UiRoot(Transform parent)
+    {
+        GameObject ui = parent == null ? Obj("UI Root", null) : Child(parent.gameObject, "UI Root");
+        ui.AddComponent<dfGUIManager>();
+        Child(ui, "Camera").AddComponent<Camera>();
+        return ui;
+    }
+
+    static void MainCamera() { Obj("Main Camera", "MainCamera").AddComponent<Camera>(); }
+
+    static void Battlefield() { Child(Obj("Battlefield", "Battlefield"), "CameraCarrier"); }
+
+    static void Set(Component c, string field, object value)
+    {
+        if (c != null) c.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance).SetValue(c, value);
+    }
+
+    // The visible controls under every root object, as "root/path <type> "text" [state]".
+    public static List<string> Shown()
+    {
+        List<string> lines = new List<string>();
+        foreach (GameObject root in Player.RootObjects())
+            foreach (string l in dfGUIManager.ListVisibleControls(root)) lines.Add(root.name + "/" + l);
+        return lines;
+    }
+
+    // A control by path ("Login(Clone)/LoginButton", from any object down) or by name; visible ones first.
+    public static dfControl FindControl(string target)
+    {
+        if (target.Contains("/"))
+        {
+            GameObject g = GameObject.Find(target);
+            return g == null ? null : g.GetComponent<dfControl>();
+        }
+        List<dfControl> found = new List<dfControl>();
+        foreach (GameObject root in Player.RootObjects()) Collect(root.transform, target, found);
+        dfControl any = found.Count > 0 ? found[0] : null;
+        foreach (dfControl c in found) if (c.IsVisibleInHierarchy) return c;
+        return any;
+    }
+
+    static void Collect(Transform t, string name, List<dfControl> found)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        dfControl c = t.name == name ? t.GetComponent<dfControl>() : null;
+        if (c != null) found.Add(c);
+        for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), name, found);
+    }
+}
