@@ -1,4 +1,5 @@
 // The scenes the game loads, as the Unity scene files held them: root objects, tags and components.
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -28,7 +29,11 @@ static class Scenes
         {
             case "boot":
                 Obj("GameSetting", null, "GameSetting");
-                Obj("VersionController", null, "VersionController");
+                // The build's platform on the scene object (Test: the game's own login screen, no SDK); it lives for the
+                // whole run, as the platform flag the SDK reports to VersionController.Instance must.
+                GameObject version = Obj("VersionController", null);
+                Set(version.AddComponent("VersionController"), "PlatformNO", (int)Enum.Parse(typeof(PlatformType), "Test"));
+                Object.DontDestroyOnLoad(version);
                 GameObject boot = Obj("VersionManager", null);
                 GameObject ui = UiRoot(boot.transform);
                 ui.SetActive(false);

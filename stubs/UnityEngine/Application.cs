@@ -54,7 +54,8 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 
-    // Text files under Player.ResourcesRoot load as TextAssets; any other path is missing art and loads as a blank placeholder.
+    // Text files under Player.ResourcesRoot load as TextAssets, <path>.prefab as a GameObject tree; any other path is missing art
+    // and loads as a blank placeholder.
     public static class Resources
     {
         static readonly string[] textExtensions = { ".txt", ".json", ".csv", ".xml", ".bytes", ".html", ".htm", ".yaml", ".fnt" };
@@ -65,6 +66,8 @@ namespace UnityEngine
             Object o;
             if (cache.TryGetValue(path, out o) && o != null) return o;
             o = LoadText(path);
+            string prefab = Path.Combine(Player.ResourcesRoot, path + ".prefab");
+            if (o == null && File.Exists(prefab)) o = LoadPrefab(prefab);
             if (o == null) o = Placeholder(path);
             cache[path] = o;
             return o;
@@ -78,6 +81,28 @@ namespace UnityEngine
                 if (File.Exists(file)) return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
             }
             return null;
+        }
+
+        // A prefab in plain text: one object a line, "name: Component Component", children indented under their parent.
+        static GameObject LoadPrefab(string file)
+        {
+            List<KeyValuePair<int, GameObject>> open = new List<KeyValuePair<int, GameObject>>();
+            GameObject root = null;
+            foreach (string line in File.ReadAllLines(file))
+            {
+                string item = line.Trim();
+                if (item.Length == 0 || item.StartsWith("#")) continue;
+                int depth = line.Length - line.TrimStart().Length, colon = item.IndexOf(':');
+                GameObject g = new GameObject((colon < 0 ? item : item.Substring(0, colon)).Trim(), false);
+                while (open.Count > 0 && open[open.Count - 1].Key >= depth) open.RemoveAt(open.Count - 1);
+                if (open.Count > 0) g.tr.SetParent(open[open.Count - 1].Value.tr, false);
+                else if (root == null) root = g;
+                if (colon >= 0)
+                    foreach (string type in item.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                        if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
+                open.Add(new KeyValuePair<int, GameObject>(depth, g));
+            }
+            return root;
         }
 
         internal static GameObject Placeholder(string path)
@@ -118,6 +143,7 @@ namespace UnityEngine
         {
             get { using (StreamReader r = new StreamReader(new MemoryStream(data), Encoding.UTF8, true)) return r.ReadToEnd(); }
         }
+        public override string ToString() { return text; }
     }
 
     // Kept in persistentDataPath/PlayerPrefs.json, written on every change.
