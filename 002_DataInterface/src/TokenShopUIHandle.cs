@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using ItemControl = FamilyShop.ItemControl;
 
 /// <summary>
 /// Shop screen for spending reputation (token type 1) or exploit (token type 2). Only one instance

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace Scripts.UI.主界面
-{
 	/// <summary>
 	/// Header bar showing currencies, stamina, energy, level, experience and VIP rank. Type 1 uses
 	/// the player_property layout with portrait, name and power. Any other type uses the compact
@@ -402,4 +400,3 @@ namespace Scripts.UI.主界面
 			BuyEnergy
 		}
 	}
-}
