@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using MyCompany.Common;
-using MyCompany.Data;
 using UnityEngine;
 
 class NameSysUIHandle : MonoBehaviour
