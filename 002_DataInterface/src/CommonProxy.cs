@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using Scripts.UI.主界面;
 using UnityEngine;
 
 /// <summary>

@@ -22,15 +22,6 @@ public class eIconType
     public const int Cortege = (int)ObjectType.cortege;
 }
 
-public partial class GlobalDefine
-{
-    public static class eIconType
-    {
-        public const int ICON_CORTEGE = (int)ObjectType.cortege;
-        public const int ICON_ITEM = (int)ObjectType.item;
-    }
-}
-
 /// <summary>Passed as HotDotTip's number, which a plain dot does not show.</summary>
 public class HotDotTipDirection
 {
