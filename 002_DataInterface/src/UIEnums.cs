@@ -55,10 +55,11 @@ public class WheelState
     public const int NoCharge = 2;
 }
 
-/// <summary>Chat channels, equal to ChatUIHandle's tab tags.</summary>
+/// <summary>Chat channels, equal to ChatUIHandle's tab tags (which have no family tab).</summary>
 public enum eChatChooseType
 {
     TIANXIA = 1,
+    FAMILY = 2,
     XITONG = 3,
     SILIAO = 4,
 }
