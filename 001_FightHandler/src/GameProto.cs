@@ -897,11 +897,13 @@ public enum eMsgEventID
   eSClanBuyGoods = gsClanBuyShop,
   /// <summary>
   /// No server message above: the system-time request, the lantern event (CiDengSongJia) and the
-  /// building-list tip check take 2217 to 2219. MonthCardHandle passes the month-card one to
+  /// building-list tip check take 2217 to 2219, the altar's resolve and revert 2220 and 2221. MonthCardHandle passes the month-card one to
   /// WaitUIHandle.Start as its wait in seconds, so it is 20, a number no message uses.
   /// </summary>
   eMbMsg_Client_NotAnswer_TakeMonthCardGold = 20,
   eMsgEventID_SystemTime = 2217,
   TEAM_WC_EXEC = 2218,
   eReqListBuildingCommonMessage = 2219,
+  eMsgResolve = 2220,
+  eMsgRevert = 2221,
 };

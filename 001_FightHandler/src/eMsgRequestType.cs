@@ -495,7 +495,7 @@ public enum eMsgRequestType
 	/// <summary>
 	/// No request above: 0 is the tip for a kick (MainUIHandle), and MonthCardHandle casts
 	/// eMsgRequest_TakeMonthCardGold to eMsgEventID and sends it, so it is gsTakeMonthcardGold, 1931.
-	/// The rest take 255 to 264.
+	/// The rest take 255 to 266.
 	/// </summary>
 	UnknownRequestType = 0,
 	eMsgRequest_TakeMonthCardGold = 1931,
@@ -509,4 +509,6 @@ public enum eMsgRequestType
 	eRequestType_Sub_YYB_Balance = 262,
 	ER_Res_FREEZE = 263,
 	WC_Wand_ReturnLooks = 264,
+	resolveAltar = 265,
+	revertAltar = 266,
 }
