@@ -205,6 +205,16 @@ public static class AdvertTool  {
     #endregion
 
     #region inner classes
+
+    /// <summary>
+    /// Key of the imei in the activation arguments, and the value sent when none was read (the
+    /// unset imei, upper-cased as GetFeatures sends it).
+    /// </summary>
+    public static class Activate
+    {
+        public const string ImeiKey = "imei";
+        public const string ImeiFlag = "IMEI";
+    }
     
     /// <summary>
     /// 激活参数

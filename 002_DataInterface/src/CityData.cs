@@ -1,14 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Status codes for a city; NotOpened has the default value 0.
+/// Status codes for a city. Constants, as the screens switch on them.
 /// </summary>
 public static class CityStatus
 {
-    public static readonly int NotOpened;
-    public static readonly int HasOpened = 1;
-    public static readonly int NoGuard = 2;
-    public static readonly int HasGuard = 3;
+    public const int NotOpened = 0;
+    public const int HasOpened = 1;
+    public const int NoGuard = 2;
+    public const int HasNoGuard = NoGuard;
+    public const int HasGuard = 3;
 }
 
 /// <summary>

@@ -10,6 +10,10 @@ using System.Net;
 
 public partial class CommonUtil : MonoBehaviour
 {
+    // Resource folders the screens prefix to their prefab and effect paths.
+    public const string UIPANEL_PATH = "UIPanel/";
+    public const string EFFECT_PATH = "Effect/";
+
     public static void DisplayHint(string content, int r, int g, int b)
     {
         UnityEngine.Object obj = ResourceManager.Instance.LoadResource("UIPanel/CommonPanel/TipText");

@@ -29,6 +29,27 @@ public class FightEndUIHandle : MonoBehaviour
 
     public static int fightType;
 
+    // The end screen compares the int fight type (FightHandle.fightType, "FightType" in the result
+    // message) with these names for the server fight types.
+    static class FightType
+    {
+        public const int FightTollgate = (int)global::FightType.tollgateFight;
+        public const int FightMonster = (int)global::FightType.manyizhiluanFight;
+        public const int FightTianTi = (int)global::FightType.compareFight;
+        public const int HeroRankType = (int)global::FightType.heroTopFight;
+        public const int DuoBaoType = (int)global::FightType.duobaoqibingFightHorse;
+        public const int ShaChangDianBingType = (int)global::FightType.shachangdianbingFightWu;
+        public const int LouLanType = (int)global::FightType.loulanFight;
+        public const int ZhuLuType = (int)global::FightType.eliteTollgateFight;
+        public const int DuoBaoOtherType = (int)global::FightType.duobaoqibingFightBook;
+        public const int GGZJType = (int)global::FightType.guoguanzhanjiangFight;
+        public const int FightFamilyBoss = (int)global::FightType.familybossFight;
+        public const int ZhuLuBossType = (int)global::FightType.eliteBossManyiFight;
+        public const int FamilyZhuLuBossType = (int)global::FightType.eliteBossTaishouFight;
+        public const int FightFamilyPVP = (int)global::FightType.clanSafeGuardFight;
+        public const int ChuangGuanMengXin = (int)global::FightType.clanSevenGroupFight;
+    }
+
     public static int CompareType;
 
     private static GameObject Instance;

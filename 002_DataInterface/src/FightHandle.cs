@@ -3,13 +3,29 @@ using System.Text;
 using System.Collections.Generic;
 using NordeRen.Scripts.FightHandler;
 
-public delegate int
-   FightEndCallBack(int winResult, Dictionary<string, object> fightMsg);
-
-public delegate int
-	FightEndCallBackEx(FightResult result);
-
 public class FightHandle : MonoBehaviour {
+
+	// Server fight types (as in the global FightType) under the names the fight screens use. The
+	// screens tie 1 to the tollgate, 8 to ZhuLu's city fight and 15 to the family guard battle; the
+	// others name no screen and take unused numbers.
+	public enum FightType
+	{
+		FIGHT_TYPE_GENERAL_COMBAT = 1,
+		FIGHT_TYPE_WIELD_HERO = 8,
+		FIGHT_TYPE_FAMILY_PVP = 15,
+		FIGHT_TYPE_CITY_ACTIVITY = 21,
+		FIGHT_TYPE_KINGPVP = 22,
+		FIGHT_TYPE_TRAIL_FIELD = 23,
+		FIGHT_TYPE_WAVE_CHALLENGE = 24,
+		FIGHT_TYPE_GOLD_HERO = 25,
+		FIGHT_TYPE_EXP_HERO = 26,
+	}
+	// The "FightType" FightEndMsg gives the end screen for each reply it handles.
+	public const int TYPE_OF_MANYI_BOSS = 2;
+	public const int TYPE_OF_RANK = 4;
+	public const int TYPE_OF_CITY = 8;
+	public const int TYPE_OF_GGZJ = 11;
+	public const int TYPE_OF_GANG_BOSS = 12;
 	
 	public static List<HeroData> attackList;
 	public static List<List<HeroData>> defenceList;

@@ -5,6 +5,11 @@ using System.Linq;
 
 public class MessageBoxUIHandle : MonoBehaviour
 {
+    // Content styles for ShowMessageBox: the lack-of-silver box uses the common text (1).
+    public enum DialogType
+    {
+        DialogType_SilverLack = 1,
+    }
 
     /// <summary>
     /// These are positions relative to the box. The lone OK sits near the middle of the pair, since

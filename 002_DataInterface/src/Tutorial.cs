@@ -64,6 +64,20 @@ public class Tutorial : MonoBehaviour
         righttop
     }
 
+    // Step, scenario and extra numbers the screens name. Scenario numbers are the cases of the
+    // state functions below (9 and 10 of FirstCortegeEnhance, 20 and 77 of the advance steps, 3 of
+    // extra 1, 106 of the level-gift and check-in steps); 7 and 17 are main steps (GuideStepList).
+    public enum StepIndex { CORTEGE_UPGRADE_1 = 9, CORTEGE_UPGRADE_2 = 10 }
+    public enum FlowChart { ADVANCE_CONFIRM = 0, JINJIE_SQUARE = 7, SECOND_CORTEGE_LEVEL_UP = 17, SECOND_CORTEGE_JINJIE = 20, CORTEGE_ADVANCED_SUCCESS = 77 }
+    public static class TutorialStep { public const int Huodong = 106; }
+    public enum eExtraType { eClickUI = 1 }
+    public enum eClickUI { eClickShenwangShop1 = 3 }
+    // No extra below handles these yet: they take unused extra ids.
+    public enum Activity { CHAMPION_ARENA = 14, FUSION = 15 }
+    public enum ChampionArena { CORTEGE_JINJIE = 1 }
+    public enum Fusion { OTHER_WU = 1 }
+    public enum ePanelGuidStage { EquipRefineGuide = 1, EquipRefine = 2, EquipDetailInfo = 3 }
+
     public delegate void CallbackFunc(int attr = 0);
     public delegate void StateFunc(int scenarioID, CallbackFunc[] callback, long[] attr, dfControl[] bindTarget);
 

@@ -10,6 +10,8 @@ using Newtonsoft.Json.Linq;
 public class WaitUIHandle : MonoBehaviour {
 
     public static int MsgOverTimeCount;
+    // Wait for a charge request's reply, in seconds (the default wait).
+    public static int waitDataTimeCharge = 20;
     public static dfLabel tipsLabel;
 
     public static WaitUIHandle instance = null;
