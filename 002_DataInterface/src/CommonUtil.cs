@@ -1353,6 +1353,15 @@ public partial class CommonUtil : MonoBehaviour
         return value;
     }
 
+    /// <summary>
+    /// The items of the suit an item belongs to, or null when it is in none. No suit table ships
+    /// with this client (no config names one), so every item is in none.
+    /// </summary>
+    public static List<int> GetSuitList(int typeID)
+    {
+        return null;
+    }
+
     public static GameObject AddSuitEffect(dfControl _tc, int _typeID)
     {
         Dictionary<int, string> effectList = new Dictionary<int, string>(){

@@ -534,6 +534,15 @@ public partial class EquipMainUIHandler : MonoBehaviour
     }
 
     /// <summary>
+    /// Marks whether the item is in a suit, which InitCurPanel (in Start) reads to show the suit
+    /// detail tab.
+    /// </summary>
+    void CreateSuitPanel()
+    {
+        IsSuit = CommonUtil.GetSuitList(IC.typeID) != null;
+    }
+
+    /// <summary>
     /// First resets the layout to the full tabbed width. Only lookonly without a suit shrinks it to
     /// the narrow view.
     /// </summary>

@@ -189,6 +189,15 @@ internal partial class FamilyBossUI : MonoBehaviour {
 		}
     }
 	
+	/// <summary>
+	/// Called when the screen opens. A boss fight's result is shown by FightEndUIHandle
+	/// (FightEndMsg.OnFamilyBossFightReturn), and nothing in this view finds or creates the damage
+	/// panel (DamageInfo), so there is nothing more to show here.
+	/// </summary>
+	void DisPlayDamage()
+	{
+	}
+
 	void DamageEndEventHandle(dfControl control, dfMouseEventArgs mouseEvent)
 	{
 		// Unsubscribed before the panel is destroyed so the button's handler list does not keep

@@ -82,6 +82,31 @@ partial class TuiJianBaGuaUIHandlecs : MonoBehaviour
         }
         return false;
     }
+    /// <summary>
+    /// For each hero of the recommended lineup, keeps the bonds whose members are all in the lineup
+    /// or its helpers (IsPartyFate); heroes with none are left out.
+    /// </summary>
+    void InitData()
+    {
+        partyFateDic.Clear();
+        for (int i = 0; i < cortege_list.Count; i++)
+        {
+            int id = Convert.ToInt32(cortege_list[i]);
+            List<FateInfo> fates = new List<FateInfo>();
+            foreach (FateInfo fate in FateInfo.AllFateConfig[id])
+            {
+                if (IsPartyFate(fate.ObjectList))
+                {
+                    fates.Add(fate);
+                }
+            }
+            if (fates.Count > 0)
+            {
+                partyFateDic[id] = fates;
+            }
+        }
+    }
+
     public void InitPanel()
     {
         gameObject.FindCtl("Close").Click += Close;
