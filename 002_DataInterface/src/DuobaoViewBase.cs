@@ -737,7 +737,7 @@ public class DuobaoViewBase : MonoBehaviour {
 		if (response_type == 0) {
 			FightData = msg["fight_data"] as Dictionary<string,object>;
 			long fightId = FightData["fight_id"].ToLong();
-			bool isWin=(FightHandle.CalculateFightResult(FightData,string.Empty)==FightResult.WIN)?true:false;
+			bool isWin=(FightHandle.CalculateFightResult(FightData,string.Empty)==FightResult.Win)?true:false;
 			Dictionary<string ,object> req=new Dictionary<string, object>();
 			req.Add("enemy_index",LastEnemyIndex);
 			req.Add("fight_id",fightId);

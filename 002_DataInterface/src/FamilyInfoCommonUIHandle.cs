@@ -113,7 +113,7 @@ public class FamilyInfoCommonUIHandle : MonoBehaviour
                         FightResult result = FightHandle.CalculateFightResult(f_data, string.Empty);
                         // The duel outcome is worked out on the client before the fight replay
                         // begins; sendDuelResult runs when the fight ends.
-                        CommonEvent._compareHostWin = result == FightResult.kWin ? true : false;
+                        CommonEvent._compareHostWin = result == FightResult.Win ? true : false;
                         FightHandle.endCallback = CommonEvent.sendDuelResult;
                         // is_attacking is added as the string "True", because the message values
                         // are strings.

@@ -258,27 +258,27 @@ public class FightHandle : MonoBehaviour {
 		bool gameEnded = false;
 		bool waveCompleted = false;
 		int roundCount = 0;
-		FightResult result = FightResult.Error;
+		FightResult result = FightResult.Processing;
 		// The result is reset every wave, so the value returned is the last wave's outcome.
 		while (!gameEnded) {
 			roundCount = 0;
 			waveCompleted = false;
-			result = FightResult.Error;
+			result = FightResult.Processing;
 			fightController.InitEnemyList(calDefenceList[defenceIndex], 0);
 			fightController.Start();
 			while (!waveCompleted) {
 				++roundCount;
 				result = fightController.ProcessFight();
-				// An exception result or reaching maxFightLoop ends the whole fight at once, and
-				// no later waves are played.
-				if (result == FightResult.Exception) {
+				// A lost wave or reaching maxFightLoop ends the whole fight at once, and no later
+				// waves are played.
+				if (result == FightResult.Failed) {
 					return result;
 				}
 				if (roundCount >= FightConfig.maxFightLoop) {
 					return result;
 				}
-				// Error here means the wave is still running. Any other result ends the wave.
-				if (result != FightResult.Error) {
+				// Processing means the wave is still running. Any other result ends the wave.
+				if (result != FightResult.Processing) {
 					Debug.Log(result);
 					break;
 				}

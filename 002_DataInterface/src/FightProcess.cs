@@ -551,7 +551,7 @@ public class FightProcess : MonoBehaviour
             _loopCount = 0;
             _currentFightEnd = false;
             _needFight = true;
-            _currentFightRes = FightResult.全灭;
+            _currentFightRes = FightResult.Processing;
             IsProcessOn = true;
             GenerateEnemy();
             _fightController.Start();
@@ -908,7 +908,7 @@ public class FightProcess : MonoBehaviour
         // Clearing the flag lets GenerateEnemy spawn the next wave. Without it, the next round
         // would have no enemies.
         _currentRoundEnemyGenerated = false;
-        if (_currentFightRes == FightResult.失败 || CurrentRound >= _allEnemyData.Count - 1)
+        if (_currentFightRes == FightResult.Failed || CurrentRound >= _allEnemyData.Count - 1)
         {
             AllFightDone(_fightController);
         }
@@ -993,7 +993,7 @@ public class FightProcess : MonoBehaviour
             _currentFightRes = _fightController.ProcessFight();
             // The FightResult value checked here means the round is still running; any other value
             // ends it.
-            if (_currentFightRes != FightResult.全灭)
+            if (_currentFightRes != FightResult.Processing)
             {
                 Debug.Log("fight end: " + _currentFightRes);
                 _currentFightEnd = true;
@@ -1117,7 +1117,7 @@ public class FightProcess : MonoBehaviour
             {
                 _loopCount = 0;
                 _currentFightEnd = false;
-                _currentFightRes = FightResult.全灭;
+                _currentFightRes = FightResult.Processing;
                 //!!!跳过的话 怪物每次都重置了初始怒气
                 _skiper.InitEnemyList(this._allEnemyData[enemySkipIndex]);
                 _skiper.Start();
@@ -1125,7 +1125,7 @@ public class FightProcess : MonoBehaviour
                 {
                     _loopCount++;
                     _currentFightRes = _skiper.ProcessFight();
-                    if (_currentFightRes == FightResult.失败)
+                    if (_currentFightRes == FightResult.Failed)
                     {
                         AllFightDone(_skiper);
                         return;
@@ -1134,11 +1134,11 @@ public class FightProcess : MonoBehaviour
                     // loss.
                     if (_loopCount >= FightConfig.maxFightLoop)
                     {
-                        _currentFightRes = FightResult.失败;
+                        _currentFightRes = FightResult.Failed;
                         AllFightDone(_skiper);
                         return;
                     }
-                    if (_currentFightRes != FightResult.全灭)
+                    if (_currentFightRes != FightResult.Processing)
                     {
                         Debug.Log(_currentFightRes);
                         break;
@@ -1157,12 +1157,12 @@ public class FightProcess : MonoBehaviour
             }
 
             // The loop only exits here after every wave is cleared; a loss returns earlier.
-            _currentFightRes = FightResult.胜利;
+            _currentFightRes = FightResult.Win;
             AllFightDone(_skiper);
         }
         else
         {
-            _currentFightRes = FightResult.胜利;
+            _currentFightRes = FightResult.Win;
             _levelComplete = true;
             AllFightDone(_fightController);
         }
@@ -1247,7 +1247,7 @@ public class FightProcess : MonoBehaviour
     void FightEventEnd()
     {
         _currentFightEnd = true;
-        _currentFightRes = FightResult.胜利;
+        _currentFightRes = FightResult.Win;
         CurrentFightEnd();
 
         if(_currentStory.ContainsKey(CurrentRound + 1))

@@ -576,7 +576,7 @@ public class HeroRank : MonoBehaviour {
 
 			// The result is computed on the client from the fight data and sent to the server
 			// along with a check key built from that same data.
-			bool isWin = (FightHandle.CalculateFightResult(savedFightData, string.Empty) == NordeRen.Scripts.FightHandler.FightResult.WIN);
+			bool isWin = (FightHandle.CalculateFightResult(savedFightData, string.Empty) == NordeRen.Scripts.FightHandler.FightResult.Win);
 			FightEndMsg.heroTopFightResult.Clear();
 			FightEndMsg.heroTopFightResult.Add("guest_name",enemy["name"]);
 			FightEndMsg.heroTopFightResult.Add("guest_level",enemy["level"]);

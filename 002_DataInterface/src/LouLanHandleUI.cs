@@ -665,7 +665,7 @@ public class LouLanUIHandle : MonoBehaviour {
                     // The win/loss sent to the server comes from this local calculation on the
                     // received fight data. The server then replies with the awards.
                     var result = FightHandle.CalculateFightResult(forFightEndMsgTempDic, string.Empty);//计算胜负；
-                    var isWin = result == FightResult.WIN;
+                    var isWin = result == FightResult.Win;
                     var flag = isWin ? 1 : 2;
                     SendMsg(eMsgEventID.eMIPhpLouLanInfo, preChallenge: flag);
                 }

@@ -188,7 +188,7 @@ class SheJiaoCommonUIHandle : MonoBehaviour
                         FightResult result = FightHandle.CalculateFightResult(fightData);
                         // The outcome is computed locally before the fight plays, and kept
                         // statically so sendDuelResult can report it once the fight ends.
-                        _compareHostWin = result == FightResult.HostWin;
+                        _compareHostWin = result == FightResult.Win;
 
                         // Set before GetFightData starts the fight, so the end of that fight calls
                         // sendDuelResult.

@@ -796,7 +796,7 @@ public class ShejiaoUIHandle : MonoBehaviour
                         Dictionary<string, object> fightData = (msg["fight_data"]).ToMsg();
                         var fightID = fightData["fight_id"].ToLong();
                         var result = FightHandle.CalculateFightResult(fightData, "");
-                        _compareHostWin = (result == NordeRen.Scripts.FightHandler.FightResult.HOST_WIN ? true : false);
+                        _compareHostWin = (result == NordeRen.Scripts.FightHandler.FightResult.Win ? true : false);
                         FightHandle.endCallback = sendDuelResult;
 						fightData.Add("is_attacking", true.ToString());
                         FightHandle.GetFightData(fightData);
