@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Utils;
 using NordeRen.Scripts.FightHandler;
 using System.Collections.Generic;
 

@@ -110,17 +110,6 @@ public enum RecycleControlType
     TollgateSubLevel,
 }
 
-/// <summary>
-/// Order sets the values from zero: heal 0, damage1 1, damage2 2, power 3.
-/// </summary>
-public enum FightNumType
-{
-    heal,       //治愈
-    damage1,    //暴击
-    damage2,    //一般攻击
-    power,      //图标
-}
-
 
 public enum FightLineStatus
 {

@@ -6,11 +6,7 @@ public delegate void InputHandle(string inputText);
 
 public delegate void HeroMoveEndHandler();
 
-public delegate void HeroShengJiCallback();
-
 public delegate void TapModelEventHandle(ModelTouch model);
-
-public delegate void RefreshEventHandler();
 
 /// <summary>
 /// Serializable so Unity can show and save trigger lists in the inspector.

@@ -23,13 +23,13 @@ public class LineupUIHandle : MonoBehaviour {
     public float paddingPositionX = 5f;
 
     //ui控件
-    private df.dfControl HeroInfoPanel;
-    private df.dfControl FateInfoPanel;
-    private df.dfControl AddHeroPanel;
-    private df.dfControl UpgradeListPanel;
-    private df.dfControl SeatSprite;
-    private df.dfButton baGuaButton;
-    private df.dfControl currentHeroButton;
+    private dfControl HeroInfoPanel;
+    private dfControl FateInfoPanel;
+    private dfControl AddHeroPanel;
+    private dfControl UpgradeListPanel;
+    private dfControl SeatSprite;
+    private dfButton baGuaButton;
+    private dfControl currentHeroButton;
 
     private HeroModel CurModel;
     private HeroModel BeforeModel;
@@ -107,7 +107,7 @@ public class LineupUIHandle : MonoBehaviour {
         if (baGuaButton == null) {
             // The bagua cell is only built by InitHeroList when IsOpenCheer is set, so it is
             // looked up lazily here.
-            baGuaButton = LineupView.gameObject.transform.Find("HeroListPanel/HeroList/bagua/bagua").gameObject.GetComponent<df.dfButton>();
+            baGuaButton = LineupView.gameObject.transform.Find("HeroListPanel/HeroList/bagua/bagua").gameObject.GetComponent<dfButton>();
         }
         if (CommonUtil.HasZhuZhenFree() && CurHeroIndex != -2) {
             CommonUtil.HotDotTip(baGuaButton, new Vector2(100f, 0f)).SetVisible(true);
@@ -180,9 +180,9 @@ public class LineupUIHandle : MonoBehaviour {
     /// 清除选中状态
     /// </summary>
     private void RemoveSelectedState() {
-        List<df.dfControl> controls = LineupView.FindCtl("HeroListPanel/HeroList").FindAll();
+        List<dfControl> controls = LineupView.FindCtl("HeroListPanel/HeroList").FindAll();
         for (int i = 0; i < controls.Count; i++) {
-            df.dfControl control = controls[i];
+            dfControl control = controls[i];
             control.Find("selected").IsVisible = false;
             control.Find("selectBkg").IsVisible = false;
             // Moves every cell back to the resting X, undoing the paddingPositionX shift applied
@@ -214,7 +214,7 @@ public class LineupUIHandle : MonoBehaviour {
         // index is the cell's display position (its Tag). The cell's TabIndex holds the equip
         // order, which keys the data dictionaries.
         CurHeroIndex = index;
-        df.dfControl heroControl = LineupView.FindCtl(CommonUtil.Strcat("HeroListPanel/HeroList/HeroCell{0}", index));
+        dfControl heroControl = LineupView.FindCtl(CommonUtil.Strcat("HeroListPanel/HeroList/HeroCell{0}", index));
         heroControl.Find("selected").IsVisible = true;
         heroControl.Find("selectBkg").IsVisible = true;
 
@@ -324,11 +324,11 @@ public class LineupUIHandle : MonoBehaviour {
         // Support slots are numbered from 1. Each slot first shows the bonus property and value it
         // grants while it is still empty.
         for (int i = 1; i <= LineupConfig.CheerCortegeCount; i++) {
-            df.dfLabel propLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/property", i));
+            dfLabel propLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/property", i));
             propLabel.Text = LineupConfig.CheerEffectPropertyMap[i];
-            df.dfLabel valueLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/value", i));
+            dfLabel valueLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/value", i));
             valueLabel.Text = CommonUtil.Strcat("+{0}", LineupConfig.CheerEffectValueMap[i]);
-            df.dfSprite sprite = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/char", i));
+            dfSprite sprite = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/char", i));
             sprite.SpriteName = CommonUtil.Strcat("baguazi_{0}", i);
         }
         RefreshCheerList();
@@ -339,11 +339,11 @@ public class LineupUIHandle : MonoBehaviour {
     /// </summary>
     private void RefreshCheerList() {
         for (int i = 1; i <= LineupConfig.CheerCortegeCount; i++) {
-            df.dfSprite heroIcon = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroIcon", i));
-            df.dfControl lockSprite = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/lock", i));
-            df.dfLabel nameLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroName", i));
-            df.dfLabel propLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/property", i));
-            df.dfLabel valueLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/value", i));
+            dfSprite heroIcon = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroIcon", i));
+            dfControl lockSprite = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/lock", i));
+            dfLabel nameLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroName", i));
+            dfLabel propLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/property", i));
+            dfLabel valueLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/value", i));
 
             // A filled slot shows the hero's icon and quality-coloured name in place of the bonus
             // text.
@@ -376,10 +376,10 @@ public class LineupUIHandle : MonoBehaviour {
         // slots are redrawn.
         RemoveAllSuitEffect();
         for (int i = 0; i < LineupConfig.EquipCount; i++) {
-            df.dfSprite iconSprite = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/empty/icon", i + 1));
-            df.dfSprite nameBgSprite = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/namebg", i + 1));
-            df.dfLabel nameLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/namebg/Name", i + 1));
-            df.dfControl hotdot = LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/jiao", i + 1));
+            dfSprite iconSprite = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/empty/icon", i + 1));
+            dfSprite nameBgSprite = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/namebg", i + 1));
+            dfLabel nameLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/namebg/Name", i + 1));
+            dfControl hotdot = LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/jiao", i + 1));
 
             // Equipment slots are 1-based in the dictionary, while the loop index is 0-based.
             if (EquipList.ContainsKey(i + 1)) {
@@ -431,8 +431,8 @@ public class LineupUIHandle : MonoBehaviour {
     /// <param name="EquipList">卡牌ID-装备列表</param>
     private void RefreshEquipLevel(Dictionary<int, ItemProperty> EquipList) {
         for (int i = 0; i < LineupConfig.EquipCount; i++) {
-            df.dfSprite levelbgSprite = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/levelbg", i + 1));
-            df.dfLabel levelLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/levelbg/Label", i + 1));
+            dfSprite levelbgSprite = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/levelbg", i + 1));
+            dfLabel levelLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}/levelbg/Label", i + 1));
             if (EquipList.ContainsKey(i + 1)) {
                 levelLabel.Text = EquipList[i + 1].Level.ToString();
                 levelbgSprite.IsVisible = true;
@@ -450,16 +450,16 @@ public class LineupUIHandle : MonoBehaviour {
 
         CortegeProperty cp = EquipCortegeList[order];
 
-        df.dfSprite quality = (df.dfSprite)LineupView.FindCtl("HeroInfoPanel/BaseInfo/quality");
+        dfSprite quality = (dfSprite)LineupView.FindCtl("HeroInfoPanel/BaseInfo/quality");
         // The quality badge is hidden for order 1, the main character, who is shown with the
         // player's name.
         quality.SpriteName = LineupConfig.CateToSprite[cp.Config.quality];
         quality.IsVisible = order != 1; //1主角不需要显示这个部分
 
-        df.dfLabel level = (df.dfLabel)LineupView.FindCtl("HeroInfoPanel/BaseInfo/level");
+        dfLabel level = (dfLabel)LineupView.FindCtl("HeroInfoPanel/BaseInfo/level");
         level.Text = cp.Level.ToString();
 
-        df.dfLabel name = (df.dfLabel)LineupView.FindCtl("HeroInfoPanel/BaseInfo/name");
+        dfLabel name = (dfLabel)LineupView.FindCtl("HeroInfoPanel/BaseInfo/name");
         if (order == 1) {
             name.Text = RoleProperty.Name;
             name.Color = new Color32(255, 53, 158, 1);
@@ -486,11 +486,11 @@ public class LineupUIHandle : MonoBehaviour {
         // background. For example, AdvanceLevel 3 with a maximum of 5 gives three lit stars and
         // two empty ones.
         for (int i = 0; i < cp.AdvanceLevel; i++) {
-            df.dfSprite star = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/BaseInfo/star/{0}", i + 1));
+            dfSprite star = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/BaseInfo/star/{0}", i + 1));
             star.SpriteName = "xingxing";
         }
         for (int i = cp.AdvanceLevel; i < LineupConfig.MaxAdvanceLevel; i++) {
-            df.dfSprite star = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/BaseInfo/star/{0}", i + 1));
+            dfSprite star = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/BaseInfo/star/{0}", i + 1));
             star.SpriteName = "star_bkg";
         }
     }
@@ -502,13 +502,13 @@ public class LineupUIHandle : MonoBehaviour {
     private void RefreshPropertyInfo(int order) {
         CortegeProperty cp = EquipCortegeList[order];
         for (int i = 0; i < LineupConfig.PropertyCount; i++) {
-            df.dfLabel label = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/DetailInfo/PropertyInfo/property{0}/value", i + 1));
+            dfLabel label = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/DetailInfo/PropertyInfo/property{0}/value", i + 1));
             // cortegeData is read as an int-keyed dictionary indexed by the stat ids in
             // LineupConfig.PropertyList.
             label.Text = ((Dictionary<int, object>)cp.cortegeData)[LineupConfig.PropertyList[i]].ToString();
         }
 
-        df.dfLabel powerValue = (df.dfLabel)LineupView.FindCtl("HeroInfoPanel/banner/PowerValue");
+        dfLabel powerValue = (dfLabel)LineupView.FindCtl("HeroInfoPanel/banner/PowerValue");
         // The power banner shows the whole team's fight capacity, not the selected hero's.
         powerValue.Text = RoleProperty.TeamFightCapacity.ToString();
     }
@@ -522,7 +522,7 @@ public class LineupUIHandle : MonoBehaviour {
     /// </summary>
     /// <param name="order"></param>
     private void RefreshButtonHotDot(int order) {
-        df.dfControl btn_upgrade = LineupView.FindCtl("HeroInfoPanel/HeroButtons/UpgradeCortegeButton");
+        dfControl btn_upgrade = LineupView.FindCtl("HeroInfoPanel/HeroButtons/UpgradeCortegeButton");
         // Order 0 belongs to no hero, so both hot dots skip hero data for it. The upgrade dot
         // shows while the hero's level is below the main character's level.
         if (order != 0) {
@@ -530,7 +530,7 @@ public class LineupUIHandle : MonoBehaviour {
                 EquipCortegeList[order].Level < GameData.roleCortege.Level);
         }
 
-        df.dfControl btn_skill = LineupView.FindCtl("HeroInfoPanel/DetailInfo/ViewSkillButton");
+        dfControl btn_skill = LineupView.FindCtl("HeroInfoPanel/DetailInfo/ViewSkillButton");
         var allLimits = HeroShengJiUIHandle.limitList;
 
         bool show = false;
@@ -577,7 +577,7 @@ public class LineupUIHandle : MonoBehaviour {
         int typeId = EquipCortegeList[order].typeID;
         List<FateInfo> fateList = FateInfo.AllFateConfig[typeId];
         for (int i = 0; i < LineupConfig.FateCount; i++) {
-            df.dfLabel fateName = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/DetailInfo/FateInfo/fate{0}", i + 1));
+            dfLabel fateName = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/DetailInfo/FateInfo/fate{0}", i + 1));
             // Label slots beyond this hero's bond count are hidden, so the count may be below
             // FateCount.
             if (i < fateList.Count) {
@@ -609,12 +609,12 @@ public class LineupUIHandle : MonoBehaviour {
         //换英雄，和装备上变化时，都会刷新羁绊等级，放到这里，
         //但是在第一次打开时，到底会刷新一次，以后都不刷新了
 
-        df.dfScrollPanel scrollList = (df.dfScrollPanel)LineupView.FindCtl("FateInfoPanel/FateDetailList");
+        dfScrollPanel scrollList = (dfScrollPanel)LineupView.FindCtl("FateInfoPanel/FateDetailList");
         scrollList.RemoveAllControl();
         for (int i = 1; i <= EquipCortegeList.Count; i++) {
             int typeId = EquipCortegeList[i].typeID;
             List<FateInfo> fateList = FateInfo.AllFateConfig[typeId];
-            df.dfControl fateDetail = scrollList.AddPrefab("UIPanel/LineupView/FateDetail");
+            dfControl fateDetail = scrollList.AddPrefab("UIPanel/LineupView/FateDetail");
 
             // Heroes with four or fewer bonds get a shorter entry: 130 content height plus 91 for
             // the header, giving 221.
@@ -625,7 +625,7 @@ public class LineupUIHandle : MonoBehaviour {
                 fateDetail.Find("split").SetRelativePosition(new Vector3(6f, 208f, 0));
             }
 
-            df.dfLabel heroName = (df.dfLabel)fateDetail.Find("HeroName");
+            dfLabel heroName = (dfLabel)fateDetail.Find("HeroName");
 
             // The main character's entry is titled with the player's name rather than the hero
             // name.
@@ -651,7 +651,7 @@ public class LineupUIHandle : MonoBehaviour {
                 FateInfo.showFateNewActive(LineupView);
             }
             detail.Append("</div>");
-            df.dfRichTextLabel fateDetailLabel = (df.dfRichTextLabel)fateDetail.Find("content");
+            dfRichTextLabel fateDetailLabel = (dfRichTextLabel)fateDetail.Find("content");
             fateDetailLabel.Text = detail.ToString();
         }
 
@@ -662,10 +662,10 @@ public class LineupUIHandle : MonoBehaviour {
     /// </summary>
     private void InitHeroList() {
 
-        df.dfScrollPanel heroListPanel = (df.dfScrollPanel)LineupView.FindCtl("HeroListPanel/HeroList");
-        List<df.dfControl> heros = heroListPanel.FindAll();
+        dfScrollPanel heroListPanel = (dfScrollPanel)LineupView.FindCtl("HeroListPanel/HeroList");
+        List<dfControl> heros = heroListPanel.FindAll();
         for (int i = 0; i < heros.Count; i++) {
-            df.dfControl hero = heros[i];
+            dfControl hero = heros[i];
             // Handlers are removed before the cells are destroyed and rebuilt, so repeated
             // rebuilds never stack duplicate click handlers.
             hero.Click -= OnClickHeroCell;
@@ -677,7 +677,7 @@ public class LineupUIHandle : MonoBehaviour {
             // hero. These cells use Tag -1.
             int notCortegeCount = RoleProperty.CortegeCount - EquipCortegeList.Count; //还未上阵的卡牌数
             for (int j = 0; j < notCortegeCount; j++) {
-                df.dfControl heroCell = heroListPanel.AddPrefab("UIPanel/LineupView/HeroCell");
+                dfControl heroCell = heroListPanel.AddPrefab("UIPanel/LineupView/HeroCell");
                 heroCell.Find("AddHero").IsVisible = true;
                 heroCell.name = "AddHero";
                 heroCell.Tag = "-1";
@@ -690,14 +690,14 @@ public class LineupUIHandle : MonoBehaviour {
         var allLimits = HeroShengJiUIHandle.limitList;
         for (int i = 0; i < LineupConfig.EquipCortegeCount; i++) {
             if (cpArray[i] != null) {
-                df.dfControl heroCell = heroListPanel.AddPrefab("UIPanel/LineupView/HeroCell");
-                df.dfSprite heroIcon = (df.dfSprite)heroCell.Find("HeroIcon");
+                dfControl heroCell = heroListPanel.AddPrefab("UIPanel/LineupView/HeroCell");
+                dfSprite heroIcon = (dfSprite)heroCell.Find("HeroIcon");
 
                 heroCell.FindCtl("HeroIcon/levelbg").IsVisible = true;
-                df.dfLabel hloevl = (df.dfLabel)heroCell.FindCtl("HeroIcon/levelbg/Label");
+                dfLabel hloevl = (dfLabel)heroCell.FindCtl("HeroIcon/levelbg/Label");
                 hloevl.Text = cpArray[i].Level.ToString();
 
-                var v = (df.dfSprite)heroCell.FindCtl("HeroIcon/type");
+                var v = (dfSprite)heroCell.FindCtl("HeroIcon/type");
                 v.IsVisible = true;
                 v.SpriteName = LineupConfig.TypeToSprite[cpArray[i].Config.category];
 
@@ -773,7 +773,7 @@ public class LineupUIHandle : MonoBehaviour {
             // One lock cell per seat not yet unlocked. Their Tags continue the position numbering
             // after the unlocked seats.
             for (int i = 0; i < LineupConfig.EquipCortegeCount - RoleProperty.CortegeCount; i++) {
-                df.dfControl heroCell = heroListPanel.AddPrefab("UIPanel/LineupView/HeroCell");
+                dfControl heroCell = heroListPanel.AddPrefab("UIPanel/LineupView/HeroCell");
                 heroCell.Find("lock").IsVisible = true;
                 heroCell.name = "lock";
                 heroCell.Tag = (i + 1 + RoleProperty.CortegeCount).ToString();
@@ -783,21 +783,21 @@ public class LineupUIHandle : MonoBehaviour {
         // The bagua cell is appended last. Its Tag -2 sends clicks to the bagua panel through
         // SwitchPanel.
         if (IsOpenCheer) {//八卦
-            df.dfControl BtnbaGua = heroListPanel.AddPrefab("UIPanel/LineupView/bagua");
+            dfControl BtnbaGua = heroListPanel.AddPrefab("UIPanel/LineupView/bagua");
             BtnbaGua.name = "bagua";
             BtnbaGua.Tag = "-2";
             BtnbaGua.TabIndex = -1;
             BtnbaGua.gameObject.FindGo("bagua/UI_bagua").SetActive(false);
-            baGuaButton = BtnbaGua.gameObject.FindGo("bagua").gameObject.GetComponent<df.dfButton>();
+            baGuaButton = BtnbaGua.gameObject.FindGo("bagua").gameObject.GetComponent<dfButton>();
             CommonUtil.HotDotTip(baGuaButton, new Vector2(100f, 0f)).SetVisible(false);
         }
 
 
         // Click handlers are attached only after all cell types exist, so every cell in the list
         // gets exactly one.
-        List<df.dfControl> heroControls = heroListPanel.FindAll();
+        List<dfControl> heroControls = heroListPanel.FindAll();
         for (int i = 0; i < heroControls.Count; i++) {
-            df.dfControl heroControl = heroControls[i];
+            dfControl heroControl = heroControls[i];
             heroControl.Click += OnClickHeroCell;
         }
     }
@@ -855,12 +855,12 @@ public class LineupUIHandle : MonoBehaviour {
     /// </summary>
     /// <param name="control"></param>
     /// <param name="mouseEvent"></param>
-    private void OnClickAddHeroPanel(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickAddHeroPanel(dfControl control, dfMouseEventArgs mouseEvent) {
         // Opens hero selection for the next free equip order, which is the current count plus 1.
         AllCortegeList.Create(gameObject, EquipCortegeList.Count + 1, AllCortegeList.OpenType.ChangeCortege);
     }
 
-    private void OnClickHeroCell(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickHeroCell(dfControl control, dfMouseEventArgs mouseEvent) {
         // An add-hero cell opens selection only when the add panel is already showing. Otherwise
         // the first click just switches to that panel.
         if (control.Tag.ToInt() == -1 && AddHeroPanel.IsVisible) {
@@ -870,9 +870,9 @@ public class LineupUIHandle : MonoBehaviour {
         SwitchPanel(control.name, control.Tag.ToInt());
     }
 
-    private void OnClickEquip(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickEquip(dfControl control, dfMouseEventArgs mouseEvent) {
         OnOpenDialog();
-        df.dfSprite iconSprite = control.transform.Find("empty/icon").GetComponent<df.dfSprite>();
+        dfSprite iconSprite = control.transform.Find("empty/icon").GetComponent<dfSprite>();
         // An empty slot opens the equipment picker, filtered by slot type (TabIndex) and the hero
         // type.
         if (iconSprite.SpriteName == "None") {
@@ -899,12 +899,12 @@ public class LineupUIHandle : MonoBehaviour {
         }
     }
 
-    private void OnClickChangeHeroButton(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickChangeHeroButton(dfControl control, dfMouseEventArgs mouseEvent) {
         OnOpenDialog();
         AllCortegeList.Create(gameObject, CurOrder, AllCortegeList.OpenType.ChangeCortege);
     }
 
-    private void OnClickCheerOrder(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickCheerOrder(dfControl control, dfMouseEventArgs mouseEvent) {
         if (!IsSelf) {
             return;
         }
@@ -926,7 +926,7 @@ public class LineupUIHandle : MonoBehaviour {
     #region 按钮
 
     #region 左边上方按钮
-    private void OnClickAutoEquipButton(df.dfControl control = null, df.dfMouseEventArgs mouseEvent = null) {
+    private void OnClickAutoEquipButton(dfControl control = null, dfMouseEventArgs mouseEvent = null) {
         // Shows a wait indicator with 20 passed before the request. OnAutoEquipResult stops it
         // whether the reply succeeded or failed.
         WaitUIHandle.Start(20, "wait_server_tip_default");
@@ -935,7 +935,7 @@ public class LineupUIHandle : MonoBehaviour {
         });
     }
 
-    private void OnClickAutoEnhanceButton(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickAutoEnhanceButton(dfControl control, dfMouseEventArgs mouseEvent) {
         WaitUIHandle.Start(20, "wait_server_tip_default");
         Network.SendCommonMsg(eMsgEventID.MsgAutoUpgradeEquipReq, new Dictionary<string, object>{
             {"order", CurOrder},
@@ -945,7 +945,7 @@ public class LineupUIHandle : MonoBehaviour {
         FightPower.popBlockOn();
     }
 
-    private void OnClickUpgradeCortegeButton(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickUpgradeCortegeButton(dfControl control, dfMouseEventArgs mouseEvent) {
         OnOpenDialog();
         QianghuaUIHandle.CreateQianghua(LineupView.FindCtl("root_panel"), EquipCortegeList[CurOrder].ID, OnCloseDialog);
     }
@@ -953,15 +953,15 @@ public class LineupUIHandle : MonoBehaviour {
 
     #region 中间主模型
 
-    private void OnClickLeftButton(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickLeftButton(dfControl control, dfMouseEventArgs mouseEvent) {
         RemoveSelectedState();
         ChangeCurHero(CurHeroIndex - 1);
     }
-    private void OnClickRightButton(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickRightButton(dfControl control, dfMouseEventArgs mouseEvent) {
         RemoveSelectedState();
         ChangeCurHero(CurHeroIndex + 1);
     }
-    private void OnClickViewSkillButton(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickViewSkillButton(dfControl control, dfMouseEventArgs mouseEvent) {
         OnOpenDialog();
         if (IsSelf) {
             HeroUIHandle.CreateHeroUI(EquipCortegeList[CurOrder].ID, OnCloseDialog, 3);
@@ -970,7 +970,7 @@ public class LineupUIHandle : MonoBehaviour {
         }
     }
 
-    private void OnClickTouchPanel(df.dfControl control = null, df.dfMouseEventArgs mouseEvent = null) {
+    private void OnClickTouchPanel(dfControl control = null, dfMouseEventArgs mouseEvent = null) {
         OnOpenDialog();
         if (IsSelf) {
             HeroUIHandle.CreateHeroUI(EquipCortegeList[CurOrder].ID, OnCloseDialog, 3);
@@ -982,7 +982,7 @@ public class LineupUIHandle : MonoBehaviour {
 
     #region 底部按钮
 
-    private void OnClickPropertyInfo(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickPropertyInfo(dfControl control, dfMouseEventArgs mouseEvent) {
         OnOpenDialog();
         if (IsSelf) {
             HeroUIHandle.CreateHeroUI(EquipCortegeList[CurOrder].ID, OnCloseDialog, 1);
@@ -990,7 +990,7 @@ public class LineupUIHandle : MonoBehaviour {
             HeroUIHandle.CreateHeroUI(EquipCortegeList[CurOrder], OnCloseDialog, 1, true, RoleProperty.Name);
         }
     }
-    private void OnClickFateInfo(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickFateInfo(dfControl control, dfMouseEventArgs mouseEvent) {
         OnOpenDialog();
         if (IsSelf) {
             HeroUIHandle.CreateHeroUI(EquipCortegeList[CurOrder].ID, OnCloseDialog, 2);
@@ -1001,7 +1001,7 @@ public class LineupUIHandle : MonoBehaviour {
 
     #endregion
 
-    private void OnClickCloseBtn(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnClickCloseBtn(dfControl control, dfMouseEventArgs mouseEvent) {
         GameObject.Destroy(this.gameObject);
         ViewController.DestroyView();
         if (FightBack != null) { //是否返回战斗
@@ -1010,7 +1010,7 @@ public class LineupUIHandle : MonoBehaviour {
         }
     }
 
-    private void OnCloseUpgradeList(df.dfControl control, df.dfMouseEventArgs mouseEvent) {
+    private void OnCloseUpgradeList(dfControl control, dfMouseEventArgs mouseEvent) {
         UpgradeListPanel.IsVisible = false;
         FightPower.popBlockOff();
         if (triggerEquipUpgradeTutorial) {
@@ -1120,13 +1120,13 @@ public class LineupUIHandle : MonoBehaviour {
             var controlPanel = LineupView.FindCtl(CommonUtil.Strcat("UpgradeListPanel/LVup{0}", upgradeCount));
             controlPanel.IsVisible = true;
 
-            df.dfLabel level1Lb = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("UpgradeListPanel/LVup{0}/level1", upgradeCount));
+            dfLabel level1Lb = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("UpgradeListPanel/LVup{0}/level1", upgradeCount));
             level1Lb.Text = oldLevel.ToString();
 
-            df.dfLabel level2Lb = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("UpgradeListPanel/LVup{0}/level2", upgradeCount));
+            dfLabel level2Lb = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("UpgradeListPanel/LVup{0}/level2", upgradeCount));
             level2Lb.Text = newLevel.ToString();
 
-            df.dfSprite iconSprite = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("UpgradeListPanel/LVup{0}/icon", upgradeCount));
+            dfSprite iconSprite = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("UpgradeListPanel/LVup{0}/icon", upgradeCount));
             CommonUtil.SetIcon(iconSprite, 5, typeId);
 
             //触发装备升级的新手引导
@@ -1140,10 +1140,10 @@ public class LineupUIHandle : MonoBehaviour {
             var consumeIcon1Count = msg["total_cost_item"].ToInt();
             var consumeIcon2Count = msg["total_cost_money"].ToInt();
 
-            df.dfLabel consumeLbTemp = (df.dfLabel)LineupView.FindCtl("UpgradeListPanel/UpgradeConsume/copper_num");
+            dfLabel consumeLbTemp = (dfLabel)LineupView.FindCtl("UpgradeListPanel/UpgradeConsume/copper_num");
             consumeLbTemp.Text = consumeIcon1Count.ToString();
 
-            consumeLbTemp = (df.dfLabel)LineupView.FindCtl("UpgradeListPanel/UpgradeConsume/sivler_num");
+            consumeLbTemp = (dfLabel)LineupView.FindCtl("UpgradeListPanel/UpgradeConsume/sivler_num");
             consumeLbTemp.Text = consumeIcon2Count.ToString();
 
             UpgradeListPanel.IsVisible = true;
@@ -1214,9 +1214,9 @@ public class LineupUIHandle : MonoBehaviour {
             }
 
             //选中刚上阵的英雄
-            List<df.dfControl> heros = LineupView.FindCtl("HeroListPanel/HeroList").FindAll();
+            List<dfControl> heros = LineupView.FindCtl("HeroListPanel/HeroList").FindAll();
             for (int i = 0; i < heros.Count; i++) {
-                df.dfControl hero = heros[i];
+                dfControl hero = heros[i];
                 // The new hero's cell is found by equip order (TabIndex), then selected by its
                 // display position (Tag).
                 if (hero.TabIndex == order) { //和装备顺序一样。
@@ -1238,17 +1238,17 @@ public class LineupUIHandle : MonoBehaviour {
         if (msg["response_type"].ToInt() == 0) {
             long cortegeId = msg["cortege_id"].ToLong();
             int cheerOrder = GameData.cortegeList[cortegeId].CheerOrder;
-            df.dfSprite heroIcon = (df.dfSprite)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroIcon", cheerOrder));
-            df.dfControl lockSprite = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/lock", cheerOrder));
+            dfSprite heroIcon = (dfSprite)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroIcon", cheerOrder));
+            dfControl lockSprite = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/lock", cheerOrder));
 
             int typeId = CheerCortegeList[cheerOrder].Config.typeID;
             CommonUtil.SetIcon(heroIcon, 4, typeId);
             heroIcon.IsVisible = true;
             lockSprite.IsVisible = false;
 
-            df.dfLabel nameLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroName", cheerOrder));
-            df.dfLabel propLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/property", cheerOrder));
-            df.dfLabel valueLabel = (df.dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/value", cheerOrder));
+            dfLabel nameLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/HeroName", cheerOrder));
+            dfLabel propLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/property", cheerOrder));
+            dfLabel valueLabel = (dfLabel)LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}/value", cheerOrder));
             propLabel.IsVisible = false;
             valueLabel.IsVisible = false;
 
@@ -1274,14 +1274,14 @@ public class LineupUIHandle : MonoBehaviour {
         }
 
         for (int i = 0; i < LineupConfig.CheerCortegeCount; i++) {
-            df.dfControl cheerNode = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}", (i + 1)));
+            dfControl cheerNode = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}", (i + 1)));
             cheerNode.Click -= OnClickCheerOrder;
             cheerNode.TabIndex = i + 1;
         }
 
-        List<df.dfControl> heros = LineupView.FindCtl("HeroListPanel/HeroList").FindAll();
+        List<dfControl> heros = LineupView.FindCtl("HeroListPanel/HeroList").FindAll();
         for (int i = 0; i < heros.Count; i++) {
-            df.dfControl hero = heros[i];
+            dfControl hero = heros[i];
             hero.Click -= OnClickHeroCell;
         }
 
@@ -1324,14 +1324,14 @@ public class LineupUIHandle : MonoBehaviour {
     private void RegisterAllEvent() {
 
         for (int i = 0; i < LineupConfig.EquipCount; i++) {
-            df.dfControl btnEquip = LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}", (i + 1)));
+            dfControl btnEquip = LineupView.FindCtl(CommonUtil.Strcat("HeroInfoPanel/EquipList/Equip{0}", (i + 1)));
             btnEquip.Click += OnClickEquip;
             // TabIndex is the 1-based equipment slot read by OnClickEquip.
             btnEquip.TabIndex = i + 1; //装备位置
         }
 
         for (int i = 0; i < LineupConfig.CheerCortegeCount; i++) {
-            df.dfControl cheerNode = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}", (i + 1)));
+            dfControl cheerNode = LineupView.FindCtl(CommonUtil.Strcat("FateInfoPanel/SlotList/slot{0}", (i + 1)));
             cheerNode.Click += OnClickCheerOrder;
             cheerNode.TabIndex = i + 1;
         }
@@ -1467,7 +1467,7 @@ public class LineupUIHandle : MonoBehaviour {
                 if(GameData.EquipItemList[i].ContainsKey(7)
                     && GameData.EquipItemList[i][7].Config.quality == 1){
                         for(int j = 1;j <= 6;j++){
-                            df.dfControl heroControl = LineupView.FindCtl(CommonUtil.Strcat("HeroListPanel/HeroList/HeroCell{0}",j));
+                            dfControl heroControl = LineupView.FindCtl(CommonUtil.Strcat("HeroListPanel/HeroList/HeroCell{0}",j));
                             if(heroControl.TabIndex == i){
                                 SwitchPanel(string.Empty,j);
                             }
@@ -1487,7 +1487,7 @@ public class LineupUIHandle : MonoBehaviour {
                 // step 4 at slot 1.
                 if(GameData.EquipItemList[i].ContainsKey(1)){
                         for(int j = 1;j <= 6;j++){
-                            df.dfControl heroControl = LineupView.FindCtl(CommonUtil.Strcat("HeroListPanel/HeroList/HeroCell{0}",j));
+                            dfControl heroControl = LineupView.FindCtl(CommonUtil.Strcat("HeroListPanel/HeroList/HeroCell{0}",j));
                             if(heroControl.TabIndex == i){
                                 SwitchPanel(string.Empty,j);
                             }

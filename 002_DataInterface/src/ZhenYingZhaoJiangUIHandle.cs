@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Utils;
 using ZhenYingZhaoJiangPrizeUI = ZhenYingZhaoJiangPrizeUIHandle;
 
 public class ZhenYingZhaoJiangUIHandle : MonoBehaviour
