@@ -322,7 +322,7 @@ public class ChargeUIHandle : MonoBehaviour
 		yyb_canPay = false;
 		// The external payment covers only the shortfall, converted by yyb_rate. With price 30,
 		// balance 10 and rate 10, it requests 200.
-		ThirdPartyAPI.Purchase(null,null,null,0,(_OrderConfigList[selectedItem].ItemPrice - account_yu_er)*ThirdPartyAPI.userInfo.yyb_rate);
+		ThirdPartyAPI.Purchase(null,null,null,0,(_OrderConfigList[selectedItem].ItemPrice - account_yu_er)*ThirdPartyAPI.userInfo.yyb_rate,null,0,null,null);
 	}
 	
 	public static void queryYYBYuer()

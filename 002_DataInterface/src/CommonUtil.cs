@@ -616,7 +616,7 @@ public partial class CommonUtil : MonoBehaviour
     }
 
     //奖励信息栏,父结点, 寄存器，奖励来源
-    public static void DisplayPrize(GameObject parent, List<PrizeTable> list, string title)
+    public static void DisplayPrize(GameObject parent, List<PrizeTable> list, string title = "")
     {
         // One to three rewards use the small panel, four or more the large one; an empty list
         // shows nothing.

@@ -704,7 +704,7 @@ public class DuobaoViewBase : MonoBehaviour {
 			ShowSelectedInfo();
 			RandomShowOppents();
 		}
-		Tutorial.GetInstance().ProcessExtra(777);
+		Tutorial.GetInstance().ProcessExtra(777, 0);
 	}
 
 	static Dictionary<string ,object> _fightResultMsg;

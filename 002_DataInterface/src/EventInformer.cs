@@ -253,7 +253,7 @@ public class EventInformer : MonoBehaviour {
 		DestroyListPanel();
 		switch((int)control.Tag) {
 		case 0:
-			EatFoodUIHandle.Create (null);
+			EatFoodUIHandle.Create ();
 			break;
 		case 1:
 		case 8:

@@ -704,7 +704,7 @@ public partial class FightUIHandle : MonoBehaviour , IFightUI
     //快速战斗
 	private void QuickFightClickHandleWithCal(dfControl control,dfMouseEventArgs mouseEvent)
 	{
-	    _fightProcess.QuickFight();
+	    _fightProcess.QuickFight(true);
 	    _quickFight.Click -= QuickFightClickHandleWithCal;
 	}
 	

@@ -306,7 +306,7 @@ public class JewelleryInfoUIHandle : MonoBehaviour
 
 	private void RequestReceiver(Dictionary<string, object> msg)
 	{
-		WaitUIHandle.Stop(wait_eff: false);
+		WaitUIHandle.Stop(false);
 		Print.P("RequestReceiver", msg);
 		eMsgRequestType requestType = (eMsgRequestType)msg["request_type"].ToInt();
 		eMsgResponseType responseType = (eMsgResponseType)msg["response_type"].ToInt();
@@ -316,7 +316,7 @@ public class JewelleryInfoUIHandle : MonoBehaviour
 		{
 			return;
 		}
-		WaitUIHandle.Stop(wait_eff: false);
+		WaitUIHandle.Stop(false);
 		// The receiver is detached after a successful reply; SendMsg registers it again for the
 		// next upgrade.
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.kJewellery_Upgrade, RequestReceiver);

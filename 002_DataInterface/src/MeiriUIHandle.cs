@@ -705,7 +705,7 @@ public class MeiriUIHandle : MonoBehaviour
         switch (index + 1)
         {
         case 1:
-            EatFoodUIHandle.Create(null);
+            EatFoodUIHandle.Create();
             break;
         case 2:
             HeroRank.Create();

@@ -196,7 +196,7 @@ public class PropListUIHandle : ItemListUIHandleBase
 
     private PropInfoSlot AddASlot(int page, ItemProperty itemInfo)
     {
-        PropInfoSlot slotInfo = ItemInfoSlotBase.AddASlot(RootPanel, ItemInfoSlotBase.SlotType.prop, TabContainer.Controls[page], "UIPanel/ItemList/Slots/PropSlot") as PropInfoSlot;
+        PropInfoSlot slotInfo = ItemInfoSlotBase.AddASlot(RootPanel, ItemInfoSlotBase.SlotType.prop, TabContainer.Controls[page], "UIPanel/ItemList/Slots/PropSlot", false) as PropInfoSlot;
         //hot dot
         if (itemListCache.Contains(itemInfo.ID) && !isRead[Tabstrip.SelectedIndex])
         {

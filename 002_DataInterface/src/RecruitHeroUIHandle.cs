@@ -363,7 +363,7 @@ public class RecruitHeroUIHandle : MonoBehaviour
                         {
                             MessageBoxUIHandle.ShowMessageBox(
                                 "jiuguan_auto_take_tip", "", "sure", "cancel",
-                                viewType: 2, stringType: 2, num: price);
+                                UIStyle: 2, contentStyle: 2, costGold: price);
                             MessageBoxUIHandle.ClickOK += () => { refreshAction(); };
                         }
                     }
@@ -579,7 +579,7 @@ public class RecruitHeroUIHandle : MonoBehaviour
         var slot = _slotInfos[i];
         var typeId = slot.CortegeTypeId;
         var quality = slot.Quality;
-        var heroGo = HeroModel.CreateCharByTypeID(typeId, ref _heroModels[i]);
+        var heroGo = HeroModel.CreateCharByTypeID(typeId, out _heroModels[i]);
         _viewGo.AddChild(heroGo);
         heroGo.SetLocalPosition(_heroModelPostion);
         heroGo.SetLocalRotation(_heroModelRotation);

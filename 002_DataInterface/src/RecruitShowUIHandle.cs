@@ -319,7 +319,7 @@ public class RecruitShowUIHandle : MonoBehaviour
 			this._lblName[j].SetText(CommonUtil.GetObjectName(4, num));
 			this._sprNameBkg[j].SetSpriteName(RecruitShowUIHandle.NameBkgSpriteNames[cortegeConfig.quality]);
 			this._sprNameBkg[j].SetRelativePositionX(this._infoPosXs[this._heroCount][j]);
-			this._heroGos[j] = HeroModel.CreateCharByTypeID(num, ref this._heroModels[j]);
+			this._heroGos[j] = HeroModel.CreateCharByTypeID(num, out this._heroModels[j]);
 			viewGo.AddChild(this._heroGos[j]);
 			this._heroGos[j].SetLocalPosition(this._heroPosXs[this._heroCount][j], -0.56f, -4f);
 			this._heroGos[j].SetLocalRotation(this._heroRotations[this._heroCount][j]);

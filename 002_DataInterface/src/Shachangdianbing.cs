@@ -804,7 +804,7 @@ public class Shachangdianbing : MonoBehaviour
     /// <summary>
     /// Builds the view, attaches this component and initialises it in one step.
     /// </summary>
-    public static void CreateShachangdianbing(bool flag)
+    public static void CreateShachangdianbing(bool flag = false)
     {
         GameObject obj = ViewController.CreateView("UIPanel/DianBing/DianBing", null);
         Shachangdianbing shachang = obj.AddComponent<Shachangdianbing>();

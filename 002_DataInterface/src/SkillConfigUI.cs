@@ -72,7 +72,7 @@ public class SkillConfigUI : MonoBehaviour
     /// <summary>
     /// A second call while a panel is open does nothing, and its callback is dropped.
     /// </summary>
-    public static void Create(GameObject parent, SkillConfigCallback cb)
+    public static void Create(GameObject parent, SkillConfigCallback cb = null)
     {
         if (showFlag == true)
         {

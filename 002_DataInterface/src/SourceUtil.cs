@@ -162,7 +162,7 @@ public static class SourceUtil
 				break;
 			//类型2为夺宝赛时，跳转到夺宝界面
 			case 2:
-				DuobaoSelectUIHandle.Create();
+				DuobaoSelectUIHandle.Create(null);
 				break;
 			//类型3为副本，跳转到副本界面
 			//类型4为探险，跳转到探险界面

@@ -1149,7 +1149,7 @@ public class TollgateUIHandle : MonoBehaviour {
 			TollgateControlsManager.currentControlsTag = new List<TollgateTag>();
 			for (int i = 1; i <= _mapList.Count; ++i)
 			{
-				TollgateControlsManager.currentControlsTag.Add(new TollgateTag(LevelControlType.MainLevel, i));
+				TollgateControlsManager.currentControlsTag.Add(new TollgateTag(LevelControlType.MainLevel, i, 0));
 			}
 		}
 		_controlsManager.SetControlList();

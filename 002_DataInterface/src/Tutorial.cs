@@ -488,7 +488,7 @@ public class Tutorial : MonoBehaviour
     /// priority; otherwise the main-step table is used. An unmatched event is dropped without any
     /// effect.
     /// </summary>
-    public void ProcessTutorial(int scenarioID, CallbackFunc[] callback, long[] attr, dfControl[] bindTarget)
+    public void ProcessTutorial(int scenarioID, CallbackFunc[] callback = null, long[] attr = null, params dfControl[] bindTarget)
     {
         if (stateList2.ContainsKey(stateIndex2) && stateList2[stateIndex2].scenario.ContainsKey(scenarioID))
         {
@@ -504,7 +504,7 @@ public class Tutorial : MonoBehaviour
     /// extraList is indexed without a ContainsKey check, so an extra id that is pending but has no
     /// entry in extraList throws.
     /// </summary>
-    public void ProcessExtra(int extraID, int scenarioID, CallbackFunc[] callback, long[] attr, dfControl[] bindTarget)
+    public void ProcessExtra(int extraID, int scenarioID, CallbackFunc[] callback = null, long[] attr = null, params dfControl[] bindTarget)
     {
         if (extraIndex.ContainsKey(extraID) && extraList[extraID].scenario.ContainsKey(scenarioID))
         {
@@ -544,7 +544,7 @@ public class Tutorial : MonoBehaviour
     /// Sends a guide progress point only when it is past the last one sent, so repeated or earlier
     /// points are dropped.
     /// </summary>
-    public void SendDotComplete(int stage, int step)
+    public void SendDotComplete(int stage, int step = 0)
     {
         // Seeds from the role data the first time. The server's main point is stored one lower
         // than the stage, so one is added here and subtracted again when sending.

@@ -96,7 +96,7 @@ public class ViewController : MonoBehaviour
     /// <param name="name">View名称</param>
     /// <param name="r">回调函数</param>
 	/// <returns></returns>
-    public static GameObject CreateView(string name, Reactive r)
+    public static GameObject CreateView(string name, Reactive r = null)
     {
         Object prefab = ResourceManager.Instance.LoadResource(name);
         GameObject go = Object.Instantiate(prefab) as GameObject;

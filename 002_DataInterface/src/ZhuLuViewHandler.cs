@@ -517,7 +517,7 @@ public class ZhuLuViewHandler : MonoBehaviour
                         Dictionary<string, object> prize = msg["random_prize_list"] as Dictionary<string, object>;
                         if (prize != null)
                         {
-                            CommonUtil.DisplayPrizeWithWebData(gameObject.FindCtl("root_panel/main_panel").gameObject, prize);
+                            CommonUtil.DisplayPrizeWithWebData(gameObject.FindCtl("root_panel/main_panel").gameObject, prize, string.Empty);
                         }
                         else
                         {
