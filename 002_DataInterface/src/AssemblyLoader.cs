@@ -2,18 +2,19 @@ using System;
 using UnityEngine;
 using System.Reflection;
 using System.Threading;
-using System.Security.Policy;
+using System.Runtime.Loader;
 
 
 
 /// <summary>
-/// A lazy singleton owning a separate AppDomain. Unload drops both the domain and the instance, so
-/// the next Instance access builds a fresh one.
+/// A lazy singleton owning a separate load context (net10 has a single AppDomain; a collectible
+/// AssemblyLoadContext stands for the second domain). Unload drops both the context and the
+/// instance, so the next Instance access builds a fresh one.
 /// </summary>
 class AssemblyLoader
 {
 
-    private AppDomain appDomain;
+    private AssemblyLoadContext appDomain;
     private RemoteLoader remoteLoader;  //加载程序集的类，后面说明
    
     private Assembly assembly;
@@ -25,17 +26,10 @@ class AssemblyLoader
         string assemblyName = System.Reflection.Assembly.GetExecutingAssembly().FullName;
         Debug.Log(assemblyName);
 
-        //程序集默认的访问文件夹
-        AppDomainSetup domainSetup = new AppDomainSetup();
-        // The new domain resolves assemblies from the current directory plus PrivateBinPath.
-        domainSetup.ApplicationBase = Environment.CurrentDirectory;
-        domainSetup.PrivateBinPath = "C:/Users/devuser/Desktop/test_Data/Managed"; // 这个路径是用来指定你要加载的程序集。
-        domainSetup.DisallowBindingRedirects = false;   //允许版本绑定重定向
-        domainSetup.DisallowCodeDownload = true;        //不允许下载程序集
-        domainSetup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-
         //创建应用程序域
-        appDomain = AppDomain.CreateDomain("AD #2" , null, domainSetup);
+        // A load context takes no AppDomainSetup (base folder, private bin path, binding and
+        // download rules): nothing is loaded into it, LoadAssembly loads into the current one.
+        appDomain = new AssemblyLoadContext("AD #2", true);
        
     }
 
@@ -60,7 +54,7 @@ class AssemblyLoader
     public void Unload()
     {//卸载应用程序域
         // Call at most once per instance, since appDomain is null afterwards.
-        AppDomain.Unload(appDomain);
+        appDomain.Unload();
         appDomain = null;
         instance = null;
     }
