@@ -43,7 +43,7 @@ public class ItemInfoSlotBase : MonoBehaviour
 
 
     //@ show slot info
-    protected void ShowInfo()
+    public void ShowInfo()
     {
         // Object type 5 is used for both the icon and the name, the same unit type
         // RecvModifyAttribute filters on.
@@ -55,7 +55,7 @@ public class ItemInfoSlotBase : MonoBehaviour
         SlotNameLabel.Text = StrDict.GetObjectName(type, typeId);
     }
     //@ must be called
-    protected void FindControls()
+    public void FindControls()
     {
         SlotInfoPic = (MainPanel.Find("InfoPic")) as dfSprite;
         SlotNameLabel = MainPanel.Find("Name") as dfLabel;

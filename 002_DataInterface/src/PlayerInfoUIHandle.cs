@@ -215,7 +215,7 @@ public class PlayerInfoUIHandle : GallaVanScriptBase
 	
 	private string FormatSec(long secs)
 	{
-		return System.TimeSpan.FromSeconds (secs).FormatSpan ("h:m:s", true);
+		return TimeUtil.FormatSpan (System.TimeSpan.FromSeconds (secs), "h:m:s", true);
 	}
 
 	//Receive Resposne From eCS_ChangeShowType

@@ -72,11 +72,12 @@ public class Tutorial : MonoBehaviour
     public static class TutorialStep { public const int Huodong = 106; }
     public enum eExtraType { eClickUI = 1 }
     public enum eClickUI { eClickShenwangShop1 = 3 }
+    // Scenarios of extra 12 (ExtraEquipUpgrade, TutorialID.PanelGuid).
+    public enum ePanelGuidStage { EquipDetailInfo = 1, EquipRefine = 2, EquipRefineGuide = 12 }
     // No extra below handles these yet: they take unused extra ids.
     public enum Activity { CHAMPION_ARENA = 14, FUSION = 15 }
     public enum ChampionArena { CORTEGE_JINJIE = 1 }
     public enum Fusion { OTHER_WU = 1 }
-    public enum ePanelGuidStage { EquipRefineGuide = 1, EquipRefine = 2, EquipDetailInfo = 3 }
 
     public delegate void CallbackFunc(int attr = 0);
     public delegate void StateFunc(int scenarioID, CallbackFunc[] callback, long[] attr, dfControl[] bindTarget);

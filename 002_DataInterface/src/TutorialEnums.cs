@@ -71,16 +71,16 @@ public class TutorialID
 }
 
 /// <summary>Guide point stages around the fight exhibit's point (5, 1).</summary>
-public enum TutorialOpenType
+public static class TutorialOpenType
 {
-    TUTORIAL_FIRST_FIGHT_START = 4,
-    TUTORIAL_FIRST_FIGHT_END = 6,
+    public const int TUTORIAL_FIRST_FIGHT_START = 4;
+    public const int TUTORIAL_FIRST_FIGHT_END = 6;
 }
 
 /// <summary>The no-op battle scenario every battle step lists.</summary>
-public enum TutorialType
+public static class TutorialType
 {
-    KILL_ENEMY_AND_GET_BOX = 37,
+    public const int KILL_ENEMY_AND_GET_BOX = 37;
 }
 
 /// <summary>Player levels that unlock the main city titles (MainView greys the same titles).</summary>

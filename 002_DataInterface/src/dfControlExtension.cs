@@ -105,9 +105,9 @@ public static class dfControlExtension
         return CommonUtil.HotDotTip(root, position, number, isNumber);
     }
 
-    public static void SetVisible(this dfControl control, bool visible)
+    public static void SetVisible(this dfControl control, bool value)
     {
-        control.IsVisible = visible;
+        control.IsVisible = value;
     }
 
     public static bool GetVisible(this dfControl control)
