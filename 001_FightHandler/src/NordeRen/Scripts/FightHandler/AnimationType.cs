@@ -12,6 +12,13 @@ namespace NordeRen.Scripts.FightHandler
 		Cast3,
 		Cast4,
 		Cast5,
-		Channel
+		Channel,
+		Normal = Attack,
+		Normal2 = Attack2,
+		Normal3 = Cast,
+		Special1 = Cast2,
+		Special2 = Cast3,
+		Special3 = Cast4,
+		Special4 = Cast5
 	}
 }

@@ -18,6 +18,7 @@ namespace NordeRen.Scripts.FightHandler
 		ReduceAdditionDamage,
 		ReducePercentDamage,
 		HitRateDecrease,
-		TalentMagicDefenceDecrease
+		TalentMagicDefenceDecrease,
+		invincible
 	}
 }

@@ -11,6 +11,12 @@ namespace NordeRen.Scripts.FightHandler
 		MyWeapon,
 		EnemyCenter,
 		AllyCenter,
-		MyBody
+		MyBody,
+		Model = MyModel,
+		Hero = MyBody,
+		Target = TargetModel,
+		Self = MyFront,
+		enemyList = EnemyCenter,
+		allyList = AllyCenter
 	}
 }

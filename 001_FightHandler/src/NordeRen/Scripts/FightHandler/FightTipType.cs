@@ -18,6 +18,8 @@ namespace NordeRen.Scripts.FightHandler
 		CriticalTip,
 		Silence,
 		ControlMind,
-		Misleading
+		Misleading,
+		dodge = Dodge,
+		invincible
 	}
 }

@@ -10,6 +10,13 @@ namespace NordeRen.Scripts.FightHandler
 		ManYiNPC,
 		LuZhang,
 		ShaChangNPC,
-		FamilyBoss
+		FamilyBoss,
+		Common = Normal,
+		Boss,
+		Boss_1,
+		Cortege_5,
+		D6,
+		MagicGirls,
+		SpHero
 	}
 }

@@ -22,6 +22,10 @@ namespace NordeRen.Scripts.FightHandler
 		Hot,
 		Dot,
 		FoodEvent,
-		GivePower
+		GivePower,
+		ADD_POWER_BY_EVENT = FoodEvent,
+		Story,
+		Regeneration,
+		Other
 	}
 }

@@ -160,6 +160,8 @@ namespace NordeRen.Scripts.FightHandler
         ChannelEnd,
         //初始化状态
         InitState,
+        ApproachTarget = FindTarget,
+        RetreatFromTarget
     }
 
     /// <summary>
