@@ -10,6 +10,10 @@ using System.Net;
 
 public partial class CommonUtil : MonoBehaviour
 {
+    // Resource folders the screens prefix to their prefab and effect paths.
+    public const string UIPANEL_PATH = "UIPanel/";
+    public const string EFFECT_PATH = "Effect/";
+
     public static void DisplayHint(string content, int r, int g, int b)
     {
         UnityEngine.Object obj = ResourceManager.Instance.LoadResource("UIPanel/CommonPanel/TipText");
@@ -612,7 +616,7 @@ public partial class CommonUtil : MonoBehaviour
     }
 
     //奖励信息栏,父结点, 寄存器，奖励来源
-    public static void DisplayPrize(GameObject parent, List<PrizeTable> list, string title)
+    public static void DisplayPrize(GameObject parent, List<PrizeTable> list, string title = "")
     {
         // One to three rewards use the small panel, four or more the large one; an empty list
         // shows nothing.
@@ -1347,6 +1351,15 @@ public partial class CommonUtil : MonoBehaviour
         int value = 0;
         FateInfo.SetDefaultData();
         return value;
+    }
+
+    /// <summary>
+    /// The items of the suit an item belongs to, or null when it is in none. No suit table ships
+    /// with this client (no config names one), so every item is in none.
+    /// </summary>
+    public static List<int> GetSuitList(int typeID)
+    {
+        return null;
     }
 
     public static GameObject AddSuitEffect(dfControl _tc, int _typeID)

@@ -64,6 +64,21 @@ public class Tutorial : MonoBehaviour
         righttop
     }
 
+    // Step, scenario and extra numbers the screens name. Scenario numbers are the cases of the
+    // state functions below (9 and 10 of FirstCortegeEnhance, 20 and 77 of the advance steps, 3 of
+    // extra 1, 106 of the level-gift and check-in steps); 7 and 17 are main steps (GuideStepList).
+    public enum StepIndex { CORTEGE_UPGRADE_1 = 9, CORTEGE_UPGRADE_2 = 10 }
+    public enum FlowChart { ADVANCE_CONFIRM = 0, JINJIE_SQUARE = 7, SECOND_CORTEGE_LEVEL_UP = 17, SECOND_CORTEGE_JINJIE = 20, CORTEGE_ADVANCED_SUCCESS = 77 }
+    public static class TutorialStep { public const int Huodong = 106; }
+    public enum eExtraType { eClickUI = 1 }
+    public enum eClickUI { eClickShenwangShop1 = 3 }
+    // Scenarios of extra 12 (ExtraEquipUpgrade, TutorialID.PanelGuid).
+    public enum ePanelGuidStage { EquipDetailInfo = 1, EquipRefine = 2, EquipRefineGuide = 12 }
+    // No extra below handles these yet: they take unused extra ids.
+    public enum Activity { CHAMPION_ARENA = 14, FUSION = 15 }
+    public enum ChampionArena { CORTEGE_JINJIE = 1 }
+    public enum Fusion { OTHER_WU = 1 }
+
     public delegate void CallbackFunc(int attr = 0);
     public delegate void StateFunc(int scenarioID, CallbackFunc[] callback, long[] attr, dfControl[] bindTarget);
 
@@ -474,7 +489,7 @@ public class Tutorial : MonoBehaviour
     /// priority; otherwise the main-step table is used. An unmatched event is dropped without any
     /// effect.
     /// </summary>
-    public void ProcessTutorial(int scenarioID, CallbackFunc[] callback, long[] attr, dfControl[] bindTarget)
+    public void ProcessTutorial(int scenarioID, CallbackFunc[] callback = null, long[] attr = null, params dfControl[] bindTarget)
     {
         if (stateList2.ContainsKey(stateIndex2) && stateList2[stateIndex2].scenario.ContainsKey(scenarioID))
         {
@@ -490,7 +505,7 @@ public class Tutorial : MonoBehaviour
     /// extraList is indexed without a ContainsKey check, so an extra id that is pending but has no
     /// entry in extraList throws.
     /// </summary>
-    public void ProcessExtra(int extraID, int scenarioID, CallbackFunc[] callback, long[] attr, dfControl[] bindTarget)
+    public void ProcessExtra(int extraID, int scenarioID, CallbackFunc[] callback = null, long[] attr = null, params dfControl[] bindTarget)
     {
         if (extraIndex.ContainsKey(extraID) && extraList[extraID].scenario.ContainsKey(scenarioID))
         {
@@ -530,7 +545,7 @@ public class Tutorial : MonoBehaviour
     /// Sends a guide progress point only when it is past the last one sent, so repeated or earlier
     /// points are dropped.
     /// </summary>
-    public void SendDotComplete(int stage, int step)
+    public void SendDotComplete(int stage, int step = 0)
     {
         // Seeds from the role data the first time. The server's main point is stored one lower
         // than the stage, so one is added here and subtracted again when sending.
