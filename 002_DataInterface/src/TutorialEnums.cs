@@ -109,3 +109,11 @@ public enum eTutorialStep
 {
     StepSearch = 47,
 }
+
+/// <summary>UseFirstUlt is FightExhibit's scenario 100; the others are extraList keys (777 level-up, 7 world boss).</summary>
+public class EventId
+{
+    public const int UseFirstUlt = 100;
+    public const int ExamProcess = 777;
+    public const int WorldBossOpen = 7;
+}

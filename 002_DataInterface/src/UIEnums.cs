@@ -22,6 +22,15 @@ public class eIconType
     public const int Cortege = (int)ObjectType.cortege;
 }
 
+public class GlobalDefine
+{
+    public static class eIconType
+    {
+        public const int ICON_CORTEGE = (int)ObjectType.cortege;
+        public const int ICON_ITEM = (int)ObjectType.item;
+    }
+}
+
 /// <summary>Passed as HotDotTip's number, which a plain dot does not show.</summary>
 public class HotDotTipDirection
 {
