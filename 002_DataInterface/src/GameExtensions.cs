@@ -57,14 +57,6 @@ public static class WeakReferenceExtensions
     }
 }
 
-public static class StringExtensions
-{
-    public static string StringToMD5(this string text)
-    {
-        return CommonUtil.StringToMD5(text);
-    }
-}
-
 public static class Vector2Extensions
 {
     public static Vector2 Scale(this Vector2 v, float x, float y)
