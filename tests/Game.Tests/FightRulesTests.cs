@@ -136,6 +136,7 @@ namespace Game.Tests
         [InlineData(ValueCalculate.PhysicalAttackDamage, -526)] // (10 + 14*3 + 12e6/31020) * 1.2
         [InlineData(ValueCalculate.SpecialAttackDamage, -485)]  // (10 + 14*3 + 6e6/17020) * 1.2
         [InlineData(ValueCalculate.GuanYuAttackDamage, -491)]   // 10 + (14 + 12e6/31020) * 1.2 at full HP
+        [InlineData(ValueCalculate.GuanYuAttackDamage, -723, 1000)]  // the HP factor 1.5 at half HP
         [InlineData(ValueCalculate.BeheadDamage, -542)]         // (10 + 14*3 + 10*40) * 1.2
         [InlineData(ValueCalculate.SlayAttackDamage, -526)]     // target at full HP: factor 1
         [InlineData(ValueCalculate.BossDamage2, -20000)]
@@ -146,11 +147,11 @@ namespace Game.Tests
         [InlineData(ValueCalculate.LevelHeal, 520)]
         [InlineData(ValueCalculate.PowerBonus, 520)]
         [InlineData(ValueCalculate.SrcHpHeal, 2000)]
-        public void ValueFormulaIsPickedByTheSkillAndFixedValueOnlyWithoutOne(ValueCalculate formula, int expected)
+        public void ValueFormulaIsPickedByTheSkillAndFixedValueOnlyWithoutOne(ValueCalculate formula, int expected, int srcHp = 2000)
         {
             HeroController src = Hero(false, d =>
             {
-                d.BaseMaxHP = 2000; d.TalismanAbsoluteDamageRate = 25; d.CureEffectRate = 20; d.CureEffect = 30;
+                d.BaseMaxHP = 2000; d.CurrentHP = srcHp; d.TalismanAbsoluteDamageRate = 25; d.CureEffectRate = 20; d.CureEffect = 30;
             });
             HeroController des = Hero(true, d =>
             {
@@ -223,6 +224,8 @@ namespace Game.Tests
             src.HitChance = 5;
             des.DodgeChance = 15;
             Assert.Equal(hit - 100, CalculateController.CalculateHitChance(src, des));   // flat chances add as percent
+            des.DodgeValue = 59;
+            Assert.Equal(757, CalculateController.CalculateHitChance(src, des));   // 11/21 * 30 + 70 - 10
             Assert.Equal(500, CalculateController.CalculateCriticalChance(src, des));
             Assert.Equal(180, CalculateController.CalculateCriticalDamage(src, des));
             // Debuff odds: 0.7 at equal levels, +gap^1.5/50 when higher, -gap^1.5/100 when lower.
@@ -246,6 +249,21 @@ namespace Game.Tests
             FightCalculate.SetSeed(seed);
             Cast(src, skill, des);
             Assert.Equal(1000 - expectedLoss, des.CurrentHP);
+        }
+
+        [Fact]
+        public void DodgedNormalAttackDoesNoDamageButStillRollsItsApplyChance()
+        {
+            int attack = Register("<modifyBlocks><ModifyBlock><fixedValue>-100</fixedValue><modifyApplyChance>50</modifyApplyChance></ModifyBlock></modifyBlocks>");
+            HeroController src = Hero(false, d => d.NormalSkillID = attack);
+            HeroController des = Hero(true);
+            des.DodgeValue = 6;
+            des.DodgeChance = 100;   // hit chance below zero: every roll dodges
+
+            FightCalculate.SetSeed(0);
+            Cast(src, src.SkillList[0], des);   // rolls 473 (dodged), then 38 of 100 (would apply)
+            Assert.Equal(1000, des.CurrentHP);
+            Assert.Equal(11, FightCalculate.Roll());
         }
 
         [Fact]
@@ -316,6 +334,25 @@ namespace Game.Tests
             Assert.Equal(0, des.AbsorbDamage);
             Assert.False(des.MyBuffs.ContainsKey(BuffType.AbsorbDamage));
             Assert.Equal(130, src.DealDamage);   // the soaked part counts as dealt
+
+            Cast(des, Buff(BuffType.AbsorbDamage, 100, 0.3f), des);
+            Cast(src, Hit(-80), des);
+            Tick(des, 10);   // runs out part-used: what is left goes, no more
+            Assert.Equal(0, des.AbsorbDamage);
+            Assert.False(des.MyBuffs.ContainsKey(BuffType.AbsorbDamage));
+        }
+
+        [Fact]
+        public void UseCountedBuffLastsItsCountOfUses()
+        {
+            HeroController src = Hero(false), des = Hero(true);
+            Cast(src, Buff(BuffType.IncreateAdditionalDamage, 50, 3, RenewType.Undo, "<applyCount>2</applyCount>"), src);
+            Cast(src, Hit(-100), des);
+            Cast(src, Hit(-100), des);
+            Assert.Equal(1000 - 300, des.CurrentHP);
+            Assert.False(src.MyBuffs.ContainsKey(BuffType.IncreateAdditionalDamage));
+            Cast(src, Hit(-100), des);
+            Assert.Equal(1000 - 400, des.CurrentHP);
         }
 
         [Fact]
@@ -450,7 +487,7 @@ namespace Game.Tests
         [Fact]
         public void StunHoldsForItsDurationUnlessImmuneAndDefenceCutGivesBackWhatItTook()
         {
-            HeroController src = Hero(false), des = Hero(true, d => d.BasePhysicalDefence = 30);
+            HeroController src = Hero(false), des = Hero(true, d => { d.BasePhysicalDefence = 30; d.BaseMagicDefence = 30; });
             Cast(src, Debuff(DebuffType.Stun, 0, 0.3f), des);
             Assert.True(des.Pause && des.IsHeroStop() && !des.CanHeroUseSkill());
             Tick(des, 9);
@@ -466,6 +503,13 @@ namespace Game.Tests
             Assert.Equal(0, des.PhysicalDefence);
             Tick(des, 10);
             Assert.Equal(30, des.PhysicalDefence);
+
+            // Stacked cuts give back their sum.
+            foreach (DebuffType cut in new[] { DebuffType.PhysicalDefenceReduce, DebuffType.PhysicalDefenceReduce, DebuffType.TalentMagicDefenceDecrease, DebuffType.TalentMagicDefenceDecrease })
+                Cast(src, Debuff(cut, 10, 0.3f, RenewType.StackValue), des);
+            Assert.True(des.PhysicalDefence == 10 && des.MagicDefence == 10);
+            Tick(des, 10);
+            Assert.True(des.PhysicalDefence == 30 && des.MagicDefence == 30);
 
             Cast(des, Buff(BuffType.Invincible, 0, 3), des);
             Cast(src, Debuff(DebuffType.PhysicalDefenceReduce, 50, 0.3f), des);
