@@ -219,7 +219,7 @@ namespace UnityEngine
         public Rect(float left, float top, float width, float height) { x = left; y = top; w = width; h = height; }
         public float width { get { return w; } set { w = value; } }
         public float height { get { return h; } set { h = value; } }
-        public Vector2 center { get { return new Vector2(x + w / 2f, y + h / 2f); } }
+        public Vector2 center { get { return new Vector2(x + w / 2f, y + h / 2f); } set { x = value.x - w / 2f; y = value.y - h / 2f; } }
     }
 
     public struct Bounds
