@@ -7,11 +7,13 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace Game.Tests
 {
+    // Inside the namespace, so it wins over the game's own global Task.
+    using System.Threading.Tasks;
+
     // The game's own network layer against a scripted server on 127.0.0.1 that speaks the wire format:
     // packets of a 10-byte header (ushort id, int size, uint 0), Lua-table bodies.
     [Collection("GameScriptProxy")]
