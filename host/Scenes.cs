@@ -1,7 +1,6 @@
 // The scenes the game loads, as the Unity scene files held them: root objects, tags and components.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
@@ -28,39 +27,39 @@ static class Scenes
         switch (scene)
         {
             case "boot":
-                Obj("GameSetting", null, "GameSetting");
+                Obj("GameSetting", null, typeof(GameSetting));
                 // The build's platform on the scene object (Test: the game's own login screen, no SDK); it lives for the
                 // whole run, as the platform flag the SDK reports to VersionController.Instance must.
-                GameObject version = Obj("VersionController", null);
-                Set(version.AddComponent("VersionController"), "PlatformNO", (int)Enum.Parse(typeof(PlatformType), "Test"));
+                GameObject version = Obj("VersionController", null, typeof(VersionController));
+                version.GetComponent<VersionController>().PlatformNO = (int)PlatformType.Test;
                 Object.DontDestroyOnLoad(version);
                 GameObject boot = Obj("VersionManager", null);
                 GameObject ui = UiRoot(boot.transform);
                 ui.SetActive(false);
-                Component vm = boot.AddComponent("VersionManager");
-                Set(vm, "camera", ui.transform.Find("Camera").GetComponent<Camera>());
-                Set(vm, "loadingTip", Child(ui, "LoadingTip").AddComponent<dfLabel>());
-                Set(vm, "LoadBar", Child(ui, "LoadBar").AddComponent<dfSprite>());
+                VersionManager vm = boot.AddComponent<VersionManager>();
+                vm.camera = ui.transform.Find("Camera").GetComponent<Camera>();
+                vm.loadingTip = Child(ui, "LoadingTip").AddComponent<dfLabel>();
+                vm.LoadBar = Child(ui, "LoadBar").AddComponent<dfSprite>();
                 break;
             case "Loading":
-                Obj("LoadManager", null, "LoadManager");
+                Obj("LoadManager", null, typeof(LoadManager));
                 break;
             case "Login":
                 UiRoot(null);
-                Object.DontDestroyOnLoad(Obj("GameController", "GameController", "GameController", "GameData", "Tutorial", "HashIDs"));
-                Obj("LoginManager", null, "LoginManager");
+                Object.DontDestroyOnLoad(Obj("GameController", "GameController", typeof(GameController), typeof(GameData), typeof(Tutorial), typeof(HashIDs)));
+                Obj("LoginManager", null, typeof(LoginManager));
                 break;
             case "FirstScene":
                 UiRoot(null);
                 MainCamera();
                 Battlefield();
                 Obj("SelectRole", "SelectRole");
-                Obj("FirstScene", "FirstScene", "FirstSceneProxy");
+                Obj("FirstScene", "FirstScene", typeof(FirstSceneProxy));
                 break;
             case "MainCity":
                 UiRoot(null);
                 MainCamera();
-                GameObject main = Obj("MainManager", null, "MainManager");
+                GameObject main = Obj("MainManager", null, typeof(MainManager));
                 foreach (string path in city) Child(main, "City/" + path);
                 break;
             default:
@@ -68,18 +67,18 @@ static class Scenes
                 UiRoot(null);
                 MainCamera();
                 Battlefield();
-                Obj("FightController", "FightController", "FightProcessProxy");
+                Obj("FightController", "FightController", typeof(FightProcessProxy));
                 break;
         }
         foreach (GameObject g in made) g.SetActive(true);
     }
 
-    static GameObject Obj(string name, string tag, params string[] components)
+    static GameObject Obj(string name, string tag, params Type[] components)
     {
         GameObject g = new GameObject(name);
         g.SetActive(false);
         if (tag != null) g.tag = tag;
-        foreach (string c in components) g.AddComponent(c);
+        foreach (Type c in components) g.AddComponent(c);
         made.Add(g);
         return g;
     }
@@ -114,11 +113,6 @@ static class Scenes
     static void MainCamera() { Obj("Main Camera", "MainCamera").AddComponent<Camera>(); }
 
     static void Battlefield() { Child(Obj("Battlefield", "Battlefield"), "CameraCarrier"); }
-
-    static void Set(Component c, string field, object value)
-    {
-        if (c != null) c.GetType().GetField(field, BindingFlags.Public | BindingFlags.Instance).SetValue(c, value);
-    }
 
     // The visible controls under every root object, as "root/path <type> "text" [state]".
     public static List<string> Shown()
