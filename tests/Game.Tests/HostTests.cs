@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using Xunit;
 
 public class HostTests : IDisposable
@@ -24,10 +25,17 @@ public class HostTests : IDisposable
             info.ArgumentList.Add(a);
         using (Process host = Process.Start(info))
         {
+            StringBuilder lines = new StringBuilder();
+            host.OutputDataReceived += (s, e) => { lock (lines) lines.AppendLine(e.Data); };
             host.ErrorDataReceived += (s, e) => { };
+            host.BeginOutputReadLine();
             host.BeginErrorReadLine();
-            string output = host.StandardOutput.ReadToEnd();
-            Assert.True(host.WaitForExit(60000), "the host did not quit");
+            bool quit = host.WaitForExit(60000);
+            if (quit) host.WaitForExit();
+            else host.Kill(true);
+            Assert.True(quit, "the host did not quit");
+            string output;
+            lock (lines) output = lines.ToString();
             Assert.Equal(0, host.ExitCode);
             Assert.Contains("== shown: scene Login", output);
             Assert.Contains("Login(Clone)/AccounTextbox <dfTextbox>", output);
