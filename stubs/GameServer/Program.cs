@@ -1,0 +1,38 @@
+// Stands in for the game's login server and game server (not a rebuild of them): a console program on 127.0.0.1
+// that speaks the client's wire format, keeps a small player state in memory and answers what the client asks.
+// Port: --port N, else env GAMESERVER_PORT, else 4501. msg_format: the repository's Resources/ (or GAMESERVER_RESOURCES).
+using System;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace GameServer
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            int port = int.Parse(Environment.GetEnvironmentVariable("GAMESERVER_PORT") ?? "4501");
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--port" && i + 1 < args.Length)
+                {
+                    port = int.Parse(args[++i]);
+                }
+                else
+                {
+                    Console.Error.WriteLine("usage: GameServer [--port N]");
+                    return 2;
+                }
+            }
+            Server server = new Server();
+            server.Start(port);
+            Console.WriteLine("game server stand-in on 127.0.0.1:" + server.Port);
+            ManualResetEvent stop = new ManualResetEvent(false);
+            using (PosixSignalRegistration term = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); }))
+            using (PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stop.Set(); }))
+                stop.WaitOne();
+            server.Stop();
+            return 0;
+        }
+    }
+}

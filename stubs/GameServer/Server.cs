@@ -1,0 +1,201 @@
+// The stand-in's socket side: one listener on 127.0.0.1 serves the login server's and the game server's part
+// (the client's Network dials the server-list entry's address for both); packets go to handlers by packet id,
+// common events (2999) by event id.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace GameServer
+{
+    public delegate void PacketHandler(Session session, byte[] body);
+    public delegate void EventHandler(Session session, Dictionary<string, object> msg);
+
+    public class Session
+    {
+        readonly TcpClient client;
+        readonly NetworkStream stream;
+        public readonly Server Server;
+        public Account Account;
+        public bool InGame;
+
+        public Session(Server server, TcpClient client)
+        {
+            Server = server;
+            this.client = client;
+            stream = client.GetStream();
+        }
+
+        public string RemoteIp
+        {
+            get { return ((IPEndPoint)client.Client.RemoteEndPoint).Address.ToString(); }
+        }
+
+        public void Send(eMsgEventID id, Dictionary<string, object> fields)
+        {
+            SendRaw(Wire.CommonEvent(Wire.Body((int)id, fields)));
+        }
+
+        // gsCommonEvent: a reply or push for a request type, its result, and named fields (plus_data...).
+        public void SendCommon(eMsgRequestType request, eMsgResponseType response, Dictionary<string, object> fields)
+        {
+            Dictionary<string, object> msg = new Dictionary<string, object>();
+            msg["request_type"] = (int)request;
+            msg["response_type"] = (int)response;
+            foreach (KeyValuePair<string, object> f in fields)
+                msg[f.Key] = f.Value;
+            Send(eMsgEventID.gsCommonEvent, msg);
+        }
+
+        public void SendRaw(byte[] packet)
+        {
+            lock (stream)
+            {
+                try { stream.Write(packet, 0, packet.Length); }
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException) { }
+            }
+        }
+
+        public void Close()
+        {
+            client.Close();
+        }
+
+        internal void Run()
+        {
+            try
+            {
+                byte[] head = new byte[Wire.HeadSize];
+                while (ReadExactly(head))
+                {
+                    ushort id = BitConverter.ToUInt16(head, 0);
+                    int size = BitConverter.ToInt32(head, 2);
+                    if (size < Wire.HeadSize || size > 1 << 20)
+                        throw new InvalidDataException("bad packet size " + size);
+                    byte[] body = new byte[size - Wire.HeadSize];
+                    if (!ReadExactly(body))
+                        break;
+                    Server.Dispatch(this, id, body);
+                }
+            }
+            catch (Exception e)
+            {
+                if (!(e is IOException || e is ObjectDisposedException))
+                    Console.WriteLine("connection dropped: " + e.Message);
+            }
+            finally
+            {
+                client.Close();
+                Server.Closed(this);
+            }
+        }
+
+        bool ReadExactly(byte[] buffer)
+        {
+            int read = 0;
+            while (read < buffer.Length)
+            {
+                int n = stream.Read(buffer, read, buffer.Length - read);
+                if (n <= 0)
+                    return false;
+                read += n;
+            }
+            return true;
+        }
+    }
+
+    public class Server
+    {
+        public readonly Players Players = new Players();
+        public readonly Dictionary<ushort, PacketHandler> Packets = new Dictionary<ushort, PacketHandler>();
+        public readonly Dictionary<eMsgEventID, EventHandler> Events = new Dictionary<eMsgEventID, EventHandler>();
+        readonly List<Session> sessions = new List<Session>();
+        TcpListener listener;
+
+        public Server()
+        {
+            Packets[Wire.CommonEventPacket] = OnCommonEvent;
+            LoginHandlers.Register(this);
+        }
+
+        public int Port
+        {
+            get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+        }
+
+        public void Start(int port)
+        {
+            Wire.LoadMsgFormat();
+            listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Thread accept = new Thread(Accept);
+            accept.IsBackground = true;
+            accept.Start();
+        }
+
+        // Kicks whoever is in the game (the server goes down for maintenance), then closes every connection.
+        public void Stop()
+        {
+            listener.Stop();
+            foreach (Session s in Sessions())
+            {
+                if (s.InGame)
+                    LoginHandlers.Kick(s, eMsgResponseType.maintain);
+                s.Close();
+            }
+        }
+
+        public List<Session> Sessions()
+        {
+            lock (sessions)
+                return new List<Session>(sessions);
+        }
+
+        void Accept()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = listener.AcceptTcpClient(); }
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { return; }
+                Session s = new Session(this, client);
+                lock (sessions)
+                    sessions.Add(s);
+                Thread t = new Thread(s.Run);
+                t.IsBackground = true;
+                t.Start();
+            }
+        }
+
+        internal void Closed(Session s)
+        {
+            lock (sessions)
+                sessions.Remove(s);
+        }
+
+        internal void Dispatch(Session s, ushort id, byte[] body)
+        {
+            PacketHandler handler;
+            if (Packets.TryGetValue(id, out handler))
+                handler(s, body);
+            else
+                Console.WriteLine("packet " + id + " not handled");
+        }
+
+        // 2999: uint serial, obfuscated Lua text, '\0'.
+        void OnCommonEvent(Session s, byte[] body)
+        {
+            Dictionary<string, object> msg = Wire.Parse(Wire.Unconfuse(Wire.Text(body, 4)));
+            eMsgEventID id = (eMsgEventID)int.Parse((string)msg["event_id"]);
+            EventHandler handler;
+            if (s.Account == null)
+                Console.WriteLine("event " + (int)id + " before game login, dropped");
+            else if (Events.TryGetValue(id, out handler))
+                handler(s, msg);
+            else
+                Console.WriteLine("event " + (int)id + " not handled");
+        }
+    }
+}
