@@ -92,11 +92,7 @@ public class LoginSetting : MonoBehaviour
         {
             serverInfo.Remove(serverInfo[0]);
         }
-        if (PlayerNameDic.ContainsKey(_longin_data.LoginServer.ID))
-        {
-            PlayerNameDic[_longin_data.LoginServer.ID] = string.Empty;
-        }
-        else
+        if (!PlayerNameDic.ContainsKey(_longin_data.LoginServer.ID))
         {
             PlayerNameDic.Add(_longin_data.LoginServer.ID, string.Empty);
         }
@@ -295,10 +291,10 @@ public class LoginSetting : MonoBehaviour
             sb.Append(string.Format("\"Status\":{0},", item.Status));
             sb.Append(string.Format("\"Pri\":{0},", item.Pri));
             sb.Append("\"Notice\":{");
-            sb.Append(string.Format("\"Title\":\"{0}\",", item.Status_Name));
-            sb.Append(string.Format("\"Content\":\"{0}\",", item.Status_Name));
-            sb.Append(string.Format("\"Team\":\"{0}\",", item.Status_Name));
-            sb.Append(string.Format("\"Date\":\"{0}\",", item.Status_Name));
+            sb.Append(string.Format("\"Title\":\"{0}\",", item.Notice.Title));
+            sb.Append(string.Format("\"Content\":\"{0}\",", item.Notice.Content));
+            sb.Append(string.Format("\"Team\":\"{0}\",", item.Notice.Team));
+            sb.Append(string.Format("\"Date\":\"{0}\",", item.Notice.Date));
             sb.Append("},");
             sb.Append(string.Format("\"Version\":{0},", item.Version));
           
