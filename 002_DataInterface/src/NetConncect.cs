@@ -40,15 +40,15 @@ class NetConncect : MonoBehaviour
 
 	private System.Collections.IEnumerator StartConnet()
 	{
-		Connet(LoginConfig.ping_ip_1,80);
+		Connet(LoginConfig.ping_ip_1, LoginConfig.ping_port);
 		// The one-second wait spaces the probes so each result can be recorded before the next
 		// begins; Connet itself may block up to another second.
 		yield return new WaitForSeconds(1.0f);
-		Connet(LoginConfig.ping_ip_2,80);
+		Connet(LoginConfig.ping_ip_2, LoginConfig.ping_port);
 		yield return new WaitForSeconds(1.0f);
-		Connet(LoginConfig.ping_ip_3,80);
+		Connet(LoginConfig.ping_ip_3, LoginConfig.ping_port);
 		yield return new WaitForSeconds(1.0f);
-		Connet(LoginConfig.ping_ip_4,80);
+		Connet(LoginConfig.ping_ip_4, LoginConfig.ping_port);
 		yield return new WaitForSeconds(1.0f);
 		WaitUIHandle.Stop(false);
 	}

@@ -332,7 +332,8 @@ public class ResourceManager : MonoBehaviour {
 	public static string LoadJson(string resName)
 	{
 		resName = string.Format(PathHelper.JsonPath, resName);
-		if (_sVersionControllIndex.FileMD5Map.ContainsKey(resName))
+		// Until the first unpack sets the index, configs come from Resources.
+		if (_sVersionControllIndex != null && _sVersionControllIndex.FileMD5Map.ContainsKey(resName))
 		{
 			string assetMD5 = _sVersionControllIndex.FileMD5Map[resName];
 			string resPath = Path.Combine(PathHelper.ScriptRootDir, assetMD5);
@@ -342,7 +343,7 @@ public class ResourceManager : MonoBehaviour {
 				return null;
 			}
 			string byteJson = File.ReadAllText(resPath);
-			return byteJson;
+			return Environment.ExpandEnvironmentVariables(byteJson);
 		}
 		else
 		{
@@ -352,7 +353,8 @@ public class ResourceManager : MonoBehaviour {
 				return null;
 			}
 			string byteJson = text.text;
-			return byteJson;
+			// Addresses in configs name their port by setting (%GAMESERVER_HTTP_PORT%).
+			return Environment.ExpandEnvironmentVariables(byteJson);
 		}
 	}
 	#endregion
