@@ -67,8 +67,18 @@ public class LoginUIHandle : MonoBehaviour
         LoginSetting.init();
         _ui.SelectAreaPanel.SetVisible(false);
         UserAgreementUIHandle.Create(gameObject);
+        // The opening movie plays over the screen once per install.
+        if (!MovieUIHandle.CheckMoviePlay())
+        {
+            MovieUIHandle.Create();
+        }
+        ClientActivate.CreateOnLogin();
         ShowLoginUI();
         StartCoroutine(DownloadServerList());
+        if (LoginSetting.HasUpdate())
+        {
+            StartCoroutine(CheckUpdate());
+        }
         if (LoginSetting.IsThirdParty() && !ThirdPartyAPI.userInfo.online)
         {
             gameObject.GetdfControl().SetVisible(false);
@@ -136,6 +146,70 @@ public class LoginUIHandle : MonoBehaviour
             if (current != null)
             {
                 SelectServer(current);
+            }
+            yield break;
+        }
+    }
+
+    /// <summary>
+    /// Brings the resources to the newest version the update list names, one package at a time
+    /// from the current version; a version the list no longer reaches is rolled back when its
+    /// index was kept. The first list that parses is used.
+    /// </summary>
+    IEnumerator CheckUpdate()
+    {
+        string[] lists = { LoginConfig.update_list_url1, LoginConfig.update_list_url2, LoginConfig.update_list_url3, LoginConfig.update_list_url4 };
+        string[] files = { LoginConfig.update_url1, LoginConfig.update_url2, LoginConfig.update_url3, LoginConfig.update_url4 };
+        for (int i = 0; i < lists.Length; i++)
+        {
+            string text = null;
+            yield return StartCoroutine(WebTool.ReadToEnd(lists[i], (ok, t) => text = t));
+            JArray packages;
+            try
+            {
+                packages = JArray.Parse(text);
+            }
+            catch (Exception e)
+            {
+                Print.E("update list", lists[i], e.Message);
+                continue;
+            }
+            VersionController vc = VersionController.Instance;
+            int target = vc.ServerNo;
+            foreach (JObject p in packages)
+            {
+                target = Math.Max(target, Convert.ToInt32(p["To"]));
+            }
+            if (target < vc.CurVersion && vc.HasVersionControlOld(target))
+            {
+                vc.RollbackVersion(target);
+            }
+            while (vc.CurVersion < target)
+            {
+                JObject package = null;
+                foreach (JObject p in packages)
+                {
+                    if (Convert.ToInt32(p["From"]) == vc.CurVersion)
+                    {
+                        package = p;
+                    }
+                }
+                if (package == null)
+                {
+                    yield break;
+                }
+                int result = 0;
+                vc.DownloadAndUpdate(Convert.ToInt32(package["To"]), string.Format(files[i], package["File"]), Convert.ToString(package["MD5"]),
+                    null, null, ok => result = ok ? 1 : -1);
+                while (result == 0)
+                {
+                    yield return null;
+                }
+                CommonUtil.DisplayHint(StrDict.GetStr(result > 0 ? "update_success" : "update_fail"));
+                if (result < 0)
+                {
+                    yield break;
+                }
             }
             yield break;
         }
