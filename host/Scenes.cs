@@ -1,6 +1,7 @@
 // The scenes the game loads, as the Unity scene files held them: root objects, tags and components.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
@@ -27,7 +28,7 @@ static class Scenes
         switch (scene)
         {
             case "boot":
-                Obj("GameSetting", null, typeof(GameSetting));
+                Obj("GameSetting", null, typeof(GameSetting), typeof(ErrorCollect));
                 // The build's platform on the scene object (Test: the game's own login screen, no SDK); it lives for the
                 // whole run, as the platform flag the SDK reports to VersionController.Instance must.
                 GameObject version = Obj("VersionController", null, typeof(VersionController));
@@ -48,6 +49,7 @@ static class Scenes
                 UiRoot(null);
                 Object.DontDestroyOnLoad(Obj("GameController", "GameController", typeof(GameController), typeof(GameData), typeof(Tutorial), typeof(HashIDs)));
                 Obj("LoginManager", null, typeof(LoginManager));
+                ReportPlatform();
                 break;
             case "FirstScene":
                 UiRoot(null);
@@ -71,6 +73,17 @@ static class Scenes
                 break;
         }
         foreach (GameObject g in made) g.SetActive(true);
+    }
+
+    // The device's native side reports the build's platform once its SDK is up (a message to ThirdParty.onGetFlag).
+    static bool platformReported;
+    static void ReportPlatform()
+    {
+        GameObject tp = GameObject.Find("ThirdParty");
+        if (platformReported || tp == null) return;
+        platformReported = true;
+        typeof(ThirdPartyAPI).GetMethod("onGetFlag", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(tp.GetComponent<ThirdPartyAPI>(), new object[] { VersionController.Instance.PlatformNO.ToString() });
     }
 
     static GameObject Obj(string name, string tag, params Type[] components)

@@ -206,7 +206,10 @@ public static class Network
 		case 1:
 			Debug.Log("connect failed:" + error);
 			if (_status == NetworkStatus.Connecting_LS)
+			{
 				_status = NetworkStatus.LS_Connect_Fail;
+				LoginSetting.SendLoginFailMsg();
+			}
 			else if (_status == NetworkStatus.Connecting_GS)
 				_status = NetworkStatus.GS_Connect_Fail;
 			break;
