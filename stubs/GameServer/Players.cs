@@ -1,6 +1,9 @@
-// The game server's player state, in memory only (lost when the stand-in stops): accounts, their roles, bulletins.
+// The game server's player state: accounts, their roles, bulletins; kept in a JSON file when started with --state FILE.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace GameServer
 {
@@ -16,7 +19,8 @@ namespace GameServer
         public Role Role;
     }
 
-    public class Role
+    // Each area adds its own fields in its own file (partial class Role).
+    public partial class Role
     {
         public long Id;
         public string Name = string.Empty;
@@ -58,12 +62,14 @@ namespace GameServer
 
     public class Players
     {
+        static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+        [JsonIgnore]
         public readonly object Lock = new object();
-        public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
-        public readonly List<Bulletin> Bulletins = new List<Bulletin>();
+        public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+        public List<Bulletin> Bulletins = new List<Bulletin>();
         // Area code of the server's time zone: one of those GameData.TimeZoneDelta knows.
         public int AreaCode = 86;
-        long nextRoleId = 10001;
+        public long NextRoleId = 10001;
 
         public Account Get(string name)
         {
@@ -79,7 +85,7 @@ namespace GameServer
         public Role NewRole()
         {
             Role r = new Role();
-            r.Id = nextRoleId++;
+            r.Id = NextRoleId++;
             r.CreateTime = Now();
             r[RolePropertyDef.Level] = 1;
             r[RolePropertyDef.gender] = 0;
@@ -91,6 +97,21 @@ namespace GameServer
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
             return r;
+        }
+
+        public static Players Load(string file)
+        {
+            return File.Exists(file) ? JsonSerializer.Deserialize<Players>(File.ReadAllText(file), Json) : new Players();
+        }
+
+        // Written whole to a side file, then moved over the old one: a run stopped mid-write keeps the last state.
+        public void Save(string file)
+        {
+            lock (Lock)
+            {
+                File.WriteAllText(file + ".tmp", JsonSerializer.Serialize(this, Json));
+                File.Move(file + ".tmp", file, true);
+            }
         }
 
         public static long Now()

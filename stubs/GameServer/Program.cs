@@ -1,6 +1,6 @@
 // Stands in for the game's login server and game server (not a rebuild of them): a console program on 127.0.0.1
 // that speaks the client's wire format, keeps a small player state in memory and answers what the client asks.
-// Port: --port N, else env GAMESERVER_PORT, else 4501. msg_format: the repository's Resources/ (or GAMESERVER_RESOURCES).
+// Port: --port N, else env GAMESERVER_PORT, else 4501. --state FILE keeps the players across runs. msg_format: the repository's Resources/ (or GAMESERVER_RESOURCES).
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -12,19 +12,24 @@ namespace GameServer
         static int Main(string[] args)
         {
             int port = int.Parse(Environment.GetEnvironmentVariable("GAMESERVER_PORT") ?? "4501");
+            string state = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--port" && i + 1 < args.Length)
                 {
                     port = int.Parse(args[++i]);
                 }
+                else if (args[i] == "--state" && i + 1 < args.Length)
+                {
+                    state = args[++i];
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: GameServer [--port N]");
+                    Console.Error.WriteLine("usage: GameServer [--port N] [--state FILE]");
                     return 2;
                 }
             }
-            Server server = new Server();
+            Server server = new Server(state);
             server.Start(port);
             Console.WriteLine("game server stand-in on 127.0.0.1:" + server.Port);
             ManualResetEvent stop = new ManualResetEvent(false);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 
 namespace GameServer
@@ -108,16 +109,26 @@ namespace GameServer
 
     public class Server
     {
-        public readonly Players Players = new Players();
+        public readonly Players Players;
+        // --state FILE: the players are read from it at start and written after each packet handled and at stop.
+        readonly string stateFile;
         public readonly Dictionary<ushort, PacketHandler> Packets = new Dictionary<ushort, PacketHandler>();
         public readonly Dictionary<eMsgEventID, EventHandler> Events = new Dictionary<eMsgEventID, EventHandler>();
         readonly List<Session> sessions = new List<Session>();
         TcpListener listener;
 
-        public Server()
+        public Server(string stateFile = null)
         {
+            this.stateFile = stateFile;
+            Players = stateFile == null ? new Players() : Players.Load(stateFile);
             Packets[Wire.CommonEventPacket] = OnCommonEvent;
-            LoginHandlers.Register(this);
+            // Every area's handlers: each static class with public static void Register(Server).
+            foreach (Type t in typeof(Server).Assembly.GetTypes())
+            {
+                MethodInfo register = t.IsAbstract && t.IsSealed ? t.GetMethod("Register", BindingFlags.Public | BindingFlags.Static, new[] { typeof(Server) }) : null;
+                if (register != null)
+                    register.Invoke(null, new object[] { this });
+            }
         }
 
         public int Port
@@ -145,6 +156,13 @@ namespace GameServer
                     LoginHandlers.Kick(s, eMsgResponseType.maintain);
                 s.Close();
             }
+            SaveState();
+        }
+
+        public void SaveState()
+        {
+            if (stateFile != null)
+                Players.Save(stateFile);
         }
 
         public List<Session> Sessions()
@@ -182,6 +200,7 @@ namespace GameServer
                 handler(s, body);
             else
                 Console.WriteLine("packet " + id + " not handled");
+            SaveState();
         }
 
         // 2999: uint serial, obfuscated Lua text, '\0'.

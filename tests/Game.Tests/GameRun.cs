@@ -1,0 +1,97 @@
+extern alias server;
+
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using Xunit;
+using Stand = server::GameServer;
+using Prop = server::RolePropertyDef;
+
+// Runs the program from its start: the host built beside the tests (host/bin/<config>/<tfm>/Host.dll), as the
+// README starts it, with a script of host commands; returns what it printed (stdout and stderr).
+public static class GameRun
+{
+    public static readonly string Repo = FindRepo();
+
+    // data: the run's data folder (null: a fresh one, deleted after); serverState: the server's --state file.
+    public static string Run(string script, string data = null, string serverState = null, int timeoutSeconds = 60)
+    {
+        bool fresh = data == null;
+        if (fresh) data = TempPath("data");
+        string input = TempPath("input.txt");
+        File.WriteAllText(input, script + "\nquit\n");
+        string build = Path.GetRelativePath(Path.Combine(Repo, "tests", "Game.Tests"), AppContext.BaseDirectory);
+        ProcessStartInfo info = new ProcessStartInfo("dotnet") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (string a in new[] { Path.Combine(Repo, "host", build, "Host.dll"), "--data", data, "--input", input })
+            info.ArgumentList.Add(a);
+        if (serverState != null)
+        {
+            info.ArgumentList.Add("--server-state");
+            info.ArgumentList.Add(serverState);
+        }
+        StringBuilder lines = new StringBuilder();
+        try
+        {
+            using (Process host = Process.Start(info))
+            {
+                host.OutputDataReceived += (s, e) => { lock (lines) lines.AppendLine(e.Data); };
+                host.ErrorDataReceived += (s, e) => { lock (lines) lines.AppendLine(e.Data); };
+                host.BeginOutputReadLine();
+                host.BeginErrorReadLine();
+                bool quit = host.WaitForExit(timeoutSeconds * 1000);
+                if (quit) host.WaitForExit();
+                else host.Kill(true);
+                lock (lines)
+                    Assert.True(quit, "the host did not quit:\n" + lines);
+            }
+        }
+        finally
+        {
+            File.Delete(input);
+            if (fresh && Directory.Exists(data)) Directory.Delete(data, true);
+        }
+        lock (lines) return lines.ToString();
+    }
+
+    // A path under the temp folder, not yet used.
+    public static string TempPath(string name)
+    {
+        return Path.Combine(Path.GetTempPath(), "GameRun-" + Guid.NewGuid().ToString("N") + "-" + name);
+    }
+
+    // The login screen on a fresh data folder: accept the user agreement, type account and password, log in.
+    public static string Login(string account, string password)
+    {
+        return "wait 3s\ncheck CheckBox on\nclick Confirm\ntype AccounTextbox " + account + "\ntype PasswordTextbox " + password +
+            "\nclick LoginButton\n";
+    }
+
+    // A server state file holding one returning player: role created, tutorial done, some currency.
+    public static Stand.Players ReturningPlayer(string stateFile, string account, string password, string roleName = "Returner",
+        int level = 20, long silver = 50000, long gold = 1000)
+    {
+        Stand.Players players = File.Exists(stateFile) ? Stand.Players.Load(stateFile) : new Stand.Players();
+        Stand.Role role = players.NewRole();
+        role.Name = roleName;
+        role[Prop.Level] = level;
+        role[Prop.gender] = 1;
+        role[Prop.silverCoin] = silver;
+        role[Prop.goldCoin] = gold;
+        role[Prop.strength] = 60;
+        role[Prop.energy] = 60;
+        // Past every step of the tutorial (Tutorial.stateList has none this high).
+        role[Prop.mainGuideStep] = 1000;
+        role[Prop.extraGuideStep] = 1000;
+        players.Accounts[account] = new Stand.Account { Name = account, Password = CommonUtil.StringToMD5(password), Role = role };
+        players.Save(stateFile);
+        return players;
+    }
+
+    static string FindRepo()
+    {
+        string repo = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(repo, "Game.csproj"))) repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
+        return repo;
+    }
+}
