@@ -12,7 +12,8 @@ static class Scenes
     {
         "zhucheng_bingying/bingying", "zhucheng_bingying/spriteTitle/spriteTitle",
         "zhucheng_jianzu 1/zhucheng_richanghuodong/richanghuodong", "zhucheng_jianzu 1/zhucheng_richanghuodong/spriteTitle/spriteTitle",
-        "shangcheng/shangcheng/spriteTitle/spriteTitle", "jiuguan/jiuguan", "jiuguan/spriteTitle/spriteTitle/ChouJiangTip/3DText",
+        "shangcheng/shangcheng", "shangcheng/shangcheng/spriteTitle/spriteTitle", "jiuguan/jiuguan", "jiuguan/spriteTitle/spriteTitle",
+        "jiuguan/spriteTitle/spriteTitle/ChouJiangTip/3DText",
         "zhucheng_chengmen/chengmen/chengmen", "pijingzhanji/pijingzhanji", "pijingzhanji/spriteTitle/spriteTitle",
         "zhucheng_diaoxiang/zhuchengdiaoxiang", "zhucheng_diaoxiang/spriteTitle/spriteTitle",
     };
@@ -60,7 +61,14 @@ static class Scenes
                 UiRoot(null);
                 MainCamera();
                 GameObject main = Obj("MainManager", null, typeof(MainManager));
-                foreach (string path in city) Child(main, "City/" + path);
+                // Buildings and titles are meshes (MainView reads their materials), the recruit tip a 3D text; buildings take taps.
+                foreach (string path in city)
+                {
+                    GameObject o = Child(main, "City/" + path);
+                    o.AddComponent<MeshRenderer>();
+                    if (path.EndsWith("3DText")) o.AddComponent<TextMesh>();
+                    else if (!path.Contains("spriteTitle")) o.AddComponent<BoxCollider>();
+                }
                 break;
             default:
                 // A fight scene (qiuling, changcheng, ... or a tollgate's sceneName).

@@ -101,7 +101,7 @@ namespace GameServer
         static void EnterGame(Session s)
         {
             Players players = s.Server.Players;
-            Dictionary<string, object> trigger, config, maps, tollgates, bulletins, inside;
+            Dictionary<string, object> trigger, config, maps, tollgates, bulletins, corteges, inside;
             lock (players.Lock)
             {
                 Role r = s.Account.Role;
@@ -152,6 +152,7 @@ namespace GameServer
                     };
                 }
                 bulletins = new Dictionary<string, object> { { "bulletin_list", bulletinList } };
+                corteges = CortegeList(r.Corteges);
                 Dictionary<string, object> properties = new Dictionary<string, object>();
                 foreach (KeyValuePair<RolePropertyDef, long> p in r.Properties)
                 {
@@ -168,9 +169,24 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgGetMapList, maps);
             s.Send(eMsgEventID.eMsgGetTollgateList, tollgates);
             s.Send(eMsgEventID.eMsgBulletinResponse, bulletins);
+            s.Send(eMsgEventID.eMsgEventID_CortegeList, corteges);
             s.Send(eMsgEventID.eMsgInsideGame, inside);
             s.InGame = true;
             Console.WriteLine("game server: " + s.Account.Name + " in game, guide step " + trigger["main_guide_step"]);
+        }
+
+        // eMsgEventID_CortegeList as GameData.RecvCortegeList reads it: cortege_list{n:{id, type_cortege_data{n:{type,value}}}}.
+        public static Dictionary<string, object> CortegeList(IEnumerable<Cortege> list)
+        {
+            Dictionary<string, object> items = new Dictionary<string, object>();
+            foreach (Cortege c in list)
+            {
+                Dictionary<string, object> data = new Dictionary<string, object>();
+                foreach (KeyValuePair<cortegePropertyDef, long> p in c.Properties)
+                    data[(data.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)p.Key }, { "value", p.Value } };
+                items[(items.Count + 1).ToString()] = new Dictionary<string, object> { { "id", c.Id }, { "type_cortege_data", data } };
+            }
+            return new Dictionary<string, object> { { "cortege_list", items } };
         }
 
         // 1003: obfuscated Lua {hash_account, account, random_key}; a key the server did not give out gets a kick.

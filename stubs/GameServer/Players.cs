@@ -27,6 +27,7 @@ namespace GameServer
         public string Signature = string.Empty;
         public long CreateTime;
         public Dictionary<RolePropertyDef, long> Properties = new Dictionary<RolePropertyDef, long>();
+        public List<Cortege> Corteges = new List<Cortege>();
         public Dictionary<int, MapState> Maps = new Dictionary<int, MapState>();
         public Dictionary<int, TollgateState> Tollgates = new Dictionary<int, TollgateState>();
         public long LastRushTime;
@@ -34,6 +35,19 @@ namespace GameServer
         public int TodayBuyTollgateCount;
 
         public long this[RolePropertyDef type]
+        {
+            get { long v; Properties.TryGetValue(type, out v); return v; }
+            set { Properties[type] = value; }
+        }
+    }
+
+    // A hero (cortege) the role owns; equip order 1 is the role's own hero, whose level is the player's level.
+    public partial class Cortege
+    {
+        public long Id;
+        public Dictionary<cortegePropertyDef, long> Properties = new Dictionary<cortegePropertyDef, long>();
+
+        public long this[cortegePropertyDef type]
         {
             get { long v; Properties.TryGetValue(type, out v); return v; }
             set { Properties[type] = value; }
@@ -70,6 +84,7 @@ namespace GameServer
         // Area code of the server's time zone: one of those GameData.TimeZoneDelta knows.
         public int AreaCode = 86;
         public long NextRoleId = 10001;
+        public long NextObjectId = 1;
 
         public Account Get(string name)
         {
@@ -96,7 +111,25 @@ namespace GameServer
             r[RolePropertyDef.energy] = 0;
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
+            Cortege hero = NewCortege(MainHeroType(0));
+            hero[cortegePropertyDef.equipOrder] = 1;
+            r.Corteges.Add(hero);
             return r;
+        }
+
+        // The role's own hero by gender (0 male, 1 female), as FirstScene and CreateRole build it.
+        public static int MainHeroType(long gender)
+        {
+            return gender == 1 ? 110012001 : 110012000;
+        }
+
+        public Cortege NewCortege(int typeId)
+        {
+            Cortege c = new Cortege();
+            c.Id = NextObjectId++;
+            c[cortegePropertyDef.typeId] = typeId;
+            c[cortegePropertyDef.level] = 1;
+            return c;
         }
 
         public static Players Load(string file)

@@ -76,6 +76,8 @@ public static class GameRun
         role.Name = roleName;
         role[Prop.Level] = level;
         role[Prop.gender] = 1;
+        role.Corteges[0][server::cortegePropertyDef.typeId] = Stand.Players.MainHeroType(1);
+        role.Corteges[0][server::cortegePropertyDef.level] = level;
         role[Prop.silverCoin] = silver;
         role[Prop.goldCoin] = gold;
         role[Prop.strength] = 60;
