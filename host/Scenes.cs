@@ -132,7 +132,8 @@ static class Scenes
     }
 
     // A control by path ("Login(Clone)/LoginButton", from any object down) or by name; visible ones first.
-    public static dfControl FindControl(string target)
+    // nth > 0: the nth visible control of that name (a list's rows share one name).
+    public static dfControl FindControl(string target, int nth = 0)
     {
         if (target.Contains("/"))
         {
@@ -141,6 +142,11 @@ static class Scenes
         }
         List<dfControl> found = new List<dfControl>();
         foreach (GameObject root in Player.RootObjects()) Collect(root.transform, target, found);
+        if (nth > 0)
+        {
+            found.RemoveAll(c => !c.IsVisibleInHierarchy);
+            return nth <= found.Count ? found[nth - 1] : null;
+        }
         dfControl any = found.Count > 0 ? found[0] : null;
         foreach (dfControl c in found) if (c.IsVisibleInHierarchy) return c;
         return any;

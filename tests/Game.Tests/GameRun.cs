@@ -14,8 +14,9 @@ public static class GameRun
 {
     public static readonly string Repo = FindRepo();
 
-    // data: the run's data folder (null: a fresh one, deleted after); serverState: the server's --state file.
-    public static string Run(string script, string data = null, string serverState = null, int timeoutSeconds = 60)
+    // data: the run's data folder (null: a fresh one, deleted after); serverState: the server's --state file;
+    // hostArgs: more of the host's options (--port N, --no-server...).
+    public static string Run(string script, string data = null, string serverState = null, params string[] hostArgs)
     {
         bool fresh = data == null;
         if (fresh) data = TempPath("data");
@@ -30,6 +31,8 @@ public static class GameRun
             info.ArgumentList.Add("--server-state");
             info.ArgumentList.Add(serverState);
         }
+        foreach (string a in hostArgs)
+            info.ArgumentList.Add(a);
         StringBuilder lines = new StringBuilder();
         try
         {
@@ -39,7 +42,7 @@ public static class GameRun
                 host.ErrorDataReceived += (s, e) => { lock (lines) lines.AppendLine(e.Data); };
                 host.BeginOutputReadLine();
                 host.BeginErrorReadLine();
-                bool quit = host.WaitForExit(timeoutSeconds * 1000);
+                bool quit = host.WaitForExit(90000);
                 if (quit) host.WaitForExit();
                 else host.Kill(true);
                 lock (lines)
@@ -63,7 +66,7 @@ public static class GameRun
     // The login screen on a fresh data folder: accept the user agreement, type account and password, log in.
     public static string Login(string account, string password)
     {
-        return "wait 3s\ncheck CheckBox on\nclick Confirm\ntype AccounTextbox " + account + "\ntype PasswordTextbox " + password +
+        return "wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\ntype AccounTextbox " + account + "\ntype PasswordTextbox " + password +
             "\nclick LoginButton\n";
     }
 
@@ -88,6 +91,16 @@ public static class GameRun
         players.Accounts[account] = new Stand.Account { Name = account, Password = CommonUtil.StringToMD5(password), Role = role };
         players.Save(stateFile);
         return players;
+    }
+
+    // A loopback port nothing listens on, for --port.
+    public static int FreePort()
+    {
+        System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
     }
 
     static string FindRepo()
