@@ -74,7 +74,7 @@ namespace GameServer
         public int OpType, SortId, BeginTime, EndTime, Time;
     }
 
-    public class Players
+    public partial class Players
     {
         static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
         [JsonIgnore]

@@ -12,6 +12,7 @@ namespace GameServer
         static int Main(string[] args)
         {
             int port = int.Parse(Environment.GetEnvironmentVariable("GAMESERVER_PORT") ?? "4501");
+            int httpPort = int.Parse(Environment.GetEnvironmentVariable("GAMESERVER_HTTP_PORT") ?? "4502");
             string state = null;
             for (int i = 0; i < args.Length; i++)
             {
@@ -23,19 +24,26 @@ namespace GameServer
                 {
                     state = args[++i];
                 }
+                else if (args[i] == "--http-port" && i + 1 < args.Length)
+                {
+                    httpPort = int.Parse(args[++i]);
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: GameServer [--port N] [--state FILE]");
+                    Console.Error.WriteLine("usage: GameServer [--port N] [--state FILE] [--http-port N]");
                     return 2;
                 }
             }
             Server server = new Server(state);
             server.Start(port);
-            Console.WriteLine("game server stand-in on 127.0.0.1:" + server.Port);
+            HttpSide http = new HttpSide(server);
+            http.Start(httpPort);
+            Console.WriteLine("game server stand-in on 127.0.0.1:" + server.Port + ", http " + httpPort);
             ManualResetEvent stop = new ManualResetEvent(false);
             using (PosixSignalRegistration term = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stop.Set(); }))
             using (PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stop.Set(); }))
                 stop.WaitOne();
+            http.Stop();
             server.Stop();
             return 0;
         }
