@@ -188,6 +188,22 @@ public class StartupJobTests : IDisposable
         Assert.Single(Stand.Players.Load(state).Activations);
     }
 
+    // Errors go to the crash report host, one report a run: here a patched load-tips without tips breaks the loading screen.
+    [Fact]
+    public void AnErrorIsReportedOnceARun()
+    {
+        Stand.Players players = new Stand.Players();
+        Stand.Release r = new Stand.Release { From = 100, To = 101 };
+        r.Files["Config/json_config/load-tips"] = "{\"load_bkg\":[{\"name\":\"liyuanba\",\"r\":255,\"g\":255,\"b\":255}]}";
+        players.Releases.Add(r);
+        players.Save(state);
+        string output = GameRun.Run(GameRun.Login("crasher", "pw1234") + "wait 2s", data, state);
+
+        Assert.Contains("at LoadScene.LoadTips()", output);
+        Stand.Report report = Assert.Single(Stand.Players.Load(state).Reports, x => x.Kind == "crash_report");
+        Assert.Contains("&pf_type=113&", report.Body);
+    }
+
     // A login that cannot reach its server probes the update hosts and posts the results as a network check.
     [Fact]
     public void ALoginThatCannotConnectSendsTheNetworkCheck()
