@@ -115,6 +115,14 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             List<T> list = new List<T>();
+            // A sliced texture's sprites, named one a line in <path>.sprites (the slicing its .meta holds); the art stays blank.
+            string sheet = Path.Combine(Player.ResourcesRoot, path + ".sprites");
+            if (typeof(T) == typeof(Sprite) && File.Exists(sheet))
+            {
+                foreach (string line in File.ReadAllLines(sheet))
+                    if (line.Trim().Length > 0) list.Add((T)(Object)new Sprite { name = line.Trim() });
+                return list.ToArray();
+            }
             string dir = Path.Combine(Player.ResourcesRoot, path);
             if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return list.ToArray();
             string[] files = Directory.GetFiles(dir);

@@ -124,11 +124,16 @@ namespace UnityEngine
             return null;
         }
 
-        // Inside a placeholder (missing art) a missing component is added blank.
+        // Inside a placeholder (missing art) a missing component is added blank, as a saved one loads: public arrays empty.
         public Component GetComponent(Type type)
         {
             Component c = Find(type);
-            if (c == null && placeholder && !type.IsAbstract && typeof(Component).IsAssignableFrom(type)) c = AddComponent(type);
+            if (c == null && placeholder && !type.IsAbstract && typeof(Component).IsAssignableFrom(type))
+            {
+                c = AddComponent(type);
+                foreach (System.Reflection.FieldInfo f in type.GetFields())
+                    if (f.FieldType.IsArray && f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+            }
             return c;
         }
         public T GetComponent<T>() where T : Component { return GetComponent(typeof(T)) as T; }
