@@ -1,7 +1,7 @@
 // Fights, as FightHandle.GetFightData, TollgateUIHandle.FightEndCallBack, FightEndMsg and FightEndUIHandle read them:
 // a tollgate attack gets its fight (the role's heroes against the tollgate's monster waves, stats from the client's
 // cortege_base); its result gets the tollgate's exp, silver and strength cost, the role's own hero levelling up by
-// role_level_config, and the tollgate's fight count.
+// role_level_config, and the tollgate's fight count (its map opened on the first).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,6 +33,20 @@ namespace GameServer
         {
             server.Events[eMsgEventID.MSGEVENT_TOLLGATE] = AttackTollgate;
             server.Events[eMsgEventID.MSGEVENT_BATTLE] = TollgateResult;
+        }
+
+        // The VIP table (config_list 1) by VIP level, with the columns the fight screen reads: fight speeds (28), skipping an
+        // uncleared tollgate (30).
+        public static Dictionary<string, object> VipTable()
+        {
+            Dictionary<string, object> table = D();
+            int[] speeds = { 1, 2, 3, 3 }, skip = { 0, 0, 1, 1 };
+            for (int level = 0; level < speeds.Length; level++)
+                table[level.ToString()] = new Dictionary<string, object>
+                {
+                    { ((int)VipProperty.fightSpeedRate).ToString(), speeds[level] }, { ((int)VipProperty.fightSkip).ToString(), skip[level] },
+                };
+            return table;
         }
 
         static Dictionary<string, object> D()
@@ -161,7 +175,7 @@ namespace GameServer
             bool win = (string)msg["is_win"] == "1";
             Dictionary<string, string> config = Tollgate(tollgate);
             eMsgResponseType result = eMsgResponseType.success;
-            Dictionary<string, object> prize = D(), roleAttrs = D(), heroAttrs = D(), tollgateData = null;
+            Dictionary<string, object> prize = D(), roleAttrs = D(), heroAttrs = D(), mapData = null, tollgateData = null;
             long heroId = 0;
             lock (s.Server.Players.Lock)
             {
@@ -193,6 +207,14 @@ namespace GameServer
                     TollgateState state;
                     if (!r.Tollgates.TryGetValue(tollgate, out state))
                         r.Tollgates[tollgate] = state = new TollgateState { MapId = int.Parse(config["map_id"]) };
+                    if (!r.Maps.ContainsKey(state.MapId))
+                    {
+                        r.Maps[state.MapId] = new MapState();
+                        mapData = new Dictionary<string, object>
+                        {
+                            { "map_id", state.MapId }, { "star_count", 0 }, { "is_get_low_prize", false }, { "is_get_mid_prize", false }, { "is_get_high_prize", false },
+                        };
+                    }
                     state.FightCount++;
                     state.IsPassed = true;
                     tollgateData = new Dictionary<string, object>
@@ -206,6 +228,8 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, Attrs(s.Account.Role.Id, ObjectType.role, roleAttrs));
             if (heroAttrs.Count > 0)
                 s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, Attrs(heroId, ObjectType.cortege, heroAttrs));
+            if (mapData != null)
+                s.Send(eMsgEventID.eMsgGetMapData, mapData);
             if (tollgateData != null)
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
             s.SendCommon(eMsgRequestType.FIGHT_MSG_REQUEST, result, new Dictionary<string, object>
