@@ -101,7 +101,7 @@ namespace GameServer
         static void EnterGame(Session s)
         {
             Players players = s.Server.Players;
-            Dictionary<string, object> trigger, config, maps, tollgates, bulletins, corteges, inside;
+            Dictionary<string, object> trigger, activities, config, maps, tollgates, bulletins, corteges, inside;
             lock (players.Lock)
             {
                 Role r = s.Account.Role;
@@ -109,6 +109,7 @@ namespace GameServer
                 {
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
+                activities = TutorialHandlers.ActivityStatus(r);
                 // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
@@ -165,6 +166,7 @@ namespace GameServer
                 };
             }
             s.Send(eMsgEventID.eMsgCommonTriggerInfo, trigger);
+            s.Send(eMsgEventID.eMsgCommonRoleActivity, activities);
             s.SendCommon(eMsgRequestType.eMsgServerConfig, eMsgResponseType.success, config);
             s.Send(eMsgEventID.eMsgGetMapList, maps);
             s.Send(eMsgEventID.eMsgGetTollgateList, tollgates);

@@ -50,6 +50,24 @@ namespace GameServer
             Send(eMsgEventID.gsCommonEvent, msg);
         }
 
+        // eMsgPlayerAttributeUpdate (GameData.RecvModifyAttribute): the listed properties of the role, as they are now.
+        public void SendRoleAttributes(Role r, params RolePropertyDef[] types)
+        {
+            Dictionary<string, object> attrs = new Dictionary<string, object>();
+            foreach (RolePropertyDef t in types)
+                attrs[(attrs.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)t }, { "value", r[t] } };
+            Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", r.Id }, { "unit_type", (int)ObjectType.role }, { "attr_list", attrs } });
+        }
+
+        // The same for one of the role's heroes.
+        public void SendCortegeAttributes(Cortege c, params cortegePropertyDef[] types)
+        {
+            Dictionary<string, object> attrs = new Dictionary<string, object>();
+            foreach (cortegePropertyDef t in types)
+                attrs[(attrs.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)t }, { "value", c[t] } };
+            Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", c.Id }, { "unit_type", (int)ObjectType.cortege }, { "attr_list", attrs } });
+        }
+
         public void SendRaw(byte[] packet)
         {
             lock (stream)
