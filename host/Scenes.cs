@@ -60,7 +60,12 @@ static class Scenes
             case "MainCity":
                 UiRoot(null);
                 MainCamera();
+                // The camera the tutorial's intro animates, and the titles it hides while that plays.
+                Obj("MainCityCamera", "MainCityCamera", typeof(Camera), typeof(Animator));
                 GameObject main = Obj("MainManager", null, typeof(MainManager));
+                Child(main, "City").tag = "City";
+                foreach (string title in new[] { "ShangDianTitle", "HeroTitle", "RiChangTitle", "ShiLianTitle", "QiuXianTitle" })
+                    Child(main, "City/" + title).tag = "hideDuringAnimation";
                 // Buildings and titles are meshes (MainView reads their materials), the recruit tip a 3D text; buildings take taps.
                 foreach (string path in city)
                 {

@@ -83,7 +83,7 @@ namespace UnityEngine
             return null;
         }
 
-        // A prefab in plain text: one object a line, "name: Component Component", children indented under their parent.
+        // A prefab in plain text: one object a line, "name: Component Component #tag", children indented under their parent.
         static GameObject LoadPrefab(string file)
         {
             List<KeyValuePair<int, GameObject>> open = new List<KeyValuePair<int, GameObject>>();
@@ -99,7 +99,8 @@ namespace UnityEngine
                 else if (root == null) root = g;
                 if (colon >= 0)
                     foreach (string type in item.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
-                        if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
+                        if (type.StartsWith("#")) g.tag = type.Substring(1);
+                        else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
             }
             return root;
