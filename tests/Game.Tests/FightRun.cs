@@ -29,7 +29,18 @@ namespace Game.Tests
             string state = Path.Combine(data, "state.json");
             Directory.CreateDirectory(data);
             Stand.Players players = GameRun.ReturningPlayer(state, "fighter", "secret1", "Fighter", level: 5);
-            setup(players.Accounts["fighter"].Role);
+            Stand.Role role = players.Accounts["fighter"].Role;
+            // Past the extra tutorials too (Tutorial's extras 1-12, the first defeat's among them).
+            for (int i = 1; i <= 12; i++)
+                role.Activities.Add(i);
+            // The three specials of the role's own hero, at level 1.
+            int[] specials = { 41101, 41102, 41303 };
+            for (int i = 0; i < 3; i++)
+            {
+                role.Corteges[0][server::cortegePropertyDef.bigAttackSkillId + 2 * i] = specials[i];
+                role.Corteges[0][server::cortegePropertyDef.bigAttackSkillLevel + 2 * i] = 1;
+            }
+            setup(role);
             players.Save(state);
             Server = new Stand.Server(state);
             Server.Start(0);
