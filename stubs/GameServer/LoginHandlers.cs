@@ -101,7 +101,7 @@ namespace GameServer
         static void EnterGame(Session s)
         {
             Players players = s.Server.Players;
-            Dictionary<string, object> trigger, config, maps, tollgates, bulletins, corteges, inside;
+            Dictionary<string, object> trigger, activities, config, maps, tollgates, bulletins, corteges, inside;
             lock (players.Lock)
             {
                 Role r = s.Account.Role;
@@ -109,11 +109,13 @@ namespace GameServer
                 {
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
-                // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag.
+                activities = TutorialHandlers.ActivityStatus(r);
+                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
                         {
+                            { "1", FightHandlers.VipTable() },
                             { "3", new Dictionary<string, object>() },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 } } },
                         }
@@ -165,6 +167,7 @@ namespace GameServer
                 };
             }
             s.Send(eMsgEventID.eMsgCommonTriggerInfo, trigger);
+            s.Send(eMsgEventID.eMsgCommonRoleActivity, activities);
             s.SendCommon(eMsgRequestType.eMsgServerConfig, eMsgResponseType.success, config);
             s.Send(eMsgEventID.eMsgGetMapList, maps);
             s.Send(eMsgEventID.eMsgGetTollgateList, tollgates);

@@ -83,7 +83,7 @@ namespace UnityEngine
             return null;
         }
 
-        // A prefab in plain text: one object a line, "name: Component Component", children indented under their parent.
+        // A prefab in plain text: one object a line, "name: Component Component #tag", children indented under their parent.
         static GameObject LoadPrefab(string file)
         {
             List<KeyValuePair<int, GameObject>> open = new List<KeyValuePair<int, GameObject>>();
@@ -99,7 +99,8 @@ namespace UnityEngine
                 else if (root == null) root = g;
                 if (colon >= 0)
                     foreach (string type in item.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
-                        if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
+                        if (type.StartsWith("#")) g.tag = type.Substring(1);
+                        else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
             }
             return root;
@@ -115,6 +116,14 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object
         {
             List<T> list = new List<T>();
+            // A sliced texture's sprites, named one a line in <path>.sprites (the slicing its .meta holds); the art stays blank.
+            string sheet = Path.Combine(Player.ResourcesRoot, path + ".sprites");
+            if (typeof(T) == typeof(Sprite) && File.Exists(sheet))
+            {
+                foreach (string line in File.ReadAllLines(sheet))
+                    if (line.Trim().Length > 0) list.Add((T)(Object)new Sprite { name = line.Trim() });
+                return list.ToArray();
+            }
             string dir = Path.Combine(Player.ResourcesRoot, path);
             if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return list.ToArray();
             string[] files = Directory.GetFiles(dir);
