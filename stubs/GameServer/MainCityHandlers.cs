@@ -1,0 +1,307 @@
+// The main city and main UI, as MainUIHandle, PlayerInfoUIHandle, ShowTypeUIHandle, CommonInputUIHandle,
+// ServiceUIHandle, QuestionDataQuery and EventInformer read them: task dots, avatars (show types), coupons,
+// customer-service questions and player id, what's on now.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+    public partial class Role
+    {
+        // Avatars the role owns, in the order the list shows them; the one in use is the showType property.
+        public List<int> ShowTypes = new List<int>();
+        // Codes handed to this role, and what each gives; a code is taken once.
+        public Dictionary<string, CouponPrize> Coupons = new Dictionary<string, CouponPrize>();
+        public List<string> UsedCoupons = new List<string>();
+        public List<Question> Questions = new List<Question>();
+        // Task lines 0..24 (main quest), daily tasks by id (status 2: done, prize not taken), weekly prize tiers 1..4.
+        public Dictionary<int, TaskLine> TaskLines = new Dictionary<int, TaskLine>();
+        public Dictionary<int, TaskLine> DailyTasks = new Dictionary<int, TaskLine>();
+        public Dictionary<int, int> WeeklyPrizes = new Dictionary<int, int>();
+        public int Activeness;
+        // What's on now: meals taken today (1 noon, 2 evening; the day they were taken), central-plains silver
+        // waiting, barbarian bosses alive.
+        public List<int> Feeds = new List<int>();
+        public long FeedDay;
+        public bool ZhuluSilverReady;
+        public List<int> ManyiBosses = new List<int>();
+    }
+
+    public class CouponPrize
+    {
+        public long Silver, Gold;
+    }
+
+    public class Question
+    {
+        public long Id, CreateAt;
+        // The player's asks in order; replies from the service come in a later version of the server.
+        public List<string> Asks = new List<string>();
+    }
+
+    public class TaskLine
+    {
+        public int CurStep = 1, Status;
+        public bool IsDone;
+    }
+
+    public static class MainCityHandlers
+    {
+        public static void Register(Server server)
+        {
+            server.Events[eMsgEventID.MeriHotDotRequest] = TaskList;
+            server.Events[eMsgEventID.ShowTypeReq] = ShowTypeList;
+            server.Events[eMsgEventID.ChangeShowTypeSetReq] = ChangeShowType;
+            server.Events[eMsgEventID.eMsgEventID_ExChange_Code] = Coupon;
+            server.Events[eMsgEventID.eMsgEventID_SubmitPlayerId] = SubmitPlayerId;
+            server.Events[eMsgEventID.eMR_ProblemQuery] = QuestionList;
+            server.Events[eMsgEventID.eMR_ProblemSubmit] = SubmitQuestion;
+            server.Events[eMsgEventID.eMR_ProblemReply] = ReplyQuestion;
+            server.Events[eMsgEventID.eQueryFeedMsgReq] = Feed;
+            server.Events[eMsgEventID.eActivityInformReq] = ActivityStatus;
+        }
+
+        static Dictionary<string, object> D()
+        {
+            return new Dictionary<string, object>();
+        }
+
+        // request type 56 (dailyTask): task_system_data "0".."24" ("0": no task on that line), daily, weekly, activeness.
+        static void TaskList(Session s, Dictionary<string, object> msg)
+        {
+            Dictionary<string, object> lines = D(), daily = D(), weekly = D(), reply;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                for (int i = 0; i <= 24; i++)
+                {
+                    TaskLine t;
+                    lines[i.ToString()] = r.TaskLines.TryGetValue(i, out t)
+                        ? (object)new Dictionary<string, object> { { "cur_step", t.CurStep }, { "is_done", t.IsDone ? 1 : 0 } } : 0;
+                }
+                foreach (KeyValuePair<int, TaskLine> d in r.DailyTasks)
+                    daily[d.Key.ToString()] = new Dictionary<string, object> { { "status", d.Value.Status }, { "cur_step", d.Value.CurStep } };
+                for (int i = 1; i <= 4; i++)
+                {
+                    int status;
+                    r.WeeklyPrizes.TryGetValue(i, out status);
+                    weekly[i.ToString()] = status;
+                }
+                reply = new Dictionary<string, object> { { "task_system_data", lines }, { "daily", daily }, { "weekly", weekly }, { "activeness", r.Activeness } };
+            }
+            s.SendCommon(eMsgRequestType.MeriHotDot, eMsgResponseType.success, reply);
+        }
+
+        // The owned avatars, keyed "1".."n", pushed as ShowTypeEvent; then the request's own (empty) answer.
+        static void ShowTypeList(Session s, Dictionary<string, object> msg)
+        {
+            Dictionary<string, object> list = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                for (int i = 0; i < r.ShowTypes.Count; i++)
+                {
+                    list[(i + 1).ToString()] = new Dictionary<string, object>
+                    {
+                        { "order", i + 1 }, { "show_type", r.ShowTypes[i] }, { "in_use", r.ShowTypes[i] == r[RolePropertyDef.showType] },
+                    };
+                }
+            }
+            s.Send(eMsgEventID.ShowTypeEvent, new Dictionary<string, object> { { "show_type_list", list } });
+        }
+
+        // Only an owned avatar can be put on.
+        static void ChangeShowType(Session s, Dictionary<string, object> msg)
+        {
+            int showType = int.Parse((string)msg["show_type"]);
+            bool owned;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                owned = r.ShowTypes.Contains(showType);
+                if (owned)
+                    r[RolePropertyDef.showType] = showType;
+            }
+            if (!owned)
+            {
+                s.SendCommon(eMsgRequestType.eCS_ChangeShowType, eMsgResponseType.noExist, D());
+                return;
+            }
+            SendAttributes(s, RolePropertyDef.showType);
+            s.SendCommon(eMsgRequestType.eCS_ChangeShowType, eMsgResponseType.success, new Dictionary<string, object> { { "show_type", showType } });
+        }
+
+        // A code the role was given and has not used: its silver and gold are added.
+        static void Coupon(Session s, Dictionary<string, object> msg)
+        {
+            string code = (string)msg["sn"];
+            eMsgResponseType result = eMsgResponseType.success;
+            CouponPrize prize;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (!r.Coupons.TryGetValue(code, out prize))
+                {
+                    result = eMsgResponseType.noExist;
+                }
+                else if (r.UsedCoupons.Contains(code))
+                {
+                    result = eMsgResponseType.hasBeingUsed;
+                }
+                else
+                {
+                    r.UsedCoupons.Add(code);
+                    r[RolePropertyDef.silverCoin] += prize.Silver;
+                    r[RolePropertyDef.goldCoin] += prize.Gold;
+                }
+            }
+            if (result != eMsgResponseType.success)
+            {
+                s.SendCommon(eMsgRequestType.eCS_PickupCoupon, result, D());
+                return;
+            }
+            Dictionary<string, object> attach = D();
+            if (prize.Silver > 0)
+                attach[(attach.Count + 1).ToString()] = Attach(ObjectType.silverCoin, prize.Silver);
+            if (prize.Gold > 0)
+                attach[(attach.Count + 1).ToString()] = Attach(ObjectType.goldCoin, prize.Gold);
+            SendAttributes(s, RolePropertyDef.silverCoin, RolePropertyDef.goldCoin);
+            s.SendCommon(eMsgRequestType.eCS_PickupCoupon, eMsgResponseType.success, new Dictionary<string, object> { { "attach_list", attach } });
+        }
+
+        static Dictionary<string, object> Attach(ObjectType type, long count)
+        {
+            return new Dictionary<string, object> { { "object_type", (int)type }, { "attach_type", 0 }, { "attach_level", 0 }, { "attach_count", count } };
+        }
+
+        // The role's id in the old game (ccbRoleId): bound once.
+        static void SubmitPlayerId(Session s, Dictionary<string, object> msg)
+        {
+            long id;
+            eMsgResponseType result = eMsgResponseType.success;
+            if (!long.TryParse((string)msg["player_id"], out id) || id <= 0)
+                result = eMsgResponseType.illegalParams;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (result == eMsgResponseType.success && r[RolePropertyDef.ccbRoleId] != 0)
+                    result = eMsgResponseType.bindOtherRole;
+                else if (result == eMsgResponseType.success)
+                    r[RolePropertyDef.ccbRoleId] = id;
+            }
+            if (result == eMsgResponseType.success)
+                SendAttributes(s, RolePropertyDef.ccbRoleId);
+            s.SendCommon(eMsgRequestType.SubmitPlayerIdCenter, result, D());
+        }
+
+        // problem_list: {problem{id, create_at}, detail{"1": {ask, replies{}}, ...}} per question.
+        static void QuestionList(Session s, Dictionary<string, object> msg)
+        {
+            Dictionary<string, object> list = D();
+            lock (s.Server.Players.Lock)
+            {
+                foreach (Question q in s.Account.Role.Questions)
+                {
+                    Dictionary<string, object> detail = D();
+                    foreach (string ask in q.Asks)
+                        detail[(detail.Count + 1).ToString()] = new Dictionary<string, object> { { "ask", ask }, { "replies", D() } };
+                    list[(list.Count + 1).ToString()] = new Dictionary<string, object>
+                    {
+                        { "problem", new Dictionary<string, object> { { "id", q.Id }, { "create_at", q.CreateAt } } }, { "detail", detail },
+                    };
+                }
+            }
+            s.SendCommon(eMsgRequestType.eMR_ProblemQuery, eMsgResponseType.success, new Dictionary<string, object> { { "problem_list", list } });
+        }
+
+        // The same text asked twice in a row is a duplicate.
+        static void SubmitQuestion(Session s, Dictionary<string, object> msg)
+        {
+            string content = (string)msg["content"];
+            eMsgResponseType result = eMsgResponseType.submit_question_success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Question last = r.Questions.Count > 0 ? r.Questions[r.Questions.Count - 1] : null;
+                if (last != null && last.Asks[0] == content)
+                    result = eMsgResponseType.submit_question_duplicate;
+                else
+                {
+                    Question q = new Question { Id = (last == null ? 0 : last.Id) + 1, CreateAt = Players.Now() };
+                    q.Asks.Add(content);
+                    r.Questions.Add(q);
+                }
+            }
+            s.SendCommon(eMsgRequestType.eMR_ProblemSubmit, result, D());
+        }
+
+        static void ReplyQuestion(Session s, Dictionary<string, object> msg)
+        {
+            long id = long.Parse((string)msg["p_id"]);
+            string content = (string)msg["content"];
+            eMsgResponseType result = eMsgResponseType.reply_question_success;
+            lock (s.Server.Players.Lock)
+            {
+                Question q = s.Account.Role.Questions.Find(x => x.Id == id);
+                if (q == null)
+                    result = eMsgResponseType.reply_question_system_error;
+                else if (q.Asks[q.Asks.Count - 1] == content)
+                    result = eMsgResponseType.reply_question_duplicate;
+                else
+                    q.Asks.Add(content);
+            }
+            s.SendCommon(eMsgRequestType.eMR_ProblemReply, result, D());
+        }
+
+        // feed_count -1 asks which meals are taken today: result_data{feed_data{feed_list{"1"|"2": 1}}}.
+        static void Feed(Session s, Dictionary<string, object> msg)
+        {
+            Dictionary<string, object> feeds = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (r.FeedDay != Players.Now() / 86400)
+                {
+                    r.Feeds.Clear();
+                    r.FeedDay = Players.Now() / 86400;
+                }
+                foreach (int meal in r.Feeds)
+                    feeds[meal.ToString()] = 1;
+            }
+            Dictionary<string, object> data = new Dictionary<string, object> { { "feed_data", new Dictionary<string, object> { { "feed_list", feeds } } } };
+            s.SendCommon(eMsgRequestType.eActivityEvent_FeedMsgRequest, eMsgResponseType.success, new Dictionary<string, object> { { "result_data", data } });
+        }
+
+        static void ActivityStatus(Session s, Dictionary<string, object> msg)
+        {
+            Dictionary<string, object> bosses = D();
+            bool silver;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                silver = r.ZhuluSilverReady;
+                foreach (int boss in r.ManyiBosses)
+                    bosses[boss.ToString()] = 1;
+            }
+            s.SendCommon(eMsgRequestType.eActivityEvent_CurActivityMsgRequest, eMsgResponseType.success, new Dictionary<string, object>
+            {
+                { "zhulu_can_take_silver", silver ? 1 : 0 }, { "manyi_alive_boss", bosses },
+            });
+        }
+
+        // eMsgPlayerAttributeUpdate for the role: the properties' new values.
+        static void SendAttributes(Session s, params RolePropertyDef[] types)
+        {
+            Dictionary<string, object> list = D();
+            long id;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                id = r.Id;
+                foreach (RolePropertyDef t in types)
+                    list[(list.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)t }, { "value", r[t] } };
+            }
+            s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", id }, { "unit_type", (int)ObjectType.role }, { "attr_list", list } });
+        }
+    }
+}
