@@ -1,6 +1,9 @@
-// The game server's player state, in memory only (lost when the stand-in stops): accounts, their roles, bulletins.
+// The game server's player state: accounts, their roles, bulletins; kept in a JSON file when started with --state FILE.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace GameServer
 {
@@ -16,13 +19,15 @@ namespace GameServer
         public Role Role;
     }
 
-    public class Role
+    // Each area adds its own fields in its own file (partial class Role).
+    public partial class Role
     {
         public long Id;
         public string Name = string.Empty;
         public string Signature = string.Empty;
         public long CreateTime;
         public Dictionary<RolePropertyDef, long> Properties = new Dictionary<RolePropertyDef, long>();
+        public List<Cortege> Corteges = new List<Cortege>();
         public Dictionary<int, MapState> Maps = new Dictionary<int, MapState>();
         public Dictionary<int, TollgateState> Tollgates = new Dictionary<int, TollgateState>();
         public long LastRushTime;
@@ -30,6 +35,19 @@ namespace GameServer
         public int TodayBuyTollgateCount;
 
         public long this[RolePropertyDef type]
+        {
+            get { long v; Properties.TryGetValue(type, out v); return v; }
+            set { Properties[type] = value; }
+        }
+    }
+
+    // A hero (cortege) the role owns; equip order 1 is the role's own hero, whose level is the player's level.
+    public partial class Cortege
+    {
+        public long Id;
+        public Dictionary<cortegePropertyDef, long> Properties = new Dictionary<cortegePropertyDef, long>();
+
+        public long this[cortegePropertyDef type]
         {
             get { long v; Properties.TryGetValue(type, out v); return v; }
             set { Properties[type] = value; }
@@ -58,12 +76,15 @@ namespace GameServer
 
     public class Players
     {
+        static readonly JsonSerializerOptions Json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+        [JsonIgnore]
         public readonly object Lock = new object();
-        public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
-        public readonly List<Bulletin> Bulletins = new List<Bulletin>();
+        public Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+        public List<Bulletin> Bulletins = new List<Bulletin>();
         // Area code of the server's time zone: one of those GameData.TimeZoneDelta knows.
         public int AreaCode = 86;
-        long nextRoleId = 10001;
+        public long NextRoleId = 10001;
+        public long NextObjectId = 1;
 
         public Account Get(string name)
         {
@@ -79,7 +100,7 @@ namespace GameServer
         public Role NewRole()
         {
             Role r = new Role();
-            r.Id = nextRoleId++;
+            r.Id = NextRoleId++;
             r.CreateTime = Now();
             r[RolePropertyDef.Level] = 1;
             r[RolePropertyDef.gender] = 0;
@@ -90,7 +111,40 @@ namespace GameServer
             r[RolePropertyDef.energy] = 0;
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
+            Cortege hero = NewCortege(MainHeroType(0));
+            hero[cortegePropertyDef.equipOrder] = 1;
+            r.Corteges.Add(hero);
             return r;
+        }
+
+        // The role's own hero by gender (0 male, 1 female), as FirstScene and CreateRole build it.
+        public static int MainHeroType(long gender)
+        {
+            return gender == 1 ? 110012001 : 110012000;
+        }
+
+        public Cortege NewCortege(int typeId)
+        {
+            Cortege c = new Cortege();
+            c.Id = NextObjectId++;
+            c[cortegePropertyDef.typeId] = typeId;
+            c[cortegePropertyDef.level] = 1;
+            return c;
+        }
+
+        public static Players Load(string file)
+        {
+            return File.Exists(file) ? JsonSerializer.Deserialize<Players>(File.ReadAllText(file), Json) : new Players();
+        }
+
+        // Written whole to a side file, then moved over the old one: a run stopped mid-write keeps the last state.
+        public void Save(string file)
+        {
+            lock (Lock)
+            {
+                File.WriteAllText(file + ".tmp", JsonSerializer.Serialize(this, Json));
+                File.Move(file + ".tmp", file, true);
+            }
         }
 
         public static long Now()
