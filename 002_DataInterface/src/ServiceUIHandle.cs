@@ -33,6 +33,7 @@ public class ServiceUIHandle: MonoBehaviour
 	{
         // Must match the registration in Start, or a destroyed panel would still receive results.
         MsgHandler.UnRegistRequestFun(eMsgRequestType.SubmitPlayerIdCenter, OnSubmitPlayerIdResult);
+        ServiceUIPanel = null;
 
         MAIN_serviceCloseButton.Click -= OnClose;
 		MAIN_serviceQuestionButton.Click -= OnQuestion;
