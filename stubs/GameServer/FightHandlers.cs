@@ -36,15 +36,17 @@ namespace GameServer
         }
 
         // The VIP table (config_list 1) by VIP level, with the columns the fight screen reads: fight speeds (28), skipping an
-        // uncleared tollgate (30).
+        // uncleared tollgate (30); and the campaign's: no sweep cooldown (29), tollgate attempts bought a day (40), elite fights (12).
         public static Dictionary<string, object> VipTable()
         {
             Dictionary<string, object> table = D();
-            int[] speeds = { 1, 2, 3, 3 }, skip = { 0, 0, 1, 1 };
+            int[] speeds = { 1, 2, 3, 3 }, skip = { 0, 0, 1, 1 }, noSweepCd = { 0, 0, 0, 1 }, buyCounts = { 0, 1, 2, 3 }, eliteBuys = { 1, 2, 3, 4 };
             for (int level = 0; level < speeds.Length; level++)
                 table[level.ToString()] = new Dictionary<string, object>
                 {
                     { ((int)VipProperty.fightSpeedRate).ToString(), speeds[level] }, { ((int)VipProperty.fightSkip).ToString(), skip[level] },
+                    { ((int)VipProperty.tollgate10NoCd).ToString(), noSweepCd[level] }, { ((int)VipProperty.tiaozhanling).ToString(), buyCounts[level] },
+                    { ((int)VipProperty.eliteBuyFightCount).ToString(), eliteBuys[level] },
                 };
             return table;
         }
@@ -231,7 +233,10 @@ namespace GameServer
             if (mapData != null)
                 s.Send(eMsgEventID.eMsgGetMapData, mapData);
             if (tollgateData != null)
+            {
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
+                CampaignHandlers.Won(s, tollgate);
+            }
             s.SendCommon(eMsgRequestType.FIGHT_MSG_REQUEST, result, new Dictionary<string, object>
             {
                 { "is_win", win ? 1 : 0 }, { "monster_prize", prize }, { "fight_prize", D() },
@@ -239,7 +244,7 @@ namespace GameServer
         }
 
         // Exp within the level; each need_exp reached is a level up, the rest carried over. True when the level changed.
-        static bool GainExp(Cortege hero, int exp)
+        public static bool GainExp(Cortege hero, int exp)
         {
             long level = Math.Max(1, hero[cortegePropertyDef.level]), cur = hero[cortegePropertyDef.curExp] + exp;
             List<long> need = NeedExp();
@@ -268,7 +273,7 @@ namespace GameServer
         }
 
         // The client's config files: Resources/Config under GAMESERVER_RESOURCES, else the nearest Resources/ above the program.
-        static string Config(string rel)
+        public static string Config(string rel)
         {
             string dir = Environment.GetEnvironmentVariable("GAMESERVER_RESOURCES");
             for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); dir == null && d != null; d = d.Parent)
@@ -280,7 +285,7 @@ namespace GameServer
         }
 
         // tollgate_base_config's row for the tollgate, by column name; null when it has none.
-        static Dictionary<string, string> Tollgate(int id)
+        public static Dictionary<string, string> Tollgate(int id)
         {
             string[] lines = File.ReadAllLines(Config("csv_config/tollgate_base_config.csv"));
             string[] head = lines[0].Split(',');
