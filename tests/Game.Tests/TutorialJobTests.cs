@@ -78,4 +78,26 @@ public class TutorialJobTests : IDisposable
         Assert.Equal(6, role[Prop.mainGuidPoint]);
         Assert.Equal(1, role[Prop.subGuidPoint]);
     }
+
+    // Job 15: a step that opens a feature shows its new-function popup after the story; Goto leads on to the feature's button.
+    [Fact]
+    public void TheLineupStepShowsItsNewFunctionPopup()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "learner", "pw1234", "Learner", 2, 0, 0);
+        players.Accounts["learner"].Role[Prop.mainGuideStep] = 3;
+        players.Accounts["learner"].Role[Prop.extraGuideStep] = 0;
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("learner", "pw1234") + "wait 4s\nclick \"StoryPanel(Clone)\"\nwait 1\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_18\"", shown[1]);
+        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[2]);
+        Assert.Contains("Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["learner"].Role;
+        Assert.Equal(11, role[Prop.mainGuidPoint]);
+        Assert.Equal(1, role[Prop.subGuidPoint]);
+    }
 }
