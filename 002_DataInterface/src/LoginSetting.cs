@@ -320,7 +320,7 @@ public class LoginSetting : MonoBehaviour
             return false;
         }
 
-        return false;
+        return PlayerPrefs.GetInt("AutoLogin") == 1;
     }
     public static LoginData GetCacheLogin(LoginData data)
     {
