@@ -117,4 +117,25 @@ public class LoginJobTests : IDisposable
         try { return Stand.Players.Load(state).Accounts[account].RandomKey != null; }
         catch (IOException) { return false; }
     }
+
+    // Job 11: the server going down for maintenance kicks the player with its tip; OK returns to the login screen.
+    [Fact]
+    public void AKickShowsItsTipAndReturnsToTheLoginScreen()
+    {
+        GameRun.ReturningPlayer(state, "stayer", "pw1234");
+        Stand.Server server = new Stand.Server(state);
+        server.Start(0);
+        Tasks.Task<string> run = Tasks.Task.Run(() => GameRun.Run(GameRun.Login("stayer", "pw1234") + "wait 12s\nshow\nclick ButtonOk\nwait 3s\nshow",
+            data, null, "--no-server", "--port", server.Port.ToString()));
+        // Down once the player is in the main city (the kick's message box needs a screen to show on).
+        for (int i = 0; i < 300 && !server.Sessions().Exists(s => s.InGame); i++) Thread.Sleep(100);
+        Thread.Sleep(4000);
+        server.Stop();
+        string output = run.Result;
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ShowTextCommon <dfLabel> \"The server is down for maintenance.\"", shown[1]);
+        Assert.Contains("scene Login", shown[2]);
+        Assert.Contains("Login(Clone)/LoginButton <dfButton>", shown[2]);
+    }
 }
