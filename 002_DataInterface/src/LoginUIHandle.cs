@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The login screen (prefab UIPanel/LoginUI/Login, "Login(Clone)"): the chosen server with its
 /// notice, the server list (recent servers first, then the downloaded list by priority), account
-/// and password, login and quick register. The user agreement is shown over it until accepted.
+/// and password, login and register. The user agreement is shown over it until accepted.
 /// Third-party platforms log in through their SDK first; ShowLoginUI brings the screen back after.
 /// </summary>
 public class LoginUIHandle : MonoBehaviour
@@ -201,7 +201,7 @@ public class LoginUIHandle : MonoBehaviour
                 _ui.SelectAreaPanel.SetVisible(false);
                 break;
             case eCtlTags.Register:
-                QuickRegisterUIHandle.Create(gameObject);
+                Register();
                 break;
             case eCtlTags.Login:
                 Login();
@@ -245,5 +245,31 @@ public class LoginUIHandle : MonoBehaviour
         }
         data.LoginServer = _curServer;
         LoginAction.LoginGame(data);
+    }
+
+    /// <summary>
+    /// Registers the account and password typed in at the login server, then logs in with them. (The quick
+    /// register screen asks the game server, so it opens in the game, from the bind account screen.)
+    /// </summary>
+    void Register()
+    {
+        if (_curServer == null)
+        {
+            CommonUtil.DisplayHint(StrDict.GetStr("select_server_tip"));
+            return;
+        }
+        string account = _ui.AccounTextbox.GetText().Trim();
+        string password = _ui.PasswordTextbox.GetText();
+        if (!BindAccountUIHandle.CheckAccountPassword(account, password))
+        {
+            return;
+        }
+        LoginData data = LoginSetting.Login_Data;
+        data.UserName = account;
+        data.PassWord = password;
+        data.PassWordMD5 = CommonUtil.StringToMD5(password);
+        data.LoginAction = LoginData.LoginType.AccountLogin;
+        data.LoginServer = _curServer;
+        LoginAction.RegistGame(data, () => CommonUtil.DisplayHint("register_success"));
     }
 }
