@@ -19,12 +19,13 @@ namespace GameServer
             server.Events[eMsgEventID.eMsgEventID_SystemTime] = SystemTime;
         }
 
-        // 3001: uint serial, plain Lua {account, password}. An account not seen before is created with that password.
+        // 3001: uint serial, plain Lua {account, password}. An account not seen before is created with that password;
+        // a registration (lsRegisterAccount) of a name in use is refused.
         static void LoginServer(Session s, byte[] body)
         {
             Dictionary<string, object> msg = Wire.Parse(Wire.Text(body, 4));
             eMsgEventID id = (eMsgEventID)int.Parse((string)msg["event_id"]);
-            if (id != eMsgEventID.lsOfficialAccountLogin && id != eMsgEventID.lsMobileAccountLogin && id != eMsgEventID.lsFBAccountLogin)
+            if (id != eMsgEventID.lsOfficialAccountLogin && id != eMsgEventID.lsMobileAccountLogin && id != eMsgEventID.lsFBAccountLogin && id != eMsgEventID.lsRegisterAccount)
             {
                 Console.WriteLine("login server: event " + (int)id + " not handled");
                 return;
@@ -36,12 +37,17 @@ namespace GameServer
             Account a;
             lock (players.Lock)
             {
-                if (!players.Accounts.TryGetValue(name, out a))
+                bool taken = players.Accounts.TryGetValue(name, out a);
+                if (!taken)
                 {
-                    a = new Account { Name = name, Password = password };
+                    a = new Account { Name = name, Password = password, Device = id == eMsgEventID.lsMobileAccountLogin };
                     players.Accounts.Add(name, a);
                 }
-                if (a.Password != password)
+                if (taken && id == eMsgEventID.lsRegisterAccount)
+                {
+                    result = eMsgResponseType.registerAccountExist;
+                }
+                else if (a.Password != password)
                 {
                     result = eMsgResponseType.wrongIdPw;
                 }
@@ -162,6 +168,7 @@ namespace GameServer
                     { "role_id", r.Id }, { "role_name", r.Name }, { "create_time", r.CreateTime }, { "server_time", Players.Now() },
                     { "area_code", players.AreaCode }, { "signature", r.Signature }, { "role_property", properties },
                 };
+                AccountHandlers.AddInsideFields(s.Account, inside);
             }
             s.Send(eMsgEventID.eMsgCommonTriggerInfo, trigger);
             s.SendCommon(eMsgRequestType.eMsgServerConfig, eMsgResponseType.success, config);

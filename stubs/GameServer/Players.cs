@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace GameServer
 {
-    public class Account
+    public partial class Account
     {
         public string Name;
         public string Password;
@@ -16,7 +16,7 @@ namespace GameServer
         public Role Role;
     }
 
-    public class Role
+    public partial class Role
     {
         public long Id;
         public string Name = string.Empty;
