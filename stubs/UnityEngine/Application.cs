@@ -199,7 +199,11 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static Touch[] touches { get { return new Touch[0]; } }
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        static KeyCode pressed;
+        static int pressedFrame = -1;
+        // Host hook: the key is down during the next frame only.
+        public static void PressKey(KeyCode key) { pressed = key; pressedFrame = Time.frameCount + 1; }
+        public static bool GetKeyDown(KeyCode key) { return key == pressed && Time.frameCount == pressedFrame; }
         public static bool GetMouseButtonDown(int button) { return false; }
     }
 
