@@ -123,13 +123,21 @@ namespace UnityEngine
         }
     }
 
-    // No Java VM here: calls do nothing; a Java object result is an inert stand-in, other results are default.
+    // No Java VM here: calls do nothing unless a plugin stand-in takes them; a Java object result is an inert stand-in,
+    // other results are default.
     public class AndroidJavaObject : IDisposable
     {
         internal readonly string className;
         internal AndroidJavaObject(string className) { this.className = className; }
 
-        public void Call(string methodName, params object[] args) { }
+        // Stand-ins of native plugins answer the calls on objects of their class (by class name).
+        public static readonly Dictionary<string, Action<string, object[]>> Plugins = new Dictionary<string, Action<string, object[]>>();
+
+        public void Call(string methodName, params object[] args)
+        {
+            Action<string, object[]> plugin;
+            if (Plugins.TryGetValue(className, out plugin)) plugin(methodName, args);
+        }
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Result<ReturnType>(methodName); }
         public void CallStatic(string methodName, params object[] args) { }
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Result<ReturnType>(methodName); }

@@ -1,0 +1,73 @@
+// Stands in for the platform SDK's Android plugin, the activity ThirdPartyAPI calls (SDK_setDebug, SDK_init, SDK_login,
+// SDK_logout): a sign-in service that answers as the plugin does, by messages to the ThirdParty object on the next
+// frame. Nobody is signed in unless a test signs a user in (SignedInUser).
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public static class PlatformSdk
+{
+    public static string SignedInUser;
+    static readonly Queue<KeyValuePair<string, string>> messages = new Queue<KeyValuePair<string, string>>();
+
+    [ModuleInitializer]
+    internal static void Install()
+    {
+        AndroidJavaObject.Plugins["com.unity3d.player.UnityPlayer.currentActivity"] = Call;
+    }
+
+    static void Call(string method, object[] args)
+    {
+        switch (method)
+        {
+            case "SDK_setDebug":
+                Send("onSetDebugCallback", "0");
+                break;
+            case "SDK_init":
+                Send("onInitCallback", "0");
+                break;
+            case "SDK_login":
+                if (SignedInUser == null)
+                {
+                    Send("onLogCancelCallback", "0");
+                    break;
+                }
+                Send("getIdCallback", SignedInUser);
+                Send("getNameCallback", SignedInUser);
+                Send("onLoginCallback", "0");
+                break;
+            case "SDK_logout":
+                SignedInUser = null;
+                Send("onLogoutCallback", "0");
+                break;
+        }
+    }
+
+    // UnitySendMessage: delivered on the next frame, to the object as it is then (none: dropped).
+    static void Send(string method, string arg)
+    {
+        if (GameObject.Find("PlatformSdk") == null)
+        {
+            GameObject pump = new GameObject("PlatformSdk");
+            pump.AddComponent<Pump>();
+            Object.DontDestroyOnLoad(pump);
+        }
+        messages.Enqueue(new KeyValuePair<string, string>(method, arg));
+    }
+
+    class Pump : MonoBehaviour
+    {
+        void Update()
+        {
+            for (int n = messages.Count; n > 0; n--)
+            {
+                KeyValuePair<string, string> m = messages.Dequeue();
+                GameObject go = GameObject.Find("ThirdParty");
+                ThirdPartyAPI api = go == null ? null : go.GetComponent<ThirdPartyAPI>();
+                if (api != null)
+                    typeof(ThirdPartyAPI).GetMethod(m.Key, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(api, new object[] { m.Value });
+            }
+        }
+    }
+}
