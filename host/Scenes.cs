@@ -19,6 +19,8 @@ static class Scenes
     };
 
     static List<GameObject> made;
+    // The build's platform (PlatformType; --platform N).
+    public static int Platform = (int)PlatformType.Test;
 
     // Player.SceneLoader: builds the scene's objects inactive, then wakes them in order, as a scene load does.
     public static void Load(string scene)
@@ -29,10 +31,10 @@ static class Scenes
         {
             case "boot":
                 Obj("GameSetting", null, typeof(GameSetting));
-                // The build's platform on the scene object (Test: the game's own login screen, no SDK); it lives for the
+                // The build's platform on the scene object (default Test: the game's own login screen, no SDK); it lives for the
                 // whole run, as the platform flag the SDK reports to VersionController.Instance must.
                 GameObject version = Obj("VersionController", null, typeof(VersionController));
-                version.GetComponent<VersionController>().PlatformNO = (int)PlatformType.Test;
+                version.GetComponent<VersionController>().PlatformNO = Platform;
                 Object.DontDestroyOnLoad(version);
                 GameObject boot = Obj("VersionManager", null);
                 GameObject ui = UiRoot(boot.transform);
