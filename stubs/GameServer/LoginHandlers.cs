@@ -115,11 +115,13 @@ namespace GameServer
                 {
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
-                // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag.
+                // config_list rows GameData.RecvServerConfig hands on: 2 the pay items (none; the iOS build reads them on
+                // entering), 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
                         {
+                            { "2", new Dictionary<string, object>() },
                             { "3", new Dictionary<string, object>() },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 } } },
                         }
