@@ -11,7 +11,10 @@ public static class PlatformSdk
     public static string SignedInUser;
     static readonly Queue<KeyValuePair<string, string>> messages = new Queue<KeyValuePair<string, string>>();
 
+    // In place when the game's code loads, as the native plugin is when the player starts.
+#pragma warning disable CA2255
     [ModuleInitializer]
+#pragma warning restore CA2255
     internal static void Install()
     {
         AndroidJavaObject.Plugins["com.unity3d.player.UnityPlayer.currentActivity"] = Call;
