@@ -1,7 +1,9 @@
 extern alias server;
 
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 
@@ -72,5 +74,166 @@ public class AccountJobTests : IDisposable
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"password_desc6\"", output);
         Assert.False(File.Exists(state) && Stand.Players.Load(state).Accounts.ContainsKey("bob"));
+    }
+}
+
+// The rules the account jobs rest on, through the game's own network layer against the server stand-in run in this process.
+[Collection("GameScriptProxy")]
+public class AccountRuleTests : IDisposable
+{
+    readonly Stand.Server server = new Stand.Server();
+    readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
+    static readonly eMsgRequestType[] Replies =
+    {
+        eMsgRequestType.eRegisterAccount, eMsgRequestType.eRequestActivateAccount, eMsgRequestType.eChangePassword,
+        eMsgRequestType.eCS_RegisterReal, eMsgRequestType.eTelephone,
+    };
+
+    public AccountRuleTests()
+    {
+        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+        if (ResourceManager._sVersionControllIndex == null)
+            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
+        InitGameProxy.InitGameProxyImpl();
+        MsgHandler.RegistAllFun();
+        MsgHandler.RegistEventFun(eMsgEventID.eMsgInsideGame, Receive);
+        foreach (eMsgRequestType r in Replies)
+            MsgHandler.RegistRequestFun(r, Receive);
+        server.Start(0);
+    }
+
+    public void Dispose()
+    {
+        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgInsideGame, Receive);
+        foreach (eMsgRequestType r in Replies)
+            MsgHandler.UnRegistRequestFun(r, Receive);
+        Network.Disconnect();
+        Network.ResetLoginStatus();
+        server.Stop();
+    }
+
+    void Receive(Dictionary<string, object> msg)
+    {
+        received.Add(msg);
+    }
+
+    static void Pump(Func<bool> done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            NetworkManager.Instance.Update();
+            Thread.Sleep(5);
+        }
+    }
+
+    Dictionary<string, object> Enter(string name, string password, LoginData.LoginType type)
+    {
+        Network.Disconnect();
+        received.Clear();
+        LoginData data = new LoginData();
+        data.UserName = name;
+        data.PassWordMD5 = CommonUtil.StringToMD5(password);
+        data.LoginAction = type;
+        data.LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port };
+        Network.LoginGame(data);
+        Pump(() => Network.Status == NetworkStatus.Indide_Game && received.Count > 0);
+        return received[0];
+    }
+
+    // The reply (request type, response type and fields) to a request sent in the game.
+    Dictionary<string, object> Ask(eMsgEventID id, params string[] fields)
+    {
+        received.Clear();
+        Dictionary<string, object> msg = new Dictionary<string, object>();
+        for (int i = 0; i < fields.Length; i += 2)
+            msg[fields[i]] = fields[i + 1];
+        Network.SendCommonMsg(id, msg);
+        Pump(() => received.Count > 0);
+        return received[0];
+    }
+
+    static int Response(Dictionary<string, object> reply)
+    {
+        return reply["response_type"].ToInt();
+    }
+
+    [Fact]
+    public void ADeviceLoginIsAGuestUntilItRegistersAName()
+    {
+        server.Players.Accounts["taken02"] = new Stand.Account { Name = "taken02", Password = "x" };
+        Dictionary<string, object> inside = Enter("device-77", "device", LoginData.LoginType.MobileLogin);
+        Assert.Equal("device-77", inside["pf_username"]);
+        Assert.Equal(string.Empty, inside["game_account"]);
+        long roleId = inside["role_id"].ToLong();
+
+        Dictionary<string, object> reply = Ask(eMsgEventID.eRegAccount, "account", "taken02", "password", CommonUtil.StringToMD5("pw1234"));
+        Assert.Equal((int)eMsgResponseType.registerAccountExist, Response(reply));
+        Assert.True(server.Players.Get("device-77").Device);
+
+        reply = Ask(eMsgEventID.eRegAccount, "account", "named77", "password", CommonUtil.StringToMD5("pw1234"));
+        Assert.Equal((int)eMsgRequestType.eRegisterAccount, reply["request_type"].ToInt());
+        Assert.Equal(0, Response(reply));
+        Assert.Equal("named77", reply["account"]);
+        Assert.Null(server.Players.Get("device-77"));
+
+        inside = Enter("named77", "pw1234", LoginData.LoginType.AccountLogin);
+        Assert.Equal("named77", inside["game_account"]);
+        Assert.Equal(roleId, inside["role_id"].ToLong());
+    }
+
+    // Binding names an account: a new name takes the guest's role; an existing one needs its own password.
+    [Fact]
+    public void BindingAnExistingAccountNeedsItsPassword()
+    {
+        server.Players.Accounts["owner01"] = new Stand.Account { Name = "owner01", Password = CommonUtil.StringToMD5("right1") };
+        Enter("device-78", "device", LoginData.LoginType.MobileLogin);
+
+        Assert.Equal((int)eMsgResponseType.activateInvalidPassword,
+            Response(Ask(eMsgEventID.eActivateAccount, "account", "owner01", "password", CommonUtil.StringToMD5("wrong1"))));
+        Assert.Equal((int)eMsgResponseType.eResponseExist,
+            Response(Ask(eMsgEventID.eActivateAccount, "account", "owner01", "password", CommonUtil.StringToMD5("right1"))));
+        Assert.Equal(0, Response(Ask(eMsgEventID.eActivateAccount, "account", "fresh01", "password", CommonUtil.StringToMD5("pw1234"))));
+        Assert.False(server.Players.Get("fresh01").Device);
+    }
+
+    [Fact]
+    public void AChangedPasswordReplacesTheOldOne()
+    {
+        Enter("device-79", "device", LoginData.LoginType.MobileLogin);
+        Assert.Equal((int)eMsgResponseType.cpwInvalidAccount,
+            Response(Ask(eMsgEventID.eChangePassword, "old_pw", CommonUtil.StringToMD5("device"), "new_pw", CommonUtil.StringToMD5("new123"))));
+
+        Enter("keeper01", "old123", LoginData.LoginType.AccountLogin);
+        Assert.Equal((int)eMsgResponseType.cpwWrongOldPassword,
+            Response(Ask(eMsgEventID.eChangePassword, "old_pw", CommonUtil.StringToMD5("bad123"), "new_pw", CommonUtil.StringToMD5("new123"))));
+        Assert.Equal(0, Response(Ask(eMsgEventID.eChangePassword, "old_pw", CommonUtil.StringToMD5("old123"), "new_pw", CommonUtil.StringToMD5("new123"))));
+
+        Assert.Equal(CommonUtil.StringToMD5("new123"), server.Players.Get("keeper01").Password);
+        Enter("keeper01", "new123", LoginData.LoginType.AccountLogin);
+    }
+
+    // A real name needs an ID number of 15 or 18 characters; it and a bound phone come back on the next entry.
+    [Fact]
+    public void TheRealNameAndPhoneAreKeptWithTheRole()
+    {
+        Enter("citizen1", "pw1234", LoginData.LoginType.AccountLogin);
+
+        Assert.Equal((int)eMsgResponseType.invalidCardnumber, Response(Ask(eMsgEventID.eMsgCommon_RegisterReal, "name", "Lin", "identity_card", "12345")));
+        Assert.Equal(0, Response(Ask(eMsgEventID.eBind_phone, "telephone", "912345678")));
+        Dictionary<string, object> reply = Ask(eMsgEventID.eMsgCommon_RegisterReal, "name", "Lin", "identity_card", "A123456789012345X7");
+        Assert.Equal(0, Response(reply));
+        Dictionary<string, object> account = reply["account"].ToMsg();
+        Assert.Equal("A123456789012345X7", account["id_card_num"]);
+        Assert.Equal("912345678", account["telephone"]);
+
+        Dictionary<string, object> inside = Enter("citizen1", "pw1234", LoginData.LoginType.AccountLogin);
+        Assert.Equal("Lin", inside["real_name"]);
+        Assert.Equal("A123456789012345X7", inside["id_card_num"]);
+        bool phone = false;
+        foreach (object p in inside["role_property"].ToMsg().Values)
+            phone |= p.ToMsg()["type"].ToInt() == (int)RolePropertyDef.telephone && p.ToMsg()["value"].ToString() == "912345678";
+        Assert.True(phone);
     }
 }
