@@ -190,7 +190,7 @@ namespace Game.Tests
                 Assert.Equal(4660u, BitConverter.ToUInt32(body, 8));
                 Assert.Equal("tester", Text(body, 28));
                 Send(gs, CommonEvent((int)eMsgEventID.eMsgLoginResponse, Q("0"), Q("777")));
-                Send(gs, CommonEvent((int)eMsgEventID.eMsgInsideGame, Q("1"), Q("hero"), Q("0"), Q("0"), Q("86"), Q(""), "{[1]={[1]=\"1\",[2]=\"10\"}}"));
+                Send(gs, CommonEvent((int)eMsgEventID.eMsgInsideGame, Q("1"), Q("hero"), Q("0"), Q("0"), Q("86"), Q(""), "{[1]={[1]=\"1\",[2]=\"10\"}}", Q("tester"), Q("tester"), Q(""), Q("")));
             });
             Network.LoginGame(data);
             Pump(() => script.IsCompleted && Network.Status == NetworkStatus.Indide_Game, script);
