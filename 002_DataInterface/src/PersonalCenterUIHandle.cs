@@ -39,6 +39,8 @@ public class PersonalCenterUIHandle : MonoBehaviour
 			ctl.Click += CtlClickHandler;
 			_clickCtls.Add(tag, ctl);
 		}
+		btnLeft = _clickCtls[eCtlTags.Left];
+		btnRight = _clickCtls[eCtlTags.Right];
 
 		lblAccount = go.FindCtl("MainPanel/InnerPanel/AccountLabel") as dfLabel;
 		rtxDesc2 = go.FindCtl("MainPanel/InnerPanel/Desc2Label") as dfRichTextLabel;
