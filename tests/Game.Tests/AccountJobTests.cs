@@ -66,6 +66,19 @@ public class AccountJobTests : IDisposable
         Assert.Equal(CommonUtil.StringToMD5("first1"), Stand.Players.Load(state).Accounts["taken01"].Password);
     }
 
+    // Job 12's rule: the platform SDK signs nobody in on its own. On an SDK build the login screen hands over to the SDK,
+    // which reports the sign-in cancelled; nothing reaches the login server.
+    [Fact]
+    public void ThePlatformSdkSignsNobodyInOnItsOwn()
+    {
+        string output = GameRun.Run("wait 3s\nlog", data, state, "--platform", ((int)PlatformType.quickSDK_a).ToString());
+
+        Assert.Contains("SDKLogin-finish", output);
+        Assert.Contains("logout cancel", output);
+        Assert.DoesNotContain("login server:", output);
+        Assert.False(File.Exists(state) && Stand.Players.Load(state).Accounts.Count > 0);
+    }
+
     // The login screen checks the account before asking the server: too short a name gets the code's hint, nothing is sent.
     [Fact]
     public void RegisteringTooShortANameIsCheckedFirst()
