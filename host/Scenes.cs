@@ -165,29 +165,6 @@ static class Scenes
         return any;
     }
 
-    // A 3D object the player taps (a main-city building with its ClickHandler), by path or name.
-    public static ClickHandler Tappable(string target)
-    {
-        if (target.Contains("/"))
-        {
-            GameObject g = GameObject.Find(target);
-            return g == null ? null : g.GetComponent<ClickHandler>();
-        }
-        foreach (GameObject root in Player.RootObjects())
-            foreach (ClickHandler h in root.GetComponentsInChildren<ClickHandler>(false))
-                if (h.name == target) return h;
-        return null;
-    }
-
-    // Pressed, tapped and released, as the city's touch control passes them on, through the main screen's panel.
-    public static void Tap(ClickHandler h)
-    {
-        dfMouseEventArgs args = new dfMouseEventArgs(MainUIHandle.MainRoot);
-        h.MouseDown(MainUIHandle.MainRoot, args);
-        h.Touched(MainUIHandle.MainRoot, args);
-        h.MouseUp(MainUIHandle.MainRoot, args);
-    }
-
     static void Collect(Transform t, string name, List<dfControl> found)
     {
         if (!t.gameObject.activeInHierarchy) return;
