@@ -109,7 +109,7 @@ namespace GameServer
                 {
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
-                // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag and the player-id binding (inherit).
+                // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
