@@ -124,7 +124,7 @@ namespace GameServer
                         {
                             { "2", new Dictionary<string, object>() },
                             { "3", new Dictionary<string, object>() },
-                            { "7", new Dictionary<string, object> { { "charge_flag", 1 } } },
+                            { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
                         }
                     },
                 };
