@@ -1,0 +1,65 @@
+// The hero area's part of the player state: hero shards, and what a hero's level and advance level make of its
+// cortege_base row.
+using System;
+using System.Collections.Generic;
+using System.Text.Json.Serialization;
+
+namespace GameServer
+{
+    public partial class Role
+    {
+        // Hero shards by hero type id (debris_list, object type 10).
+        public Dictionary<int, int> CortegeDebris = new Dictionary<int, int>();
+        public Cortege MainCortege()
+        {
+            return Corteges.Find(c => c[cortegePropertyDef.equipOrder] == 1);
+        }
+
+        public Cortege FindCortege(long id)
+        {
+            return Corteges.Find(c => c.Id == id);
+        }
+    }
+
+    public partial class Cortege
+    {
+        [JsonIgnore]
+        public int TypeId { get { return (int)this[cortegePropertyDef.typeId]; } }
+        [JsonIgnore]
+        public int Level { get { return (int)this[cortegePropertyDef.level]; } }
+        [JsonIgnore]
+        public int Advance { get { return (int)this[cortegePropertyDef.advanceLevel]; } }
+
+        // The values the client reads that follow from type, level and advance level: the row's skills (level 1
+        // when first given), next level's exp, and the stats (base + per-level gain + advance gains).
+        public void Refresh()
+        {
+            int type = TypeId;
+            if (this[cortegePropertyDef.baseTypeId] == 0)
+                this[cortegePropertyDef.baseTypeId] = HeroConfig.Cortege(type, cortegePropertyDef.baseTypeId);
+            Skill(cortegePropertyDef.talentSkillId, cortegePropertyDef.talentSkillLevel, HeroConfig.Cortege(type, cortegePropertyDef.talentSkillId));
+            Skill(cortegePropertyDef.awakeSkillId, cortegePropertyDef.awakeSkillLevel, HeroConfig.Cortege(type, cortegePropertyDef.awakeSkillId));
+            this[cortegePropertyDef.nextExp] = HeroConfig.NeedExp(Level);
+            long[] gain = HeroConfig.AdvanceGains(type, Advance);
+            int up = Math.Max(Level - 1, 0);
+            this[cortegePropertyDef.maxHp] = HeroConfig.Cortege(type, cortegePropertyDef.baseMaxHp) + HeroConfig.Cortege(type, cortegePropertyDef.deltaMaxHp) * up + gain[2];
+            this[cortegePropertyDef.physicalAttack] = HeroConfig.Cortege(type, cortegePropertyDef.basePhysicalAttack) + HeroConfig.Cortege(type, cortegePropertyDef.deltaPhysicalAttack) * up + gain[3];
+            this[cortegePropertyDef.physicalDefence] = HeroConfig.Cortege(type, cortegePropertyDef.basePhysicalDefence) + HeroConfig.Cortege(type, cortegePropertyDef.deltaPhysicalDefence) * up + gain[4];
+            this[cortegePropertyDef.magicAttack] = HeroConfig.Cortege(type, cortegePropertyDef.baseMagicAttack) + HeroConfig.Cortege(type, cortegePropertyDef.deltaMagicAttack) * up + gain[5];
+            this[cortegePropertyDef.magicDefence] = HeroConfig.Cortege(type, cortegePropertyDef.baseMagicDefence) + HeroConfig.Cortege(type, cortegePropertyDef.deltaMagicDefence) * up + gain[6];
+            this[cortegePropertyDef.veracity] = HeroConfig.Cortege(type, cortegePropertyDef.baseVeracity) + gain[7];
+            this[cortegePropertyDef.duck] = HeroConfig.Cortege(type, cortegePropertyDef.baseDuck) + gain[8];
+            this[cortegePropertyDef.fightCapacity] = this[cortegePropertyDef.maxHp] / 10 + this[cortegePropertyDef.physicalAttack] + this[cortegePropertyDef.magicAttack]
+                + this[cortegePropertyDef.physicalDefence] + this[cortegePropertyDef.magicDefence];
+        }
+
+        void Skill(cortegePropertyDef id, cortegePropertyDef level, long skillId)
+        {
+            if (skillId == 0)
+                return;
+            this[id] = skillId;
+            if (this[level] == 0)
+                this[level] = 1;
+        }
+    }
+}
