@@ -35,8 +35,10 @@ namespace GameServer
         public void Refresh()
         {
             int type = TypeId;
-            if (this[cortegePropertyDef.baseTypeId] == 0)
-                this[cortegePropertyDef.baseTypeId] = HeroConfig.Cortege(type, cortegePropertyDef.baseTypeId);
+            // The row's identity as the client keeps it in cortegeData (names are the client's: the name is the type id).
+            this[cortegePropertyDef.baseTypeId] = HeroConfig.Cortege(type, cortegePropertyDef.baseTypeId);
+            this[cortegePropertyDef.resource] = HeroConfig.Cortege(type, cortegePropertyDef.resource);
+            this[cortegePropertyDef.name] = type;
             Skill(cortegePropertyDef.talentSkillId, cortegePropertyDef.talentSkillLevel, HeroConfig.Cortege(type, cortegePropertyDef.talentSkillId));
             Skill(cortegePropertyDef.awakeSkillId, cortegePropertyDef.awakeSkillLevel, HeroConfig.Cortege(type, cortegePropertyDef.awakeSkillId));
             this[cortegePropertyDef.nextExp] = HeroConfig.NeedExp(Level);
