@@ -10,6 +10,8 @@ namespace GameServer
     {
         // Hero shards by hero type id (debris_list, object type 10).
         public Dictionary<int, int> CortegeDebris = new Dictionary<int, int>();
+        // The role's own skills (skill_base ids above 40000) learned so far, by level.
+        public Dictionary<int, int> RoleSkills = new Dictionary<int, int>();
         public Cortege MainCortege()
         {
             return Corteges.Find(c => c[cortegePropertyDef.equipOrder] == 1);
@@ -39,6 +41,14 @@ namespace GameServer
             this[cortegePropertyDef.baseTypeId] = HeroConfig.Cortege(type, cortegePropertyDef.baseTypeId);
             this[cortegePropertyDef.resource] = HeroConfig.Cortege(type, cortegePropertyDef.resource);
             this[cortegePropertyDef.name] = type;
+            // The role's hero has the three main skill slots and the PvP one, empty (0) until a skill is put in.
+            if (this[cortegePropertyDef.equipOrder] == 1)
+            {
+                foreach (cortegePropertyDef slot in new[] { cortegePropertyDef.bigAttackSkillId, cortegePropertyDef.bigAttackSkillLevel,
+                    cortegePropertyDef.bigDefenceSkillId, cortegePropertyDef.bigDefenceSkillLevel, cortegePropertyDef.bigAllSkillId,
+                    cortegePropertyDef.bigAllSkillLevel, cortegePropertyDef.pvpAutoSkillId, cortegePropertyDef.pvpAutoSkillLevel })
+                    this[slot] = this[slot];
+            }
             Skill(cortegePropertyDef.talentSkillId, cortegePropertyDef.talentSkillLevel, HeroConfig.Cortege(type, cortegePropertyDef.talentSkillId));
             Skill(cortegePropertyDef.awakeSkillId, cortegePropertyDef.awakeSkillLevel, HeroConfig.Cortege(type, cortegePropertyDef.awakeSkillId));
             this[cortegePropertyDef.nextExp] = HeroConfig.NeedExp(Level);
