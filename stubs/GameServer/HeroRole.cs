@@ -12,6 +12,9 @@ namespace GameServer
         public Dictionary<int, int> CortegeDebris = new Dictionary<int, int>();
         // The role's own skills (skill_base ids above 40000) learned so far, by level.
         public Dictionary<int, int> RoleSkills = new Dictionary<int, int>();
+        // The collection book: every hero type the role has had, and the sets (combine_prize, from 1) whose prize it took.
+        public List<int> CollectedCorteges = new List<int>();
+        public List<int> TakenCombinePrizes = new List<int>();
         public Cortege MainCortege()
         {
             return Corteges.Find(c => c[cortegePropertyDef.equipOrder] == 1);
