@@ -1,0 +1,334 @@
+extern alias server;
+
+using System;
+using System.IO;
+using Xunit;
+using Stand = server::GameServer;
+using Prop = server::RolePropertyDef;
+using Def = server::cortegePropertyDef;
+using Item = server::ItemPropertyDef;
+
+// Jobs 23-33 (heroes) from the program's start: a returning player logs in, opens the screen from the main city and
+// uses it; the server stand-in answers from the player's state, which the test reads back after the run.
+public class HeroJobTests : IDisposable
+{
+    const int Guan = 110013028, Zhang = 110013020, Archer = 110022074, Mage = 110021071;
+    const int LowExpItem = 1090004;
+    readonly string state = GameRun.TempPath("state.json");
+
+    public void Dispose()
+    {
+        File.Delete(state);
+    }
+
+    // A returning player (level 20, 50000 silver) and what the test gives it: heroes, shards, bag items.
+    Stand.Role Player(Action<Stand.Players, Stand.Role> give)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "hero", "pw1234");
+        Stand.Role role = players.Accounts["hero"].Role;
+        give(players, role);
+        players.Save(state);
+        return role;
+    }
+
+    static Stand.Cortege Hero(Stand.Players players, Stand.Role role, int type, int level = 10)
+    {
+        return Stand.HeroHandlers.NewCortege(players, role, type, level);
+    }
+
+    static void Bag(Stand.Players players, Stand.Role role, int type, long count)
+    {
+        Stand.BagItem item = new Stand.BagItem { Id = players.NextObjectId++ };
+        item[Item.typeId] = type;
+        item[Item.count] = count;
+        role.Bag.Add(item);
+    }
+
+    // Logs in and clicks a main city button; then the test's own commands.
+    static string Run(string state, string button, string then)
+    {
+        return GameRun.Run(GameRun.Login("hero", "pw1234") + "wait 4s\nclick " + button + "\nwait 1s\n" + then + "\nshow", null, state);
+    }
+
+    Stand.Role Saved()
+    {
+        return Stand.Players.Load(state).Accounts["hero"].Role;
+    }
+
+    static string Last(string output)
+    {
+        return output.Substring(output.LastIndexOf("== shown:"));
+    }
+
+    // Job 23: the shards tab lists the shards held; composing takes a hero's worth of shards and gives the hero.
+    [Fact]
+    public void ComposingAHeroFromShardsTakesItsShards()
+    {
+        Player((p, r) => { r.CortegeDebris[Archer] = 12; r.CortegeDebris[Zhang] = 5; });
+
+        string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
+
+        Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110022074fragment\"", output);
+        Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroPowerLine/HeroPowerLabel <dfLabel> \"12/10\"", output);
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.CortegeDebris[Archer]);
+        Assert.Equal(5, role.CortegeDebris[Zhang]);
+        Assert.Single(role.Corteges, c => c.TypeId == Archer);
+    }
+
+    // Job 24: a hero's detail shows its level against the player's, its stats, fates and skills.
+    [Fact]
+    public void TheHeroDetailShowsTheHerosValues()
+    {
+        Player((p, r) => Hero(p, r, Guan));
+
+        string output = Run(state, "hero", "click HeroIconSprit\nwait 2");
+
+        Assert.Contains("HERO_yingxiongInfoLevel <dfLabel> \"10/20\"", output);
+        Assert.Contains("HERO_yingxiongName <dfLabel> \"CORTEGE_NAME_110013028\"", output);
+        Assert.Contains("cortege_property_111: <span style=\"color: #55c828;\">1885</span>", output);
+        Assert.Contains("HERO_yuanfenTitle <dfLabel> \"FATE_NAME_3\"", output);
+        Assert.Contains("HERO_jinengName1 <dfLabel> \"SKILL_NAME_2012\"", output);
+    }
+
+    // Job 25: exp items fed to a hero level it up; closing sends them, the server takes the items and the silver.
+    [Fact]
+    public void LevellingAHeroUpTakesTheExpItemsAndSilver()
+    {
+        Player((p, r) => { Hero(p, r, Guan); Bag(p, r, LowExpItem, 5); });
+
+        string output = Run(state, "hero", "click HeroLeftBtn\nwait 2\nclick lowButton\nwait 2\nclick lowButton\nwait 2\nshow\nclick HERO_qianghuaCloseButton\nwait 1s");
+
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"11/20\"", output);
+        Assert.Contains("HERO_qianghuaLowNumber <dfLabel> \"3\"", output);
+        Assert.DoesNotContain("HERO_qianghuaRootPanel_fixed", Last(output));
+        Stand.Role role = Saved();
+        Stand.Cortege hero = role.Corteges.Find(c => c.TypeId == Guan);
+        Assert.Equal(11, hero.Level);
+        Assert.Equal(2 * 1500 - 2800, hero[Def.curExp]);
+        Assert.Equal(50000 - 2800, role[Prop.silverCoin]);
+        Assert.Equal(3, role.CountOf(LowExpItem));
+    }
+
+    // Job 26: advancing a hero takes a duplicate hero and the silver; the success panel shows before and after.
+    [Fact]
+    public void AdvancingAHeroTakesADuplicateAndSilver()
+    {
+        Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Guan, 1); });
+
+        string output = Run(state, "hero", "click HeroRightBtn\nwait 2\nclick HERO_jinjieConfirm\nwait 1s");
+
+        Assert.Contains("HERO_jinjieCardNumber <dfLabel> \"1/1\"", output);
+        Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/success/after <dfLabel> \"+1\"", output);
+        Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/num/num1/after <dfLabel> \"1985\"", output);
+        Stand.Role role = Saved();
+        Stand.Cortege hero = Assert.Single(role.Corteges, c => c.TypeId == Guan);
+        Assert.Equal(1, hero.Advance);
+        Assert.Equal(50000 - 2000, role[Prop.silverCoin]);
+    }
+
+    // Job 27: enhancing a hero's talent skill raises its level for the silver of the cost table.
+    [Fact]
+    public void EnhancingAHerosSkillRaisesItsLevel()
+    {
+        Player((p, r) => Hero(p, r, Guan));
+
+        string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_jinengShengji1\nwait 2\nclick HERO_shengjiButton\nwait 1s");
+
+        Assert.Contains("HERO_shengjiLv <dfLabel> \"Lv.2/10\"", output);
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.talentSkillLevel]);
+        Assert.Equal(50000 - 500, role[Prop.silverCoin]);
+    }
+
+    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers.
+    [Fact]
+    public void HeroesJoinTheLineupAndACheerSlot()
+    {
+        Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Archer, 8); });
+
+        string output = Run(state, "zhengrong", "click AddHeroPanel\nwait 2\nclick ChooseBtn\nwait 1s\nshow\n" +
+            "click bagua\nwait 2\nclick slot1\nwait 2\nclick ChooseBtn\nwait 1s");
+
+        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"CORTEGE_NAME_110013028\"", output);
+        Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"CORTEGE_NAME_110022074\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.equipOrder]);
+        Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
+    }
+
+    // Job 29: the role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
+    [Fact]
+    public void TheRolesSkillsAreLevelledAndPutInTheirSlots()
+    {
+        Player((p, r) => { });
+
+        string output = Run(state, "skill", "click TreeSprite1\nwait 2\nclick HERO_shengjiButton\nwait 1s\nclick HERO_shengjiExit\nwait 2\n" +
+            "drag TreeSprite1 Slot1\nwait 1s\ncheck Checkbox2\nwait 2\ndrag TreeSprite5 Slot4\nwait 1s");
+
+        Assert.Contains("SkillConfigTreePanel(Clone)/TreeLevelColor1 <dfLabel> \"2\"", Last(output));
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot4/SlotLabel4 <dfLabel> \"SKILL_NAME_40005\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.RoleSkills[40001]);
+        Assert.Equal(40001, role.Corteges[0][Def.bigAttackSkillId]);
+        Assert.Equal(2, role.Corteges[0][Def.bigAttackSkillLevel]);
+        Assert.Equal(40005, role.Corteges[0][Def.pvpAutoSkillId]);
+        Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
+    }
+
+    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once.
+    [Fact]
+    public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
+    {
+        Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
+
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
+
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"CORTEGE_NAME_110013020\"", output);
+        Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", output);
+        Assert.DoesNotContain("TuJianShouJiBtn", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(new[] { 1 }, role.TakenCombinePrizes);
+        Assert.Equal(50000 + 5000, role[Prop.silverCoin]);
+    }
+
+    // Job 32: the recommended teams show which heroes the player has; a team's bagua lists its fates, the ones its
+    // owned heroes make active.
+    [Fact]
+    public void RecommendedTeamsShowTheirFates()
+    {
+        Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
+
+        string output = Run(state, "TuiJian", "click bagua\nwait 1s");
+
+        Assert.Contains("PartyCombine(Clone)/HeroIcon3/HeroName <dfLabel> \"CORTEGE_NAME_110022074\" [gray]", output);
+        Assert.Contains("TuiJianBaGua(Clone)/SlotList/slot1/name <dfLabel> \"CORTEGE_NAME_110021071\" [gray]", output);
+        Assert.Contains("<span style=\"color:#caa892;\">FATE_NAME_3: with CORTEGE_NAME_110013020, cortege_property_111 +<span style=\"color:#69d911;\">150</span></span>", output);
+        Assert.Contains("<span style=\"color:#815846;\">FATE_NAME_4:", output);
+    }
+
+    // The rules and mistakes the hero screens check before anything is sent.
+
+    // Job 23: a hero's compose button stays off until its shards are all there; nothing is composed.
+    [Fact]
+    public void TooFewShardsLeaveComposeOff()
+    {
+        Player((p, r) => r.CortegeDebris[Zhang] = 5);
+
+        string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nclick HeroLeftBtn\nwait 1s");
+
+        Assert.Contains("HeroLeftBtn <dfButton> \"compose_name_btn\" [disabled] [gray]", output);
+        Assert.Contains("? HeroLeftBtn can't be clicked", output);
+        Stand.Role role = Saved();
+        Assert.Equal(5, role.CortegeDebris[Zhang]);
+        Assert.DoesNotContain(role.Corteges, c => c.TypeId == Zhang);
+    }
+
+    // Job 24: a hero at its quality's last advance level gets the detail screen's hint instead of the advance screen.
+    [Fact]
+    public void AHeroAtItsLastAdvanceLevelCannotAdvance()
+    {
+        Player((p, r) => { Stand.Cortege c = Hero(p, r, Guan); c[Def.advanceLevel] = 7; c.Refresh(); });
+
+        string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_jinjieButton\nwait 2");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"reached_max_rank\"", Last(output));
+        Assert.DoesNotContain("HERO_jinjieRootPanel_fixed", Last(output));
+    }
+
+    // Job 25: without exp items the level-up screen says so, and closing it sends nothing.
+    [Fact]
+    public void LevellingUpWithoutExpItemsIsRefused()
+    {
+        Player((p, r) => Hero(p, r, Guan));
+
+        string output = Run(state, "hero", "click HeroLeftBtn\nwait 2\nclick lowButton\nwait 2\nshow\nclick HERO_qianghuaCloseButton\nwait 1s");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"not_enough_cortege_upgrade_item\"", output);
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"10/20\"", output);
+        Stand.Role role = Saved();
+        Assert.Equal(10, role.Corteges.Find(c => c.TypeId == Guan).Level);
+        Assert.Equal(50000, role[Prop.silverCoin]);
+    }
+
+    // Job 26: without the silver the advance screen offers to buy silver and sends nothing.
+    [Fact]
+    public void AdvancingWithoutTheSilverOffersToBuySilver()
+    {
+        Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Guan, 1); r[Prop.silverCoin] = 100; });
+
+        string output = Run(state, "hero", "click HeroRightBtn\nwait 2\nclick HERO_jinjieConfirm\nwait 1s");
+
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"go_to_buy_sliver\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.Corteges.FindAll(c => c.TypeId == Guan).Count);
+        Assert.Equal(100, role[Prop.silverCoin]);
+    }
+
+    // Job 27: a skill's next level needs the hero's advance level (HeroShengJiUIHandle.limitList); short of it, the hint.
+    [Fact]
+    public void ASkillLevelBeyondTheAdvanceLevelIsRefused()
+    {
+        Player((p, r) => { Stand.Cortege c = Hero(p, r, Guan); c[Def.talentSkillLevel] = 2; });
+
+        string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_jinengShengji1\nwait 2\nclick HERO_shengjiButton\nwait 1s");
+
+        Assert.Contains("HERO_shengjiRequirement <dfLabel> \"jinengshengji_tip3\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"jinengshengji_tip4\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.talentSkillLevel]);
+        Assert.Equal(50000, role[Prop.silverCoin]);
+    }
+
+    // Job 28: a lineup place the role's level has not opened tells the level it opens at (role_level_config).
+    [Fact]
+    public void ALockedLineupPlaceTellsItsLevel()
+    {
+        Player((p, r) => { r[Prop.Level] = 3; r.Corteges[0][Def.level] = 3; Hero(p, r, Guan, 3); });
+
+        string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"open_less_level\"", Last(output));
+    }
+
+    // Job 29: a role skill's next level waits for the player level its limits name; short of it, the hint.
+    [Fact]
+    public void ARoleSkillBeyondThePlayerLevelIsRefused()
+    {
+        Player((p, r) => r.RoleSkills[40001] = 5);
+
+        string output = Run(state, "skill", "click TreeSprite1\nwait 2\nclick HERO_shengjiButton\nwait 1s");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"jinengshengji_tip2\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(5, role.RoleSkills[40001]);
+        Assert.Equal(50000, role[Prop.silverCoin]);
+    }
+
+    // Job 31: a set not yet complete offers no prize: its button stays grey and nothing is taken.
+    [Fact]
+    public void AnIncompleteSetGivesNoPrize()
+    {
+        Player((p, r) => Hero(p, r, Archer, 8));
+
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nclick CombineTab\nwait 1s\nclick \"CombineSlot(Clone)\" 2\nwait 1\nclick TuJianShouJiBtn\nwait 1s");
+
+        Assert.Contains("TuJianShouJiBtn <dfButton> [gray]", Last(output));
+        Stand.Role role = Saved();
+        Assert.Empty(role.TakenCombinePrizes);
+        Assert.Equal(50000, role[Prop.silverCoin]);
+    }
+
+    // Job 32: the advanced and top teams open at levels 40 and 60; below them their tabs are not offered.
+    [Fact]
+    public void HigherTeamsWaitForTheirLevels()
+    {
+        Player((p, r) => { });
+
+        string output = Run(state, "TuiJian", "click advance\nwait 1");
+
+        Assert.DoesNotContain("Tabstrip/advance", output);
+        Assert.DoesNotContain("Tabstrip/super", output);
+        Assert.Contains("? advance can't be clicked", output);
+    }
+}
