@@ -100,6 +100,7 @@ namespace GameServer
         // What the client needs before gsInsideGame: the guide step decides FirstScene (0) or MainCity.
         static void EnterGame(Session s)
         {
+            HeroHandlers.Entering(s);
             Players players = s.Server.Players;
             Dictionary<string, object> trigger, config, maps, tollgates, bulletins, corteges, inside;
             lock (players.Lock)
