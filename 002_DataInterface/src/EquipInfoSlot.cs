@@ -45,7 +45,7 @@ public class EquipInfoSlot : ItemInfoSlotBase
 
     void OnClickInfo(dfControl control, dfMouseEventArgs mouseEvent)
     {
-        CommonUtil.InitItemInfoUIHandle(0, ItemInfo.ID, 0);
+        CommonUtil.InitItemInfoUIHandle((int)eEquipInfoEnterType.BaoGuo, ItemInfo.ID, 0);
     }
 
     void OnDestroy()

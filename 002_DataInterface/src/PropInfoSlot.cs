@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// One cell of the bag's item pages: icon, name in the item's quality colour and the count held.
-/// Tapping the icon opens the use-item panel.
+/// Tapping the icon opens what the item's canUse calls for: the use-item panel, the compose panel of a
+/// drawing, the choose-one dialog of a select bag, else the item's info.
 /// </summary>
 public class PropInfoSlot : ItemInfoSlotBase
 {
@@ -24,7 +25,21 @@ public class PropInfoSlot : ItemInfoSlotBase
 
     void OnClickInfo(dfControl control, dfMouseEventArgs mouseEvent)
     {
-        UseItemUIHandle.Create(ItemInfo.ID);
+        switch ((ItemCanUseType)ItemInfo.Config.canUse)
+        {
+            case ItemCanUseType.normal:
+                UseItemUIHandle.Create(ItemInfo.ID);
+                break;
+            case ItemCanUseType.drawingItem:
+                EquipmentComposeUIHandle.Create(RootPanel, ItemInfo.typeID);
+                break;
+            case ItemCanUseType.selectBag:
+                SelectHero.Create(ItemInfo.ID, ItemInfo.typeID);
+                break;
+            default:
+                CommonUtil.ShowInfo((int)ObjectType.item, ItemInfo.typeID);
+                break;
+        }
     }
 
     void OnDestroy()
