@@ -191,7 +191,8 @@ public class dfTabContainer : dfControl
 
 public class dfTabstrip : dfControl
 {
-    private int selectedIndex;
+    // No tab is selected until one is (the screens' first SelectedIndex = 0 raises the change).
+    private int selectedIndex = -1;
 
     public event PropertyChangedEventHandler<int> SelectedIndexChanged;
 
@@ -204,7 +205,11 @@ public class dfTabstrip : dfControl
         get { return selectedIndex; }
         set
         {
-            if (TabPages != null) TabPages.SelectedIndex = value;
+            // A plain-text prefab holds no TabPages reference: the tab container beside the strip is its pages.
+            var pages = TabPages;
+            if (pages == null && Parent != null)
+                foreach (var c in Parent.Controls) if (c is dfTabContainer) pages = (dfTabContainer)c;
+            if (pages != null) pages.SelectedIndex = value;
             if (value == selectedIndex) return;
             selectedIndex = value;
             var tabs = Controls;
