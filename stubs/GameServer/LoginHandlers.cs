@@ -170,6 +170,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgGetTollgateList, tollgates);
             s.Send(eMsgEventID.eMsgBulletinResponse, bulletins);
             s.Send(eMsgEventID.eMsgEventID_CortegeList, corteges);
+            ItemHandlers.SendBag(s);
             s.Send(eMsgEventID.eMsgInsideGame, inside);
             s.InGame = true;
             Console.WriteLine("game server: " + s.Account.Name + " in game, guide step " + trigger["main_guide_step"]);
