@@ -109,11 +109,12 @@ namespace GameServer
                 {
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
-                // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag.
+                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
                         {
+                            { "1", ItemHandlers.VipTable },
                             { "3", new Dictionary<string, object>() },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 } } },
                         }
