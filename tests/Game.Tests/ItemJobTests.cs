@@ -22,7 +22,12 @@ public class ItemJobTests : IDisposable
     // A returning player at this level holding these items (type id, count pairs).
     Stand.Role Player(int level, params int[] items)
     {
-        Stand.Players players = GameRun.ReturningPlayer(state, Account, Password, level: level);
+        return Player(level, 50000, items);
+    }
+
+    Stand.Role Player(int level, long silver, params int[] items)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, Account, Password, level: level, silver: silver);
         Stand.Role r = players.Accounts[Account].Role;
         for (int i = 0; i < items.Length; i += 2)
             Stand.ItemHandlers.Give(players, r, items[i], items[i + 1]);
@@ -98,5 +103,173 @@ public class ItemJobTests : IDisposable
         Assert.Equal(100 + 6 * 10, Item(r, 2011001)[ItemProp.physicalAttackPlus]);
         Assert.Null(Item(r, 1090001));
         Assert.Equal(50000 - 200 * (1 + 2 + 3 + 4 + 5 + 6), r[Prop.silverCoin]);
+    }
+
+    // Job 36: below item level 50 the refine tab gives the code's own hint; at 50 a refine takes a stone and rolls the
+    // three refine values, and saving makes the roll the item's.
+    [Fact]
+    public void ARefineRollIsKeptWhenSaved()
+    {
+        Player(20, 2011001, 1, 2021001, 1, 1090002, 5);
+        SetLevel(2021001, 50);
+
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\nshow\nclick CloseBtn\n" +
+            "click Armet\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\nclick SingleRefineBtn\nwait 1s\nshow\n" +
+            "click SaveRefineResultBtn\nwait 1s\nshow"));
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"IntensifyTip\"", shown[1]);
+        Assert.Contains("ResultPanel/SaveRefineResultBtn <dfButton>", shown[2]);
+        Assert.Contains("ResultPanel/ItemCount <dfLabel> \"4\"", shown[2]);
+        Assert.Contains("ChoosePanel/ItemCount <dfLabel> \"4\"", shown[3]);
+        Assert.DoesNotContain("ResultPanel", shown[3]);
+        Stand.Role r = Saved();
+        Stand.BagItem helmet = Item(r, 2021001);
+        Assert.Equal(4, Item(r, 1090002)[ItemProp.count]);
+        Assert.Empty(r.RefineRolls);
+        int row = 0;
+        foreach (ItemProp p in new[] { ItemProp.refineMagicAttackPlus, ItemProp.refineFinalDamageSubtract, ItemProp.refineVeracityPlus })
+            Assert.Contains("ChoosePanel/AttrPanel/attr" + row++ + "/CurValue <dfLabel> \"" + helmet[p] + "\"", shown[3]);
+        Assert.Equal(300 + 49 * 30, helmet[ItemProp.maxHpPlus]);
+        Assert.Equal(helmet[ItemProp.refineVeracityPlus], helmet[ItemProp.veracityPlus]);
+    }
+
+    // Job 37: a drawing, its materials and silver make the equipment; with the drawing gone the panel says materials
+    // are short and the button is off.
+    [Fact]
+    public void ComposeTurnsADrawingIntoEquipment()
+    {
+        Player(20, 4011002, 1, 1090001, 5);
+
+        string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nshow\nclick ComposeButtonOK\nwait 3s\nshow"));
+
+        Assert.Contains("ComposeCountText <dfLabel> \"5/5\"", shown[1]);
+        Assert.Contains("ComposeTipText <dfLabel> \"Materials ready.\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_2011002x1\"", shown[2]);
+        Assert.Contains("ComposeCountText1 <dfLabel> \"0/1\"", shown[2]);
+        Assert.Contains("ComposeTipText <dfLabel> \"Not enough materials.\"", shown[2]);
+        Assert.Contains("ComposeButtonOK <dfButton> [disabled]", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Null(Item(r, 4011002));
+        Assert.Null(Item(r, 1090001));
+        Assert.Equal(1, Item(r, 2011002)[ItemProp.level]);
+        Assert.Equal(45000, r[Prop.silverCoin]);
+    }
+
+    // Job 38: the horse fed with its lesser copies gains their exp (sent when the panel closes), and a refine level
+    // takes a horse refine item and silver; feeding nothing gets the code's own hint.
+    [Fact]
+    public void ATalismanIsFedAndRefined()
+    {
+        Player(40, 3061001, 1, 3061002, 2, 1090020, 5);
+
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Talisman\nwait 5\nclick InfoPic 1\nwait 5\nclick TabList/UpgradeBtn\n" +
+            "click EquipUpgradePanel/UpgradeBtn\nclick AutoUpgradeBtn\nwait 2\nshow\nclick EquipUpgradePanel/UpgradeBtn\nwait 4s\n" +
+            "click TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick CloseBtn\nwait 1s"));
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"haimeifangrucailiao\"", shown[1]);
+        Assert.Contains("EquipUpgradePanel/ExpAdd <dfLabel> \"100\"", shown[1]);
+        Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[2]);
+        Assert.Contains("EquipRefinePanel/AttrPanel/value <dfLabel> \"talisman_refine_level1", shown[2]);
+        Stand.Role r = Saved();
+        Stand.BagItem horse = Item(r, 3061001);
+        Assert.Equal(2, horse[ItemProp.level]);
+        Assert.Equal(1, horse[ItemProp.intensifyLevel]);
+        Assert.Equal(500 + 50, horse[ItemProp.maxHpPlus]);
+        Assert.Null(Item(r, 3061002));
+        Assert.Equal(4, Item(r, 1090020)[ItemProp.count]);
+        Assert.Equal(50000 - 100 * 2 - 1000, r[Prop.silverCoin]);
+    }
+
+    // Job 39: a jewellery level takes a hammer and silver; with no hammer left the code's own hint shows.
+    [Fact]
+    public void JewelleryUpgradesWithHammers()
+    {
+        Player(20, 3081001, 1, 1090016, 1);
+
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Talisman\nwait 5\nclick InfoPic\nwait 5\nclick EquipUpgradePanel/UpgradeBtn\n" +
+            "wait 1s\nshow\nclick EquipUpgradePanel/UpgradeBtn\nwait 2\nshow"));
+
+        Assert.Contains("BasicInfo/level <dfLabel> \"2\"", shown[1]);
+        Assert.Contains("EquipUpgradePanel/AttrPanel/attr1/CurValue <dfLabel> \"55\"", shown[1]);
+        Assert.Contains("consume/CurCopper <dfLabel> \"1/0\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughhammer\"", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(2, Item(r, 3081001)[ItemProp.level]);
+        Assert.Null(Item(r, 1090016));
+        Assert.Equal(50000 - 300, r[Prop.silverCoin]);
+    }
+
+    // Job 40: using food adds its stamina; the choose-one box asks for a pick first, then gives the picked entry.
+    [Fact]
+    public void TheBagUsesFoodAndOpensAChooseOneBox()
+    {
+        Player(20, 1100001, 3, 1140001, 1);
+
+        string[] shown = Shown(Play("click daoju\nwait 5\nshow\nclick InfoPic 1\nwait 2\nclick Ensure\nwait 2s\nclick InfoPic 1\nwait 2\n" +
+            "click ButtonOK\nclick back 2\nclick ButtonOK\nwait 1s\nclick Other\nwait 2\nshow"));
+
+        Assert.Contains("PropSlot(Clone)/Name <dfLabel> \"ITEM_NAME_1100001\"", shown[1]);
+        Assert.Contains("PropSlot(Clone)/Count <dfLabel> \"3\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Stamina +15\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"select_hero_fisrt\"", shown[2]);
+        Assert.Contains("OtherPage/PropSlot(Clone)/Name <dfLabel> \"ITEM_NAME_1090002\"", shown[2]);
+        Assert.Contains("OtherPage/PropSlot(Clone)/Count <dfLabel> \"10\"", shown[2]);
+        Assert.DoesNotContain("ITEM_NAME_1140001", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(60 + 15, r[Prop.strength]);
+        Assert.Null(Item(r, 1100001));
+        Assert.Null(Item(r, 1140001));
+        Assert.Equal(10, Item(r, 1090002)[ItemProp.count]);
+    }
+
+    // Job 41: the forged item's sources: a stage open at the player's level is jumped to; an activity from level 30
+    // gets the code's own hint.
+    [Fact]
+    public void WhereToGetItJumpsToItsSource()
+    {
+        Player(20, 4011002, 1);
+
+        string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeOutputIcon\nwait 2\nshow\n" +
+            "click EquipSourcePanel/activity/0\nclick EquipSourcePanel/tollgate/0\nwait 2\nshow\nlog"));
+
+        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"TOLLGATE_NAME_101\"", shown[1]);
+        Assert.Contains("EquipSourcePanel/activity/0/Label <dfLabel> \"source_name_activity_1\"", shown[1]);
+        Assert.Contains("EquipSourcePanel/shop/empty <dfLabel>", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 30.\"", shown[2]);
+        Assert.Contains("SetTargetTollgate requestMapID: 1 requestTollgateID: 101", shown[2]);
+    }
+
+    // The server refuses what the player can't pay for with the refusal's tip, and changes nothing.
+    [Fact]
+    public void AnUpgradeThePlayerCannotPayForIsRefused()
+    {
+        Player(20, 100L, 2011001, 1, 1090001, 5);
+
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick InfoPic\nwait 5\nclick EquipUpgradePanel/UpgradeBtn\nwait 1s\nshow"));
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough silver.\"", shown[1]);
+        Assert.Contains("BasicInfo/level <dfLabel> \"1\"", shown[1]);
+        Stand.Role r = Saved();
+        Assert.Equal(1, Item(r, 2011001)[ItemProp.level]);
+        Assert.Equal(5, Item(r, 1090001)[ItemProp.count]);
+        Assert.Equal(100, r[Prop.silverCoin]);
+    }
+
+    // Refine rolls, however many, keep each value between 0 and its top for the item's level (base 20 + 2 a level
+    // past 1 for this helmet), and the stones they took are gone.
+    [Fact]
+    public void RefineValuesStayWithinTheirTop()
+    {
+        Player(20, 2021001, 1, 1090002, 30);
+        SetLevel(2021001, 50);
+
+        Play("click zhuangbei\nwait 5\nclick Armet\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\n" +
+            "click MultipleRefineBtn\nwait 1s\nclick ReOperateBtn\nwait 1s\nclick ReOperateBtn\nwait 1s\nclick SaveRefineResultBtn\nwait 1s");
+
+        Stand.Role r = Saved();
+        Stand.BagItem helmet = Item(r, 2021001);
+        Assert.Equal(15, Item(r, 1090002)[ItemProp.count]);
+        foreach (ItemProp p in new[] { ItemProp.refineMagicAttackPlus, ItemProp.refineFinalDamageSubtract, ItemProp.refineVeracityPlus })
+            Assert.InRange(helmet[p], 0, 20 + 2 * 49);
     }
 }
