@@ -366,7 +366,7 @@ public class FightHandle : MonoBehaviour {
 			FightConfigHelper.Instance.ReadSkillConfig();			
 		});
 		
-		int sceneIndex = UnityEngine.Random.Range(0, sceneDef.Count - 1);
+		int sceneIndex = UnityEngine.Random.Range(0, sceneDef.Count);
 		string sceneName = sceneDef[sceneIndex];		
 		
 		if (fightType == 2)

@@ -150,6 +150,130 @@ namespace Game.Tests
             }
         }
 
+        // The fight's rules and error paths.
+
+        // A whole fight through the program's own IFightConfig (FightConfigHelper: skill_value, skill_effect_config and
+        // skill{id} XML under Resources/Config), run by FightHandle's offline loop: the same seed plays out the same.
+        [Fact]
+        public void AWholeFightThroughFightConfigHelperReplaysTheSameFromItsSeed()
+        {
+            ReadConfigFromResources();
+            Dictionary<string, object> msg = FightData(1234,
+                new[] { HeroData(1, 110012000, 1, 900, 120, 1001, 0, new[] { 41101, 41102, 41303 }), HeroData(2, 120010001, 2, 600, 100, 10002, 21001) },
+                new[] { HeroData(11, 300010001, 0, 300, 60, 1001), HeroData(12, 300010001, 0, 300, 60, 1001) },
+                new[] { HeroData(13, 300010002, 0, 800, 80, 1001) });
+            List<string> outcomes = new List<string>();
+            for (int i = 0; i < 2; i++)
+            {
+                List<HeroData> mine = new List<HeroData>();
+                List<List<HeroData>> waves = new List<List<HeroData>>();
+                FightHandle.GetFightList(msg, ref mine, ref waves);
+                FightController c = new FightController();
+                FightResult result = FightHandle.CalculateFightResult(c, mine, waves, 1234);
+                outcomes.Add(result + ":" + string.Join(",", c.AllMyList.ConvertAll(h => h.CurrentHP + "/" + h.DealDamage)));
+            }
+            Assert.StartsWith("Win:", outcomes[0]);
+            Assert.Equal(outcomes[0], outcomes[1]);
+            Assert.Equal(6f, FightConfigHelper.Instance.GetSkillConfig(41101).cdTime);
+            Assert.Equal(new List<string> { "Effect/Skill/41101" }, FightConfigHelper.Instance.GetSkillEffectConfig(41101));
+            Assert.Null(FightConfigHelper.Instance.GetSkillEffectConfig(1001));
+        }
+
+        // jobs.md §7 item 19: the random scene of a fight with none of its own can be any of FightHandle.sceneDef, the last too.
+        [Fact]
+        public void AFightWithoutItsOwnSceneCanGetEverySceneListed()
+        {
+            ReadConfigFromResources();
+            Action<string> loader = UnityEngine.Player.SceneLoader;
+            UnityEngine.Player.SceneLoader = name => { };
+            HashSet<string> picked = new HashSet<string>();
+            try
+            {
+                UnityEngine.Random.seed = 7;
+                Dictionary<string, object> msg = FightData(1, new[] { HeroData(1, 110012000, 1, 900, 120, 1001) }, new[] { HeroData(11, 300010001, 0, 300, 60, 1001) });
+                msg["fight_type"] = "0";
+                for (int i = 0; i < 100; i++)
+                {
+                    FightHandle.GetFightData(msg);
+                    picked.Add(Globe.loadName);
+                }
+            }
+            finally
+            {
+                UnityEngine.Player.RunFrame(1f / 30);
+                UnityEngine.Object.Destroy(ResourceLoader.Instance.gameObject);
+                UnityEngine.Player.RunFrame(1f / 30);
+                UnityEngine.Player.SceneLoader = loader;
+            }
+            Assert.Equal(new HashSet<string>(FightHandle.sceneDef), picked);
+        }
+
+        // The server's fight for a tollgate: the role's hero first, with its specials and stats grown by level; the
+        // tollgate's waves, or its captain alone at the tollgate's level.
+        [Fact]
+        public void TheServersFightHasTheRolesHeroAndTheTollgatesWaves()
+        {
+            using (FightRun run = new FightRun(r => { }))
+            {
+                List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
+                MsgHandler.MsgEventHandler keep = m => received.Add(m);
+                MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
+                run.Attack(1, 1012);
+                run.Until(() => received.Count == 1);
+                run.Until(() => run.Fight != null && run.Fight.IsProcessOn);
+                run.Click("Pause");
+                run.Click("Giveup");
+                run.Attack(1, 1013);
+                run.Until(() => received.Count == 2);
+                MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
+
+                Dictionary<string, object> lineup = received[0]["attack_lineup"].ToMsg();
+                Dictionary<string, object> hero = lineup["1"].ToMsg();
+                Assert.Single(lineup);
+                Assert.Equal("1", hero["equip_order"]);
+                Assert.Equal("41101", hero["big_attack_skill_id"]);
+                Assert.Equal("41303", hero["big_all_skill_id"]);
+                Assert.Equal((900 + 90 * 4).ToString(), hero["max_hp"]);
+                Dictionary<string, object> waves = received[0]["defense_series"].ToMsg();
+                Assert.Equal(2, waves.Count);
+                Assert.Equal(3, waves["1"].ToMsg()["defense_lineup_data"].ToMsg().Count);
+                Assert.Equal(2, waves["2"].ToMsg()["defense_lineup_data"].ToMsg().Count);
+                Dictionary<string, object> captain = received[1]["defense_series"].ToMsg()["1"].ToMsg()["defense_lineup_data"].ToMsg()["1"].ToMsg();
+                Assert.Equal("300010003", captain["type_id"]);
+                Assert.Equal("1", captain["level"]);
+                Assert.NotEqual(received[0]["fight_id"], received[1]["fight_id"]);
+                Assert.Equal(received[1]["fight_id"].ToInt(), run.Role.FightId);
+            }
+        }
+
+        // Refusals: too little strength and no attacks left get attackTollgate's tips; a result for a fight the server did
+        // not hand out gets its tip, and changes nothing.
+        [Fact]
+        public void RefusedAttacksAndAResultNotHandedOutGiveNothing()
+        {
+            using (FightRun run = new FightRun(r =>
+            {
+                r[Prop.strength] = 5;
+                r.Tollgates[1012] = new server::GameServer.TollgateState { MapId = 1, FightCount = 10 };
+            }))
+            {
+                run.Attack(1, 1011);
+                run.Until(() => run.ShowsText("Not enough strength."));
+                run.Attack(1, 1012);
+                run.Until(() => run.ShowsText("No attacks left at this tollgate today."));
+                Network.SendCommonMsg(eMsgEventID.MSGEVENT_BATTLE, new Dictionary<string, object>
+                {
+                    { "tollgate_id", 1011 }, { "fight_id", 99 }, { "skill_series", "|" }, { "is_win", true },
+                });
+                run.Until(() => run.ShowsText("That fight was not yours to report."));
+                Assert.Null(run.Fight);
+                Assert.Equal(5, run.Role[Prop.strength]);
+                Assert.Equal(50000, run.Role[Prop.silverCoin]);
+                Assert.Equal(0, run.Role.Corteges[0][Hero.curExp]);
+                Assert.False(run.Role.Tollgates.ContainsKey(1011));
+            }
+        }
+
         // A hero as the server's fight_data lays it out (FightHandle.ConvertToHeraData's keys).
         static Dictionary<string, object> HeroData(long id, int typeId, int order, long hp, int attack, int normalSkill, int awakeSkill = 0, int[] sp = null)
         {
