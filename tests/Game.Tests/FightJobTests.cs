@@ -254,6 +254,7 @@ namespace Game.Tests
             using (FightRun run = new FightRun(r =>
             {
                 r[Prop.strength] = 5;
+                r.Maps[1] = new server::GameServer.MapState();
                 r.Tollgates[1012] = new server::GameServer.TollgateState { MapId = 1, FightCount = 10 };
             }))
             {

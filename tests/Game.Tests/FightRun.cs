@@ -14,12 +14,13 @@ namespace Game.Tests
 {
     // The program as the host runs it, in this process: the Unity stand-in's player loop with the scenes a tollgate fight
     // goes through (Login's GameController, Loading, MainCity, the fight scene, as host/Scenes.cs builds them), the game's
-    // own login and network layer against the server stand-in on 127.0.0.1. Until the tollgate screen is in (branch
+    // own login and network layer against the server stand-in on 127.0.0.1 (FIGHTRUN_LOG=FILE keeps the game's log). Until the tollgate screen is in (branch
     // campaign), Attack plays its part as TollgateUIHandle.FightClickEventHandler and FightEndCallBack do.
     sealed class FightRun : IDisposable
     {
         public readonly Stand.Server Server;
-        readonly string data = GameRun.TempPath("fight");
+        // One data folder for the process: the game keeps its paths in statics (PathHelper) from the first run.
+        static readonly string data = GameRun.TempPath("fight");
         readonly StringWriter log = new StringWriter();
         readonly TextWriter console = Console.Out, errors = Console.Error;
         List<GameObject> made;
@@ -51,6 +52,7 @@ namespace Game.Tests
             Player.DataRoot = data;
             Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
             Player.SceneLoader = Load;
+            Directory.CreateDirectory(Application.persistentDataPath);
             ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
             InitGameProxy.InitGameProxyImpl();
             CsvConfigManager.ClearAllConfig();
@@ -78,6 +80,7 @@ namespace Game.Tests
             Player.RunFrame(1f / 30);
             Console.SetOut(console);
             Console.SetError(errors);
+            if (Environment.GetEnvironmentVariable("FIGHTRUN_LOG") != null) File.AppendAllText(Environment.GetEnvironmentVariable("FIGHTRUN_LOG"), Log);
             Directory.Delete(data, true);
         }
 
@@ -194,6 +197,8 @@ namespace Game.Tests
                     Obj("LoadManager", null, typeof(LoadManager));
                     break;
                 case "Login":
+                    // The boot scene's GameSetting (lives on), then the login scene's GameController.
+                    Obj("GameSetting", null, typeof(GameSetting));
                     UiRoot();
                     Object.DontDestroyOnLoad(Obj("GameController", "GameController", typeof(GameController), typeof(GameData), typeof(Tutorial), typeof(HashIDs)));
                     break;
