@@ -66,7 +66,15 @@ namespace Game.Tests
                 UserName = "fighter", PassWordMD5 = CommonUtil.StringToMD5("secret1"), LoginAction = LoginData.LoginType.AccountLogin,
                 LoginServer = new ServerInfo { ID = 1, Name = "127.0.0.1", IP = "127.0.0.1", Port = Server.Port, Notice = new ServerNoticeInfo() },
             });
-            Until(() => Application.loadedLevelName == "MainCity" && GameData.roleCortege != null);
+            try
+            {
+                Until(() => Application.loadedLevelName == "MainCity" && GameData.roleCortege != null);
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public void Dispose()
