@@ -159,9 +159,9 @@ namespace Game.Tests
         {
             ReadConfigFromResources();
             Dictionary<string, object> msg = FightData(1234,
-                new[] { HeroData(1, 110012000, 1, 900, 120, 1001, 0, new[] { 41101, 41102, 41303 }), HeroData(2, 120010001, 2, 600, 100, 10002, 21001) },
-                new[] { HeroData(11, 300010001, 0, 300, 60, 1001), HeroData(12, 300010001, 0, 300, 60, 1001) },
-                new[] { HeroData(13, 300010002, 0, 800, 80, 1001) });
+                new[] { Fighter(1, 110012000, 1, 900, 120, 1001, 0, new[] { 41101, 41102, 41303 }), Fighter(2, 120010001, 2, 600, 100, 10002, 21001) },
+                new[] { Fighter(11, 300010001, 0, 300, 60, 1001), Fighter(12, 300010001, 0, 300, 60, 1001) },
+                new[] { Fighter(13, 300010002, 0, 800, 80, 1001) });
             List<string> outcomes = new List<string>();
             for (int i = 0; i < 2; i++)
             {
@@ -190,7 +190,7 @@ namespace Game.Tests
             try
             {
                 UnityEngine.Random.seed = 7;
-                Dictionary<string, object> msg = FightData(1, new[] { HeroData(1, 110012000, 1, 900, 120, 1001) }, new[] { HeroData(11, 300010001, 0, 300, 60, 1001) });
+                Dictionary<string, object> msg = FightData(1, new[] { Fighter(1, 110012000, 1, 900, 120, 1001) }, new[] { Fighter(11, 300010001, 0, 300, 60, 1001) });
                 msg["fight_type"] = "0";
                 for (int i = 0; i < 100; i++)
                 {
@@ -276,7 +276,7 @@ namespace Game.Tests
         }
 
         // A hero as the server's fight_data lays it out (FightHandle.ConvertToHeraData's keys).
-        static Dictionary<string, object> HeroData(long id, int typeId, int order, long hp, int attack, int normalSkill, int awakeSkill = 0, int[] sp = null)
+        static Dictionary<string, object> Fighter(long id, int typeId, int order, long hp, int attack, int normalSkill, int awakeSkill = 0, int[] sp = null)
         {
             sp = sp ?? new int[3];
             Dictionary<string, object> h = new Dictionary<string, object>
