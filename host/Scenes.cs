@@ -20,6 +20,8 @@ static class Scenes
     };
 
     static List<GameObject> made;
+    // The build's platform (PlatformType; --platform N).
+    public static int Platform = (int)PlatformType.Test;
 
     // Player.SceneLoader: builds the scene's objects inactive, then wakes them in order, as a scene load does.
     public static void Load(string scene)
@@ -30,10 +32,10 @@ static class Scenes
         {
             case "boot":
                 Obj("GameSetting", null, typeof(GameSetting), typeof(ErrorCollect));
-                // The build's platform on the scene object (Test: the game's own login screen, no SDK); it lives for the
+                // The build's platform on the scene object (default Test: the game's own login screen, no SDK); it lives for the
                 // whole run, as the platform flag the SDK reports to VersionController.Instance must.
                 GameObject version = Obj("VersionController", null, typeof(VersionController));
-                version.GetComponent<VersionController>().PlatformNO = (int)PlatformType.Test;
+                version.GetComponent<VersionController>().PlatformNO = Platform;
                 Object.DontDestroyOnLoad(version);
                 GameObject boot = Obj("VersionManager", null);
                 GameObject ui = UiRoot(boot.transform);
@@ -168,29 +170,6 @@ static class Scenes
         dfControl any = found.Count > 0 ? found[0] : null;
         foreach (dfControl c in found) if (c.IsVisibleInHierarchy) return c;
         return any;
-    }
-
-    // A 3D object the player taps (a main-city building with its ClickHandler), by path or name.
-    public static ClickHandler Tappable(string target)
-    {
-        if (target.Contains("/"))
-        {
-            GameObject g = GameObject.Find(target);
-            return g == null ? null : g.GetComponent<ClickHandler>();
-        }
-        foreach (GameObject root in Player.RootObjects())
-            foreach (ClickHandler h in root.GetComponentsInChildren<ClickHandler>(false))
-                if (h.name == target) return h;
-        return null;
-    }
-
-    // Pressed, tapped and released, as the city's touch control passes them on, through the main screen's panel.
-    public static void Tap(ClickHandler h)
-    {
-        dfMouseEventArgs args = new dfMouseEventArgs(MainUIHandle.MainRoot);
-        h.MouseDown(MainUIHandle.MainRoot, args);
-        h.Touched(MainUIHandle.MainRoot, args);
-        h.MouseUp(MainUIHandle.MainRoot, args);
     }
 
     static void Collect(Transform t, string name, List<dfControl> found)

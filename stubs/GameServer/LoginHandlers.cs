@@ -19,12 +19,13 @@ namespace GameServer
             server.Events[eMsgEventID.eMsgEventID_SystemTime] = SystemTime;
         }
 
-        // 3001: uint serial, plain Lua {account, password}. An account not seen before is created with that password.
+        // 3001: uint serial, plain Lua {account, password}. An account not seen before is created with that password;
+        // a registration (lsRegisterAccount) of a name in use is refused.
         static void LoginServer(Session s, byte[] body)
         {
             Dictionary<string, object> msg = Wire.Parse(Wire.Text(body, 4));
             eMsgEventID id = (eMsgEventID)int.Parse((string)msg["event_id"]);
-            if (id != eMsgEventID.lsOfficialAccountLogin && id != eMsgEventID.lsMobileAccountLogin && id != eMsgEventID.lsFBAccountLogin)
+            if (id != eMsgEventID.lsOfficialAccountLogin && id != eMsgEventID.lsMobileAccountLogin && id != eMsgEventID.lsFBAccountLogin && id != eMsgEventID.lsRegisterAccount)
             {
                 Console.WriteLine("login server: event " + (int)id + " not handled");
                 return;
@@ -36,12 +37,17 @@ namespace GameServer
             Account a;
             lock (players.Lock)
             {
-                if (!players.Accounts.TryGetValue(name, out a))
+                bool taken = players.Accounts.TryGetValue(name, out a);
+                if (!taken)
                 {
-                    a = new Account { Name = name, Password = password };
+                    a = new Account { Name = name, Password = password, Device = id == eMsgEventID.lsMobileAccountLogin };
                     players.Accounts.Add(name, a);
                 }
-                if (a.Password != password)
+                if (taken && id == eMsgEventID.lsRegisterAccount)
+                {
+                    result = eMsgResponseType.registerAccountExist;
+                }
+                else if (a.Password != password)
                 {
                     result = eMsgResponseType.wrongIdPw;
                 }
@@ -100,6 +106,7 @@ namespace GameServer
         // What the client needs before gsInsideGame: the guide step decides FirstScene (0) or MainCity.
         static void EnterGame(Session s)
         {
+            HeroHandlers.Entering(s);
             Players players = s.Server.Players;
             Dictionary<string, object> trigger, activities, config, maps, tollgates, bulletins, corteges, inside;
             lock (players.Lock)
@@ -110,12 +117,14 @@ namespace GameServer
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
                 activities = TutorialHandlers.ActivityStatus(r);
-                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 3 customer-service lines (none), 7 the charge flag and the player-id binding (inherit).
+                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 2 the pay items (none; the iOS build reads them on
+                // entering), 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
                         {
-                            { "1", FightHandlers.VipTable() },
+                            { "1", ItemHandlers.VipTable },
+                            { "2", new Dictionary<string, object>() },
                             { "3", new Dictionary<string, object>() },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
                         }
@@ -165,6 +174,7 @@ namespace GameServer
                     { "role_id", r.Id }, { "role_name", r.Name }, { "create_time", r.CreateTime }, { "server_time", Players.Now() },
                     { "area_code", players.AreaCode }, { "signature", r.Signature }, { "role_property", properties },
                 };
+                AccountHandlers.AddInsideFields(s.Account, inside);
             }
             s.Send(eMsgEventID.eMsgCommonTriggerInfo, trigger);
             s.Send(eMsgEventID.eMsgCommonRoleActivity, activities);
@@ -173,6 +183,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgGetTollgateList, tollgates);
             s.Send(eMsgEventID.eMsgBulletinResponse, bulletins);
             s.Send(eMsgEventID.eMsgEventID_CortegeList, corteges);
+            ItemHandlers.SendBag(s);
             s.Send(eMsgEventID.eMsgInsideGame, inside);
             s.InGame = true;
             Console.WriteLine("game server: " + s.Account.Name + " in game, guide step " + trigger["main_guide_step"]);
