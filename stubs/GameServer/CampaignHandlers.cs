@@ -146,10 +146,30 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgGetTollgateData, t);
         }
 
-        // A column of the VIP table the client is given (config_list 1), at the role's VIP level.
-        static int Vip(Role r, VipProperty column)
+        // The VIP table the client is given (config_list 1), by VIP level: the fight and item areas' columns, and the
+        // campaign's: no sweep cooldown (29), tollgate attempts bought a day (40), elite fights bought a day (12).
+        public static Dictionary<string, object> VipTable()
         {
-            Dictionary<string, object> row = (Dictionary<string, object>)FightHandlers.VipTable()[r[RolePropertyDef.vipLevel].ToString()];
+            Dictionary<string, object> table = FightHandlers.VipTable();
+            int[] noSweepCd = { 0, 0, 0, 1 }, buyAttempts = { 0, 1, 2, 3 }, eliteBuys = { 1, 2, 3, 4 };
+            for (int level = 0; level < table.Count; level++)
+            {
+                Dictionary<string, object> row = (Dictionary<string, object>)table[level.ToString()];
+                row[((int)VipProperty.tollgate10NoCd).ToString()] = noSweepCd[level];
+                row[((int)VipProperty.tiaozhanling).ToString()] = buyAttempts[level];
+                row[((int)VipProperty.eliteBuyFightCount).ToString()] = eliteBuys[level];
+                object items;
+                if (ItemHandlers.VipTable.TryGetValue(level.ToString(), out items))
+                    foreach (KeyValuePair<string, object> c in (Dictionary<string, object>)items)
+                        row[c.Key] = c.Value;
+            }
+            return table;
+        }
+
+        // A column of the VIP table at the role's VIP level.
+        public static int Vip(Role r, VipProperty column)
+        {
+            Dictionary<string, object> row = (Dictionary<string, object>)VipTable()[r[RolePropertyDef.vipLevel].ToString()];
             return Convert.ToInt32(row[((int)column).ToString()]);
         }
 

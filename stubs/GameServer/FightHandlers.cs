@@ -36,17 +36,15 @@ namespace GameServer
         }
 
         // The VIP table (config_list 1) by VIP level, with the columns the fight screen reads: fight speeds (28), skipping an
-        // uncleared tollgate (30); and the campaign's: no sweep cooldown (29), tollgate attempts bought a day (40), elite fights (12).
+        // uncleared tollgate (30).
         public static Dictionary<string, object> VipTable()
         {
             Dictionary<string, object> table = D();
-            int[] speeds = { 1, 2, 3, 3 }, skip = { 0, 0, 1, 1 }, noSweepCd = { 0, 0, 0, 1 }, buyCounts = { 0, 1, 2, 3 }, eliteBuys = { 1, 2, 3, 4 };
+            int[] speeds = { 1, 2, 3, 3 }, skip = { 0, 0, 1, 1 };
             for (int level = 0; level < speeds.Length; level++)
                 table[level.ToString()] = new Dictionary<string, object>
                 {
                     { ((int)VipProperty.fightSpeedRate).ToString(), speeds[level] }, { ((int)VipProperty.fightSkip).ToString(), skip[level] },
-                    { ((int)VipProperty.tollgate10NoCd).ToString(), noSweepCd[level] }, { ((int)VipProperty.tiaozhanling).ToString(), buyCounts[level] },
-                    { ((int)VipProperty.eliteBuyFightCount).ToString(), eliteBuys[level] },
                 };
             return table;
         }

@@ -123,7 +123,7 @@ namespace GameServer
                 {
                     { "config_list", new Dictionary<string, object>
                         {
-                            { "1", ItemHandlers.VipTable },
+                            { "1", CampaignHandlers.VipTable() },
                             { "2", new Dictionary<string, object>() },
                             { "3", new Dictionary<string, object>() },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
