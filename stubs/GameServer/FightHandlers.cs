@@ -27,7 +27,7 @@ namespace GameServer
         // The three specials the role's own hero starts with (FirstScene's), while it has set none.
         static readonly int[] firstSpecials = { 41101, 41102, 41303 };
 
-        static int nextFightId = 1;
+        public static int nextFightId = 1;
 
         public static void Register(Server server)
         {
@@ -89,8 +89,17 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgEventID_FightData, fight);
         }
 
-        // fight_id, fight_type 1 (tollgate), fight_seed, attack_lineup{n: hero}, defense_series{n: {defense_lineup_data{n: hero}}}.
         static Dictionary<string, object> FightData(Role r, int tollgate, int captain, int monsterLevel)
+        {
+            int[][] monsters;
+            if (!waves.TryGetValue(tollgate, out monsters))
+                monsters = new[] { new[] { captain } };
+            return FightData(r, (int)FightType.tollgateFight, r.FightId, r.FightSeed, monsters, monsterLevel);
+        }
+
+        // fight_id, fight_type, fight_seed, attack_lineup{n: hero}, defense_series{n: {defense_lineup_data{n: hero}}}: the role's
+        // lineup against the monster waves.
+        public static Dictionary<string, object> FightData(Role r, int fightType, int fightId, int seed, int[][] monsters, int monsterLevel)
         {
             List<Cortege> lineup = r.Corteges.FindAll(c => c[cortegePropertyDef.equipOrder] > 0);
             lineup.Sort((a, b) => a[cortegePropertyDef.equipOrder].CompareTo(b[cortegePropertyDef.equipOrder]));
@@ -112,9 +121,6 @@ namespace GameServer
                 }
                 attack[(attack.Count + 1).ToString()] = hero;
             }
-            int[][] monsters;
-            if (!waves.TryGetValue(tollgate, out monsters))
-                monsters = new[] { new[] { captain } };
             Dictionary<string, object> series = D();
             long monsterId = 0;
             foreach (int[] wave in monsters)
@@ -126,7 +132,7 @@ namespace GameServer
             }
             return new Dictionary<string, object>
             {
-                { "fight_id", r.FightId }, { "fight_type", (int)FightType.tollgateFight }, { "fight_seed", r.FightSeed },
+                { "fight_id", fightId }, { "fight_type", fightType }, { "fight_seed", seed },
                 { "attack_lineup", attack }, { "defense_series", series },
             };
         }
