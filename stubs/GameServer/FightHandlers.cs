@@ -21,11 +21,8 @@ namespace GameServer
         static readonly Dictionary<int, int[][]> waves = new Dictionary<int, int[][]>
         {
             { 1011, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
-            { 1012, new[] { new[] { 300010001, 300010001, 300010001 }, new[] { 300010002, 300010002 } } },
+            { 1012, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
         };
-
-        // The three specials the role's own hero starts with (FirstScene's), while it has set none.
-        static readonly int[] firstSpecials = { 41101, 41102, 41303 };
 
         static int nextFightId = 1;
 
@@ -33,20 +30,6 @@ namespace GameServer
         {
             server.Events[eMsgEventID.MSGEVENT_TOLLGATE] = AttackTollgate;
             server.Events[eMsgEventID.MSGEVENT_BATTLE] = TollgateResult;
-        }
-
-        // The VIP table (config_list 1) by VIP level, with the columns the fight screen reads: fight speeds (28), skipping an
-        // uncleared tollgate (30).
-        public static Dictionary<string, object> VipTable()
-        {
-            Dictionary<string, object> table = D();
-            int[] speeds = { 1, 2, 3, 3 }, skip = { 0, 0, 1, 1 };
-            for (int level = 0; level < speeds.Length; level++)
-                table[level.ToString()] = new Dictionary<string, object>
-                {
-                    { ((int)VipProperty.fightSpeedRate).ToString(), speeds[level] }, { ((int)VipProperty.fightSkip).ToString(), skip[level] },
-                };
-            return table;
         }
 
         static Dictionary<string, object> D()
@@ -99,15 +82,21 @@ namespace GameServer
             {
                 Dictionary<string, object> hero = Hero(c.Id, (int)c[cortegePropertyDef.typeId], (int)c[cortegePropertyDef.level],
                     (int)c[cortegePropertyDef.equipOrder]);
+                // The hero's own values as the hero area keeps them (level, advance), where it has them.
+                string[] keys = { "max_hp", "cur_hp", "physical_attack", "physical_defence", "magic_attack", "magic_defence", "veracity", "duck" };
+                cortegePropertyDef[] own = { cortegePropertyDef.maxHp, cortegePropertyDef.maxHp, cortegePropertyDef.physicalAttack, cortegePropertyDef.physicalDefence,
+                    cortegePropertyDef.magicAttack, cortegePropertyDef.magicDefence, cortegePropertyDef.veracity, cortegePropertyDef.duck };
+                for (int i = 0; i < keys.Length; i++)
+                    if (c[own[i]] != 0)
+                        hero[keys[i]] = c[own[i]];
+                // The role's hero fights with the specials put in its three slots.
                 if (c[cortegePropertyDef.equipOrder] == 1)
                 {
-                    string[] ids = { "big_attack_skill_id", "big_defence_skill_id", "big_all_skill_id" };
-                    cortegePropertyDef[] set = { cortegePropertyDef.bigAttackSkillId, cortegePropertyDef.bigDefenceSkillId, cortegePropertyDef.bigAllSkillId };
+                    string[] slots = { "big_attack_skill", "big_defence_skill", "big_all_skill" };
                     for (int i = 0; i < 3; i++)
                     {
-                        long id = c[set[i]];
-                        hero[ids[i]] = id != 0 ? id : firstSpecials[i];
-                        hero[ids[i].Replace("_id", "_level")] = Math.Max(1, c[set[i] + 1]);
+                        hero[slots[i] + "_id"] = c[cortegePropertyDef.bigAttackSkillId + 2 * i];
+                        hero[slots[i] + "_level"] = c[cortegePropertyDef.bigAttackSkillLevel + 2 * i];
                     }
                 }
                 attack[(attack.Count + 1).ToString()] = hero;

@@ -538,11 +538,21 @@ namespace GameServer
             return eMsgResponseType.success;
         }
 
-        // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value.
+        // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value. The fight
+        // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip).
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
-            { "0", new Dictionary<string, object> { { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), 2 }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), 2 } } },
+            { "0", Vip(2, 1, 0) }, { "1", Vip(2, 2, 0) }, { "2", Vip(2, 3, 1) }, { "3", Vip(2, 3, 1) },
         };
+
+        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip)
+        {
+            return new Dictionary<string, object>
+            {
+                { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
+                { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
+            };
+        }
 
         static long VipLimit(Role r, VipProperty p)
         {

@@ -208,8 +208,8 @@ namespace Game.Tests
             Assert.Equal(new HashSet<string>(FightHandle.sceneDef), picked);
         }
 
-        // The server's fight for a tollgate: the role's hero first, with its specials and stats grown by level; the
-        // tollgate's waves, or its captain alone at the tollgate's level.
+        // The server's fight for a tollgate: the role's hero first, with the specials in its slots and its values grown by
+        // level; the tollgate's waves, or its captain alone at the tollgate's level.
         [Fact]
         public void TheServersFightHasTheRolesHeroAndTheTollgatesWaves()
         {
@@ -233,11 +233,12 @@ namespace Game.Tests
                 Assert.Equal("1", hero["equip_order"]);
                 Assert.Equal("41101", hero["big_attack_skill_id"]);
                 Assert.Equal("41303", hero["big_all_skill_id"]);
-                Assert.Equal((900 + 90 * 4).ToString(), hero["max_hp"]);
+                CortegeConfig config = CortegeProperty.GetCortegeConfig(hero["type_id"].ToInt());
+                Assert.Equal((config.baseMaxHp + config.deltaMaxHp * 4).ToString(), hero["max_hp"]);
                 Dictionary<string, object> waves = received[0]["defense_series"].ToMsg();
                 Assert.Equal(2, waves.Count);
-                Assert.Equal(3, waves["1"].ToMsg()["defense_lineup_data"].ToMsg().Count);
-                Assert.Equal(2, waves["2"].ToMsg()["defense_lineup_data"].ToMsg().Count);
+                Assert.Equal(2, waves["1"].ToMsg()["defense_lineup_data"].ToMsg().Count);
+                Assert.Equal(1, waves["2"].ToMsg()["defense_lineup_data"].ToMsg().Count);
                 Dictionary<string, object> captain = received[1]["defense_series"].ToMsg()["1"].ToMsg()["defense_lineup_data"].ToMsg()["1"].ToMsg();
                 Assert.Equal("300010003", captain["type_id"]);
                 Assert.Equal("1", captain["level"]);
