@@ -1,0 +1,99 @@
+extern alias server;
+
+using System;
+using System.IO;
+using Xunit;
+using Stand = server::GameServer;
+using Prop = server::RolePropertyDef;
+
+// Jobs 70 to 73 from the program's start: a returning player logs in to the main city and goes to the campaign, the
+// central plains or the world boss, against the server stand-in.
+public class CampaignJobTests : IDisposable
+{
+    readonly string data = GameRun.TempPath("data");
+    readonly string state = GameRun.TempPath("state.json");
+
+    public void Dispose()
+    {
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        File.Delete(state);
+    }
+
+    // A returning player (past every tutorial) at this level and VIP level, changed by setup before the state file is written.
+    Stand.Role Player(int level, int vip, Action<Stand.Role> setup = null, Action<Stand.Players> world = null)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "general", "pw1234", "General", level, 50000, 1000);
+        Stand.Role role = players.Accounts["general"].Role;
+        role[Prop.vipLevel] = vip;
+        role[Prop.showType] = Stand.Players.MainHeroType(1);
+        for (int i = 1; i <= 12; i++)
+            role.Activities.Add(i);
+        if (setup != null) setup(role);
+        if (world != null) world(players);
+        players.Save(state);
+        return role;
+    }
+
+    // Map 1's first tollgate already won once.
+    static void FirstWon(Stand.Role r)
+    {
+        r.Tollgates[1011].IsPassed = true;
+        r.Tollgates[1011].FightCount = 1;
+        r.Maps[1].StarCount = 1;
+        r.Tollgates[1012] = new Stand.TollgateState { MapId = 1 };
+    }
+
+    string Play(string script)
+    {
+        return GameRun.Run(GameRun.Login("general", "pw1234") + "wait 4s\n" + script, data, state);
+    }
+
+    Stand.Role Saved()
+    {
+        return Stand.Players.Load(state).Accounts["general"].Role;
+    }
+
+    static string[] Shown(string output)
+    {
+        return output.Split("== shown:");
+    }
+
+    const string Gate = "click chengmen/chengmen\nwait 1s\n";
+
+    // Job 70: from the city gate, the first tollgate is fought (skipped to its end) and won: a star, the next tollgate open;
+    // the map's one-star prize is taken; the tollgate is swept for the attempts left. A tollgate above the player's level
+    // says so.
+    [Fact]
+    public void ATollgateIsWonItsStarPrizeTakenAndItIsSwept()
+    {
+        Player(20, 2);
+
+        string output = Play(Gate + "show\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 4s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nshow\n" +
+            "click StarBox\nwait 2\nclick \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange1/Button\"\nwait 1s\nshow\n" +
+            "click SureButton\nclick \"SubLevel(Clone)\"\nwait 2\nclick MultiFight\nwait 3s\nshow\n" +
+            "click \"SweepPanel/Close\"\nclick \"SubLevel(Clone)\" 4\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"0/4\"", shown[1]);
+        Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Village Gate\"", shown[1]);
+        Assert.Contains("scene qiuling", shown[2]);
+        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"1/4\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
+        Assert.Contains("StarExchangePanel/Bkg/Exchange1/Got <dfSprite>", shown[3]);
+        Assert.Contains("SweepPanel/TollgateName <dfLabel> \"Village Gate\"", shown[4]);
+        Assert.Contains("SweepResult(Clone)/Money <dfLabel> \"200\"", shown[4]);
+        Assert.Contains("LabelPanel/Challenge/Count <dfLabel> \"0/10\"", shown[4]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Your level is too low for this tollgate.\"", shown[5]);
+
+        Stand.Role role = Saved();
+        Assert.True(role.Tollgates[1011].IsPassed);
+        Assert.Equal(10, role.Tollgates[1011].FightCount);
+        Assert.False(role.Tollgates[1012].IsPassed);
+        Assert.Equal(1, role.Maps[1].StarCount);
+        Assert.True(role.Maps[1].LowPrize);
+        Assert.False(role.Maps[1].MidPrize);
+        Assert.Equal(50000 + 200 + 1000 + 9 * 200, role[Prop.silverCoin]);
+        Assert.Equal(0, role[Prop.strength]);
+        Assert.NotEqual(0, role.LastRushTime);
+    }
+}
