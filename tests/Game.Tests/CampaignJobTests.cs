@@ -96,4 +96,65 @@ public class CampaignJobTests : IDisposable
         Assert.Equal(0, role[Prop.strength]);
         Assert.NotEqual(0, role.LastRushTime);
     }
+    // Sweeps cool down for an hour unless paid off (10 gold); attempts used up are bought back with gold while the VIP level
+    // allows, then swept again.
+    [Fact]
+    public void ASweepsCooldownIsPaidOffAndUsedAttemptsAreBoughtBack()
+    {
+        Player(20, 2, r =>
+        {
+            FirstWon(r);
+            r.Tollgates[1011].FightCount = 10;
+            r.LastRushTime = Stand.Players.Now();
+        });
+
+        string output = Play(Gate + "click \"SubLevel(Clone)\"\nwait 2\nshow\nclick MultiFight\nwait 1\nshow\nclick ButtonOk\nwait 1s\n" +
+            "click MultiFight\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow\nclick MultiFight\nwait 2s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("Difficulty1/MultiFightLabel <dfLabel> \"00:59:5", shown[1]);
+        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"The sweep is cooling down. End the cooldown for gold?\"", shown[2]);
+        Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[2]);
+        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"refresh_tollgate_chance\"", shown[3]);
+        Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"20\"", shown[3]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"970\"", shown[4]);
+        Assert.Contains("LabelPanel/Challenge/Count <dfLabel> \"10/10\"", shown[4]);
+        Assert.Contains("Difficulty1/MultiFightLabel <dfLabel> \"Sweep x10\"", shown[4]);
+        Assert.Contains("LabelPanel/Challenge/Count <dfLabel> \"0/10\"", shown[5]);
+
+        Stand.Role role = Saved();
+        Assert.Equal(970, role[Prop.goldCoin]);
+        Assert.Equal(1, role.TodayBuyTollgateCount);
+        Assert.Equal(10, role.Tollgates[1011].FightCount);
+        Assert.Equal(0, role[Prop.strength]);
+    }
+
+    // What the tollgate screen refuses itself: a sweep below level 18, a fight with no attempts left and none to buy at VIP 0,
+    // a star prize the map has too few stars for, a map not open yet. Nothing changes.
+    [Fact]
+    public void TheTollgateScreenRefusesWhatThePlayerCannotDo()
+    {
+        Player(15, 0, r =>
+        {
+            FirstWon(r);
+            r.Tollgates[1011].FightCount = 10;
+        });
+
+        string output = Play(Gate + "click \"SubLevel(Clone)\"\nwait 2\nclick MultiFight\nwait 1\nshow\nclick Fight\nwait 1\nshow\nclick CloseSubLevel\n" +
+            "click StarBox\nwait 1\nclick \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange2/Button\"\nwait 1\nshow\n" +
+            "click \"TollgatePanel(Clone)/StarExchangePanel/Close\"\nclick \"MainLevel(Clone)\" 2\nwait 1\nshow\nlog");
+
+        string[] shown = Shown(output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 18 to open this.\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"No attempts left at this tollgate today.\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough stars for this prize.\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not open yet.\"", shown[4]);
+        Assert.DoesNotContain("game server: general attacks tollgate", output);
+        Assert.DoesNotContain("takes the", output);
+
+        Stand.Role role = Saved();
+        Assert.False(role.Maps[1].MidPrize);
+        Assert.Equal(1000, role[Prop.goldCoin]);
+        Assert.Equal(10, role.Tollgates[1011].FightCount);
+    }
 }
