@@ -279,8 +279,8 @@ namespace GameServer
             lock (s.Server.Players.Lock)
             {
                 Role r = s.Account.Role;
-                silver = r.ZhuluSilverReady;
-                foreach (int boss in r.ManyiBosses)
+                silver = ZhuLuHandlers.SilverReady(r);
+                foreach (int boss in ManyiHandlers.AliveBosses(s.Server.Players))
                     bosses[boss.ToString()] = 1;
             }
             s.SendCommon(eMsgRequestType.eActivityEvent_CurActivityMsgRequest, eMsgResponseType.success, new Dictionary<string, object>
