@@ -20,7 +20,7 @@ public class CampaignJobTests : IDisposable
     }
 
     // A returning player (past every tutorial) at this level and VIP level, changed by setup before the state file is written.
-    Stand.Role Player(int level, int vip, Action<Stand.Role> setup = null, Action<Stand.Players> world = null)
+    Stand.Role Player(int level, int vip, Action<Stand.Role> setup = null, Action<Stand.Players, Stand.Role> world = null)
     {
         Stand.Players players = GameRun.ReturningPlayer(state, "general", "pw1234", "General", level, 50000, 1000);
         Stand.Role role = players.Accounts["general"].Role;
@@ -29,9 +29,24 @@ public class CampaignJobTests : IDisposable
         for (int i = 1; i <= 12; i++)
             role.Activities.Add(i);
         if (setup != null) setup(role);
-        if (world != null) world(players);
+        if (world != null) world(players, role);
         players.Save(state);
         return role;
+    }
+
+    // A player of the central plains: three of map 1's stars (one spent on the first rank), Luoyang (10001) taken and guarded
+    // for three hours by Wu Guang; Qing Bu free to guard.
+    static void Plains(Stand.Players players, Stand.Role r)
+    {
+        FirstWon(r);
+        r.Maps[1].StarCount = 3;
+        r[Prop.officialLevel] = 1;
+        r[Prop.tollgateStarsUsed] = 1;
+        Stand.Cortege guard = players.NewCortege(110013020), free = players.NewCortege(110013028);
+        guard[server::cortegePropertyDef.taishouOrder] = 10001;
+        r.Corteges.Add(guard);
+        r.Corteges.Add(free);
+        r.Cities[10001] = new Stand.CityState { Status = Stand.CityState.Guarded, GuardId = guard.Id, SilverFrom = Stand.Players.Now() - 3 * 3600 };
     }
 
     // Map 1's first tollgate already won once.
@@ -156,5 +171,76 @@ public class CampaignJobTests : IDisposable
         Assert.False(role.Maps[1].MidPrize);
         Assert.Equal(1000, role[Prop.goldCoin]);
         Assert.Equal(10, role.Tollgates[1011].FightCount);
+    }
+
+    const string ToPlains = "click EventInformer\nwait 1\nclick Qianwang\nwait 2s\n";
+
+    // Job 71: from the main city's events to the central plains: Luoyang's silver taken, the rank raised for silver and a
+    // star, then refused for want of stars; an elite fight at Luoyang won (skipped to its end) pays its prize and brings the
+    // city's boss.
+    [Fact]
+    public void ThePlainsPaySilverTheRankRisesAndAnEliteFightPays()
+    {
+        Player(20, 2, null, Plains);
+
+        string output = Play(ToPlains + "show\nclick 10001\nwait 1s\nclick \"OfficerBtn/Button\"\nwait 1s\nclick UpgradeBtn\nwait 1s\nclick UpgradeBtn\nwait 1s\nshow\n" +
+            "click \"officer(Clone)/panel/close_2\"\nclick 10001\nwait 1\nclick attack\nwait 1\nshow\nclick attack_button\nwait 4s\nclick Skip\nwait 3s\n" +
+            "click continue_panel\nwait 3s\nshow\nclick continue_panel\nwait 3s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ProgressBarBack/TotalSilver <dfLabel> \"150", shown[1]);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"Wu Guang\"", output);
+        Assert.Contains("officer_level/cur_level <dfLabel> \"Magistrate\"", shown[2]);
+        Assert.Contains("panel/my_star/value <dfLabel> \"1\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough stars.\"", shown[2]);
+        Assert.Contains("attack(Clone)/panel/title/city_name <dfLabel> \"Luoyang: elite fight\"", shown[3]);
+        Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"3\"", shown[3]);
+        Assert.Contains("Reward_odd(Clone)/reward_name1 <dfLabel> \"Silver\\nx500\"", shown[4]);
+        Assert.Contains("ZhuluBossHint(Clone)/Hint <dfLabel> \"A boss has taken Luoyang.\"", shown[5]);
+        Assert.Contains("city_list/ZhuluBossDisplay(Clone)/Name <dfLabel> \"City boss\"", shown[5]);
+
+        Stand.Role role = Saved();
+        Assert.Equal(2, role[Prop.officialLevel]);
+        Assert.Equal(2, role[Prop.tollgateStarsUsed]);
+        Assert.Equal(2, role[Prop.EliteCanFightCount]);
+        Assert.InRange(role[Prop.silverCoin], 50000 + 1500 - 2000 + 500, 50000 + 1530 - 2000 + 500);
+        Assert.Single(role.EliteBosses);
+        Assert.Equal(10001, role.EliteBosses[0].City);
+    }
+
+    // A city's guard is changed from the city panel's hero list; a treasure-map search of the taken capital pays silver; the
+    // day's elite fights used up, one more is bought with gold.
+    [Fact]
+    public void AGuardIsChangedTheCapitalSearchedAndAnEliteFightBought()
+    {
+        Player(20, 0, null, (players, r) =>
+        {
+            Plains(players, r);
+            r.Cities[10003] = new Stand.CityState { Status = Stand.CityState.Taken };
+            r[Prop.EliteCanFightCount] = 0;
+            r.ZhuluDay = Stand.Players.Now() / 86400;
+            Stand.ItemHandlers.Give(players, r, 1090015, 3);
+        });
+
+        string output = Play(ToPlains + "click 10001\nwait 1s\nclick 10001\nwait 1\nclick change_guard\nwait 1\nclick ChangeGuard\nwait 1\nclick ChooseBtn\nwait 1s\nshow\n" +
+            "click \"ExplorerBtn/Button\"\nwait 1\nclick \"LowExplorer/ExplorerBtn\"\nwait 3s\nshow\nclick Close_Panel\nclick \"search_panel(Clone)/close\"\n" +
+            "click 10001\nwait 1\nclick attack\nwait 1\nclick attack_button\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"Qing Bu\"", shown[1]);
+        Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[2]);
+        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[3]);
+        Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"1\"", shown[4]);
+
+        Stand.Role role = Saved();
+        Stand.Cortege qingBu = role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013028);
+        Assert.Equal(qingBu.Id, role.Cities[10001].GuardId);
+        Assert.Equal(10001, qingBu[server::cortegePropertyDef.taishouOrder]);
+        Assert.Equal(0, role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013020)[server::cortegePropertyDef.taishouOrder]);
+        Assert.Equal(2, role.CountOf(1090015));
+        Assert.Equal(990, role[Prop.goldCoin]);
+        Assert.Equal(1, role[Prop.EliteCanFightCount]);
+        Assert.Equal(1, role[Prop.BuyEliteFightCount]);
     }
 }
