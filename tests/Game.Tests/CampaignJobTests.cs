@@ -243,4 +243,136 @@ public class CampaignJobTests : IDisposable
         Assert.Equal(1, role[Prop.EliteCanFightCount]);
         Assert.Equal(1, role[Prop.BuyEliteFightCount]);
     }
+
+    // Luoyang held by its boss (3000 health, this many fights left) and a friend, Ally, to invite.
+    static void Boss(Stand.Players players, Stand.Role r, int fights)
+    {
+        Plains(players, r);
+        r.EliteBosses.Add(new Stand.EliteBoss { Id = 1, City = 10001, Hp = 3000, MaxHp = 3000, FightChance = fights });
+        r.NextEliteBossId = 2;
+        r.TaishouChance = 1;
+        r[Prop.eliteBossFlag] = 2;
+        Stand.Role ally = players.NewRole();
+        ally.Name = "Ally";
+        ally[Prop.Level] = 18;
+        players.Accounts["ally"] = new Stand.Account { Name = "ally", Password = CommonUtil.StringToMD5("pw1234"), Role = ally };
+        r.Friends.Add(ally.Id);
+    }
+
+    // Job 72: the boss on the plains' map: its panel, a friend invited to help, a fight (at triple speed) whose damage comes
+    // off its health, shown when back on the plains.
+    [Fact]
+    public void AFriendIsInvitedToTheBossAndItsFightTakesItsHealth()
+    {
+        Player(20, 2, null, (players, r) => Boss(players, r, 3));
+
+        string output = Play(ToPlains + "click \"ZhuluBossDisplay(Clone)\"\nwait 1\nshow\nclick AssistButton\nwait 1\nclick CheckBox\nclick Invite\nwait 1s\nshow\n" +
+            "click \"ZhuluInvitePanel(Clone)/Close\"\nclick FightButton\nwait 3s\nclick SpeedSprite\nclick SpeedSprite\nwait 12s\nclick continue_panel\nwait 4s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("BossPanel(Clone)/Progress <dfLabel> \"3000/3000\"", shown[1]);
+        Assert.Contains("BossPanel(Clone)/LeftTime <dfLabel> \"Fights left: 3\"", shown[1]);
+        Assert.Contains("BossPanel(Clone)/Panel1/Count <dfLabel> \"1000\"", shown[1]);
+        Assert.Contains("ZhuluInviteItem(Clone)/Name <dfLabel> \"Ally\"", shown[2]);
+        Assert.Contains("ZhuluInvitePanel(Clone)/Count <dfLabel> \"Invited: 1/5\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"1 friends invited.\"", shown[2]);
+        Assert.Matches("bossAttackResult/damage <dfRichTextLabel> \"You dealt [1-9][0-9]* damage.\"", shown[3]);
+
+        Stand.EliteBoss boss = Saved().EliteBosses[0];
+        Assert.Equal(2, boss.FightChance);
+        Assert.True(boss.Hp < 3000);
+        Assert.Single(boss.Invited);
+    }
+
+    // A boss with no fights left says so (the server's refusal and its tip); a call for help goes out once in its cooldown.
+    [Fact]
+    public void ABossWithNoFightsLeftSaysSoAndACallForHelpGoesOut()
+    {
+        Player(20, 0, null, (players, r) => Boss(players, r, 0));
+
+        string output = Play(ToPlains + "click \"ZhuluBossDisplay(Clone)\"\nwait 1\nclick FightButton\nwait 1s\nshow\nclick AssistButton\nwait 1\nclick GlobalInvite\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"No fights left at this boss.\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Your call for help went out.\"", shown[2]);
+        Assert.Matches("ZhuluInvitePanel\\(Clone\\)/GlobalInvite <dfButton> \"CD: (30:00|29:5)", shown[2]);
+        Assert.DoesNotContain("scene qiuling", output);
+
+        Stand.Role role = Saved();
+        Assert.Equal(3000, role.EliteBosses[0].Hp);
+        Assert.NotEqual(0, role.EliteCastTime);
+    }
+
+    // The world bosses up since a minute ago, and two more heroes in the lineup (the fight report's checksum reads the lineup
+    // slot its fight id picks, of three).
+    static void Invasion(Stand.Players players, Stand.Role r)
+    {
+        long now = Stand.Players.Now();
+        for (int tag = 1; tag <= 5; tag++)
+            players.ManyiBosses.Add(new Stand.ManyiBoss { Tag = tag, Day = now / 86400, ProduceTime = now - 60, Hp = 20000, MaxHp = 20000 });
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[server::cortegePropertyDef.level] = 20;
+            hero[server::cortegePropertyDef.equipOrder] = order++;
+            r.Corteges.Add(hero);
+        }
+    }
+
+    // Job 73: from the main city's events to the invasion: a boss's detail, inspiration bought, a fight (at triple speed) whose
+    // damage (raised by the inspiration) comes off the boss, counts for the ranking and the week and pays reputation and silver.
+    [Fact]
+    public void AWorldBossIsInspiredAgainstAndFought()
+    {
+        Player(30, 2, null, Invasion);
+
+        string output = Play(ToPlains + "show\nclick FightBtn\nwait 1s\nclick Encourage\nwait 1s\nshow\nclick Fight\nwait 3s\nclick SpeedSprite\nclick SpeedSprite\nwait 17s\nclick continue_panel\nwait 4s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ManYiPanel/NorPanel/FightPanel/BossName <dfLabel> \"Chen She's host\"", shown[1]);
+        Assert.Contains("ManYiPanel/NorPanel/FightPanel/HPPoint <dfLabel> \"100%\"", shown[1]);
+        Assert.Contains("Detail(Clone)/RightName <dfLabel> \"Chen She's host\"", shown[2]);
+        Assert.Contains("Detail(Clone)/GuWuTimes <dfLabel> \"X1\"", shown[2]);
+        Assert.Contains("Detail(Clone)/DamgePlus <dfLabel> \"10%\"", shown[2]);
+        Assert.Contains("Detail(Clone)/GuWuGold <dfLabel> \"20 gold\"", shown[2]);
+        Assert.Contains("Detail(Clone)/FightTimes <dfLabel> \"5\"", shown[2]);
+        Assert.Contains("attack_reward_info/Panel/Panel/bossname <dfLabel> \"You fought Chen She.\"", shown[3]);
+        Assert.DoesNotContain("NorPanel/FightPanel/HPPoint <dfLabel> \"100%\"", shown[3]);
+
+        Stand.Role role = Saved();
+        Stand.ManyiBoss boss = Stand.Players.Load(state).ManyiBosses.Find(b => b.Tag == 1);
+        Assert.Equal(990, role[Prop.goldCoin]);
+        Assert.Equal(4, role.ManyiAttacks);
+        Assert.True(boss.Hp < 20000);
+        Assert.Equal(20000 - boss.Hp, role.WeeklyDamage);
+        Assert.Equal(role.WeeklyDamage, boss.Damage[role.Id]);
+        Assert.Equal(50000 + role.WeeklyDamage, role[Prop.silverCoin]);
+    }
+
+    // Inspiration without the gold for it is refused on the spot; the week's first damage tier pays its prize once.
+    [Fact]
+    public void InspirationWantsGoldAndTheWeeksPrizeIsTakenOnce()
+    {
+        Player(30, 0, r =>
+        {
+            r[Prop.goldCoin] = 5;
+            r.ManyiWeek = Stand.Players.Now() / (7 * 86400);
+            r.WeeklyDamage = 1500;
+        }, Invasion);
+
+        string output = Play(ToPlains + "click FightBtn\nwait 1s\nclick Encourage\nwait 1\nshow\nclick Reward_button\nwait 1\nclick RewardSure\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough gold.\"", shown[1]);
+        Assert.Contains("Detail(Clone)/WeekDamage <dfLabel> \"1500/5000\"", shown[1]);
+        Assert.Contains("Reward_info/RewardDamage <dfLabel> \"5000\"", shown[2]);
+        Assert.Contains("Reward_info/RewardSure <dfButton> [disabled] [gray]", shown[2]);
+
+        Stand.Role role = Saved();
+        Assert.Equal(5, role[Prop.goldCoin]);
+        Assert.Equal(1, role.WeeklyPrizeLevel);
+        Assert.Equal(50, role[Prop.reputation]);
+        Assert.Equal(55000, role[Prop.silverCoin]);
+    }
 }
