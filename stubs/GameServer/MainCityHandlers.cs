@@ -127,7 +127,7 @@ namespace GameServer
                 s.SendCommon(eMsgRequestType.eCS_ChangeShowType, eMsgResponseType.noExist, D());
                 return;
             }
-            SendAttributes(s, RolePropertyDef.showType);
+            s.SendRoleAttributes(s.Account.Role, RolePropertyDef.showType);
             s.SendCommon(eMsgRequestType.eCS_ChangeShowType, eMsgResponseType.success, new Dictionary<string, object> { { "show_type", showType } });
         }
 
@@ -165,7 +165,7 @@ namespace GameServer
                 attach[(attach.Count + 1).ToString()] = Attach(ObjectType.silverCoin, prize.Silver);
             if (prize.Gold > 0)
                 attach[(attach.Count + 1).ToString()] = Attach(ObjectType.goldCoin, prize.Gold);
-            SendAttributes(s, RolePropertyDef.silverCoin, RolePropertyDef.goldCoin);
+            s.SendRoleAttributes(s.Account.Role, RolePropertyDef.silverCoin, RolePropertyDef.goldCoin);
             s.SendCommon(eMsgRequestType.eCS_PickupCoupon, eMsgResponseType.success, new Dictionary<string, object> { { "attach_list", attach } });
         }
 
@@ -190,7 +190,7 @@ namespace GameServer
                     r[RolePropertyDef.ccbRoleId] = id;
             }
             if (result == eMsgResponseType.success)
-                SendAttributes(s, RolePropertyDef.ccbRoleId);
+                s.SendRoleAttributes(s.Account.Role, RolePropertyDef.ccbRoleId);
             s.SendCommon(eMsgRequestType.SubmitPlayerIdCenter, result, D());
         }
 
@@ -287,21 +287,6 @@ namespace GameServer
             {
                 { "zhulu_can_take_silver", silver ? 1 : 0 }, { "manyi_alive_boss", bosses },
             });
-        }
-
-        // eMsgPlayerAttributeUpdate for the role: the properties' new values.
-        static void SendAttributes(Session s, params RolePropertyDef[] types)
-        {
-            Dictionary<string, object> list = D();
-            long id;
-            lock (s.Server.Players.Lock)
-            {
-                Role r = s.Account.Role;
-                id = r.Id;
-                foreach (RolePropertyDef t in types)
-                    list[(list.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)t }, { "value", r[t] } };
-            }
-            s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", id }, { "unit_type", (int)ObjectType.role }, { "attr_list", list } });
         }
     }
 }
