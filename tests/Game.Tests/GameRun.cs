@@ -81,6 +81,7 @@ public static class GameRun
         role[Prop.gender] = 1;
         role.Corteges[0][server::cortegePropertyDef.typeId] = Stand.Players.MainHeroType(1);
         role.Corteges[0][server::cortegePropertyDef.level] = level;
+        role[Prop.showType] = Stand.Players.MainHeroType(1);
         role[Prop.silverCoin] = silver;
         role[Prop.goldCoin] = gold;
         role[Prop.strength] = 60;

@@ -23,8 +23,6 @@ public class MainCityJobTests : IDisposable
     {
         Stand.Players players = GameRun.ReturningPlayer(state, "citizen", "pw1234", "Citizen", level, 50000, 1000);
         Stand.Role role = players.Accounts["citizen"].Role;
-        // The header shows the avatar in use: the role's own hero.
-        role[Prop.showType] = Stand.Players.MainHeroType(1);
         if (setup != null) setup(role);
         if (world != null) world(players);
         players.Save(state);
