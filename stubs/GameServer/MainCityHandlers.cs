@@ -1,7 +1,6 @@
 // The main city and main UI, as MainUIHandle, PlayerInfoUIHandle, ShowTypeUIHandle, CommonInputUIHandle,
 // ServiceUIHandle, QuestionDataQuery and EventInformer read them: task dots, avatars (show types), coupons,
 // customer-service questions and player id, what's on now.
-using System;
 using System.Collections.Generic;
 
 namespace GameServer
@@ -35,7 +34,7 @@ namespace GameServer
     public class Question
     {
         public long Id, CreateAt;
-        // The player's asks in order; replies from the service come in a later version of the server.
+        // The player's asks in order; the service's replies are not kept here.
         public List<string> Asks = new List<string>();
     }
 
