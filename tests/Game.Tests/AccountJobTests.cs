@@ -38,6 +38,63 @@ public class AccountJobTests : IDisposable
         Assert.NotNull(a.Role);
     }
 
+    // A returning player who logs in as the device (no account typed), on the iOS build: its player center is the game's own.
+    string[] PlayAsGuest(string script)
+    {
+        string device = UnityEngine.SystemInfo.deviceUniqueIdentifier;
+        Stand.Players players = GameRun.ReturningPlayer(state, device, device + NetworkConfig.MobileMaskCode, "Guest");
+        players.Accounts[device].Device = true;
+        players.Accounts[device].Role[server::RolePropertyDef.showType] = Stand.Players.MainHeroType(1);
+        players.Save(state);
+        string output = GameRun.Run("wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\nclick LoginButton\nwait 5s\n" +
+            "click \"player_property(Clone)\"\nwait 2\n" + script, data, state, "--platform", ((int)PlatformType.IOS).ToString());
+        return output.Split("== shown:");
+    }
+
+    // Job 10: a guest binds its role to a new account from the player center; the center then shows the account.
+    [Fact]
+    public void AGuestBindsItsRoleToAnAccount()
+    {
+        string[] shown = PlayAsGuest("click MAIN_playerInfoCommunityButton\nwait 1\nshow\ntype NameTextbox bound01\ntype PasswordTextbox pw1234\n" +
+            "click BindButton\nwait 1s\nshow\nclick MAIN_playerInfoCommunityButton\nwait 1\nshow");
+
+        Assert.Contains("BindAccountPanel(Clone)/MainPanel/InnerPanel/BindButton <dfButton>", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"bind_success\"", shown[2]);
+        Assert.DoesNotContain("BindAccountPanel(Clone)", shown[2]);
+        Assert.Contains("PersonalCenterPanel(Clone)/MainPanel/InnerPanel/AccountLabel <dfLabel> \"bound01\"", shown[3]);
+        Stand.Account a = Stand.Players.Load(state).Accounts["bound01"];
+        Assert.False(a.Device);
+        Assert.Equal(CommonUtil.StringToMD5("pw1234"), a.Password);
+        Assert.Equal("Guest", a.Role.Name);
+    }
+
+    // Job 9 in the game: quick register from the bind screen names the guest's account.
+    [Fact]
+    public void AGuestQuickRegistersAnAccount()
+    {
+        const string form = "QuickRegisterPanel(Clone)/MainPanel/InnerPanel/";
+        string[] shown = PlayAsGuest("click MAIN_playerInfoCommunityButton\nwait 1\nclick QuickRegisterButton\nwait 1\n" +
+            "type " + form + "InputPanel/NameTextbox quick01\ntype " + form + "InputPanel/PasswordTextbox pw1234\n" +
+            "type " + form + "InputPanel/RPasswordTextbox pw1234\nclick " + form + "RegisterButton\nwait 1s\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"register_success\"", shown[1]);
+        Assert.DoesNotContain("QuickRegisterPanel(Clone)", shown[1]);
+        Assert.False(Stand.Players.Load(state).Accounts["quick01"].Device);
+    }
+
+    // Job 10: a phone number is bound from the player info screen, once its code is fetched and typed.
+    [Fact]
+    public void APlayerBindsAPhone()
+    {
+        string[] shown = PlayAsGuest("click MAIN_playerInfoBindPhoneButton\nwait 1\ntype TextboxPhone 912345678\nclick GetVertify\n" +
+            "click ConfirmBtn\nwait 1s\nshow");
+
+        Assert.Contains("BlindPhoneTip(Clone)/RootPanel/PhoneTip <dfLabel> \"Phone bound: 912345678\"", shown[1]);
+        Assert.DoesNotContain("BlindPhonePanel(Clone)", shown[1]);
+        Stand.Role role = Stand.Players.Load(state).Accounts[UnityEngine.SystemInfo.deviceUniqueIdentifier].Role;
+        Assert.Equal(912345678, role[server::RolePropertyDef.telephone]);
+    }
+
     // Job 12: the back key opens the exit dialog; Cancel closes it, OK quits the game.
     [Fact]
     public void TheBackKeyAsksBeforeTheGameQuits()
@@ -77,6 +134,22 @@ public class AccountJobTests : IDisposable
         Assert.Contains("logout cancel", output);
         Assert.DoesNotContain("login server:", output);
         Assert.False(File.Exists(state) && Stand.Players.Load(state).Accounts.Count > 0);
+    }
+
+    // The account screens check what is typed before asking the server, each with the code's own hint.
+    [Fact]
+    public void TheAccountScreensCheckWhatIsTyped()
+    {
+        const string form = "QuickRegisterPanel(Clone)/MainPanel/InnerPanel/";
+        string[] shown = PlayAsGuest("click MAIN_playerInfoCommunityButton\nwait 1\nclick BindButton\nwait 1\nshow\n" +
+            "click QuickRegisterButton\nwait 1\ntype " + form + "InputPanel/NameTextbox quick01\ntype " + form + "InputPanel/PasswordTextbox pw1234\n" +
+            "type " + form + "InputPanel/RPasswordTextbox pw4321\nclick " + form + "RegisterButton\nwait 1\nshow\n" +
+            "click " + form + "BackButton\nclick CloseButton\nclick MAIN_playerInfoBindPhoneButton\nwait 1\ntype TextboxPhone 91234x678\nclick GetVertify\nwait 1\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"password_desc2\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"password_desc1\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Phoneilegal1\"", shown[3]);
+        Assert.True(Stand.Players.Load(state).Accounts[UnityEngine.SystemInfo.deviceUniqueIdentifier].Device);
     }
 
     // The login screen checks the account before asking the server: too short a name gets the code's hint, nothing is sent.
