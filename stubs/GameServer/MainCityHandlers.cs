@@ -18,12 +18,10 @@ namespace GameServer
         public Dictionary<int, TaskLine> DailyTasks = new Dictionary<int, TaskLine>();
         public Dictionary<int, int> WeeklyPrizes = new Dictionary<int, int>();
         public int Activeness;
-        // What's on now: meals taken today (1 noon, 2 evening; the day they were taken), central-plains silver
-        // waiting, barbarian bosses alive.
+        // What's on now: meals taken today (1 noon, 2 evening; the day they were taken); central-plains silver waiting and
+        // barbarian bosses alive come from ZhuLuHandlers and ManyiHandlers.
         public List<int> Feeds = new List<int>();
         public long FeedDay;
-        public bool ZhuluSilverReady;
-        public List<int> ManyiBosses = new List<int>();
     }
 
     public class CouponPrize

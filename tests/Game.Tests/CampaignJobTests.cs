@@ -35,7 +35,7 @@ public class CampaignJobTests : IDisposable
     }
 
     // A player of the central plains: three of map 1's stars (one spent on the first rank), Luoyang (10001) taken and guarded
-    // for three hours by Wu Guang; Qing Bu free to guard.
+    // for three hours by a hero (110013020); another (110013028) free to guard.
     static void Plains(Stand.Players players, Stand.Role r)
     {
         FirstWon(r);
@@ -189,7 +189,7 @@ public class CampaignJobTests : IDisposable
 
         string[] shown = Shown(output);
         Assert.Contains("ProgressBarBack/TotalSilver <dfLabel> \"150", shown[1]);
-        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"Wu Guang\"", output);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"CORTEGE_NAME_110013020\"", output);
         Assert.Contains("officer_level/cur_level <dfLabel> \"Magistrate\"", shown[2]);
         Assert.Contains("panel/my_star/value <dfLabel> \"1\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough stars.\"", shown[2]);
@@ -227,16 +227,16 @@ public class CampaignJobTests : IDisposable
             "click 10001\nwait 1\nclick attack\nwait 1\nclick attack_button\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"Qing Bu\"", shown[1]);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"CORTEGE_NAME_110013028\"", shown[1]);
         Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[2]);
         Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[2]);
         Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[3]);
         Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"1\"", shown[4]);
 
         Stand.Role role = Saved();
-        Stand.Cortege qingBu = role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013028);
-        Assert.Equal(qingBu.Id, role.Cities[10001].GuardId);
-        Assert.Equal(10001, qingBu[server::cortegePropertyDef.taishouOrder]);
+        Stand.Cortege newGuard = role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013028);
+        Assert.Equal(newGuard.Id, role.Cities[10001].GuardId);
+        Assert.Equal(10001, newGuard[server::cortegePropertyDef.taishouOrder]);
         Assert.Equal(0, role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013020)[server::cortegePropertyDef.taishouOrder]);
         Assert.Equal(2, role.CountOf(1090015));
         Assert.Equal(990, role[Prop.goldCoin]);

@@ -112,8 +112,8 @@ namespace Game.Tests
             Assert.Equal(0, trigger["extra_guide_step"].ToInt());
             Dictionary<string, object> config = received.Find(m => m.ContainsKey("config_list"));
             Assert.True(Table(Table(config["config_list"])["7"])["charge_flag"].ToBool());
-            Assert.Empty(Table(Last(eMsgEventID.eMsgGetMapList)["map_list"]));
-            Assert.Empty(Table(Last(eMsgEventID.eMsgGetTollgateList)["tollgate_list"]));
+            Assert.Equal("1", Table(Table(Last(eMsgEventID.eMsgGetMapList)["map_list"])["1"])["map_id"]);
+            Assert.Equal("1011", Table(Table(Last(eMsgEventID.eMsgGetTollgateList)["tollgate_list"])["1011"])["tollgate_id"]);
             Dictionary<string, object> inside = Last(eMsgEventID.eMsgInsideGame);
             Assert.Equal(server.Players.Get("newcomer").Role.Id, inside["role_id"].ToLong());
             Assert.Equal(86, inside["area_code"].ToInt());

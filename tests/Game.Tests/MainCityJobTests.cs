@@ -239,7 +239,7 @@ public class MainCityJobTests : IDisposable
     [Fact]
     public void TheEventInformerListsWhatIsOn()
     {
-        Player(25, r => r.ZhuluSilverReady = true);
+        Player(25, r => r.Cities[10001] = new Stand.CityState { Status = Stand.CityState.Guarded, SilverFrom = Stand.Players.Now() - 3 * 3600 });
 
         string output = Play("show\nclick EventInformer\nwait 1\nshow\nclick \"EventInformerPanel(Clone)/Close\"\nwait 1\nshow");
 
@@ -254,7 +254,7 @@ public class MainCityJobTests : IDisposable
     [Fact]
     public void BelowLevel18SilverWaitingLightsNothing()
     {
-        Player(17, r => r.ZhuluSilverReady = true);
+        Player(17, r => r.Cities[10001] = new Stand.CityState { Status = Stand.CityState.Guarded, SilverFrom = Stand.Players.Now() - 3 * 3600 });
 
         string output = Play("show");
 
