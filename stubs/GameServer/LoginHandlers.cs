@@ -101,7 +101,7 @@ namespace GameServer
         static void EnterGame(Session s)
         {
             Players players = s.Server.Players;
-            Dictionary<string, object> trigger, config, maps, tollgates, bulletins, corteges, inside;
+            Dictionary<string, object> trigger, config, maps, tollgates, bulletins, corteges, items, inside;
             lock (players.Lock)
             {
                 Role r = s.Account.Role;
@@ -109,13 +109,15 @@ namespace GameServer
                 {
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
-                // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag.
+                // config_list rows GameData.RecvServerConfig hands on: 3 customer-service lines (none), 7 the charge flag;
+                // 1 the VIP table, 5 the activities' time windows, 10 the faction recruit event.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
                         {
                             { "3", new Dictionary<string, object>() },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 } } },
+                            { "1", VipTable.Config() }, { "5", RecruitHandlers.ActivityLimits() }, { "10", RecruitHandlers.ZyzjServiceConfig() },
                         }
                     },
                 };
@@ -153,6 +155,7 @@ namespace GameServer
                 }
                 bulletins = new Dictionary<string, object> { { "bulletin_list", bulletinList } };
                 corteges = CortegeList(r.Corteges);
+                items = RolePush.ItemList(r.Items);
                 Dictionary<string, object> properties = new Dictionary<string, object>();
                 foreach (KeyValuePair<RolePropertyDef, long> p in r.Properties)
                 {
@@ -170,6 +173,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgGetTollgateList, tollgates);
             s.Send(eMsgEventID.eMsgBulletinResponse, bulletins);
             s.Send(eMsgEventID.eMsgEventID_CortegeList, corteges);
+            s.Send(eMsgEventID.eMsgEventID_ItemList, items);
             s.Send(eMsgEventID.eMsgInsideGame, inside);
             s.InGame = true;
             Console.WriteLine("game server: " + s.Account.Name + " in game, guide step " + trigger["main_guide_step"]);

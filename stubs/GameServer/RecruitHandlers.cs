@@ -47,6 +47,27 @@ namespace GameServer
             return corteges[typeId][cortegePropertyDef.quality];
         }
 
+        // config_list row 5 (GameData.RecvHuoDongConfig): the faction recruit and the item exchange, open a week from now.
+        public static Dictionary<string, object> ActivityLimits()
+        {
+            Dictionary<string, object> limits = new Dictionary<string, object>();
+            foreach (HuoDongType t in new[] { HuoDongType.ZhenYingZhaoJiang, HuoDongType.XianShiDuiHuan })
+            {
+                limits[((int)t).ToString()] = new Dictionary<string, object>
+                {
+                    { "open", true }, { "begin", Players.Now() - 86400 }, { "close", Players.Now() + 7 * 86400 },
+                    { "min_level", 1 }, { "max_level", 999 }, { "min_vip", 0 }, { "max_vip", 99 },
+                };
+            }
+            return new Dictionary<string, object> { { "huodong_limit", limits } };
+        }
+
+        // config_list row 10 (ZhenYingZhaoJiangUIHandle.GetFreeLeftTime).
+        public static Dictionary<string, object> ZyzjServiceConfig()
+        {
+            return new Dictionary<string, object> { { "free_wait_time", ZyzjFreeWait } };
+        }
+
         static JsonElement Config(string key)
         {
             return JsonDocument.Parse(TavernConfig).RootElement.GetProperty(key);
