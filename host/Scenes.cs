@@ -20,6 +20,8 @@ static class Scenes
     };
 
     static List<GameObject> made;
+    // The build's platform (PlatformType; --platform N).
+    public static int Platform = (int)PlatformType.Test;
 
     // Player.SceneLoader: builds the scene's objects inactive, then wakes them in order, as a scene load does.
     public static void Load(string scene)
@@ -30,10 +32,10 @@ static class Scenes
         {
             case "boot":
                 Obj("GameSetting", null, typeof(GameSetting), typeof(ErrorCollect));
-                // The build's platform on the scene object (Test: the game's own login screen, no SDK); it lives for the
+                // The build's platform on the scene object (default Test: the game's own login screen, no SDK); it lives for the
                 // whole run, as the platform flag the SDK reports to VersionController.Instance must.
                 GameObject version = Obj("VersionController", null, typeof(VersionController));
-                version.GetComponent<VersionController>().PlatformNO = (int)PlatformType.Test;
+                version.GetComponent<VersionController>().PlatformNO = Platform;
                 Object.DontDestroyOnLoad(version);
                 GameObject boot = Obj("VersionManager", null);
                 GameObject ui = UiRoot(boot.transform);
@@ -62,7 +64,12 @@ static class Scenes
             case "MainCity":
                 UiRoot(null);
                 MainCamera();
+                // The camera the tutorial's intro animates, and the titles it hides while that plays.
+                Obj("MainCityCamera", "MainCityCamera", typeof(Camera), typeof(Animator));
                 GameObject main = Obj("MainManager", null, typeof(MainManager));
+                Child(main, "City").tag = "City";
+                foreach (string title in new[] { "ShangDianTitle", "HeroTitle", "RiChangTitle", "ShiLianTitle", "QiuXianTitle" })
+                    Child(main, "City/" + title).tag = "hideDuringAnimation";
                 // Buildings and titles are meshes (MainView reads their materials), the recruit tip a 3D text; buildings take taps.
                 foreach (string path in city)
                 {

@@ -7,7 +7,7 @@ using System.Text.Json.Serialization;
 
 namespace GameServer
 {
-    public class Account
+    public partial class Account
     {
         public string Name;
         public string Password;
