@@ -26,8 +26,6 @@ namespace GameServer
         const int ZyzjCost = 30, ZyzjDiscount = 90, ZyzjChancePerDay = 20, ZyzjFreeWait = 4 * 3600, ZyzjScorePerDraw = 10, ZyzjBatch = 10;
         static readonly int[][] ZyzjPrizes = { new[] { 1, 50, 5, 1090018, 2 }, new[] { 2, 150, 11, 0, 100 }, new[] { 3, 300, 5, 1090019, 2 } };
 
-        static Dictionary<int, Dictionary<cortegePropertyDef, int>> corteges;
-
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.MSG_EVENT_ZBTN_OPEN] = SlotData;
@@ -43,8 +41,7 @@ namespace GameServer
 
         static int Quality(int typeId)
         {
-            if (corteges == null) corteges = RolePush.CortegeTable();
-            return corteges[typeId][cortegePropertyDef.quality];
+            return (int)HeroConfig.Cortege(typeId, cortegePropertyDef.quality);
         }
 
         // config_list row 5 (GameData.RecvHuoDongConfig): the faction recruit and the item exchange, open a week from now.
@@ -223,7 +220,7 @@ namespace GameServer
                 int[] token;
                 if (slot == null || slot.CortegeTypeId == 0 || count < 1 || !CaiTokens.TryGetValue(Quality(slot.CortegeTypeId), out token) || token[0] != typeId)
                     result = eMsgResponseType.illegalParams;
-                else if (r.ItemCount(typeId) < count)
+                else if (r.CountOf(typeId) < count)
                     result = eMsgResponseType.noEnoughItem;
                 else
                 {

@@ -1,5 +1,4 @@
-// The role's state for recruiting (tavern slots, faction recruit), the shops, the item exchange and the merchant;
-// the role's bag of items.
+// The role's state for recruiting (tavern slots, faction recruit), the shops, the item exchange and the merchant.
 using System;
 using System.Collections.Generic;
 
@@ -7,7 +6,6 @@ namespace GameServer
 {
     public partial class Role
     {
-        public List<Item> Items = new List<Item>();
         public RecruitSlot[] RecruitSlots = { new RecruitSlot(), new RecruitSlot(), new RecruitSlot() };
         public int RecruitPickCount;
         public int ZyzjScore, ZyzjPayCount;
@@ -23,27 +21,6 @@ namespace GameServer
         public List<MerchantGoods> MerchantGoods = new List<MerchantGoods>();
         public int MerchantRefreshCount;
         public long MerchantCloseTime;
-
-        public int ItemCount(int typeId)
-        {
-            int n = 0;
-            foreach (Item i in Items)
-                if (i[ItemPropertyDef.typeId] == typeId) n += (int)i[ItemPropertyDef.count];
-            return n;
-        }
-    }
-
-    // An item of the bag; stackable items are one entry with a count.
-    public class Item
-    {
-        public long Id;
-        public Dictionary<ItemPropertyDef, long> Properties = new Dictionary<ItemPropertyDef, long>();
-
-        public long this[ItemPropertyDef type]
-        {
-            get { long v; Properties.TryGetValue(type, out v); return v; }
-            set { Properties[type] = value; }
-        }
     }
 
     // A tavern slot: the hero waiting in it (0: none) and when it came; IsFirst until the slot's first seek.

@@ -1,6 +1,6 @@
 // The shop hub (ShopUnionUIHandle): the token shop (TokenShopUIHandle, json token_shop), the VIP shop behind the
 // mystical shop's panel (VipShopUIHandle), the hero shop (SpiritShopUIHandle, json shop_spirit); buying silver for
-// gold (BuySilverUIHandle, json change_gold_to_silver) and strength/energy items (BuyItemUIHandle); the item
+// gold (BuySilverUIHandle, json change_gold_to_silver); the item
 // exchange (ExchangeUIHandle) and the mysterious merchant (MysteriousBusinessmanUIHandle).
 using System;
 using System.Collections.Generic;
@@ -17,12 +17,6 @@ namespace GameServer
             new[] { 1, 5, 1100003, 1, 2, 20, 1, 2, 4, 6, 8 },
             new[] { 2, 5, 1090017, 1, 1, 5000, 1 },
             new[] { 3, 5, 1090019, 1, 2, 80, 30, 0, 1, 2, 3 },
-        };
-        // The strength and energy items BuyItemUIHandle buys, the VIP column limiting them, the counter and price list.
-        static readonly Dictionary<int, object[]> BuyItems = new Dictionary<int, object[]>
-        {
-            { 1100003, new object[] { VipProperty.strengthBuyLimit, RolePropertyDef.buyStrengthItemCount, RolePropertyDef.lastBuyStrengthItemTime, "strength_item_price_config" } },
-            { 1100006, new object[] { VipProperty.energyBuyLimit, RolePropertyDef.buyEnergyItemCount, RolePropertyDef.lastBuyEnergyItemTime, "energy_item_price_config" } },
         };
         // Item exchange: what a row may ask for and give (items), the gold each exchange costs and a paid reroll.
         static readonly int[] ExchangeSources = { 1090017, 1090018 }, ExchangeCosts = { 1100001, 1100004 }, ExchangeDests = { 1090019, 1100003 };
@@ -44,7 +38,6 @@ namespace GameServer
             server.Events[eMsgEventID.gsRequestSpiritShopData] = SpiritShop;
             server.Events[eMsgEventID.gsBuySpiritGoods] = SpiritShop;
             server.Events[eMsgEventID.reqBuySilver] = BuySilver;
-            server.Events[eMsgEventID.reqRoleBuyGoldCoin] = BuyItem;
             server.Events[eMsgEventID.eMsgEventID_RequestExchangeData] = Exchange;
             server.Events[eMsgEventID.eMsgEventID_RequestExchangeRefresh] = Exchange;
             server.Events[eMsgEventID.eMsgEventID_RequestExchange] = Exchange;
@@ -281,7 +274,7 @@ namespace GameServer
                 JsonElement table = RolePush.ConfigJson("change_gold_to_silver");
                 int done = (int)r[RolePropertyDef.todayAlreadyChangeCount];
                 long gold = 0;
-                if (count < 1 || done + count > VipTable.Get(r, VipProperty.changeGoldCountPerDay) || done + count > table.GetArrayLength())
+                if (count < 1 || done + count > ItemHandlers.VipLimit(r, VipProperty.changeGoldCountPerDay) || done + count > table.GetArrayLength())
                 {
                     result = eMsgResponseType.outofLimit;
                 }
@@ -303,45 +296,6 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.roleBuySilverResponse, result, new Dictionary<string, object> { { "silver", silver } });
-        }
-
-        // reqRoleBuyGoldCoin {item_type_id}: one strength or energy item for gold, priced by how many were bought today
-        // (the price list's last price repeats), within the VIP level's purchases a day.
-        static void BuyItem(Session s, Dictionary<string, object> msg)
-        {
-            int typeId = Int(msg, "item_type_id");
-            eMsgResponseType result = eMsgResponseType.success;
-            Players players = s.Server.Players;
-            lock (players.Lock)
-            {
-                Role r = s.Account.Role;
-                object[] item;
-                if (!BuyItems.TryGetValue(typeId, out item))
-                {
-                    result = eMsgResponseType.illegalParams;
-                }
-                else
-                {
-                    RolePropertyDef counter = (RolePropertyDef)item[1], last = (RolePropertyDef)item[2];
-                    long now = Players.Now();
-                    Daily(s, r, counter, last, now);
-                    JsonElement prices = RolePush.ConfigJson((string)item[3]);
-                    int bought = (int)r[counter];
-                    int price = prices[Math.Min(bought, prices.GetArrayLength() - 1)].GetInt32();
-                    if (bought >= VipTable.Get(r, (VipProperty)item[0]))
-                        result = eMsgResponseType.outofLimit;
-                    else if (price > r[RolePropertyDef.goldCoin])
-                        result = eMsgResponseType.noEnoughGold;
-                    else
-                    {
-                        RolePush.AddProperty(s, r, RolePropertyDef.goldCoin, -price);
-                        RolePush.SetProperty(s, r, last, now);
-                        RolePush.SetProperty(s, r, counter, bought + 1);
-                        RolePush.AddItem(s, players, r, typeId, 1);
-                    }
-                }
-            }
-            s.SendCommon(eMsgRequestType.roleBuyGoldCoinResponse, result, new Dictionary<string, object>());
         }
 
         static int Pick(int[] pool)
@@ -376,7 +330,7 @@ namespace GameServer
                 {
                     if (row.Chance <= 0)
                         result = eMsgResponseType.outofLimit;
-                    else if (r.ItemCount(row.Source) < 2 || r.ItemCount(row.Cost1) < 1 || r.ItemCount(row.Cost2) < 1)
+                    else if (r.CountOf(row.Source) < 2 || r.CountOf(row.Cost1) < 1 || r.CountOf(row.Cost2) < 1)
                         result = eMsgResponseType.noEnoughItem;
                     else if (r[RolePropertyDef.goldCoin] < ExchangeGold)
                         result = eMsgResponseType.noEnoughGold;

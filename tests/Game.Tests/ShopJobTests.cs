@@ -8,7 +8,6 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 using Cortege = server::cortegePropertyDef;
-using ItemProp = server::ItemPropertyDef;
 
 // A returning player with some items, logged in from the program's start; the state file read back after the run.
 public abstract class ShopRun : IDisposable
@@ -25,12 +24,7 @@ public abstract class ShopRun : IDisposable
         Stand.Players players = GameRun.ReturningPlayer(state, "buyer", "pw1234", "Buyer");
         Stand.Role r = players.Accounts["buyer"].Role;
         for (int i = 0; i + 1 < items.Length; i += 2)
-        {
-            Stand.Item item = new Stand.Item { Id = players.NextObjectId++ };
-            item[ItemProp.typeId] = items[i];
-            item[ItemProp.count] = items[i + 1];
-            r.Items.Add(item);
-        }
+            Stand.ItemHandlers.Give(players, r, items[i], items[i + 1]);
         if (setup != null) setup(r);
         players.Save(state);
     }
@@ -120,9 +114,9 @@ public class ShopJobTests : ShopRun
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1100003x1\"", shown[2]);
         Stand.Role r = Role();
         Assert.Equal(150, r[Prop.reputation]);
-        Assert.Equal(1, r.ItemCount(1090018));
+        Assert.Equal(1, r.CountOf(1090018));
         Assert.Equal(980, r[Prop.goldCoin]);
-        Assert.Equal(1, r.ItemCount(1100003));
+        Assert.Equal(1, r.CountOf(1100003));
     }
 
     // Job 45: from the header, one exchange of gold for silver (at level 20: 1000 + 20 x 50) and a strength bun for gold.
@@ -142,7 +136,7 @@ public class ShopJobTests : ShopRun
         Assert.Equal(52000, r[Prop.silverCoin]);
         Assert.Equal(1, r[Prop.todayAlreadyChangeCount]);
         Assert.Equal(1000 - 10 - 20, r[Prop.goldCoin]);
-        Assert.Equal(1, r.ItemCount(1100003));
+        Assert.Equal(1, r.CountOf(1100003));
     }
 
     // Job 46: an exchange row takes two of its source, one of each cost and 10 gold, and gives its dest item.
@@ -158,10 +152,10 @@ public class ShopJobTests : ShopRun
         Stand.Role r = Role();
         Stand.ExchangeSlot row = r.ExchangeSlots[0];
         Assert.Equal(2, row.Chance);
-        Assert.Equal(1, r.ItemCount(row.Source));
-        Assert.Equal(2, r.ItemCount(1100001));
+        Assert.Equal(1, r.CountOf(row.Source));
+        Assert.Equal(2, r.CountOf(1100001));
         Assert.Equal(990, r[Prop.goldCoin]);
-        Assert.Equal(1, r.ItemCount(row.Dest));
+        Assert.Equal(1, r.CountOf(row.Dest));
     }
 
     // Job 47: the merchant who came sells his first goods (a purple token) for 100 spirit, once.
@@ -178,7 +172,7 @@ public class ShopJobTests : ShopRun
         Assert.Contains("ChartePanel_1/ChargeBtn <dfButton> [gray]", shown[2]);
         Stand.Role r = Role();
         Assert.Equal(200, r[Prop.spiritCoin]);
-        Assert.Equal(1, r.ItemCount(1090019));
+        Assert.Equal(1, r.CountOf(1090019));
         Assert.Equal(0, r.MerchantGoods[0].BuyChance);
     }
 }
@@ -214,7 +208,7 @@ public class ShopRuleTests : ShopRun
         Assert.Contains("JiuGuanChuanCai(Clone)/Bkg/Ensure <dfButton> \"jiuguan_zhaomu\"", shown[1]);
         Assert.Contains("RecruitedPanel(Clone)", shown[2]);
         Stand.Role r = Role();
-        Assert.Equal(0, r.ItemCount(1090017));
+        Assert.Equal(0, r.CountOf(1090017));
         Assert.Equal(110013004, r.Corteges[1][Cortege.typeId]);
         Assert.Equal(0, r.RecruitSlots[0].CortegeTypeId);
         Assert.Equal(1000, r[Prop.goldCoin]);
@@ -233,7 +227,7 @@ public class ShopRuleTests : ShopRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"zyzj_lack_chance\"", shown[2]);
         Stand.Role r = Role();
         Assert.True(r.ZyzjTakenPrizes[1]);
-        Assert.Equal(2, r.ItemCount(1090018));
+        Assert.Equal(2, r.CountOf(1090018));
         Assert.Equal(1, r.Corteges.Count);
     }
 
