@@ -1,7 +1,7 @@
 // The shop hub (ShopUnionUIHandle): the token shop (TokenShopUIHandle, json token_shop), the VIP shop behind the
 // mystical shop's panel (VipShopUIHandle), the hero shop (SpiritShopUIHandle, json shop_spirit); buying silver for
-// gold (BuySilverUIHandle, json change_gold_to_silver); the item
-// exchange (ExchangeUIHandle) and the mysterious merchant (MysteriousBusinessmanUIHandle).
+// gold (BuySilverUIHandle, json change_gold_to_silver); the item exchange (ExchangeUIHandle) and the mysterious
+// merchant (MysteriousBusinessmanUIHandle).
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
