@@ -228,7 +228,7 @@ public class ShopRuleTests : ShopRun
         Stand.Role r = Role();
         Assert.True(r.ZyzjTakenPrizes[1]);
         Assert.Equal(2, r.CountOf(1090018));
-        Assert.Equal(1, r.Corteges.Count);
+        Assert.Single(r.Corteges);
     }
 
     // Short of reputation, the token shop says so and sends nothing.
