@@ -551,10 +551,11 @@ namespace GameServer
             {
                 { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
                 { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
+                { ((int)VipProperty.changeGoldCountPerDay).ToString(), 5 },
             };
         }
 
-        static long VipLimit(Role r, VipProperty p)
+        public static long VipLimit(Role r, VipProperty p)
         {
             object level;
             if (!VipTable.TryGetValue(r[RolePropertyDef.vipLevel].ToString(), out level)) return 0;
