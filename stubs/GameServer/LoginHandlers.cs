@@ -185,6 +185,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgEventID_CortegeList, corteges);
             ItemHandlers.SendBag(s);
             s.Send(eMsgEventID.eMsgInsideGame, inside);
+            SocialHandlers.Entering(s);
             s.InGame = true;
             Console.WriteLine("game server: " + s.Account.Name + " in game, guide step " + trigger["main_guide_step"]);
         }

@@ -1,0 +1,185 @@
+// Mail, chat and social, as GameData (RecvMailList, InsertMailToClient, SetRelationList, RecvChatInfo*), YouJianUIHandle,
+// ChatUI, ShejiaoUIHandle and SheJiaoCommonUIHandle read them: the role's mails and their attachments, friends and
+// blacklist (other players are other accounts' roles), chat between roles.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+    public class Mail
+    {
+        public long Id, RecvTime, SrcId;
+        public string Body = string.Empty;
+        // show_icon: "0" system, "1" fight, "2" service, "3" friend invite (SrcId asks), "4" boss-assist invite (SrcId the boss).
+        public string ShowIcon = "0";
+        public int BossType;
+        public List<MailAttach> Attach = new List<MailAttach>();
+        // Read (receiptMailList); attachments taken, or the invite answered.
+        public bool Read, Taken;
+    }
+
+    public class MailAttach
+    {
+        // object_type (ObjectType: goldCoin, silverCoin, item...), attach_type (the item's type id), count.
+        public int ObjectType, AttachType;
+        public long Count;
+    }
+
+    public partial class Role
+    {
+        public List<Mail> Mails = new List<Mail>();
+        public List<long> Friends = new List<long>();
+        public List<long> Blacklist = new List<long>();
+    }
+
+    public static class SocialHandlers
+    {
+        public static void Register(Server server)
+        {
+            server.Events[eMsgEventID.eMsgEventID_ReadMail] = ReadMail;
+            server.Events[eMsgEventID.RECEIVE_MAIL_ATTACH] = TakeAttach;
+            server.Events[eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss] = AssistBoss;
+            server.Events[eMsgEventID.eMsgEventID_ReceiptMail] = ReceiptMail;
+        }
+
+        static Dictionary<string, object> D()
+        {
+            return new Dictionary<string, object>();
+        }
+
+        // On entering: the role's mail ids (mailList) and its relations (friendRelation: plus_info{role id: relation}).
+        public static void Entering(Session s)
+        {
+            Dictionary<string, object> ids = D(), relations = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                foreach (Mail m in r.Mails)
+                    ids[(ids.Count + 1).ToString()] = m.Id;
+                foreach (long id in r.Friends)
+                    relations[id.ToString()] = (int)eMsgRequestType.addToFriend;
+                foreach (long id in r.Blacklist)
+                    relations[id.ToString()] = (int)eMsgRequestType.addToBlack;
+            }
+            s.SendCommon(eMsgRequestType.mailList, eMsgResponseType.success, new Dictionary<string, object> { { "plus_data", ids } });
+            s.SendCommon(eMsgRequestType.friendRelation, eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", relations } });
+        }
+
+        // eMsgEventID_ReadMail {mail_id}: mailContent plus_data{mail_id, mail_body, attach_list, show_icon, recv_time, plus_data, read_flag}.
+        static void ReadMail(Session s, Dictionary<string, object> msg)
+        {
+            long id = long.Parse((string)msg["mail_id"]);
+            Dictionary<string, object> mail = null;
+            lock (s.Server.Players.Lock)
+            {
+                Mail m = s.Account.Role.Mails.Find(x => x.Id == id);
+                if (m != null)
+                {
+                    mail = new Dictionary<string, object>
+                    {
+                        { "mail_id", m.Id }, { "mail_body", m.Body }, { "attach_list", m.Taken ? D() : AttachList(m.Attach) },
+                        { "show_icon", m.ShowIcon }, { "recv_time", m.RecvTime }, { "read_flag", m.Read ? 1 : 0 },
+                        { "plus_data", new Dictionary<string, object> { { "src_id", m.SrcId }, { "boss_type", m.BossType } } },
+                    };
+                }
+            }
+            if (mail == null)
+                s.SendCommon(eMsgRequestType.mailContent, eMsgResponseType.noMail, D());
+            else
+                s.SendCommon(eMsgRequestType.mailContent, eMsgResponseType.success, new Dictionary<string, object> { { "plus_data", mail } });
+        }
+
+        // eMsgEventID_ReceiptMail {mail_id}: the mail is read; receiptMailList plus_data{"1": mail_id}.
+        static void ReceiptMail(Session s, Dictionary<string, object> msg)
+        {
+            long id = long.Parse((string)msg["mail_id"]);
+            bool found;
+            lock (s.Server.Players.Lock)
+            {
+                Mail m = s.Account.Role.Mails.Find(x => x.Id == id);
+                found = m != null;
+                if (found)
+                    m.Read = true;
+            }
+            s.SendCommon(eMsgRequestType.receiptMailList, found ? eMsgResponseType.success : eMsgResponseType.noMail,
+                new Dictionary<string, object> { { "plus_data", new Dictionary<string, object> { { "1", id } } } });
+        }
+
+        static Dictionary<string, object> AttachList(List<MailAttach> list)
+        {
+            Dictionary<string, object> attach = D();
+            foreach (MailAttach a in list)
+            {
+                attach[(attach.Count + 1).ToString()] = new Dictionary<string, object>
+                {
+                    { "object_type", a.ObjectType }, { "attach_type", a.AttachType }, { "attach_level", 0 }, { "attach_count", a.Count },
+                };
+            }
+            return attach;
+        }
+
+        // RECEIVE_MAIL_ATTACH {mail_id}: the attachments go to the role (currency, bag); mailAttach plus_data{mail_id, attach_list}.
+        // Refusals are the codes YouJianUIHandle knows: 1 nothing left to take, 2 no such mail.
+        static void TakeAttach(Session s, Dictionary<string, object> msg)
+        {
+            long id = long.Parse((string)msg["mail_id"]);
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> attach = D();
+            List<BagItem> items = new List<BagItem>();
+            List<RolePropertyDef> props = new List<RolePropertyDef>();
+            Role r;
+            lock (s.Server.Players.Lock)
+            {
+                r = s.Account.Role;
+                Mail m = r.Mails.Find(x => x.Id == id);
+                if (m == null)
+                    result = (eMsgResponseType)2;
+                else if (m.Taken || m.Attach.Count == 0)
+                    result = (eMsgResponseType)1;
+                else
+                {
+                    attach = AttachList(m.Attach);
+                    foreach (MailAttach a in m.Attach)
+                    {
+                        if (a.ObjectType == (int)ObjectType.silverCoin || a.ObjectType == (int)ObjectType.goldCoin)
+                        {
+                            RolePropertyDef p = a.ObjectType == (int)ObjectType.silverCoin ? RolePropertyDef.silverCoin : RolePropertyDef.goldCoin;
+                            r[p] += a.Count;
+                            props.Add(p);
+                        }
+                        else
+                        {
+                            BagItem i = ItemHandlers.Give(s.Server.Players, r, a.AttachType, a.Count);
+                            if (!items.Contains(i)) items.Add(i);
+                        }
+                    }
+                    m.Taken = m.Read = true;
+                }
+            }
+            Console.WriteLine("game server: mail " + id + " attachments -> " + (int)result);
+            if (items.Count > 0)
+                s.Send(eMsgEventID.eMsgEventID_ItemList, ItemHandlers.ItemList(items));
+            if (props.Count > 0)
+                s.SendRoleAttributes(r, props.ToArray());
+            s.SendCommon(eMsgRequestType.mailAttach, result, new Dictionary<string, object>
+            {
+                { "plus_data", new Dictionary<string, object> { { "mail_id", id }, { "attach_list", attach } } },
+            });
+        }
+
+        // MsgEventID_ReqeustAssistDataFortheBoss {boss_id, mail_id}: an invite answered once; Req_BossAssistData {mail_id}.
+        static void AssistBoss(Session s, Dictionary<string, object> msg)
+        {
+            long mailId = long.Parse((string)msg["mail_id"]);
+            eMsgResponseType result;
+            lock (s.Server.Players.Lock)
+            {
+                Mail m = s.Account.Role.Mails.Find(x => x.Id == mailId && x.ShowIcon == "4");
+                result = m == null ? eMsgResponseType.noMail : m.Taken ? eMsgResponseType.noExist : eMsgResponseType.success;
+                if (m != null)
+                    m.Taken = true;
+            }
+            s.SendCommon(eMsgRequestType.Req_BossAssistData, result, new Dictionary<string, object> { { "mail_id", mailId } });
+        }
+    }
+}

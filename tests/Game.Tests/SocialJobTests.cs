@@ -1,0 +1,81 @@
+extern alias server;
+
+using System;
+using System.IO;
+using Xunit;
+using Stand = server::GameServer;
+using Prop = server::RolePropertyDef;
+using ObjType = server::ObjectType;
+
+// Jobs 55 to 57 from the program's start: a returning player logs in to the main city and opens mail, chat and social
+// from the main UI, against the server stand-in; other players are other accounts in the same state file.
+public class SocialJobTests : IDisposable
+{
+    readonly string data = GameRun.TempPath("data");
+    readonly string state = GameRun.TempPath("state.json");
+
+    public void Dispose()
+    {
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        File.Delete(state);
+    }
+
+    // The player "social" and another account's role "Friendly", changed by setup before the state file is written.
+    Stand.Players World(Action<Stand.Role, Stand.Role> setup)
+    {
+        GameRun.ReturningPlayer(state, "other", "pw1234", "Friendly", 22);
+        Stand.Players players = GameRun.ReturningPlayer(state, "social", "pw1234", "Socialite", 20);
+        Stand.Role me = players.Accounts["social"].Role;
+        // The header shows the avatar in use: the role's own hero.
+        me[Prop.showType] = Stand.Players.MainHeroType(1);
+        setup(me, players.Accounts["other"].Role);
+        players.Save(state);
+        return players;
+    }
+
+    string Play(string script)
+    {
+        return GameRun.Run(GameRun.Login("social", "pw1234") + "wait 4s\n" + script, data, state);
+    }
+
+    Stand.Role Saved(string account = "social")
+    {
+        return Stand.Players.Load(state).Accounts[account].Role;
+    }
+
+    static string[] Shown(string output)
+    {
+        return output.Split("== shown:");
+    }
+
+    static Stand.Mail Mail(long id, string body, string icon = "0", long srcId = 0)
+    {
+        return new Stand.Mail { Id = id, Body = body, ShowIcon = icon, SrcId = srcId, RecvTime = Stand.Players.Now() - 60 * id };
+    }
+
+    // Job 55: the mail list comes in on entering; the first unread mail opens with its attachments; taking them adds the
+    // silver to the role and the mail is done.
+    [Fact]
+    public void AMailsAttachmentsAreTakenOnce()
+    {
+        World((me, other) =>
+        {
+            Stand.Mail gift = Mail(1, "A gift for you");
+            gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.silverCoin, AttachType = 0, Count = 500 });
+            me.Mails.Add(gift);
+            me.Mails.Add(Mail(2, "Welcome"));
+        });
+
+        string output = Play("click Message(Clone)/Email\nwait 1\nshow\nclick CheckAttachButton\nwait 1s\nshow");
+
+        File.WriteAllText("/tmp/out55.txt", output);
+        string[] shown = Shown(output);
+        Assert.Contains("EmailInfoContentLabel <dfLabel> \"A gift for you\"", shown[1]);
+        Assert.Contains("AttachDesNumber <dfLabel> \"x500\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
+        Assert.Contains("sliver_value <dfLabel> \"50500\"", shown[2]);
+        Stand.Role role = Saved();
+        Assert.Equal(50500, role[Prop.silverCoin]);
+        Assert.True(role.Mails[0].Taken);
+    }
+}
