@@ -30,6 +30,15 @@ namespace GameServer
         public List<Mail> Mails = new List<Mail>();
         public List<long> Friends = new List<long>();
         public List<long> Blacklist = new List<long>();
+        // What the role said: channel (1 world, 4 private), to whom, when, the text.
+        public List<ChatLine> ChatLog = new List<ChatLine>();
+    }
+
+    public class ChatLine
+    {
+        public int Channel;
+        public long DesId, Time;
+        public string Text = string.Empty;
     }
 
     public static class SocialHandlers
@@ -40,6 +49,7 @@ namespace GameServer
             server.Events[eMsgEventID.RECEIVE_MAIL_ATTACH] = TakeAttach;
             server.Events[eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss] = AssistBoss;
             server.Events[eMsgEventID.eMsgEventID_ReceiptMail] = ReceiptMail;
+            server.Events[eMsgEventID.ER_CHAT] = Chat;
         }
 
         static Dictionary<string, object> D()
@@ -180,6 +190,60 @@ namespace GameServer
                     m.Taken = true;
             }
             s.SendCommon(eMsgRequestType.Req_BossAssistData, result, new Dictionary<string, object> { { "mail_id", mailId } });
+        }
+    
+        // ER_CHAT {channel, des_id, chat_msg, des_name}: world (1) goes to every role in the game, private (4) to its
+        // partner, who must be in the game and not have the speaker on the blacklist (refusals under chatUpdate); the
+        // speaker gets the server's copy (eMsgEventID_ChatMessage), the others eMsgEventID_AddFriend.
+        static void Chat(Session s, Dictionary<string, object> msg)
+        {
+            int channel = int.Parse((string)msg["channel"]);
+            long desId = long.Parse((string)msg["des_id"]);
+            string text = (string)msg["chat_msg"];
+            List<Session> to = new List<Session>();
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> line;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Role des = null;
+                foreach (Session other in s.Server.Sessions())
+                {
+                    if (other == s || !other.InGame || other.Account == null)
+                        continue;
+                    if (channel == 1)
+                        to.Add(other);
+                    else if (other.Account.Role.Id == desId)
+                    {
+                        to.Add(other);
+                        des = other.Account.Role;
+                    }
+                }
+                if (channel != 1 && des == null)
+                    result = eMsgResponseType.roleOffline;
+                else if (des != null && des.Blacklist.Contains(r.Id))
+                    result = eMsgResponseType.inOtherBlack;
+                else if (channel != 1 && channel != 4)
+                    result = eMsgResponseType.illegalParams;
+                if (result == eMsgResponseType.success)
+                    r.ChatLog.Add(new ChatLine { Channel = channel, DesId = desId, Time = Players.Now(), Text = text });
+                line = new Dictionary<string, object>
+                {
+                    { "channel", channel }, { "time", Players.Now() }, { "chat_msg", text }, { "show_type", r[RolePropertyDef.showType] },
+                    { "src_vip", r[RolePropertyDef.vipLevel] }, { "src_level", r[RolePropertyDef.Level] }, { "src_id", r.Id },
+                    { "src_name", r.Name }, { "des_id", desId }, { "des_name", des == null ? string.Empty : des.Name },
+                    { "union_name", string.Empty }, { "title", 0 }, { "friend_type", 0 },
+                };
+            }
+            Console.WriteLine("game server: chat on channel " + channel + " -> " + (int)result);
+            if (result != eMsgResponseType.success)
+            {
+                s.SendCommon(eMsgRequestType.chatUpdate, result, D());
+                return;
+            }
+            s.Send(eMsgEventID.eMsgEventID_ChatMessage, line);
+            foreach (Session other in to)
+                other.Send(eMsgEventID.eMsgEventID_AddFriend, line);
         }
     }
 }

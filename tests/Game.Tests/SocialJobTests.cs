@@ -78,4 +78,21 @@ public class SocialJobTests : IDisposable
         Assert.Equal(50500, role[Prop.silverCoin]);
         Assert.True(role.Mails[0].Taken);
     }
+
+    // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
+    // and the server keeps what was said.
+    [Fact]
+    public void AWorldMessageComesBackFiltered()
+    {
+        World((me, other) => { });
+
+        string output = Play("click Message(Clone)/Chat\nwait 1\ntype Input Hello idiot\nclick SendBtn\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerName <dfLabel> \"Socialite\"", shown[1]);
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Hello **\"", shown[1]);
+        Stand.ChatLine line = Assert.Single(Saved().ChatLog);
+        Assert.Equal(1, line.Channel);
+        Assert.Equal("Hello idiot", line.Text);
+    }
 }
