@@ -50,6 +50,10 @@ namespace GameServer
             server.Events[eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss] = AssistBoss;
             server.Events[eMsgEventID.eMsgEventID_ReceiptMail] = ReceiptMail;
             server.Events[eMsgEventID.ER_CHAT] = Chat;
+            server.Events[eMsgEventID.REQUEST_SOCIAL] = Relation;
+            server.Events[eMsgEventID.REQUEST_SOCIAL_LIST] = RelationList;
+            server.Events[eMsgEventID.REQUEST_SEARCH_FRIEND] = Search;
+            server.Events[eMsgEventID.REQUEST_MODIFY_QQGROUP] = Modify;
         }
 
         static Dictionary<string, object> D()
@@ -244,6 +248,128 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgEventID_ChatMessage, line);
             foreach (Session other in to)
                 other.Send(eMsgEventID.eMsgEventID_AddFriend, line);
+        }
+    
+        const int SearchPage = 10;
+
+        // request_type comes as a number (YouJianUIHandle casts it) or as the enum's name (ShejiaoUIHandle does not).
+        static eMsgRequestType RequestType(Dictionary<string, object> msg)
+        {
+            return (eMsgRequestType)Enum.Parse(typeof(eMsgRequestType), (string)msg["request_type"]);
+        }
+
+        // A role as the social lists and card read it.
+        static Dictionary<string, object> Card(Role r)
+        {
+            return new Dictionary<string, object>
+            {
+                { "id", r.Id }, { "name", r.Name }, { "level", r[RolePropertyDef.Level] }, { "power", r[RolePropertyDef.teamFightCapacity] },
+                { "show_type", r[RolePropertyDef.showType] }, { "qq_group", r[RolePropertyDef.qqGroup] }, { "vip", r[RolePropertyDef.vipLevel] },
+                { "union", string.Empty }, { "signature", r.Signature },
+            };
+        }
+
+        static Role FindRole(Players players, long id)
+        {
+            foreach (Account a in players.Accounts.Values)
+                if (a.Role != null && a.Role.Id == id)
+                    return a.Role;
+            return null;
+        }
+
+        // REQUEST_SOCIAL {request_type, des_id}: add or remove a friend or a blacklisted role. The request's own answer
+        // carries plus_info{id}; an add also pushes the role's card on its list (GET_FRIEND_LIST / GET_BLACKLIST).
+        static void Relation(Session s, Dictionary<string, object> msg)
+        {
+            eMsgRequestType request = RequestType(msg);
+            long desId = long.Parse((string)msg["des_id"]);
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> card = null;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Role des = FindRole(s.Server.Players, desId);
+                List<long> list = request == eMsgRequestType.addToFriend || request == eMsgRequestType.moveOutFriend ? r.Friends : r.Blacklist;
+                List<long> other = list == r.Friends ? r.Blacklist : r.Friends;
+                bool add = request == eMsgRequestType.addToFriend || request == eMsgRequestType.addToBlack;
+                if (des == null || des == r)
+                    result = eMsgResponseType.noRole;
+                else if (add == list.Contains(desId))
+                    result = eMsgResponseType.illegalParams;
+                else if (add)
+                {
+                    list.Add(desId);
+                    other.Remove(desId);
+                    card = Card(des);
+                }
+                else
+                    list.Remove(desId);
+            }
+            Console.WriteLine("game server: relation " + (int)request + " with " + desId + " -> " + (int)result);
+            s.SendCommon(request, result, new Dictionary<string, object> { { "plus_info", new Dictionary<string, object> { { "id", desId } } } });
+            if (card != null)
+                s.SendCommon(request == eMsgRequestType.addToFriend ? eMsgRequestType.GET_FRIEND_LIST : eMsgRequestType.GET_BLACKLIST,
+                    eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", card } });
+        }
+
+        // REQUEST_SOCIAL_LIST {request_type}: the whole friend list or blacklist, plus_info{first_send, role_list{n: card}}.
+        static void RelationList(Session s, Dictionary<string, object> msg)
+        {
+            eMsgRequestType request = RequestType(msg);
+            Dictionary<string, object> roles = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                foreach (long id in request == eMsgRequestType.GET_FRIEND_LIST ? r.Friends : r.Blacklist)
+                {
+                    Role des = FindRole(s.Server.Players, id);
+                    if (des != null)
+                        roles[(roles.Count + 1).ToString()] = Card(des);
+                }
+            }
+            s.SendCommon(request, eMsgResponseType.success, new Dictionary<string, object>
+            {
+                { "plus_info", new Dictionary<string, object> { { "first_send", "true" }, { "role_list", roles } } },
+            });
+        }
+
+        // REQUEST_SEARCH_FRIEND {search_index, search_string}: other roles whose name holds the text, ten a page.
+        static void Search(Session s, Dictionary<string, object> msg)
+        {
+            int page = int.Parse((string)msg["search_index"]);
+            string text = msg.ContainsKey("search_string") ? (string)msg["search_string"] : string.Empty;
+            Dictionary<string, object> found = D();
+            lock (s.Server.Players.Lock)
+            {
+                List<Role> roles = new List<Role>();
+                foreach (Account a in s.Server.Players.Accounts.Values)
+                    if (a.Role != null && a.Role != s.Account.Role && a.Role.Name.Contains(text, StringComparison.OrdinalIgnoreCase))
+                        roles.Add(a.Role);
+                roles.Sort((a, b) => a.Id.CompareTo(b.Id));
+                for (int i = (page - 1) * SearchPage; i >= 0 && i < roles.Count && i < page * SearchPage; i++)
+                    found[(found.Count + 1).ToString()] = Card(roles[i]);
+            }
+            s.SendCommon(eMsgRequestType.FRIEND_SEARCH, eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", found } });
+        }
+
+        // REQUEST_MODIFY_QQGROUP {request_type, new_info}: the role's QQ group (digits) or signature; plus_info the new value.
+        static void Modify(Session s, Dictionary<string, object> msg)
+        {
+            eMsgRequestType request = RequestType(msg);
+            string info = msg.ContainsKey("new_info") ? (string)msg["new_info"] : string.Empty;
+            eMsgResponseType result = eMsgResponseType.success;
+            long qq = 0;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (request == eMsgRequestType.modifySignature)
+                    r.Signature = info;
+                else if (request == eMsgRequestType.modifyQqGroup && long.TryParse(info, out qq) && qq >= 0)
+                    r[RolePropertyDef.qqGroup] = qq;
+                else
+                    result = eMsgResponseType.illegalParams;
+            }
+            s.SendCommon(request, result, new Dictionary<string, object> { { "plus_info", info } });
         }
     }
 }

@@ -27,8 +27,10 @@ public class SocialJobTests : IDisposable
         Stand.Players players = GameRun.ReturningPlayer(state, "social", "pw1234", "Socialite", 20);
         Stand.Role me = players.Accounts["social"].Role;
         // The header shows the avatar in use: the role's own hero.
-        me[Prop.showType] = Stand.Players.MainHeroType(1);
-        setup(me, players.Accounts["other"].Role);
+        Stand.Role other = players.Accounts["other"].Role;
+        // Each wears its own hero's avatar.
+        me[Prop.showType] = other[Prop.showType] = Stand.Players.MainHeroType(1);
+        setup(me, other);
         players.Save(state);
         return players;
     }
@@ -68,7 +70,6 @@ public class SocialJobTests : IDisposable
 
         string output = Play("click Message(Clone)/Email\nwait 1\nshow\nclick CheckAttachButton\nwait 1s\nshow");
 
-        File.WriteAllText("/tmp/out55.txt", output);
         string[] shown = Shown(output);
         Assert.Contains("EmailInfoContentLabel <dfLabel> \"A gift for you\"", shown[1]);
         Assert.Contains("AttachDesNumber <dfLabel> \"x500\"", shown[1]);
@@ -94,5 +95,30 @@ public class SocialJobTests : IDisposable
         Stand.ChatLine line = Assert.Single(Saved().ChatLog);
         Assert.Equal(1, line.Channel);
         Assert.Equal("Hello idiot", line.Text);
+    }
+
+    // Job 57: the search finds the other player, the card adds it as a friend; a signature over 60 characters is
+    // refused by the screen, a shorter one is kept by the server.
+    [Fact]
+    public void SearchAddAFriendAndSignTheProfile()
+    {
+        long friendId = 0;
+        World((me, other) => friendId = other.Id);
+        string tooLong = new string('a', 61);
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ntype SHEJIAO_searchTextbox Friend\nclick SHEJIAO_searchButton\nwait 1s\n" +
+            "click SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardAddfriend\nwait 1s\nshow\n" +
+            "check SHEJIAO_MeCheckbox on\nclick SHEJIAO_infoSignButton\ntype SHEJIAO_inputTextbox " + tooLong + "\nclick SHEJIAO_inputButton\nshow\n" +
+            "type SHEJIAO_inputTextbox Hi there\nclick SHEJIAO_inputButton\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[1]);
+        Assert.Contains("SHEJIAO_cardName <dfLabel> \"Friendly\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"add_friend_success\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sign_too_long\"", shown[2]);
+        Assert.Contains("SHEJIAO_infoSign <dfLabel> \"Hi there\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(new[] { friendId }, role.Friends);
+        Assert.Equal("Hi there", role.Signature);
     }
 }
