@@ -542,13 +542,14 @@ namespace GameServer
         // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip).
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
-            { "0", Vip(2, 1, 0) }, { "1", Vip(2, 2, 0) }, { "2", Vip(2, 3, 1) }, { "3", Vip(2, 3, 1) },
+            { "0", Vip(2, 1, 0, 0) }, { "1", Vip(2, 2, 0, 60) }, { "2", Vip(2, 3, 1, 300) }, { "3", Vip(2, 3, 1, 1000) },
         };
 
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip)
+        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold)
         {
             return new Dictionary<string, object>
             {
+                { ((int)VipProperty.ChargeGold).ToString(), chargeGold },
                 { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
                 { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
             };

@@ -117,14 +117,13 @@ namespace GameServer
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
                 activities = TutorialHandlers.ActivityStatus(r);
-                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 2 the pay items (none; the iOS build reads them on
-                // entering), 3 customer-service lines (none), 7 the charge flag.
+                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 2 the pay items, 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
                         {
                             { "1", ItemHandlers.VipTable },
-                            { "2", new Dictionary<string, object>() },
+                            { "2", ChargeHandlers.OrderTable },
                             { "3", new Dictionary<string, object>() },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
                         }

@@ -1,0 +1,99 @@
+// Charge, VIP and billing, as ChargeUIHandle, VIPUI, MonthCardHandle and the charge activities read them. Real-money
+// orders are only credited when the billing side has reported them paid (Role.PaidOrders); nothing here pays one.
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace GameServer
+{
+    public partial class Role
+    {
+        // Pay item ids whose payment the billing side confirmed and not yet credited; only a test's state puts one here.
+        public List<int> PaidOrders = new List<int>();
+    }
+
+    public static class ChargeHandlers
+    {
+        const long Day = 24 * 3600;
+
+        // config_list row 2 (ChargeUIHandle's order table): item 1 the month card, the others gold packs.
+        public static readonly Dictionary<string, object> OrderTable = new Dictionary<string, object>
+        {
+            { "1", Order("Month card", 300, 0, 25, 2) }, { "2", Order("60 gold", 60, 0, 6, 1) },
+            { "3", Order("300 gold", 300, 30, 30, 1) }, { "4", Order("980 gold", 980, 120, 98, 1) },
+        };
+
+        static Dictionary<string, object> Order(string name, int gold, int plus, double price, int type)
+        {
+            return new Dictionary<string, object>
+            {
+                { "item_name", name }, { "gold_count", gold }, { "plus_count", plus }, { "order_mode", 1 }, { "first_charge", 2 },
+                { "item_price", price }, { "product_id", "pay." + gold }, { "item_type", type },
+            };
+        }
+
+        public static void Register(Server server)
+        {
+            server.Events[eMsgEventID.gsOrderRequest] = CreateOrder;
+        }
+
+        static int Field(Dictionary<string, object> d, string key)
+        {
+            return Convert.ToInt32(d[key]);
+        }
+
+        // eMsgEventID_Order {order_event 1, order_data "{item_id=N}"}: a paid order credits its gold (or 30 days of month
+        // card) and answers OrderBack (1); an unpaid one credits nothing and answers noOrder.
+        static void CreateOrder(Session s, Dictionary<string, object> msg)
+        {
+            Match m = Regex.Match(msg["order_data"] as string ?? string.Empty, @"item_id=(-?\d+)");
+            object row;
+            if (msg["order_event"] as string != "1" || !m.Success || !OrderTable.TryGetValue(m.Groups[1].Value, out row))
+            {
+                s.SendCommon(eMsgRequestType.sendOrderResult, eMsgResponseType.illegalParams, new Dictionary<string, object>());
+                return;
+            }
+            int id = int.Parse(m.Groups[1].Value);
+            Dictionary<string, object> item = (Dictionary<string, object>)row;
+            Role r = s.Account.Role;
+            lock (s.Server.Players.Lock)
+            {
+                if (!r.PaidOrders.Remove(id))
+                {
+                    s.SendCommon(eMsgRequestType.sendOrderResult, eMsgResponseType.noOrder, new Dictionary<string, object>());
+                    return;
+                }
+                if (Field(item, "item_type") == 2)
+                    r[RolePropertyDef.monthCardTime] = Math.Max(r[RolePropertyDef.monthCardTime], Players.Now()) + 30 * Day;
+                else
+                    r[RolePropertyDef.goldCoin] += Field(item, "gold_count") + Field(item, "plus_count");
+                r[RolePropertyDef.firstCharge] |= 1L << (id - 1);
+                if (r[RolePropertyDef.firstChargeGiftFlag] == 0)
+                    r[RolePropertyDef.firstChargeGiftFlag] = 1;
+                Charged(r, Field(item, "gold_count"));
+            }
+            s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.monthCardTime, RolePropertyDef.firstCharge, RolePropertyDef.firstChargeGiftFlag,
+                RolePropertyDef.vipLevel, RolePropertyDef.vipChargeGold, RolePropertyDef.totalChargeGold, RolePropertyDef.nextChargeGold);
+            s.SendCommon(eMsgRequestType.sendOrderResult, (eMsgResponseType)1, new Dictionary<string, object>());
+        }
+
+        // Charged gold counts toward the VIP levels (the VIP table's column 3, ChargeGold, is a level's threshold);
+        // nextChargeGold is what is still missing to the next level.
+        public static void Charged(Role r, long gold)
+        {
+            r[RolePropertyDef.vipChargeGold] += gold;
+            r[RolePropertyDef.totalChargeGold] += gold;
+            int level = 0;
+            while (ItemHandlers.VipTable.ContainsKey((level + 1).ToString()) && r[RolePropertyDef.vipChargeGold] >= VipValue(level + 1, VipProperty.ChargeGold))
+                level++;
+            r[RolePropertyDef.vipLevel] = level;
+            r[RolePropertyDef.nextChargeGold] = ItemHandlers.VipTable.ContainsKey((level + 1).ToString())
+                ? VipValue(level + 1, VipProperty.ChargeGold) - r[RolePropertyDef.vipChargeGold] : 0;
+        }
+
+        static long VipValue(int level, VipProperty p)
+        {
+            return Convert.ToInt64(((Dictionary<string, object>)ItemHandlers.VipTable[level.ToString()])[((int)p).ToString()]);
+        }
+    }
+}

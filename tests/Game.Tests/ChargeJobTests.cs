@@ -1,0 +1,96 @@
+extern alias server;
+
+using System;
+using System.IO;
+using Xunit;
+using Stand = server::GameServer;
+using Prop = server::RolePropertyDef;
+
+// Jobs 48 to 54 from the program's start: a returning player logs in to the main city and opens the charge screens.
+public class ChargeJobTests : IDisposable
+{
+    readonly string data = GameRun.TempPath("data");
+    readonly string state = GameRun.TempPath("state.json");
+
+    public void Dispose()
+    {
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        File.Delete(state);
+    }
+
+    Stand.Role Player(long gold, Action<Stand.Role> setup = null)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "payer", "pw1234", "Payer", 20, 50000, gold);
+        Stand.Role role = players.Accounts["payer"].Role;
+        role[Prop.showType] = Stand.Players.MainHeroType(1);
+        if (setup != null) setup(role);
+        players.Save(state);
+        return role;
+    }
+
+    string Play(string script)
+    {
+        return GameRun.Run(GameRun.Login("payer", "pw1234") + "wait 4s\n" + script, data, state);
+    }
+
+    Stand.Role Saved()
+    {
+        return Stand.Players.Load(state).Accounts["payer"].Role;
+    }
+
+    static string[] Shown(string output)
+    {
+        return output.Split("== shown:");
+    }
+
+    // Job 48: the store lists the pay items; an order the billing side reported paid credits its gold, bonus and VIP.
+    [Fact]
+    public void ThePaidOrderCreditsItsGoldAndVip()
+    {
+        Player(100, r => r.PaidOrders.Add(3));
+
+        string output = Play("click gold_add\nwait 1\nshow\nclick ItemPanel3/Button\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ItemPanel3/Num <dfLabel> \"300\"", shown[1]);
+        Assert.Contains("ItemPanel3/Bonus <dfLabel> \"Bonus +30\"", shown[1]);
+        Assert.Contains("ItemPanel3/Stamp <dfSprite>", shown[1]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"430\"", shown[2]);
+        Assert.Contains("BarPanel/NextVIP <dfLabel> \"VIP3\"", shown[2]);
+        Assert.Contains("BarPanel/NeedMoney <dfLabel> \"350\"", shown[2]);
+        Assert.DoesNotContain("ItemPanel3/Stamp", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(430, r[Prop.goldCoin]);
+        Assert.Equal(2, r[Prop.vipLevel]);
+        Assert.Empty(r.PaidOrders);
+    }
+
+    // Billing answers unpaid: an order nobody paid gives the server's tip and no gold, and stays unpaid.
+    [Fact]
+    public void AnUnpaidOrderCreditsNothing()
+    {
+        Player(100);
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel4/Button\nwait 1s\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"The payment has not arrived; nothing was credited.\"", output);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"100\"", output);
+        Stand.Role r = Saved();
+        Assert.Equal(100, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.vipLevel]);
+        Assert.Equal(0, r[Prop.firstCharge]);
+    }
+
+    // The store refuses a month card while 30 days or more are left on the one the role has.
+    [Fact]
+    public void AMonthCardWith30DaysLeftIsRefused()
+    {
+        Player(100, r => { r[Prop.monthCardTime] = Stand.Players.Now() + 40 * 24 * 3600; r.PaidOrders.Add(1); });
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel1/Button\nwait 1s\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"monthcard_no_more_charge\"", output);
+        Assert.DoesNotContain("MessageBox", output);
+        Assert.Equal(new[] { 1 }, Saved().PaidOrders);
+    }
+}
