@@ -35,6 +35,7 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.gsOrderRequest] = CreateOrder;
+            server.Events[eMsgEventID.gsTakeMonthcardGold] = TakeMonthCardGold;
         }
 
         static int Field(Dictionary<string, object> d, string key)
@@ -75,6 +76,35 @@ namespace GameServer
             s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.monthCardTime, RolePropertyDef.firstCharge, RolePropertyDef.firstChargeGiftFlag,
                 RolePropertyDef.vipLevel, RolePropertyDef.vipChargeGold, RolePropertyDef.totalChargeGold, RolePropertyDef.nextChargeGold);
             s.SendCommon(eMsgRequestType.sendOrderResult, (eMsgResponseType)1, new Dictionary<string, object>());
+        }
+
+        // gsTakeMonthcardGold {flag}: while the month card runs, 100 gold once a day (days turn at 3 a.m., as the screen counts them).
+        static void TakeMonthCardGold(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            long now = Players.Now();
+            lock (s.Server.Players.Lock)
+            {
+                if (r[RolePropertyDef.monthCardTime] <= now)
+                {
+                    s.SendCommon(eMsgRequestType.takeMonthcardGold, eMsgResponseType.noOrder, new Dictionary<string, object>());
+                    return;
+                }
+                if (r[RolePropertyDef.monthCardRecord] != 0 && GameDay(r[RolePropertyDef.monthCardRecord]) == GameDay(now))
+                {
+                    s.SendCommon(eMsgRequestType.takeMonthcardGold, eMsgResponseType.outofLimit, new Dictionary<string, object>());
+                    return;
+                }
+                r[RolePropertyDef.goldCoin] += 100;
+                r[RolePropertyDef.monthCardRecord] = now;
+            }
+            s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.monthCardRecord);
+            s.SendCommon(eMsgRequestType.takeMonthcardGold, eMsgResponseType.success, new Dictionary<string, object>());
+        }
+
+        static DateTime GameDay(long time)
+        {
+            return DateTimeOffset.FromUnixTimeSeconds(time).LocalDateTime.AddHours(-3).Date;
         }
 
         // Charged gold counts toward the VIP levels (the VIP table's column 3, ChargeGold, is a level's threshold);

@@ -93,4 +93,22 @@ public class ChargeJobTests : IDisposable
         Assert.DoesNotContain("MessageBox", output);
         Assert.Equal(new[] { 1 }, Saved().PaidOrders);
     }
+
+    // Job 50: with a month card running, the small card takes today's 100 gold; a second tap the same day is refused by the screen.
+    [Fact]
+    public void TheMonthCardGivesItsGoldOnceADay()
+    {
+        Player(100, r => r[Prop.monthCardTime] = Stand.Players.Now() + 10 * 24 * 3600);
+
+        string output = Play("click yueka\nwait 1\nshow\nclick Receive\nwait 1s\nshow\nclick Close\nwait 3s\nclick yueka\nwait 1\nclick Receive\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MonthCardPanel(Clone)/Receive <dfButton>", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Month card gold +100\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"200\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"monthcard_unavailable\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(200, r[Prop.goldCoin]);
+        Assert.NotEqual(0, r[Prop.monthCardRecord]);
+    }
 }
