@@ -1,7 +1,6 @@
 // The main city and main UI, as MainUIHandle, PlayerInfoUIHandle, ShowTypeUIHandle, CommonInputUIHandle,
 // ServiceUIHandle, QuestionDataQuery and EventInformer read them: task dots, avatars (show types), coupons,
 // customer-service questions and player id, what's on now.
-using System;
 using System.Collections.Generic;
 
 namespace GameServer
@@ -35,7 +34,7 @@ namespace GameServer
     public class Question
     {
         public long Id, CreateAt;
-        // The player's asks in order; replies from the service come in a later version of the server.
+        // The player's asks in order; the service's replies are not kept here.
         public List<string> Asks = new List<string>();
     }
 
@@ -127,7 +126,7 @@ namespace GameServer
                 s.SendCommon(eMsgRequestType.eCS_ChangeShowType, eMsgResponseType.noExist, D());
                 return;
             }
-            SendAttributes(s, RolePropertyDef.showType);
+            s.SendRoleAttributes(s.Account.Role, RolePropertyDef.showType);
             s.SendCommon(eMsgRequestType.eCS_ChangeShowType, eMsgResponseType.success, new Dictionary<string, object> { { "show_type", showType } });
         }
 
@@ -165,7 +164,7 @@ namespace GameServer
                 attach[(attach.Count + 1).ToString()] = Attach(ObjectType.silverCoin, prize.Silver);
             if (prize.Gold > 0)
                 attach[(attach.Count + 1).ToString()] = Attach(ObjectType.goldCoin, prize.Gold);
-            SendAttributes(s, RolePropertyDef.silverCoin, RolePropertyDef.goldCoin);
+            s.SendRoleAttributes(s.Account.Role, RolePropertyDef.silverCoin, RolePropertyDef.goldCoin);
             s.SendCommon(eMsgRequestType.eCS_PickupCoupon, eMsgResponseType.success, new Dictionary<string, object> { { "attach_list", attach } });
         }
 
@@ -190,7 +189,7 @@ namespace GameServer
                     r[RolePropertyDef.ccbRoleId] = id;
             }
             if (result == eMsgResponseType.success)
-                SendAttributes(s, RolePropertyDef.ccbRoleId);
+                s.SendRoleAttributes(s.Account.Role, RolePropertyDef.ccbRoleId);
             s.SendCommon(eMsgRequestType.SubmitPlayerIdCenter, result, D());
         }
 
@@ -287,21 +286,6 @@ namespace GameServer
             {
                 { "zhulu_can_take_silver", silver ? 1 : 0 }, { "manyi_alive_boss", bosses },
             });
-        }
-
-        // eMsgPlayerAttributeUpdate for the role: the properties' new values.
-        static void SendAttributes(Session s, params RolePropertyDef[] types)
-        {
-            Dictionary<string, object> list = D();
-            long id;
-            lock (s.Server.Players.Lock)
-            {
-                Role r = s.Account.Role;
-                id = r.Id;
-                foreach (RolePropertyDef t in types)
-                    list[(list.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)t }, { "value", r[t] } };
-            }
-            s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", id }, { "unit_type", (int)ObjectType.role }, { "attr_list", list } });
         }
     }
 }
