@@ -70,7 +70,8 @@ public static class GameRun
             "\nclick LoginButton\n";
     }
 
-    // A server state file holding one returning player: role created, tutorial done, some currency.
+    // A server state file holding one returning player (added to the file if it exists): role named, tutorial and its
+    // extras done, some currency.
     public static Stand.Players ReturningPlayer(string stateFile, string account, string password, string roleName = "Returner",
         int level = 20, long silver = 50000, long gold = 1000)
     {
@@ -88,6 +89,8 @@ public static class GameRun
         // Past every step of the tutorial (Tutorial.stateList has none this high).
         role[Prop.mainGuideStep] = 1000;
         role[Prop.extraGuideStep] = 1000;
+        // and the extra tutorials (Tutorial's extras 1-12) done.
+        for (int extra = 1; extra <= 12; extra++) role.Activities.Add(extra);
         players.Accounts[account] = new Stand.Account { Name = account, Password = CommonUtil.StringToMD5(password), Role = role };
         players.Save(stateFile);
         return players;
