@@ -106,6 +106,7 @@ namespace GameServer
         // What the client needs before gsInsideGame: the guide step decides FirstScene (0) or MainCity.
         static void EnterGame(Session s)
         {
+            HeroHandlers.Entering(s);
             Players players = s.Server.Players;
             Dictionary<string, object> trigger, activities, config, maps, tollgates, bulletins, corteges, inside;
             lock (players.Lock)
@@ -116,15 +117,16 @@ namespace GameServer
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
                 activities = TutorialHandlers.ActivityStatus(r);
-                // config_list rows GameData.RecvServerConfig hands on: 2 the pay items (none; the iOS build reads them on
+                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 2 the pay items (none; the iOS build reads them on
                 // entering), 3 customer-service lines (none), 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
                         {
+                            { "1", ItemHandlers.VipTable },
                             { "2", new Dictionary<string, object>() },
                             { "3", new Dictionary<string, object>() },
-                            { "7", new Dictionary<string, object> { { "charge_flag", 1 } } },
+                            { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
                         }
                     },
                 };
@@ -181,6 +183,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgGetTollgateList, tollgates);
             s.Send(eMsgEventID.eMsgBulletinResponse, bulletins);
             s.Send(eMsgEventID.eMsgEventID_CortegeList, corteges);
+            ItemHandlers.SendBag(s);
             s.Send(eMsgEventID.eMsgInsideGame, inside);
             s.InGame = true;
             Console.WriteLine("game server: " + s.Account.Name + " in game, guide step " + trigger["main_guide_step"]);
