@@ -2,11 +2,11 @@ extern alias server;
 
 using System;
 using System.IO;
+using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 using Def = server::cortegePropertyDef;
-using Item = server::ItemPropertyDef;
 
 // Jobs 23-33 (heroes) from the program's start: a returning player logs in, opens the screen from the main city and
 // uses it; the server stand-in answers from the player's state, which the test reads back after the run.
@@ -38,10 +38,7 @@ public class HeroJobTests : IDisposable
 
     static void Bag(Stand.Players players, Stand.Role role, int type, long count)
     {
-        Stand.BagItem item = new Stand.BagItem { Id = players.NextObjectId++ };
-        item[Item.typeId] = type;
-        item[Item.count] = count;
-        role.Bag.Add(item);
+        Stand.ItemHandlers.Give(players, role, type, count);
     }
 
     // Logs in and clicks a main city button; then the test's own commands.
@@ -53,6 +50,20 @@ public class HeroJobTests : IDisposable
     Stand.Role Saved()
     {
         return Stand.Players.Load(state).Accounts["hero"].Role;
+    }
+
+    // What StrDict shows for a key: string.xml, then name_string.xml, else the key itself.
+    static string Str(string key)
+    {
+        foreach (string file in new[] { "string", "name_string" })
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(GameRun.Repo, "Resources", "Config", "string_config", file + ".xml"));
+            XmlNode node = doc.SelectSingleNode("//string[@name='" + key + "']");
+            if (node != null)
+                return node.InnerText;
+        }
+        return key;
     }
 
     static string Last(string output)
@@ -167,12 +178,12 @@ public class HeroJobTests : IDisposable
             "drag TreeSprite1 Slot1\nwait 1s\ncheck Checkbox2\nwait 2\ndrag TreeSprite5 Slot4\nwait 1s");
 
         Assert.Contains("SkillConfigTreePanel(Clone)/TreeLevelColor1 <dfLabel> \"2\"", Last(output));
-        Assert.Contains("SkillConfigTreePanel(Clone)/Slot4/SlotLabel4 <dfLabel> \"SKILL_NAME_40005\"", Last(output));
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot4/SlotLabel4 <dfLabel> \"SKILL_NAME_41102\"", Last(output));
         Stand.Role role = Saved();
-        Assert.Equal(2, role.RoleSkills[40001]);
-        Assert.Equal(40001, role.Corteges[0][Def.bigAttackSkillId]);
+        Assert.Equal(2, role.RoleSkills[41101]);
+        Assert.Equal(41101, role.Corteges[0][Def.bigAttackSkillId]);
         Assert.Equal(2, role.Corteges[0][Def.bigAttackSkillLevel]);
-        Assert.Equal(40005, role.Corteges[0][Def.pvpAutoSkillId]);
+        Assert.Equal(41102, role.Corteges[0][Def.pvpAutoSkillId]);
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
@@ -232,7 +243,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_jinjieButton\nwait 2");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"reached_max_rank\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("reached_max_rank") + "\"", Last(output));
         Assert.DoesNotContain("HERO_jinjieRootPanel_fixed", Last(output));
     }
 
@@ -244,7 +255,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroLeftBtn\nwait 2\nclick lowButton\nwait 2\nshow\nclick HERO_qianghuaCloseButton\nwait 1s");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"not_enough_cortege_upgrade_item\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("not_enough_cortege_upgrade_item") + "\"", output);
         Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"10/20\"", output);
         Stand.Role role = Saved();
         Assert.Equal(10, role.Corteges.Find(c => c.TypeId == Guan).Level);
@@ -259,7 +270,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroRightBtn\nwait 2\nclick HERO_jinjieConfirm\nwait 1s");
 
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"go_to_buy_sliver\"", Last(output));
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("go_to_buy_sliver") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.FindAll(c => c.TypeId == Guan).Count);
         Assert.Equal(100, role[Prop.silverCoin]);
@@ -273,8 +284,8 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_jinengShengji1\nwait 2\nclick HERO_shengjiButton\nwait 1s");
 
-        Assert.Contains("HERO_shengjiRequirement <dfLabel> \"jinengshengji_tip3\"", output);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"jinengshengji_tip4\"", Last(output));
+        Assert.Contains("HERO_shengjiRequirement <dfLabel> \"" + string.Format(Str("jinengshengji_tip3"), 1) + "\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("jinengshengji_tip4") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.talentSkillLevel]);
         Assert.Equal(50000, role[Prop.silverCoin]);
@@ -288,20 +299,20 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"open_less_level\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 5) + "\"", Last(output));
     }
 
     // Job 29: a role skill's next level waits for the player level its limits name; short of it, the hint.
     [Fact]
     public void ARoleSkillBeyondThePlayerLevelIsRefused()
     {
-        Player((p, r) => r.RoleSkills[40001] = 5);
+        Player((p, r) => r.RoleSkills[41101] = 5);
 
         string output = Run(state, "skill", "click TreeSprite1\nwait 2\nclick HERO_shengjiButton\nwait 1s");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"jinengshengji_tip2\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("jinengshengji_tip2") + "\"", Last(output));
         Stand.Role role = Saved();
-        Assert.Equal(5, role.RoleSkills[40001]);
+        Assert.Equal(5, role.RoleSkills[41101]);
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
