@@ -29,6 +29,7 @@ namespace GameServer
             server.Events[eMsgEventID.eMsg_CS_EQUIP_SKILL_PVP] = EquipPvpSkill;
             server.Events[eMsgEventID.eEModuleID_Tujian] = CollectionBook;
             server.Events[eMsgEventID.eEModuleID_Tujian_Reward] = TakeCombinePrize;
+            server.Events[eMsgEventID.MsgAutoPutonReq] = AutoPutOn;
         }
 
         static int Int(Dictionary<string, object> msg, string key)
@@ -550,6 +551,56 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.MsgChangeCheerOrderReq, result, new Dictionary<string, object> { { "cortege_id", msg["cortege_id"] } });
         }
 
+        // MsgAutoPutonReq {order}: every equipment place (item_base equipIndex) of the hero at that lineup order gets the
+        // best free piece of the bag made for it (higher rarity, then level), unless what it wears is as good.
+        static void AutoPutOn(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            int order = Int(msg, "order");
+            List<BagItem> changed = new List<BagItem>();
+            eMsgResponseType result;
+            lock (s.Server.Players.Lock)
+            {
+                if (!r.Corteges.Exists(c => c[cortegePropertyDef.equipOrder] == order) || order < 1)
+                {
+                    result = eMsgResponseType.illegalParams;
+                }
+                else
+                {
+                    List<BagItem> free = r.Bag.FindAll(i => i[ItemPropertyDef.equipOrder] == 0 && EquipIndex(i) > 0);
+                    free.Sort((a, b) => Rank(b).CompareTo(Rank(a)));
+                    foreach (BagItem piece in free)
+                    {
+                        BagItem worn = r.Bag.Find(o => o[ItemPropertyDef.equipOrder] == order && EquipIndex(o) == EquipIndex(piece));
+                        if (worn != null && Rank(worn) >= Rank(piece))
+                            continue;
+                        if (worn != null)
+                        {
+                            worn[ItemPropertyDef.equipOrder] = 0;
+                            changed.Add(worn);
+                        }
+                        piece[ItemPropertyDef.equipOrder] = order;
+                        changed.Add(piece);
+                    }
+                    result = changed.Count > 0 ? eMsgResponseType.success : eMsgResponseType.noEnoughItem;
+                }
+            }
+            foreach (BagItem i in changed)
+                PushAttributes(s, i.Id, ObjectType.item, new Dictionary<int, long> { { (int)ItemPropertyDef.equipOrder, i[ItemPropertyDef.equipOrder] } });
+            s.SendCommon(eMsgRequestType.MsgAutoPutonReq, result, new Dictionary<string, object>());
+        }
+
+        static int EquipIndex(BagItem i)
+        {
+            Dictionary<string, string> row = Config.Item(i.TypeId);
+            return Config.Int(row, "mainType") == (int)ItemMainType.Item ? 0 : Config.Int(row, "equipIndex");
+        }
+
+        static long Rank(BagItem i)
+        {
+            return Config.Int(Config.Item(i.TypeId), "rarity") * 10000L + i[ItemPropertyDef.level];
+        }
+
         public static void PushCorteges(Session s, params Cortege[] list)
         {
             s.Send(eMsgEventID.eMsgEventID_CortegeList, LoginHandlers.CortegeList(list));
@@ -602,10 +653,19 @@ namespace GameServer
 
         public static void PushRole(Session s, Role r, params RolePropertyDef[] props)
         {
-            Dictionary<string, object> attrs = new Dictionary<string, object>();
+            Dictionary<int, long> values = new Dictionary<int, long>();
             foreach (RolePropertyDef p in props)
-                attrs[(attrs.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)p }, { "value", r[p] } };
-            s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", r.Id }, { "unit_type", (int)ObjectType.role }, { "attr_list", attrs } });
+                values[(int)p] = r[p];
+            PushAttributes(s, r.Id, ObjectType.role, values);
+        }
+
+        // eMsgPlayerAttributeUpdate {id, unit_type, attr_list{n:{type,value}}} (GameData.RecvModifyAttribute).
+        static void PushAttributes(Session s, long id, ObjectType unit, Dictionary<int, long> values)
+        {
+            Dictionary<string, object> attrs = new Dictionary<string, object>();
+            foreach (KeyValuePair<int, long> v in values)
+                attrs[(attrs.Count + 1).ToString()] = new Dictionary<string, object> { { "type", v.Key }, { "value", v.Value } };
+            s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", id }, { "unit_type", (int)unit }, { "attr_list", attrs } });
         }
 
         static void RemoveCorteges(Session s, List<Cortege> list)

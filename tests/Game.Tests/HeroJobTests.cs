@@ -13,7 +13,7 @@ using Def = server::cortegePropertyDef;
 public class HeroJobTests : IDisposable
 {
     const int Guan = 110013028, Zhang = 110013020, Archer = 110022074, Mage = 110021071;
-    const int LowExpItem = 1090004;
+    const int LowExpItem = 1090004, Sword = 2011001, Helmet = 2021001;
     readonly string state = GameRun.TempPath("state.json");
 
     public void Dispose()
@@ -166,6 +166,20 @@ public class HeroJobTests : IDisposable
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.equipOrder]);
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
+    }
+
+    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1).
+    [Fact]
+    public void AutoEquipDressesTheHeroShown()
+    {
+        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); });
+
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+
+        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"ITEM_NAME_2011001\"", Last(output));
+        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"ITEM_NAME_2021001\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.All(role.Bag.FindAll(i => i.TypeId == Sword || i.TypeId == Helmet), i => Assert.Equal(1, i[server::ItemPropertyDef.equipOrder]));
     }
 
     // Job 29: the role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
@@ -341,5 +355,16 @@ public class HeroJobTests : IDisposable
         Assert.DoesNotContain("Tabstrip/advance", output);
         Assert.DoesNotContain("Tabstrip/super", output);
         Assert.Contains("? advance can't be clicked", output);
+    }
+
+    // Job 28: auto-equip with nothing in the bag that fits gets the server's refusal, shown as its tip.
+    [Fact]
+    public void AutoEquipWithNothingToWearIsRefused()
+    {
+        Player((p, r) => { });
+
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"No equipment in the bag fits this hero.\"", Last(output));
     }
 }
