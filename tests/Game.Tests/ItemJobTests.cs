@@ -232,11 +232,11 @@ public class ItemJobTests : IDisposable
         string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeOutputIcon\nwait 2\nshow\n" +
             "click EquipSourcePanel/activity/0\nclick EquipSourcePanel/tollgate/0\nwait 2\nshow\nlog"));
 
-        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"TOLLGATE_NAME_101\"", shown[1]);
+        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"TOLLGATE_NAME_1011\"", shown[1]);
         Assert.Contains("EquipSourcePanel/activity/0/Label <dfLabel> \"source_name_activity_1\"", shown[1]);
         Assert.Contains("EquipSourcePanel/shop/empty <dfLabel>", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 30.\"", shown[2]);
-        Assert.Contains("SetTargetTollgate requestMapID: 1 requestTollgateID: 101", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 30 to open this.\"", shown[2]);
+        Assert.Contains("SetTargetTollgate requestMapID: 1 requestTollgateID: 1011", shown[2]);
     }
 
     // The server refuses what the player can't pay for with the refusal's tip, and changes nothing.
