@@ -29,6 +29,7 @@ public class ItemJobTests : IDisposable
     {
         Stand.Players players = GameRun.ReturningPlayer(state, Account, Password, level: level, silver: silver);
         Stand.Role r = players.Accounts[Account].Role;
+        r[Prop.showType] = Stand.Players.MainHeroType(1);
         for (int i = 0; i < items.Length; i += 2)
             Stand.ItemHandlers.Give(players, r, items[i], items[i + 1]);
         players.Save(state);
@@ -65,20 +66,35 @@ public class ItemJobTests : IDisposable
         return r.Bag.Find(i => i.TypeId == typeId);
     }
 
-    // Job 34: the equipment list shows the bag's equipment by slot; an item's detail shows its level and stats.
+    // Job 34: the equipment list shows the bag's equipment by slot and opens an item's detail (whose refine tab is
+    // locked below level 50: the code's own hint); in the lineup the worn weapon is swapped for the one in the bag.
     [Fact]
-    public void TheEquipmentListOpensAnItemsDetail()
+    public void EquipmentListDetailAndSwap()
     {
-        Player(20, 2011001, 1, 2021001, 1);
+        Player(20, 2011001, 1, 2011002, 1, 2021001, 1);
+        Stand.Players players = Stand.Players.Load(state);
+        Item(players.Accounts[Account].Role, 2011001)[ItemProp.equipOrder] = 1;
+        players.Save(state);
 
-        string[] shown = Shown(Play("click zhuangbei\nwait 5\nshow\nclick Armet\nwait 5\nclick InfoPic\nwait 5\nshow"));
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nshow\nclick Armet\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\n" +
+            "wait 2\nshow\nclick CloseBtn\nclick Close_itemlist_btn\nwait 2\nclick zhengrong\nwait 1s\nclick HeroCell1\nwait 5\nclick Equip1\n" +
+            "wait 5\nclick ReplaceBtn\nwait 5\nshow\nclick ChooseBtn\nwait 1s\nshow"));
 
         Assert.Contains("WeaponPage/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_2011001\"", shown[1]);
-        Assert.Contains("WeaponPage/EquipSlot(Clone)/Level <dfLabel> \"Lv1\"", shown[1]);
+        Assert.Contains("WeaponPage/EquipSlot(Clone)/Equiped <dfSprite>", shown[1]);
+        Assert.Contains("WeaponPage/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_2011002\"", shown[1]);
         Assert.Contains("root_panel/BGNumber <dfLabel> \"2/150\"", shown[1]);
         Assert.Contains("BasicInfo/name <dfLabel> \"ITEM_NAME_2021001\"", shown[2]);
         Assert.Contains("AttrPanel/attr1/base <dfLabel> \"300\"", shown[2]);
         Assert.Contains("AttrPanel/attr2/base <dfLabel> \"50\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"IntensifyTip\"", shown[2]);
+        Assert.Contains("BasicInfo/OwnerDesc <dfLabel> \"(zhuangbeiyuReturner)\"", shown[3]);
+        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_2011002\"", shown[3]);
+        Assert.Contains("EquipList/Equip1/namebg/Name <dfLabel> \"ITEM_NAME_2011002\"", shown[4]);
+        Assert.DoesNotContain("AllEquipList(Clone)", shown[4]);
+        Stand.Role r = Saved();
+        Assert.Equal(1, Item(r, 2011002)[ItemProp.equipOrder]);
+        Assert.Equal(0, Item(r, 2011001)[ItemProp.equipOrder]);
     }
 
     // Job 35: an upgrade takes silver and upgrade stones for a level; auto-upgrade goes on while they last; an
@@ -105,30 +121,30 @@ public class ItemJobTests : IDisposable
         Assert.Equal(50000 - 200 * (1 + 2 + 3 + 4 + 5 + 6), r[Prop.silverCoin]);
     }
 
-    // Job 36: below item level 50 the refine tab gives the code's own hint; at 50 a refine takes a stone and rolls the
-    // three refine values, and saving makes the roll the item's.
+    // Job 36: at item level 50 a refine takes a stone and rolls the three refine values, and saving makes the roll the
+    // item's; with no stone left the server refuses with its tip.
     [Fact]
     public void ARefineRollIsKeptWhenSaved()
     {
-        Player(20, 2011001, 1, 2021001, 1, 1090002, 5);
+        Player(20, 2021001, 1, 1090002, 1);
         SetLevel(2021001, 50);
 
-        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\nshow\nclick CloseBtn\n" +
-            "click Armet\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\nclick SingleRefineBtn\nwait 1s\nshow\n" +
-            "click SaveRefineResultBtn\nwait 1s\nshow"));
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Armet\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\n" +
+            "click SingleRefineBtn\nwait 1s\nshow\nclick SaveRefineResultBtn\nwait 1s\nshow\nclick SingleRefineBtn\nwait 1s\nshow"));
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"IntensifyTip\"", shown[1]);
-        Assert.Contains("ResultPanel/SaveRefineResultBtn <dfButton>", shown[2]);
-        Assert.Contains("ResultPanel/ItemCount <dfLabel> \"4\"", shown[2]);
-        Assert.Contains("ChoosePanel/ItemCount <dfLabel> \"4\"", shown[3]);
+        Assert.Contains("ResultPanel/SaveRefineResultBtn <dfButton>", shown[1]);
+        Assert.Contains("ResultPanel/ItemCount <dfLabel> \"0\"", shown[1]);
+        Assert.Contains("ChoosePanel/ItemCount <dfLabel> \"0\"", shown[2]);
+        Assert.DoesNotContain("ResultPanel", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough refine stones.\"", shown[3]);
         Assert.DoesNotContain("ResultPanel", shown[3]);
         Stand.Role r = Saved();
         Stand.BagItem helmet = Item(r, 2021001);
-        Assert.Equal(4, Item(r, 1090002)[ItemProp.count]);
+        Assert.Null(Item(r, 1090002));
         Assert.Empty(r.RefineRolls);
         int row = 0;
         foreach (ItemProp p in new[] { ItemProp.refineMagicAttackPlus, ItemProp.refineFinalDamageSubtract, ItemProp.refineVeracityPlus })
-            Assert.Contains("ChoosePanel/AttrPanel/attr" + row++ + "/CurValue <dfLabel> \"" + helmet[p] + "\"", shown[3]);
+            Assert.Contains("ChoosePanel/AttrPanel/attr" + row++ + "/CurValue <dfLabel> \"" + helmet[p] + "\"", shown[2]);
         Assert.Equal(300 + 49 * 30, helmet[ItemProp.maxHpPlus]);
         Assert.Equal(helmet[ItemProp.refineVeracityPlus], helmet[ItemProp.veracityPlus]);
     }
@@ -271,5 +287,28 @@ public class ItemJobTests : IDisposable
         Assert.Equal(15, Item(r, 1090002)[ItemProp.count]);
         foreach (ItemProp p in new[] { ItemProp.refineMagicAttackPlus, ItemProp.refineFinalDamageSubtract, ItemProp.refineVeracityPlus })
             Assert.InRange(helmet[p], 0, 20 + 2 * 49);
+    }
+
+    // Buying food from the header's stamina button: each buy costs more gold, up to the VIP level's daily limit (two at
+    // VIP 0), after which the code's own hint shows; a bought item is used for its stamina.
+    [Fact]
+    public void FoodCostsMoreGoldEachBuyUpToTheDailyLimit()
+    {
+        Player(20);
+
+        string[] shown = Shown(Play("click strength_add\nwait 5\nshow\nclick buy_button\nwait 1s\nclick use_button\nwait 1s\nclick buy_button\n" +
+            "wait 1s\nshow\nclick buy_button\nwait 2\nshow"));
+
+        Assert.Contains("buy_item(Clone)/cur_price <dfLabel> \"20\"", shown[1]);
+        Assert.Contains("buy_item(Clone)/left_buy_count <dfLabel> \"2\"", shown[1]);
+        Assert.Contains("player_wealth(Clone)/strength_value <dfLabel> \"80/", shown[2]);
+        Assert.Contains("buy_item(Clone)/left_count <dfLabel> \"1\"", shown[2]);
+        Assert.Contains("buy_item(Clone)/left_buy_count <dfLabel> \"0\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"buy_strength_item_tip\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(1000 - 20 - 40, r[Prop.goldCoin]);
+        Assert.Equal(2, r[Prop.buyStrengthItemCount]);
+        Assert.Equal(60 + 20, r[Prop.strength]);
+        Assert.Equal(1, Item(r, 1100003)[ItemProp.count]);
     }
 }
