@@ -539,13 +539,14 @@ namespace GameServer
         }
 
         // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value. The fight
-        // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip).
+        // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip); the campaign's,
+        // whether sweeps cool down (tollgate10NoCd), tollgate attempts (tiaozhanling) and elite fights bought a day.
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
-            { "0", Vip(2, 1, 0, 0) }, { "1", Vip(2, 2, 0, 60) }, { "2", Vip(2, 3, 1, 300) }, { "3", Vip(2, 3, 1, 1000) },
+            { "0", Vip(2, 1, 0, 0, 0, 0, 1) }, { "1", Vip(2, 2, 0, 60, 0, 1, 2) }, { "2", Vip(2, 3, 1, 300, 0, 2, 3) }, { "3", Vip(2, 3, 1, 1000, 1, 3, 4) },
         };
 
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold)
+        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold, int sweepNoCd, int buyAttempts, int eliteBuys)
         {
             return new Dictionary<string, object>
             {
@@ -553,6 +554,8 @@ namespace GameServer
                 { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
                 { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
                 { ((int)VipProperty.changeGoldCountPerDay).ToString(), 5 },
+                { ((int)VipProperty.tollgate10NoCd).ToString(), sweepNoCd }, { ((int)VipProperty.tiaozhanling).ToString(), buyAttempts },
+                { ((int)VipProperty.eliteBuyFightCount).ToString(), eliteBuys },
             };
         }
 
