@@ -118,7 +118,7 @@ namespace GameServer
                 };
                 activities = TutorialHandlers.ActivityStatus(r);
                 // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 2 the pay items (none; the iOS build reads them on
-                // entering), 3 customer-service lines (none), 7 the charge flag.
+                // entering), 3 customer-service lines (none), 5 the activities open, 7 the charge flag.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
@@ -126,6 +126,7 @@ namespace GameServer
                             { "1", ItemHandlers.VipTable },
                             { "2", new Dictionary<string, object>() },
                             { "3", new Dictionary<string, object>() },
+                            { "5", ActivityHandlers.Limits(players) },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
                         }
                     },

@@ -1,0 +1,198 @@
+// The activity hall and its events, as HuoDongListUI, GroupBuying, MidAutumnUIHandle, TreasureHuntUIHandle, ExamUIHandle and
+// Sangumaolu read them: which activities are open (config_list 5), and each event's own requests.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+    public partial class Players
+    {
+        // Activity type (HuoDongType) -> when and for whom it is open.
+        public Dictionary<int, ActivityLimit> Activities = new Dictionary<int, ActivityLimit>();
+        // Group buying: tiers 1..3 (index 0..2) and when it closes.
+        public List<GroupBuyTier> GroupBuys = new List<GroupBuyTier>();
+        public long GroupBuyClose;
+    }
+
+    public partial class Role
+    {
+        // Group buying tier (1..3) -> what this role bought and took.
+        public Dictionary<int, GroupBuyRecord> GroupBuys = new Dictionary<int, GroupBuyRecord>();
+    }
+
+    public class ActivityLimit
+    {
+        public bool Open = true;
+        public long Begin, Close;
+        public int MinLevel, MaxLevel = 999, MinVip, MaxVip = 99;
+    }
+
+    // What a prize gives: object_type (ObjectType), attach_type (item type id), attach_count.
+    public class Prize
+    {
+        public int Type, Attach;
+        public long Count;
+    }
+
+    public class GroupBuyTier
+    {
+        public int OriginPrice, RealPrice;
+        public Prize Gift = new Prize();
+        // Combined purchases needed for prizes 1..4, and the prizes.
+        public List<int> Targets = new List<int>();
+        public List<Prize> Prizes = new List<Prize>();
+        public int Total;
+    }
+
+    public class GroupBuyRecord
+    {
+        public int Bought;
+        public List<int> Taken = new List<int>();
+    }
+
+    public static class ActivityHandlers
+    {
+        public static void Register(Server server)
+        {
+            server.Events[eMsgEventID.gsGroupBuying] = GroupBuying;
+        }
+
+        static Dictionary<string, object> D()
+        {
+            return new Dictionary<string, object>();
+        }
+
+        static int Int(Dictionary<string, object> msg, string key)
+        {
+            return int.Parse((string)msg[key]);
+        }
+
+        // config_list 5 (GameData.RecvHuoDongConfig): huodong_limit{type: {open, begin, close, min_level, max_level, min_vip, max_vip}}.
+        public static Dictionary<string, object> Limits(Players players)
+        {
+            Dictionary<string, object> limits = D();
+            foreach (KeyValuePair<int, ActivityLimit> a in players.Activities)
+            {
+                limits[a.Key.ToString()] = new Dictionary<string, object>
+                {
+                    { "open", a.Value.Open ? 1 : 0 }, { "begin", a.Value.Begin }, { "close", a.Value.Close }, { "min_level", a.Value.MinLevel },
+                    { "max_level", a.Value.MaxLevel }, { "min_vip", a.Value.MinVip }, { "max_vip", a.Value.MaxVip },
+                };
+            }
+            return new Dictionary<string, object> { { "huodong_limit", limits } };
+        }
+
+        public static Dictionary<string, object> PrizeData(Prize p)
+        {
+            return new Dictionary<string, object> { { "object_type", p.Type }, { "attach_type", p.Attach }, { "attach_level", 0 }, { "attach_count", p.Count } };
+        }
+
+        // Gives a prize through the role's own properties or bag; what changed goes into props and items, pushed by Push.
+        public static void Grant(Players players, Role r, Prize p, HashSet<RolePropertyDef> props, List<BagItem> items)
+        {
+            switch ((ObjectType)p.Type)
+            {
+                case ObjectType.goldCoin: r[RolePropertyDef.goldCoin] += p.Count; props.Add(RolePropertyDef.goldCoin); break;
+                case ObjectType.silverCoin: r[RolePropertyDef.silverCoin] += p.Count; props.Add(RolePropertyDef.silverCoin); break;
+                case ObjectType.item: items.Add(ItemHandlers.Give(players, r, p.Attach, p.Count)); break;
+            }
+        }
+
+        public static void Push(Session s, HashSet<RolePropertyDef> props, List<BagItem> items)
+        {
+            if (items.Count > 0)
+                s.Send(eMsgEventID.eMsgEventID_ItemList, ItemHandlers.ItemList(items));
+            if (props.Count > 0)
+                s.SendRoleAttributes(s.Account.Role, new List<RolePropertyDef>(props).ToArray());
+        }
+
+        static long VipValue(Role r, VipProperty p)
+        {
+            object level, value;
+            if (!ItemHandlers.VipTable.TryGetValue(r[RolePropertyDef.vipLevel].ToString(), out level)) return 0;
+            return ((Dictionary<string, object>)level).TryGetValue(((int)p).ToString(), out value) ? Convert.ToInt64(value) : 0;
+        }
+
+        // request 1 opens, 2 buys the grade's gift bag for gold (counted against the VIP's buyTuangouCount), 3 takes prize
+        // `order` once the grade's combined purchases reach its target.
+        static void GroupBuying(Session s, Dictionary<string, object> msg)
+        {
+            int request = Int(msg, "request"), grade = Int(msg, "grade"), order = Int(msg, "order");
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            Dictionary<string, object> data;
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (grade < 1 || grade > players.GroupBuys.Count) result = eMsgResponseType.illegalParams;
+                else if (request != 1 && Players.Now() > players.GroupBuyClose) result = eMsgResponseType.wrongTime;
+                else if (request == 2 || request == 3)
+                {
+                    GroupBuyTier tier = players.GroupBuys[grade - 1];
+                    GroupBuyRecord mine;
+                    if (!r.GroupBuys.TryGetValue(grade, out mine)) r.GroupBuys[grade] = mine = new GroupBuyRecord();
+                    if (request == 2)
+                    {
+                        if (mine.Bought >= VipValue(r, VipProperty.buyTuangouCount)) result = eMsgResponseType.outofLimit;
+                        else if (r[RolePropertyDef.goldCoin] < tier.RealPrice) result = eMsgResponseType.noEnoughGold;
+                        else
+                        {
+                            r[RolePropertyDef.goldCoin] -= tier.RealPrice;
+                            props.Add(RolePropertyDef.goldCoin);
+                            mine.Bought++;
+                            tier.Total++;
+                            Grant(players, r, tier.Gift, props, items);
+                        }
+                    }
+                    else if (order < 1 || order > tier.Prizes.Count || tier.Total < tier.Targets[order - 1]) result = eMsgResponseType.noPrecondition;
+                    else if (mine.Taken.Contains(order)) result = eMsgResponseType.hasBeingUsed;
+                    else
+                    {
+                        mine.Taken.Add(order);
+                        Grant(players, r, tier.Prizes[order - 1], props, items);
+                    }
+                }
+                data = GroupBuyData(players, r);
+            }
+            Push(s, props, items);
+            s.SendCommon(eMsgRequestType.groupBuying, result, new Dictionary<string, object>
+            {
+                { "request", request }, { "grade", grade }, { "order", order }, { "plus_data", data },
+            });
+        }
+
+        static Dictionary<string, object> GroupBuyData(Players players, Role r)
+        {
+            Dictionary<string, object> totals = D(), buyInfo = D(), details = D();
+            for (int i = 0; i < players.GroupBuys.Count; i++)
+            {
+                GroupBuyTier tier = players.GroupBuys[i];
+                string key = (i + 1).ToString();
+                totals[key] = tier.Total;
+                GroupBuyRecord mine;
+                r.GroupBuys.TryGetValue(i + 1, out mine);
+                Dictionary<string, object> flags = D(), targets = D(), prizes = D();
+                for (int j = 0; j < tier.Prizes.Count; j++)
+                {
+                    string n = (j + 1).ToString();
+                    flags[n] = mine != null && mine.Taken.Contains(j + 1) ? 1 : 0;
+                    targets[n] = tier.Targets[j];
+                    prizes[n] = PrizeData(tier.Prizes[j]);
+                }
+                buyInfo[key] = new Dictionary<string, object> { { "buy_frequency", mine == null ? 0 : mine.Bought }, { "get_prize_flag", flags } };
+                details[key] = new Dictionary<string, object>
+                {
+                    { "origin_price", tier.OriginPrice }, { "real_price", tier.RealPrice }, { "gift_bag", new Dictionary<string, object> { { "1", PrizeData(tier.Gift) } } },
+                    { "group_limit", targets }, { "group_prize", prizes },
+                };
+            }
+            return new Dictionary<string, object>
+            {
+                { "group_data", totals }, { "role_data", new Dictionary<string, object> { { "buy_info", buyInfo } } }, { "tuangou_detials", details },
+                { "close_time", players.GroupBuyClose },
+            };
+        }
+    }
+}
