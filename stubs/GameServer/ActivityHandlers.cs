@@ -12,12 +12,16 @@ namespace GameServer
         // Group buying: tiers 1..3 (index 0..2) and when it closes.
         public List<GroupBuyTier> GroupBuys = new List<GroupBuyTier>();
         public long GroupBuyClose;
+        public TreasureHunt Hunt = new TreasureHunt();
     }
 
     public partial class Role
     {
         // Group buying tier (1..3) -> what this role bought and took.
         public Dictionary<int, GroupBuyRecord> GroupBuys = new Dictionary<int, GroupBuyRecord>();
+        // Treasure hunts today: free (up to the VIP's qmxbFreeSeekCount) and paid; the day they count for.
+        public int HuntFree, HuntPaid;
+        public long HuntDay;
     }
 
     public class ActivityLimit
@@ -44,6 +48,14 @@ namespace GameServer
         public int Total;
     }
 
+    // Treasure hunt: gold a paid hunt costs, paid hunts a day, when it closes, the prizes a hunt draws from.
+    public class TreasureHunt
+    {
+        public int SeekCost, MaxPayCount;
+        public long Close;
+        public List<Prize> Pool = new List<Prize>();
+    }
+
     public class GroupBuyRecord
     {
         public int Bought;
@@ -55,6 +67,7 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.gsGroupBuying] = GroupBuying;
+            server.Events[eMsgEventID.gsQmxbRequest] = Hunt;
         }
 
         static Dictionary<string, object> D()
@@ -104,6 +117,64 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgEventID_ItemList, ItemHandlers.ItemList(items));
             if (props.Count > 0)
                 s.SendRoleAttributes(s.Account.Role, new List<RolePropertyDef>(props).ToArray());
+        }
+
+        static readonly Random Dice = new Random();
+
+        // request 0 opens; 1 hunts `count` times: a single hunt is free while the VIP's free hunts last, else each costs
+        // seek_cost gold, up to max_pay_count paid hunts a day. Each hunt draws one prize from the pool.
+        static void Hunt(Session s, Dictionary<string, object> msg)
+        {
+            int request = Int(msg, "request"), count = Int(msg, "count");
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            Dictionary<string, object> prizes = D(), data;
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                TreasureHunt h = players.Hunt;
+                if (r.HuntDay != Players.Now() / 86400)
+                {
+                    r.HuntFree = r.HuntPaid = 0;
+                    r.HuntDay = Players.Now() / 86400;
+                }
+                bool free = count == 1 && r.HuntFree < VipValue(r, VipProperty.qmxbFreeSeekCount);
+                if (Players.Now() > h.Close || h.Pool.Count == 0) result = eMsgResponseType.wrongTime;
+                else if (request == 1 && count != 1 && count != 5) result = eMsgResponseType.illegalParams;
+                else if (request == 1 && !free && r.HuntPaid + count > h.MaxPayCount) result = eMsgResponseType.outofLimit;
+                else if (request == 1 && !free && r[RolePropertyDef.goldCoin] < (long)h.SeekCost * count) result = eMsgResponseType.noEnoughGold;
+                else if (request == 1)
+                {
+                    if (free) r.HuntFree++;
+                    else
+                    {
+                        r.HuntPaid += count;
+                        r[RolePropertyDef.goldCoin] -= (long)h.SeekCost * count;
+                        props.Add(RolePropertyDef.goldCoin);
+                    }
+                    for (int i = 0; i < count; i++)
+                    {
+                        Prize p = h.Pool[Dice.Next(h.Pool.Count)];
+                        Grant(players, r, p, props, items);
+                        prizes[(i + 1).ToString()] = PrizeData(p);
+                    }
+                }
+                Dictionary<string, object> preview = D();
+                foreach (Prize p in h.Pool)
+                    preview[(preview.Count + 1).ToString()] = PrizeData(p);
+                data = new Dictionary<string, object>
+                {
+                    { "preview_list", preview }, { "close_time", h.Close }, { "free_count", r.HuntFree }, { "pay_count", r.HuntPaid },
+                    { "seek_cost", h.SeekCost }, { "max_pay_count", h.MaxPayCount },
+                };
+            }
+            Push(s, props, items);
+            s.SendCommon(eMsgRequestType.qmxbRequest, result, new Dictionary<string, object>
+            {
+                { "request", request }, { "count", count }, { "prize_list", prizes }, { "plus_data", data },
+            });
         }
 
         static long VipValue(Role r, VipProperty p)

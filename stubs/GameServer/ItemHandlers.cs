@@ -540,19 +540,19 @@ namespace GameServer
 
         // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value. The fight
         // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip); group buying its
-        // purchases per tier (buyTuangouCount).
+        // purchases per tier (buyTuangouCount), the treasure hunt its free hunts a day (qmxbFreeSeekCount).
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
-            { "0", Vip(2, 1, 0, 1) }, { "1", Vip(2, 2, 0, 2) }, { "2", Vip(2, 3, 1, 3) }, { "3", Vip(2, 3, 1, 3) },
+            { "0", Vip(2, 1, 0, 1, 1) }, { "1", Vip(2, 2, 0, 2, 1) }, { "2", Vip(2, 3, 1, 3, 2) }, { "3", Vip(2, 3, 1, 3, 2) },
         };
 
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int groupBuys)
+        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int groupBuys, int freeHunts)
         {
             return new Dictionary<string, object>
             {
                 { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
                 { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
-                { ((int)VipProperty.buyTuangouCount).ToString(), groupBuys },
+                { ((int)VipProperty.buyTuangouCount).ToString(), groupBuys }, { ((int)VipProperty.qmxbFreeSeekCount).ToString(), freeHunts },
             };
         }
 

@@ -85,4 +85,32 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(5, r.CountOf(1090001));
         Assert.Contains(1, r.GroupBuys[1].Taken);
     }
+
+    // Job 84: the hall opens on the treasure hunt; the first hunt is the VIP's free one, the next single one costs gold;
+    // five more would pass the paid hunts left: the grayed button gives the screen's own hint.
+    [Fact]
+    public void TreasureHuntFreeThenPaidAndFiveRefusedPastTheLimit()
+    {
+        Player(20, null, w =>
+        {
+            w.Activities[21] = new Stand.ActivityLimit();
+            w.Hunt = new Stand.TreasureHunt { SeekCost = 20, MaxPayCount = 3, Close = Stand.Players.Now() + 3600 };
+            w.Hunt.Pool.Add(new Stand.Prize { Type = 5, Attach = 1090002, Count = 2 });
+        });
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick Close_Panel\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"Free (1/1)\"", shown[1]);
+        Assert.Contains("treasureHuntMainPanel(Clone)/tip <dfLabel> \"Paid hunts today: 0/3\"", shown[1]);
+        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"tanbaojieguo\"", shown[2]);
+        Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"(    20)\"", shown[2]);
+        Assert.Contains("treasureHuntMainPanel(Clone)/tip <dfLabel> \"Paid hunts today: 1/3\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"treasure_hunt_tip2\"", shown[4]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(980, r[Prop.goldCoin]);
+        Assert.Equal(4, r.CountOf(1090002));
+        Assert.Equal(1, r.HuntFree);
+        Assert.Equal(1, r.HuntPaid);
+    }
 }
