@@ -80,10 +80,11 @@ namespace GameServer
             return int.Parse((string)msg[key]);
         }
 
-        // config_list 5 (GameData.RecvHuoDongConfig): huodong_limit{type: {open, begin, close, min_level, max_level, min_vip, max_vip}}.
-        public static Dictionary<string, object> Limits(Players players)
+        // config_list 5 (GameData.RecvHuoDongConfig): the world's activities added to row's huodong_limit{type: {open, begin,
+        // close, min_level, max_level, min_vip, max_vip}}.
+        public static Dictionary<string, object> Limits(Players players, Dictionary<string, object> row)
         {
-            Dictionary<string, object> limits = D();
+            Dictionary<string, object> limits = (Dictionary<string, object>)row["huodong_limit"];
             foreach (KeyValuePair<int, ActivityLimit> a in players.Activities)
             {
                 limits[a.Key.ToString()] = new Dictionary<string, object>
@@ -92,7 +93,7 @@ namespace GameServer
                     { "max_level", a.Value.MaxLevel }, { "min_vip", a.Value.MinVip }, { "max_vip", a.Value.MaxVip },
                 };
             }
-            return new Dictionary<string, object> { { "huodong_limit", limits } };
+            return row;
         }
 
         public static Dictionary<string, object> PrizeData(Prize p)

@@ -543,20 +543,22 @@ namespace GameServer
         // purchases per tier (buyTuangouCount), the treasure hunt its free hunts a day (qmxbFreeSeekCount).
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
-            { "0", Vip(2, 1, 0, 1, 1) }, { "1", Vip(2, 2, 0, 2, 1) }, { "2", Vip(2, 3, 1, 3, 2) }, { "3", Vip(2, 3, 1, 3, 2) },
+            { "0", Vip(2, 1, 0, 0, 1, 1) }, { "1", Vip(2, 2, 0, 60, 2, 1) }, { "2", Vip(2, 3, 1, 300, 3, 2) }, { "3", Vip(2, 3, 1, 1000, 3, 2) },
         };
 
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int groupBuys, int freeHunts)
+        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold, int groupBuys, int freeHunts)
         {
             return new Dictionary<string, object>
             {
+                { ((int)VipProperty.ChargeGold).ToString(), chargeGold },
                 { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
                 { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
+                { ((int)VipProperty.changeGoldCountPerDay).ToString(), 5 },
                 { ((int)VipProperty.buyTuangouCount).ToString(), groupBuys }, { ((int)VipProperty.qmxbFreeSeekCount).ToString(), freeHunts },
             };
         }
 
-        static long VipLimit(Role r, VipProperty p)
+        public static long VipLimit(Role r, VipProperty p)
         {
             object level;
             if (!VipTable.TryGetValue(r[RolePropertyDef.vipLevel].ToString(), out level)) return 0;

@@ -61,14 +61,14 @@ public class ActivityJobTests : IDisposable
         }
     }
 
-    // Job 83: the hall opens on group buying; buying the low tier takes its price and gives the bag, which reaches the
+    // Job 83: group buying's page in the hall (after the recruit's and the exchange's); buying the low tier takes its price and gives the bag, which reaches the
     // first target, whose prize is then taken; a second purchase past the VIP's count is refused by the screen.
     [Fact]
     public void GroupBuyingBuysTheGiftAndTakesTheFirstPrize()
     {
         Player(20, null, GroupBuys);
 
-        string output = Play("click huodong\nwait 1s\nshow\nclick BuyBtn\nwait 1s\nshow\nclick Reward1/Get\nwait 1s\nshow\nclick BuyBtn\nwait 1\nshow");
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick BuyBtn\nwait 1s\nshow\nclick Reward1/Get\nwait 1s\nshow\nclick BuyBtn\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("MainPanel/Favor/PriceAfter <dfLabel> \"sale_price100\"", shown[1]);
@@ -86,7 +86,7 @@ public class ActivityJobTests : IDisposable
         Assert.Contains(1, r.GroupBuys[1].Taken);
     }
 
-    // Job 84: the hall opens on the treasure hunt; the first hunt is the VIP's free one, the next single one costs gold;
+    // Job 84: the treasure hunt's page in the hall; the first hunt is the VIP's free one, the next single one costs gold;
     // five more would pass the paid hunts left: the grayed button gives the screen's own hint.
     [Fact]
     public void TreasureHuntFreeThenPaidAndFiveRefusedPastTheLimit()
@@ -98,7 +98,7 @@ public class ActivityJobTests : IDisposable
             w.Hunt.Pool.Add(new Stand.Prize { Type = 5, Attach = 1090002, Count = 2 });
         });
 
-        string output = Play("click huodong\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick Close_Panel\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick Close_Panel\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"Free (1/1)\"", shown[1]);
