@@ -538,25 +538,38 @@ namespace GameServer
             return eMsgResponseType.success;
         }
 
-        // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value. The fight
-        // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip); the campaign's,
-        // whether sweeps cool down (tollgate10NoCd), tollgate attempts (tiaozhanling) and elite fights bought a day.
-        public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
+        // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value, one line a
+        // column with its values for VIP 0 to 3. The fight screen reads its speeds and whether an uncleared tollgate can be
+        // skipped; the campaign, whether sweeps cool down, tollgate attempts and elite fights bought a day; group buying its
+        // purchases per tier, the treasure hunt its free hunts a day.
+        static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
-            { "0", Vip(2, 1, 0, 0, 0, 0, 1) }, { "1", Vip(2, 2, 0, 60, 0, 1, 2) }, { "2", Vip(2, 3, 1, 300, 0, 2, 3) }, { "3", Vip(2, 3, 1, 1000, 1, 3, 4) },
+            { VipProperty.ChargeGold, new[] { 0, 60, 300, 1000 } },
+            { VipProperty.strengthItemBuyCountLimit, new[] { 2, 2, 2, 2 } },
+            { VipProperty.energyItemBuyCountLimit, new[] { 2, 2, 2, 2 } },
+            { VipProperty.changeGoldCountPerDay, new[] { 5, 5, 5, 5 } },
+            { VipProperty.fightSpeedRate, new[] { 1, 2, 3, 3 } },
+            { VipProperty.fightSkip, new[] { 0, 0, 1, 1 } },
+            { VipProperty.tollgate10NoCd, new[] { 0, 0, 0, 1 } },
+            { VipProperty.tiaozhanling, new[] { 0, 1, 2, 3 } },
+            { VipProperty.eliteBuyFightCount, new[] { 1, 2, 3, 4 } },
+            { VipProperty.buyTuangouCount, new[] { 1, 2, 3, 3 } },
+            { VipProperty.qmxbFreeSeekCount, new[] { 1, 1, 2, 2 } },
         };
 
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold, int sweepNoCd, int buyAttempts, int eliteBuys)
+        public static readonly Dictionary<string, object> VipTable = BuildVipTable();
+
+        static Dictionary<string, object> BuildVipTable()
         {
-            return new Dictionary<string, object>
+            Dictionary<string, object> table = new Dictionary<string, object>();
+            for (int level = 0; level < 4; level++)
             {
-                { ((int)VipProperty.ChargeGold).ToString(), chargeGold },
-                { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
-                { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
-                { ((int)VipProperty.changeGoldCountPerDay).ToString(), 5 },
-                { ((int)VipProperty.tollgate10NoCd).ToString(), sweepNoCd }, { ((int)VipProperty.tiaozhanling).ToString(), buyAttempts },
-                { ((int)VipProperty.eliteBuyFightCount).ToString(), eliteBuys },
-            };
+                Dictionary<string, object> row = new Dictionary<string, object>();
+                foreach (KeyValuePair<VipProperty, int[]> c in VipColumns)
+                    row[((int)c.Key).ToString()] = c.Value[level];
+                table[level.ToString()] = row;
+            }
+            return table;
         }
 
         public static long VipLimit(Role r, VipProperty p)

@@ -40,8 +40,6 @@ namespace GameServer
         public long NextEliteBossId = 1, EliteCastTime;
         public int TaishouChance, EliteBossFightId;
         public long EliteBossFighting;
-        // Roles (by id) this role counts as friends: the boss panel's invite list.
-        public List<long> Friends = new List<long>();
     }
 
     public static class ZhuLuHandlers
