@@ -79,6 +79,18 @@ static class Scenes
                     else if (!path.Contains("spriteTitle")) o.AddComponent<BoxCollider>();
                 }
                 break;
+            case "juntuan":
+                // The family's hall: its buildings (FamilyHomeUI.buildingList) take taps, titles carry the tips.
+                UiRoot(null);
+                MainCamera();
+                Obj("FamilyScene", null, typeof(FamilyScene));
+                GameObject family = Obj("Family", "Family");
+                Child(family, "Camera").AddComponent<Camera>();
+                foreach (string path in new[] { "shangcheng", "FuBen_Building/fuben-piao/fuben", "MoBai_Building/mobai", "dating", "4006/Model/body", "PVP_Billboard/pvp-piao/pvp" })
+                    Child(family, path).AddComponent<MeshRenderer>();
+                foreach (string title in new[] { "FamilyTitle_0", "FamilyTitle_1", "FamilyTitle_3" })
+                    Child(family, title);
+                break;
             default:
                 // A fight scene (qiuling, changcheng, ... or a tollgate's sceneName).
                 UiRoot(null);

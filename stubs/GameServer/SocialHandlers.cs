@@ -269,7 +269,7 @@ namespace GameServer
             };
         }
 
-        static Role FindRole(Players players, long id)
+        public static Role FindRole(Players players, long id)
         {
             foreach (Account a in players.Accounts.Values)
                 if (a.Role != null && a.Role.Id == id)
