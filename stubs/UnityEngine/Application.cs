@@ -87,6 +87,7 @@ namespace UnityEngine
         static GameObject LoadPrefab(string file)
         {
             List<KeyValuePair<int, GameObject>> open = new List<KeyValuePair<int, GameObject>>();
+            List<KeyValuePair<GameObject, string>> links = new List<KeyValuePair<GameObject, string>>();
             GameObject root = null;
             foreach (string line in File.ReadAllLines(file))
             {
@@ -100,8 +101,20 @@ namespace UnityEngine
                 if (colon >= 0)
                     foreach (string type in item.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                         if (type.StartsWith("#")) g.tag = type.Substring(1);
+                        else if (type.Contains("=")) links.Add(new KeyValuePair<GameObject, string>(g, type));
                         else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
+            }
+            // "field=Child": a component's field (a serialized reference) set to the named child's component of the field's type.
+            foreach (KeyValuePair<GameObject, string> link in links)
+            {
+                string[] parts = link.Value.Split('=');
+                foreach (Component c in link.Key.GetComponents<Component>())
+                {
+                    System.Reflection.FieldInfo f = c.GetType().GetField(parts[0]);
+                    Transform child = link.Key.transform.Find(parts[1]);
+                    if (f != null && child != null) f.SetValue(c, child.gameObject.GetComponent(f.FieldType));
+                }
             }
             return root;
         }
