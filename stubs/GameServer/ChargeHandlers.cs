@@ -36,6 +36,7 @@ namespace GameServer
         {
             server.Events[eMsgEventID.gsOrderRequest] = CreateOrder;
             server.Events[eMsgEventID.gsTakeMonthcardGold] = TakeMonthCardGold;
+            server.Events[eMsgEventID.ePick_VIP_Bag] = BuyVipBag;
         }
 
         static int Field(Dictionary<string, object> d, string key)
@@ -100,6 +101,40 @@ namespace GameServer
             }
             s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.monthCardRecord);
             s.SendCommon(eMsgRequestType.takeMonthcardGold, eMsgResponseType.success, new Dictionary<string, object>());
+        }
+
+        // ePick_VIP_Bag {buy_level}: a VIP level's bag, once (vipBagFlag bit), at that level or above, for its price in gold.
+        static void BuyVipBag(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            int level;
+            Dictionary<string, object> row = null;
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if (!int.TryParse(msg["buy_level"] as string, out level) || level < 1 || level > 31 || !ItemHandlers.VipTable.ContainsKey(level.ToString()))
+                    result = eMsgResponseType.illegalParams;
+                else if (level > r[RolePropertyDef.vipLevel])
+                    result = eMsgResponseType.noPrecondition;
+                else if ((r[RolePropertyDef.vipBagFlag] & (1L << level)) != 0)
+                    result = eMsgResponseType.outofLimit;
+                else if (r[RolePropertyDef.goldCoin] < VipValue(level, VipProperty.vipBagPrice))
+                    result = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    row = (Dictionary<string, object>)ItemHandlers.VipTable[level.ToString()];
+                    r[RolePropertyDef.goldCoin] -= VipValue(level, VipProperty.vipBagPrice);
+                    r[RolePropertyDef.vipBagFlag] |= 1L << level;
+                    foreach (object prize in ((Dictionary<string, object>)row[((int)VipProperty.vipBagPrize).ToString()]).Values)
+                    {
+                        Dictionary<string, object> p = (Dictionary<string, object>)prize;
+                        RolePush.Grant(s, s.Server.Players, r, Field(p, "object_type"), Field(p, "attach_type"), Field(p, "attach_count"));
+                    }
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.vipBagFlag);
+            s.SendCommon(eMsgRequestType.eReceiveVipBagReward, result, new Dictionary<string, object>());
         }
 
         static DateTime GameDay(long time)

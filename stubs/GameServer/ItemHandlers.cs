@@ -542,10 +542,11 @@ namespace GameServer
         // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip).
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
-            { "0", Vip(2, 1, 0, 0) }, { "1", Vip(2, 2, 0, 60) }, { "2", Vip(2, 3, 1, 300) }, { "3", Vip(2, 3, 1, 1000) },
+            { "0", Vip(2, 1, 0, 0, 0) }, { "1", Vip(2, 2, 0, 60, 50) }, { "2", Vip(2, 3, 1, 300, 200) }, { "3", Vip(2, 3, 1, 1000, 500) },
         };
 
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold)
+        // VIPUI also compares its perk columns between levels and reads a level's bag: price in gold, prizes (silver).
+        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold, int bagPrice)
         {
             return new Dictionary<string, object>
             {
@@ -553,6 +554,14 @@ namespace GameServer
                 { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
                 { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
                 { ((int)VipProperty.changeGoldCountPerDay).ToString(), 5 },
+                { ((int)VipProperty.MysticalRefreshLimit).ToString(), 0 }, { ((int)VipProperty.SpiritRefreshLimit).ToString(), 0 },
+                { ((int)VipProperty.eliteBuyFightCount).ToString(), buyLimit }, { ((int)VipProperty.shachangdianbingBuyCount).ToString(), 0 },
+                { ((int)VipProperty.cangbaotuBuyCount).ToString(), 0 }, { ((int)VipProperty.loyalFreeVisitCount).ToString(), 0 },
+                { ((int)VipProperty.ExploitRefreshLimit).ToString(), 0 }, { ((int)VipProperty.randomCardCount).ToString(), 0 },
+                { ((int)VipProperty.tollgate10NoCd).ToString(), 0 }, { ((int)VipProperty.buyClanBossAttackCount).ToString(), 0 },
+                { ((int)VipProperty.vipBagTypeId).ToString(), 0 }, { ((int)VipProperty.vipBagPrice).ToString(), bagPrice },
+                { ((int)VipProperty.vipBagPrize).ToString(), new Dictionary<string, object> { { "1", new Dictionary<string, object>
+                    { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", bagPrice * 100 } } } } },
             };
         }
 

@@ -111,4 +111,40 @@ public class ChargeJobTests : IDisposable
         Assert.Equal(200, r[Prop.goldCoin]);
         Assert.NotEqual(0, r[Prop.monthCardRecord]);
     }
+
+    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag and buys it for its gold: the bag's silver comes in.
+    [Fact]
+    public void TheVipBagIsBoughtForItsGold()
+    {
+        Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; r[Prop.nextChargeGold] = 700; });
+
+        string output = Play("click vip\nwait 1\nshow\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP2 bag\"", shown[1]);
+        Assert.Contains("RightPanel/VIPPackageBestPrice <dfLabel> \"200\"", shown[1]);
+        Assert.Contains("RightPanel/IconNum1 <dfLabel> \"20k\"", shown[1]);
+        Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[2]);
+        Assert.DoesNotContain("VIPPackagePurchase", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(50, r[Prop.goldCoin]);
+        Assert.Equal(70000, r[Prop.silverCoin]);
+        Assert.Equal(1 << 2, r[Prop.vipBagFlag]);
+    }
+
+    // The screen checks the gold before it sends: too little gets its charge tip and nothing is bought.
+    [Fact]
+    public void AVipBagTooDearGetsTheChargeTip()
+    {
+        Player(100, r => r[Prop.vipLevel] = 2);
+
+        string output = Play("click vip\nwait 1\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", output);
+        Stand.Role r = Saved();
+        Assert.Equal(100, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.vipBagFlag]);
+    }
 }
