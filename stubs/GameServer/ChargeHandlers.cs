@@ -2,6 +2,7 @@
 // orders are only credited when the billing side has reported them paid (Role.PaidOrders); nothing here pays one.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace GameServer
@@ -37,6 +38,7 @@ namespace GameServer
             server.Events[eMsgEventID.gsOrderRequest] = CreateOrder;
             server.Events[eMsgEventID.gsTakeMonthcardGold] = TakeMonthCardGold;
             server.Events[eMsgEventID.ePick_VIP_Bag] = BuyVipBag;
+            server.Events[eMsgEventID.eRecvFirstChargeGift] = TakeFirstChargeGift;
         }
 
         static int Field(Dictionary<string, object> d, string key)
@@ -135,6 +137,33 @@ namespace GameServer
             if (result == eMsgResponseType.success)
                 s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.vipBagFlag);
             s.SendCommon(eMsgRequestType.eReceiveVipBagReward, result, new Dictionary<string, object>());
+        }
+
+        // eRecvFirstChargeGift {flag}: once the first order is paid (firstChargeGiftFlag 1), the mount chosen from
+        // first_charge_gift's cortege_list (flag 1 to 3) and its prizes; the flag then turns 2.
+        static void TakeFirstChargeGift(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            JsonElement gift = Config.Json("first_charge_gift");
+            int pick;
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if (!int.TryParse(msg["flag"] as string, out pick) || pick < 1 || pick > gift.GetProperty("cortege_list").GetArrayLength())
+                    result = eMsgResponseType.illegalParams;
+                else if (r[RolePropertyDef.firstChargeGiftFlag] != 1)
+                    result = r[RolePropertyDef.firstChargeGiftFlag] == 0 ? eMsgResponseType.noPrecondition : eMsgResponseType.outofLimit;
+                else
+                {
+                    r[RolePropertyDef.firstChargeGiftFlag] = 2;
+                    RolePush.Grant(s, s.Server.Players, r, (int)ObjectType.item, gift.GetProperty("cortege_list")[pick - 1].GetInt32(), 1);
+                    foreach (JsonElement p in gift.GetProperty("prize").EnumerateArray())
+                        RolePush.Grant(s, s.Server.Players, r, p.GetProperty("object_type").GetInt32(), p.GetProperty("attach_type").GetInt32(), p.GetProperty("attach_count").GetInt32());
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.firstChargeGiftFlag);
+            s.SendCommon(eMsgRequestType.eRecvFirstChargeGift, result, new Dictionary<string, object>());
         }
 
         static DateTime GameDay(long time)
