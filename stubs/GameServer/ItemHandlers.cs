@@ -539,14 +539,15 @@ namespace GameServer
         }
 
         // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value. The fight
-        // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip).
+        // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip); group buying its
+        // purchases per tier (buyTuangouCount), the treasure hunt its free hunts a day (qmxbFreeSeekCount).
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
-            { "0", Vip(2, 1, 0, 0, 0) }, { "1", Vip(2, 2, 0, 60, 50) }, { "2", Vip(2, 3, 1, 300, 200) }, { "3", Vip(2, 3, 1, 1000, 500) },
+            { "0", Vip(2, 1, 0, 0, 1, 1, 0) }, { "1", Vip(2, 2, 0, 60, 2, 1, 50) }, { "2", Vip(2, 3, 1, 300, 3, 2, 200) }, { "3", Vip(2, 3, 1, 1000, 3, 2, 500) },
         };
 
         // VIPUI also compares its perk columns between levels and reads a level's bag: price in gold, prizes (silver).
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold, int bagPrice)
+        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int chargeGold, int groupBuys, int freeHunts, int bagPrice)
         {
             return new Dictionary<string, object>
             {
@@ -562,6 +563,7 @@ namespace GameServer
                 { ((int)VipProperty.vipBagTypeId).ToString(), 0 }, { ((int)VipProperty.vipBagPrice).ToString(), bagPrice },
                 { ((int)VipProperty.vipBagPrize).ToString(), new Dictionary<string, object> { { "1", new Dictionary<string, object>
                     { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", bagPrice * 100 } } } } },
+                { ((int)VipProperty.buyTuangouCount).ToString(), groupBuys }, { ((int)VipProperty.qmxbFreeSeekCount).ToString(), freeHunts },
             };
         }
 
