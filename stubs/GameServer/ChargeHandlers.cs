@@ -33,12 +33,18 @@ namespace GameServer
             };
         }
 
+        // The growth fund (config_list 5's chengzhangjijin, JGrowFund): bought once at VIP4 for 1200 gold (ChengZhangJiJinUI's
+        // own check), then gold back at each level tier.
+        public const string GrowFund = "{\"fund_config\":[{\"level\":20,\"gold\":600},{\"level\":30,\"gold\":800}]," +
+            "\"cond_config\":{\"total_gold\":1400,\"cost_gold\":1200,\"vip_level\":4}}";
+
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.gsOrderRequest] = CreateOrder;
             server.Events[eMsgEventID.gsTakeMonthcardGold] = TakeMonthCardGold;
             server.Events[eMsgEventID.ePick_VIP_Bag] = BuyVipBag;
             server.Events[eMsgEventID.eRecvFirstChargeGift] = TakeFirstChargeGift;
+            server.Events[eMsgEventID.Event_Packet_GrowFundBuy] = BuyGrowFund;
         }
 
         static int Field(Dictionary<string, object> d, string key)
@@ -164,6 +170,31 @@ namespace GameServer
             if (result == eMsgResponseType.success)
                 s.SendRoleAttributes(r, RolePropertyDef.firstChargeGiftFlag);
             s.SendCommon(eMsgRequestType.eRecvFirstChargeGift, result, new Dictionary<string, object>());
+        }
+
+        // Event_Packet_GrowFundBuy {flag 1}: the fund, once (growupFoundationRecord bit 0), for its cost at its VIP level.
+        static void BuyGrowFund(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            JsonElement cond = JsonDocument.Parse(GrowFund).RootElement.GetProperty("cond_config");
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if ((r[RolePropertyDef.growupFoundationRecord] & 1) != 0)
+                    result = eMsgResponseType.outofLimit;
+                else if (r[RolePropertyDef.vipLevel] < cond.GetProperty("vip_level").GetInt32())
+                    result = eMsgResponseType.noPrecondition;
+                else if (r[RolePropertyDef.goldCoin] < cond.GetProperty("cost_gold").GetInt32())
+                    result = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    r[RolePropertyDef.goldCoin] -= cond.GetProperty("cost_gold").GetInt32();
+                    r[RolePropertyDef.growupFoundationRecord] |= 1;
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.growupFoundationRecord);
+            s.SendCommon(eMsgRequestType.eReqReward_GrowFundBuy, result, new Dictionary<string, object>());
         }
 
         static DateTime GameDay(long time)

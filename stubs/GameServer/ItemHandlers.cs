@@ -544,6 +544,7 @@ namespace GameServer
         public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
         {
             { "0", Vip(2, 1, 0, 0, 1, 1, 0) }, { "1", Vip(2, 2, 0, 60, 2, 1, 50) }, { "2", Vip(2, 3, 1, 300, 3, 2, 200) }, { "3", Vip(2, 3, 1, 1000, 3, 2, 500) },
+            { "4", Vip(2, 3, 1, 2000, 3, 2, 800) },
         };
 
         // VIPUI also compares its perk columns between levels and reads a level's bag: price in gold, prizes (silver).

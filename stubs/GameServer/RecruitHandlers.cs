@@ -45,7 +45,7 @@ namespace GameServer
         }
 
         // config_list row 5 (GameData.RecvHuoDongConfig): the faction recruit and the item exchange, open a week from now;
-        // the growth fund's tiers (none), which the main UI reads once any activity is open.
+        // the growth fund (ChargeHandlers), which the main UI reads once any activity is open.
         public static Dictionary<string, object> ActivityLimits()
         {
             Dictionary<string, object> limits = new Dictionary<string, object>();
@@ -57,7 +57,7 @@ namespace GameServer
                     { "min_level", 1 }, { "max_level", 999 }, { "min_vip", 0 }, { "max_vip", 99 },
                 };
             }
-            return new Dictionary<string, object> { { "huodong_limit", limits }, { "chengzhangjijin", "{\"fund_config\":[]}" } };
+            return new Dictionary<string, object> { { "huodong_limit", limits }, { "chengzhangjijin", ChargeHandlers.GrowFund } };
         }
 
         // config_list row 10 (ZhenYingZhaoJiangUIHandle.GetFreeLeftTime).

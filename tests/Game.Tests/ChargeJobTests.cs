@@ -168,4 +168,47 @@ public class ChargeJobTests : IDisposable
         Assert.Contains(r.Bag, i => i.TypeId == 3061002);
         Assert.Contains(r.Bag, i => i.TypeId == 1090001 && i[server::ItemPropertyDef.count] == 5);
     }
+
+    void GrowFundOpen(long gold, int vip)
+    {
+        Player(gold, r => r[Prop.vipLevel] = vip);
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[3] = new Stand.ActivityLimit();
+        world.Save(state);
+    }
+
+    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog.
+    [Fact]
+    public void TheGrowthFundIsBoughtForItsGold()
+    {
+        GrowFundOpen(1500, 4);
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChengZhangJiJin(Clone)/Content/Price <dfLabel> \"1200\"", shown[1]);
+        Assert.Contains("ChengZhangJiJin(Clone)/Content/Gain <dfLabel> \"1400\"", shown[1]);
+        Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"1200\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"300\"", shown[3]);
+        Assert.Contains("Btns/Buy <dfButton> \"Take\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Growth fund bought: gold comes back as you level up.\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(300, r[Prop.goldCoin]);
+        Assert.Equal(1, r[Prop.growupFoundationRecord]);
+    }
+
+    // Below VIP4 the page refuses with its own hint and sends nothing.
+    [Fact]
+    public void TheGrowthFundNeedsVip4()
+    {
+        GrowFundOpen(1500, 3);
+
+        string output = Play("click huodong\nwait 1s\nclick Btns/Buy\nwait 1\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"The growth fund needs VIP4.\"", output);
+        Assert.DoesNotContain("MessageBox(Clone)", output);
+        Stand.Role r = Saved();
+        Assert.Equal(1500, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.growupFoundationRecord]);
+    }
 }
