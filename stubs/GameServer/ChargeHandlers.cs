@@ -2,6 +2,7 @@
 // orders are only credited when the billing side has reported them paid (Role.PaidOrders); nothing here pays one.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace GameServer
@@ -32,10 +33,18 @@ namespace GameServer
             };
         }
 
+        // The growth fund (config_list 5's chengzhangjijin, JGrowFund): bought once at VIP4 for 1200 gold (ChengZhangJiJinUI's
+        // own check), then gold back at each level tier.
+        public const string GrowFund = "{\"fund_config\":[{\"level\":20,\"gold\":600},{\"level\":30,\"gold\":800}]," +
+            "\"cond_config\":{\"total_gold\":1400,\"cost_gold\":1200,\"vip_level\":4}}";
+
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.gsOrderRequest] = CreateOrder;
             server.Events[eMsgEventID.gsTakeMonthcardGold] = TakeMonthCardGold;
+            server.Events[eMsgEventID.ePick_VIP_Bag] = BuyVipBag;
+            server.Events[eMsgEventID.eRecvFirstChargeGift] = TakeFirstChargeGift;
+            server.Events[eMsgEventID.Event_Packet_GrowFundBuy] = BuyGrowFund;
         }
 
         static int Field(Dictionary<string, object> d, string key)
@@ -100,6 +109,92 @@ namespace GameServer
             }
             s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.monthCardRecord);
             s.SendCommon(eMsgRequestType.takeMonthcardGold, eMsgResponseType.success, new Dictionary<string, object>());
+        }
+
+        // ePick_VIP_Bag {buy_level}: a VIP level's bag, once (vipBagFlag bit), at that level or above, for its price in gold.
+        static void BuyVipBag(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            int level;
+            Dictionary<string, object> row = null;
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if (!int.TryParse(msg["buy_level"] as string, out level) || level < 1 || level > 31 || !ItemHandlers.VipTable.ContainsKey(level.ToString()))
+                    result = eMsgResponseType.illegalParams;
+                else if (level > r[RolePropertyDef.vipLevel])
+                    result = eMsgResponseType.noPrecondition;
+                else if ((r[RolePropertyDef.vipBagFlag] & (1L << level)) != 0)
+                    result = eMsgResponseType.outofLimit;
+                else if (r[RolePropertyDef.goldCoin] < VipValue(level, VipProperty.vipBagPrice))
+                    result = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    row = (Dictionary<string, object>)ItemHandlers.VipTable[level.ToString()];
+                    r[RolePropertyDef.goldCoin] -= VipValue(level, VipProperty.vipBagPrice);
+                    r[RolePropertyDef.vipBagFlag] |= 1L << level;
+                    foreach (object prize in ((Dictionary<string, object>)row[((int)VipProperty.vipBagPrize).ToString()]).Values)
+                    {
+                        Dictionary<string, object> p = (Dictionary<string, object>)prize;
+                        RolePush.Grant(s, s.Server.Players, r, Field(p, "object_type"), Field(p, "attach_type"), Field(p, "attach_count"));
+                    }
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.vipBagFlag);
+            s.SendCommon(eMsgRequestType.eReceiveVipBagReward, result, new Dictionary<string, object>());
+        }
+
+        // eRecvFirstChargeGift {flag}: once the first order is paid (firstChargeGiftFlag 1), the mount chosen from
+        // first_charge_gift's cortege_list (flag 1 to 3) and its prizes; the flag then turns 2.
+        static void TakeFirstChargeGift(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            JsonElement gift = Config.Json("first_charge_gift");
+            int pick;
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if (!int.TryParse(msg["flag"] as string, out pick) || pick < 1 || pick > gift.GetProperty("cortege_list").GetArrayLength())
+                    result = eMsgResponseType.illegalParams;
+                else if (r[RolePropertyDef.firstChargeGiftFlag] != 1)
+                    result = r[RolePropertyDef.firstChargeGiftFlag] == 0 ? eMsgResponseType.noPrecondition : eMsgResponseType.outofLimit;
+                else
+                {
+                    r[RolePropertyDef.firstChargeGiftFlag] = 2;
+                    RolePush.Grant(s, s.Server.Players, r, (int)ObjectType.item, gift.GetProperty("cortege_list")[pick - 1].GetInt32(), 1);
+                    foreach (JsonElement p in gift.GetProperty("prize").EnumerateArray())
+                        RolePush.Grant(s, s.Server.Players, r, p.GetProperty("object_type").GetInt32(), p.GetProperty("attach_type").GetInt32(), p.GetProperty("attach_count").GetInt32());
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.firstChargeGiftFlag);
+            s.SendCommon(eMsgRequestType.eRecvFirstChargeGift, result, new Dictionary<string, object>());
+        }
+
+        // Event_Packet_GrowFundBuy {flag 1}: the fund, once (growupFoundationRecord bit 0), for its cost at its VIP level.
+        static void BuyGrowFund(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            JsonElement cond = JsonDocument.Parse(GrowFund).RootElement.GetProperty("cond_config");
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if ((r[RolePropertyDef.growupFoundationRecord] & 1) != 0)
+                    result = eMsgResponseType.outofLimit;
+                else if (r[RolePropertyDef.vipLevel] < cond.GetProperty("vip_level").GetInt32())
+                    result = eMsgResponseType.noPrecondition;
+                else if (r[RolePropertyDef.goldCoin] < cond.GetProperty("cost_gold").GetInt32())
+                    result = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    r[RolePropertyDef.goldCoin] -= cond.GetProperty("cost_gold").GetInt32();
+                    r[RolePropertyDef.growupFoundationRecord] |= 1;
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.growupFoundationRecord);
+            s.SendCommon(eMsgRequestType.eReqReward_GrowFundBuy, result, new Dictionary<string, object>());
         }
 
         static DateTime GameDay(long time)

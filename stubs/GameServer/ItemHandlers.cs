@@ -539,22 +539,33 @@ namespace GameServer
         }
 
         // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value, one line a
-        // column with its values for VIP 0 to 3. The fight screen reads its speeds and whether an uncleared tollgate can be
+        // column with its values for VIP 0 to 4. The fight screen reads its speeds and whether an uncleared tollgate can be
         // skipped; the campaign, whether sweeps cool down, tollgate attempts and elite fights bought a day; group buying its
-        // purchases per tier, the treasure hunt its free hunts a day.
+        // purchases per tier, the treasure hunt its free hunts a day; VIPUI compares the perk columns between levels and reads
+        // a level's bag: its price in gold, and its prize, silver worth a hundred times the price.
         static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
-            { VipProperty.ChargeGold, new[] { 0, 60, 300, 1000 } },
-            { VipProperty.strengthItemBuyCountLimit, new[] { 2, 2, 2, 2 } },
-            { VipProperty.energyItemBuyCountLimit, new[] { 2, 2, 2, 2 } },
-            { VipProperty.changeGoldCountPerDay, new[] { 5, 5, 5, 5 } },
-            { VipProperty.fightSpeedRate, new[] { 1, 2, 3, 3 } },
-            { VipProperty.fightSkip, new[] { 0, 0, 1, 1 } },
-            { VipProperty.tollgate10NoCd, new[] { 0, 0, 0, 1 } },
-            { VipProperty.tiaozhanling, new[] { 0, 1, 2, 3 } },
-            { VipProperty.eliteBuyFightCount, new[] { 1, 2, 3, 4 } },
-            { VipProperty.buyTuangouCount, new[] { 1, 2, 3, 3 } },
-            { VipProperty.qmxbFreeSeekCount, new[] { 1, 1, 2, 2 } },
+            { VipProperty.ChargeGold, new[] { 0, 60, 300, 1000, 2000 } },
+            { VipProperty.strengthItemBuyCountLimit, new[] { 2, 2, 2, 2, 2 } },
+            { VipProperty.energyItemBuyCountLimit, new[] { 2, 2, 2, 2, 2 } },
+            { VipProperty.changeGoldCountPerDay, new[] { 5, 5, 5, 5, 5 } },
+            { VipProperty.fightSpeedRate, new[] { 1, 2, 3, 3, 3 } },
+            { VipProperty.fightSkip, new[] { 0, 0, 1, 1, 1 } },
+            { VipProperty.tollgate10NoCd, new[] { 0, 0, 0, 1, 1 } },
+            { VipProperty.tiaozhanling, new[] { 0, 1, 2, 3, 3 } },
+            { VipProperty.eliteBuyFightCount, new[] { 1, 2, 3, 4, 4 } },
+            { VipProperty.buyTuangouCount, new[] { 1, 2, 3, 3, 3 } },
+            { VipProperty.qmxbFreeSeekCount, new[] { 1, 1, 2, 2, 2 } },
+            { VipProperty.MysticalRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.SpiritRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.ExploitRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.shachangdianbingBuyCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.cangbaotuBuyCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.loyalFreeVisitCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.randomCardCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.buyClanBossAttackCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.vipBagTypeId, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.vipBagPrice, new[] { 0, 50, 200, 500, 800 } },
         };
 
         public static readonly Dictionary<string, object> VipTable = BuildVipTable();
@@ -562,11 +573,13 @@ namespace GameServer
         static Dictionary<string, object> BuildVipTable()
         {
             Dictionary<string, object> table = new Dictionary<string, object>();
-            for (int level = 0; level < 4; level++)
+            for (int level = 0; level < 5; level++)
             {
                 Dictionary<string, object> row = new Dictionary<string, object>();
                 foreach (KeyValuePair<VipProperty, int[]> c in VipColumns)
                     row[((int)c.Key).ToString()] = c.Value[level];
+                row[((int)VipProperty.vipBagPrize).ToString()] = new Dictionary<string, object> { { "1", new Dictionary<string, object>
+                    { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", VipColumns[VipProperty.vipBagPrice][level] * 100 } } } };
                 table[level.ToString()] = row;
             }
             return table;
