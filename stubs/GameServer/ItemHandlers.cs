@@ -538,26 +538,54 @@ namespace GameServer
             return eMsgResponseType.success;
         }
 
-        // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value. The fight
-        // screen reads its speeds (fightSpeedRate) and whether an uncleared tollgate can be skipped (fightSkip); the campaign's,
-        // whether sweeps cool down (tollgate10NoCd), tollgate attempts (tiaozhanling) and elite fights bought a day.
-        public static readonly Dictionary<string, object> VipTable = new Dictionary<string, object>
+        // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value, one line a
+        // column with its values for VIP 0 to 4. The fight screen reads its speeds and whether an uncleared tollgate can be
+        // skipped; the campaign, whether sweeps cool down, tollgate attempts and elite fights bought a day; group buying its
+        // purchases per tier, the treasure hunt its free hunts a day; VIPUI compares the perk columns between levels and reads
+        // a level's bag: its price in gold, and its prize, silver worth a hundred times the price.
+        static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
-            { "0", Vip(2, 1, 0, 0, 0, 1) }, { "1", Vip(2, 2, 0, 0, 1, 2) }, { "2", Vip(2, 3, 1, 0, 2, 3) }, { "3", Vip(2, 3, 1, 1, 3, 4) },
+            { VipProperty.ChargeGold, new[] { 0, 60, 300, 1000, 2000 } },
+            { VipProperty.strengthItemBuyCountLimit, new[] { 2, 2, 2, 2, 2 } },
+            { VipProperty.energyItemBuyCountLimit, new[] { 2, 2, 2, 2, 2 } },
+            { VipProperty.changeGoldCountPerDay, new[] { 5, 5, 5, 5, 5 } },
+            { VipProperty.fightSpeedRate, new[] { 1, 2, 3, 3, 3 } },
+            { VipProperty.fightSkip, new[] { 0, 0, 1, 1, 1 } },
+            { VipProperty.tollgate10NoCd, new[] { 0, 0, 0, 1, 1 } },
+            { VipProperty.tiaozhanling, new[] { 0, 1, 2, 3, 3 } },
+            { VipProperty.eliteBuyFightCount, new[] { 1, 2, 3, 4, 4 } },
+            { VipProperty.buyTuangouCount, new[] { 1, 2, 3, 3, 3 } },
+            { VipProperty.qmxbFreeSeekCount, new[] { 1, 1, 2, 2, 2 } },
+            { VipProperty.MysticalRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.SpiritRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.ExploitRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.shachangdianbingBuyCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.cangbaotuBuyCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.loyalFreeVisitCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.randomCardCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.buyClanBossAttackCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.vipBagTypeId, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.vipBagPrice, new[] { 0, 50, 200, 500, 800 } },
         };
 
-        static Dictionary<string, object> Vip(int buyLimit, int fightSpeeds, int fightSkip, int sweepNoCd, int buyAttempts, int eliteBuys)
+        public static readonly Dictionary<string, object> VipTable = BuildVipTable();
+
+        static Dictionary<string, object> BuildVipTable()
         {
-            return new Dictionary<string, object>
+            Dictionary<string, object> table = new Dictionary<string, object>();
+            for (int level = 0; level < 5; level++)
             {
-                { ((int)VipProperty.strengthItemBuyCountLimit).ToString(), buyLimit }, { ((int)VipProperty.energyItemBuyCountLimit).ToString(), buyLimit },
-                { ((int)VipProperty.fightSpeedRate).ToString(), fightSpeeds }, { ((int)VipProperty.fightSkip).ToString(), fightSkip },
-                { ((int)VipProperty.tollgate10NoCd).ToString(), sweepNoCd }, { ((int)VipProperty.tiaozhanling).ToString(), buyAttempts },
-                { ((int)VipProperty.eliteBuyFightCount).ToString(), eliteBuys },
-            };
+                Dictionary<string, object> row = new Dictionary<string, object>();
+                foreach (KeyValuePair<VipProperty, int[]> c in VipColumns)
+                    row[((int)c.Key).ToString()] = c.Value[level];
+                row[((int)VipProperty.vipBagPrize).ToString()] = new Dictionary<string, object> { { "1", new Dictionary<string, object>
+                    { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", VipColumns[VipProperty.vipBagPrice][level] * 100 } } } };
+                table[level.ToString()] = row;
+            }
+            return table;
         }
 
-        static long VipLimit(Role r, VipProperty p)
+        public static long VipLimit(Role r, VipProperty p)
         {
             object level;
             if (!VipTable.TryGetValue(r[RolePropertyDef.vipLevel].ToString(), out level)) return 0;

@@ -1,0 +1,375 @@
+// Mail, chat and social, as GameData (RecvMailList, InsertMailToClient, SetRelationList, RecvChatInfo*), YouJianUIHandle,
+// ChatUI, ShejiaoUIHandle and SheJiaoCommonUIHandle read them: the role's mails and their attachments, friends and
+// blacklist (other players are other accounts' roles), chat between roles.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+    public class Mail
+    {
+        public long Id, RecvTime, SrcId;
+        public string Body = string.Empty;
+        // show_icon: "0" system, "1" fight, "2" service, "3" friend invite (SrcId asks), "4" boss-assist invite (SrcId the boss).
+        public string ShowIcon = "0";
+        public int BossType;
+        public List<MailAttach> Attach = new List<MailAttach>();
+        // Read (receiptMailList); attachments taken, or the invite answered.
+        public bool Read, Taken;
+    }
+
+    public class MailAttach
+    {
+        // object_type (ObjectType: goldCoin, silverCoin, item...), attach_type (the item's type id), count.
+        public int ObjectType, AttachType;
+        public long Count;
+    }
+
+    public partial class Role
+    {
+        public List<Mail> Mails = new List<Mail>();
+        public List<long> Friends = new List<long>();
+        public List<long> Blacklist = new List<long>();
+        // What the role said: channel (1 world, 4 private), to whom, when, the text.
+        public List<ChatLine> ChatLog = new List<ChatLine>();
+    }
+
+    public class ChatLine
+    {
+        public int Channel;
+        public long DesId, Time;
+        public string Text = string.Empty;
+    }
+
+    public static class SocialHandlers
+    {
+        public static void Register(Server server)
+        {
+            server.Events[eMsgEventID.eMsgEventID_ReadMail] = ReadMail;
+            server.Events[eMsgEventID.RECEIVE_MAIL_ATTACH] = TakeAttach;
+            server.Events[eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss] = AssistBoss;
+            server.Events[eMsgEventID.eMsgEventID_ReceiptMail] = ReceiptMail;
+            server.Events[eMsgEventID.ER_CHAT] = Chat;
+            server.Events[eMsgEventID.REQUEST_SOCIAL] = Relation;
+            server.Events[eMsgEventID.REQUEST_SOCIAL_LIST] = RelationList;
+            server.Events[eMsgEventID.REQUEST_SEARCH_FRIEND] = Search;
+            server.Events[eMsgEventID.REQUEST_MODIFY_QQGROUP] = Modify;
+        }
+
+        static Dictionary<string, object> D()
+        {
+            return new Dictionary<string, object>();
+        }
+
+        // On entering: the role's mail ids (mailList) and its relations (friendRelation: plus_info{role id: relation}).
+        public static void Entering(Session s)
+        {
+            Dictionary<string, object> ids = D(), relations = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                foreach (Mail m in r.Mails)
+                    ids[(ids.Count + 1).ToString()] = m.Id;
+                foreach (long id in r.Friends)
+                    relations[id.ToString()] = (int)eMsgRequestType.addToFriend;
+                foreach (long id in r.Blacklist)
+                    relations[id.ToString()] = (int)eMsgRequestType.addToBlack;
+            }
+            s.SendCommon(eMsgRequestType.mailList, eMsgResponseType.success, new Dictionary<string, object> { { "plus_data", ids } });
+            s.SendCommon(eMsgRequestType.friendRelation, eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", relations } });
+        }
+
+        // eMsgEventID_ReadMail {mail_id}: mailContent plus_data{mail_id, mail_body, attach_list, show_icon, recv_time, plus_data, read_flag}.
+        static void ReadMail(Session s, Dictionary<string, object> msg)
+        {
+            long id = long.Parse((string)msg["mail_id"]);
+            Dictionary<string, object> mail = null;
+            lock (s.Server.Players.Lock)
+            {
+                Mail m = s.Account.Role.Mails.Find(x => x.Id == id);
+                if (m != null)
+                {
+                    mail = new Dictionary<string, object>
+                    {
+                        { "mail_id", m.Id }, { "mail_body", m.Body }, { "attach_list", m.Taken ? D() : AttachList(m.Attach) },
+                        { "show_icon", m.ShowIcon }, { "recv_time", m.RecvTime }, { "read_flag", m.Read ? 1 : 0 },
+                        { "plus_data", new Dictionary<string, object> { { "src_id", m.SrcId }, { "boss_type", m.BossType } } },
+                    };
+                }
+            }
+            if (mail == null)
+                s.SendCommon(eMsgRequestType.mailContent, eMsgResponseType.noMail, D());
+            else
+                s.SendCommon(eMsgRequestType.mailContent, eMsgResponseType.success, new Dictionary<string, object> { { "plus_data", mail } });
+        }
+
+        // eMsgEventID_ReceiptMail {mail_id}: the mail is read; receiptMailList plus_data{"1": mail_id}.
+        static void ReceiptMail(Session s, Dictionary<string, object> msg)
+        {
+            long id = long.Parse((string)msg["mail_id"]);
+            bool found;
+            lock (s.Server.Players.Lock)
+            {
+                Mail m = s.Account.Role.Mails.Find(x => x.Id == id);
+                found = m != null;
+                if (found)
+                    m.Read = true;
+            }
+            s.SendCommon(eMsgRequestType.receiptMailList, found ? eMsgResponseType.success : eMsgResponseType.noMail,
+                new Dictionary<string, object> { { "plus_data", new Dictionary<string, object> { { "1", id } } } });
+        }
+
+        static Dictionary<string, object> AttachList(List<MailAttach> list)
+        {
+            Dictionary<string, object> attach = D();
+            foreach (MailAttach a in list)
+            {
+                attach[(attach.Count + 1).ToString()] = new Dictionary<string, object>
+                {
+                    { "object_type", a.ObjectType }, { "attach_type", a.AttachType }, { "attach_level", 0 }, { "attach_count", a.Count },
+                };
+            }
+            return attach;
+        }
+
+        // RECEIVE_MAIL_ATTACH {mail_id}: the attachments go to the role (currency, bag); mailAttach plus_data{mail_id, attach_list}.
+        // Refusals are the codes YouJianUIHandle knows: 1 nothing left to take, 2 no such mail.
+        static void TakeAttach(Session s, Dictionary<string, object> msg)
+        {
+            long id = long.Parse((string)msg["mail_id"]);
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> attach = D();
+            List<BagItem> items = new List<BagItem>();
+            List<RolePropertyDef> props = new List<RolePropertyDef>();
+            Role r;
+            lock (s.Server.Players.Lock)
+            {
+                r = s.Account.Role;
+                Mail m = r.Mails.Find(x => x.Id == id);
+                if (m == null)
+                    result = (eMsgResponseType)2;
+                else if (m.Taken || m.Attach.Count == 0)
+                    result = (eMsgResponseType)1;
+                else
+                {
+                    attach = AttachList(m.Attach);
+                    foreach (MailAttach a in m.Attach)
+                    {
+                        if (a.ObjectType == (int)ObjectType.silverCoin || a.ObjectType == (int)ObjectType.goldCoin)
+                        {
+                            RolePropertyDef p = a.ObjectType == (int)ObjectType.silverCoin ? RolePropertyDef.silverCoin : RolePropertyDef.goldCoin;
+                            r[p] += a.Count;
+                            props.Add(p);
+                        }
+                        else
+                        {
+                            BagItem i = ItemHandlers.Give(s.Server.Players, r, a.AttachType, a.Count);
+                            if (!items.Contains(i)) items.Add(i);
+                        }
+                    }
+                    m.Taken = m.Read = true;
+                }
+            }
+            Console.WriteLine("game server: mail " + id + " attachments -> " + (int)result);
+            if (items.Count > 0)
+                s.Send(eMsgEventID.eMsgEventID_ItemList, ItemHandlers.ItemList(items));
+            if (props.Count > 0)
+                s.SendRoleAttributes(r, props.ToArray());
+            s.SendCommon(eMsgRequestType.mailAttach, result, new Dictionary<string, object>
+            {
+                { "plus_data", new Dictionary<string, object> { { "mail_id", id }, { "attach_list", attach } } },
+            });
+        }
+
+        // MsgEventID_ReqeustAssistDataFortheBoss {boss_id, mail_id}: an invite answered once; Req_BossAssistData {mail_id}.
+        static void AssistBoss(Session s, Dictionary<string, object> msg)
+        {
+            long mailId = long.Parse((string)msg["mail_id"]);
+            eMsgResponseType result;
+            lock (s.Server.Players.Lock)
+            {
+                Mail m = s.Account.Role.Mails.Find(x => x.Id == mailId && x.ShowIcon == "4");
+                result = m == null ? eMsgResponseType.noMail : m.Taken ? eMsgResponseType.noExist : eMsgResponseType.success;
+                if (m != null)
+                    m.Taken = true;
+            }
+            s.SendCommon(eMsgRequestType.Req_BossAssistData, result, new Dictionary<string, object> { { "mail_id", mailId } });
+        }
+    
+        // ER_CHAT {channel, des_id, chat_msg, des_name}: world (1) goes to every role in the game, private (4) to its
+        // partner, who must be in the game and not have the speaker on the blacklist (refusals under chatUpdate); the
+        // speaker gets the server's copy (eMsgEventID_ChatMessage), the others eMsgEventID_AddFriend.
+        static void Chat(Session s, Dictionary<string, object> msg)
+        {
+            int channel = int.Parse((string)msg["channel"]);
+            long desId = long.Parse((string)msg["des_id"]);
+            string text = (string)msg["chat_msg"];
+            List<Session> to = new List<Session>();
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> line;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Role des = null;
+                foreach (Session other in s.Server.Sessions())
+                {
+                    if (other == s || !other.InGame || other.Account == null)
+                        continue;
+                    if (channel == 1)
+                        to.Add(other);
+                    else if (other.Account.Role.Id == desId)
+                    {
+                        to.Add(other);
+                        des = other.Account.Role;
+                    }
+                }
+                if (channel != 1 && des == null)
+                    result = eMsgResponseType.roleOffline;
+                else if (des != null && des.Blacklist.Contains(r.Id))
+                    result = eMsgResponseType.inOtherBlack;
+                else if (channel != 1 && channel != 4)
+                    result = eMsgResponseType.illegalParams;
+                if (result == eMsgResponseType.success)
+                    r.ChatLog.Add(new ChatLine { Channel = channel, DesId = desId, Time = Players.Now(), Text = text });
+                line = new Dictionary<string, object>
+                {
+                    { "channel", channel }, { "time", Players.Now() }, { "chat_msg", text }, { "show_type", r[RolePropertyDef.showType] },
+                    { "src_vip", r[RolePropertyDef.vipLevel] }, { "src_level", r[RolePropertyDef.Level] }, { "src_id", r.Id },
+                    { "src_name", r.Name }, { "des_id", desId }, { "des_name", des == null ? string.Empty : des.Name },
+                    { "union_name", string.Empty }, { "title", 0 }, { "friend_type", 0 },
+                };
+            }
+            Console.WriteLine("game server: chat on channel " + channel + " -> " + (int)result);
+            if (result != eMsgResponseType.success)
+            {
+                s.SendCommon(eMsgRequestType.chatUpdate, result, D());
+                return;
+            }
+            s.Send(eMsgEventID.eMsgEventID_ChatMessage, line);
+            foreach (Session other in to)
+                other.Send(eMsgEventID.eMsgEventID_AddFriend, line);
+        }
+    
+        const int SearchPage = 10;
+
+        // request_type comes as a number (YouJianUIHandle casts it) or as the enum's name (ShejiaoUIHandle does not).
+        static eMsgRequestType RequestType(Dictionary<string, object> msg)
+        {
+            return (eMsgRequestType)Enum.Parse(typeof(eMsgRequestType), (string)msg["request_type"]);
+        }
+
+        // A role as the social lists and card read it.
+        static Dictionary<string, object> Card(Role r)
+        {
+            return new Dictionary<string, object>
+            {
+                { "id", r.Id }, { "name", r.Name }, { "level", r[RolePropertyDef.Level] }, { "power", r[RolePropertyDef.teamFightCapacity] },
+                { "show_type", r[RolePropertyDef.showType] }, { "qq_group", r[RolePropertyDef.qqGroup] }, { "vip", r[RolePropertyDef.vipLevel] },
+                { "union", string.Empty }, { "signature", r.Signature },
+            };
+        }
+
+        public static Role FindRole(Players players, long id)
+        {
+            foreach (Account a in players.Accounts.Values)
+                if (a.Role != null && a.Role.Id == id)
+                    return a.Role;
+            return null;
+        }
+
+        // REQUEST_SOCIAL {request_type, des_id}: add or remove a friend or a blacklisted role. The request's own answer
+        // carries plus_info{id}; an add also pushes the role's card on its list (GET_FRIEND_LIST / GET_BLACKLIST).
+        static void Relation(Session s, Dictionary<string, object> msg)
+        {
+            eMsgRequestType request = RequestType(msg);
+            long desId = long.Parse((string)msg["des_id"]);
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> card = null;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Role des = FindRole(s.Server.Players, desId);
+                List<long> list = request == eMsgRequestType.addToFriend || request == eMsgRequestType.moveOutFriend ? r.Friends : r.Blacklist;
+                List<long> other = list == r.Friends ? r.Blacklist : r.Friends;
+                bool add = request == eMsgRequestType.addToFriend || request == eMsgRequestType.addToBlack;
+                if (des == null || des == r)
+                    result = eMsgResponseType.noRole;
+                else if (add == list.Contains(desId))
+                    result = eMsgResponseType.illegalParams;
+                else if (add)
+                {
+                    list.Add(desId);
+                    other.Remove(desId);
+                    card = Card(des);
+                }
+                else
+                    list.Remove(desId);
+            }
+            Console.WriteLine("game server: relation " + (int)request + " with " + desId + " -> " + (int)result);
+            s.SendCommon(request, result, new Dictionary<string, object> { { "plus_info", new Dictionary<string, object> { { "id", desId } } } });
+            if (card != null)
+                s.SendCommon(request == eMsgRequestType.addToFriend ? eMsgRequestType.GET_FRIEND_LIST : eMsgRequestType.GET_BLACKLIST,
+                    eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", card } });
+        }
+
+        // REQUEST_SOCIAL_LIST {request_type}: the whole friend list or blacklist, plus_info{first_send, role_list{n: card}}.
+        static void RelationList(Session s, Dictionary<string, object> msg)
+        {
+            eMsgRequestType request = RequestType(msg);
+            Dictionary<string, object> roles = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                foreach (long id in request == eMsgRequestType.GET_FRIEND_LIST ? r.Friends : r.Blacklist)
+                {
+                    Role des = FindRole(s.Server.Players, id);
+                    if (des != null)
+                        roles[(roles.Count + 1).ToString()] = Card(des);
+                }
+            }
+            s.SendCommon(request, eMsgResponseType.success, new Dictionary<string, object>
+            {
+                { "plus_info", new Dictionary<string, object> { { "first_send", "true" }, { "role_list", roles } } },
+            });
+        }
+
+        // REQUEST_SEARCH_FRIEND {search_index, search_string}: other roles whose name holds the text, ten a page.
+        static void Search(Session s, Dictionary<string, object> msg)
+        {
+            int page = int.Parse((string)msg["search_index"]);
+            string text = msg.ContainsKey("search_string") ? (string)msg["search_string"] : string.Empty;
+            Dictionary<string, object> found = D();
+            lock (s.Server.Players.Lock)
+            {
+                List<Role> roles = new List<Role>();
+                foreach (Account a in s.Server.Players.Accounts.Values)
+                    if (a.Role != null && a.Role != s.Account.Role && a.Role.Name.Contains(text, StringComparison.OrdinalIgnoreCase))
+                        roles.Add(a.Role);
+                roles.Sort((a, b) => a.Id.CompareTo(b.Id));
+                for (int i = (page - 1) * SearchPage; i >= 0 && i < roles.Count && i < page * SearchPage; i++)
+                    found[(found.Count + 1).ToString()] = Card(roles[i]);
+            }
+            s.SendCommon(eMsgRequestType.FRIEND_SEARCH, eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", found } });
+        }
+
+        // REQUEST_MODIFY_QQGROUP {request_type, new_info}: the role's QQ group (digits) or signature; plus_info the new value.
+        static void Modify(Session s, Dictionary<string, object> msg)
+        {
+            eMsgRequestType request = RequestType(msg);
+            string info = msg.ContainsKey("new_info") ? (string)msg["new_info"] : string.Empty;
+            eMsgResponseType result = eMsgResponseType.success;
+            long qq = 0;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (request == eMsgRequestType.modifySignature)
+                    r.Signature = info;
+                else if (request == eMsgRequestType.modifyQqGroup && long.TryParse(info, out qq) && qq >= 0)
+                    r[RolePropertyDef.qqGroup] = qq;
+                else
+                    result = eMsgResponseType.illegalParams;
+            }
+            s.SendCommon(request, result, new Dictionary<string, object> { { "plus_info", info } });
+        }
+    }
+}

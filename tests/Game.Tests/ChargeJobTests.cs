@@ -1,0 +1,214 @@
+extern alias server;
+
+using System;
+using System.IO;
+using Xunit;
+using Stand = server::GameServer;
+using Prop = server::RolePropertyDef;
+
+// Jobs 48 to 54 from the program's start: a returning player logs in to the main city and opens the charge screens.
+public class ChargeJobTests : IDisposable
+{
+    readonly string data = GameRun.TempPath("data");
+    readonly string state = GameRun.TempPath("state.json");
+
+    public void Dispose()
+    {
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        File.Delete(state);
+    }
+
+    Stand.Role Player(long gold, Action<Stand.Role> setup = null)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "payer", "pw1234", "Payer", 20, 50000, gold);
+        Stand.Role role = players.Accounts["payer"].Role;
+        role[Prop.showType] = Stand.Players.MainHeroType(1);
+        if (setup != null) setup(role);
+        players.Save(state);
+        return role;
+    }
+
+    string Play(string script)
+    {
+        return GameRun.Run(GameRun.Login("payer", "pw1234") + "wait 4s\n" + script, data, state);
+    }
+
+    Stand.Role Saved()
+    {
+        return Stand.Players.Load(state).Accounts["payer"].Role;
+    }
+
+    static string[] Shown(string output)
+    {
+        return output.Split("== shown:");
+    }
+
+    // Job 48: the store lists the pay items; an order the billing side reported paid credits its gold, bonus and VIP.
+    [Fact]
+    public void ThePaidOrderCreditsItsGoldAndVip()
+    {
+        Player(100, r => r.PaidOrders.Add(3));
+
+        string output = Play("click gold_add\nwait 1\nshow\nclick ItemPanel3/Button\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ItemPanel3/Num <dfLabel> \"300\"", shown[1]);
+        Assert.Contains("ItemPanel3/Bonus <dfLabel> \"Bonus +30\"", shown[1]);
+        Assert.Contains("ItemPanel3/Stamp <dfSprite>", shown[1]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"430\"", shown[2]);
+        Assert.Contains("BarPanel/NextVIP <dfLabel> \"VIP3\"", shown[2]);
+        Assert.Contains("BarPanel/NeedMoney <dfLabel> \"350\"", shown[2]);
+        Assert.DoesNotContain("ItemPanel3/Stamp", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(430, r[Prop.goldCoin]);
+        Assert.Equal(2, r[Prop.vipLevel]);
+        Assert.Empty(r.PaidOrders);
+    }
+
+    // Billing answers unpaid: an order nobody paid gives the server's tip and no gold, and stays unpaid.
+    [Fact]
+    public void AnUnpaidOrderCreditsNothing()
+    {
+        Player(100);
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel4/Button\nwait 1s\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"The payment has not arrived; nothing was credited.\"", output);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"100\"", output);
+        Stand.Role r = Saved();
+        Assert.Equal(100, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.vipLevel]);
+        Assert.Equal(0, r[Prop.firstCharge]);
+    }
+
+    // The store refuses a month card while 30 days or more are left on the one the role has.
+    [Fact]
+    public void AMonthCardWith30DaysLeftIsRefused()
+    {
+        Player(100, r => { r[Prop.monthCardTime] = Stand.Players.Now() + 40 * 24 * 3600; r.PaidOrders.Add(1); });
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel1/Button\nwait 1s\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"monthcard_no_more_charge\"", output);
+        Assert.DoesNotContain("MessageBox", output);
+        Assert.Equal(new[] { 1 }, Saved().PaidOrders);
+    }
+
+    // Job 50: with a month card running, the small card takes today's 100 gold; a second tap the same day is refused by the screen.
+    [Fact]
+    public void TheMonthCardGivesItsGoldOnceADay()
+    {
+        Player(100, r => r[Prop.monthCardTime] = Stand.Players.Now() + 10 * 24 * 3600);
+
+        string output = Play("click yueka\nwait 1\nshow\nclick Receive\nwait 1s\nshow\nclick Close\nwait 3s\nclick yueka\nwait 1\nclick Receive\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MonthCardPanel(Clone)/Receive <dfButton>", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Month card gold +100\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"200\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"monthcard_unavailable\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(200, r[Prop.goldCoin]);
+        Assert.NotEqual(0, r[Prop.monthCardRecord]);
+    }
+
+    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag and buys it for its gold: the bag's silver comes in.
+    [Fact]
+    public void TheVipBagIsBoughtForItsGold()
+    {
+        Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; r[Prop.nextChargeGold] = 700; });
+
+        string output = Play("click vip\nwait 1\nshow\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP2 bag\"", shown[1]);
+        Assert.Contains("RightPanel/VIPPackageBestPrice <dfLabel> \"200\"", shown[1]);
+        Assert.Contains("RightPanel/IconNum1 <dfLabel> \"20k\"", shown[1]);
+        Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[2]);
+        Assert.DoesNotContain("VIPPackagePurchase", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(50, r[Prop.goldCoin]);
+        Assert.Equal(70000, r[Prop.silverCoin]);
+        Assert.Equal(1 << 2, r[Prop.vipBagFlag]);
+    }
+
+    // The screen checks the gold before it sends: too little gets its charge tip and nothing is bought.
+    [Fact]
+    public void AVipBagTooDearGetsTheChargeTip()
+    {
+        Player(100, r => r[Prop.vipLevel] = 2);
+
+        string output = Play("click vip\nwait 1\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", output);
+        Stand.Role r = Saved();
+        Assert.Equal(100, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.vipBagFlag]);
+    }
+
+    // Job 51: after the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
+    // second mount picked the mount and the prizes come in and the gift is taken.
+    [Fact]
+    public void TheFirstChargeGiftGivesThePickedMount()
+    {
+        Player(100, r => r[Prop.firstChargeGiftFlag] = 1);
+
+        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nclick Content/Button\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("Content/Button <dfButton> \"huodong_button4\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Pick a mount first.\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
+        Assert.DoesNotContain("FirstCharge(Clone)", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(2, r[Prop.firstChargeGiftFlag]);
+        Assert.Equal(70000, r[Prop.silverCoin]);
+        Assert.Contains(r.Bag, i => i.TypeId == 3061002);
+        Assert.Contains(r.Bag, i => i.TypeId == 1090001 && i[server::ItemPropertyDef.count] == 5);
+    }
+
+    void GrowFundOpen(long gold, int vip)
+    {
+        Player(gold, r => r[Prop.vipLevel] = vip);
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[3] = new Stand.ActivityLimit();
+        world.Save(state);
+    }
+
+    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog.
+    [Fact]
+    public void TheGrowthFundIsBoughtForItsGold()
+    {
+        GrowFundOpen(1500, 4);
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChengZhangJiJin(Clone)/Content/Price <dfLabel> \"1200\"", shown[1]);
+        Assert.Contains("ChengZhangJiJin(Clone)/Content/Gain <dfLabel> \"1400\"", shown[1]);
+        Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"1200\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"300\"", shown[3]);
+        Assert.Contains("Btns/Buy <dfButton> \"Take\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Growth fund bought: gold comes back as you level up.\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(300, r[Prop.goldCoin]);
+        Assert.Equal(1, r[Prop.growupFoundationRecord]);
+    }
+
+    // Below VIP4 the page refuses with its own hint and sends nothing.
+    [Fact]
+    public void TheGrowthFundNeedsVip4()
+    {
+        GrowFundOpen(1500, 3);
+
+        string output = Play("click huodong\nwait 1s\nclick Btns/Buy\nwait 1\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"The growth fund needs VIP4.\"", output);
+        Assert.DoesNotContain("MessageBox(Clone)", output);
+        Stand.Role r = Saved();
+        Assert.Equal(1500, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.growupFoundationRecord]);
+    }
+}
