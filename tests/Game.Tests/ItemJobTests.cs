@@ -248,7 +248,7 @@ public class ItemJobTests : IDisposable
         string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeOutputIcon\nwait 2\nshow\n" +
             "click EquipSourcePanel/activity/0\nclick EquipSourcePanel/tollgate/0\nwait 2\nshow\nlog"));
 
-        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"TOLLGATE_NAME_1011\"", shown[1]);
+        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"Village Gate\"", shown[1]);
         Assert.Contains("EquipSourcePanel/activity/0/Label <dfLabel> \"source_name_activity_1\"", shown[1]);
         Assert.Contains("EquipSourcePanel/shop/empty <dfLabel>", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 30 to open this.\"", shown[2]);
