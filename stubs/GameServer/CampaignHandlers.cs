@@ -25,7 +25,7 @@ namespace GameServer
             public List<int[]>[] Prizes = new List<int[]>[3];
         }
 
-        const int SweepLevel = 18, SweepRounds = 10, SweepCd = 3600, SweepResetGold = 10;
+        const int SweepLevel = 18, SweepRounds = 10, SweepCd = 3600, SweepResetGold = 10, ChallengeToken = 1090012;
         // Gold for the Nth attempt bought today (TollgateUIHandle.buyTollgateChanceCost).
         static readonly int[] buyCost = { 20, 30, 40, 50, 60, 70, 80, 90, 100, 100 };
         static List<MapRow> maps;
@@ -257,36 +257,49 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.resetTollgateRushTime, result, D());
         }
 
-        // MSGEVENT_RESETFIGHTCOUNT {tollgate_id}: the tollgate's attempts back to full, for the gold of the Nth purchase today,
-        // as many a day as the VIP level allows; reply resetTollgateFightCount {today_buy_tollgate_count}.
+        // MSGEVENT_RESETFIGHTCOUNT {tollgate_id}: the tollgate's attempts back to full, for a challenge token (1090012) while the
+        // role has one, else for the gold of the Nth purchase today, as many a day as the VIP level allows; reply
+        // resetTollgateFightCount {today_buy_tollgate_count}.
         static void BuyAttempts(Session s, Dictionary<string, object> msg)
         {
             int tollgate = Int(msg, "tollgate_id");
             eMsgResponseType result = eMsgResponseType.success;
             Role r = s.Account.Role;
             Dictionary<string, object> tollgateData = null;
+            BagItem token;
             lock (s.Server.Players.Lock)
             {
                 TollgateState state;
                 r.Tollgates.TryGetValue(tollgate, out state);
+                token = r.Bag.Find(i => i.TypeId == ChallengeToken && i[ItemPropertyDef.count] > 0);
                 int bought = r.TodayBuyTollgateCount;
                 if (state == null)
                     result = eMsgResponseType.illegalParams;
-                else if (bought >= Vip(r, VipProperty.tiaozhanling) || bought >= buyCost.Length)
+                else if (token == null && (bought >= Vip(r, VipProperty.tiaozhanling) || bought >= buyCost.Length))
                     result = eMsgResponseType.outofLimit;
-                else if (r[RolePropertyDef.goldCoin] < buyCost[bought])
+                else if (token == null && r[RolePropertyDef.goldCoin] < buyCost[bought])
                     result = eMsgResponseType.noEnoughGold;
                 else
                 {
-                    r[RolePropertyDef.goldCoin] -= buyCost[bought];
-                    r.TodayBuyTollgateCount++;
+                    if (token != null && --token[ItemPropertyDef.count] == 0)
+                        r.Bag.Remove(token);
+                    else if (token == null)
+                    {
+                        r[RolePropertyDef.goldCoin] -= buyCost[bought];
+                        r.TodayBuyTollgateCount++;
+                    }
                     state.FightCount = 0;
                     tollgateData = TollgateData(tollgate, state);
                 }
             }
             if (tollgateData != null)
             {
-                s.SendRoleAttributes(r, RolePropertyDef.goldCoin);
+                if (token == null)
+                    s.SendRoleAttributes(r, RolePropertyDef.goldCoin);
+                else if (token[ItemPropertyDef.count] == 0)
+                    s.Send(eMsgEventID.eMsgEventID_RemoveItem, new Dictionary<string, object> { { "id", token.Id }, { "type_id", token.TypeId } });
+                else
+                    s.Send(eMsgEventID.eMsgEventID_ItemList, ItemHandlers.ItemList(new[] { token }));
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
             }
             s.SendCommon(eMsgRequestType.resetTollgateFightCount, result, new Dictionary<string, object> { { "today_buy_tollgate_count", r.TodayBuyTollgateCount } });

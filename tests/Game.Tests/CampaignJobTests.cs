@@ -144,6 +144,30 @@ public class CampaignJobTests : IDisposable
         Assert.Equal(0, role[Prop.strength]);
     }
 
+    // A challenge token, while the player has one, refills a tollgate's attempts instead of gold.
+    [Fact]
+    public void AChallengeTokenRefillsATollgatesAttempts()
+    {
+        Player(20, 0, null, (players, r) =>
+        {
+            FirstWon(r);
+            r.Tollgates[1011].FightCount = 10;
+            Stand.ItemHandlers.Give(players, r, 1090012, 1);
+        });
+
+        string output = Play(Gate + "click \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 1\nshow\nclick Ensure\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("FlushCountPanel/Bkg/Count <dfRichTextLabel> \"You have 1 challenge tokens. Use one to refill the attempts?\"", shown[1]);
+        Assert.Contains("LabelPanel/Challenge/Count <dfLabel> \"10/10\"", shown[2]);
+
+        Stand.Role role = Saved();
+        Assert.Equal(0, role.Tollgates[1011].FightCount);
+        Assert.Equal(0, role.CountOf(1090012));
+        Assert.Equal(1000, role[Prop.goldCoin]);
+        Assert.Equal(0, role.TodayBuyTollgateCount);
+    }
+
     // What the tollgate screen refuses itself: a sweep below level 18, a fight with no attempts left and none to buy at VIP 0,
     // a star prize the map has too few stars for, a map not open yet. Nothing changes.
     [Fact]
