@@ -68,4 +68,22 @@ public class FamilyJobTests : IDisposable
         Assert.Equal(2, tigers.Icon);
         Assert.Equal(4, Assert.Single(tigers.Members).Rank);
     }
+
+    // A member opening the family building goes straight to the family's hall, from the server's pushes.
+    [Fact]
+    public void AMemberGoesStraightToTheFamilysHall()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Bulletin = "Hunt", Exp = 250, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nshow");
+
+        Assert.Contains("== shown: scene juntuan".Substring(11), shown[1]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Wolves\"", shown[1]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/ExpLabel <dfLabel> \"25%\"", shown[1]);
+        Assert.DoesNotContain("FamilyJoinPanel", shown[1]);
+    }
 }
