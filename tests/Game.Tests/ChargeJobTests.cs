@@ -111,4 +111,104 @@ public class ChargeJobTests : IDisposable
         Assert.Equal(200, r[Prop.goldCoin]);
         Assert.NotEqual(0, r[Prop.monthCardRecord]);
     }
+
+    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag and buys it for its gold: the bag's silver comes in.
+    [Fact]
+    public void TheVipBagIsBoughtForItsGold()
+    {
+        Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; r[Prop.nextChargeGold] = 700; });
+
+        string output = Play("click vip\nwait 1\nshow\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP2 bag\"", shown[1]);
+        Assert.Contains("RightPanel/VIPPackageBestPrice <dfLabel> \"200\"", shown[1]);
+        Assert.Contains("RightPanel/IconNum1 <dfLabel> \"20k\"", shown[1]);
+        Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[2]);
+        Assert.DoesNotContain("VIPPackagePurchase", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(50, r[Prop.goldCoin]);
+        Assert.Equal(70000, r[Prop.silverCoin]);
+        Assert.Equal(1 << 2, r[Prop.vipBagFlag]);
+    }
+
+    // The screen checks the gold before it sends: too little gets its charge tip and nothing is bought.
+    [Fact]
+    public void AVipBagTooDearGetsTheChargeTip()
+    {
+        Player(100, r => r[Prop.vipLevel] = 2);
+
+        string output = Play("click vip\nwait 1\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", output);
+        Stand.Role r = Saved();
+        Assert.Equal(100, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.vipBagFlag]);
+    }
+
+    // Job 51: after the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
+    // second mount picked the mount and the prizes come in and the gift is taken.
+    [Fact]
+    public void TheFirstChargeGiftGivesThePickedMount()
+    {
+        Player(100, r => r[Prop.firstChargeGiftFlag] = 1);
+
+        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nclick Content/Button\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("Content/Button <dfButton> \"huodong_button4\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Pick a mount first.\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
+        Assert.DoesNotContain("FirstCharge(Clone)", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(2, r[Prop.firstChargeGiftFlag]);
+        Assert.Equal(70000, r[Prop.silverCoin]);
+        Assert.Contains(r.Bag, i => i.TypeId == 3061002);
+        Assert.Contains(r.Bag, i => i.TypeId == 1090001 && i[server::ItemPropertyDef.count] == 5);
+    }
+
+    void GrowFundOpen(long gold, int vip)
+    {
+        Player(gold, r => r[Prop.vipLevel] = vip);
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[3] = new Stand.ActivityLimit();
+        world.Save(state);
+    }
+
+    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog.
+    [Fact]
+    public void TheGrowthFundIsBoughtForItsGold()
+    {
+        GrowFundOpen(1500, 4);
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChengZhangJiJin(Clone)/Content/Price <dfLabel> \"1200\"", shown[1]);
+        Assert.Contains("ChengZhangJiJin(Clone)/Content/Gain <dfLabel> \"1400\"", shown[1]);
+        Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"1200\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"300\"", shown[3]);
+        Assert.Contains("Btns/Buy <dfButton> \"Take\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Growth fund bought: gold comes back as you level up.\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(300, r[Prop.goldCoin]);
+        Assert.Equal(1, r[Prop.growupFoundationRecord]);
+    }
+
+    // Below VIP4 the page refuses with its own hint and sends nothing.
+    [Fact]
+    public void TheGrowthFundNeedsVip4()
+    {
+        GrowFundOpen(1500, 3);
+
+        string output = Play("click huodong\nwait 1s\nclick Btns/Buy\nwait 1\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"The growth fund needs VIP4.\"", output);
+        Assert.DoesNotContain("MessageBox(Clone)", output);
+        Stand.Role r = Saved();
+        Assert.Equal(1500, r[Prop.goldCoin]);
+        Assert.Equal(0, r[Prop.growupFoundationRecord]);
+    }
 }
