@@ -190,12 +190,20 @@ internal partial class FamilyBossUI : MonoBehaviour {
     }
 	
 	/// <summary>
-	/// Called when the screen opens. A boss fight's result is shown by FightEndUIHandle
-	/// (FightEndMsg.OnFamilyBossFightReturn), and nothing in this view finds or creates the damage
-	/// panel (DamageInfo), so there is nothing more to show here.
+	/// The damage of the last boss fight (FightEndMsg.OnFamilyBossFightReturn keeps its reply) is
+	/// shown once, then cleared, so reopening the view does not show it again.
 	/// </summary>
 	void DisPlayDamage()
 	{
+		if (FamilyInfoData.FightEndMsg == null)
+		{
+			return;
+		}
+		DamageInfo = RootPanel.AddPrefab("UIPanel/Family/Boss/familydamage");
+		(DamageInfo.Find("damage") as dfLabel).Text = FamilyInfoData.FightEndMsg["damage"].ToString();
+		DamageClose = DamageInfo.Find("CloseButton") as dfButton;
+		DamageClose.Click += DamageEndEventHandle;
+		FamilyInfoData.FightEndMsg = null;
 	}
 
 	void DamageEndEventHandle(dfControl control, dfMouseEventArgs mouseEvent)
