@@ -13,6 +13,9 @@ namespace GameServer
         public List<ClanMember> Members = new List<ClanMember>();
         public List<long> Applicants = new List<long>();
         public List<ClanEvent> Events = new List<ClanEvent>();
+        // The boss round: its difficulty, the next round's, the highest passed; each boss's HP left (-1: full).
+        public int BossDifficulty = 1, BossNextDifficulty = 1, BossMaxDifficulty = 1;
+        public long[] BossHp = { -1, -1, -1, -1 };
     }
 
     public class ClanMember
@@ -40,6 +43,7 @@ namespace GameServer
     {
         public long ClanId;
         public List<long> ClanApplies = new List<long>();
+        public int ClanBossAttacks, ClanBossBuys;
     }
 
     public static class FamilyHandlers
@@ -53,6 +57,9 @@ namespace GameServer
             server.Events[eMsgEventID.eCMRequestCreateClan] = Create;
             server.Events[eMsgEventID.E_MSG_REQUEST_CLAN_APPLY] = Apply;
             server.Events[eMsgEventID.E_MSG_REQUEST_CANCEL_CLAN_APPLY] = CancelApply;
+            server.Events[eMsgEventID.FamilyGetBossData] = GetBossData;
+            server.Events[eMsgEventID.COMMON_CMD_1980] = SetBossDifficulty;
+            server.Events[eMsgEventID.BuyBossAttackCount] = BuyBossAttackCount;
         }
 
         static Dictionary<string, object> D()
@@ -233,6 +240,92 @@ namespace GameServer
                     c.Applicants.Remove(r.Id);
             }
             s.SendCommon(eMsgRequestType.eRequest_Clan_Application_Cancle, result, new Dictionary<string, object> { { "clan_id", id } });
+        }
+
+        // A boss's full HP at a difficulty; attacks a day, and FamilyBossUI.NeedGoldDic's price of each day's purchase.
+        public static long BossInitHp(int difficulty)
+        {
+            return 100000L * difficulty;
+        }
+
+        public const int BossAttacks = 3;
+        static readonly int[] buyGold = { 25, 50, 100 };
+
+        // FamilyGetBossData {flag}: the round as FamilyBossUI.RecvGetBossData reads it (response_type as a string).
+        static void GetBossData(Session s, Dictionary<string, object> msg)
+        {
+            Dictionary<string, object> reply = D();
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Clan c = ClanOf(s.Server.Players, r.ClanId);
+                if (c == null)
+                    result = eMsgResponseType.illegalParams;
+                else
+                {
+                    Dictionary<string, object> hp = D(), tops = D(), serverTops = D();
+                    long init = BossInitHp(c.BossDifficulty), left = 0;
+                    foreach (long h in c.BossHp)
+                    {
+                        long cur = h < 0 ? init : h;
+                        left += cur;
+                        hp[(hp.Count + 1).ToString()] = new Dictionary<string, object> { { "cur_hp", cur }, { "init_hp", init } };
+                        tops[hp.Count.ToString()] = D();
+                        serverTops[hp.Count.ToString()] = D();
+                    }
+                    reply["boss_data"] = new Dictionary<string, object>
+                    {
+                        { "left_time", (long)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds }, { "cur_difficulty", c.BossDifficulty },
+                        { "next_difficulty", c.BossNextDifficulty }, { "max_difficulty", c.BossMaxDifficulty }, { "total_hp", (float)left / (init * c.BossHp.Length) },
+                        { "left_attack_count", BossAttacks + r.ClanBossBuys - r.ClanBossAttacks }, { "is_get_boss_prize", false },
+                        { "is_get_construction", false }, { "buy_attack_count", r.ClanBossBuys },
+                    };
+                    reply["boss_hp"] = hp;
+                    reply["top_list"] = tops;
+                    reply["server_top_list"] = serverTops;
+                }
+            }
+            reply["response_type"] = ((int)result).ToString();
+            s.SendCommon(eMsgRequestType.FamilyGetBossData, result, reply);
+        }
+
+        // COMMON_CMD_1980 {difficulty}: a leader or deputy sets the next round's, up to the highest passed.
+        static void SetBossDifficulty(Session s, Dictionary<string, object> msg)
+        {
+            int difficulty = int.Parse((string)msg["difficulty"]);
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Clan c = ClanOf(s.Server.Players, r.ClanId);
+                ClanMember me = c == null ? null : c.Members.Find(m => m.RoleId == r.Id);
+                if (me == null || me.Rank < 3 || difficulty < 1 || difficulty > c.BossMaxDifficulty)
+                    result = eMsgResponseType.illegalParams;
+                else
+                    c.BossNextDifficulty = difficulty;
+            }
+            s.SendCommon(eMsgRequestType.FamilySetBossDifficulty, result, D());
+        }
+
+        // BuyBossAttackCount {flag}: one more attack today for gold, as many times as the VIP level allows.
+        static void BuyBossAttackCount(Session s, Dictionary<string, object> msg)
+        {
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (r.ClanId == 0 || r.ClanBossBuys >= Math.Min(buyGold.Length, ItemHandlers.VipLimit(r, VipProperty.buyClanBossAttackCount)))
+                    result = eMsgResponseType.outofLimit;
+                else if (r[RolePropertyDef.goldCoin] < buyGold[r.ClanBossBuys])
+                    result = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    RolePush.AddProperty(s, r, RolePropertyDef.goldCoin, -buyGold[r.ClanBossBuys]);
+                    r.ClanBossBuys++;
+                }
+            }
+            s.SendCommon(eMsgRequestType.FamilyBuyBossAttackCount, result, D());
         }
     }
 }

@@ -86,4 +86,23 @@ public class FamilyJobTests : IDisposable
         Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/ExpLabel <dfLabel> \"25%\"", shown[1]);
         Assert.DoesNotContain("FamilyJoinPanel", shown[1]);
     }
+
+    // Job 61: the family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
+    // limit (none at VIP 0) gives the code's own message.
+    [Fact]
+    public void AMemberOpensTheFamilyBoss()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r.ClanBossAttacks = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } }, BossHp = new long[] { 50000, -1, -1, 0 } });
+        });
+
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nshow\nclick PlusButton\nwait 1\nshow");
+
+        Assert.Contains("FamilyBossUIView(Clone)/RootPanel/nandunumber <dfLabel> \"1\"", shown[1]);
+        Assert.Contains("FamilyBossUIView(Clone)/RootPanel/exp_value <dfLabel> \"37%\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_buy_count_desc1\"", shown[2]);
+    }
 }
