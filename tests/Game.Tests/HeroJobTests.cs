@@ -79,7 +79,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
 
-        Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110022074fragment\"", output);
+        Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + Str("fragment") + "\"", output);
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroPowerLine/HeroPowerLabel <dfLabel> \"12/10\"", output);
         Stand.Role role = Saved();
         Assert.Equal(2, role.CortegeDebris[Archer]);
@@ -96,10 +96,10 @@ public class HeroJobTests : IDisposable
         string output = Run(state, "hero", "click HeroIconSprit\nwait 2");
 
         Assert.Contains("HERO_yingxiongInfoLevel <dfLabel> \"10/20\"", output);
-        Assert.Contains("HERO_yingxiongName <dfLabel> \"CORTEGE_NAME_110013028\"", output);
-        Assert.Contains("cortege_property_111: <span style=\"color: #55c828;\">1885</span>", output);
-        Assert.Contains("HERO_yuanfenTitle <dfLabel> \"FATE_NAME_3\"", output);
-        Assert.Contains("HERO_jinengName1 <dfLabel> \"SKILL_NAME_2012\"", output);
+        Assert.Contains("HERO_yingxiongName <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
+        Assert.Contains(Str("cortege_property_111") + ": <span style=\"color: #55c828;\">1885</span>", output);
+        Assert.Contains("HERO_yuanfenTitle <dfLabel> \"" + Str("FATE_NAME_3") + "\"", output);
+        Assert.Contains("HERO_jinengName1 <dfLabel> \"" + Str("SKILL_NAME_2012") + "\"", output);
     }
 
     // Job 25: exp items fed to a hero level it up; closing sends them, the server takes the items and the silver.
@@ -161,8 +161,8 @@ public class HeroJobTests : IDisposable
         string output = Run(state, "zhengrong", "click AddHeroPanel\nwait 2\nclick ChooseBtn\nwait 1s\nshow\n" +
             "click bagua\nwait 2\nclick slot1\nwait 2\nclick ChooseBtn\nwait 1s");
 
-        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"CORTEGE_NAME_110013028\"", output);
-        Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"CORTEGE_NAME_110022074\"", Last(output));
+        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
+        Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.equipOrder]);
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
@@ -176,8 +176,8 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
 
-        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"ITEM_NAME_2011001\"", Last(output));
-        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"ITEM_NAME_2021001\"", Last(output));
+        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Last(output));
+        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.All(role.Bag.FindAll(i => i.TypeId == Sword || i.TypeId == Helmet), i => Assert.Equal(1, i[server::ItemPropertyDef.equipOrder]));
     }
@@ -192,7 +192,7 @@ public class HeroJobTests : IDisposable
             "drag TreeSprite1 Slot1\nwait 1s\ncheck Checkbox2\nwait 2\ndrag TreeSprite5 Slot4\nwait 1s");
 
         Assert.Contains("SkillConfigTreePanel(Clone)/TreeLevelColor1 <dfLabel> \"2\"", Last(output));
-        Assert.Contains("SkillConfigTreePanel(Clone)/Slot4/SlotLabel4 <dfLabel> \"SKILL_NAME_41102\"", Last(output));
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot4/SlotLabel4 <dfLabel> \"" + Str("SKILL_NAME_41102") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.RoleSkills[41101]);
         Assert.Equal(41101, role.Corteges[0][Def.bigAttackSkillId]);
@@ -209,8 +209,8 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
 
-        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"CORTEGE_NAME_110013020\"", output);
-        Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", output);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
+        Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.DoesNotContain("TuJianShouJiBtn", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(new[] { 1 }, role.TakenCombinePrizes);
@@ -226,10 +226,10 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "TuiJian", "click bagua\nwait 1s");
 
-        Assert.Contains("PartyCombine(Clone)/HeroIcon3/HeroName <dfLabel> \"CORTEGE_NAME_110022074\" [gray]", output);
-        Assert.Contains("TuiJianBaGua(Clone)/SlotList/slot1/name <dfLabel> \"CORTEGE_NAME_110021071\" [gray]", output);
-        Assert.Contains("<span style=\"color:#caa892;\">FATE_NAME_3: with CORTEGE_NAME_110013020, cortege_property_111 +<span style=\"color:#69d911;\">150</span></span>", output);
-        Assert.Contains("<span style=\"color:#815846;\">FATE_NAME_4:", output);
+        Assert.Contains("PartyCombine(Clone)/HeroIcon3/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\" [gray]", output);
+        Assert.Contains("TuiJianBaGua(Clone)/SlotList/slot1/name <dfLabel> \"" + Str("CORTEGE_NAME_110021071") + "\" [gray]", output);
+        Assert.Contains("<span style=\"color:#caa892;\">" + Str("FATE_NAME_3") + ": with " + Str("CORTEGE_NAME_110013020") + ", " + Str("cortege_property_111") + " +<span style=\"color:#69d911;\">150</span></span>", output);
+        Assert.Contains("<span style=\"color:#815846;\">" + Str("FATE_NAME_4") + ":", output);
     }
 
     // The rules and mistakes the hero screens check before anything is sent.
