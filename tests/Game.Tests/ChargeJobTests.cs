@@ -124,7 +124,7 @@ public class ChargeJobTests : IDisposable
         Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP2 bag\"", shown[1]);
         Assert.Contains("RightPanel/VIPPackageBestPrice <dfLabel> \"200\"", shown[1]);
         Assert.Contains("RightPanel/IconNum1 <dfLabel> \"20k\"", shown[1]);
-        Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
+        Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Elite fights to buy a day: 3<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[2]);
         Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[2]);
         Assert.DoesNotContain("VIPPackagePurchase", shown[2]);
