@@ -98,7 +98,7 @@ public class ActivityJobTests : IDisposable
             w.Hunt.Pool.Add(new Stand.Prize { Type = 5, Attach = 1090002, Count = 2 });
         });
 
-        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick Close_Panel\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"Free (1/1)\"", shown[1]);
