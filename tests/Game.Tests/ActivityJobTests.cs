@@ -113,4 +113,24 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(1, r.HuntFree);
         Assert.Equal(1, r.HuntPaid);
     }
+
+    // Job 78: the check-in page in the hall; day 1's slot checks in (its silver, the count 1, the slot done); day 2's slot is not
+    // yet open: the screen's own hint.
+    [Fact]
+    public void CheckinTakesTodaysPrizeAndRefusesTomorrow()
+    {
+        Player(20, null, w => w.Activities[2] = new Stand.ActivityLimit());
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick QianDaoSlotBtn\nwait 1s\nshow\nclick QianDaoSlotBtn 2\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("QianDaoSlotBtn <dfButton> \"checkin\"", shown[1]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"0\"", shown[1]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"1\"", shown[2]);
+        Assert.Contains("QianDaoChiZhiYiHengNumber <dfLabel> \"6\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"infocantcheckin\"", shown[3]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(1, r.CheckinCount);
+        Assert.Equal(50000 + 1000, r[Prop.silverCoin]);
+    }
 }
