@@ -13,6 +13,8 @@ namespace GameServer
         public long CheckinTime;
         public Dictionary<int, int> CheckinPrize = new Dictionary<int, int>();
         public List<int> CheckinBonus = new List<int>();
+        // Level-up gifts taken: level -> when.
+        public Dictionary<int, long> LevelGifts = new Dictionary<int, long>();
     }
 
     public static class CheckinHandlers
@@ -20,6 +22,7 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.gsUpdateCheckinInfo] = Checkin;
+            server.Events[eMsgEventID.gsReceiveUpgradeGift] = LevelGift;
         }
 
         // config_list 4 (GameData.ServiceData[4]): checkin_count, checkin_time, checkin_prize{day: 1}, checkin_bonus{day: 1}.
@@ -92,6 +95,44 @@ namespace GameServer
             }
             ActivityHandlers.Push(s, props, items);
             s.SendCommon(eMsgRequestType.updateCheckinInfo, result, new Dictionary<string, object> { { "checkin_type", type }, { "checkin_data", data } });
+        }
+
+        // eMsgUpLevelGiftList (GameData.GiftData): receive_info_list{n: {level, time}}, the gifts taken.
+        public static void SendGiftList(Session s)
+        {
+            Dictionary<string, object> list = new Dictionary<string, object>();
+            lock (s.Server.Players.Lock)
+            {
+                foreach (KeyValuePair<int, long> g in s.Account.Role.LevelGifts)
+                    list[(list.Count + 1).ToString()] = new Dictionary<string, object> { { "level", g.Key }, { "time", g.Value } };
+            }
+            s.Send(eMsgEventID.gsUpgradeGiftReceiveInfoList, new Dictionary<string, object> { { "receive_info_list", list } });
+        }
+
+        // Takes upgrade_gift_bag's gift for `level` once, at that level or above.
+        static void LevelGift(Session s, Dictionary<string, object> msg)
+        {
+            int level = int.Parse((string)msg["level"]);
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                JsonElement gift;
+                if (!HeroConfig.Json("upgrade_gift_bag").TryGetProperty(level.ToString(), out gift)) result = eMsgResponseType.illegalParams;
+                else if (r[RolePropertyDef.Level] < level) result = eMsgResponseType.roleLessLevel;
+                else if (r.LevelGifts.ContainsKey(level)) result = eMsgResponseType.hasBeingUsed;
+                else
+                {
+                    r.LevelGifts[level] = Players.Now();
+                    Give(players, r, gift, props, items);
+                }
+            }
+            ActivityHandlers.Push(s, props, items);
+            SendGiftList(s);
+            s.SendCommon(eMsgRequestType.receiveUpgradeGift, result, new Dictionary<string, object> { { "level", level } });
         }
     }
 }

@@ -184,6 +184,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgBulletinResponse, bulletins);
             s.Send(eMsgEventID.eMsgEventID_CortegeList, corteges);
             ItemHandlers.SendBag(s);
+            CheckinHandlers.SendGiftList(s);
             s.Send(eMsgEventID.eMsgInsideGame, inside);
             SocialHandlers.Entering(s);
             s.InGame = true;

@@ -133,4 +133,22 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(1, r.CheckinCount);
         Assert.Equal(50000 + 1000, r[Prop.silverCoin]);
     }
+
+    // Job 79: the level gifts' page opens the hall at level 20; the level 10 gift is taken (its gold, the row gone, the taken list
+    // pushed); the level 30 row is refused by the screen.
+    [Fact]
+    public void LevelGiftTakenAndTooHighRefused()
+    {
+        Player(20, null, w => w.Activities[1] = new Stand.ActivityLimit());
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick LIBAO_RowLingqu\nwait 1s\nshow\nclick LIBAO_RowLingqu 2\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("LIBAO_RowTitle <dfLabel> \"10", shown[1]);
+        Assert.DoesNotContain("LIBAO_RowTitle <dfLabel> \"10", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx30\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"not_enough_level\"", shown[3]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(1030, r[Prop.goldCoin]);
+        Assert.Equal(new[] { 10 }, r.LevelGifts.Keys);
+    }
 }
