@@ -98,7 +98,7 @@ public class ActivityJobTests : IDisposable
             w.Hunt.Pool.Add(new Stand.Prize { Type = 5, Attach = 1090002, Count = 2 });
         });
 
-        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick Close_Panel\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"Free (1/1)\"", shown[1]);
@@ -112,5 +112,43 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(4, r.CountOf(1090002));
         Assert.Equal(1, r.HuntFree);
         Assert.Equal(1, r.HuntPaid);
+    }
+
+    // Job 78: the check-in page in the hall; day 1's slot checks in (its silver, the count 1, the slot done); day 2's slot is not
+    // yet open: the screen's own hint.
+    [Fact]
+    public void CheckinTakesTodaysPrizeAndRefusesTomorrow()
+    {
+        Player(20, null, w => w.Activities[2] = new Stand.ActivityLimit());
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick QianDaoSlotBtn\nwait 1s\nshow\nclick QianDaoSlotBtn 2\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("QianDaoSlotBtn <dfButton> \"checkin\"", shown[1]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"0\"", shown[1]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"1\"", shown[2]);
+        Assert.Contains("QianDaoChiZhiYiHengNumber <dfLabel> \"6\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"infocantcheckin\"", shown[3]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(1, r.CheckinCount);
+        Assert.Equal(50000 + 1000, r[Prop.silverCoin]);
+    }
+
+    // Job 79: the level gifts' page opens the hall at level 20; the level 10 gift is taken (its gold, the row gone, the taken list
+    // pushed); the level 30 row is refused by the screen.
+    [Fact]
+    public void LevelGiftTakenAndTooHighRefused()
+    {
+        Player(20, null, w => w.Activities[1] = new Stand.ActivityLimit());
+
+        string output = Play("click huodong\nwait 1s\nshow\nclick LIBAO_RowLingqu\nwait 1s\nshow\nclick LIBAO_RowLingqu 2\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("LIBAO_RowTitle <dfLabel> \"10", shown[1]);
+        Assert.DoesNotContain("LIBAO_RowTitle <dfLabel> \"10", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx30\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"not_enough_level\"", shown[3]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(1030, r[Prop.goldCoin]);
+        Assert.Equal(new[] { 10 }, r.LevelGifts.Keys);
     }
 }
