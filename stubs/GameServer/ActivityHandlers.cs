@@ -13,6 +13,7 @@ namespace GameServer
         public List<GroupBuyTier> GroupBuys = new List<GroupBuyTier>();
         public long GroupBuyClose;
         public TreasureHunt Hunt = new TreasureHunt();
+        public MidAutumn Qixi = new MidAutumn();
     }
 
     public partial class Role
@@ -22,6 +23,9 @@ namespace GameServer
         // Treasure hunts today: free (up to the VIP's qmxbFreeSeekCount) and paid; the day they count for.
         public int HuntFree, HuntPaid;
         public long HuntDay;
+        // Mid-autumn: gift bags bought, and goods (order) -> times bought.
+        public int QixiBags;
+        public Dictionary<int, int> QixiBought = new Dictionary<int, int>();
     }
 
     public class ActivityLimit
@@ -56,6 +60,21 @@ namespace GameServer
         public List<Prize> Pool = new List<Prize>();
     }
 
+    // Mid-autumn event: when it closes, the gift bag's gold price and its item, the goods sold for qi/xi coins.
+    public class MidAutumn
+    {
+        public long Close;
+        public int BagCost;
+        public Prize Bag = new Prize { Type = (int)ObjectType.item, Attach = 1110010, Count = 1 };
+        public List<QixiGood> Goods = new List<QixiGood>();
+    }
+
+    public class QixiGood
+    {
+        public Prize Base = new Prize();
+        public int QiPrice, XiPrice, Limit;
+    }
+
     public class GroupBuyRecord
     {
         public int Bought;
@@ -68,6 +87,7 @@ namespace GameServer
         {
             server.Events[eMsgEventID.gsGroupBuying] = GroupBuying;
             server.Events[eMsgEventID.gsQmxbRequest] = Hunt;
+            server.Events[eMsgEventID.gsQixiRequest] = Qixi;
         }
 
         static Dictionary<string, object> D()
@@ -265,6 +285,68 @@ namespace GameServer
                 { "group_data", totals }, { "role_data", new Dictionary<string, object> { { "buy_info", buyInfo } } }, { "tuangou_detials", details },
                 { "close_time", players.GroupBuyClose },
             };
+        }
+
+        // request 0 opens; 1 buys: order 0 the gift bag for gold (up to the VIP's buyQixiBagLimit), order n the goods row n for
+        // its qi and xi coins (up to its limit).
+        static void Qixi(Session s, Dictionary<string, object> msg)
+        {
+            int request = Int(msg, "request"), order = Int(msg, "order");
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            Dictionary<string, object> data;
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                MidAutumn q = players.Qixi;
+                int bought;
+                r.QixiBought.TryGetValue(order, out bought);
+                QixiGood good = order >= 1 && order <= q.Goods.Count ? q.Goods[order - 1] : null;
+                if (Players.Now() > q.Close) result = eMsgResponseType.wrongTime;
+                else if (request == 1 && order == 0)
+                {
+                    if (r.QixiBags >= VipValue(r, VipProperty.buyQixiBagLimit)) result = eMsgResponseType.outofLimit;
+                    else if (r[RolePropertyDef.goldCoin] < q.BagCost) result = eMsgResponseType.noEnoughGold;
+                    else
+                    {
+                        r[RolePropertyDef.goldCoin] -= q.BagCost;
+                        props.Add(RolePropertyDef.goldCoin);
+                        r.QixiBags++;
+                        Grant(players, r, q.Bag, props, items);
+                    }
+                }
+                else if (request == 1 && good == null) result = eMsgResponseType.illegalParams;
+                else if (request == 1 && bought >= good.Limit) result = eMsgResponseType.outofLimit;
+                else if (request == 1 && (r[RolePropertyDef.qiCoin] < good.QiPrice || r[RolePropertyDef.xiCoin] < good.XiPrice)) result = eMsgResponseType.noPrecondition;
+                else if (request == 1)
+                {
+                    r[RolePropertyDef.qiCoin] -= good.QiPrice;
+                    r[RolePropertyDef.xiCoin] -= good.XiPrice;
+                    props.Add(RolePropertyDef.qiCoin);
+                    props.Add(RolePropertyDef.xiCoin);
+                    r.QixiBought[order] = bought + 1;
+                    Grant(players, r, good.Base, props, items);
+                }
+                Dictionary<string, object> goods = D();
+                for (int i = 0; i < q.Goods.Count; i++)
+                {
+                    QixiGood g = q.Goods[i];
+                    int n;
+                    r.QixiBought.TryGetValue(i + 1, out n);
+                    Dictionary<string, object> b = PrizeData(g.Base);
+                    b["qi_price"] = g.QiPrice;
+                    b["xi_price"] = g.XiPrice;
+                    goods[(i + 1).ToString()] = new Dictionary<string, object> { { "order", i + 1 }, { "buy_chance", g.Limit - n }, { "base", b } };
+                }
+                data = new Dictionary<string, object>
+                {
+                    { "close_time", q.Close }, { "buy_bag_cost", q.BagCost }, { "buy_bag_count", r.QixiBags }, { "goods_list", goods },
+                };
+            }
+            Push(s, props, items);
+            s.SendCommon(eMsgRequestType.qixiRequest, result, new Dictionary<string, object> { { "request", request }, { "order", order }, { "plus_data", data } });
         }
     }
 }

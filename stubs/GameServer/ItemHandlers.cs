@@ -541,7 +541,7 @@ namespace GameServer
         // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value, one line a
         // column with its values for VIP 0 to 4. The fight screen reads its speeds and whether an uncleared tollgate can be
         // skipped; the campaign, whether sweeps cool down, tollgate attempts and elite fights bought a day; group buying its
-        // purchases per tier, the treasure hunt its free hunts a day; VIPUI compares the perk columns between levels and reads
+        // purchases per tier, the mid-autumn event its gift bags, the treasure hunt its free hunts a day; VIPUI compares the perk columns between levels and reads
         // a level's bag: its price in gold, and its prize, silver worth a hundred times the price.
         static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
@@ -555,6 +555,7 @@ namespace GameServer
             { VipProperty.tiaozhanling, new[] { 0, 1, 2, 3, 3 } },
             { VipProperty.eliteBuyFightCount, new[] { 1, 2, 3, 4, 4 } },
             { VipProperty.buyTuangouCount, new[] { 1, 2, 3, 3, 3 } },
+            { VipProperty.buyQixiBagLimit, new[] { 2, 2, 2, 2, 2 } },
             { VipProperty.qmxbFreeSeekCount, new[] { 1, 1, 2, 2, 2 } },
             { VipProperty.MysticalRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.SpiritRefreshLimit, new[] { 0, 0, 0, 0, 0 } },

@@ -151,4 +151,35 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(1030, r[Prop.goldCoin]);
         Assert.Equal(new[] { 10 }, r.LevelGifts.Keys);
     }
+
+    // Job 82: the mid-autumn page in the hall; the first goods row is bought for qi coins (the row's chances drop), the gift bag for
+    // gold from its own panel; the second row's xi coins are short: the screen's own hint.
+    [Fact]
+    public void MidAutumnBuysGoodsAndTheGiftBag()
+    {
+        Player(20, r => { r[Prop.qiCoin] = 100; r[Prop.xiCoin] = 50; }, w =>
+        {
+            w.Activities[19] = new Stand.ActivityLimit();
+            w.Qixi = new Stand.MidAutumn { Close = Stand.Players.Now() + 3600, BagCost = 100 };
+            w.Qixi.Goods.Add(new Stand.QixiGood { Base = new Stand.Prize { Type = 5, Attach = 1090001, Count = 2 }, QiPrice = 30, Limit = 2 });
+            w.Qixi.Goods.Add(new Stand.QixiGood { Base = new Stand.Prize { Type = 5, Attach = 1090002, Count = 1 }, XiPrice = 80, Limit = 1 });
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick ChargeBtn\nwait 1s\nshow\nclick SureButton\nclick ChargeBtn 2\nwait 1\nshow\n" +
+            "click BuyBtn\nwait 1s\nclick buy_button\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MidAutumnPanel(Clone)/Back/coin_zhong <dfLabel> \"100\"", shown[1]);
+        Assert.Contains("MidAutumnItemPanel(Clone)/coinxi/free <dfLabel> \"80\"", shown[1]);
+        Assert.Contains("MidAutumnPanel(Clone)/Back/coin_zhong <dfLabel> \"70\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090001x2\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"mid_autumn_tip3\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[4]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(70, r[Prop.qiCoin]);
+        Assert.Equal(900, r[Prop.goldCoin]);
+        Assert.Equal(2, r.CountOf(1090001));
+        Assert.Equal(1, r.CountOf(1110010));
+        Assert.Equal(1, r.QixiBags);
+    }
 }
