@@ -541,8 +541,8 @@ namespace GameServer
         // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value, one line a
         // column with its values for VIP 0 to 4. The fight screen reads its speeds and whether an uncleared tollgate can be
         // skipped; the campaign, whether sweeps cool down, tollgate attempts and elite fights bought a day; group buying its
-        // purchases per tier, the mid-autumn event its gift bags, the treasure hunt its free hunts a day; VIPUI compares the perk columns between levels and reads
-        // a level's bag: its price in gold, and its prize, silver worth a hundred times the price.
+        // purchases per tier, the mid-autumn event its gift bags, the treasure hunt its free hunts a day; VIPUI compares the
+        // perk columns between levels and reads a level's bag: its price in gold, and its prize, silver worth a hundred times the price.
         static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
             { VipProperty.ChargeGold, new[] { 0, 60, 300, 1000, 2000 } },
