@@ -1,5 +1,5 @@
 // The activity hall and its events, as HuoDongListUI, GroupBuying, MidAutumnUIHandle, TreasureHuntUIHandle, ExamUIHandle and
-// Sangumaolu read them: which activities are open (config_list 5), and each event's own requests.
+// Sangumaolu read them: which activities are open (config_list 5), the daily and trial lists, and each event's own requests.
 using System;
 using System.Collections.Generic;
 
@@ -88,6 +88,50 @@ namespace GameServer
             server.Events[eMsgEventID.gsGroupBuying] = GroupBuying;
             server.Events[eMsgEventID.gsQmxbRequest] = Hunt;
             server.Events[eMsgEventID.gsQixiRequest] = Qixi;
+            server.Events[eMsgEventID.eMsgEventID_ACTIVITY] = ListStatus;
+        }
+
+        // The activities list type 1 (daily: RichangInfoSlot) and 2 (trials: ShilianInfoSlot) show, by activity type
+        // (ActivityType) -> the level each opens at.
+        static readonly Dictionary<int, SortedDictionary<int, int>> Lists = new Dictionary<int, SortedDictionary<int, int>>
+        {
+            { 1, new SortedDictionary<int, int> { { 4, 1 }, { 2, 5 }, { 15, 10 }, { 11, 15 }, { 13, 20 } } },
+            { 2, new SortedDictionary<int, int> { { 5, 8 }, { 6, 10 }, { 7, 12 }, { 8, 15 }, { 9, 18 }, { 10, 22 }, { 12, 25 } } },
+        };
+
+        // status_list{type: {is_opened, is_open_time, min_level, plus_info}}: the meal (4, manhanquanxi) is on from 12:00 to
+        // 14:00 and 18:00 to 20:00 (meal 1, 2), done once the role took that meal today; Loulan (10) from the week's second
+        // day 3:00 to its fourth 21:00 (EventInformer's windows).
+        static void ListStatus(Session s, Dictionary<string, object> msg)
+        {
+            int type = Int(msg, "type");
+            SortedDictionary<int, int> list;
+            Dictionary<string, object> status = D();
+            if (!Lists.TryGetValue(type, out list))
+            {
+                s.SendCommon(eMsgRequestType.queryActivitiesStatus, eMsgResponseType.illegalParams, new Dictionary<string, object> { { "a_type", type } });
+                return;
+            }
+            long now = Players.Now(), day = now % 86400, week = now % (7 * 86400);
+            int meal = day >= 12 * 3600 && day <= 14 * 3600 ? 1 : day >= 18 * 3600 && day <= 20 * 3600 ? 2 : 0;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                foreach (KeyValuePair<int, int> a in list)
+                {
+                    Dictionary<string, object> one = new Dictionary<string, object> { { "is_opened", 1 }, { "is_open_time", 1 }, { "min_level", a.Value } };
+                    if (a.Key == 4)
+                    {
+                        one["is_open_time"] = meal > 0 ? 1 : 0;
+                        bool done = r.FeedDay == now / 86400 && r.Feeds.Contains(meal);
+                        one["plus_info"] = new Dictionary<string, object> { { "is_done", done ? 1 : 0 } };
+                    }
+                    else if (a.Key == 10)
+                        one["is_open_time"] = week > 86400 + 3 * 3600 && week < 3 * 86400 + 21 * 3600 ? 1 : 0;
+                    status[a.Key.ToString()] = one;
+                }
+            }
+            s.SendCommon(eMsgRequestType.queryActivitiesStatus, eMsgResponseType.success, new Dictionary<string, object> { { "a_type", type }, { "status_list", status } });
         }
 
         static Dictionary<string, object> D()

@@ -182,4 +182,23 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(1, r.CountOf(1110010));
         Assert.Equal(1, r.QixiBags);
     }
+
+    // Job 77: the daily activities' building lists its five activities, those above the role's level locked with their level;
+    // the trials' building lists seven with their descriptions, and the locked Loulan gives the slot's own hint.
+    [Fact]
+    public void DailyAndTrialListsShowTheRolesActivities()
+    {
+        Player(12);
+
+        string output = Play("click richanghuodong\nwait 1s\nshow\nclick BackBtn\nwait 1\nclick pijingzhanji/pijingzhanji\nwait 1s\nshow\nclick ItemImage 6\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Equal(5, shown[1].Split("ItemPanel(Clone)/ItemImage").Length - 1);
+        Assert.Contains("ItemPanel(Clone)/ItemDescLabel <dfLabel> \"Opens at level 15\"", shown[1]);
+        Assert.Contains("ItemPanel(Clone)/ItemDescLabel <dfLabel> \"Opens at level 20\"", shown[1]);
+        Assert.DoesNotContain("Opens at level 10", shown[1]);
+        Assert.Equal(7, shown[2].Split("ItemPanel(Clone)/ItemImage").Length - 1);
+        Assert.Contains("ItemPanel(Clone)/Description <dfLabel> \"March on Loulan\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 22\"", shown[3]);
+    }
 }
