@@ -44,12 +44,21 @@ namespace GameServer
         public long ClanId;
         public List<long> ClanApplies = new List<long>();
         public int ClanBossAttacks, ClanBossBuys;
+        // Members praised today; who praised this role (GameData.RecvClanPlayerData's praised_list).
+        public List<long> ClanPraiseOthers = new List<long>();
+        public List<ClanPraise> ClanPraisedBy = new List<ClanPraise>();
+    }
+
+    public class ClanPraise
+    {
+        public long RoleId, Time;
+        public bool Back;
     }
 
     public static class FamilyHandlers
     {
         // FamilyJoinCreate.NeedGold; member and application limits.
-        public const int CreateGold = 500, MaxMembers = 30, MaxApplies = 3;
+        public const int CreateGold = 500, MaxMembers = 30, MaxApplies = 3, PraisesADay = 5;
 
         public static void Register(Server server)
         {
@@ -60,6 +69,8 @@ namespace GameServer
             server.Events[eMsgEventID.FamilyGetBossData] = GetBossData;
             server.Events[eMsgEventID.COMMON_CMD_1980] = SetBossDifficulty;
             server.Events[eMsgEventID.BuyBossAttackCount] = BuyBossAttackCount;
+            server.Events[eMsgEventID.eCMGetWholeClanData] = GetWholeClan;
+            server.Events[eMsgEventID.gsClanPraiseOther] = PraiseOther;
         }
 
         static Dictionary<string, object> D()
@@ -140,11 +151,15 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgEventID_NoticeClanMemberList, new Dictionary<string, object> { { "member_list", members } });
             s.Send(eMsgEventID.eMsgEventID_NoticeClanApplyList, new Dictionary<string, object> { { "application_list", applications } });
             s.Send(eMsgEventID.eMsgEventID_NoticeClanEventList, new Dictionary<string, object> { { "event_list", events } });
+            Dictionary<string, object> praised = D();
+            foreach (ClanPraise p in r.ClanPraisedBy)
+                praised[(praised.Count + 1).ToString()] = new Dictionary<string, object> { { "role_id", p.RoleId }, { "is_praise_back", p.Back }, { "time", p.Time } };
             s.Send(eMsgEventID.eMsgEventID_NoticeClanRoleInfo, new Dictionary<string, object>
             {
                 { "rank", me.Rank }, { "praise_back_count", 0 }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
-                { "praise_other_count", 0 }, { "construct_count", 0 }, { "get_boss_prize_flag", false }, { "get_boss_construction_flag", false },
-                { "construct_prize_record", string.Empty }, { "praise_other_list", string.Empty }, { "praised_list", D() },
+                { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", 0 }, { "get_boss_prize_flag", false },
+                { "get_boss_construction_flag", false }, { "construct_prize_record", string.Empty }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
+                { "praised_list", praised },
             });
         }
 
@@ -326,6 +341,47 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.FamilyBuyBossAttackCount, result, D());
+        }
+    
+        // eCMGetWholeClanData {flag}: the family's data again, then FamilyHomeUI.RecvGetWholeClanData opens the hall.
+        static void GetWholeClan(Session s, Dictionary<string, object> msg)
+        {
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Clan c = ClanOf(s.Server.Players, r.ClanId);
+                if (c == null)
+                    result = eMsgResponseType.illegalParams;
+                else
+                    PushClan(s, s.Server.Players, c, r);
+            }
+            s.SendCommon(eMsgRequestType.eCMRequestAppGetWholeClanData, result, new Dictionary<string, object> { { "response_type", ((int)result).ToString() } });
+        }
+
+        // gsClanPraiseOther {target_id}: a member praises another once a day, up to PraisesADay; the praised one can praise back.
+        static void PraiseOther(Session s, Dictionary<string, object> msg)
+        {
+            long target = long.Parse((string)msg["target_id"]);
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Players players = s.Server.Players;
+                Role r = s.Account.Role;
+                Clan c = ClanOf(players, r.ClanId);
+                Role t = SocialHandlers.FindRole(players, target);
+                if (c == null || t == null || t.Id == r.Id || t.ClanId != c.Id || r.ClanPraiseOthers.Contains(target))
+                    result = eMsgResponseType.illegalParams;
+                else if (r.ClanPraiseOthers.Count >= PraisesADay)
+                    result = eMsgResponseType.outofLimit;
+                else
+                {
+                    r.ClanPraiseOthers.Add(target);
+                    t.ClanPraisedBy.Add(new ClanPraise { RoleId = r.Id, Time = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+                    PushClan(s, players, c, r);
+                }
+            }
+            s.SendCommon(eMsgRequestType.clanPraiseOther, result, D());
         }
     }
 }

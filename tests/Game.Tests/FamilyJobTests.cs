@@ -105,4 +105,31 @@ public class FamilyJobTests : IDisposable
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/exp_value <dfLabel> \"37%\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_buy_count_desc1\"", shown[2]);
     }
+
+    // Job 59: the hall building opens the hall from the server's data: the members, each a row; praising the other member
+    // is kept by the server and shown when the hall opens again; praising back with no one's praise gives the code's hint.
+    [Fact]
+    public void AMemberPraisesAnotherInTheHall()
+    {
+        long otherId = 0;
+        World((players, r) =>
+        {
+            Stand.Players other = GameRun.ReturningPlayer(state, "mate", "pw1234", "Mate", 20);
+            players.Accounts["mate"] = other.Accounts["mate"];
+            otherId = other.Accounts["mate"].Role.Id;
+            players.Accounts["mate"].Role.ClanId = r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 }, new Stand.ClanMember { RoleId = otherId, Rank = 1 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick dating\nwait 1s\nshow\nclick oneFamilymemberPanel(Clone)/HuizanButton\nwait 1\nshow\n" +
+            "click DianzanButton\nwait 1s\nclick FamilyHallPanel(Clone)/CloseButton\nclick dating\nwait 1s\nshow");
+
+        Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"hui_zan_null\"", shown[2]);
+        Assert.Contains("oneFamilymemberPanel(Clone)/AlreadySprite <dfSprite>", shown[3]);
+        Assert.DoesNotContain("DianzanButton", shown[3]);
+        Stand.Players saved = Saved();
+        Assert.Equal(new[] { otherId }, saved.Accounts["fam"].Role.ClanPraiseOthers);
+        Assert.Equal(saved.Accounts["fam"].Role.Id, Assert.Single(saved.Accounts["mate"].Role.ClanPraisedBy).RoleId);
+    }
 }
