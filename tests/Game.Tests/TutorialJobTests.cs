@@ -55,6 +55,21 @@ public class TutorialJobTests : IDisposable
         Assert.Contains("scene MainCity", shown[3]);
     }
 
+    // Job 14: the intro's last line leads into the scripted first fight; its timed line pauses the fight until read, and
+    // the won fight ends the intro step and goes to the main city.
+    [Fact]
+    public void TheFirstFightIsWonAndLeadsToTheMainCity()
+    {
+        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\ntype CREATEROLE_TextBox Fighter\nclick CREATEROLE_Enter\nwait 3s\n" +
+            "click \"StoryPanel(Clone)\"\nclick \"StoryPanel(Clone)\"\nwait 4s\nclick \"StoryPanel(Clone)\"\nwait 20s\nshow\n" +
+            "click \"StoryPanel(Clone)\"\nwait 8s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("FightUI(Clone)/StoryPanel/StoryPanel(Clone)/ContentPanel/Content <dfLabel> \"Hold the line!\"", shown[1]);
+        Assert.Contains("scene MainCity", shown[2]);
+        Assert.Equal(2, Stand.Players.Load(state).Accounts["fighter"].Role[Prop.mainGuideStep]);
+    }
+
     // Job 15: in the main city at step 1 the guide dims the city, tells its story, then points at the city gate; the
     // step and the guide point reached are kept.
     [Fact]
