@@ -24,7 +24,7 @@ namespace GameServer
             { 1012, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
         };
 
-        static int nextFightId = 1;
+        public static int nextFightId = 1;
 
         public static void Register(Server server)
         {
@@ -72,8 +72,17 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgEventID_FightData, fight);
         }
 
-        // fight_id, fight_type 1 (tollgate), fight_seed, attack_lineup{n: hero}, defense_series{n: {defense_lineup_data{n: hero}}}.
         static Dictionary<string, object> FightData(Role r, int tollgate, int captain, int monsterLevel)
+        {
+            int[][] monsters;
+            if (!waves.TryGetValue(tollgate, out monsters))
+                monsters = new[] { new[] { captain } };
+            return FightData(r, (int)FightType.tollgateFight, r.FightId, r.FightSeed, monsters, monsterLevel);
+        }
+
+        // fight_id, fight_type, fight_seed, attack_lineup{n: hero}, defense_series{n: {defense_lineup_data{n: hero}}}: the role's
+        // lineup against the monster waves.
+        public static Dictionary<string, object> FightData(Role r, int fightType, int fightId, int seed, int[][] monsters, int monsterLevel)
         {
             List<Cortege> lineup = r.Corteges.FindAll(c => c[cortegePropertyDef.equipOrder] > 0);
             lineup.Sort((a, b) => a[cortegePropertyDef.equipOrder].CompareTo(b[cortegePropertyDef.equipOrder]));
@@ -101,9 +110,6 @@ namespace GameServer
                 }
                 attack[(attack.Count + 1).ToString()] = hero;
             }
-            int[][] monsters;
-            if (!waves.TryGetValue(tollgate, out monsters))
-                monsters = new[] { new[] { captain } };
             Dictionary<string, object> series = D();
             long monsterId = 0;
             foreach (int[] wave in monsters)
@@ -115,7 +121,7 @@ namespace GameServer
             }
             return new Dictionary<string, object>
             {
-                { "fight_id", r.FightId }, { "fight_type", (int)FightType.tollgateFight }, { "fight_seed", r.FightSeed },
+                { "fight_id", fightId }, { "fight_type", fightType }, { "fight_seed", seed },
                 { "attack_lineup", attack }, { "defense_series", series },
             };
         }
@@ -220,7 +226,10 @@ namespace GameServer
             if (mapData != null)
                 s.Send(eMsgEventID.eMsgGetMapData, mapData);
             if (tollgateData != null)
+            {
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
+                CampaignHandlers.Won(s, tollgate);
+            }
             s.SendCommon(eMsgRequestType.FIGHT_MSG_REQUEST, result, new Dictionary<string, object>
             {
                 { "is_win", win ? 1 : 0 }, { "monster_prize", prize }, { "fight_prize", D() },
@@ -228,7 +237,7 @@ namespace GameServer
         }
 
         // Exp within the level; each need_exp reached is a level up, the rest carried over. True when the level changed.
-        static bool GainExp(Cortege hero, int exp)
+        public static bool GainExp(Cortege hero, int exp)
         {
             long level = Math.Max(1, hero[cortegePropertyDef.level]), cur = hero[cortegePropertyDef.curExp] + exp;
             List<long> need = NeedExp();
@@ -257,7 +266,7 @@ namespace GameServer
         }
 
         // The client's config files: Resources/Config under GAMESERVER_RESOURCES, else the nearest Resources/ above the program.
-        static string Config(string rel)
+        public static string Config(string rel)
         {
             string dir = Environment.GetEnvironmentVariable("GAMESERVER_RESOURCES");
             for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); dir == null && d != null; d = d.Parent)
@@ -269,7 +278,7 @@ namespace GameServer
         }
 
         // tollgate_base_config's row for the tollgate, by column name; null when it has none.
-        static Dictionary<string, string> Tollgate(int id)
+        public static Dictionary<string, string> Tollgate(int id)
         {
             string[] lines = File.ReadAllLines(Config("csv_config/tollgate_base_config.csv"));
             string[] head = lines[0].Split(',');
