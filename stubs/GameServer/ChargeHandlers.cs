@@ -11,6 +11,22 @@ namespace GameServer
     {
         // Pay item ids whose payment the billing side confirmed and not yet credited; only a test's state puts one here.
         public List<int> PaidOrders = new List<int>();
+        // Daily charge: yuan paid each day (days since the epoch), and the reward rows taken.
+        public Dictionary<long, long> YuanByDay = new Dictionary<long, long>();
+        public List<int> DailyChargeTaken = new List<int>();
+    }
+
+    public partial class Players
+    {
+        public DailyChargeEvent DailyCharge = new DailyChargeEvent();
+    }
+
+    // Daily charge (DailyCharge): row N's prizes once the role has paid StandardYuan on N days of the event.
+    public class DailyChargeEvent
+    {
+        public int StandardYuan;
+        public long Begin, Close;
+        public List<List<Prize>> Days = new List<List<Prize>>();
     }
 
     public static class ChargeHandlers
@@ -45,6 +61,7 @@ namespace GameServer
             server.Events[eMsgEventID.ePick_VIP_Bag] = BuyVipBag;
             server.Events[eMsgEventID.eRecvFirstChargeGift] = TakeFirstChargeGift;
             server.Events[eMsgEventID.Event_Packet_GrowFundBuy] = BuyGrowFund;
+            server.Events[eMsgEventID.gsMrczRequest] = DailyChargeRequest;
         }
 
         static int Field(Dictionary<string, object> d, string key)
@@ -81,6 +98,9 @@ namespace GameServer
                 if (r[RolePropertyDef.firstChargeGiftFlag] == 0)
                     r[RolePropertyDef.firstChargeGiftFlag] = 1;
                 Charged(r, Field(item, "gold_count"));
+                long yuan;
+                r.YuanByDay.TryGetValue(Players.Now() / Day, out yuan);
+                r.YuanByDay[Players.Now() / Day] = yuan + Convert.ToInt64(item["item_price"]);
             }
             s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.monthCardTime, RolePropertyDef.firstCharge, RolePropertyDef.firstChargeGiftFlag,
                 RolePropertyDef.vipLevel, RolePropertyDef.vipChargeGold, RolePropertyDef.totalChargeGold, RolePropertyDef.nextChargeGold);
@@ -195,6 +215,59 @@ namespace GameServer
             if (result == eMsgResponseType.success)
                 s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.growupFoundationRecord);
             s.SendCommon(eMsgRequestType.eReqReward_GrowFundBuy, result, new Dictionary<string, object>());
+        }
+
+        // gsMrczRequest {request, day}: 0 shows the event, 1 takes row `day` once the role paid the standard on that many days.
+        static void DailyChargeRequest(Session s, Dictionary<string, object> msg)
+        {
+            int request, day;
+            int.TryParse(msg["request"] as string, out request);
+            int.TryParse(msg["day"] as string, out day);
+            Players players = s.Server.Players;
+            DailyChargeEvent e = players.DailyCharge;
+            Role r = s.Account.Role;
+            long now = Players.Now(), today;
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> prizes = new Dictionary<string, object>(), rows = new Dictionary<string, object>(), taken = new Dictionary<string, object>();
+            lock (players.Lock)
+            {
+                int total = 0;
+                foreach (KeyValuePair<long, long> d in r.YuanByDay)
+                    if (d.Key >= e.Begin / Day && d.Key <= e.Close / Day && d.Value >= e.StandardYuan) total++;
+                r.YuanByDay.TryGetValue(now / Day, out today);
+                if (request == 1)
+                {
+                    if (now < e.Begin || now > e.Close) result = eMsgResponseType.wrongTime;
+                    else if (day < 1 || day > e.Days.Count) result = eMsgResponseType.illegalParams;
+                    else if (day > total) result = eMsgResponseType.noPrecondition;
+                    else if (r.DailyChargeTaken.Contains(day)) result = eMsgResponseType.hasBeingUsed;
+                    else
+                    {
+                        r.DailyChargeTaken.Add(day);
+                        foreach (Prize p in e.Days[day - 1])
+                        {
+                            RolePush.Grant(s, players, r, p.Type, p.Attach, (int)p.Count);
+                            prizes[(prizes.Count + 1).ToString()] = ActivityHandlers.PrizeData(p);
+                        }
+                    }
+                }
+                for (int i = 1; i <= e.Days.Count; i++)
+                {
+                    Dictionary<string, object> row = new Dictionary<string, object>();
+                    foreach (Prize p in e.Days[i - 1])
+                        row[(row.Count + 1).ToString()] = ActivityHandlers.PrizeData(p);
+                    rows[i.ToString()] = row;
+                    if (i <= total) taken[i.ToString()] = r.DailyChargeTaken.Contains(i);
+                }
+                s.SendCommon(eMsgRequestType.mrczRequest, result, new Dictionary<string, object>
+                {
+                    { "request", request }, { "day", day }, { "prize_list", prizes }, { "plus_data", new Dictionary<string, object>
+                    {
+                        { "mrcz_prize", rows }, { "take_prize", taken }, { "standard_yuan", e.StandardYuan }, { "charge_yuan", today },
+                        { "total_day", total }, { "begin_time", e.Begin }, { "close_time", e.Close },
+                    } },
+                });
+            }
         }
 
         static DateTime GameDay(long time)

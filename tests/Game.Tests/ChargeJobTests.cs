@@ -211,4 +211,31 @@ public class ChargeJobTests : IDisposable
         Assert.Equal(1500, r[Prop.goldCoin]);
         Assert.Equal(0, r[Prop.growupFoundationRecord]);
     }
+
+    // Job 54: the daily charge page in the hall (after the recruit's and the exchange's): day 1 still needs today's 30 yuan, whose tip's OK opens the store; the paid
+    // 300-gold order (30 yuan) reaches it, and day 1's prize is taken when the hall opens again. Day 2 waits for another day.
+    [Fact]
+    public void TheDailyChargeRewardFollowsTodaysPaidOrder()
+    {
+        Player(100, r => r.PaidOrders.Add(3));
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[22] = new Stand.ActivityLimit();
+        world.DailyCharge = new Stand.DailyChargeEvent { StandardYuan = 30, Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 3 * 24 * 3600 };
+        world.DailyCharge.Days.Add(new System.Collections.Generic.List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 50 } });
+        world.DailyCharge.Days.Add(new System.Collections.Generic.List<Stand.Prize> { new Stand.Prize { Type = 12, Count = 5000 } });
+        world.Save(state);
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick Button 1\nwait 1\nshow\nclick ButtonOk\nwait 1\nclick ItemPanel3/Button\nwait 1s\n" +
+            "click CloseButton\nclick Bkg/Close\nwait 1\nclick huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nclick Button 1\nwait 1s\nshow\nclick Button 1\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("DailyChargeRow(Clone)/Title <dfLabel> \"Day 1: charge 30 yuan\"", shown[1]);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"Charge 30 more yuan today for this prize.\"", shown[2]);
+        Assert.Contains("DailyChargeRow(Clone)/Received <dfSprite>", shown[3]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"480\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Charge again on another day for this prize.\"", shown[4]);
+        Stand.Role r = Saved();
+        Assert.Equal(480, r[Prop.goldCoin]);
+        Assert.Equal(new[] { 1 }, r.DailyChargeTaken);
+    }
 }
