@@ -272,7 +272,8 @@ namespace Game.Tests
                 Assert.Equal(5, run.Role[Prop.strength]);
                 Assert.Equal(50000, run.Role[Prop.silverCoin]);
                 Assert.Equal(0, run.Role.Corteges[0][Hero.curExp]);
-                Assert.False(run.Role.Tollgates.ContainsKey(1011));
+                Assert.False(run.Role.Tollgates[1011].IsPassed);
+                Assert.Equal(0, run.Role.Tollgates[1011].FightCount);
             }
         }
 
