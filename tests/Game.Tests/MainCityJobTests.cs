@@ -239,7 +239,7 @@ public class MainCityJobTests : IDisposable
     [Fact]
     public void TheEventInformerListsWhatIsOn()
     {
-        Player(25, r => r.ZhuluSilverReady = true);
+        Player(25, SilverWaiting);
 
         string output = Play("show\nclick EventInformer\nwait 1\nshow\nclick \"EventInformerPanel(Clone)/Close\"\nwait 1\nshow");
 
@@ -254,12 +254,18 @@ public class MainCityJobTests : IDisposable
     [Fact]
     public void BelowLevel18SilverWaitingLightsNothing()
     {
-        Player(17, r => r.ZhuluSilverReady = true);
+        Player(17, SilverWaiting);
 
         string output = Play("show");
 
         Assert.Contains("EventPanel(Clone)/ZhuXian <dfButton>", output);
         Assert.DoesNotContain("EventPanel(Clone)/EventInformer", output);
+    }
+
+    // Central-plains silver waiting: a guarded city holding over a quarter of its storage (ZhuLuHandlers.SilverReady).
+    static void SilverWaiting(Stand.Role r)
+    {
+        r.Cities[10001] = new Stand.CityState { Status = Stand.CityState.Guarded, SilverFrom = Stand.Players.Now() - 3 * 3600 };
     }
 
     static int Count(string text, string part)
