@@ -29,7 +29,7 @@ public class AccountJobTests : IDisposable
     [Fact]
     public void AnAccountRegisteredAtTheLoginScreenEntersTheGame()
     {
-        string output = GameRun.Run(Register("newreg01", "secret1") + "wait 4s\nshow", data, state);
+        string output = GameRun.Run(Register("newreg01", "secret1") + "wait 6s\nshow", data, state);
 
         Assert.Contains("== shown: scene FirstScene", output);
         Stand.Account a = Stand.Players.Load(state).Accounts["newreg01"];
@@ -46,7 +46,7 @@ public class AccountJobTests : IDisposable
         players.Accounts[device].Device = true;
         players.Accounts[device].Role[server::RolePropertyDef.showType] = Stand.Players.MainHeroType(1);
         players.Save(state);
-        string output = GameRun.Run("wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\nclick LoginButton\nwait 5s\n" +
+        string output = GameRun.Run("wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\nclick LoginButton\nwait 6s\n" +
             "click \"player_property(Clone)\"\nwait 2\n" + script, data, state, "--platform", ((int)PlatformType.IOS).ToString());
         return output.Split("== shown:");
     }

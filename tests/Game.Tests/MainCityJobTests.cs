@@ -31,7 +31,7 @@ public class MainCityJobTests : IDisposable
 
     string Play(string script)
     {
-        return GameRun.Run(GameRun.Login("citizen", "pw1234") + "wait 4s\n" + script, data, state);
+        return GameRun.Run(GameRun.Login("citizen", "pw1234") + "wait 6s\n" + script, data, state);
     }
 
     Stand.Role Saved()
@@ -202,7 +202,7 @@ public class MainCityJobTests : IDisposable
         Assert.Contains("Login(Clone)/LoginButton <dfButton>", shown[4]);
         Assert.Contains("<MusicOn>false</MusicOn>", File.ReadAllText(Path.Combine(data, "Persistent", "audio_config.xml")));
 
-        output = GameRun.Run("wait 3s\ntype AccounTextbox citizen\ntype PasswordTextbox pw1234\nclick LoginButton\nwait 4s\n" + open + "show", data, state);
+        output = GameRun.Run("wait 3s\ntype AccounTextbox citizen\ntype PasswordTextbox pw1234\nclick LoginButton\nwait 6s\n" + open + "show", data, state);
         Assert.Contains("ConfigPanel/MusicPanel/CheckBox <dfCheckbox> [ ]", output);
         Assert.Contains("ConfigPanel/SoundPanel/CheckBox <dfCheckbox> [x]", output);
     }

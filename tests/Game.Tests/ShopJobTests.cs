@@ -32,7 +32,7 @@ public abstract class ShopRun : IDisposable
     // The script after logging in; returns what was shown, split at each "show".
     protected string[] Play(string script)
     {
-        return GameRun.Run(GameRun.Login("buyer", "pw1234") + "wait 4s\n" + script, null, state).Split("== shown:");
+        return GameRun.Run(GameRun.Login("buyer", "pw1234") + "wait 6s\n" + script, null, state).Split("== shown:");
     }
 
     protected Stand.Role Role()

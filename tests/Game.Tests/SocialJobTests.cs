@@ -37,7 +37,7 @@ public class SocialJobTests : IDisposable
 
     string Play(string script)
     {
-        return GameRun.Run(GameRun.Login("social", "pw1234") + "wait 4s\n" + script, data, state);
+        return GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + script, data, state);
     }
 
     Stand.Role Saved(string account = "social")

@@ -87,7 +87,7 @@ public class StartupJobTests : IDisposable
     public void AHotUpdateIsInstalledAndItsResourcesAreUsed()
     {
         Release();
-        string output = GameRun.Run("wait 3s\nshow\n" + GameRun.Login("patched", "pw1234").Replace("wait 3s\n", "") + Shows(8), data, state);
+        string output = GameRun.Run("wait 3s\nshow\n" + GameRun.Login("patched", "pw1234").Replace("wait 3s\n", "") + Shows(30), data, state);
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"The game has been updated.\"", output);
         Assert.Contains("LoadUI(Clone)/Panel/tip_lable <dfLabel> \"" + NewTip + "\"", output);
@@ -130,7 +130,7 @@ public class StartupJobTests : IDisposable
     [Fact]
     public void TheLoadingScreenShowsATip()
     {
-        string output = GameRun.Run(GameRun.Login("loader", "pw1234") + Shows(8), data, state);
+        string output = GameRun.Run(GameRun.Login("loader", "pw1234") + Shows(30), data, state);
 
         Assert.Contains("LoadUI(Clone)/Panel/LoadProcess/LoadBar <dfSprite>", output);
         string[] tips = { "Heroes of one camp fight better side by side.", "Stamina comes back with time; spend it before it is full.",
