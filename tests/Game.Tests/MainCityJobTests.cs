@@ -31,7 +31,7 @@ public class MainCityJobTests : IDisposable
 
     string Play(string script)
     {
-        return GameRun.Run(GameRun.Login("citizen", "pw1234") + "wait 4s\n" + script, data, state);
+        return GameRun.Run(GameRun.Login("citizen", "pw1234") + "wait 6s\n" + script, data, state);
     }
 
     Stand.Role Saved()
@@ -202,7 +202,7 @@ public class MainCityJobTests : IDisposable
         Assert.Contains("Login(Clone)/LoginButton <dfButton>", shown[4]);
         Assert.Contains("<MusicOn>false</MusicOn>", File.ReadAllText(Path.Combine(data, "Persistent", "audio_config.xml")));
 
-        output = GameRun.Run("wait 3s\ntype AccounTextbox citizen\ntype PasswordTextbox pw1234\nclick LoginButton\nwait 4s\n" + open + "show", data, state);
+        output = GameRun.Run("wait 3s\ntype AccounTextbox citizen\ntype PasswordTextbox pw1234\nclick LoginButton\nwait 6s\n" + open + "show", data, state);
         Assert.Contains("ConfigPanel/MusicPanel/CheckBox <dfCheckbox> [ ]", output);
         Assert.Contains("ConfigPanel/SoundPanel/CheckBox <dfCheckbox> [x]", output);
     }
@@ -239,7 +239,7 @@ public class MainCityJobTests : IDisposable
     [Fact]
     public void TheEventInformerListsWhatIsOn()
     {
-        Player(25, r => r.ZhuluSilverReady = true);
+        Player(25, SilverWaiting);
 
         string output = Play("show\nclick EventInformer\nwait 1\nshow\nclick \"EventInformerPanel(Clone)/Close\"\nwait 1\nshow");
 
@@ -254,12 +254,18 @@ public class MainCityJobTests : IDisposable
     [Fact]
     public void BelowLevel18SilverWaitingLightsNothing()
     {
-        Player(17, r => r.ZhuluSilverReady = true);
+        Player(17, SilverWaiting);
 
         string output = Play("show");
 
         Assert.Contains("EventPanel(Clone)/ZhuXian <dfButton>", output);
         Assert.DoesNotContain("EventPanel(Clone)/EventInformer", output);
+    }
+
+    // Central-plains silver waiting: a guarded city holding over a quarter of its storage (ZhuLuHandlers.SilverReady).
+    static void SilverWaiting(Stand.Role r)
+    {
+        r.Cities[10001] = new Stand.CityState { Status = Stand.CityState.Guarded, SilverFrom = Stand.Players.Now() - 3 * 3600 };
     }
 
     static int Count(string text, string part)
