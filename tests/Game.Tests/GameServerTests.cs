@@ -112,19 +112,12 @@ namespace Game.Tests
             Assert.Equal(0, trigger["extra_guide_step"].ToInt());
             Dictionary<string, object> config = received.Find(m => m.ContainsKey("config_list"));
             Assert.True(Table(Table(config["config_list"])["7"])["charge_flag"].ToBool());
-<<<<<<< HEAD
-            // The first map's first tollgate is open, nothing won yet.
-            Assert.Equal(0, Table(Table(Last(eMsgEventID.eMsgGetMapList)["map_list"])["1"])["star_count"].ToInt());
-            foreach (object t in Table(Last(eMsgEventID.eMsgGetTollgateList)["tollgate_list"]).Values)
-                Assert.False(Table(t)["is_passed"].ToBool());
-=======
             Dictionary<string, object> maps = Table(Last(eMsgEventID.eMsgGetMapList)["map_list"]);
             Assert.Equal(new[] { "1" }, maps.Keys);
             Assert.Equal(0, Table(maps["1"])["star_count"].ToInt());
             Dictionary<string, object> tollgates = Table(Last(eMsgEventID.eMsgGetTollgateList)["tollgate_list"]);
             Assert.Equal(new[] { "1011" }, tollgates.Keys);
             Assert.False(Table(tollgates["1011"])["is_passed"].ToBool());
->>>>>>> integ
             Dictionary<string, object> inside = Last(eMsgEventID.eMsgInsideGame);
             Assert.Equal(server.Players.Get("newcomer").Role.Id, inside["role_id"].ToLong());
             Assert.Equal(86, inside["area_code"].ToInt());
