@@ -540,7 +540,7 @@ namespace GameServer
 
         // The VIP table the game server sends in its config (config_list 1): vip level -> VipProperty -> value, one line a
         // column with its values for VIP 0 to 4. The fight screen reads its speeds and whether an uncleared tollgate can be
-        // skipped; the campaign, whether sweeps cool down, tollgate attempts and elite fights bought a day; group buying its
+        // skipped; the training ground its entries bought a day; the campaign, whether sweeps cool down, tollgate attempts and elite fights bought a day; group buying its
         // purchases per tier, the treasure hunt its free hunts a day; VIPUI compares the perk columns between levels and reads
         // a level's bag: its price in gold, and its prize, silver worth a hundred times the price.
         static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
@@ -559,7 +559,7 @@ namespace GameServer
             { VipProperty.MysticalRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.SpiritRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.ExploitRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
-            { VipProperty.shachangdianbingBuyCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.shachangdianbingBuyCount, new[] { 1, 2, 3, 4, 5 } },
             { VipProperty.cangbaotuBuyCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.loyalFreeVisitCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.randomCardCount, new[] { 0, 0, 0, 0, 0 } },

@@ -11,6 +11,8 @@ namespace GameServer
         // The role's order in the hero ranking (0: not entered yet) and its fights there, newest first.
         public int TopOrder;
         public List<TopNews> TopNews = new List<TopNews>();
+        // The day (days since 1970) the training-ground counts were last given out.
+        public long ShachangDay;
     }
 
     public class TopNews
@@ -33,6 +35,8 @@ namespace GameServer
             server.Events[eMsgEventID.msgEventID_GetHeroTopMainView] = ShowList;
             server.Events[eMsgEventID.msgEventID_GetHeroTopTop20List] = Top20;
             server.Events[eMsgEventID.msgEventID_GetHeroTopRelation] = Relation;
+            server.Events[eMsgEventID.eMsgEventID_ACTIVITY] = Activities;
+            server.Events[eMsgEventID.eMsg_CMShachangBuyFight] = ShachangBuy;
         }
 
         static Dictionary<string, object> D()
@@ -124,6 +128,65 @@ namespace GameServer
                         { "fight_video_id", n.VideoId },
                     };
             s.SendCommon(eMsgRequestType.eMsgRequestType_GetHeroTopRelation, eMsgResponseType.success, new Dictionary<string, object> { { "top_relation", news } });
+        }
+    
+        // The trial hall's activities (list type 2; the client's ActivityType: duobaoqibing 5, heroTop 6, manyizhiluan 7,
+        // shachangdianbing 8, zhuluzhongyuan 9, zhengzhanloulan 10, guoguanzhanjiang 12) and their opening levels.
+        static readonly Dictionary<int, int> Trials = new Dictionary<int, int>
+        {
+            { 5, 8 }, { 8, 10 }, { 6, 13 }, { 7, 15 }, { 9, 18 }, { 10, 20 }, { 12, 25 },
+        };
+
+        // gsQueryActivitiesStatus {type} -> queryActivitiesStatus {a_type, status_list{type: {is_opened, is_open_time, min_level}}};
+        // a new day gives the training ground's two entries a side again and clears what was bought.
+        static void Activities(Session s, Dictionary<string, object> msg)
+        {
+            int type = Convert.ToInt32(msg["type"]);
+            Dictionary<string, object> list = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                long day = Players.Now() / 86400;
+                if (type == 2 && r.ShachangDay != day)
+                {
+                    r.ShachangDay = day;
+                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWuCanCount, 2);
+                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWenCanCount, 2);
+                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWuBuyCount, 0);
+                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWenBuyCount, 0);
+                }
+                if (type == 2)
+                    foreach (KeyValuePair<int, int> t in Trials)
+                        list[t.Key.ToString()] = new Dictionary<string, object> { { "is_opened", true }, { "is_open_time", true }, { "min_level", t.Value } };
+            }
+            s.SendCommon(eMsgRequestType.queryActivitiesStatus, eMsgResponseType.success, new Dictionary<string, object> { { "a_type", type }, { "status_list", list } });
+        }
+
+        // gsShachangdianbingBuyFightCount {type: 1 wu, 2 wen} -> one more entry on that side, for the gold
+        // shachangdianbing_gold_buy_fight_count asks of the next purchase; only once none are left, up to the VIP's purchases a day.
+        static void ShachangBuy(Session s, Dictionary<string, object> msg)
+        {
+            bool wu = Convert.ToInt32(msg["type"]) == 1;
+            RolePropertyDef can = wu ? RolePropertyDef.shachangdianbingWuCanCount : RolePropertyDef.shachangdianbingWenCanCount;
+            RolePropertyDef bought = wu ? RolePropertyDef.shachangdianbingWuBuyCount : RolePropertyDef.shachangdianbingWenBuyCount;
+            eMsgResponseType answer = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                JsonElement costs = Config.Json("shachangdianbing_gold_buy_fight_count");
+                int n = (int)r[bought];
+                if (r[can] > 0 || n >= ItemHandlers.VipLimit(r, VipProperty.SHACHANGDIANBING_COUNT) || n >= costs.GetArrayLength())
+                    answer = eMsgResponseType.noEnoughCount;
+                else if (r[RolePropertyDef.goldCoin] < costs[n].GetInt32())
+                    answer = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    RolePush.AddProperty(s, r, RolePropertyDef.goldCoin, -costs[n].GetInt32());
+                    RolePush.AddProperty(s, r, bought, 1);
+                    RolePush.AddProperty(s, r, can, 1);
+                }
+            }
+            s.SendCommon(eMsgRequestType.eRequest_SHACHANGBUYFIGHT, answer, D());
         }
     }
 }

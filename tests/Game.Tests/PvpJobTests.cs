@@ -6,7 +6,7 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 65 to 69 from the program's start: a returning player in the main city taps the hero statue, against the server stand-in.
+// Jobs 65 to 69 from the program's start: a returning player in the main city taps the hero statue or the trial hall, against the server stand-in.
 public class PvpJobTests : IDisposable
 {
     readonly string data = GameRun.TempPath("data");
@@ -61,5 +61,31 @@ public class PvpJobTests : IDisposable
         Assert.Contains("Name <dfLabel> \"Rival\"", shown[3]);
         Assert.Contains("UpLevel <dfLabel> \"5\"", shown[3]);
         Assert.Equal(21, Saved().TopOrder);
+    }
+
+    // Job 67: the trial hall (pijingzhanji) lists the server's trial activities; the training ground's slot opens the muster,
+    // with today's entries. A side with entries left refuses a purchase; the other, with none, buys one for the gold asked.
+    [Fact]
+    public void TheMusterBuysAnEntryOnceNoneAreLeft()
+    {
+        Player(20, r =>
+        {
+            r.ShachangDay = Stand.Players.Now() / 86400;
+            r[Prop.shachangdianbingWuCanCount] = 0;
+            r[Prop.shachangdianbingWenCanCount] = 2;
+        });
+
+        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 2\nwait 1\nshow\n" +
+            "click RightAddTime\nwait 1\nshow\nclick LeftAddTime\nwait 1\nclick ButtonOk\nwait 1s\nshow", data, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 0/2\"", shown[1]);
+        Assert.Contains("RightTimeCount <dfLabel> \"Entries left: 2/2\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"shachang_not_yet_buy\"", shown[2]);
+        Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 1/2\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(1, role[Prop.shachangdianbingWuCanCount]);
+        Assert.Equal(1, role[Prop.shachangdianbingWuBuyCount]);
+        Assert.Equal(980, role[Prop.goldCoin]);
     }
 }
