@@ -561,7 +561,7 @@ namespace GameServer
             { VipProperty.MysticalRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.SpiritRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.ExploitRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
-            { VipProperty.shachangdianbingBuyCount, new[] { 1, 2, 3, 4, 5 } },
+            { VipProperty.shachangdianbingBuyCount, new[] { 1, 1, 1, 1, 1 } },
             { VipProperty.cangbaotuBuyCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.loyalFreeVisitCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.randomCardCount, new[] { 0, 0, 0, 0, 0 } },
