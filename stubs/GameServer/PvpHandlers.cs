@@ -35,7 +35,6 @@ namespace GameServer
             server.Events[eMsgEventID.msgEventID_GetHeroTopMainView] = ShowList;
             server.Events[eMsgEventID.msgEventID_GetHeroTopTop20List] = Top20;
             server.Events[eMsgEventID.msgEventID_GetHeroTopRelation] = Relation;
-            server.Events[eMsgEventID.eMsgEventID_ACTIVITY] = Activities;
             server.Events[eMsgEventID.eMsg_CMShachangBuyFight] = ShachangBuy;
         }
 
@@ -130,36 +129,18 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.eMsgRequestType_GetHeroTopRelation, eMsgResponseType.success, new Dictionary<string, object> { { "top_relation", news } });
         }
     
-        // The trial hall's activities (list type 2; the client's ActivityType: duobaoqibing 5, heroTop 6, manyizhiluan 7,
-        // shachangdianbing 8, zhuluzhongyuan 9, zhengzhanloulan 10, guoguanzhanjiang 12) and their opening levels.
-        static readonly Dictionary<int, int> Trials = new Dictionary<int, int>
+        // The training ground's two entries a side, given again (and what was bought cleared) when the trial hall is first
+        // listed on a day (ActivityHandlers), before its screen shows them.
+        public static void ShachangNewDay(Session s, Role r)
         {
-            { 5, 8 }, { 8, 10 }, { 6, 13 }, { 7, 15 }, { 9, 18 }, { 10, 20 }, { 12, 25 },
-        };
-
-        // gsQueryActivitiesStatus {type} -> queryActivitiesStatus {a_type, status_list{type: {is_opened, is_open_time, min_level}}};
-        // a new day gives the training ground's two entries a side again and clears what was bought.
-        static void Activities(Session s, Dictionary<string, object> msg)
-        {
-            int type = Convert.ToInt32(msg["type"]);
-            Dictionary<string, object> list = D();
-            lock (s.Server.Players.Lock)
-            {
-                Role r = s.Account.Role;
-                long day = Players.Now() / 86400;
-                if (type == 2 && r.ShachangDay != day)
-                {
-                    r.ShachangDay = day;
-                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWuCanCount, 2);
-                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWenCanCount, 2);
-                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWuBuyCount, 0);
-                    RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWenBuyCount, 0);
-                }
-                if (type == 2)
-                    foreach (KeyValuePair<int, int> t in Trials)
-                        list[t.Key.ToString()] = new Dictionary<string, object> { { "is_opened", true }, { "is_open_time", true }, { "min_level", t.Value } };
-            }
-            s.SendCommon(eMsgRequestType.queryActivitiesStatus, eMsgResponseType.success, new Dictionary<string, object> { { "a_type", type }, { "status_list", list } });
+            long day = Players.Now() / 86400;
+            if (r.ShachangDay == day)
+                return;
+            r.ShachangDay = day;
+            RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWuCanCount, 2);
+            RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWenCanCount, 2);
+            RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWuBuyCount, 0);
+            RolePush.SetProperty(s, r, RolePropertyDef.shachangdianbingWenBuyCount, 0);
         }
 
         // gsShachangdianbingBuyFightCount {type: 1 wu, 2 wen} -> one more entry on that side, for the gold

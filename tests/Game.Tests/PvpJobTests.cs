@@ -63,7 +63,7 @@ public class PvpJobTests : IDisposable
         Assert.Equal(21, Saved().TopOrder);
     }
 
-    // Job 67: the trial hall (pijingzhanji) lists the server's trial activities; the training ground's slot opens the muster,
+    // Job 67: the trial hall (pijingzhanji) lists the trial activities; the training ground's slot (the fourth) opens the muster,
     // with today's entries. A side with entries left refuses a purchase; the other, with none, buys one for the gold asked.
     [Fact]
     public void TheMusterBuysAnEntryOnceNoneAreLeft()
@@ -75,7 +75,7 @@ public class PvpJobTests : IDisposable
             r[Prop.shachangdianbingWenCanCount] = 2;
         });
 
-        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 2\nwait 1\nshow\n" +
+        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 4\nwait 1\nshow\n" +
             "click RightAddTime\nwait 1\nshow\nclick LeftAddTime\nwait 1\nclick ButtonOk\nwait 1s\nshow", data, state);
 
         string[] shown = output.Split("== shown:");
