@@ -117,6 +117,7 @@ namespace GameServer
             lock (s.Server.Players.Lock)
             {
                 Role r = s.Account.Role;
+                if (type == 2) PvpHandlers.ShachangNewDay(s, r);
                 foreach (KeyValuePair<int, int> a in list)
                 {
                     Dictionary<string, object> one = new Dictionary<string, object> { { "is_opened", 1 }, { "is_open_time", 1 }, { "min_level", a.Value } };
