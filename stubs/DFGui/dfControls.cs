@@ -29,7 +29,7 @@ public class dfRichTextLabel : dfControl
 public class dfSprite : dfControl
 {
     public dfAtlas Atlas { get; set; }
-    public string SpriteName { get; set; }
+    public string SpriteName { get; set; } = "";
     public float FillAmount { get; set; } = 1f;
     public dfSpriteFlip Flip { get; set; }
 }

@@ -2,6 +2,7 @@
 // families (members are other accounts' roles), each role's applications, the pushes on opening the family.
 using System;
 using System.Collections.Generic;
+using System.Text.Json;
 
 namespace GameServer
 {
@@ -16,6 +17,8 @@ namespace GameServer
         // The boss round: its difficulty, the next round's, the highest passed; each boss's HP left (-1: full).
         public int BossDifficulty = 1, BossNextDifficulty = 1, BossMaxDifficulty = 1;
         public long[] BossHp = { -1, -1, -1, -1 };
+        // Worship (construction): the progress the members' worships made, and how many were made.
+        public int ConstructProgress, ConstructCount;
     }
 
     public class ClanMember
@@ -47,6 +50,9 @@ namespace GameServer
         // Members praised today; who praised this role (GameData.RecvClanPlayerData's praised_list).
         public List<long> ClanPraiseOthers = new List<long>();
         public List<ClanPraise> ClanPraisedBy = new List<ClanPraise>();
+        // Worships made; construction chests (levels from 1) taken.
+        public int ClanConstructs;
+        public List<int> ClanConstructPrizes = new List<int>();
     }
 
     public class ClanPraise
@@ -58,7 +64,7 @@ namespace GameServer
     public static class FamilyHandlers
     {
         // FamilyJoinCreate.NeedGold; member and application limits.
-        public const int CreateGold = 500, MaxMembers = 30, MaxApplies = 3, PraisesADay = 5;
+        public const int CreateGold = 500, MaxMembers = 30, MaxApplies = 3, PraisesADay = 5, ConstructsADay = 1;
 
         public static void Register(Server server)
         {
@@ -71,6 +77,8 @@ namespace GameServer
             server.Events[eMsgEventID.BuyBossAttackCount] = BuyBossAttackCount;
             server.Events[eMsgEventID.eCMGetWholeClanData] = GetWholeClan;
             server.Events[eMsgEventID.gsClanPraiseOther] = PraiseOther;
+            server.Events[eMsgEventID.eConstructHandel] = Construct;
+            server.Events[eMsgEventID.eConstructPirzeHandel] = ConstructPrize;
         }
 
         static Dictionary<string, object> D()
@@ -127,12 +135,7 @@ namespace GameServer
         public static void PushClan(Session s, Players players, Clan c, Role r)
         {
             ClanMember me = c.Members.Find(m => m.RoleId == r.Id);
-            s.Send(eMsgEventID.eMsgEventID_NoticeClanInfo, new Dictionary<string, object>
-            {
-                { "clan_id", c.Id }, { "name", c.Name }, { "icon", c.Icon }, { "level", c.Level }, { "member_count", c.Members.Count },
-                { "member_max_count", MaxMembers }, { "leader_name", LeaderName(players, c) }, { "bulletin", c.Bulletin }, { "need_exp", NeedExp(c.Level) },
-                { "cur_exp", c.Exp }, { "construct_progress", 0 }, { "construct_count", 0 }, { "is_boss_dead", false }, { "limited_shop_opened", false },
-            });
+            PushClanInfo(s, players, c);
             Dictionary<string, object> members = D(), applications = D(), events = D();
             foreach (ClanMember m in c.Members)
             {
@@ -157,9 +160,20 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgEventID_NoticeClanRoleInfo, new Dictionary<string, object>
             {
                 { "rank", me.Rank }, { "praise_back_count", 0 }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
-                { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", 0 }, { "get_boss_prize_flag", false },
-                { "get_boss_construction_flag", false }, { "construct_prize_record", string.Empty }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
+                { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", ConstructsADay - r.ClanConstructs }, { "get_boss_prize_flag", false },
+                { "get_boss_construction_flag", false }, { "construct_prize_record", string.Join(",", r.ClanConstructPrizes) }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
                 { "praised_list", praised },
+            });
+        }
+
+        // eMsgEventID_NoticeClanInfo: the family's details (GameData.RecvClanDetailData).
+        static void PushClanInfo(Session s, Players players, Clan c)
+        {
+            s.Send(eMsgEventID.eMsgEventID_NoticeClanInfo, new Dictionary<string, object>
+            {
+                { "clan_id", c.Id }, { "name", c.Name }, { "icon", c.Icon }, { "level", c.Level }, { "member_count", c.Members.Count },
+                { "member_max_count", MaxMembers }, { "leader_name", LeaderName(players, c) }, { "bulletin", c.Bulletin }, { "need_exp", NeedExp(c.Level) },
+                { "cur_exp", c.Exp }, { "construct_progress", c.ConstructProgress }, { "construct_count", c.ConstructCount }, { "is_boss_dead", false }, { "limited_shop_opened", false },
             });
         }
 
@@ -382,6 +396,74 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.clanPraiseOther, result, D());
+        }
+
+        // eConstructHandel {type}: a worship of clan_construct_config's row type-1 for its silver (or else gold): the family
+        // gets its progress and exp, the member its contribution; the family's details are pushed before the answer.
+        static void Construct(Session s, Dictionary<string, object> msg)
+        {
+            int type = int.Parse((string)msg["type"]);
+            JsonElement rows = RolePush.ConfigJson("clan_construct_config");
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                Clan c = ClanOf(s.Server.Players, r.ClanId);
+                bool known = c != null && type >= 1 && type <= rows.GetArrayLength();
+                JsonElement row = known ? rows[type - 1] : default(JsonElement);
+                int silver = known ? row.GetProperty("silver_coin").GetInt32() : 0;
+                int gold = known && silver == 0 ? row.GetProperty("gold_coin").GetInt32() : 0;
+                if (!known)
+                    result = eMsgResponseType.illegalParams;
+                else if (r.ClanConstructs >= ConstructsADay)
+                    result = eMsgResponseType.outofLimit;
+                else if (r[RolePropertyDef.silverCoin] < silver)
+                    result = eMsgResponseType.noEnoughSilver;
+                else if (r[RolePropertyDef.goldCoin] < gold)
+                    result = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    if (silver != 0) RolePush.AddProperty(s, r, RolePropertyDef.silverCoin, -silver);
+                    else RolePush.AddProperty(s, r, RolePropertyDef.goldCoin, -gold);
+                    r.ClanConstructs++;
+                    c.ConstructCount++;
+                    c.ConstructProgress += row.GetProperty("construct_progress").GetInt32();
+                    for (c.Exp += row.GetProperty("clan_exp").GetInt32(); c.Exp >= NeedExp(c.Level); c.Level++)
+                        c.Exp -= NeedExp(c.Level);
+                    ClanMember me = c.Members.Find(m => m.RoleId == r.Id);
+                    int contribution = row.GetProperty("personal_contribution").GetInt32();
+                    me.TotalContribution += contribution;
+                    me.TodayContribution += contribution;
+                    PushClanInfo(s, s.Server.Players, c);
+                }
+            }
+            s.SendCommon(eMsgRequestType.eRequestFamilyConstruct, result, D());
+        }
+
+        // eConstructPirzeHandel {level}: once the family's progress reaches clan_construct_prize_config's row level-1, its
+        // prizes, once for each member.
+        static void ConstructPrize(Session s, Dictionary<string, object> msg)
+        {
+            int level = int.Parse((string)msg["level"]);
+            JsonElement rows = RolePush.ConfigJson("clan_construct_prize_config");
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Players players = s.Server.Players;
+                Role r = s.Account.Role;
+                Clan c = ClanOf(players, r.ClanId);
+                if (c == null || level < 1 || level > rows.GetArrayLength() || r.ClanConstructPrizes.Contains(level))
+                    result = eMsgResponseType.illegalParams;
+                else if (c.ConstructProgress < rows[level - 1].GetProperty("construct_progress").GetInt32())
+                    result = eMsgResponseType.outofLimit;
+                else
+                {
+                    r.ClanConstructPrizes.Add(level);
+                    foreach (JsonElement p in rows[level - 1].GetProperty("prize").EnumerateArray())
+                        RolePush.Grant(s, players, r, p.GetProperty("object_type").GetInt32(), p.GetProperty("attach_type").GetInt32(), p.GetProperty("attach_count").GetInt32());
+                }
+            }
+            s.SendCommon(eMsgRequestType.eRequestFamilyconstruct_prize, result, D());
         }
     }
 }

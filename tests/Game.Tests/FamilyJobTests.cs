@@ -132,4 +132,36 @@ public class FamilyJobTests : IDisposable
         Assert.Equal(new[] { otherId }, saved.Accounts["fam"].Role.ClanPraiseOthers);
         Assert.Equal(saved.Accounts["fam"].Role.Id, Assert.Single(saved.Accounts["mate"].Role.ClanPraisedBy).RoleId);
     }
+
+    // Job 60: the worship hall opens the worship screen from the family's progress; a silver worship with too little silver
+    // gives the code's own hint; a gold worship takes the gold, adds to the family's progress and the member's
+    // contribution, and the chest it reaches gives its silver once.
+    [Fact]
+    public void AMemberWorshipsAndTakesAChest()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r[Prop.silverCoin] = 100;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", ConstructProgress = 90, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick mobai\nwait 1\nshow\nclick mobai0/button\nwait 1\nshow\nclick MessageBox(Clone)/ButtonCancel\nclick mobai1/button\nwait 1s\nshow\n" +
+            "click baoxiang0\nwait 1s\nshow");
+
+        Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"90\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughsilver\"", shown[2]);
+        Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"120\"", shown[3]);
+        Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobairenshu/num <dfLabel> \"1/1\"", shown[3]);
+        Assert.DoesNotContain("mobai1/button", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[4]);
+        Assert.Contains("jindu/baoxiang0/num <dfLabel> \"gift_received\"", shown[4]);
+        Stand.Players saved = Saved();
+        Stand.Role me = saved.Accounts["fam"].Role;
+        Assert.Equal(980, me[Prop.goldCoin]);
+        Assert.Equal(5100, me[Prop.silverCoin]);
+        Assert.Equal(new[] { 1 }, me.ClanConstructPrizes);
+        Assert.Equal(30, saved.Clans[0].Members[0].TotalContribution);
+        Assert.Equal(120, saved.Clans[0].ConstructProgress);
+    }
 }
