@@ -1,5 +1,5 @@
 // The activity hall and its events, as HuoDongListUI, GroupBuying, MidAutumnUIHandle, TreasureHuntUIHandle, ExamUIHandle and
-// Sangumaolu read them: which activities are open (config_list 5), and each event's own requests.
+// Sangumaolu read them: which activities are open (config_list 5), the daily and trial lists, and each event's own requests.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +13,7 @@ namespace GameServer
         public List<GroupBuyTier> GroupBuys = new List<GroupBuyTier>();
         public long GroupBuyClose;
         public TreasureHunt Hunt = new TreasureHunt();
+        public MidAutumn Qixi = new MidAutumn();
     }
 
     public partial class Role
@@ -22,6 +23,9 @@ namespace GameServer
         // Treasure hunts today: free (up to the VIP's qmxbFreeSeekCount) and paid; the day they count for.
         public int HuntFree, HuntPaid;
         public long HuntDay;
+        // Mid-autumn: gift bags bought, and goods (order) -> times bought.
+        public int QixiBags;
+        public Dictionary<int, int> QixiBought = new Dictionary<int, int>();
     }
 
     public class ActivityLimit
@@ -56,6 +60,21 @@ namespace GameServer
         public List<Prize> Pool = new List<Prize>();
     }
 
+    // Mid-autumn event: when it closes, the gift bag's gold price and its item, the goods sold for qi/xi coins.
+    public class MidAutumn
+    {
+        public long Close;
+        public int BagCost;
+        public Prize Bag = new Prize { Type = (int)ObjectType.item, Attach = 1110010, Count = 1 };
+        public List<QixiGood> Goods = new List<QixiGood>();
+    }
+
+    public class QixiGood
+    {
+        public Prize Base = new Prize();
+        public int QiPrice, XiPrice, Limit;
+    }
+
     public class GroupBuyRecord
     {
         public int Bought;
@@ -68,6 +87,52 @@ namespace GameServer
         {
             server.Events[eMsgEventID.gsGroupBuying] = GroupBuying;
             server.Events[eMsgEventID.gsQmxbRequest] = Hunt;
+            server.Events[eMsgEventID.gsQixiRequest] = Qixi;
+            server.Events[eMsgEventID.eMsgEventID_ACTIVITY] = ListStatus;
+        }
+
+        // The activities list type 1 (daily: RichangInfoSlot) and 2 (trials: ShilianInfoSlot) show, by activity type
+        // (ActivityType) -> the level each opens at.
+        static readonly Dictionary<int, SortedDictionary<int, int>> Lists = new Dictionary<int, SortedDictionary<int, int>>
+        {
+            { 1, new SortedDictionary<int, int> { { 4, 1 }, { 2, 5 }, { 15, 10 }, { 11, 15 }, { 13, 20 } } },
+            { 2, new SortedDictionary<int, int> { { 5, 8 }, { 6, 10 }, { 7, 12 }, { 8, 15 }, { 9, 18 }, { 10, 22 }, { 12, 25 } } },
+        };
+
+        // status_list{type: {is_opened, is_open_time, min_level, plus_info}}: the meal (4, manhanquanxi) is on from 12:00 to
+        // 14:00 and 18:00 to 20:00 (meal 1, 2), done once the role took that meal today; Loulan (10) from the week's second
+        // day 3:00 to its fourth 21:00 (EventInformer's windows).
+        static void ListStatus(Session s, Dictionary<string, object> msg)
+        {
+            int type = Int(msg, "type");
+            SortedDictionary<int, int> list;
+            Dictionary<string, object> status = D();
+            if (!Lists.TryGetValue(type, out list))
+            {
+                s.SendCommon(eMsgRequestType.queryActivitiesStatus, eMsgResponseType.illegalParams, new Dictionary<string, object> { { "a_type", type } });
+                return;
+            }
+            long now = Players.Now(), day = now % 86400, week = now % (7 * 86400);
+            int meal = day >= 12 * 3600 && day <= 14 * 3600 ? 1 : day >= 18 * 3600 && day <= 20 * 3600 ? 2 : 0;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (type == 2) PvpHandlers.ShachangNewDay(s, r);
+                foreach (KeyValuePair<int, int> a in list)
+                {
+                    Dictionary<string, object> one = new Dictionary<string, object> { { "is_opened", 1 }, { "is_open_time", 1 }, { "min_level", a.Value } };
+                    if (a.Key == 4)
+                    {
+                        one["is_open_time"] = meal > 0 ? 1 : 0;
+                        bool done = r.FeedDay == now / 86400 && r.Feeds.Contains(meal);
+                        one["plus_info"] = new Dictionary<string, object> { { "is_done", done ? 1 : 0 } };
+                    }
+                    else if (a.Key == 10)
+                        one["is_open_time"] = week > 86400 + 3 * 3600 && week < 3 * 86400 + 21 * 3600 ? 1 : 0;
+                    status[a.Key.ToString()] = one;
+                }
+            }
+            s.SendCommon(eMsgRequestType.queryActivitiesStatus, eMsgResponseType.success, new Dictionary<string, object> { { "a_type", type }, { "status_list", status } });
         }
 
         static Dictionary<string, object> D()
@@ -265,6 +330,68 @@ namespace GameServer
                 { "group_data", totals }, { "role_data", new Dictionary<string, object> { { "buy_info", buyInfo } } }, { "tuangou_detials", details },
                 { "close_time", players.GroupBuyClose },
             };
+        }
+
+        // request 0 opens; 1 buys: order 0 the gift bag for gold (up to the VIP's buyQixiBagLimit), order n the goods row n for
+        // its qi and xi coins (up to its limit).
+        static void Qixi(Session s, Dictionary<string, object> msg)
+        {
+            int request = Int(msg, "request"), order = Int(msg, "order");
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            Dictionary<string, object> data;
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                MidAutumn q = players.Qixi;
+                int bought;
+                r.QixiBought.TryGetValue(order, out bought);
+                QixiGood good = order >= 1 && order <= q.Goods.Count ? q.Goods[order - 1] : null;
+                if (Players.Now() > q.Close) result = eMsgResponseType.wrongTime;
+                else if (request == 1 && order == 0)
+                {
+                    if (r.QixiBags >= VipValue(r, VipProperty.buyQixiBagLimit)) result = eMsgResponseType.outofLimit;
+                    else if (r[RolePropertyDef.goldCoin] < q.BagCost) result = eMsgResponseType.noEnoughGold;
+                    else
+                    {
+                        r[RolePropertyDef.goldCoin] -= q.BagCost;
+                        props.Add(RolePropertyDef.goldCoin);
+                        r.QixiBags++;
+                        Grant(players, r, q.Bag, props, items);
+                    }
+                }
+                else if (request == 1 && good == null) result = eMsgResponseType.illegalParams;
+                else if (request == 1 && bought >= good.Limit) result = eMsgResponseType.outofLimit;
+                else if (request == 1 && (r[RolePropertyDef.qiCoin] < good.QiPrice || r[RolePropertyDef.xiCoin] < good.XiPrice)) result = eMsgResponseType.noPrecondition;
+                else if (request == 1)
+                {
+                    r[RolePropertyDef.qiCoin] -= good.QiPrice;
+                    r[RolePropertyDef.xiCoin] -= good.XiPrice;
+                    props.Add(RolePropertyDef.qiCoin);
+                    props.Add(RolePropertyDef.xiCoin);
+                    r.QixiBought[order] = bought + 1;
+                    Grant(players, r, good.Base, props, items);
+                }
+                Dictionary<string, object> goods = D();
+                for (int i = 0; i < q.Goods.Count; i++)
+                {
+                    QixiGood g = q.Goods[i];
+                    int n;
+                    r.QixiBought.TryGetValue(i + 1, out n);
+                    Dictionary<string, object> b = PrizeData(g.Base);
+                    b["qi_price"] = g.QiPrice;
+                    b["xi_price"] = g.XiPrice;
+                    goods[(i + 1).ToString()] = new Dictionary<string, object> { { "order", i + 1 }, { "buy_chance", g.Limit - n }, { "base", b } };
+                }
+                data = new Dictionary<string, object>
+                {
+                    { "close_time", q.Close }, { "buy_bag_cost", q.BagCost }, { "buy_bag_count", r.QixiBags }, { "goods_list", goods },
+                };
+            }
+            Push(s, props, items);
+            s.SendCommon(eMsgRequestType.qixiRequest, result, new Dictionary<string, object> { { "request", request }, { "order", order }, { "plus_data", data } });
         }
     }
 }

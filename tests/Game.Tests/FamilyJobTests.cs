@@ -105,4 +105,63 @@ public class FamilyJobTests : IDisposable
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/exp_value <dfLabel> \"37%\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_buy_count_desc1\"", shown[2]);
     }
+
+    // Job 59: the hall building opens the hall from the server's data: the members, each a row; praising the other member
+    // is kept by the server and shown when the hall opens again; praising back with no one's praise gives the code's hint.
+    [Fact]
+    public void AMemberPraisesAnotherInTheHall()
+    {
+        long otherId = 0;
+        World((players, r) =>
+        {
+            Stand.Players other = GameRun.ReturningPlayer(state, "mate", "pw1234", "Mate", 20);
+            players.Accounts["mate"] = other.Accounts["mate"];
+            otherId = other.Accounts["mate"].Role.Id;
+            players.Accounts["mate"].Role.ClanId = r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 }, new Stand.ClanMember { RoleId = otherId, Rank = 1 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick dating\nwait 1s\nshow\nclick oneFamilymemberPanel(Clone)/HuizanButton\nwait 1\nshow\n" +
+            "click DianzanButton\nwait 1s\nclick FamilyHallPanel(Clone)/CloseButton\nclick dating\nwait 1s\nshow");
+
+        Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"hui_zan_null\"", shown[2]);
+        Assert.Contains("oneFamilymemberPanel(Clone)/AlreadySprite <dfSprite>", shown[3]);
+        Assert.DoesNotContain("DianzanButton", shown[3]);
+        Stand.Players saved = Saved();
+        Assert.Equal(new[] { otherId }, saved.Accounts["fam"].Role.ClanPraiseOthers);
+        Assert.Equal(saved.Accounts["fam"].Role.Id, Assert.Single(saved.Accounts["mate"].Role.ClanPraisedBy).RoleId);
+    }
+
+    // Job 60: the worship hall opens the worship screen from the family's progress; a silver worship with too little silver
+    // gives the code's own hint; a gold worship takes the gold, adds to the family's progress and the member's
+    // contribution, and the chest it reaches gives its silver once.
+    [Fact]
+    public void AMemberWorshipsAndTakesAChest()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r[Prop.silverCoin] = 100;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", ConstructProgress = 90, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick mobai\nwait 1\nshow\nclick mobai0/button\nwait 1\nshow\nclick MessageBox(Clone)/ButtonCancel\nclick mobai1/button\nwait 1s\nshow\n" +
+            "click baoxiang0\nwait 1s\nshow");
+
+        Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"90\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughsilver\"", shown[2]);
+        Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"120\"", shown[3]);
+        Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobairenshu/num <dfLabel> \"1/1\"", shown[3]);
+        Assert.DoesNotContain("mobai1/button", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[4]);
+        Assert.Contains("jindu/baoxiang0/num <dfLabel> \"gift_received\"", shown[4]);
+        Stand.Players saved = Saved();
+        Stand.Role me = saved.Accounts["fam"].Role;
+        Assert.Equal(980, me[Prop.goldCoin]);
+        Assert.Equal(5100, me[Prop.silverCoin]);
+        Assert.Equal(new[] { 1 }, me.ClanConstructPrizes);
+        Assert.Equal(30, saved.Clans[0].Members[0].TotalContribution);
+        Assert.Equal(120, saved.Clans[0].ConstructProgress);
+    }
 }
