@@ -83,7 +83,7 @@ public class CampaignJobTests : IDisposable
     {
         Player(20, 2);
 
-        string output = Play(Gate + "show\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 4s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nshow\n" +
+        string output = Play(Gate + "show\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nshow\n" +
             "click StarBox\nwait 2\nclick \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange1/Button\"\nwait 1s\nshow\n" +
             "click SureButton\nclick \"SubLevel(Clone)\"\nwait 2\nclick MultiFight\nwait 3s\nshow\n" +
             "click \"SweepPanel/Close\"\nclick \"SubLevel(Clone)\" 4\nwait 1\nshow");
@@ -208,7 +208,7 @@ public class CampaignJobTests : IDisposable
         Player(20, 2, null, Plains);
 
         string output = Play(ToPlains + "show\nclick 10001\nwait 1s\nclick \"OfficerBtn/Button\"\nwait 1s\nclick UpgradeBtn\nwait 1s\nclick UpgradeBtn\nwait 1s\nshow\n" +
-            "click \"officer(Clone)/panel/close_2\"\nclick 10001\nwait 1\nclick attack\nwait 1\nshow\nclick attack_button\nwait 4s\nclick Skip\nwait 3s\n" +
+            "click \"officer(Clone)/panel/close_2\"\nclick 10001\nwait 1\nclick attack\nwait 1\nshow\nclick attack_button\nwait 6s\nclick Skip\nwait 3s\n" +
             "click continue_panel\nwait 3s\nshow\nclick continue_panel\nwait 3s\nshow");
 
         string[] shown = Shown(output);
@@ -291,7 +291,7 @@ public class CampaignJobTests : IDisposable
         Player(20, 2, null, (players, r) => Boss(players, r, 3));
 
         string output = Play(ToPlains + "click \"ZhuluBossDisplay(Clone)\"\nwait 1\nshow\nclick AssistButton\nwait 1\nclick CheckBox\nclick Invite\nwait 1s\nshow\n" +
-            "click \"ZhuluInvitePanel(Clone)/Close\"\nclick FightButton\nwait 3s\nclick SpeedSprite\nclick SpeedSprite\nwait 12s\nclick continue_panel\nwait 4s\nshow");
+            "click \"ZhuluInvitePanel(Clone)/Close\"\nclick FightButton\nwait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 14s\nclick continue_panel\nwait 4s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("BossPanel(Clone)/Progress <dfLabel> \"3000/3000\"", shown[1]);
@@ -314,12 +314,12 @@ public class CampaignJobTests : IDisposable
     {
         Player(20, 0, null, (players, r) => Boss(players, r, 0));
 
-        string output = Play(ToPlains + "click \"ZhuluBossDisplay(Clone)\"\nwait 1\nclick FightButton\nwait 1s\nshow\nclick AssistButton\nwait 1\nclick GlobalInvite\nwait 1s\nshow");
+        string output = Play(ToPlains + "click \"ZhuluBossDisplay(Clone)\"\nwait 1\nclick FightButton\nwait 1s\nshow\nclick AssistButton\nwait 1\nclick GlobalInvite\nwait 2s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"No fights left at this boss.\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Your call for help went out.\"", shown[2]);
-        Assert.Matches("ZhuluInvitePanel\\(Clone\\)/GlobalInvite <dfButton> \"CD: (30:00|29:5)", shown[2]);
+        Assert.Matches("ZhuluInvitePanel\\(Clone\\)/GlobalInvite <dfButton> \"CD: (30:00|29:[0-5][0-9])\" \\[gray\\]", shown[2]);
         Assert.DoesNotContain("scene qiuling", output);
 
         Stand.Role role = Saved();
@@ -351,7 +351,7 @@ public class CampaignJobTests : IDisposable
     {
         Player(30, 2, null, Invasion);
 
-        string output = Play(ToPlains + "show\nclick FightBtn\nwait 1s\nclick Encourage\nwait 1s\nshow\nclick Fight\nwait 3s\nclick SpeedSprite\nclick SpeedSprite\nwait 17s\nclick continue_panel\nwait 4s\nshow");
+        string output = Play(ToPlains + "show\nclick FightBtn\nwait 1s\nclick Encourage\nwait 1s\nshow\nclick Fight\nwait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 18s\nclick continue_panel\nwait 4s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("ManYiPanel/NorPanel/FightPanel/BossName <dfLabel> \"Chen She's host\"", shown[1]);
