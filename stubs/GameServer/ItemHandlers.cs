@@ -73,6 +73,8 @@ namespace GameServer
             public Dictionary<long, BagItem> Changed = new Dictionary<long, BagItem>();
             public List<BagItem> Removed = new List<BagItem>();
             public HashSet<RolePropertyDef> RoleChanged = new HashSet<RolePropertyDef>();
+            // The bag list a refused request would have overfilled (2 props, 3 equipment), 0 for none.
+            public int Full;
 
             public long Long(string key) { return long.Parse((string)Msg[key], CultureInfo.InvariantCulture); }
         }
@@ -103,6 +105,9 @@ namespace GameServer
                     props[(int)p] = c.R[p];
                 s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, Attributes(c.R.Id, ObjectType.role, props));
             }
+            if (c.Full != 0)
+                s.SendCommon(eMsgRequestType.eMsgRequestType_ClientMaxLimited, eMsgResponseType.success,
+                    new Dictionary<string, object> { { "max_client_type", c.Full } });
             s.SendCommon(request, result, c.Reply);
         }
 
@@ -163,6 +168,24 @@ namespace GameServer
                 r.Bag.Add(stack);
             }
             return stack;
+        }
+
+        // The bag's caps, as the lists count them (ItemListUIHandleBase): 150 equipment and talismans not worn (sub types
+        // 1-8), 100 other items. False, and the full list noted, when count more of the type would go past its cap; the
+        // request is then refused (noPrecondition) and the client shows its bag-full hint.
+        static bool Fits(Change c, int typeId, long count)
+        {
+            Dictionary<string, string> cfg = Config.Item(typeId);
+            if (Config.Int(cfg, "canStack") == 1 && c.R.Bag.Exists(i => i.TypeId == typeId)) return true;
+            bool equip = Config.Int(cfg, "subType") >= 1 && Config.Int(cfg, "subType") <= 8;
+            int held = c.R.Bag.FindAll(i =>
+            {
+                int sub = Config.Int(Config.Item(i.TypeId), "subType");
+                return i[ItemPropertyDef.equipOrder] == 0 && (sub >= 1 && sub <= 8) == equip;
+            }).Count;
+            if (held + (Config.Int(cfg, "canStack") == 1 ? 1 : count) <= (equip ? 150 : 100)) return true;
+            c.Full = equip ? 3 : 2;
+            return false;
         }
 
         static void Give(Change c, int typeId, long count)
@@ -373,6 +396,7 @@ namespace GameServer
             if (!Config.Json("equip_compose_formula").TryGetProperty(drawing, out f)) return eMsgResponseType.illegalParams;
             int material = f.GetProperty("material_item").GetInt32(), need = f.GetProperty("cost_material").GetInt32();
             if (c.R.CountOf(int.Parse(drawing)) < 1 || c.R.CountOf(material) < need) return eMsgResponseType.noEnoughItem;
+            if (!Fits(c, f.GetProperty("output_item").GetInt32(), 1)) return eMsgResponseType.noPrecondition;
             if (!Pay(c, RolePropertyDef.silverCoin, f.GetProperty("cost_silver").GetInt32())) return eMsgResponseType.noEnoughSilver;
             Take(c, int.Parse(drawing), 1);
             Take(c, material, need);
@@ -501,6 +525,7 @@ namespace GameServer
                 foreach (JsonElement e in Config.Json("select_bag_inclusion").GetProperty(i.TypeId.ToString()).GetProperty("inclusion").EnumerateArray())
                     if (e.GetProperty("order").GetInt32().ToString() == (string)c.Msg["extra_data"]) chosen = e;
                 if (chosen.ValueKind == JsonValueKind.Undefined || count != 1) return eMsgResponseType.illegalParams;
+                if (!Fits(c, chosen.GetProperty("attach_type").GetInt32(), chosen.GetProperty("attach_count").GetInt32())) return eMsgResponseType.noPrecondition;
                 Give(c, chosen.GetProperty("attach_type").GetInt32(), chosen.GetProperty("attach_count").GetInt32());
                 gains["1"] = Gain(chosen.GetProperty("attach_type").GetInt32(), chosen.GetProperty("attach_count").GetInt32());
             }
@@ -529,6 +554,7 @@ namespace GameServer
             RolePropertyDef bought = strength ? RolePropertyDef.buyStrengthItemCount : RolePropertyDef.buyEnergyItemCount;
             if (c.R[bought] >= VipLimit(c.R, strength ? VipProperty.strengthItemBuyCountLimit : VipProperty.energyItemBuyCountLimit))
                 return eMsgResponseType.outofLimit;
+            if (!Fits(c, typeId, 1)) return eMsgResponseType.noPrecondition;
             JsonElement prices = Config.Json(strength ? "strength_item_price_config" : "energy_item_price_config");
             int price = prices[(int)Math.Min(c.R[bought], prices.GetArrayLength() - 1)].GetInt32();
             if (!Pay(c, RolePropertyDef.goldCoin, price)) return eMsgResponseType.noEnoughGold;

@@ -311,4 +311,23 @@ public class ItemJobTests : IDisposable
         Assert.Equal(60 + 20, r[Prop.strength]);
         Assert.Equal(1, Item(r, 1100003)[ItemProp.count]);
     }
+
+    // With 150 equipment not worn the bag is full: the compose is refused, nothing is taken, and the hint names the full
+    // list and opens it.
+    [Fact]
+    public void AFullEquipmentBagRefusesTheCompose()
+    {
+        Player(20, 2011001, 150, 4011002, 1, 1090001, 5);
+
+        string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeButtonOK\nwait 1s\nshow\nclick RightButton\nwait 5\nshow"));
+
+        Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"equip_is_max_count\"", shown[1]);
+        Assert.Contains("package_full_hint(Clone)/RightButton <dfButton> \"jmp_equip\"", shown[1]);
+        Assert.Contains("root_panel/BGNumber <dfLabel> \"150/150\"", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(1, Item(r, 4011002)[ItemProp.count]);
+        Assert.Equal(5, Item(r, 1090001)[ItemProp.count]);
+        Assert.Null(Item(r, 2011002));
+        Assert.Equal(50000, r[Prop.silverCoin]);
+    }
 }
