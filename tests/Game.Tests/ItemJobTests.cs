@@ -330,4 +330,22 @@ public class ItemJobTests : IDisposable
         Assert.Null(Item(r, 2011002));
         Assert.Equal(50000, r[Prop.silverCoin]);
     }
+
+    // A hero's shards show where they come from (the hero source popup: the stage and the shop), and it closes.
+    [Fact]
+    public void AHerosShardsShowTheirSources()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, Account, Password);
+        players.Accounts[Account].Role.CortegeDebris[110022074] = 5;
+        players.Save(state);
+
+        string[] shown = Shown(Play("click hero\nwait 1s\ncheck PiecePageCheckBox on\nwait 2\nclick HeroRightBtn\nwait 2\nshow\n" +
+            "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
+
+        Assert.Contains("HERO_yingxiongInfoName <dfLabel> \"CORTEGE_NAME_110022074\"", shown[1]);
+        Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"TOLLGATE_NAME_1012\"", shown[1]);
+        Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"source_name_shop_1\"", shown[1]);
+        Assert.Contains("HeroSourcePanel/activity/empty <dfLabel>", shown[1]);
+        Assert.DoesNotContain("HeroSourceUIPanel(Clone)", shown[2]);
+    }
 }
