@@ -107,10 +107,12 @@ namespace GameServer
             r[RolePropertyDef.silverCoin] = 0;
             r[RolePropertyDef.goldCoin] = 0;
             r[RolePropertyDef.vipLevel] = 0;
+            r[RolePropertyDef.vipBagFlag] = 0;
             r[RolePropertyDef.strength] = 0;
             r[RolePropertyDef.energy] = 0;
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
+            r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;
             r.Corteges.Add(hero);

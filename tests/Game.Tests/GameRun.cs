@@ -70,7 +70,8 @@ public static class GameRun
             "\nclick LoginButton\n";
     }
 
-    // A server state file holding one returning player: role created, tutorial done, some currency.
+    // A server state file holding one returning player (added to the file if it exists): role named, tutorial and its
+    // extras done, some currency.
     public static Stand.Players ReturningPlayer(string stateFile, string account, string password, string roleName = "Returner",
         int level = 20, long silver = 50000, long gold = 1000)
     {
@@ -81,6 +82,7 @@ public static class GameRun
         role[Prop.gender] = 1;
         role.Corteges[0][server::cortegePropertyDef.typeId] = Stand.Players.MainHeroType(1);
         role.Corteges[0][server::cortegePropertyDef.level] = level;
+        role[Prop.showType] = Stand.Players.MainHeroType(1);
         role[Prop.silverCoin] = silver;
         role[Prop.goldCoin] = gold;
         role[Prop.strength] = 60;
@@ -88,6 +90,8 @@ public static class GameRun
         // Past every step of the tutorial (Tutorial.stateList has none this high).
         role[Prop.mainGuideStep] = 1000;
         role[Prop.extraGuideStep] = 1000;
+        // and the extra tutorials (Tutorial's extras 1-12) done.
+        for (int extra = 1; extra <= 12; extra++) role.Activities.Add(extra);
         players.Accounts[account] = new Stand.Account { Name = account, Password = CommonUtil.StringToMD5(password), Role = role };
         players.Save(stateFile);
         return players;

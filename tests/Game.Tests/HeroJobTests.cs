@@ -2,18 +2,18 @@ extern alias server;
 
 using System;
 using System.IO;
+using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 using Def = server::cortegePropertyDef;
-using Item = server::ItemPropertyDef;
 
 // Jobs 23-33 (heroes) from the program's start: a returning player logs in, opens the screen from the main city and
 // uses it; the server stand-in answers from the player's state, which the test reads back after the run.
 public class HeroJobTests : IDisposable
 {
     const int Guan = 110013028, Zhang = 110013020, Archer = 110022074, Mage = 110021071;
-    const int LowExpItem = 1090004;
+    const int LowExpItem = 1090004, Sword = 2011001, Helmet = 2021001;
     readonly string state = GameRun.TempPath("state.json");
 
     public void Dispose()
@@ -38,10 +38,7 @@ public class HeroJobTests : IDisposable
 
     static void Bag(Stand.Players players, Stand.Role role, int type, long count)
     {
-        Stand.BagItem item = new Stand.BagItem { Id = players.NextObjectId++ };
-        item[Item.typeId] = type;
-        item[Item.count] = count;
-        role.Bag.Add(item);
+        Stand.ItemHandlers.Give(players, role, type, count);
     }
 
     // Logs in and clicks a main city button; then the test's own commands.
@@ -53,6 +50,20 @@ public class HeroJobTests : IDisposable
     Stand.Role Saved()
     {
         return Stand.Players.Load(state).Accounts["hero"].Role;
+    }
+
+    // What StrDict shows for a key: string.xml, then name_string.xml, else the key itself.
+    static string Str(string key)
+    {
+        foreach (string file in new[] { "string", "name_string" })
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(GameRun.Repo, "Resources", "Config", "string_config", file + ".xml"));
+            XmlNode node = doc.SelectSingleNode("//string[@name='" + key + "']");
+            if (node != null)
+                return node.InnerText;
+        }
+        return key;
     }
 
     static string Last(string output)
@@ -68,7 +79,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
 
-        Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110022074fragment\"", output);
+        Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + Str("fragment") + "\"", output);
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroPowerLine/HeroPowerLabel <dfLabel> \"12/10\"", output);
         Stand.Role role = Saved();
         Assert.Equal(2, role.CortegeDebris[Archer]);
@@ -85,10 +96,10 @@ public class HeroJobTests : IDisposable
         string output = Run(state, "hero", "click HeroIconSprit\nwait 2");
 
         Assert.Contains("HERO_yingxiongInfoLevel <dfLabel> \"10/20\"", output);
-        Assert.Contains("HERO_yingxiongName <dfLabel> \"CORTEGE_NAME_110013028\"", output);
-        Assert.Contains("cortege_property_111: <span style=\"color: #55c828;\">1885</span>", output);
-        Assert.Contains("HERO_yuanfenTitle <dfLabel> \"FATE_NAME_3\"", output);
-        Assert.Contains("HERO_jinengName1 <dfLabel> \"SKILL_NAME_2012\"", output);
+        Assert.Contains("HERO_yingxiongName <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
+        Assert.Contains(Str("cortege_property_111") + ": <span style=\"color: #55c828;\">1885</span>", output);
+        Assert.Contains("HERO_yuanfenTitle <dfLabel> \"" + Str("FATE_NAME_3") + "\"", output);
+        Assert.Contains("HERO_jinengName1 <dfLabel> \"" + Str("SKILL_NAME_2012") + "\"", output);
     }
 
     // Job 25: exp items fed to a hero level it up; closing sends them, the server takes the items and the silver.
@@ -150,11 +161,25 @@ public class HeroJobTests : IDisposable
         string output = Run(state, "zhengrong", "click AddHeroPanel\nwait 2\nclick ChooseBtn\nwait 1s\nshow\n" +
             "click bagua\nwait 2\nclick slot1\nwait 2\nclick ChooseBtn\nwait 1s");
 
-        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"CORTEGE_NAME_110013028\"", output);
-        Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"CORTEGE_NAME_110022074\"", Last(output));
+        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
+        Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.equipOrder]);
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
+    }
+
+    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1).
+    [Fact]
+    public void AutoEquipDressesTheHeroShown()
+    {
+        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); });
+
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+
+        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Last(output));
+        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.All(role.Bag.FindAll(i => i.TypeId == Sword || i.TypeId == Helmet), i => Assert.Equal(1, i[server::ItemPropertyDef.equipOrder]));
     }
 
     // Job 29: the role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
@@ -167,12 +192,12 @@ public class HeroJobTests : IDisposable
             "drag TreeSprite1 Slot1\nwait 1s\ncheck Checkbox2\nwait 2\ndrag TreeSprite5 Slot4\nwait 1s");
 
         Assert.Contains("SkillConfigTreePanel(Clone)/TreeLevelColor1 <dfLabel> \"2\"", Last(output));
-        Assert.Contains("SkillConfigTreePanel(Clone)/Slot4/SlotLabel4 <dfLabel> \"SKILL_NAME_40005\"", Last(output));
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot4/SlotLabel4 <dfLabel> \"" + Str("SKILL_NAME_41102") + "\"", Last(output));
         Stand.Role role = Saved();
-        Assert.Equal(2, role.RoleSkills[40001]);
-        Assert.Equal(40001, role.Corteges[0][Def.bigAttackSkillId]);
+        Assert.Equal(2, role.RoleSkills[41101]);
+        Assert.Equal(41101, role.Corteges[0][Def.bigAttackSkillId]);
         Assert.Equal(2, role.Corteges[0][Def.bigAttackSkillLevel]);
-        Assert.Equal(40005, role.Corteges[0][Def.pvpAutoSkillId]);
+        Assert.Equal(41102, role.Corteges[0][Def.pvpAutoSkillId]);
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
@@ -184,8 +209,8 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
 
-        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"CORTEGE_NAME_110013020\"", output);
-        Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", output);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
+        Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.DoesNotContain("TuJianShouJiBtn", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(new[] { 1 }, role.TakenCombinePrizes);
@@ -201,10 +226,10 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "TuiJian", "click bagua\nwait 1s");
 
-        Assert.Contains("PartyCombine(Clone)/HeroIcon3/HeroName <dfLabel> \"CORTEGE_NAME_110022074\" [gray]", output);
-        Assert.Contains("TuiJianBaGua(Clone)/SlotList/slot1/name <dfLabel> \"CORTEGE_NAME_110021071\" [gray]", output);
-        Assert.Contains("<span style=\"color:#caa892;\">FATE_NAME_3: with CORTEGE_NAME_110013020, cortege_property_111 +<span style=\"color:#69d911;\">150</span></span>", output);
-        Assert.Contains("<span style=\"color:#815846;\">FATE_NAME_4:", output);
+        Assert.Contains("PartyCombine(Clone)/HeroIcon3/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\" [gray]", output);
+        Assert.Contains("TuiJianBaGua(Clone)/SlotList/slot1/name <dfLabel> \"" + Str("CORTEGE_NAME_110021071") + "\" [gray]", output);
+        Assert.Contains("<span style=\"color:#caa892;\">" + Str("FATE_NAME_3") + ": with " + Str("CORTEGE_NAME_110013020") + ", " + Str("cortege_property_111") + " +<span style=\"color:#69d911;\">150</span></span>", output);
+        Assert.Contains("<span style=\"color:#815846;\">" + Str("FATE_NAME_4") + ":", output);
     }
 
     // The rules and mistakes the hero screens check before anything is sent.
@@ -232,7 +257,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_jinjieButton\nwait 2");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"reached_max_rank\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("reached_max_rank") + "\"", Last(output));
         Assert.DoesNotContain("HERO_jinjieRootPanel_fixed", Last(output));
     }
 
@@ -244,7 +269,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroLeftBtn\nwait 2\nclick lowButton\nwait 2\nshow\nclick HERO_qianghuaCloseButton\nwait 1s");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"not_enough_cortege_upgrade_item\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("not_enough_cortege_upgrade_item") + "\"", output);
         Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"10/20\"", output);
         Stand.Role role = Saved();
         Assert.Equal(10, role.Corteges.Find(c => c.TypeId == Guan).Level);
@@ -259,7 +284,7 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroRightBtn\nwait 2\nclick HERO_jinjieConfirm\nwait 1s");
 
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"go_to_buy_sliver\"", Last(output));
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("go_to_buy_sliver") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.FindAll(c => c.TypeId == Guan).Count);
         Assert.Equal(100, role[Prop.silverCoin]);
@@ -273,8 +298,8 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_jinengShengji1\nwait 2\nclick HERO_shengjiButton\nwait 1s");
 
-        Assert.Contains("HERO_shengjiRequirement <dfLabel> \"jinengshengji_tip3\"", output);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"jinengshengji_tip4\"", Last(output));
+        Assert.Contains("HERO_shengjiRequirement <dfLabel> \"" + string.Format(Str("jinengshengji_tip3"), 1) + "\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("jinengshengji_tip4") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.talentSkillLevel]);
         Assert.Equal(50000, role[Prop.silverCoin]);
@@ -288,20 +313,20 @@ public class HeroJobTests : IDisposable
 
         string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"open_less_level\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 5) + "\"", Last(output));
     }
 
     // Job 29: a role skill's next level waits for the player level its limits name; short of it, the hint.
     [Fact]
     public void ARoleSkillBeyondThePlayerLevelIsRefused()
     {
-        Player((p, r) => r.RoleSkills[40001] = 5);
+        Player((p, r) => r.RoleSkills[41101] = 5);
 
         string output = Run(state, "skill", "click TreeSprite1\nwait 2\nclick HERO_shengjiButton\nwait 1s");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"jinengshengji_tip2\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("jinengshengji_tip2") + "\"", Last(output));
         Stand.Role role = Saved();
-        Assert.Equal(5, role.RoleSkills[40001]);
+        Assert.Equal(5, role.RoleSkills[41101]);
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
@@ -330,5 +355,16 @@ public class HeroJobTests : IDisposable
         Assert.DoesNotContain("Tabstrip/advance", output);
         Assert.DoesNotContain("Tabstrip/super", output);
         Assert.Contains("? advance can't be clicked", output);
+    }
+
+    // Job 28: auto-equip with nothing in the bag that fits gets the server's refusal, shown as its tip.
+    [Fact]
+    public void AutoEquipWithNothingToWearIsRefused()
+    {
+        Player((p, r) => { });
+
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"No equipment in the bag fits this hero.\"", Last(output));
     }
 }
