@@ -147,18 +147,18 @@ namespace GameServer
         // Adds count of an item type: onto its stack when it stacks, else as new items. Returns the last item touched.
         public static BagItem Give(Players players, Role r, int typeId, long count)
         {
-            Dictionary<string, string> cfg = ItemConfigs.Item(typeId);
-            BagItem stack = ItemConfigs.Int(cfg, "canStack") == 1 ? r.Bag.Find(i => i.TypeId == typeId) : null;
+            Dictionary<string, string> cfg = Config.Item(typeId);
+            BagItem stack = Config.Int(cfg, "canStack") == 1 ? r.Bag.Find(i => i.TypeId == typeId) : null;
             if (stack != null)
             {
                 stack[ItemPropertyDef.count] += count;
                 return stack;
             }
-            for (long n = 0; n < (ItemConfigs.Int(cfg, "canStack") == 1 ? 1 : count); n++)
+            for (long n = 0; n < (Config.Int(cfg, "canStack") == 1 ? 1 : count); n++)
             {
                 stack = new BagItem { Id = players.NextObjectId++ };
                 stack[ItemPropertyDef.typeId] = typeId;
-                stack[ItemPropertyDef.count] = ItemConfigs.Int(cfg, "canStack") == 1 ? count : 1;
+                stack[ItemPropertyDef.count] = Config.Int(cfg, "canStack") == 1 ? count : 1;
                 stack[ItemPropertyDef.level] = 1;
                 stack[ItemPropertyDef.equipOrder] = 0;
                 stack[ItemPropertyDef.curExp] = 0;
@@ -175,15 +175,15 @@ namespace GameServer
         // request is then refused (noPrecondition) and the client shows its bag-full hint.
         static bool Fits(Change c, int typeId, long count)
         {
-            Dictionary<string, string> cfg = ItemConfigs.Item(typeId);
-            if (ItemConfigs.Int(cfg, "canStack") == 1 && c.R.Bag.Exists(i => i.TypeId == typeId)) return true;
-            bool equip = ItemConfigs.Int(cfg, "subType") >= 1 && ItemConfigs.Int(cfg, "subType") <= 8;
+            Dictionary<string, string> cfg = Config.Item(typeId);
+            if (Config.Int(cfg, "canStack") == 1 && c.R.Bag.Exists(i => i.TypeId == typeId)) return true;
+            bool equip = Config.Int(cfg, "subType") >= 1 && Config.Int(cfg, "subType") <= 8;
             int held = c.R.Bag.FindAll(i =>
             {
-                int sub = ItemConfigs.Int(ItemConfigs.Item(i.TypeId), "subType");
+                int sub = Config.Int(Config.Item(i.TypeId), "subType");
                 return i[ItemPropertyDef.equipOrder] == 0 && (sub >= 1 && sub <= 8) == equip;
             }).Count;
-            if (held + (ItemConfigs.Int(cfg, "canStack") == 1 ? 1 : count) <= (equip ? 150 : 100)) return true;
+            if (held + (Config.Int(cfg, "canStack") == 1 ? 1 : count) <= (equip ? 150 : 100)) return true;
             c.Full = equip ? 3 : 2;
             return false;
         }
@@ -236,19 +236,19 @@ namespace GameServer
         // level past 1, plus the refine bonus (181-189) on the stat it raises, plus talents the level has unlocked.
         public static void Restat(BagItem i)
         {
-            Dictionary<string, string> cfg = ItemConfigs.Item(i.TypeId);
-            int main = ItemConfigs.Int(cfg, "mainType");
+            Dictionary<string, string> cfg = Config.Item(i.TypeId);
+            int main = Config.Int(cfg, "mainType");
             if (main != (int)ItemMainType.equip && main != (int)ItemMainType.tailisman) return;
             long level = i[ItemPropertyDef.level];
             JsonElement delta;
-            bool hasDelta = ItemConfigs.Json("item_delta_data").TryGetProperty(i.TypeId.ToString(), out delta);
+            bool hasDelta = Config.Json("item_delta_data").TryGetProperty(i.TypeId.ToString(), out delta);
             for (int col = 12; col <= 40; col++)
             {
                 int baseId = col < 27 ? 31 + col - 12 : col < 36 ? 51 + col - 27 : 61 + col - 36;
                 int id = baseId <= 37 ? baseId + 160 : baseId <= 39 ? baseId + 166 : baseId <= 45 ? baseId + 158 : baseId + 160;
                 int deltaId = id == 204 || id == 205 ? 0 : id - 120;
                 JsonElement d;
-                long value = (long)ItemConfigs.Number(cfg, col);
+                long value = (long)Config.Number(cfg, col);
                 if (hasDelta && deltaId > 0 && delta.TryGetProperty(deltaId.ToString(), out d))
                     value += (long)(d.GetDouble() * (level - 1));
                 if (value != 0 || (id >= 191 && id <= 205))
@@ -264,7 +264,7 @@ namespace GameServer
             foreach (string t in talents.Split('/'))
             {
                 string[] parts = t.Split('|');
-                JsonElement talent = ItemConfigs.Json("talisman_talent_detail").GetProperty(parts[0]);
+                JsonElement talent = Config.Json("talisman_talent_detail").GetProperty(parts[0]);
                 if (level < int.Parse(parts[1])) continue;
                 int id = (int)Enum.Parse(typeof(ItemPropertyDef), Camel(talent.GetProperty("effect_property").GetString()));
                 i.Data[id] = i.Data.GetValueOrDefault(id) + (long)talent.GetProperty("effect_value").GetDouble();
@@ -293,13 +293,13 @@ namespace GameServer
         {
             BagItem i = c.R.FindItem(c.Long("equip_id"));
             if (i == null) return eMsgResponseType.noItem;
-            Dictionary<string, string> cfg = ItemConfigs.Item(i.TypeId);
+            Dictionary<string, string> cfg = Config.Item(i.TypeId);
             long old = i[ItemPropertyDef.level];
             bool auto = (string)c.Msg["is_auto"] == "1";
             eMsgResponseType result = eMsgResponseType.success;
-            while (i[ItemPropertyDef.level] < ItemConfigs.Int(cfg, "topLevel"))
+            while (i[ItemPropertyDef.level] < Config.Int(cfg, "topLevel"))
             {
-                JsonElement cost = ItemConfigs.Json("equip_upgrade_base_cost").GetProperty(cfg["rarity"])[(int)i[ItemPropertyDef.level] - 1];
+                JsonElement cost = Config.Json("equip_upgrade_base_cost").GetProperty(cfg["rarity"])[(int)i[ItemPropertyDef.level] - 1];
                 int item = cost.GetProperty("need_item").GetInt32(), money = cost.GetProperty("need_money").GetInt32();
                 if (c.R.CountOf(UpgradeItem) < item) result = eMsgResponseType.noEnoughItem;
                 else if (c.R[RolePropertyDef.silverCoin] < money) result = eMsgResponseType.noEnoughSilver;
@@ -327,8 +327,8 @@ namespace GameServer
             BagItem i = c.R.FindItem(c.Long("equip_id"));
             if (i == null) return eMsgResponseType.noItem;
             int type = int.Parse((string)c.Msg["type"]), count = int.Parse((string)c.Msg["count"]);
-            Dictionary<string, string> cfg = ItemConfigs.Item(i.TypeId);
-            int subType = ItemConfigs.Int(cfg, "subType");
+            Dictionary<string, string> cfg = Config.Item(i.TypeId);
+            int subType = Config.Int(cfg, "subType");
             if (subType < 1 || subType > 5 || type < 0 || type > 2 || count < 1) return eMsgResponseType.illegalParams;
             if (c.R.CountOf(RefineStone) < count) return eMsgResponseType.noEnoughItem;
             if (type == 1 && !Pay(c, RolePropertyDef.silverCoin, 1000L * count)) return eMsgResponseType.noEnoughSilver;
@@ -337,10 +337,10 @@ namespace GameServer
             Dictionary<int, long> roll = new Dictionary<int, long>();
             Dictionary<string, object> shown = new Dictionary<string, object>();
             long level = i[ItemPropertyDef.level];
-            foreach (JsonProperty p in ItemConfigs.Json("equip_intensify_top_value_base")[subType - 1].GetProperty(cfg["rarity"]).EnumerateObject())
+            foreach (JsonProperty p in Config.Json("equip_intensify_top_value_base")[subType - 1].GetProperty(cfg["rarity"]).EnumerateObject())
             {
                 int id = int.Parse(p.Name);
-                long top = (long)(p.Value.GetDouble() + ItemConfigs.Json("equip_intensify_top_value_plus")[subType - 1]
+                long top = (long)(p.Value.GetDouble() + Config.Json("equip_intensify_top_value_plus")[subType - 1]
                     .GetProperty(cfg["rarity"]).GetProperty(p.Name).GetDouble() * (level - 1));
                 long now = i.Data.GetValueOrDefault(id), value = now;
                 for (int n = 0; n < count; n++)
@@ -375,9 +375,9 @@ namespace GameServer
             long des = c.Long("des_order");
             if (i == null) return eMsgResponseType.noItem;
             if (des < 0 || des > 6) return eMsgResponseType.errorOrder;
-            int index = ItemConfigs.Int(ItemConfigs.Item(i.TypeId), "equipIndex");
+            int index = Config.Int(Config.Item(i.TypeId), "equipIndex");
             BagItem worn = c.R.Bag.Find(o => o != i && o[ItemPropertyDef.equipOrder] == des && des > 0
-                && ItemConfigs.Int(ItemConfigs.Item(o.TypeId), "equipIndex") == index);
+                && Config.Int(Config.Item(o.TypeId), "equipIndex") == index);
             if (worn != null)
             {
                 worn[ItemPropertyDef.equipOrder] = i[ItemPropertyDef.equipOrder];
@@ -393,7 +393,7 @@ namespace GameServer
         {
             string drawing = (string)c.Msg["drawing_item"];
             JsonElement f;
-            if (!ItemConfigs.Json("equip_compose_formula").TryGetProperty(drawing, out f)) return eMsgResponseType.illegalParams;
+            if (!Config.Json("equip_compose_formula").TryGetProperty(drawing, out f)) return eMsgResponseType.illegalParams;
             int material = f.GetProperty("material_item").GetInt32(), need = f.GetProperty("cost_material").GetInt32();
             if (c.R.CountOf(int.Parse(drawing)) < 1 || c.R.CountOf(material) < need) return eMsgResponseType.noEnoughItem;
             if (!Fits(c, f.GetProperty("output_item").GetInt32(), 1)) return eMsgResponseType.noPrecondition;
@@ -408,7 +408,7 @@ namespace GameServer
 
         static JsonElement TalismanLevel(int subType, string rarity, long level)
         {
-            return ItemConfigs.Json("talisman_upgrade_cost").GetProperty(subType.ToString()).GetProperty(rarity)[(int)level - 1];
+            return Config.Json("talisman_upgrade_cost").GetProperty(subType.ToString()).GetProperty(rarity)[(int)level - 1];
         }
 
         // eMEIUpgradeTalisman {talisman_order, talisman_id, item_list{n:{id, order}}}: the fed talismans' exp (their own,
@@ -417,18 +417,18 @@ namespace GameServer
         {
             BagItem t = c.R.FindItem(c.Long("talisman_id"));
             if (t == null) return eMsgResponseType.noItem;
-            Dictionary<string, string> cfg = ItemConfigs.Item(t.TypeId);
-            int subType = ItemConfigs.Int(cfg, "subType"), top = ItemConfigs.Int(cfg, "topLevel");
+            Dictionary<string, string> cfg = Config.Item(t.TypeId);
+            int subType = Config.Int(cfg, "subType"), top = Config.Int(cfg, "topLevel");
             List<BagItem> food = new List<BagItem>();
             long exp = 0;
             foreach (object o in ((Dictionary<string, object>)c.Msg["item_list"]).Values)
             {
                 BagItem f = c.R.FindItem(long.Parse((string)((Dictionary<string, object>)o)["id"]));
                 if (f == null || f == t || food.Contains(f) || f[ItemPropertyDef.equipOrder] != 0) return eMsgResponseType.illegalParams;
-                Dictionary<string, string> fc = ItemConfigs.Item(f.TypeId);
-                exp += ItemConfigs.Int(fc, "itemExp") + f[ItemPropertyDef.curExp];
+                Dictionary<string, string> fc = Config.Item(f.TypeId);
+                exp += Config.Int(fc, "itemExp") + f[ItemPropertyDef.curExp];
                 for (int lv = 1; lv < f[ItemPropertyDef.level]; lv++)
-                    exp += TalismanLevel(ItemConfigs.Int(fc, "subType"), fc["rarity"], lv).GetProperty("exp").GetInt32();
+                    exp += TalismanLevel(Config.Int(fc, "subType"), fc["rarity"], lv).GetProperty("exp").GetInt32();
                 food.Add(f);
             }
             if (food.Count == 0) return eMsgResponseType.illegalParams;
@@ -458,11 +458,11 @@ namespace GameServer
         {
             BagItem t = c.R.FindItem(c.Long("id"));
             if (t == null) return eMsgResponseType.noItem;
-            Dictionary<string, string> cfg = ItemConfigs.Item(t.TypeId);
-            int subType = ItemConfigs.Int(cfg, "subType"), quality = ItemConfigs.Int(cfg, "quality");
+            Dictionary<string, string> cfg = Config.Item(t.TypeId);
+            int subType = Config.Int(cfg, "subType"), quality = Config.Int(cfg, "quality");
             long level = t[ItemPropertyDef.intensifyLevel];
             if (level >= 30) return eMsgResponseType.outofLimit;
-            JsonElement cost = ItemConfigs.Json("talisman_intensify_cost").GetProperty(subType.ToString())[quality - 1].GetProperty(level.ToString());
+            JsonElement cost = Config.Json("talisman_intensify_cost").GetProperty(subType.ToString())[quality - 1].GetProperty(level.ToString());
             int need = cost.GetProperty("need_item").GetInt32();
             int material = quality == 1 ? (subType == (int)ItemSubType.horse ? HorseRefineItem : BookRefineItem) : t.TypeId;
             List<BagItem> copies = c.R.Bag.FindAll(o => o.TypeId == material && o != t && o[ItemPropertyDef.equipOrder] == 0);
@@ -482,9 +482,9 @@ namespace GameServer
         {
             BagItem j = c.R.FindItem(c.Long("id"));
             if (j == null) return eMsgResponseType.noItem;
-            Dictionary<string, string> cfg = ItemConfigs.Item(j.TypeId);
-            if (j[ItemPropertyDef.level] >= ItemConfigs.Int(cfg, "topLevel")) return eMsgResponseType.outofLimit;
-            JsonElement cost = ItemConfigs.Json("jewellery_upgrade_cost").GetProperty(cfg["rarity"])[(int)j[ItemPropertyDef.level] - 1];
+            Dictionary<string, string> cfg = Config.Item(j.TypeId);
+            if (j[ItemPropertyDef.level] >= Config.Int(cfg, "topLevel")) return eMsgResponseType.outofLimit;
+            JsonElement cost = Config.Json("jewellery_upgrade_cost").GetProperty(cfg["rarity"])[(int)j[ItemPropertyDef.level] - 1];
             if (c.R.CountOf(Hammer) < cost.GetProperty("need_item").GetInt32()) return eMsgResponseType.noEnoughItem;
             if (!Pay(c, RolePropertyDef.silverCoin, cost.GetProperty("need_money").GetInt32())) return eMsgResponseType.noEnoughSilver;
             Take(c, Hammer, cost.GetProperty("need_item").GetInt32());
@@ -505,14 +505,14 @@ namespace GameServer
             long count = c.Long("item_count");
             if (i == null) return eMsgResponseType.noItem;
             if (count < 1 || i[ItemPropertyDef.count] < count) return eMsgResponseType.noEnoughItem;
-            Dictionary<string, string> cfg = ItemConfigs.Item(i.TypeId);
+            Dictionary<string, string> cfg = Config.Item(i.TypeId);
             Dictionary<string, object> gains = new Dictionary<string, object>();
-            int use = ItemConfigs.Int(cfg, "canUse");
+            int use = Config.Int(cfg, "canUse");
             if (use == (int)ItemCanUseType.normal)
             {
                 foreach (RolePropertyDef p in new[] { RolePropertyDef.strength, RolePropertyDef.energy })
                 {
-                    long plus = ItemConfigs.Int(cfg, p == RolePropertyDef.strength ? "strengthPlus" : "energyPlus") * count;
+                    long plus = Config.Int(cfg, p == RolePropertyDef.strength ? "strengthPlus" : "energyPlus") * count;
                     if (plus == 0) continue;
                     c.R[p] += plus;
                     c.RoleChanged.Add(p);
@@ -522,7 +522,7 @@ namespace GameServer
             else if (use == (int)ItemCanUseType.selectBag)
             {
                 JsonElement chosen = default(JsonElement);
-                foreach (JsonElement e in ItemConfigs.Json("select_bag_inclusion").GetProperty(i.TypeId.ToString()).GetProperty("inclusion").EnumerateArray())
+                foreach (JsonElement e in Config.Json("select_bag_inclusion").GetProperty(i.TypeId.ToString()).GetProperty("inclusion").EnumerateArray())
                     if (e.GetProperty("order").GetInt32().ToString() == (string)c.Msg["extra_data"]) chosen = e;
                 if (chosen.ValueKind == JsonValueKind.Undefined || count != 1) return eMsgResponseType.illegalParams;
                 if (!Fits(c, chosen.GetProperty("attach_type").GetInt32(), chosen.GetProperty("attach_count").GetInt32())) return eMsgResponseType.noPrecondition;
@@ -555,7 +555,7 @@ namespace GameServer
             if (c.R[bought] >= VipLimit(c.R, strength ? VipProperty.strengthItemBuyCountLimit : VipProperty.energyItemBuyCountLimit))
                 return eMsgResponseType.outofLimit;
             if (!Fits(c, typeId, 1)) return eMsgResponseType.noPrecondition;
-            JsonElement prices = ItemConfigs.Json(strength ? "strength_item_price_config" : "energy_item_price_config");
+            JsonElement prices = Config.Json(strength ? "strength_item_price_config" : "energy_item_price_config");
             int price = prices[(int)Math.Min(c.R[bought], prices.GetArrayLength() - 1)].GetInt32();
             if (!Pay(c, RolePropertyDef.goldCoin, price)) return eMsgResponseType.noEnoughGold;
             c.R[bought]++;
@@ -621,7 +621,7 @@ namespace GameServer
     }
 
     // The client's item_base rows (by type id, column name -> text) and json configs, read once from its Resources/.
-    public static class ItemConfigs
+    public static class Config
     {
         static readonly Dictionary<string, JsonElement> json = new Dictionary<string, JsonElement>();
         static Dictionary<int, Dictionary<string, string>> items;
