@@ -2,6 +2,7 @@ extern alias server;
 
 using System;
 using System.IO;
+using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -56,6 +57,20 @@ public class ItemJobTests : IDisposable
         return Stand.Players.Load(state).Accounts[Account].Role;
     }
 
+    // What StrDict shows for a key: string.xml, then name_string.xml, else the key itself.
+    static string Str(string key)
+    {
+        foreach (string file in new[] { "string", "name_string" })
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(GameRun.Repo, "Resources", "Config", "string_config", file + ".xml"));
+            XmlNode node = doc.SelectSingleNode("//string[@name='" + key + "']");
+            if (node != null)
+                return node.InnerText;
+        }
+        return key;
+    }
+
     static string[] Shown(string output)
     {
         return output.Split("== shown:");
@@ -80,17 +95,17 @@ public class ItemJobTests : IDisposable
             "wait 2\nshow\nclick CloseBtn\nclick Close_itemlist_btn\nwait 2\nclick zhengrong\nwait 1s\nclick HeroCell1\nwait 5\nclick Equip1\n" +
             "wait 5\nclick ReplaceBtn\nwait 5\nshow\nclick ChooseBtn\nwait 1s\nshow"));
 
-        Assert.Contains("WeaponPage/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_2011001\"", shown[1]);
+        Assert.Contains("WeaponPage/EquipSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", shown[1]);
         Assert.Contains("WeaponPage/EquipSlot(Clone)/Equiped <dfSprite>", shown[1]);
-        Assert.Contains("WeaponPage/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_2011002\"", shown[1]);
+        Assert.Contains("WeaponPage/EquipSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_2011002") + "\"", shown[1]);
         Assert.Contains("root_panel/BGNumber <dfLabel> \"2/150\"", shown[1]);
-        Assert.Contains("BasicInfo/name <dfLabel> \"ITEM_NAME_2021001\"", shown[2]);
+        Assert.Contains("BasicInfo/name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", shown[2]);
         Assert.Contains("AttrPanel/attr1/base <dfLabel> \"300\"", shown[2]);
         Assert.Contains("AttrPanel/attr2/base <dfLabel> \"50\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"IntensifyTip\"", shown[2]);
-        Assert.Contains("BasicInfo/OwnerDesc <dfLabel> \"(zhuangbeiyuReturner)\"", shown[3]);
-        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_2011002\"", shown[3]);
-        Assert.Contains("EquipList/Equip1/namebg/Name <dfLabel> \"ITEM_NAME_2011002\"", shown[4]);
+        Assert.Contains("BasicInfo/OwnerDesc <dfLabel> \"(" + Str("zhuangbeiyu") + "Returner)\"", shown[3]);
+        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_2011002") + "\"", shown[3]);
+        Assert.Contains("EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011002") + "\"", shown[4]);
         Assert.DoesNotContain("AllEquipList(Clone)", shown[4]);
         Stand.Role r = Saved();
         Assert.Equal(1, Item(r, 2011002)[ItemProp.equipOrder]);
@@ -159,10 +174,10 @@ public class ItemJobTests : IDisposable
         string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nshow\nclick ComposeButtonOK\nwait 3s\nshow"));
 
         Assert.Contains("ComposeCountText <dfLabel> \"5/5\"", shown[1]);
-        Assert.Contains("ComposeTipText <dfLabel> \"Materials ready.\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_2011002x1\"", shown[2]);
+        Assert.Contains("ComposeTipText <dfLabel> \"" + Str("compose_enough_material") + "\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_2011002") + "x1\"", shown[2]);
         Assert.Contains("ComposeCountText1 <dfLabel> \"0/1\"", shown[2]);
-        Assert.Contains("ComposeTipText <dfLabel> \"Not enough materials.\"", shown[2]);
+        Assert.Contains("ComposeTipText <dfLabel> \"" + Str("compose_less_material") + "\"", shown[2]);
         Assert.Contains("ComposeButtonOK <dfButton> [disabled]", shown[2]);
         Stand.Role r = Saved();
         Assert.Null(Item(r, 4011002));
@@ -185,7 +200,7 @@ public class ItemJobTests : IDisposable
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"haimeifangrucailiao\"", shown[1]);
         Assert.Contains("EquipUpgradePanel/ExpAdd <dfLabel> \"100\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[2]);
-        Assert.Contains("EquipRefinePanel/AttrPanel/value <dfLabel> \"talisman_refine_level1", shown[2]);
+        Assert.Contains("EquipRefinePanel/AttrPanel/value <dfLabel> \"" + Str("talisman_refine_level") + "1", shown[2]);
         Stand.Role r = Saved();
         Stand.BagItem horse = Item(r, 3061001);
         Assert.Equal(2, horse[ItemProp.level]);
@@ -224,13 +239,13 @@ public class ItemJobTests : IDisposable
         string[] shown = Shown(Play("click daoju\nwait 5\nshow\nclick InfoPic 1\nwait 2\nclick Ensure\nwait 2s\nclick InfoPic 1\nwait 2\n" +
             "click ButtonOK\nclick back 2\nclick ButtonOK\nwait 1s\nclick Other\nwait 2\nshow"));
 
-        Assert.Contains("PropSlot(Clone)/Name <dfLabel> \"ITEM_NAME_1100001\"", shown[1]);
+        Assert.Contains("PropSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_1100001") + "\"", shown[1]);
         Assert.Contains("PropSlot(Clone)/Count <dfLabel> \"3\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Stamina +15\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("you_get_strength_number"), 15) + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"select_hero_fisrt\"", shown[2]);
-        Assert.Contains("OtherPage/PropSlot(Clone)/Name <dfLabel> \"ITEM_NAME_1090002\"", shown[2]);
+        Assert.Contains("OtherPage/PropSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_1090002") + "\"", shown[2]);
         Assert.Contains("OtherPage/PropSlot(Clone)/Count <dfLabel> \"10\"", shown[2]);
-        Assert.DoesNotContain("ITEM_NAME_1140001", shown[2]);
+        Assert.DoesNotContain(Str("ITEM_NAME_1140001"), shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(60 + 15, r[Prop.strength]);
         Assert.Null(Item(r, 1100001));
@@ -248,10 +263,10 @@ public class ItemJobTests : IDisposable
         string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeOutputIcon\nwait 2\nshow\n" +
             "click EquipSourcePanel/activity/0\nclick EquipSourcePanel/tollgate/0\nwait 2\nshow\nlog"));
 
-        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"TOLLGATE_NAME_1011\"", shown[1]);
-        Assert.Contains("EquipSourcePanel/activity/0/Label <dfLabel> \"source_name_activity_1\"", shown[1]);
+        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1011") + "\"", shown[1]);
+        Assert.Contains("EquipSourcePanel/activity/0/Label <dfLabel> \"" + Str("source_name_activity_1") + "\"", shown[1]);
         Assert.Contains("EquipSourcePanel/shop/empty <dfLabel>", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 30 to open this.\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("activity_less_level"), 30) + "\"", shown[2]);
         Assert.Contains("SetTargetTollgate requestMapID: 1 requestTollgateID: 1011", shown[2]);
     }
 
@@ -321,8 +336,8 @@ public class ItemJobTests : IDisposable
 
         string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeButtonOK\nwait 1s\nshow\nclick RightButton\nwait 5\nshow"));
 
-        Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"equip_is_max_count\"", shown[1]);
-        Assert.Contains("package_full_hint(Clone)/RightButton <dfButton> \"jmp_equip\"", shown[1]);
+        Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"" + Str("equip_is_max_count") + "\"", shown[1]);
+        Assert.Contains("package_full_hint(Clone)/RightButton <dfButton> \"" + Str("jmp_equip") + "\"", shown[1]);
         Assert.Contains("root_panel/BGNumber <dfLabel> \"150/150\"", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(1, Item(r, 4011002)[ItemProp.count]);
@@ -342,9 +357,9 @@ public class ItemJobTests : IDisposable
         string[] shown = Shown(Play("click hero\nwait 1s\ncheck PiecePageCheckBox on\nwait 2\nclick HeroRightBtn\nwait 2\nshow\n" +
             "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
 
-        Assert.Contains("HERO_yingxiongInfoName <dfLabel> \"CORTEGE_NAME_110022074\"", shown[1]);
-        Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"TOLLGATE_NAME_1012\"", shown[1]);
-        Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"source_name_shop_1\"", shown[1]);
+        Assert.Contains("HERO_yingxiongInfoName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", shown[1]);
+        Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1012") + "\"", shown[1]);
+        Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/activity/empty <dfLabel>", shown[1]);
         Assert.DoesNotContain("HeroSourceUIPanel(Clone)", shown[2]);
     }
