@@ -253,8 +253,8 @@ public class ItemJobTests : IDisposable
         Assert.Equal(10, Item(r, 1090002)[ItemProp.count]);
     }
 
-    // Job 41: the forged item's sources: a stage open at the player's level is jumped to; an activity from level 30
-    // gets the code's own hint.
+    // Job 41: the forged item's sources: a stage open at the player's level is jumped to (the campaign screen opens on
+    // its map with the stage's list); an activity from level 30 gets the code's own hint.
     [Fact]
     public void WhereToGetItJumpsToItsSource()
     {
@@ -268,6 +268,7 @@ public class ItemJobTests : IDisposable
         Assert.Contains("EquipSourcePanel/shop/empty <dfLabel>", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("activity_less_level"), 30) + "\"", shown[2]);
         Assert.Contains("SetTargetTollgate requestMapID: 1 requestTollgateID: 1011", shown[2]);
+        Assert.Contains("TollgateView/TollgatePanel(Clone)/RootPanel/Scroll/SubLevelContainer(Clone)", shown[2]);
     }
 
     // The server refuses what the player can't pay for with the refusal's tip, and changes nothing.
