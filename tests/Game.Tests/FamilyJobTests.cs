@@ -68,4 +68,68 @@ public class FamilyJobTests : IDisposable
         Assert.Equal(2, tigers.Icon);
         Assert.Equal(4, Assert.Single(tigers.Members).Rank);
     }
+
+    // A member opening the family building goes straight to the family's hall, from the server's pushes.
+    [Fact]
+    public void AMemberGoesStraightToTheFamilysHall()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Bulletin = "Hunt", Exp = 250, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nshow");
+
+        Assert.Contains("== shown: scene juntuan".Substring(11), shown[1]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Wolves\"", shown[1]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/ExpLabel <dfLabel> \"25%\"", shown[1]);
+        Assert.DoesNotContain("FamilyJoinPanel", shown[1]);
+    }
+
+    // Job 61: the family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
+    // limit (none at VIP 0) gives the code's own message.
+    [Fact]
+    public void AMemberOpensTheFamilyBoss()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r.ClanBossAttacks = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } }, BossHp = new long[] { 50000, -1, -1, 0 } });
+        });
+
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nshow\nclick PlusButton\nwait 1\nshow");
+
+        Assert.Contains("FamilyBossUIView(Clone)/RootPanel/nandunumber <dfLabel> \"1\"", shown[1]);
+        Assert.Contains("FamilyBossUIView(Clone)/RootPanel/exp_value <dfLabel> \"37%\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_buy_count_desc1\"", shown[2]);
+    }
+
+    // Job 59: the hall building opens the hall from the server's data: the members, each a row; praising the other member
+    // is kept by the server and shown when the hall opens again; praising back with no one's praise gives the code's hint.
+    [Fact]
+    public void AMemberPraisesAnotherInTheHall()
+    {
+        long otherId = 0;
+        World((players, r) =>
+        {
+            Stand.Players other = GameRun.ReturningPlayer(state, "mate", "pw1234", "Mate", 20);
+            players.Accounts["mate"] = other.Accounts["mate"];
+            otherId = other.Accounts["mate"].Role.Id;
+            players.Accounts["mate"].Role.ClanId = r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 }, new Stand.ClanMember { RoleId = otherId, Rank = 1 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick dating\nwait 1s\nshow\nclick oneFamilymemberPanel(Clone)/HuizanButton\nwait 1\nshow\n" +
+            "click DianzanButton\nwait 1s\nclick FamilyHallPanel(Clone)/CloseButton\nclick dating\nwait 1s\nshow");
+
+        Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"hui_zan_null\"", shown[2]);
+        Assert.Contains("oneFamilymemberPanel(Clone)/AlreadySprite <dfSprite>", shown[3]);
+        Assert.DoesNotContain("DianzanButton", shown[3]);
+        Stand.Players saved = Saved();
+        Assert.Equal(new[] { otherId }, saved.Accounts["fam"].Role.ClanPraiseOthers);
+        Assert.Equal(saved.Accounts["fam"].Role.Id, Assert.Single(saved.Accounts["mate"].Role.ClanPraisedBy).RoleId);
+    }
 }
