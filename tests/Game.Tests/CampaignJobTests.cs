@@ -35,7 +35,7 @@ public class CampaignJobTests : IDisposable
     }
 
     // A player of the central plains: three of map 1's stars (one spent on the first rank), Luoyang (10001) taken and guarded
-    // for three hours by Wu Guang; Qing Bu free to guard.
+    // for three hours by a hero (110013020); another (110013028) free to guard.
     static void Plains(Stand.Players players, Stand.Role r)
     {
         FirstWon(r);
@@ -144,6 +144,30 @@ public class CampaignJobTests : IDisposable
         Assert.Equal(0, role[Prop.strength]);
     }
 
+    // A challenge token, while the player has one, refills a tollgate's attempts instead of gold.
+    [Fact]
+    public void AChallengeTokenRefillsATollgatesAttempts()
+    {
+        Player(20, 0, null, (players, r) =>
+        {
+            FirstWon(r);
+            r.Tollgates[1011].FightCount = 10;
+            Stand.ItemHandlers.Give(players, r, 1090012, 1);
+        });
+
+        string output = Play(Gate + "click \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 1\nshow\nclick Ensure\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("FlushCountPanel/Bkg/Count <dfRichTextLabel> \"You have 1 challenge tokens. Use one to refill the attempts?\"", shown[1]);
+        Assert.Contains("LabelPanel/Challenge/Count <dfLabel> \"10/10\"", shown[2]);
+
+        Stand.Role role = Saved();
+        Assert.Equal(0, role.Tollgates[1011].FightCount);
+        Assert.Equal(0, role.CountOf(1090012));
+        Assert.Equal(1000, role[Prop.goldCoin]);
+        Assert.Equal(0, role.TodayBuyTollgateCount);
+    }
+
     // What the tollgate screen refuses itself: a sweep below level 18, a fight with no attempts left and none to buy at VIP 0,
     // a star prize the map has too few stars for, a map not open yet. Nothing changes.
     [Fact]
@@ -189,7 +213,7 @@ public class CampaignJobTests : IDisposable
 
         string[] shown = Shown(output);
         Assert.Contains("ProgressBarBack/TotalSilver <dfLabel> \"150", shown[1]);
-        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"Wu Guang\"", output);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"CORTEGE_NAME_110013020\"", output);
         Assert.Contains("officer_level/cur_level <dfLabel> \"Magistrate\"", shown[2]);
         Assert.Contains("panel/my_star/value <dfLabel> \"1\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough stars.\"", shown[2]);
@@ -227,16 +251,16 @@ public class CampaignJobTests : IDisposable
             "click 10001\nwait 1\nclick attack\nwait 1\nclick attack_button\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"Qing Bu\"", shown[1]);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"CORTEGE_NAME_110013028\"", shown[1]);
         Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[2]);
         Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[2]);
         Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[3]);
         Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"1\"", shown[4]);
 
         Stand.Role role = Saved();
-        Stand.Cortege qingBu = role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013028);
-        Assert.Equal(qingBu.Id, role.Cities[10001].GuardId);
-        Assert.Equal(10001, qingBu[server::cortegePropertyDef.taishouOrder]);
+        Stand.Cortege newGuard = role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013028);
+        Assert.Equal(newGuard.Id, role.Cities[10001].GuardId);
+        Assert.Equal(10001, newGuard[server::cortegePropertyDef.taishouOrder]);
         Assert.Equal(0, role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013020)[server::cortegePropertyDef.taishouOrder]);
         Assert.Equal(2, role.CountOf(1090015));
         Assert.Equal(990, role[Prop.goldCoin]);
