@@ -263,13 +263,8 @@ public class ItemJobTests : IDisposable
         string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeOutputIcon\nwait 2\nshow\n" +
             "click EquipSourcePanel/activity/0\nclick EquipSourcePanel/tollgate/0\nwait 2\nshow\nlog"));
 
-<<<<<<< HEAD
         Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1011") + "\"", shown[1]);
         Assert.Contains("EquipSourcePanel/activity/0/Label <dfLabel> \"" + Str("source_name_activity_1") + "\"", shown[1]);
-=======
-        Assert.Contains("EquipSourcePanel/tollgate/0/Label <dfLabel> \"Village Gate\"", shown[1]);
-        Assert.Contains("EquipSourcePanel/activity/0/Label <dfLabel> \"source_name_activity_1\"", shown[1]);
->>>>>>> campaign
         Assert.Contains("EquipSourcePanel/shop/empty <dfLabel>", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("activity_less_level"), 30) + "\"", shown[2]);
         Assert.Contains("SetTargetTollgate requestMapID: 1 requestTollgateID: 1011", shown[2]);
