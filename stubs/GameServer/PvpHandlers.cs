@@ -13,6 +13,8 @@ namespace GameServer
         public List<TopNews> TopNews = new List<TopNews>();
         // The day (days since 1970) the training-ground counts were last given out.
         public long ShachangDay;
+        // The training-ground fight handed out and not reported yet (0: none), its side and difficulty.
+        public int ShachangFightId, ShachangType, ShachangLevel;
     }
 
     public class TopNews
@@ -36,6 +38,8 @@ namespace GameServer
             server.Events[eMsgEventID.msgEventID_GetHeroTopTop20List] = Top20;
             server.Events[eMsgEventID.msgEventID_GetHeroTopRelation] = Relation;
             server.Events[eMsgEventID.eMsg_CMShachangBuyFight] = ShachangBuy;
+            server.Events[eMsgEventID.eMsg_CMShachangFight] = ShachangFight;
+            server.Events[eMsgEventID.eMsg_CMShachangResult] = ShachangResult;
         }
 
         static Dictionary<string, object> D()
@@ -168,6 +172,71 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.eRequest_SHACHANGBUYFIGHT, answer, D());
+        }
+
+        // gsShachangdianbingFightRequest {type, level}: eRequest_SHACHANGFIGHT, refused below the difficulty's min_level or
+        // with no entries left on that side; else the fight against the side's troops (a soldier type each), at the difficulty as their level.
+        static void ShachangFight(Session s, Dictionary<string, object> msg)
+        {
+            int type = Convert.ToInt32(msg["type"]), level = Convert.ToInt32(msg["level"]);
+            eMsgResponseType answer = eMsgResponseType.success;
+            Dictionary<string, object> fight = null;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (type < 1 || type > 2 || level < 1 || level > 3)
+                    answer = eMsgResponseType.illegalParams;
+                else
+                {
+                    int minLevel = Config.Json("shachangdianbing_config").GetProperty(type.ToString()).GetProperty("min_level")[level - 1].GetInt32();
+                    if (r[RolePropertyDef.Level] < minLevel)
+                        answer = eMsgResponseType.roleLessLevel;
+                    else if (r[type == 1 ? RolePropertyDef.shachangdianbingWuCanCount : RolePropertyDef.shachangdianbingWenCanCount] <= 0)
+                        answer = eMsgResponseType.noAttackCount;
+                    else
+                    {
+                        r.ShachangFightId = FightHandlers.nextFightId++;
+                        r.ShachangType = type;
+                        r.ShachangLevel = level;
+                        fight = FightHandlers.FightData(r, (int)(type == 1 ? FightType.shachangdianbingFightWu : FightType.shachangdianbingFightWen),
+                            r.ShachangFightId, Random.Shared.Next(1, int.MaxValue), new[] { new[] { 300010001 + type, 300010001 + type } }, level);
+                    }
+                }
+            }
+            s.SendCommon(eMsgRequestType.eRequest_SHACHANGFIGHT, answer, D());
+            if (fight != null)
+                s.Send(eMsgEventID.eMsgEventID_FightData, fight);
+        }
+
+        // gsShachangdianbingFightFinished {type, fight_id, level, is_win, skill_series}: a win of the fight handed out takes an
+        // entry and pays the difficulty's shachangdianbing_prize. Reply eRequest_SHACHANGFINISH {is_win, prize_list}.
+        static void ShachangResult(Session s, Dictionary<string, object> msg)
+        {
+            bool win = Convert.ToString(msg["is_win"]) == "1";
+            eMsgResponseType answer = eMsgResponseType.success;
+            Dictionary<string, object> prizes = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (r.ShachangFightId == 0 || r.ShachangFightId != Convert.ToInt32(msg["fight_id"]) || r.ShachangType != Convert.ToInt32(msg["type"])
+                    || r.ShachangLevel != Convert.ToInt32(msg["level"]))
+                {
+                    answer = eMsgResponseType.illegalParams;
+                    win = false;
+                }
+                if (win)
+                {
+                    RolePush.AddProperty(s, r, r.ShachangType == 1 ? RolePropertyDef.shachangdianbingWuCanCount : RolePropertyDef.shachangdianbingWenCanCount, -1);
+                    foreach (JsonElement p in Config.Json("shachangdianbing_prize")[r.ShachangType - 1][r.ShachangLevel - 1].GetProperty("prize_list").EnumerateArray())
+                    {
+                        int o = p.GetProperty("object_type").GetInt32(), a = p.GetProperty("attach_type").GetInt32(), n = p.GetProperty("attach_count").GetInt32();
+                        RolePush.Grant(s, s.Server.Players, r, o, a, n);
+                        prizes[(prizes.Count + 1).ToString()] = new Dictionary<string, object> { { "object_type", o }, { "attach_type", a }, { "attach_count", n } };
+                    }
+                }
+                r.ShachangFightId = 0;
+            }
+            s.SendCommon(eMsgRequestType.eRequest_SHACHANGFINISH, answer, new Dictionary<string, object> { { "is_win", win ? 1 : 0 }, { "prize_list", prizes } });
         }
     }
 }

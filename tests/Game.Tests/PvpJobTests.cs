@@ -88,4 +88,30 @@ public class PvpJobTests : IDisposable
         Assert.Equal(1, role[Prop.shachangdianbingWuBuyCount]);
         Assert.Equal(980, role[Prop.goldCoin]);
     }
+
+    // Job 67: the muster's fight: a side with no entries left is refused by the screen; the other is fought at the difficulty
+    // the role's level allows (at triple speed) and won, taking an entry and paying that difficulty's prize.
+    [Fact]
+    public void TheMusterFightTakesAnEntryAndPaysItsPrize()
+    {
+        Player(20, r =>
+        {
+            r.ShachangDay = Stand.Players.Now() / 86400;
+            r[Prop.shachangdianbingWuCanCount] = 2;
+            r[Prop.vipLevel] = 2;
+        });
+
+        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 4\nwait 1\n" +
+            "click Goin 2\nwait 1\nclick SureBtn\nwait 1\nshow\nclick \"DianBingDetail/CloseBtn\"\nclick Goin\nwait 1\nclick SureBtn\n" +
+            "wait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 18s\nclick continue_panel\nwait 2s\nshow\nclick continue_panel\nwait 3s\nshow", data, state);
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("DianBingDetail/Title/TitleText <dfLabel> \"wendebingchang\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"no_fight_count\"", shown[1]);
+        Assert.Contains("Reward_odd(Clone)/reward_name1 <dfLabel> \"Silver\\nx2000\"", shown[2]);
+        Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 1/2\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(1, role[Prop.shachangdianbingWuCanCount]);
+        Assert.Equal(52000, role[Prop.silverCoin]);
+        Assert.Equal(0, role.ShachangFightId);
+    }
 }
