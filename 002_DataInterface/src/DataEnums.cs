@@ -205,7 +205,8 @@ public enum eATTACH_OBJECT
 
 public enum eAttachType
 {
-    item = (int)ObjectType.item,
+    // Its callers show cortege type ids under it (the Loulan rivals' and prize heroes), as LouLanUIHandle shows the prize under 4.
+    item = (int)ObjectType.cortege,
 }
 
 public enum eActionAttachType

@@ -114,4 +114,48 @@ public class PvpJobTests : IDisposable
         Assert.Equal(52000, role[Prop.silverCoin]);
         Assert.Equal(0, role.ShachangFightId);
     }
+
+    // Job 68: the trial hall's Loulan slot opens the expedition; the march shows three rivals (a refresh, with none left today,
+    // is refused by the screen); the weakest is challenged, the fight reckoned by the client is played (skipped to its end)
+    // and won: a chance used, its score and silver, a streak begun and the role ranked first.
+    [Fact]
+    public void TheExpeditionFightsARivalAndScores()
+    {
+        Stand.Players players = Player(40);
+        Stand.Role role = players.Accounts["fighter"].Role;
+        role.LoulanDay = Stand.Players.Now() / 86400;
+        role.LoulanChances = 5;
+        role.LoulanSeed = 1000;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[server::cortegePropertyDef.level] = 40;
+            hero[server::cortegePropertyDef.equipOrder] = order++;
+            role.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+            "click Arrow\nwait 2s\nclick RefreshBtn\nshow\nclick Touch2\nwait 1\nshow\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nshow\n" +
+            "click continue_panel\nwait 3s\nshow", data, state).Split("== shown:");
+
+        Assert.Contains("Info/RefreshBtn <dfButton> \"Refresh (0/3)\" [gray]", shown[1]);
+        Assert.Contains("Info/Times <dfLabel> \"5/5\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_refresh_tip\"", shown[1]);
+        Assert.Contains("EnemyDetail(Clone)/DesPanel/Name <dfLabel> \"QianBao\"", shown[2]);
+        Assert.Contains("EnemyDetail(Clone)/DesPanel/Level <dfLabel> \"Lv.37\"", shown[2]);
+        Assert.Contains("Player_right/player_name <dfLabel> \"QianBao\"", shown[3]);
+        Assert.Contains("Reward_1/Reward_value <dfLabel> \"+10\"", shown[3]);
+        Assert.Contains("Reward_3/Reward_value <dfLabel> \"+100\"", shown[3]);
+        Assert.Contains("Info/Times <dfLabel> \"4/5\"", shown[4]);
+        Assert.Contains("Info/PaiMing <dfLabel> \"1\"", shown[4]);
+        Assert.Contains("Buttom/ExternPoint <dfLabel> \"Streak bonus: +2\"", shown[4]);
+        Stand.Role saved = Saved();
+        Assert.Equal(10, saved.LoulanScore);
+        Assert.Equal(1, saved.LoulanStreak);
+        Assert.Equal(4, saved.LoulanChances);
+        Assert.Equal(50100, saved[Prop.silverCoin]);
+        Assert.Equal(0, saved.LoulanFightId);
+    }
 }
