@@ -153,6 +153,7 @@ namespace GameServer
             Players players = s.Server.Players;
             Role r = s.Account.Role;
             int objectType = Int(msg, "object_type"), typeId = Int(msg, "type_id");
+            if (objectType == (int)ObjectType.itemDebris) { DuobaoHandlers.Compose(s, typeId); return; }
             eMsgResponseType result;
             Cortege hero = null;
             int left = 0;

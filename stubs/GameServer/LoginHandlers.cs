@@ -107,6 +107,7 @@ namespace GameServer
         static void EnterGame(Session s)
         {
             HeroHandlers.Entering(s);
+            DuobaoHandlers.Entering(s);
             Players players = s.Server.Players;
             Dictionary<string, object> trigger, activities, config, maps, tollgates, bulletins, corteges, inside;
             lock (players.Lock)
