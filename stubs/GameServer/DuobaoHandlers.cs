@@ -49,6 +49,7 @@ namespace GameServer
             server.Events[eMsgEventID.eMsg_DuobaoDebrisList] = Rivals;
             server.Events[eMsgEventID.gsDuobaoqibingRobDebrisRequest] = Rob;
             server.Events[eMsgEventID.eMsg_DuobaoRobFinished] = RobFinished;
+            server.Events[eMsgEventID.gsDuobaoqibingRushDebris] = Rush;
             server.Events[eMsgEventID.eMsgPlayerLatestReplayReq] = ReadReports;
         }
 
@@ -264,6 +265,63 @@ namespace GameServer
                 r.DuobaoFightId = 0;
             }
             s.SendCommon(eMsgRequestType.DuobaoRobFinishedRequest, answer, reply);
+        }
+
+        // gsDuobaoqibingRushDebris {enemy_index}: up to ten robs of a role rival, reckoned here (won while the role's team fight
+        // capacity is at least the rival's), two energy each, until the shard is got; the rival hears of each.
+        // {result_list{n: {is_get, silver, exp}}, prize_list{n: prize}}.
+        static void Rush(Session s, Dictionary<string, object> msg)
+        {
+            int index = Convert.ToInt32(msg["enemy_index"]);
+            eMsgResponseType answer = eMsgResponseType.success;
+            Dictionary<string, object> results = D(), prizes = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                DuobaoRival v = index < 1 || index > r.DuobaoRivals.Count ? null : r.DuobaoRivals[index - 1];
+                Role victim = null;
+                foreach (Account a in s.Server.Players.Accounts.Values)
+                    if (v != null && v.Type == RoleRival && a.Role != null && a.Role.Id == v.Id) victim = a.Role;
+                if (victim == null || r[RolePropertyDef.Level] < 12)
+                    answer = eMsgResponseType.illegalParams;
+                else if (r[RolePropertyDef.energy] < RobEnergy)
+                    answer = eMsgResponseType.noEnoughEnergy;
+                else
+                {
+                    bool win = r[RolePropertyDef.teamFightCapacity] >= victim[RolePropertyDef.teamFightCapacity], got = false;
+                    long silver = 0, energy = 0;
+                    r.DuobaoProtectUntil = 0;
+                    for (int n = 1; n <= 10 && !got && r[RolePropertyDef.energy] - energy >= RobEnergy; n++)
+                    {
+                        int held;
+                        victim.ItemDebris.TryGetValue(r.DuobaoDebrisType, out held);
+                        got = win && held > 0 && Random.Shared.Next(100) < v.Rate;
+                        if (got && held > 1) victim.ItemDebris[r.DuobaoDebrisType] = held - 1;
+                        else if (got) victim.ItemDebris.Remove(r.DuobaoDebrisType);
+                        victim.DuobaoReports.Insert(0, new DuobaoReport
+                        {
+                            DebrisTypeId = r.DuobaoDebrisType, IsWin = win, IsRob = got, Level = (int)r[RolePropertyDef.Level], Name = r.Name,
+                            ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(),
+                        });
+                        victim.DuobaoUnread++;
+                        energy += RobEnergy;
+                        silver += win ? 100 * v.Level : 0;
+                        results[n.ToString()] = new Dictionary<string, object> { { "is_get", got }, { "silver", win ? 100 * v.Level : 0 }, { "exp", 0 } };
+                    }
+                    RolePush.AddProperty(s, r, RolePropertyDef.energy, -energy);
+                    RolePush.AddProperty(s, r, RolePropertyDef.silverCoin, silver);
+                    prizes["1"] = new Dictionary<string, object> { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", silver } };
+                    if (got)
+                    {
+                        int mine;
+                        r.ItemDebris.TryGetValue(r.DuobaoDebrisType, out mine);
+                        r.ItemDebris[r.DuobaoDebrisType] = mine + 1;
+                        PushDebris(s, r.DuobaoDebrisType, mine + 1);
+                        prizes["2"] = new Dictionary<string, object> { { "object_type", Debris }, { "attach_type", r.DuobaoDebrisType }, { "attach_count", 1 } };
+                    }
+                }
+            }
+            s.SendCommon(eMsgRequestType.DuobaoRobDebrisTenRequest, answer, new Dictionary<string, object> { { "result_list", results }, { "prize_list", prizes } });
         }
 
         // gsDuobaoqibingReadReport {flag}: the reports read.

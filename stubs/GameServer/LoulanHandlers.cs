@@ -25,7 +25,7 @@ namespace GameServer
         static readonly int[] BuyCost = { 0, 10, 20, 40, 80, 160 };
         // The heroes each rival's lineup draws from, and the prize heroes (cortege_prize_list).
         static readonly int[] Heroes = { 110013001, 110013002, 110013003, 110013004, 110013005, 110013006 };
-        static readonly int[] PrizeHeroes = { 110013020, 110013028 };
+        static readonly int[] PrizeHeroes = { 110013020, 110013028, 110022074 };
 
         public static void Register(Server server)
         {

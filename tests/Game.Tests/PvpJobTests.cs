@@ -212,4 +212,59 @@ public class PvpJobTests : IDisposable
         Assert.True(saved.DuobaoProtectUntil > Stand.Players.Now() + 7000);
         Assert.Equal(0, saved.DuobaoUnread);
     }
+
+    // The expedition's purchases and prize: a chance bought for the first order's gold (the count past the day's five); the prize
+    // hero changed from level 40.
+    [Fact]
+    public void TheExpeditionSellsAChanceAndChangesItsPrize()
+    {
+        Player(40, r =>
+        {
+            r.LoulanDay = Stand.Players.Now() / 86400;
+            r.LoulanChances = 5;
+            r.LoulanRefreshes = 3;
+        });
+
+        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+            "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow", data, state).Split("== shown:");
+        Assert.Contains("Info/Times <dfLabel> \"6/5\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_buy_time_succ\"", shown[1]);
+        Assert.Contains("PrizeChange(Clone)/Icon1/UI_btn_splash(Clone)", shown[2]);
+        Assert.Contains("PrizeChange(Clone)/Des2 <dfLabel> \"CORTEGE_NAME_110013028\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"change_prize_success\"", shown[3]);
+        Stand.Role saved = Saved();
+        Assert.Equal(1, saved.LoulanBought);
+        Assert.Equal(6, saved.LoulanChances);
+        Assert.Equal(990, saved[Prop.goldCoin]);
+        Assert.Equal(2, saved.LoulanPrizeIndex);
+    }
+
+    // The snatch's ten robs: a role holding the shard (unprotected) is listed first; robbed until the shard is got, two energy a
+    // round; each round is in its reports; the shards only change hands.
+    [Fact]
+    public void TheSnatchRushesARoleRivalAndReportsEachRound()
+    {
+        Player(20);
+        Stand.Players players = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 20);
+        players.Accounts["rival"].Role.ItemDebris[3063006] = 5;
+        players.Save(state);
+        long energy = players.Accounts["fighter"].Role[Prop.energy];
+
+        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
+            "click HorseSprite\nwait 2s\nclick zhangpeng_big_1\nclick zhangpeng_big_2\nclick zhangpeng_big_3\nwait 1\nshow\nclick qiangx10\nwait 1s\nshow", data, state);
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("enemy_info/name <dfLabel> \"Rival\"", shown[1]);
+        Assert.Contains("enemy_info/qiangx10 <dfButton>", shown[1]);
+        int rounds = shown[2].Split("sequal_Slot(Clone)/times").Length - 1;
+        Assert.InRange(rounds, 1, 10);
+        Stand.Players saved = Stand.Players.Load(state);
+        Stand.Role fighter = saved.Accounts["fighter"].Role, rival = saved.Accounts["rival"].Role;
+        Assert.Equal(energy - 2 * rounds, fighter[Prop.energy]);
+        Assert.Equal(rounds, rival.DuobaoReports.Count);
+        Assert.Equal(rounds, rival.DuobaoUnread);
+        int mine, theirs;
+        fighter.ItemDebris.TryGetValue(3063006, out mine);
+        rival.ItemDebris.TryGetValue(3063006, out theirs);
+        Assert.Equal(5, mine + theirs);
+    }
 }
