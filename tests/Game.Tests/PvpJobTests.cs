@@ -117,7 +117,7 @@ public class PvpJobTests : IDisposable
 
     // Job 68: the trial hall's Loulan slot opens the expedition; the march shows three rivals (a refresh, with none left today,
     // is refused by the screen); the weakest is challenged, the fight reckoned by the client is played (skipped to its end)
-    // and won: a chance used, its score and silver, a streak begun and the role ranked first.
+    // and won: a chance used, its score and silver, a streak begun and the role first in the top list.
     [Fact]
     public void TheExpeditionFightsARivalAndScores()
     {
@@ -138,7 +138,7 @@ public class PvpJobTests : IDisposable
 
         string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
             "click Arrow\nwait 2s\nclick RefreshBtn\nshow\nclick Touch2\nwait 1\nshow\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nshow\n" +
-            "click continue_panel\nwait 3s\nshow", data, state).Split("== shown:");
+            "click continue_panel\nwait 3s\nclick ListBtn\nwait 1\nshow", data, state).Split("== shown:");
 
         Assert.Contains("Info/RefreshBtn <dfButton> \"Refresh (0/3)\" [gray]", shown[1]);
         Assert.Contains("Info/Times <dfLabel> \"5/5\"", shown[1]);
@@ -151,6 +151,8 @@ public class PvpJobTests : IDisposable
         Assert.Contains("Info/Times <dfLabel> \"4/5\"", shown[4]);
         Assert.Contains("Info/PaiMing <dfLabel> \"1\"", shown[4]);
         Assert.Contains("Buttom/ExternPoint <dfLabel> \"Streak bonus: +2\"", shown[4]);
+        Assert.Contains("TopItem(Clone)/Name <dfLabel> \"Fighter\"", shown[4]);
+        Assert.Contains("TopItem(Clone)/Point <dfLabel> \"10\"", shown[4]);
         Stand.Role saved = Saved();
         Assert.Equal(10, saved.LoulanScore);
         Assert.Equal(1, saved.LoulanStreak);
@@ -214,7 +216,7 @@ public class PvpJobTests : IDisposable
     }
 
     // The expedition's purchases and prize: a chance bought for the first order's gold (the count past the day's five); the prize
-    // hero changed from level 40.
+    // hero changed from level 40, the rank prizes then showing its shards.
     [Fact]
     public void TheExpeditionSellsAChanceAndChangesItsPrize()
     {
@@ -226,12 +228,13 @@ public class PvpJobTests : IDisposable
         });
 
         string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
-            "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow", data, state).Split("== shown:");
+            "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow\nclick ShowPrize\nwait 1\nshow", data, state).Split("== shown:");
         Assert.Contains("Info/Times <dfLabel> \"6/5\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_buy_time_succ\"", shown[1]);
         Assert.Contains("PrizeChange(Clone)/Icon1/UI_btn_splash(Clone)", shown[2]);
         Assert.Contains("PrizeChange(Clone)/Des2 <dfLabel> \"CORTEGE_NAME_110013028\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"change_prize_success\"", shown[3]);
+        Assert.Contains("PrizeItem(Clone)/Des1 <dfLabel> \"CORTEGE_DEBRIS_NAME_110013028\"", shown[4]);
         Stand.Role saved = Saved();
         Assert.Equal(1, saved.LoulanBought);
         Assert.Equal(6, saved.LoulanChances);
