@@ -14,7 +14,7 @@ namespace GameServer
         public Dictionary<int, int> ItemDebris = new Dictionary<int, int>();
         public long DuobaoProtectUntil;
         public List<DuobaoReport> DuobaoReports = new List<DuobaoReport>();
-        public int DuobaoUnread, DuobaoDebrisType, DuobaoFightId, DuobaoFightIndex;
+        public int DuobaoUnread, DuobaoDebrisType, DuobaoFightId, DuobaoFightIndex, DuobaoFightSeed;
         public List<DuobaoRival> DuobaoRivals = new List<DuobaoRival>();
     }
 
@@ -24,6 +24,10 @@ namespace GameServer
         public bool IsWin, IsRob;
         public string Name = string.Empty;
         public long ReplayId, Time;
+        // The rob's fight, to replay (ReplayId 0: none): the robber, its seed and type, the heroes robbed and their level.
+        public long AttackerId;
+        public int Seed, FightType, RivalLevel;
+        public int[] Heroes = new int[0];
     }
 
     public class DuobaoRival
@@ -51,6 +55,7 @@ namespace GameServer
             server.Events[eMsgEventID.eMsg_DuobaoRobFinished] = RobFinished;
             server.Events[eMsgEventID.gsDuobaoqibingRushDebris] = Rush;
             server.Events[eMsgEventID.eMsgPlayerLatestReplayReq] = ReadReports;
+            server.Events[eMsgEventID.eMsgPlayerReplayReq] = Replay;
         }
 
         static Dictionary<string, object> D()
@@ -195,9 +200,8 @@ namespace GameServer
                     r.DuobaoProtectUntil = 0;
                     r.DuobaoFightId = FightHandlers.nextFightId++;
                     r.DuobaoFightIndex = index;
-                    bool book = Config.Int(Config.Item(r.DuobaoDebrisType), "subType") == 7;
-                    reply["fight_data"] = FightHandlers.FightData(r, (int)(book ? FightType.duobaoqibingFightBook : FightType.duobaoqibingFightHorse),
-                        r.DuobaoFightId, Random.Shared.Next(1, int.MaxValue), new[] { v.Heroes }, v.Level);
+                    r.DuobaoFightSeed = Random.Shared.Next(1, int.MaxValue);
+                    reply["fight_data"] = FightHandlers.FightData(r, FightKind(r.DuobaoDebrisType), r.DuobaoFightId, r.DuobaoFightSeed, new[] { v.Heroes }, v.Level);
                 }
             }
             s.SendCommon(eMsgRequestType.DuobaoRobDebrisRequest, answer, reply);
@@ -237,7 +241,8 @@ namespace GameServer
                         victim.DuobaoReports.Insert(0, new DuobaoReport
                         {
                             DebrisTypeId = r.DuobaoDebrisType, IsWin = true, IsRob = got, Level = (int)r[RolePropertyDef.Level], Name = r.Name,
-                            ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(),
+                            ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(), ReplayId = r.DuobaoFightId, AttackerId = r.Id,
+                            Seed = r.DuobaoFightSeed, FightType = FightKind(r.DuobaoDebrisType), Heroes = v.Heroes, RivalLevel = v.Level,
                         });
                         victim.DuobaoUnread++;
                     }
@@ -322,6 +327,29 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.DuobaoRobDebrisTenRequest, answer, new Dictionary<string, object> { { "result_list", results }, { "prize_list", prizes } });
+        }
+
+        // A rob's fight type by the shard's treasure: a book (subType 7) or a horse.
+        static int FightKind(int debrisType)
+        {
+            return (int)(Config.Int(Config.Item(debrisType), "subType") == 7 ? FightType.duobaoqibingFightBook : FightType.duobaoqibingFightHorse);
+        }
+
+        // gsDuobaoqibingGetFightReplay {replay_id}: a report's rob fought again as it was (eNtfReq_DuobaoBattle, then the fight).
+        static void Replay(Session s, Dictionary<string, object> msg)
+        {
+            long id = Convert.ToInt64(msg["replay_id"]);
+            Dictionary<string, object> fight = null;
+            lock (s.Server.Players.Lock)
+            {
+                DuobaoReport p = id == 0 ? null : s.Account.Role.DuobaoReports.Find(x => x.ReplayId == id);
+                foreach (Account a in s.Server.Players.Accounts.Values)
+                    if (p != null && a.Role != null && a.Role.Id == p.AttackerId)
+                        fight = FightHandlers.FightData(a.Role, p.FightType, (int)p.ReplayId, p.Seed, new[] { p.Heroes }, p.RivalLevel);
+            }
+            s.SendCommon(eMsgRequestType.eNtfReq_DuobaoBattle, fight == null ? eMsgResponseType.illegalParams : eMsgResponseType.success, D());
+            if (fight != null)
+                s.Send(eMsgEventID.eMsgEventID_FightData, fight);
         }
 
         // gsDuobaoqibingReadReport {flag}: the reports read.

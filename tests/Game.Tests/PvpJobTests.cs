@@ -161,17 +161,22 @@ public class PvpJobTests : IDisposable
         Assert.Equal(0, saved.LoulanFightId);
     }
 
-    // Job 66: the trial hall's treasure slot opens the snatch; horses: a report of a shard robbed (read), five shards composed
-    // into their treasure, too few of the next refused by the screen, a rob of the weakest rival (rate 100) played (skipped to
+    // Job 66: the trial hall's treasure slot opens the snatch; horses: a report of a shard robbed, its fight replayed (skipped to
+    // its end) and the report read; five shards composed into their treasure, too few of the next refused by the screen, a rob of the weakest rival (rate 100) played (skipped to
     // its end) and won: its shard, silver and a card; then two hours of protection bought for gold.
     [Fact]
     public void TheSnatchRobsAShardAndComposesATreasure()
     {
+        long rival = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 25).Accounts["rival"].Role.Id;
         Stand.Players players = Player(20, r =>
         {
             r.ItemDebris[3063004] = 2;
             r.ItemDebris[3063005] = 5;
-            r.DuobaoReports.Add(new Stand.DuobaoReport { DebrisTypeId = 3063004, IsWin = true, IsRob = true, Level = 25, Name = "Rival", ShowType = Stand.Players.MainHeroType(0), Time = Stand.Players.Now() - 60 });
+            r.DuobaoReports.Add(new Stand.DuobaoReport
+            {
+                DebrisTypeId = 3063004, IsWin = true, IsRob = true, Level = 25, Name = "Rival", ShowType = Stand.Players.MainHeroType(0), Time = Stand.Players.Now() - 60,
+                ReplayId = 77, AttackerId = rival, Seed = 12345, FightType = 5, Heroes = new[] { 110013001 }, RivalLevel = 20,
+            });
             r.DuobaoUnread = 1;
         });
         Stand.Role role = players.Accounts["fighter"].Role;
@@ -186,7 +191,8 @@ public class PvpJobTests : IDisposable
         players.Save(state);
 
         string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
-            "click HorseSprite\nwait 2s\nshow\nclick ReportBtn\nwait 1\nshow\nclick close_btn\nclick \"SelectPanel/ComposeButton\"\nwait 1s\nshow\n" +
+            "click HorseSprite\nwait 2s\nshow\nclick ReportBtn\nwait 1\nshow\nclick play\nwait 6s\nclick Skip\nwait 3s\nshow\nclick ReportBtn\nclick close_btn\n" +
+            "click \"SelectPanel/ComposeButton\"\nwait 1s\nshow\n" +
             "click \"hecheng_result(Clone)/bkg\"\nwait 1s\nclick \"SelectPanel/ComposeButton\"\nclick zhangpeng_small_4/Object01\nclick zhangpeng_small_5/Object01\n" +
             "wait 1\nshow\nclick qiangx1\nwait 6s\nclick Skip\nwait 3s\nshow\nclick continue_panel\nwait 2s\nclick RewardControl_3\nwait 2s\nshow\n" +
             "click continue_panel\nwait 3s\nclick ProtectBtn\nclick use_gold\nwait 1s\nshow", data, state).Split("== shown:");
@@ -194,16 +200,18 @@ public class PvpJobTests : IDisposable
         Assert.Contains("TalismanInfoSlot(Clone)/CountLabel <dfLabel> \"2/3\"", shown[1]);
         Assert.Contains("report(Clone)/Name <dfLabel> \"Rival\"", shown[2]);
         Assert.Contains("report(Clone)/HotDotNew(Clone)", shown[2]);
-        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3063005\"", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"no_enough_debris\"", shown[4]);
-        Assert.Contains("enemy_info/possibility <dfLabel> \"high_rate\"", shown[4]);
-        Assert.Contains("enemy_info/lvnum <dfLabel> \"4\"", shown[4]);
-        Assert.Contains("Player_right/lv_value <dfLabel> \"4\"", shown[5]);
-        Assert.Contains("Reward/Reward_2/Reward_value <dfLabel> \"+400\"", shown[5]);
-        Assert.Contains("reward_name_3 <dfLabel> \"Silverx200\"", shown[6]);
-        Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"1/3\"", shown[7]);
-        Assert.Contains("MainPanel/ProtectTime <dfLabel> \"01:59:", shown[7]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"protect_time_tip_5\"", shown[7]);
+        Assert.Contains("scene qiuling", shown[3]);
+        Assert.Contains("DuoBao_View(Clone)/root_panel/MainPanel/SelectPanel/HaveCountLabel <dfLabel> \"5/5\"", shown[3]);
+        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3063005\"", shown[4]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"no_enough_debris\"", shown[5]);
+        Assert.Contains("enemy_info/possibility <dfLabel> \"high_rate\"", shown[5]);
+        Assert.Contains("enemy_info/lvnum <dfLabel> \"4\"", shown[5]);
+        Assert.Contains("Player_right/lv_value <dfLabel> \"4\"", shown[6]);
+        Assert.Contains("Reward/Reward_2/Reward_value <dfLabel> \"+400\"", shown[6]);
+        Assert.Contains("reward_name_3 <dfLabel> \"Silverx200\"", shown[7]);
+        Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"1/3\"", shown[8]);
+        Assert.Contains("MainPanel/ProtectTime <dfLabel> \"01:59:", shown[8]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"protect_time_tip_5\"", shown[8]);
         Stand.Role saved = Saved();
         Assert.Equal(1, saved.ItemDebris[3063006]);
         Assert.False(saved.ItemDebris.ContainsKey(3063005));
