@@ -112,6 +112,7 @@ namespace GameServer
             r[RolePropertyDef.energy] = 0;
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
+            r[RolePropertyDef.loginPrizeRecord] = r[RolePropertyDef.loginPrizeTime] = 0;
             r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;

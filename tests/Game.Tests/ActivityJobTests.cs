@@ -201,4 +201,28 @@ public class ActivityJobTests : IDisposable
         Assert.Contains("ItemPanel(Clone)/Description <dfLabel> \"March on Loulan\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 22\"", shown[3]);
     }
+
+    // Job 80: the login-day page in the hall (after the recruit's and the exchange's); day 1 is taken (its gold, the stamp, the
+    // record's bit 1); day 2 is not open until tomorrow: the screen's own hint.
+    [Fact]
+    public void LoginPrizeTakesDayOneAndRefusesDayTwo()
+    {
+        Player(20, null, w =>
+        {
+            w.Activities[18] = new Stand.ActivityLimit();
+            w.LoginPrizes.Add(new List<Stand.Prize> { Gold(40) });
+            w.LoginPrizes.Add(new List<Stand.Prize> { Gold(60) });
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick TakeButton\nwait 1s\nshow\nclick SureButton\nclick TakeButton\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("LoginItemList(Clone)/TakeButton/UIEffectLingqu(Clone)", shown[1]);
+        Assert.Contains("LoginItemList(Clone)/TakeButton <dfButton> [gray]", shown[1]);
+        Assert.Contains("LoginItemList(Clone)/TakedStamp <dfSprite>", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx40\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"login_prize_wrongtime\"", shown[3]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(1040, r[Prop.goldCoin]);
+        Assert.Equal(2, r[Prop.loginPrizeRecord]);
+    }
 }
