@@ -568,7 +568,7 @@ namespace GameServer
         // column with its values for VIP 0 to 4. The fight screen reads its speeds and whether an uncleared tollgate can be
         // skipped; the training ground its entries bought a day; the campaign, whether sweeps cool down, tollgate attempts and
         // elite fights bought a day; group buying its purchases per tier, the mid-autumn event its gift bags, the treasure hunt
-        // its free hunts a day; VIPUI compares the perk columns between levels and reads a level's bag: its price in gold, and
+        // its free hunts a day, the three visits the visits bought a day; VIPUI compares the perk columns between levels and reads a level's bag: its price in gold, and
         // its prize, silver worth a hundred times the price.
         static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
@@ -584,6 +584,7 @@ namespace GameServer
             { VipProperty.buyTuangouCount, new[] { 1, 2, 3, 3, 3 } },
             { VipProperty.buyQixiBagLimit, new[] { 2, 2, 2, 2, 2 } },
             { VipProperty.qmxbFreeSeekCount, new[] { 1, 1, 2, 2, 2 } },
+            { VipProperty.buySangumaoluCount, new[] { 1, 2, 3, 3, 3 } },
             { VipProperty.MysticalRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.SpiritRefreshLimit, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.ExploitRefreshLimit, new[] { 0, 0, 0, 0, 0 } },

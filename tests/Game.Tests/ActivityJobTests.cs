@@ -225,4 +225,44 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(1040, r[Prop.goldCoin]);
         Assert.Equal(2, r[Prop.loginPrizeRecord]);
     }
+
+    // Job 85: the three visits from the daily list (its fifth slot): the finished visit's prize is taken (shards, item, silver); with
+    // no visit left the chosen hero's start gives the screen's own hint; one more bought for 50 gold starts a visit.
+    [Fact]
+    public void SangumaoluTakesTheVisitBuysOneMoreAndStartsIt()
+    {
+        Player(20, r =>
+        {
+            r.SgmlDay = Stand.Players.Now() / 86400;
+            r.SgmlHero = 110013001;
+            r.SgmlStart = Stand.Players.Now() - 400;
+        }, w =>
+        {
+            Stand.Cortege hero = w.NewCortege(110013001);
+            hero[server::cortegePropertyDef.advanceLevel] = 4;
+            w.Accounts["player"].Role.Corteges.Add(hero);
+            w.Sangumaolu = new Stand.SangumaoluPrize { ItemTypeId = 1090001, ItemCount = 2 };
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 5\nwait 1s\nshow\nclick Button\nwait 1s\nshow\nclick SureButton\nclick Shadow\nwait 1\n" +
+            "click \"MAIN_ShowTypeScrollItem(Clone)\"\nwait 1\nclick Button\nwait 1\nshow\nclick buyTime\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick Button\nwait 1\nclick ButtonOk\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_get_reward\"", shown[1]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"CORTEGE_DEBRIS_NAME_110013001x10\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_start\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_no_available_time\"", shown[3]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"1/1\"", shown[4]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/banner/countdownTitle", shown[5]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[5]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(950, r[Prop.goldCoin]);
+        Assert.Equal(51000, r[Prop.silverCoin]);
+        Assert.Equal(10, r.CortegeDebris[110013001]);
+        Assert.Equal(2, r.CountOf(1090001));
+        Assert.Equal(110013001, r.SgmlHero);
+        Assert.Equal(1, r.SgmlBought);
+    }
 }
