@@ -63,7 +63,7 @@ namespace GameServer
             return new Dictionary<string, object>();
         }
 
-        // request type 56 (dailyTask): task_system_data "0".."24" ("0": no task on that line), daily, weekly, activeness.
+        // request type 56 (dailyTask): task_system_data "0".."24" ("0": no task on that line), daily "1".."22" (1: not done), weekly, activeness.
         static void TaskList(Session s, Dictionary<string, object> msg)
         {
             Dictionary<string, object> lines = D(), daily = D(), weekly = D(), reply;
@@ -76,14 +76,14 @@ namespace GameServer
                     lines[i.ToString()] = r.TaskLines.TryGetValue(i, out t)
                         ? (object)new Dictionary<string, object> { { "cur_step", t.CurStep }, { "is_done", t.IsDone ? 1 : 0 } } : 0;
                 }
-                foreach (KeyValuePair<int, TaskLine> d in r.DailyTasks)
-                    daily[d.Key.ToString()] = new Dictionary<string, object> { { "status", d.Value.Status }, { "cur_step", d.Value.CurStep } };
-                for (int i = 1; i <= 4; i++)
+                for (int i = 1; i <= 22; i++)
                 {
-                    int status;
-                    r.WeeklyPrizes.TryGetValue(i, out status);
-                    weekly[i.ToString()] = status;
+                    TaskLine d;
+                    if (!r.DailyTasks.TryGetValue(i, out d)) d = new TaskLine { Status = 1, CurStep = 0 };
+                    daily[i.ToString()] = new Dictionary<string, object> { { "status", d.Status }, { "cur_step", d.CurStep } };
                 }
+                for (int i = 1; i <= 4; i++)
+                    weekly[i.ToString()] = TaskHandlers.WeeklyStatus(r, i);
                 reply = new Dictionary<string, object> { { "task_system_data", lines }, { "daily", daily }, { "weekly", weekly }, { "activeness", r.Activeness } };
             }
             s.SendCommon(eMsgRequestType.MeriHotDot, eMsgResponseType.success, reply);

@@ -1,5 +1,7 @@
-// Login-day prizes and the tasks screens as LoginPrizeUI, MeiriUIHandle and QuestUIHandle read them.
+// Login-day prizes and the tasks screens as LoginPrizeUI, MeiriUIHandle and QuestUIHandle read them; the tasks' prizes come
+// from the client's json configs (daily_task_prize, weekly_prize, task_system_config_data).
 using System.Collections.Generic;
+using System.Text.Json;
 
 namespace GameServer
 {
@@ -14,6 +16,105 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.player_login_reward_req] = TakeLoginPrize;
+            server.Events[eMsgEventID.enMsgType_MeiriEQ_Get_Prize] = TakeDaily;
+            server.Events[eMsgEventID.enMsgType_MeiriRQ_Get_Weekiy] = TakeWeekly;
+            server.Events[eMsgEventID.TaskAward] = TakeMainCourse;
+        }
+
+        // Gives a config row's prize_list; returns it as prize_list{n: prize}.
+        static Dictionary<string, object> Give(Players players, Role r, JsonElement row, HashSet<RolePropertyDef> props, List<BagItem> items)
+        {
+            Dictionary<string, object> given = new Dictionary<string, object>();
+            foreach (JsonElement e in row.GetProperty("prize_list").EnumerateArray())
+            {
+                Prize p = new Prize { Type = (int)HeroConfig.Number(e, "object_type"), Attach = (int)HeroConfig.Number(e, "attach_type"), Count = HeroConfig.Number(e, "attach_count") };
+                ActivityHandlers.Grant(players, r, p, props, items);
+                given[(given.Count + 1).ToString()] = ActivityHandlers.PrizeData(p);
+            }
+            return given;
+        }
+
+        // Weekly tier (1..4): 3 taken, 2 the week's activeness reaches weekly_prize's, else 1.
+        public static int WeeklyStatus(Role r, int tier)
+        {
+            int taken;
+            if (r.WeeklyPrizes.TryGetValue(tier, out taken) && taken == 3) return 3;
+            return r.Activeness >= HeroConfig.Number(HeroConfig.Json("weekly_prize")[tier - 1], "activeness") ? 2 : 1;
+        }
+
+        // type n takes daily task n's prize (daily_task_prize row n) once it is done (status 2), adding its activeness.
+        static void TakeDaily(Session s, Dictionary<string, object> msg)
+        {
+            int type = int.Parse((string)msg["type"]);
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                TaskLine t;
+                if (!r.DailyTasks.TryGetValue(type, out t) || t.Status != 2) result = eMsgResponseType.noPrecondition;
+                else
+                {
+                    JsonElement row = HeroConfig.Json("daily_task_prize")[type - 1];
+                    t.Status = 3;
+                    r.Activeness += (int)HeroConfig.Number(row, "activeness");
+                    Give(players, r, row, props, items);
+                }
+            }
+            ActivityHandlers.Push(s, props, items);
+            s.SendCommon(eMsgRequestType.enMsgType_MeiriRQ, result, new Dictionary<string, object> { { "t_type", type } });
+        }
+
+        static void TakeWeekly(Session s, Dictionary<string, object> msg)
+        {
+            int type = int.Parse((string)msg["type"]);
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (type < 1 || type > 4 || WeeklyStatus(r, type) != 2) result = eMsgResponseType.noPrecondition;
+                else
+                {
+                    r.WeeklyPrizes[type] = 3;
+                    Give(players, r, HeroConfig.Json("weekly_prize")[type - 1], props, items);
+                }
+            }
+            ActivityHandlers.Push(s, props, items);
+            s.SendCommon(eMsgRequestType.enMsgType_MeiriRQ_Weekiy, result, new Dictionary<string, object> { { "t_type", type } });
+        }
+
+        // A done step of a task line (task_system_config_data) gives its prizes; the line goes on to its next step, or ends ("0").
+        static void TakeMainCourse(Session s, Dictionary<string, object> msg)
+        {
+            int line = int.Parse((string)msg["line_type"]), step = int.Parse((string)msg["step"]);
+            Players players = s.Server.Players;
+            eMsgResponseType result = eMsgResponseType.success;
+            HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
+            List<BagItem> items = new List<BagItem>();
+            Dictionary<string, object> prizes = new Dictionary<string, object>();
+            object data = 0;
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                TaskLine t;
+                JsonElement steps;
+                if (!r.TaskLines.TryGetValue(line, out t) || t.CurStep != step || !t.IsDone
+                    || !HeroConfig.Json("task_system_config_data").TryGetProperty(line.ToString(), out steps)) result = eMsgResponseType.noPrecondition;
+                else
+                {
+                    prizes = Give(players, r, steps[step - 1], props, items);
+                    if (step < steps.GetArrayLength()) r.TaskLines[line] = t = new TaskLine { CurStep = step + 1 };
+                    else r.TaskLines.Remove(line);
+                }
+                if (r.TaskLines.TryGetValue(line, out t)) data = new Dictionary<string, object> { { "cur_step", t.CurStep }, { "is_done", t.IsDone ? 1 : 0 } };
+            }
+            ActivityHandlers.Push(s, props, items);
+            s.SendCommon(eMsgRequestType.ReqQuestReward, result, new Dictionary<string, object> { { "line_type", line }, { "line_data", data }, { "prize_list", prizes } });
         }
 
         // config_list 13 (GameData.ServiceData[13]): {day: {n: prize}}.

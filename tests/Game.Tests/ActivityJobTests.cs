@@ -265,4 +265,62 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(110013001, r.SgmlHero);
         Assert.Equal(1, r.SgmlBought);
     }
+
+    // Job 81: the tasks button at level 21 lists the open daily tasks; the done one's prize is taken (its silver, its activeness
+    // reaching the first weekly tier), then that tier's gold; taking the tier again gives the screen's own hint.
+    [Fact]
+    public void DailyTaskAndWeeklyPrizeTakenThenTakenAgainRefused()
+    {
+        Player(21, r =>
+        {
+            r.DailyTasks[1] = new Stand.TaskLine { Status = 2, CurStep = 2 };
+            r.DailyTasks[2] = new Stand.TaskLine { Status = 1, CurStep = 1 };
+            r.Activeness = 90;
+        });
+
+        string output = Play("click renwu\nwait 1s\nshow\nclick MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick MEIRI_rewardImage1\nwait 1s\nshow\n" +
+            "click SureButton\nclick MEIRI_rewardImage1\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowProgress <dfLabel> \"1/3\"", shown[1]);
+        Assert.DoesNotContain("DAILY_TASK_NAME_3", shown[1]);
+        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"100\"", shown[1]);
+        Assert.DoesNotContain("DAILY_TASK_NAME_1", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx2000\"", shown[2]);
+        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"gift_available\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"gift_received\"", shown[4]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(52000, r[Prop.silverCoin]);
+        Assert.Equal(1050, r[Prop.goldCoin]);
+        Assert.Equal(100, r.Activeness);
+        Assert.Equal(3, r.DailyTasks[1].Status);
+        Assert.Equal(3, r.WeeklyPrizes[1]);
+    }
+
+    // Job 81: the main quest line: the featured line's done step gives its gold and shows the next step to go to; another
+    // line's step leads to the central plains, not open below level 18: the screen's own hint.
+    [Fact]
+    public void MainQuestStepTakenAndLockedGoToRefused()
+    {
+        Player(15, r =>
+        {
+            r.TaskLines[0] = new Stand.TaskLine { CurStep = 1, IsDone = true };
+            r.TaskLines[1] = new Stand.TaskLine { CurStep = 1, IsDone = false };
+        });
+
+        string output = Play("click ZhuXian\nwait 1s\nshow\nclick MainCourse/MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick \"Maincourse_RowPanel(Clone)/MEIRI_RowQianwang\"\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("Maincourse_RowPanel(Clone)/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_1_1\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx20\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"go_to\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"quest_gameplay_unavailable\"", shown[3]);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(1020, r[Prop.goldCoin]);
+        Assert.Equal(2, r.TaskLines[0].CurStep);
+        Assert.False(r.TaskLines[0].IsDone);
+    }
 }
