@@ -323,4 +323,22 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(2, r.TaskLines[0].CurStep);
         Assert.False(r.TaskLines[0].IsDone);
     }
+
+    // Job 80's rule, as the hall's and the main bar's dot read it: day n is bit n of the record; the first day not taken is on
+    // offer once a server day; none once every listed day is taken.
+    [Fact]
+    public void LoginPrizeOffersTheFirstDayNotTakenOnceADay()
+    {
+        GameData.ServiceData[13] = new Dictionary<string, object> { { "1", null }, { "2", null }, { "3", null } };
+        Dictionary<int, int> role = GameData.roleProperty.roleData;
+        int now = (int)TimeUtil.GetServerStandardTimeStamp();
+        role[58] = 6;
+        role[59] = now - 86400;
+        Assert.True(LoginPrizeUI.GetHotDotState());
+        role[59] = now;
+        Assert.False(LoginPrizeUI.GetHotDotState());
+        role[58] = 14;
+        role[59] = now - 86400;
+        Assert.False(LoginPrizeUI.GetHotDotState());
+    }
 }
