@@ -8,17 +8,8 @@ using Xunit;
 using Stand = server::GameServer;
 
 // Jobs 9, 10 and 12 from the program's start, against the server stand-in the host starts.
-public class AccountJobTests : IDisposable
+public class AccountJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
-    {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
-    }
-
     static string Register(string account, string password)
     {
         return GameRun.Login(account, password).Replace("click LoginButton", "click RegisterButton");

@@ -9,15 +9,10 @@ using Prop = server::RolePropertyDef;
 
 // Jobs 77 to 88 from the program's start: a returning player logs in to the main city and opens the activity hall
 // (or the event's own entry), against the server stand-in.
-public class ActivityJobTests : IDisposable
+public class ActivityJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public ActivityJobTests() : base("player")
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     Stand.Role Player(int level, Action<Stand.Role> setup = null, Action<Stand.Players> world = null)
@@ -30,19 +25,9 @@ public class ActivityJobTests : IDisposable
         return role;
     }
 
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("player", "pw1234") + "wait 4s\n" + script, data, state);
-    }
-
     Stand.Players World()
     {
         return Stand.Players.Load(state);
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     static Stand.Prize Gold(long n) { return new Stand.Prize { Type = 11, Count = n }; }

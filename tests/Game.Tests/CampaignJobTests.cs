@@ -8,15 +8,10 @@ using Prop = server::RolePropertyDef;
 
 // Jobs 70 to 73 from the program's start: a returning player logs in to the main city and goes to the campaign, the
 // central plains or the world boss, against the server stand-in.
-public class CampaignJobTests : IDisposable
+public class CampaignJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public CampaignJobTests() : base("general")
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     // A returning player (past every tutorial) at this level and VIP level, changed by setup before the state file is written.
@@ -56,21 +51,6 @@ public class CampaignJobTests : IDisposable
         r.Tollgates[1011].FightCount = 1;
         r.Maps[1].StarCount = 1;
         r.Tollgates[1012] = new Stand.TollgateState { MapId = 1 };
-    }
-
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("general", "pw1234") + "wait 4s\n" + script, data, state);
-    }
-
-    Stand.Role Saved()
-    {
-        return Stand.Players.Load(state).Accounts["general"].Role;
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     const string Gate = "click chengmen/chengmen\nwait 1s\n";

@@ -7,15 +7,10 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
 // Jobs 48 to 54 from the program's start: a returning player logs in to the main city and opens the charge screens.
-public class ChargeJobTests : IDisposable
+public class ChargeJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public ChargeJobTests() : base("payer")
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     Stand.Role Player(long gold, Action<Stand.Role> setup = null)
@@ -26,21 +21,6 @@ public class ChargeJobTests : IDisposable
         if (setup != null) setup(role);
         players.Save(state);
         return role;
-    }
-
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("payer", "pw1234") + "wait 4s\n" + script, data, state);
-    }
-
-    Stand.Role Saved()
-    {
-        return Stand.Players.Load(state).Accounts["payer"].Role;
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     // Job 48: the store lists the pay items; an order the billing side reported paid credits its gold, bonus and VIP.

@@ -8,13 +8,10 @@ using Prop = server::RolePropertyDef;
 
 // Jobs 58 to 64 from the program's start: a returning player logs in to the main city and taps the family building
 // (FamilySwitch.Open), against the server stand-in; other members are other accounts in the same state file.
-public class FamilyJobTests : IDisposable
+public class FamilyJobTests : PlayerRun
 {
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public FamilyJobTests() : base("fam")
     {
-        File.Delete(state);
     }
 
     // The player "fam" (level 30), changed by setup with the server's players before the state file is written.
@@ -26,9 +23,10 @@ public class FamilyJobTests : IDisposable
         return players;
     }
 
-    string[] Play(string script)
+    // From the family building: what each "show" printed.
+    new string[] Play(string script)
     {
-        return GameRun.Run(GameRun.Login("fam", "pw1234") + "wait 4s\nclick zhucheng_bingying/bingying\nwait 1s\n" + script, null, state).Split("== shown:");
+        return Shown(base.Play("click zhucheng_bingying/bingying\nwait 1s\n" + script));
     }
 
     Stand.Players Saved()

@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -112,5 +113,60 @@ public static class GameRun
         string repo = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(repo, "Game.csproj"))) repo = Path.GetDirectoryName(repo.TrimEnd(Path.DirectorySeparatorChar));
         return repo;
+    }
+}
+
+// A job test class's run of one returning player: the run's data folder and the server's state file, deleted after
+// each test, and the account the player logs in with (password pw1234), if the class logs one player in.
+public abstract class PlayerRun : IDisposable
+{
+    protected readonly string data = GameRun.TempPath("data");
+    protected readonly string state = GameRun.TempPath("state.json");
+    readonly string account;
+    readonly int load;
+
+    // load: the seconds the main city is given to load after logging in.
+    protected PlayerRun(string account = null, int load = 4)
+    {
+        this.account = account;
+        this.load = load;
+    }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        File.Delete(state);
+    }
+
+    // Logs the player in from the program's start, lets the main city load, then runs the script.
+    protected string Play(string script)
+    {
+        return GameRun.Run(GameRun.Login(account, "pw1234") + "wait " + load + "s\n" + script, data, state);
+    }
+
+    // The role as the server kept it: the player's, or another account's.
+    protected Stand.Role Saved(string other = null)
+    {
+        return Stand.Players.Load(state).Accounts[other ?? account].Role;
+    }
+
+    // What each "show" printed; [0] is what came before the first.
+    protected static string[] Shown(string output)
+    {
+        return output.Split("== shown:");
+    }
+
+    // What StrDict shows for a key: string.xml, then name_string.xml, else the key itself.
+    protected static string Str(string key)
+    {
+        foreach (string file in new[] { "string", "name_string" })
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(Path.Combine(GameRun.Repo, "Resources", "Config", "string_config", file + ".xml"));
+            XmlNode node = doc.SelectSingleNode("//string[@name='" + key + "']");
+            if (node != null)
+                return node.InnerText;
+        }
+        return key;
     }
 }

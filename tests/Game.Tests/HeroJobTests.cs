@@ -2,7 +2,6 @@ extern alias server;
 
 using System;
 using System.IO;
-using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -10,15 +9,13 @@ using Def = server::cortegePropertyDef;
 
 // Jobs 23-33 (heroes) from the program's start: a returning player logs in, opens the screen from the main city and
 // uses it; the server stand-in answers from the player's state, which the test reads back after the run.
-public class HeroJobTests : IDisposable
+public class HeroJobTests : PlayerRun
 {
     const int Guan = 110013028, Zhang = 110013020, Archer = 110022074, Mage = 110021071;
     const int LowExpItem = 1090004, Sword = 2011001, Helmet = 2021001;
-    readonly string state = GameRun.TempPath("state.json");
 
-    public void Dispose()
+    public HeroJobTests() : base("hero")
     {
-        File.Delete(state);
     }
 
     // A returning player (level 20, 50000 silver) and what the test gives it: heroes, shards, bag items.
@@ -45,25 +42,6 @@ public class HeroJobTests : IDisposable
     static string Run(string state, string button, string then)
     {
         return GameRun.Run(GameRun.Login("hero", "pw1234") + "wait 4s\nclick " + button + "\nwait 1s\n" + then + "\nshow", null, state);
-    }
-
-    Stand.Role Saved()
-    {
-        return Stand.Players.Load(state).Accounts["hero"].Role;
-    }
-
-    // What StrDict shows for a key: string.xml, then name_string.xml, else the key itself.
-    static string Str(string key)
-    {
-        foreach (string file in new[] { "string", "name_string" })
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(Path.Combine(GameRun.Repo, "Resources", "Config", "string_config", file + ".xml"));
-            XmlNode node = doc.SelectSingleNode("//string[@name='" + key + "']");
-            if (node != null)
-                return node.InnerText;
-        }
-        return key;
     }
 
     static string Last(string output)

@@ -2,7 +2,6 @@ extern alias server;
 
 using System;
 using System.IO;
-using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -10,14 +9,12 @@ using ItemProp = server::ItemPropertyDef;
 
 // Jobs 34-41 from the program's start: log in as a returning player whose bag the server state holds, open the
 // screens from the main UI, click as a player does; then what the server keeps.
-public class ItemJobTests : IDisposable
+public class ItemJobTests : PlayerRun
 {
     const string Account = "keeper", Password = "pw1234";
-    readonly string state = GameRun.TempPath("state.json");
 
-    public void Dispose()
+    public ItemJobTests() : base(Account)
     {
-        File.Delete(state);
     }
 
     // A returning player at this level holding these items (type id, count pairs).
@@ -45,35 +42,6 @@ public class ItemJobTests : IDisposable
         item[ItemProp.level] = level;
         Stand.ItemHandlers.Restat(item);
         players.Save(state);
-    }
-
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login(Account, Password) + "wait 4s\n" + script, null, state);
-    }
-
-    Stand.Role Saved()
-    {
-        return Stand.Players.Load(state).Accounts[Account].Role;
-    }
-
-    // What StrDict shows for a key: string.xml, then name_string.xml, else the key itself.
-    static string Str(string key)
-    {
-        foreach (string file in new[] { "string", "name_string" })
-        {
-            XmlDocument doc = new XmlDocument();
-            doc.Load(Path.Combine(GameRun.Repo, "Resources", "Config", "string_config", file + ".xml"));
-            XmlNode node = doc.SelectSingleNode("//string[@name='" + key + "']");
-            if (node != null)
-                return node.InnerText;
-        }
-        return key;
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     static Stand.BagItem Item(Stand.Role r, int typeId)

@@ -9,17 +9,8 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
 // Jobs 6, 7, 8 and 11 from the program's start, against the server stand-in the host starts.
-public class LoginJobTests : IDisposable
+public class LoginJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
-    {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
-    }
-
     // Job 6: the agreement stays until its box is ticked, and is not asked again on the next start.
     [Fact]
     public void TheUserAgreementIsAcceptedOnce()

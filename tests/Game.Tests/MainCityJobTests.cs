@@ -7,15 +7,10 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
 // Jobs 16 to 22 from the program's start: a returning player logs in to the main city, against the server stand-in.
-public class MainCityJobTests : IDisposable
+public class MainCityJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public MainCityJobTests() : base("citizen", 6)
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     // A returning player at this level, changed by setup before the state file is written.
@@ -27,21 +22,6 @@ public class MainCityJobTests : IDisposable
         if (world != null) world(players);
         players.Save(state);
         return role;
-    }
-
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("citizen", "pw1234") + "wait 6s\n" + script, data, state);
-    }
-
-    Stand.Role Saved()
-    {
-        return Stand.Players.Load(state).Accounts["citizen"].Role;
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     // Job 16: a tap on a building runs its entry; the hero statue wants level 13 and says so.

@@ -7,15 +7,10 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
 // Jobs 65 to 69 from the program's start: a returning player in the main city taps the hero statue or the trial hall, against the server stand-in.
-public class PvpJobTests : IDisposable
+public class PvpJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public PvpJobTests() : base("fighter")
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     Stand.Players Player(int level, Action<Stand.Role> setup = null)
@@ -26,15 +21,10 @@ public class PvpJobTests : IDisposable
         return players;
     }
 
-    string[] Play(string script)
+    // From the hero statue: what each "show" printed.
+    new string[] Play(string script)
     {
-        return GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick zhuchengdiaoxiang\nwait 1s\n" + script, data, state)
-            .Split("== shown:");
-    }
-
-    Stand.Role Saved()
-    {
-        return Stand.Players.Load(state).Accounts["fighter"].Role;
+        return Shown(base.Play("click zhuchengdiaoxiang\nwait 1s\n" + script));
     }
 
     // Job 65: the statue opens the arena; a first visit enters the role after the last order held, with that order's prize;

@@ -10,13 +10,10 @@ using Prop = server::RolePropertyDef;
 using Cortege = server::cortegePropertyDef;
 
 // A returning player with some items, logged in from the program's start; the state file read back after the run.
-public abstract class ShopRun : IDisposable
+public abstract class ShopRun : PlayerRun
 {
-    protected readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    protected ShopRun() : base("buyer", 6)
     {
-        File.Delete(state);
     }
 
     protected void Player(Action<Stand.Role> setup = null, params int[] items)
@@ -30,14 +27,9 @@ public abstract class ShopRun : IDisposable
     }
 
     // The script after logging in; returns what was shown, split at each "show".
-    protected string[] Play(string script)
+    protected new string[] Play(string script)
     {
-        return GameRun.Run(GameRun.Login("buyer", "pw1234") + "wait 6s\n" + script, null, state).Split("== shown:");
-    }
-
-    protected Stand.Role Role()
-    {
-        return Stand.Players.Load(state).Accounts["buyer"].Role;
+        return Shown(base.Play(script));
     }
 
     protected static long Now()
@@ -72,7 +64,7 @@ public class ShopJobTests : ShopRun
         Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[2]);
         Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[3]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.Equal(1000 - price, r[Prop.goldCoin]);
         Assert.Equal(int.Parse(hero), r.Corteges[1][Cortege.typeId]);
         Assert.Equal(0, r.RecruitSlots[0].CortegeTypeId);
@@ -92,7 +84,7 @@ public class ShopJobTests : ShopRun
         Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_", shown[2]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Score <dfLabel> \"10\"", shown[3]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/Recruit/Pay/Cost <dfLabel> \"30\"", shown[3]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.Equal(2, r.Corteges.Count);
         Assert.Equal(19, r[Prop.zyzjChance]);
         Assert.Equal(10, r.ZyzjScore);
@@ -112,7 +104,7 @@ public class ShopJobTests : ShopRun
         Assert.Contains("TokenShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"150\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1100003x1\"", shown[2]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.Equal(150, r[Prop.reputation]);
         Assert.Equal(1, r.CountOf(1090018));
         Assert.Equal(980, r[Prop.goldCoin]);
@@ -132,7 +124,7 @@ public class ShopJobTests : ShopRun
         Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"52000\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"buy_success\"", shown[2]);
         Assert.Contains("buy_item(Clone)/left_count <dfLabel> \"1\"", shown[2]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.Equal(52000, r[Prop.silverCoin]);
         Assert.Equal(1, r[Prop.todayAlreadyChangeCount]);
         Assert.Equal(1000 - 10 - 20, r[Prop.goldCoin]);
@@ -149,7 +141,7 @@ public class ShopJobTests : ShopRun
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"exchange_success\"", shown[1]);
         Assert.Contains("ExchangeRowPanel(Clone)/SourceNum <dfLabel> \"1/2\"", shown[1]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Stand.ExchangeSlot row = r.ExchangeSlots[0];
         Assert.Equal(2, row.Chance);
         Assert.Equal(1, r.CountOf(row.Source));
@@ -170,7 +162,7 @@ public class ShopJobTests : ShopRun
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090019x1\"", shown[2]);
         Assert.Contains("BusinessmanUIPanel(Clone)/Back/TotalReputaiton <dfLabel> \"200\"", shown[2]);
         Assert.Contains("ChartePanel_1/ChargeBtn <dfButton> [gray]", shown[2]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.Equal(200, r[Prop.spiritCoin]);
         Assert.Equal(1, r.CountOf(1090019));
         Assert.Equal(0, r.MerchantGoods[0].BuyChance);
@@ -191,7 +183,7 @@ public class ShopRuleTests : ShopRun
 
         Assert.Contains("RecruitBtn/CostBkg/Num <dfLabel> \"x192\"", shown[1]);
         Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[2]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.Equal(150, r[Prop.goldCoin]);
         Assert.Equal(110013001, r.RecruitSlots[0].CortegeTypeId);
     }
@@ -207,7 +199,7 @@ public class ShopRuleTests : ShopRun
 
         Assert.Contains("JiuGuanChuanCai(Clone)/Bkg/Ensure <dfButton> \"jiuguan_zhaomu\"", shown[1]);
         Assert.Contains("RecruitedPanel(Clone)", shown[2]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.Equal(0, r.CountOf(1090017));
         Assert.Equal(110013004, r.Corteges[1][Cortege.typeId]);
         Assert.Equal(0, r.RecruitSlots[0].CortegeTypeId);
@@ -225,7 +217,7 @@ public class ShopRuleTests : ShopRun
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090018x2\"", shown[1]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Take <dfButton> [gray]", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"zyzj_lack_chance\"", shown[2]);
-        Stand.Role r = Role();
+        Stand.Role r = Saved();
         Assert.True(r.ZyzjTakenPrizes[1]);
         Assert.Equal(2, r.CountOf(1090018));
         Assert.Single(r.Corteges);
@@ -241,7 +233,7 @@ public class ShopRuleTests : ShopRun
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughreputation\"", shown[1]);
         Assert.DoesNotContain("ExchangePatchPanel(Clone)", shown[1]);
-        Assert.Equal(10, Role()[Prop.reputation]);
+        Assert.Equal(10, Saved()[Prop.reputation]);
     }
 
     // The day's exchanges of gold for silver are the VIP level's (5 at VIP 0); when they are used up the dialog says so.
@@ -265,7 +257,7 @@ public class ShopRuleTests : ShopRun
         string[] shown = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nclick Exchange\nwait 1\nshow");
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"exchange_condition_not_reached\"", shown[1]);
-        Assert.Equal(3, Role().ExchangeSlots[0].Chance);
+        Assert.Equal(3, Saved().ExchangeSlots[0].Chance);
     }
 
     // Once the merchant has gone, his page only says so.

@@ -9,15 +9,10 @@ using ObjType = server::ObjectType;
 
 // Jobs 55 to 57 from the program's start: a returning player logs in to the main city and opens mail, chat and social
 // from the main UI, against the server stand-in; other players are other accounts in the same state file.
-public class SocialJobTests : IDisposable
+public class SocialJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public SocialJobTests() : base("social", 6)
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     // The player "social" and another account's role "Friendly", changed by setup before the state file is written.
@@ -33,21 +28,6 @@ public class SocialJobTests : IDisposable
         setup(me, other);
         players.Save(state);
         return players;
-    }
-
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + script, data, state);
-    }
-
-    Stand.Role Saved(string account = "social")
-    {
-        return Stand.Players.Load(state).Accounts[account].Role;
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     static Stand.Mail Mail(long id, string body, string icon = "0", long srcId = 0)

@@ -8,17 +8,9 @@ using Stand = server::GameServer;
 
 // Jobs 1-5 from the program's start: unpacking at boot, hot update and rollback, the loading screen, the opening
 // movie, install activation and the network check; the web hosts are the server stand-in's HTTP side.
-public class StartupJobTests : IDisposable
+public class StartupJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
     const string NewTip = "Updated tips arrive with the patch.";
-
-    public void Dispose()
-    {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
-    }
 
     string Persistent(string path)
     {

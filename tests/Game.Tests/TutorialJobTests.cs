@@ -9,15 +9,8 @@ using Prop = server::RolePropertyDef;
 using Hero = server::cortegePropertyDef;
 
 // Jobs 13-15 from the program's start: a new account creates its role in the first scene, then the intro and the tutorial.
-public class TutorialJobTests : IDisposable
+public class TutorialJobTests : PlayerRun
 {
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
-    {
-        File.Delete(state);
-    }
-
     // Job 13: pick the gender, roll a name, enter; an empty name or another role's name is refused and the screen stays.
     [Fact]
     public void ANewPlayerNamesAFemaleRole()
