@@ -206,7 +206,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("LoginItemList(Clone)/TakedStamp <dfSprite>", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx40\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"login_prize_wrongtime\"", shown[3]);
-        Stand.Role r = World().Accounts["player"].Role;
+        Stand.Role r = Saved();
         Assert.Equal(1040, r[Prop.goldCoin]);
         Assert.Equal(2, r[Prop.loginPrizeRecord]);
     }
@@ -242,7 +242,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"1/1\"", shown[4]);
         Assert.Contains("SangumaoluView(Clone)/RootPanel/banner/countdownTitle", shown[5]);
         Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[5]);
-        Stand.Role r = World().Accounts["player"].Role;
+        Stand.Role r = Saved();
         Assert.Equal(950, r[Prop.goldCoin]);
         Assert.Equal(51000, r[Prop.silverCoin]);
         Assert.Equal(10, r.CortegeDebris[110013001]);
@@ -276,7 +276,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"gift_available\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"gift_received\"", shown[4]);
-        Stand.Role r = World().Accounts["player"].Role;
+        Stand.Role r = Saved();
         Assert.Equal(52000, r[Prop.silverCoin]);
         Assert.Equal(1050, r[Prop.goldCoin]);
         Assert.Equal(100, r.Activeness);
@@ -303,7 +303,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
         Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"go_to\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"quest_gameplay_unavailable\"", shown[3]);
-        Stand.Role r = World().Accounts["player"].Role;
+        Stand.Role r = Saved();
         Assert.Equal(1020, r[Prop.goldCoin]);
         Assert.Equal(2, r.TaskLines[0].CurStep);
         Assert.False(r.TaskLines[0].IsDone);
