@@ -41,6 +41,12 @@ namespace GameServer
         public string Text = string.Empty;
     }
 
+    public partial class Players
+    {
+        // System notices: every role gets them on entering, as chat on the system channel (3).
+        public List<string> Notices = new List<string>();
+    }
+
     public static class SocialHandlers
     {
         public static void Register(Server server)
@@ -61,12 +67,14 @@ namespace GameServer
             return new Dictionary<string, object>();
         }
 
-        // On entering: the role's mail ids (mailList) and its relations (friendRelation: plus_info{role id: relation}).
+        // On entering: the role's mail ids (mailList), its relations (friendRelation: plus_info{role id: relation}), the notices.
         public static void Entering(Session s)
         {
             Dictionary<string, object> ids = D(), relations = D();
+            List<string> notices;
             lock (s.Server.Players.Lock)
             {
+                notices = new List<string>(s.Server.Players.Notices);
                 Role r = s.Account.Role;
                 foreach (Mail m in r.Mails)
                     ids[(ids.Count + 1).ToString()] = m.Id;
@@ -77,6 +85,14 @@ namespace GameServer
             }
             s.SendCommon(eMsgRequestType.mailList, eMsgResponseType.success, new Dictionary<string, object> { { "plus_data", ids } });
             s.SendCommon(eMsgRequestType.friendRelation, eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", relations } });
+            foreach (string n in notices)
+            {
+                Dictionary<string, object> line = new Dictionary<string, object> { { "channel", 3 }, { "time", Players.Now() }, { "chat_msg", n } };
+                foreach (string k in new[] { "show_type", "src_vip", "src_level", "src_id", "des_id", "title", "friend_type" })
+                    line[k] = 0;
+                line["src_name"] = line["des_name"] = line["union_name"] = string.Empty;
+                s.Send(eMsgEventID.eMsgEventID_AddFriend, line);
+            }
         }
 
         // eMsgEventID_ReadMail {mail_id}: mailContent plus_data{mail_id, mail_body, attach_list, show_icon, recv_time, plus_data, read_flag}.

@@ -105,15 +105,18 @@ namespace UnityEngine
                         else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
             }
-            // "field=Child": a component's field (a serialized reference) set to the named child's component of the field's type.
+            // "field=Child": a component's field (a serialized reference) set to the named child's component of the field's type;
+            // "Width=600": a component's number property set to the value.
             foreach (KeyValuePair<GameObject, string> link in links)
             {
                 string[] parts = link.Value.Split('=');
                 foreach (Component c in link.Key.GetComponents<Component>())
                 {
                     System.Reflection.FieldInfo f = c.GetType().GetField(parts[0]);
+                    System.Reflection.PropertyInfo p = c.GetType().GetProperty(parts[0]);
                     Transform child = link.Key.transform.Find(parts[1]);
                     if (f != null && child != null) f.SetValue(c, child.gameObject.GetComponent(f.FieldType));
+                    else if (p != null && p.PropertyType == typeof(float)) p.SetValue(c, float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             return root;

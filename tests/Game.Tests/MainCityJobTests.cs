@@ -121,6 +121,17 @@ public class MainCityJobTests : IDisposable
         Assert.DoesNotContain("PublicNoticeMainPanel", shown[3]);
     }
 
+    // Job 18: a system notice from the server scrolls through the marquee.
+    [Fact]
+    public void ASystemNoticeScrollsThroughTheMarquee()
+    {
+        Player(5, null, w => w.Notices.Add("Double silver tonight"));
+
+        string output = Play("show");
+
+        Assert.Contains("Zoumadeng(Clone)/Text <dfLabel> \"Double silver tonight\"", output);
+    }
+
     // Job 18's rule: below level 6 the bulletins stay closed.
     [Fact]
     public void BelowLevel6TheBulletinsStayClosed()
