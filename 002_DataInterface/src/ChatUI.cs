@@ -269,8 +269,21 @@ public class ChatUI : MonoBehaviour
             slot.Find("ChatSlotPlayerName").SetText(d.srcName);
             CommonUtil.SetIcon(slot.Find("ChatInfoSlotPic") as dfSprite, UIAtlasTypes.BASE, (int)d.showType, false);
             (slot.Find("ChatSlotBack") as dfSprite).SpriteName = d.friendType == -1 ? "chat_my_info" : "chat_other_info";
+            if (d.friendType != -1)
+            {
+                // Another player's portrait opens the player menu on this line.
+                slot.Find("ChatInfoSlotPic").Click += (control, args) =>
+                    SheJiaoCommonUIHandle.Create(gameObject.GetComponent<dfControl>(), d, OpenSiliao, () => ShowPage(_page));
+            }
         }
         _scpMsg.SetScrollPosition(0f, 1f);
+    }
+
+    void OpenSiliao(long id, string name)
+    {
+        _siliaoId = id;
+        _siliaoName = name;
+        ShowPage(1);
     }
 
     void OnTabChanged(dfControl control, bool value)

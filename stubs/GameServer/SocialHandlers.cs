@@ -32,6 +32,9 @@ namespace GameServer
         public List<long> Blacklist = new List<long>();
         // What the role said: channel (1 world, 4 private), to whom, when, the text.
         public List<ChatLine> ChatLog = new List<ChatLine>();
+        // The role a duel was handed out against (0: none); the chat lines the role reported.
+        public long DuelTarget;
+        public List<ChatLine> Reports = new List<ChatLine>();
     }
 
     public class ChatLine
@@ -60,6 +63,9 @@ namespace GameServer
             server.Events[eMsgEventID.REQUEST_SOCIAL_LIST] = RelationList;
             server.Events[eMsgEventID.REQUEST_SEARCH_FRIEND] = Search;
             server.Events[eMsgEventID.REQUEST_MODIFY_QQGROUP] = Modify;
+            server.Events[eMsgEventID.eAskCompare] = Duel;
+            server.Events[eMsgEventID.eAskCompareResult] = DuelResult;
+            server.Events[eMsgEventID.eAskChatReport] = Report;
         }
 
         static Dictionary<string, object> D()
@@ -220,6 +226,7 @@ namespace GameServer
             int channel = int.Parse((string)msg["channel"]);
             long desId = long.Parse((string)msg["des_id"]);
             string text = (string)msg["chat_msg"];
+            long now = Players.Now();
             List<Session> to = new List<Session>();
             eMsgResponseType result = eMsgResponseType.success;
             Dictionary<string, object> line;
@@ -246,10 +253,10 @@ namespace GameServer
                 else if (channel != 1 && channel != 4)
                     result = eMsgResponseType.illegalParams;
                 if (result == eMsgResponseType.success)
-                    r.ChatLog.Add(new ChatLine { Channel = channel, DesId = desId, Time = Players.Now(), Text = text });
+                    r.ChatLog.Add(new ChatLine { Channel = channel, DesId = desId, Time = now, Text = text });
                 line = new Dictionary<string, object>
                 {
-                    { "channel", channel }, { "time", Players.Now() }, { "chat_msg", text }, { "show_type", r[RolePropertyDef.showType] },
+                    { "channel", channel }, { "time", now }, { "chat_msg", text }, { "show_type", r[RolePropertyDef.showType] },
                     { "src_vip", r[RolePropertyDef.vipLevel] }, { "src_level", r[RolePropertyDef.Level] }, { "src_id", r.Id },
                     { "src_name", r.Name }, { "des_id", desId }, { "des_name", des == null ? string.Empty : des.Name },
                     { "union_name", string.Empty }, { "title", 0 }, { "friend_type", 0 },
@@ -386,6 +393,83 @@ namespace GameServer
                     result = eMsgResponseType.illegalParams;
             }
             s.SendCommon(request, result, new Dictionary<string, object> { { "plus_info", info } });
+        }
+
+        // eAskCompare / REQUEST_GET_ROLE_LAST_LINEUP {role_id}: the role's lineup against the other role's (fight type 3);
+        // compareFightResult {fight_data}. The client plays it and reports eAskCompareResult.
+        static void Duel(Session s, Dictionary<string, object> msg)
+        {
+            long desId = long.Parse((string)msg["role_id"]);
+            Dictionary<string, object> fight = null;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role, des = FindRole(s.Server.Players, desId);
+                if (des != null && des != r)
+                {
+                    r.DuelTarget = desId;
+                    int id = FightHandlers.nextFightId++, seed = Random.Shared.Next(1, int.MaxValue);
+                    fight = FightHandlers.FightData(r, (int)FightType.compareFight, id, seed, new int[0][], 1);
+                    fight["defense_series"] = new Dictionary<string, object>
+                    {
+                        { "1", new Dictionary<string, object> { { "defense_lineup_data", FightHandlers.FightData(des, 0, id, seed, new int[0][], 1)["attack_lineup"] } } },
+                    };
+                }
+            }
+            Console.WriteLine("game server: " + s.Account.Name + " duels " + desId + (fight == null ? ", refused" : ""));
+            Dictionary<string, object> reply = D();
+            if (fight != null)
+                reply["fight_data"] = fight;
+            s.SendCommon(eMsgRequestType.compareFightResult, fight == null ? eMsgResponseType.noRole : eMsgResponseType.success, reply);
+        }
+
+        // eAskCompareResult / PB_COLIMAP_FIGHT_RESULT {role_id, host_win}: the duel handed out ends; the other role gets a fight
+        // mail (show_icon "1") telling it. compareMailResult.
+        static void DuelResult(Session s, Dictionary<string, object> msg)
+        {
+            long desId = long.Parse((string)msg["role_id"]);
+            bool won = (string)msg["host_win"] == "1";
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role, des = FindRole(s.Server.Players, desId);
+                if (des == null || r.DuelTarget != desId)
+                    result = eMsgResponseType.illegalParams;
+                else
+                {
+                    long id = 1;
+                    foreach (Mail m in des.Mails)
+                        id = Math.Max(id, m.Id + 1);
+                    des.Mails.Add(new Mail { Id = id, RecvTime = Players.Now(), SrcId = r.Id, ShowIcon = "1", Body = r.Name + (won ? " won" : " lost") + " a duel with you." });
+                }
+                r.DuelTarget = 0;
+            }
+            Console.WriteLine("game server: duel of " + s.Account.Name + " with " + desId + (won ? " won" : " lost") + " -> " + (int)result);
+            s.SendCommon(eMsgRequestType.compareMailResult, result, D());
+        }
+
+        // eAskChatReport {channel, des_id, chat_time, chat_msg}: a line the other role said is reported and the role goes on the
+        // blacklist (as the client then shows it); roleReportMsg. A line it never said is refused.
+        static void Report(Session s, Dictionary<string, object> msg)
+        {
+            long desId = long.Parse((string)msg["des_id"]);
+            string text = (string)msg["chat_msg"];
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role, des = FindRole(s.Server.Players, desId);
+                ChatLine line = des == null ? null : des.ChatLog.Find(l => l.Time == long.Parse((string)msg["chat_time"]));
+                if (line == null || des == r)
+                    result = eMsgResponseType.noExist;
+                else
+                {
+                    r.Reports.Add(line);
+                    r.Friends.Remove(desId);
+                    if (!r.Blacklist.Contains(desId))
+                        r.Blacklist.Add(desId);
+                }
+            }
+            Console.WriteLine("game server: " + s.Account.Name + " reports " + desId + ": " + text + " -> " + (int)result);
+            s.SendCommon(eMsgRequestType.roleReportMsg, result, D());
         }
     }
 }

@@ -121,4 +121,87 @@ public class SocialJobTests : IDisposable
         Assert.Equal(new[] { friendId }, role.Friends);
         Assert.Equal("Hi there", role.Signature);
     }
+
+    // Job 56's report: a private line Friendly sent (kept in the player's data) opens the player menu from its portrait;
+    // the report puts Friendly on the blacklist, after which the menu refuses a private chat.
+    [Fact]
+    public void ThePlayerMenuReportsALine()
+    {
+        long me = 0, friendId = 0, said = Stand.Players.Now() - 100;
+        World((m, other) =>
+        {
+            me = m.Id;
+            friendId = other.Id;
+            m.Friends.Add(other.Id);
+            other.ChatLog.Add(new Stand.ChatLine { Channel = 4, DesId = m.Id, Time = said, Text = "Buy gold here" });
+        });
+        Directory.CreateDirectory(Path.Combine(data, "Persistent"));
+        File.WriteAllText(Path.Combine(data, "Persistent", "chat_private_" + me + ".txt"), "[{\"channel\":4,\"time\":" + said +
+            ",\"chatMsg\":\"Buy gold here\",\"showType\":" + Stand.Players.MainHeroType(1) + ",\"srcVip\":0,\"srcLevel\":22,\"desId\":" + me + ",\"desName\":\"\",\"srcId\":" +
+            friendId + ",\"srcName\":\"Friendly\",\"friendType\":0,\"isRead\":false,\"union_name\":\"\",\"title\":0}]");
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardChat\nwait 1\n" +
+            "click ChatInfoSlotPic\nwait 1\nshow\nclick SHEJIAO_menuReport\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow\nclick SHEJIAO_menuChat\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Buy gold here\"", shown[1]);
+        Assert.Contains("SHEJIAO_menuPanel(Clone)/SHEJIAO_menuName <dfLabel> \"Friendly\"", shown[1]);
+        Assert.Contains("SHEJIAO_menuAddfriend <dfButton> \"removefriend\"", shown[1]);
+        Assert.Contains("ShowTextCommon <dfLabel> \"report_tip\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"report_sucess\"", shown[3]);
+        Assert.Contains("SHEJIAO_menuAddblacklist <dfButton> \"already_black\" [disabled]", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"already_black\"", shown[4]);
+        Stand.Role role = Saved();
+        Assert.Equal(new[] { friendId }, role.Blacklist);
+        Assert.Empty(role.Friends);
+        Assert.Equal("Buy gold here", Assert.Single(role.Reports).Text);
+    }
+
+    // Job 57's duel: the friend's card starts a duel against the friend's lineup, played in the client; its end is reported
+    // and the friend gets a fight mail.
+    [Fact]
+    public void DuelAFriend()
+    {
+        World((me, other) =>
+        {
+            me.Friends.Add(other.Id);
+            other.Corteges[0][server::cortegePropertyDef.level] = 1;
+        });
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardDuel\n" +
+            "wait 6s\nshow\nclick Skip\nwait 3s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("scene qiuling", shown[1]);
+        Assert.Contains("FightUI(Clone)/RootPanel/Skip <dfButton>", shown[1]);
+        Assert.Contains("FightEndUI(Clone)/FirstScreen/FightPanel_5(Clone)", shown[2]);
+        Assert.Equal(0, Saved().DuelTarget);
+        Stand.Mail mail = Assert.Single(Saved("other").Mails);
+        Assert.Equal("1", mail.ShowIcon);
+        Assert.Equal("Socialite won a duel with you.", mail.Body);
+    }
+
+    // Job 57: the friend's card removes the friend, then blacklists the role, which the blacklist tab then lists.
+    [Fact]
+    public void RemoveAFriendAndBlacklistIt()
+    {
+        long friendId = 0;
+        World((me, other) =>
+        {
+            friendId = other.Id;
+            me.Friends.Add(other.Id);
+        });
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nshow\n" +
+            "click SHEJIAO_cardAddfriend\nwait 1s\nshow\nclick SHEJIAO_cardAddblacklist\nwait 1s\nclick SHEJIAO_cardCloseButton\ncheck SHEJIAO_BlackCheckbox on\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"removefriend\"", shown[1]);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"already_removed\" [disabled]", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"remove_success\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"add_black_list_success\"", shown[3]);
+        Assert.Contains("SHEJIAO_blacklistContent/SHEJIAO_rowPanel(Clone)/SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Empty(role.Friends);
+        Assert.Equal(new[] { friendId }, role.Blacklist);
+    }
 }
