@@ -8,7 +8,8 @@ namespace GameServer
 {
     public class Mail
     {
-        public long Id, RecvTime, SrcId;
+        // From: the role that sent it (a boss-assist invite's inviter).
+        public long Id, RecvTime, SrcId, From;
         public string Body = string.Empty;
         // show_icon: "0" system, "1" fight, "2" service, "3" friend invite (SrcId asks), "4" boss-assist invite (SrcId the boss).
         public string ShowIcon = "0";
@@ -34,6 +35,8 @@ namespace GameServer
         public List<ChatLine> ChatLog = new List<ChatLine>();
         // The role a duel was handed out against (0: none); the chat lines the role reported.
         public long DuelTarget;
+        // The role whose city boss this role's boss fight is at.
+        public long AssistOwner;
         public List<ChatLine> Reports = new List<ChatLine>();
     }
 
@@ -56,7 +59,6 @@ namespace GameServer
         {
             server.Events[eMsgEventID.eMsgEventID_ReadMail] = ReadMail;
             server.Events[eMsgEventID.RECEIVE_MAIL_ATTACH] = TakeAttach;
-            server.Events[eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss] = AssistBoss;
             server.Events[eMsgEventID.eMsgEventID_ReceiptMail] = ReceiptMail;
             server.Events[eMsgEventID.ER_CHAT] = Chat;
             server.Events[eMsgEventID.REQUEST_SOCIAL] = Relation;
@@ -203,21 +205,32 @@ namespace GameServer
             });
         }
 
-        // MsgEventID_ReqeustAssistDataFortheBoss {boss_id, mail_id}: an invite answered once; Req_BossAssistData {mail_id}.
-        static void AssistBoss(Session s, Dictionary<string, object> msg)
+        // The role whose city boss gsEliteBossAttackRequest {boss_id, mail_id} (ZhuLuHandlers) is at: the role's own for mail_id 0,
+        // else the inviter named by the role's boss-assist mail (show_icon "4"), which that answers; null for any other mail.
+        public static Role BossOwner(Players players, Role r, Dictionary<string, object> msg)
         {
-            long mailId = long.Parse((string)msg["mail_id"]);
-            eMsgResponseType result;
-            lock (s.Server.Players.Lock)
-            {
-                Mail m = s.Account.Role.Mails.Find(x => x.Id == mailId && x.ShowIcon == "4");
-                result = m == null ? eMsgResponseType.noMail : m.Taken ? eMsgResponseType.noExist : eMsgResponseType.success;
-                if (m != null)
-                    m.Taken = true;
-            }
-            s.SendCommon(eMsgRequestType.Req_BossAssistData, result, new Dictionary<string, object> { { "mail_id", mailId } });
+            long mailId = long.Parse((string)msg["mail_id"]), bossId = long.Parse((string)msg["boss_id"]);
+            if (mailId == 0)
+                return r;
+            Mail m = r.Mails.Find(x => x.Id == mailId && x.ShowIcon == "4" && x.SrcId == bossId && !x.Taken);
+            if (m == null)
+                return null;
+            m.Taken = m.Read = true;
+            return FindRole(players, m.From);
         }
-    
+
+        // A mail to the role (none if there is no such role), under its next mail id.
+        public static void AddMail(Role to, Mail m)
+        {
+            if (to == null)
+                return;
+            m.Id = 1;
+            foreach (Mail x in to.Mails)
+                m.Id = Math.Max(m.Id, x.Id + 1);
+            m.RecvTime = Players.Now();
+            to.Mails.Add(m);
+        }
+
         // ER_CHAT {channel, des_id, chat_msg, des_name}: world (1) goes to every role in the game, private (4) to its
         // partner, who must be in the game and not have the speaker on the blacklist (refusals under chatUpdate); the
         // speaker gets the server's copy (eMsgEventID_ChatMessage), the others eMsgEventID_AddFriend.
@@ -435,12 +448,7 @@ namespace GameServer
                 if (des == null || r.DuelTarget != desId)
                     result = eMsgResponseType.illegalParams;
                 else
-                {
-                    long id = 1;
-                    foreach (Mail m in des.Mails)
-                        id = Math.Max(id, m.Id + 1);
-                    des.Mails.Add(new Mail { Id = id, RecvTime = Players.Now(), SrcId = r.Id, ShowIcon = "1", Body = r.Name + (won ? " won" : " lost") + " a duel with you." });
-                }
+                    AddMail(des, new Mail { SrcId = r.Id, From = r.Id, ShowIcon = "1", Body = r.Name + (won ? " won" : " lost") + " a duel with you." });
                 r.DuelTarget = 0;
             }
             Console.WriteLine("game server: duel of " + s.Account.Name + " with " + desId + (won ? " won" : " lost") + " -> " + (int)result);

@@ -583,17 +583,18 @@ namespace GameServer
             return r.EliteBosses.Find(b => b.Id == id);
         }
 
-        // gsEliteBossAttackRequest {boss_id, mail_id}: the role's own living boss, once its cooldown is over and while it has
-        // fights left: eliteBossAttackRequest, then the fight (type 14: the lineup against the city's captain).
+        // gsEliteBossAttackRequest {boss_id, mail_id}: the role's own living boss (mail_id 0) or, from a boss-assist mail, the
+        // inviter's, once its cooldown is over and while it has fights left: eliteBossAttackRequest {mail_id}, then the fight
+        // (type 14: the lineup against the city's captain).
         static void BossAttack(Session s, Dictionary<string, object> msg)
         {
             eMsgResponseType result = eMsgResponseType.success;
             Dictionary<string, object> fight = null;
             lock (s.Server.Players.Lock)
             {
-                Role r = s.Account.Role;
-                EliteBoss b = Boss(r, msg);
-                if (b == null || (string)msg["mail_id"] != "0")
+                Role r = s.Account.Role, owner = SocialHandlers.BossOwner(s.Server.Players, r, msg);
+                EliteBoss b = owner == null ? null : Boss(owner, msg);
+                if (b == null)
                     result = eMsgResponseType.illegalParams;
                 else if (b.Hp <= 0)
                     result = eMsgResponseType.bossHasDead;
@@ -606,12 +607,13 @@ namespace GameServer
                     string[] npcs = City(b.City).GetProperty("npc_list_str").GetString().Split('|');
                     r.EliteBossFightId = FightHandlers.nextFightId++;
                     r.EliteBossFighting = b.Id;
+                    r.AssistOwner = owner.Id;
                     fight = FightHandlers.FightData(r, (int)FightType.eliteBossTaishouFight, r.EliteBossFightId, Random.Shared.Next(1, int.MaxValue),
                         new[] { new[] { int.Parse(npcs[npcs.Length - 1]) } }, CityMonsterLevel);
                 }
             }
             Console.WriteLine("game server: " + s.Account.Name + " attacks boss " + msg["boss_id"] + (fight == null ? ", refused " + result : ""));
-            s.SendCommon(eMsgRequestType.eliteBossAttackRequest, result, D());
+            s.SendCommon(eMsgRequestType.eliteBossAttackRequest, result, new Dictionary<string, object> { { "mail_id", msg["mail_id"] } });
             if (fight != null)
                 s.Send(eMsgEventID.eMsgEventID_FightData, fight);
         }
@@ -628,7 +630,8 @@ namespace GameServer
             Role r = s.Account.Role;
             lock (s.Server.Players.Lock)
             {
-                EliteBoss b = Boss(r, msg);
+                Role owner = SocialHandlers.FindRole(s.Server.Players, r.AssistOwner) ?? r;
+                EliteBoss b = Boss(owner, msg);
                 if (b == null || r.EliteBossFightId == 0 || r.EliteBossFightId != Int(msg, "fight_id") || r.EliteBossFighting != b.Id)
                     result = eMsgResponseType.illegalParams;
                 else
@@ -649,8 +652,8 @@ namespace GameServer
                         foreach (Dictionary<string, object> p in prizes.Values)
                             Give(s, r, (int)p["object_type"], (int)p["attach_type"], (long)p["attach_count"], props, items);
                         reply["prize_list"] = prizes;
-                        r.EliteBosses.Remove(b);
-                        r[RolePropertyDef.eliteBossFlag] = r.EliteBosses.Exists(x => x.Hp > 0) ? 2 : 0;
+                        owner.EliteBosses.Remove(b);
+                        owner[RolePropertyDef.eliteBossFlag] = owner.EliteBosses.Exists(x => x.Hp > 0) ? 2 : 0;
                         props.Add(RolePropertyDef.eliteBossFlag);
                     }
                 }
@@ -682,6 +685,8 @@ namespace GameServer
                         if (!r.Friends.Contains(id) || b.Invited.Contains(id) || b.Invited.Count >= MaxInvite)
                             continue;
                         b.Invited.Add(id);
+                        SocialHandlers.AddMail(SocialHandlers.FindRole(s.Server.Players, id), new Mail { From = r.Id, SrcId = b.Id, ShowIcon = "4",
+                            BossType = (int)FightType.eliteBossTaishouFight, Body = r.Name + " asks for your help against a city boss." });
                         done++;
                     }
                 if (result == eMsgResponseType.success && done == 0)

@@ -204,4 +204,36 @@ public class SocialJobTests : IDisposable
         Assert.Empty(role.Friends);
         Assert.Equal(new[] { friendId }, role.Blacklist);
     }
+
+    // Job 55's boss-assist invite: Friendly's mail asks for help against its city boss; going fights that boss (its damage
+    // comes off Friendly's boss) and answers the invite.
+    [Fact]
+    public void ABossAssistMailLeadsToTheFight()
+    {
+        World((me, other) =>
+        {
+            Stand.Mail invite = Mail(1, "Friendly asks for your help against a city boss.", "4", 1);
+            invite.From = other.Id;
+            invite.BossType = 14;
+            me.Mails.Add(invite);
+            me[Prop.vipLevel] = 2;
+            Stand.EliteBoss boss = new Stand.EliteBoss { Id = 1, City = 10001, Hp = 3000, MaxHp = 3000, FightChance = 3 };
+            boss.Invited.Add(me.Id);
+            other.EliteBosses.Add(boss);
+        });
+
+        string output = Play("click Message(Clone)/Email\nwait 1\nshow\nclick ConfirmButton\nwait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 14s\nshow\n" +
+            "click continue_panel\nwait 4s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("EmailInfoContentLabel <dfLabel> \"Friendly asks for your help against a city boss.\"", shown[1]);
+        Assert.Contains("EmailFriedPanel/ConfirmButton <dfButton>", shown[1]);
+        Assert.Contains("scene qiuling", shown[2]);
+        Assert.Contains("FightEndUI(Clone)/FirstScreen", shown[2]);
+        Assert.Matches("ZhuluAssistRewardNoPrize\\(Clone\\)/Desc <dfLabel> \"You dealt [1-9][0-9]* damage.", shown[3]);
+        Assert.True(Saved().Mails[0].Taken);
+        Stand.EliteBoss boss = Saved("other").EliteBosses[0];
+        Assert.True(boss.Hp < 3000);
+        Assert.Equal(2, boss.FightChance);
+    }
 }
