@@ -1,7 +1,9 @@
 extern alias server;
 
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -235,5 +237,103 @@ public class SocialJobTests : IDisposable
         Stand.EliteBoss boss = Saved("other").EliteBosses[0];
         Assert.True(boss.Hp < 3000);
         Assert.Equal(2, boss.FightChance);
+    }
+}
+
+// The rules the duel, the report and the boss-assist mail rest on, through the game's own network layer against the server
+// stand-in run in this process.
+[Collection("GameScriptProxy")]
+public class SocialRuleTests : IDisposable
+{
+    readonly Stand.Server server = new Stand.Server();
+    readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
+    static readonly eMsgRequestType[] Replies =
+    {
+        eMsgRequestType.compareFightResult, eMsgRequestType.compareMailResult, eMsgRequestType.roleReportMsg, eMsgRequestType.eliteBossAttackRequest,
+    };
+
+    public SocialRuleTests()
+    {
+        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+        if (ResourceManager._sVersionControllIndex == null)
+            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
+        InitGameProxy.InitGameProxyImpl();
+        MsgHandler.RegistAllFun();
+        foreach (eMsgRequestType r in Replies)
+            MsgHandler.RegistRequestFun(r, Receive);
+        server.Start(0);
+    }
+
+    public void Dispose()
+    {
+        foreach (eMsgRequestType r in Replies)
+            MsgHandler.UnRegistRequestFun(r, Receive);
+        Network.Disconnect();
+        Network.ResetLoginStatus();
+        server.Stop();
+    }
+
+    void Receive(Dictionary<string, object> msg)
+    {
+        received.Add(msg);
+    }
+
+    Stand.Role Enter(string name)
+    {
+        Network.Disconnect();
+        LoginData data = new LoginData();
+        data.UserName = name;
+        data.PassWordMD5 = CommonUtil.StringToMD5("pw1234");
+        data.LoginAction = LoginData.LoginType.AccountLogin;
+        data.LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port };
+        Network.LoginGame(data);
+        Pump(() => Network.Status == NetworkStatus.Indide_Game);
+        return server.Players.Get(name).Role;
+    }
+
+    static void Pump(Func<bool> done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            NetworkManager.Instance.Update();
+            Thread.Sleep(5);
+        }
+    }
+
+    // The response type of the reply to a request sent in the game.
+    int Ask(eMsgEventID id, params object[] fields)
+    {
+        received.Clear();
+        Dictionary<string, object> msg = new Dictionary<string, object>();
+        for (int i = 0; i < fields.Length; i += 2)
+            msg[(string)fields[i]] = fields[i + 1];
+        Network.SendCommonMsg(id, msg);
+        Pump(() => received.Count > 0);
+        return received[0]["response_type"].ToInt();
+    }
+
+    // A duel's end is taken once, for the role dueled; a line the other role never said cannot be reported; a mail that is
+    // no boss-assist invite starts no boss fight.
+    [Fact]
+    public void ADuelEndsOnceAndOnlyWhatWasSaidOrInvitedCounts()
+    {
+        Stand.Role other = Enter("other01"), me = Enter("social01");
+        int refused = (int)eMsgResponseType.illegalParams;
+
+        Assert.Equal(refused, Ask(eMsgEventID.eAskCompareResult, "role_id", other.Id, "host_win", true));
+        Assert.Equal(0, Ask(eMsgEventID.eAskCompare, "role_id", other.Id));
+        Assert.Equal(0, Ask(eMsgEventID.eAskCompareResult, "role_id", other.Id, "host_win", true));
+        Assert.Equal(refused, Ask(eMsgEventID.eAskCompareResult, "role_id", other.Id, "host_win", true));
+        Assert.Single(other.Mails);
+
+        Assert.Equal((int)eMsgResponseType.noExist, Ask(eMsgEventID.eAskChatReport, "channel", 4, "des_id", other.Id, "chat_time", 123, "chat_msg", "Hi"));
+        Assert.Empty(me.Blacklist);
+
+        me.Mails.Add(new Stand.Mail { Id = 1, ShowIcon = "0", SrcId = 1, From = other.Id });
+        other.EliteBosses.Add(new Stand.EliteBoss { Id = 1, City = 10001, Hp = 3000, MaxHp = 3000, FightChance = 3 });
+        Assert.Equal(refused, Ask(eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss, "boss_id", 1, "mail_id", 1));
+        Assert.Equal(0, me.EliteBossFightId);
     }
 }
