@@ -9,15 +9,10 @@ using Prop = server::RolePropertyDef;
 
 // Jobs 77 to 88 from the program's start: a returning player logs in to the main city and opens the activity hall
 // (or the event's own entry), against the server stand-in.
-public class ActivityJobTests : IDisposable
+public class ActivityJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public ActivityJobTests() : base("player")
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     Stand.Role Player(int level, Action<Stand.Role> setup = null, Action<Stand.Players> world = null)
@@ -30,19 +25,9 @@ public class ActivityJobTests : IDisposable
         return role;
     }
 
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("player", "pw1234") + "wait 4s\n" + script, data, state);
-    }
-
     Stand.Players World()
     {
         return Stand.Players.Load(state);
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     static Stand.Prize Gold(long n) { return new Stand.Prize { Type = 11, Count = n }; }
@@ -200,5 +185,145 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(7, shown[2].Split("ItemPanel(Clone)/ItemImage").Length - 1);
         Assert.Contains("ItemPanel(Clone)/Description <dfLabel> \"March on Loulan\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 22\"", shown[3]);
+    }
+
+    // Job 80: the login-day page in the hall (after the recruit's and the exchange's); day 1 is taken (its gold, the stamp, the
+    // record's bit 1); day 2 is not open until tomorrow: the screen's own hint.
+    [Fact]
+    public void LoginPrizeTakesDayOneAndRefusesDayTwo()
+    {
+        Player(20, null, w =>
+        {
+            w.Activities[18] = new Stand.ActivityLimit();
+            w.LoginPrizes.Add(new List<Stand.Prize> { Gold(40) });
+            w.LoginPrizes.Add(new List<Stand.Prize> { Gold(60) });
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick TakeButton\nwait 1s\nshow\nclick SureButton\nclick TakeButton\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("LoginItemList(Clone)/TakeButton/UIEffectLingqu(Clone)", shown[1]);
+        Assert.Contains("LoginItemList(Clone)/TakeButton <dfButton> [gray]", shown[1]);
+        Assert.Contains("LoginItemList(Clone)/TakedStamp <dfSprite>", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx40\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"login_prize_wrongtime\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(1040, r[Prop.goldCoin]);
+        Assert.Equal(2, r[Prop.loginPrizeRecord]);
+    }
+
+    // Job 85: the three visits from the daily list (its fifth slot): the finished visit's prize is taken (shards, item, silver); with
+    // no visit left the chosen hero's start gives the screen's own hint; one more bought for 50 gold starts a visit.
+    [Fact]
+    public void SangumaoluTakesTheVisitBuysOneMoreAndStartsIt()
+    {
+        Player(20, r =>
+        {
+            r.SgmlDay = Stand.Players.Now() / 86400;
+            r.SgmlHero = 110013001;
+            r.SgmlStart = Stand.Players.Now() - 400;
+        }, w =>
+        {
+            Stand.Cortege hero = w.NewCortege(110013001);
+            hero[server::cortegePropertyDef.advanceLevel] = 4;
+            w.Accounts["player"].Role.Corteges.Add(hero);
+            w.Sangumaolu = new Stand.SangumaoluPrize { ItemTypeId = 1090001, ItemCount = 2 };
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 5\nwait 1s\nshow\nclick Button\nwait 1s\nshow\nclick SureButton\nclick Shadow\nwait 1\n" +
+            "click \"MAIN_ShowTypeScrollItem(Clone)\"\nwait 1\nclick Button\nwait 1\nshow\nclick buyTime\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick Button\nwait 1\nclick ButtonOk\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_get_reward\"", shown[1]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"CORTEGE_DEBRIS_NAME_110013001x10\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_start\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_no_available_time\"", shown[3]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"1/1\"", shown[4]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/banner/countdownTitle", shown[5]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[5]);
+        Stand.Role r = Saved();
+        Assert.Equal(950, r[Prop.goldCoin]);
+        Assert.Equal(51000, r[Prop.silverCoin]);
+        Assert.Equal(10, r.CortegeDebris[110013001]);
+        Assert.Equal(2, r.CountOf(1090001));
+        Assert.Equal(110013001, r.SgmlHero);
+        Assert.Equal(1, r.SgmlBought);
+    }
+
+    // Job 81: the tasks button at level 21 lists the open daily tasks; the done one's prize is taken (its silver, its activeness
+    // reaching the first weekly tier), then that tier's gold; taking the tier again gives the screen's own hint.
+    [Fact]
+    public void DailyTaskAndWeeklyPrizeTakenThenTakenAgainRefused()
+    {
+        Player(21, r =>
+        {
+            r.DailyTasks[1] = new Stand.TaskLine { Status = 2, CurStep = 2 };
+            r.DailyTasks[2] = new Stand.TaskLine { Status = 1, CurStep = 1 };
+            r.Activeness = 90;
+        });
+
+        string output = Play("click renwu\nwait 1s\nshow\nclick MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick MEIRI_rewardImage1\nwait 1s\nshow\n" +
+            "click SureButton\nclick MEIRI_rewardImage1\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowProgress <dfLabel> \"1/3\"", shown[1]);
+        Assert.DoesNotContain("DAILY_TASK_NAME_3", shown[1]);
+        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"100\"", shown[1]);
+        Assert.DoesNotContain("DAILY_TASK_NAME_1", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx2000\"", shown[2]);
+        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"gift_available\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"gift_received\"", shown[4]);
+        Stand.Role r = Saved();
+        Assert.Equal(52000, r[Prop.silverCoin]);
+        Assert.Equal(1050, r[Prop.goldCoin]);
+        Assert.Equal(100, r.Activeness);
+        Assert.Equal(3, r.DailyTasks[1].Status);
+        Assert.Equal(3, r.WeeklyPrizes[1]);
+    }
+
+    // Job 81: the main quest line: the featured line's done step gives its gold and shows the next step to go to; another
+    // line's step leads to the central plains, not open below level 18: the screen's own hint.
+    [Fact]
+    public void MainQuestStepTakenAndLockedGoToRefused()
+    {
+        Player(15, r =>
+        {
+            r.TaskLines[0] = new Stand.TaskLine { CurStep = 1, IsDone = true };
+            r.TaskLines[1] = new Stand.TaskLine { CurStep = 1, IsDone = false };
+        });
+
+        string output = Play("click ZhuXian\nwait 1s\nshow\nclick MainCourse/MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick \"Maincourse_RowPanel(Clone)/MEIRI_RowQianwang\"\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("Maincourse_RowPanel(Clone)/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_1_1\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx20\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"go_to\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"quest_gameplay_unavailable\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(1020, r[Prop.goldCoin]);
+        Assert.Equal(2, r.TaskLines[0].CurStep);
+        Assert.False(r.TaskLines[0].IsDone);
+    }
+
+    // Job 80's rule, as the hall's and the main bar's dot read it: day n is bit n of the record; the first day not taken is on
+    // offer once a server day; none once every listed day is taken.
+    [Fact]
+    public void LoginPrizeOffersTheFirstDayNotTakenOnceADay()
+    {
+        GameData.ServiceData[13] = new Dictionary<string, object> { { "1", null }, { "2", null }, { "3", null } };
+        Dictionary<int, int> role = GameData.roleProperty.roleData;
+        int now = (int)TimeUtil.GetServerStandardTimeStamp();
+        role[58] = 6;
+        role[59] = now - 86400;
+        Assert.True(LoginPrizeUI.GetHotDotState());
+        role[59] = now;
+        Assert.False(LoginPrizeUI.GetHotDotState());
+        role[58] = 14;
+        role[59] = now - 86400;
+        Assert.False(LoginPrizeUI.GetHotDotState());
     }
 }
