@@ -91,9 +91,9 @@ public class PvpJobTests : PlayerRun
             r[Prop.vipLevel] = 2;
         });
 
-        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 4\nwait 1\n" +
+        string output = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 4\nwait 1\n" +
             "click Goin 2\nwait 1\nclick SureBtn\nwait 1\nshow\nclick \"DianBingDetail/CloseBtn\"\nclick Goin\nwait 1\nclick SureBtn\n" +
-            "wait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 18s\nclick continue_panel\nwait 2s\nshow\nclick continue_panel\nwait 3s\nshow", data, state);
+            "wait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 18s\nclick continue_panel\nwait 2s\nshow\nclick continue_panel\nwait 3s\nshow");
         string[] shown = output.Split("== shown:");
         Assert.Contains("DianBingDetail/Title/TitleText <dfLabel> \"wendebingchang\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"no_fight_count\"", shown[1]);
@@ -126,9 +126,9 @@ public class PvpJobTests : PlayerRun
         }
         players.Save(state);
 
-        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
             "click Arrow\nwait 2s\nclick RefreshBtn\nshow\nclick Touch2\nwait 1\nshow\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nshow\n" +
-            "click continue_panel\nwait 3s\nclick ListBtn\nwait 1\nshow", data, state).Split("== shown:");
+            "click continue_panel\nwait 3s\nclick ListBtn\nwait 1\nshow").Split("== shown:");
 
         Assert.Contains("Info/RefreshBtn <dfButton> \"Refresh (0/3)\" [gray]", shown[1]);
         Assert.Contains("Info/Times <dfLabel> \"5/5\"", shown[1]);
@@ -180,12 +180,12 @@ public class PvpJobTests : PlayerRun
         }
         players.Save(state);
 
-        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
             "click HorseSprite\nwait 2s\nshow\nclick ReportBtn\nwait 1\nshow\nclick play\nwait 6s\nclick Skip\nwait 3s\nshow\nclick ReportBtn\nclick close_btn\n" +
             "click \"SelectPanel/ComposeButton\"\nwait 1s\nshow\n" +
             "click \"hecheng_result(Clone)/bkg\"\nwait 1s\nclick \"SelectPanel/ComposeButton\"\nclick zhangpeng_small_4/Object01\nclick zhangpeng_small_5/Object01\n" +
             "wait 1\nshow\nclick qiangx1\nwait 6s\nclick Skip\nwait 3s\nshow\nclick continue_panel\nwait 2s\nclick RewardControl_3\nwait 2s\nshow\n" +
-            "click continue_panel\nwait 3s\nclick ProtectBtn\nclick use_gold\nwait 1s\nshow", data, state).Split("== shown:");
+            "click continue_panel\nwait 3s\nclick ProtectBtn\nclick use_gold\nwait 1s\nshow").Split("== shown:");
         Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"5/5\"", shown[1]);
         Assert.Contains("TalismanInfoSlot(Clone)/CountLabel <dfLabel> \"2/3\"", shown[1]);
         Assert.Contains("report(Clone)/Name <dfLabel> \"Rival\"", shown[2]);
@@ -225,8 +225,8 @@ public class PvpJobTests : PlayerRun
             r.LoulanRefreshes = 3;
         });
 
-        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
-            "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow\nclick ShowPrize\nwait 1\nshow", data, state).Split("== shown:");
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+            "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow\nclick ShowPrize\nwait 1\nshow").Split("== shown:");
         Assert.Contains("Info/Times <dfLabel> \"6/5\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_buy_time_succ\"", shown[1]);
         Assert.Contains("PrizeChange(Clone)/Icon1/UI_btn_splash(Clone)", shown[2]);
@@ -251,15 +251,14 @@ public class PvpJobTests : PlayerRun
         players.Save(state);
         long energy = players.Accounts["fighter"].Role[Prop.energy];
 
-        string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
-            "click HorseSprite\nwait 2s\nclick zhangpeng_big_1\nclick zhangpeng_big_2\nclick zhangpeng_big_3\nwait 1\nshow\nclick qiangx10\nwait 1s\nshow", data, state);
+        string output = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
+            "click HorseSprite\nwait 2s\nclick zhangpeng_big_1\nclick zhangpeng_big_2\nclick zhangpeng_big_3\nwait 1\nshow\nclick qiangx10\nwait 1s\nshow");
         string[] shown = output.Split("== shown:");
         Assert.Contains("enemy_info/name <dfLabel> \"Rival\"", shown[1]);
         Assert.Contains("enemy_info/qiangx10 <dfButton>", shown[1]);
         int rounds = shown[2].Split("sequal_Slot(Clone)/times").Length - 1;
         Assert.InRange(rounds, 1, 10);
-        Stand.Players saved = Stand.Players.Load(state);
-        Stand.Role fighter = saved.Accounts["fighter"].Role, rival = saved.Accounts["rival"].Role;
+        Stand.Role fighter = Saved(), rival = Saved("rival");
         Assert.Equal(energy - 2 * rounds, fighter[Prop.energy]);
         Assert.Equal(rounds, rival.DuobaoReports.Count);
         Assert.Equal(rounds, rival.DuobaoUnread);
