@@ -151,7 +151,7 @@ namespace GameServer
 
         public static long Now()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Offset;
         }
     }
 }

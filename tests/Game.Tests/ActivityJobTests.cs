@@ -202,3 +202,63 @@ public class ActivityJobTests : IDisposable
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 22\"", shown[3]);
     }
 }
+
+// Jobs 86 to 88: the exam from the daily list, the luck games and the minor events.
+public class ActivityEventJobTests : IDisposable
+{
+    readonly string data = GameRun.TempPath("data");
+    readonly string state = GameRun.TempPath("state.json");
+
+    public void Dispose()
+    {
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        File.Delete(state);
+    }
+
+    Stand.Players Player(int level, Action<Stand.Role> setup = null, Action<Stand.Players> world = null)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "player", "pw1234", "Player", level, 50000, 1000);
+        if (setup != null) setup(players.Accounts["player"].Role);
+        if (world != null) world(players);
+        players.Save(state);
+        return players;
+    }
+
+    string Play(string script)
+    {
+        return GameRun.Run(GameRun.Login("player", "pw1234") + "wait 4s\n" + script, data, state);
+    }
+
+    Stand.Role Role()
+    {
+        return Stand.Players.Load(state).Accounts["player"].Role;
+    }
+
+    // Job 86: with the server's clock on a Wednesday 13:00, the daily list's exam opens with no top three yet (the screen's own
+    // hint), asks the bank's two subjects, both answered right: the round passed, its title, the silver.
+    [Fact]
+    public void ExamAnsweredInItsHoursPassesTheRound()
+    {
+        DateTime now = DateTime.Now, wednesday = now.Date.AddDays(((int)DayOfWeek.Wednesday - (int)now.DayOfWeek + 7) % 7).AddHours(13);
+        Player(30, null, w =>
+        {
+            w.ClockOffset = (long)(wednesday - now).TotalSeconds;
+            for (int i = 1; i <= 2; i++)
+                w.ExamSubjects.Add(new Stand.ExamSubject { Id = i, Text = "Subject " + i, Right = 1, Answers = new List<string> { "Right", "Wrong" } });
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nshow\nclick viewHistoryBtn\nclick startCoundDownBtn\nwait 4s\nshow\nclick answerBtn1\nwait 2s\nclick answerBtn1\nwait 2s\nshow");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"exam_no_title\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_top_no_data\"", shown[2]);
+        Assert.Contains("ExamUIPanel(Clone)/examPanel/answer1/answerDes1 <dfLabel> \"Right\"", shown[2]);
+        Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurScore <dfLabel> \"2 right: 20 points\"", shown[3]);
+        Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
+        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
+        Stand.Role r = Role();
+        Assert.Equal(3, r.ExamTitle);
+        Assert.Equal(20, r.ExamRounds[3][0]);
+        Assert.Equal(50000 + 20000, r[Prop.silverCoin]);
+    }
+}
