@@ -112,6 +112,8 @@ namespace GameServer
             r[RolePropertyDef.energy] = 0;
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
+            r[RolePropertyDef.turnplateRecord] = 0;
+            r[RolePropertyDef.turnplateTime] = 0;
             r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;

@@ -261,4 +261,64 @@ public class ActivityEventJobTests : IDisposable
         Assert.Equal(20, r.ExamRounds[3][0]);
         Assert.Equal(50000 + 20000, r[Prop.silverCoin]);
     }
+
+    // Job 87: on the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
+    // a second spin the same day gives the screen's own hint.
+    [Fact]
+    public void RouletteSpinsOnceADay()
+    {
+        Player(20, null, w =>
+        {
+            w.Activities[13] = new Stand.ActivityLimit();
+            for (int i = 1; i <= 9; i++) w.Roulette.Add(new Stand.Prize { Type = 12, Count = 1000 });
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick spinnerBtn\nwait 10s\nshow\nclick spinnerBtn\nwait 1\nshow");
+
+        string[] shown = output.Split("== shown:");
+        Stand.Role r = Role();
+        long sector = r[Prop.turnplateRecord];
+        Assert.InRange(sector, 1, 9);
+        Assert.Contains("RouletteRootPanel(Clone)/spinner/spinnerBtn <dfButton>\n", shown[1]);
+        Assert.Contains("RouletteRootPanel(Clone)/reward" + sector + " <dfSprite> [gray]", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"roulette_not_available_hint\"", shown[3]);
+        Assert.True(r[Prop.turnplateTime] > 0);
+        Assert.Equal(51000, r[Prop.silverCoin]);
+    }
+
+    // Job 87: with 10 yuan charged today the first fortune wheel spins once for one of its prizes and the one-day prize is taken;
+    // a second spin gives the screen's own hint.
+    [Fact]
+    public void FortuneWheelSpinsWhatTodaysChargeOpens()
+    {
+        Player(20, r => r.YuanByDay[Stand.Players.Now() / 86400] = 10, w =>
+        {
+            w.Activities[14] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 3600 };
+            foreach (int yuan in new[] { 6, 10, 50 })
+            {
+                Stand.LuckWheel wheel = new Stand.LuckWheel { Yuan = yuan };
+                for (int i = 1; i <= 9; i++) wheel.Prizes.Add(new Stand.Prize { Type = 11, Count = yuan });
+                w.Wheels.Add(wheel);
+            }
+            w.WheelRuns[1] = new List<Stand.Prize> { new Stand.Prize { Type = 5, Attach = 1090001, Count = 3 } };
+            w.WheelRuns[3] = new List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 300 } };
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick PlayeButton\nwait 10s\nshow\nclick PlayeButton\nwait 1\nshow\nclick SureButton\nclick prize_btn_1\nwait 1s\nshow");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/ChargeDay <dfLabel> \"1/3\"", shown[1]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton>\n", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx6\"", shown[2]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton> [gray]", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"fortune_chongzhi_not_available\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090001x3\"", shown[4]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/prize_btn_1 <dfButton> [gray]", shown[4]);
+        Stand.Role r = Role();
+        Assert.Equal(new[] { 1 }, r.WheelsTaken);
+        Assert.Equal(new[] { 1 }, r.RunsTaken);
+        Assert.Equal(1006, r[Prop.goldCoin]);
+        Assert.Equal(3, r.CountOf(1090001));
+    }
 }
