@@ -54,7 +54,6 @@ namespace GameServer
             server.Events[eMsgEventID.eMR_ProblemQuery] = QuestionList;
             server.Events[eMsgEventID.eMR_ProblemSubmit] = SubmitQuestion;
             server.Events[eMsgEventID.eMR_ProblemReply] = ReplyQuestion;
-            server.Events[eMsgEventID.eQueryFeedMsgReq] = Feed;
             server.Events[eMsgEventID.eActivityInformReq] = ActivityStatus;
         }
 
@@ -248,25 +247,6 @@ namespace GameServer
                     q.Asks.Add(content);
             }
             s.SendCommon(eMsgRequestType.eMR_ProblemReply, result, D());
-        }
-
-        // feed_count -1 asks which meals are taken today: result_data{feed_data{feed_list{"1"|"2": 1}}}.
-        static void Feed(Session s, Dictionary<string, object> msg)
-        {
-            Dictionary<string, object> feeds = D();
-            lock (s.Server.Players.Lock)
-            {
-                Role r = s.Account.Role;
-                if (r.FeedDay != Players.Now() / 86400)
-                {
-                    r.Feeds.Clear();
-                    r.FeedDay = Players.Now() / 86400;
-                }
-                foreach (int meal in r.Feeds)
-                    feeds[meal.ToString()] = 1;
-            }
-            Dictionary<string, object> data = new Dictionary<string, object> { { "feed_data", new Dictionary<string, object> { { "feed_list", feeds } } } };
-            s.SendCommon(eMsgRequestType.eActivityEvent_FeedMsgRequest, eMsgResponseType.success, new Dictionary<string, object> { { "result_data", data } });
         }
 
         static void ActivityStatus(Session s, Dictionary<string, object> msg)

@@ -321,4 +321,31 @@ public class ActivityEventJobTests : IDisposable
         Assert.Equal(1006, r[Prop.goldCoin]);
         Assert.Equal(3, r.CountOf(1090001));
     }
+
+    // Job 88: at 13:00 by the server's clock the daily list's meal opens at the table of three; five buns in the round give
+    // 30 strength, the meal is marked taken and the role the day's champion; a second meal in the window gives the screen's hint.
+    [Fact]
+    public void EatingBunsGivesStrengthOnceAMeal()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        Player(20, null, w => w.ClockOffset = (13 * 3600 - (now + 8 * 3600) % 86400 + 86400) % 86400);
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 1\nwait 1s\nshow\nclick EBZKaiChiBtn\nclick EatBaoZiButton\nclick EatBaoZiButton\nclick EatBaoZiButton\n" +
+            "click EatBaoZiButton\nclick EatBaoZiButton\nwait 13s\nshow\nclick ZourenBtn\nclick EBZKaiChiBtn\nwait 1\nshow");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("EatBaoZiInfoPanel/name_two <dfLabel> \"Player\"", shown[1]);
+        Assert.Contains("EatBaoZiInfoPanel/WuFanShiJianTimeInfo <dfLabel> \"12:00-14:00\"", shown[1]);
+        Assert.Contains("EatBaoZiInfoPanel/YouAreFirst <dfLabel>", shown[1]);
+        Assert.Contains("EatBaoZiBasicPanel(Clone)/EatBaoZiNumber <dfLabel> \"5\"", shown[2]);
+        Assert.Contains("EndEattingPanel(Clone)/TiliValue <dfLabel> \"30\"", shown[2]);
+        Assert.Contains("EatBaoZiInfoPanel/ZuiGaoHitsLabel <dfLabel> \"5\"", shown[3]);
+        Assert.Contains("EatBaoZiInfoPanel/YiWanChengPic <dfSprite>", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"First Time Used\"", shown[3]);
+        Stand.Players w = Stand.Players.Load(state);
+        Stand.Role r = w.Accounts["player"].Role;
+        Assert.Equal(60 + 30, r[Prop.strength]);
+        Assert.Equal(new[] { 1 }, r.Feeds);
+        Assert.Equal("Player", w.Champion);
+    }
 }
