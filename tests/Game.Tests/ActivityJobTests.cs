@@ -348,4 +348,17 @@ public class ActivityEventJobTests : IDisposable
         Assert.Equal(new[] { 1 }, r.Feeds);
         Assert.Equal("Player", w.Champion);
     }
+
+    // Job 88: the spicy skewers' page in the hall tells of the event and its hours; its button goes on to the tavern's recruiting.
+    [Fact]
+    public void SpicySkewersPageGoesToTheTavern()
+    {
+        Player(20, null, w => w.Activities[4] = new Stand.ActivityLimit { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 86400 });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 1\nwait 1s\nshow\nclick Goto\nwait 2s\nshow");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MaLaChuanCai(Clone)/Content/DescContent <dfRichTextLabel> \"fanbei_desc_content_mlcc\"", shown[1]);
+        Assert.Contains("jiuguan_view(Clone)/JiuGuanView(Clone)/RootPanel/UI/Bottom/RecruitBtn <dfButton>", shown[2]);
+    }
 }
