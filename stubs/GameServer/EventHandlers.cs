@@ -1,5 +1,5 @@
-// The minor events, as EatFoodUIHandle and EventInformer read them: the meal of buns (gsFeed: who sits at the table, the meal
-// windows, the strength a meal gives, the day's champion eater).
+// The minor events, as EatFoodUIHandle, EventInformer and CiDengSongJiaUI read them: the meal of buns (gsFeed: who sits at the
+// table, the meal windows, the strength a meal gives, the day's champion eater) and the lantern gift (a free hero, once).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +13,8 @@ namespace GameServer
         public long ChampionDay;
         public int ChampionCount;
         public string Champion = string.Empty;
+        // The heroes the lantern gift lets a role choose from (config_list 12).
+        public List<int> FreeCorteges = new List<int>();
     }
 
     public class FeedGuest
@@ -32,6 +34,35 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.gsFeed] = Feed;
+            server.Events[eMsgEventID.TEAM_WC_EXEC] = FreeCortege;
+        }
+
+        // config_list 12: hero type -> 1.
+        public static Dictionary<string, object> FreeCorteges(Players players)
+        {
+            return players.FreeCorteges.ToDictionary(t => t.ToString(), t => (object)1);
+        }
+
+        // flag: the hero chosen, given once (getFreeCortegeRecord) from the day after the role's creation.
+        static void FreeCortege(Session s, Dictionary<string, object> msg)
+        {
+            Players players = s.Server.Players;
+            int type = int.Parse((string)msg["flag"]);
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (!players.FreeCorteges.Contains(type)) result = eMsgResponseType.illegalParams;
+                else if (r[RolePropertyDef.getFreeCortegeRecord] != 0) result = eMsgResponseType.hasBeingUsed;
+                else if ((Players.Now() + Zone) / Day == (r.CreateTime + Zone) / Day) result = eMsgResponseType.wrongTime;
+                else
+                {
+                    r[RolePropertyDef.getFreeCortegeRecord] = 1;
+                    RolePush.AddCortege(s, players, r, type);
+                    s.SendRoleAttributes(r, RolePropertyDef.getFreeCortegeRecord);
+                }
+            }
+            s.SendCommon(eMsgRequestType.WC_Wand_ReturnLooks, result, new Dictionary<string, object>());
         }
 
         // feed_count -1 asks for the table; N eats this window's meal with N buns (once a meal).

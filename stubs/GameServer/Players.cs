@@ -114,6 +114,7 @@ namespace GameServer
             r[RolePropertyDef.extraGuideStep] = 0;
             r[RolePropertyDef.turnplateRecord] = 0;
             r[RolePropertyDef.turnplateTime] = 0;
+            r[RolePropertyDef.getFreeCortegeRecord] = 0;
             r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;

@@ -262,7 +262,7 @@ public class ActivityEventJobTests : IDisposable
         Assert.Equal(50000 + 20000, r[Prop.silverCoin]);
     }
 
-    // Job 87: on the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
+    // Job 87 (a spin takes up to 301 frames): on the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
     // a second spin the same day gives the screen's own hint.
     [Fact]
     public void RouletteSpinsOnceADay()
@@ -273,7 +273,7 @@ public class ActivityEventJobTests : IDisposable
             for (int i = 1; i <= 9; i++) w.Roulette.Add(new Stand.Prize { Type = 12, Count = 1000 });
         });
 
-        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick spinnerBtn\nwait 10s\nshow\nclick spinnerBtn\nwait 1\nshow");
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick spinnerBtn\nwait 12s\nshow\nclick spinnerBtn\nwait 1\nshow");
 
         string[] shown = output.Split("== shown:");
         Stand.Role r = Role();
@@ -305,7 +305,7 @@ public class ActivityEventJobTests : IDisposable
             w.WheelRuns[3] = new List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 300 } };
         });
 
-        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick PlayeButton\nwait 10s\nshow\nclick PlayeButton\nwait 1\nshow\nclick SureButton\nclick prize_btn_1\nwait 1s\nshow");
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick PlayeButton\nwait 12s\nshow\nclick PlayeButton\nwait 1\nshow\nclick SureButton\nclick prize_btn_1\nwait 1s\nshow");
 
         string[] shown = output.Split("== shown:");
         Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/ChargeDay <dfLabel> \"1/3\"", shown[1]);
@@ -360,5 +360,26 @@ public class ActivityEventJobTests : IDisposable
         string[] shown = output.Split("== shown:");
         Assert.Contains("MaLaChuanCai(Clone)/Content/DescContent <dfRichTextLabel> \"fanbei_desc_content_mlcc\"", shown[1]);
         Assert.Contains("jiuguan_view(Clone)/JiuGuanView(Clone)/RootPanel/UI/Bottom/RecruitBtn <dfButton>", shown[2]);
+    }
+
+    // Job 88: the lantern gift's button on the main screen opens the free heroes to choose from, the day after the role's creation
+    // (a hero is chosen by tapping its model, which the host cannot do); closing returns to the main screen.
+    [Fact]
+    public void LanternGiftShowsTheFreeHeroes()
+    {
+        Player(20, r => r.CreateTime -= 2 * 86400, w =>
+        {
+            w.Activities[5] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 86400 };
+            w.FreeCorteges.AddRange(new[] { 110011003, 110014031 });
+        });
+
+        string output = Play("click cidengsongjia\nwait 1s\nshow\nclick close\nwait 1\nshow");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info0/Name <dfLabel> \"CORTEGE_NAME_110011003\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_110014031\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton> [disabled] [gray]", shown[1]);
+        Assert.DoesNotContain("CiDengSongJia(Clone)", shown[2]);
+        Assert.Contains("accout_fuli(Clone)/cidengsongjia <dfButton>", shown[2]);
     }
 }
