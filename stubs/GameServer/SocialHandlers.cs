@@ -8,7 +8,8 @@ namespace GameServer
 {
     public class Mail
     {
-        public long Id, RecvTime, SrcId;
+        // From: the role that sent it (a boss-assist invite's inviter).
+        public long Id, RecvTime, SrcId, From;
         public string Body = string.Empty;
         // show_icon: "0" system, "1" fight, "2" service, "3" friend invite (SrcId asks), "4" boss-assist invite (SrcId the boss).
         public string ShowIcon = "0";
@@ -32,6 +33,11 @@ namespace GameServer
         public List<long> Blacklist = new List<long>();
         // What the role said: channel (1 world, 4 private), to whom, when, the text.
         public List<ChatLine> ChatLog = new List<ChatLine>();
+        // The role a duel was handed out against (0: none); the chat lines the role reported.
+        public long DuelTarget;
+        // The role whose city boss this role's boss fight is at.
+        public long AssistOwner;
+        public List<ChatLine> Reports = new List<ChatLine>();
     }
 
     public class ChatLine
@@ -41,19 +47,27 @@ namespace GameServer
         public string Text = string.Empty;
     }
 
+    public partial class Players
+    {
+        // System notices: every role gets them on entering, as chat on the system channel (3).
+        public List<string> Notices = new List<string>();
+    }
+
     public static class SocialHandlers
     {
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.eMsgEventID_ReadMail] = ReadMail;
             server.Events[eMsgEventID.RECEIVE_MAIL_ATTACH] = TakeAttach;
-            server.Events[eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss] = AssistBoss;
             server.Events[eMsgEventID.eMsgEventID_ReceiptMail] = ReceiptMail;
             server.Events[eMsgEventID.ER_CHAT] = Chat;
             server.Events[eMsgEventID.REQUEST_SOCIAL] = Relation;
             server.Events[eMsgEventID.REQUEST_SOCIAL_LIST] = RelationList;
             server.Events[eMsgEventID.REQUEST_SEARCH_FRIEND] = Search;
             server.Events[eMsgEventID.REQUEST_MODIFY_QQGROUP] = Modify;
+            server.Events[eMsgEventID.eAskCompare] = Duel;
+            server.Events[eMsgEventID.eAskCompareResult] = DuelResult;
+            server.Events[eMsgEventID.eAskChatReport] = Report;
         }
 
         static Dictionary<string, object> D()
@@ -61,12 +75,14 @@ namespace GameServer
             return new Dictionary<string, object>();
         }
 
-        // On entering: the role's mail ids (mailList) and its relations (friendRelation: plus_info{role id: relation}).
+        // On entering: the role's mail ids (mailList), its relations (friendRelation: plus_info{role id: relation}), the notices.
         public static void Entering(Session s)
         {
             Dictionary<string, object> ids = D(), relations = D();
+            List<string> notices;
             lock (s.Server.Players.Lock)
             {
+                notices = new List<string>(s.Server.Players.Notices);
                 Role r = s.Account.Role;
                 foreach (Mail m in r.Mails)
                     ids[(ids.Count + 1).ToString()] = m.Id;
@@ -77,6 +93,14 @@ namespace GameServer
             }
             s.SendCommon(eMsgRequestType.mailList, eMsgResponseType.success, new Dictionary<string, object> { { "plus_data", ids } });
             s.SendCommon(eMsgRequestType.friendRelation, eMsgResponseType.success, new Dictionary<string, object> { { "plus_info", relations } });
+            foreach (string n in notices)
+            {
+                Dictionary<string, object> line = new Dictionary<string, object> { { "channel", 3 }, { "time", Players.Now() }, { "chat_msg", n } };
+                foreach (string k in new[] { "show_type", "src_vip", "src_level", "src_id", "des_id", "title", "friend_type" })
+                    line[k] = 0;
+                line["src_name"] = line["des_name"] = line["union_name"] = string.Empty;
+                s.Send(eMsgEventID.eMsgEventID_AddFriend, line);
+            }
         }
 
         // eMsgEventID_ReadMail {mail_id}: mailContent plus_data{mail_id, mail_body, attach_list, show_icon, recv_time, plus_data, read_flag}.
@@ -181,21 +205,32 @@ namespace GameServer
             });
         }
 
-        // MsgEventID_ReqeustAssistDataFortheBoss {boss_id, mail_id}: an invite answered once; Req_BossAssistData {mail_id}.
-        static void AssistBoss(Session s, Dictionary<string, object> msg)
+        // The role whose city boss gsEliteBossAttackRequest {boss_id, mail_id} (ZhuLuHandlers) is at: the role's own for mail_id 0,
+        // else the inviter named by the role's boss-assist mail (show_icon "4"), which that answers; null for any other mail.
+        public static Role BossOwner(Players players, Role r, Dictionary<string, object> msg)
         {
-            long mailId = long.Parse((string)msg["mail_id"]);
-            eMsgResponseType result;
-            lock (s.Server.Players.Lock)
-            {
-                Mail m = s.Account.Role.Mails.Find(x => x.Id == mailId && x.ShowIcon == "4");
-                result = m == null ? eMsgResponseType.noMail : m.Taken ? eMsgResponseType.noExist : eMsgResponseType.success;
-                if (m != null)
-                    m.Taken = true;
-            }
-            s.SendCommon(eMsgRequestType.Req_BossAssistData, result, new Dictionary<string, object> { { "mail_id", mailId } });
+            long mailId = long.Parse((string)msg["mail_id"]), bossId = long.Parse((string)msg["boss_id"]);
+            if (mailId == 0)
+                return r;
+            Mail m = r.Mails.Find(x => x.Id == mailId && x.ShowIcon == "4" && x.SrcId == bossId && !x.Taken);
+            if (m == null)
+                return null;
+            m.Taken = m.Read = true;
+            return FindRole(players, m.From);
         }
-    
+
+        // A mail to the role (none if there is no such role), under its next mail id.
+        public static void AddMail(Role to, Mail m)
+        {
+            if (to == null)
+                return;
+            m.Id = 1;
+            foreach (Mail x in to.Mails)
+                m.Id = Math.Max(m.Id, x.Id + 1);
+            m.RecvTime = Players.Now();
+            to.Mails.Add(m);
+        }
+
         // ER_CHAT {channel, des_id, chat_msg, des_name}: world (1) goes to every role in the game, private (4) to its
         // partner, who must be in the game and not have the speaker on the blacklist (refusals under chatUpdate); the
         // speaker gets the server's copy (eMsgEventID_ChatMessage), the others eMsgEventID_AddFriend.
@@ -204,6 +239,7 @@ namespace GameServer
             int channel = int.Parse((string)msg["channel"]);
             long desId = long.Parse((string)msg["des_id"]);
             string text = (string)msg["chat_msg"];
+            long now = Players.Now();
             List<Session> to = new List<Session>();
             eMsgResponseType result = eMsgResponseType.success;
             Dictionary<string, object> line;
@@ -230,10 +266,10 @@ namespace GameServer
                 else if (channel != 1 && channel != 4)
                     result = eMsgResponseType.illegalParams;
                 if (result == eMsgResponseType.success)
-                    r.ChatLog.Add(new ChatLine { Channel = channel, DesId = desId, Time = Players.Now(), Text = text });
+                    r.ChatLog.Add(new ChatLine { Channel = channel, DesId = desId, Time = now, Text = text });
                 line = new Dictionary<string, object>
                 {
-                    { "channel", channel }, { "time", Players.Now() }, { "chat_msg", text }, { "show_type", r[RolePropertyDef.showType] },
+                    { "channel", channel }, { "time", now }, { "chat_msg", text }, { "show_type", r[RolePropertyDef.showType] },
                     { "src_vip", r[RolePropertyDef.vipLevel] }, { "src_level", r[RolePropertyDef.Level] }, { "src_id", r.Id },
                     { "src_name", r.Name }, { "des_id", desId }, { "des_name", des == null ? string.Empty : des.Name },
                     { "union_name", string.Empty }, { "title", 0 }, { "friend_type", 0 },
@@ -370,6 +406,78 @@ namespace GameServer
                     result = eMsgResponseType.illegalParams;
             }
             s.SendCommon(request, result, new Dictionary<string, object> { { "plus_info", info } });
+        }
+
+        // eAskCompare / REQUEST_GET_ROLE_LAST_LINEUP {role_id}: the role's lineup against the other role's (fight type 3);
+        // compareFightResult {fight_data}. The client plays it and reports eAskCompareResult.
+        static void Duel(Session s, Dictionary<string, object> msg)
+        {
+            long desId = long.Parse((string)msg["role_id"]);
+            Dictionary<string, object> fight = null;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role, des = FindRole(s.Server.Players, desId);
+                if (des != null && des != r)
+                {
+                    r.DuelTarget = desId;
+                    int id = FightHandlers.nextFightId++, seed = Random.Shared.Next(1, int.MaxValue);
+                    fight = FightHandlers.FightData(r, (int)FightType.compareFight, id, seed, new int[0][], 1);
+                    fight["defense_series"] = new Dictionary<string, object>
+                    {
+                        { "1", new Dictionary<string, object> { { "defense_lineup_data", FightHandlers.FightData(des, 0, id, seed, new int[0][], 1)["attack_lineup"] } } },
+                    };
+                }
+            }
+            Console.WriteLine("game server: " + s.Account.Name + " duels " + desId + (fight == null ? ", refused" : ""));
+            Dictionary<string, object> reply = D();
+            if (fight != null)
+                reply["fight_data"] = fight;
+            s.SendCommon(eMsgRequestType.compareFightResult, fight == null ? eMsgResponseType.noRole : eMsgResponseType.success, reply);
+        }
+
+        // eAskCompareResult / PB_COLIMAP_FIGHT_RESULT {role_id, host_win}: the duel handed out ends; the other role gets a fight
+        // mail (show_icon "1") telling it. compareMailResult.
+        static void DuelResult(Session s, Dictionary<string, object> msg)
+        {
+            long desId = long.Parse((string)msg["role_id"]);
+            bool won = (string)msg["host_win"] == "1";
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role, des = FindRole(s.Server.Players, desId);
+                if (des == null || r.DuelTarget != desId)
+                    result = eMsgResponseType.illegalParams;
+                else
+                    AddMail(des, new Mail { SrcId = r.Id, From = r.Id, ShowIcon = "1", Body = r.Name + (won ? " won" : " lost") + " a duel with you." });
+                r.DuelTarget = 0;
+            }
+            Console.WriteLine("game server: duel of " + s.Account.Name + " with " + desId + (won ? " won" : " lost") + " -> " + (int)result);
+            s.SendCommon(eMsgRequestType.compareMailResult, result, D());
+        }
+
+        // eAskChatReport {channel, des_id, chat_time, chat_msg}: a line the other role said is reported and the role goes on the
+        // blacklist (as the client then shows it); roleReportMsg. A line it never said is refused.
+        static void Report(Session s, Dictionary<string, object> msg)
+        {
+            long desId = long.Parse((string)msg["des_id"]);
+            string text = (string)msg["chat_msg"];
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role, des = FindRole(s.Server.Players, desId);
+                ChatLine line = des == null ? null : des.ChatLog.Find(l => l.Time == long.Parse((string)msg["chat_time"]));
+                if (line == null || des == r)
+                    result = eMsgResponseType.noExist;
+                else
+                {
+                    r.Reports.Add(line);
+                    r.Friends.Remove(desId);
+                    if (!r.Blacklist.Contains(desId))
+                        r.Blacklist.Add(desId);
+                }
+            }
+            Console.WriteLine("game server: " + s.Account.Name + " reports " + desId + ": " + text + " -> " + (int)result);
+            s.SendCommon(eMsgRequestType.roleReportMsg, result, D());
         }
     }
 }
