@@ -355,6 +355,24 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(50000 + 20000, r[Prop.silverCoin]);
     }
 
+    // The exam's hours by the server's clock: on a Saturday at 13:00 the server sends no subjects and the start button gives the
+    // screen's own hint.
+    [Fact]
+    public void ExamRefusedOnTheWeekend()
+    {
+        DateTime now = DateTime.Now, saturday = now.Date.AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7).AddHours(13);
+        Player(30, null, w =>
+        {
+            w.ClockOffset = (long)(saturday - now).TotalSeconds;
+            w.ExamSubjects.Add(new Stand.ExamSubject { Id = 1, Text = "Subject 1", Right = 1, Answers = new List<string> { "Right", "Wrong" } });
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nclick startCoundDownBtn\nwait 1\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_time_tip\"", Shown(output)[1]);
+        Assert.Empty(Saved().ExamAsked);
+    }
+
     // Job 87 (a spin takes up to 301 frames): on the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
     // a second spin the same day gives the screen's own hint.
     [Fact]
