@@ -1,5 +1,6 @@
 // The imperial exam, as ExamUIHandle reads it: the day's subjects (gsQueryExamSubject), the answers scored (gsSubmitExamResult),
-// the week's rounds, titles and top three. Held Monday (round 1) to Friday (round 5), 12:00 to 14:00 by the server's clock.
+// the week's rounds, titles and top three. Held Monday (round 1) to Friday (round 5), 12:00 to 14:00 by the server's clock
+// (its machine's local time, the zone in which ExamUIHandle reads the hour).
 using System;
 using System.Collections.Generic;
 using System.Linq;
