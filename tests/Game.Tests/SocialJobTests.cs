@@ -150,7 +150,7 @@ public class SocialJobTests : PlayerRun
             other.Corteges[0][server::cortegePropertyDef.level] = 1;
         });
 
-        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardDuel\n" +
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1s\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardDuel\n" +
             "wait 6s\nshow\nclick Skip\nwait 3s\nshow");
 
         string[] shown = Shown(output);
