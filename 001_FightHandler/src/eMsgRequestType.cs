@@ -471,7 +471,7 @@ public enum eMsgRequestType
 	FamilySetBossDifficulty = clanSetBossDifficulty,
 	FamilyAttackBoss = clanAttackBoss,
 	OPEN_FAMILY_BOSS_FIGHT_RESPONSE = clanAttackBossResult,
-	FamilyGetPrize = clanGetBossPrize,
+	FamilyGetPrize = clanGetBossPrizeData,
 	MSG_TYPE_CLAN_BOSS_BOX_AWARD_CARD = clanGetBossPrize,
 	FamilyGetBossData = clanGetBossData,
 	eEMShopOpenLimitedShop = clanOpenLimitedShop,

@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace GameServer
 {
-    public class Clan
+    public partial class Clan
     {
         public long Id;
         public string Name = string.Empty, Bulletin = string.Empty;
@@ -300,14 +300,14 @@ namespace GameServer
                         long cur = h < 0 ? init : h;
                         left += cur;
                         hp[(hp.Count + 1).ToString()] = new Dictionary<string, object> { { "cur_hp", cur }, { "init_hp", init } };
-                        tops[hp.Count.ToString()] = D();
-                        serverTops[hp.Count.ToString()] = D();
+                        tops[hp.Count.ToString()] = FamilyBossHandlers.Tops(s.Server.Players, c, hp.Count, false);
+                        serverTops[hp.Count.ToString()] = FamilyBossHandlers.Tops(s.Server.Players, c, hp.Count, true);
                     }
                     reply["boss_data"] = new Dictionary<string, object>
                     {
                         { "left_time", (long)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds }, { "cur_difficulty", c.BossDifficulty },
                         { "next_difficulty", c.BossNextDifficulty }, { "max_difficulty", c.BossMaxDifficulty }, { "total_hp", (float)left / (init * c.BossHp.Length) },
-                        { "left_attack_count", BossAttacks + r.ClanBossBuys - r.ClanBossAttacks }, { "is_get_boss_prize", false },
+                        { "left_attack_count", BossAttacks + r.ClanBossBuys - r.ClanBossAttacks }, { "is_get_boss_prize", c.BossCards.Exists(x => x.Owner == r.Id) },
                         { "is_get_construction", false }, { "buy_attack_count", r.ClanBossBuys },
                     };
                     reply["boss_hp"] = hp;

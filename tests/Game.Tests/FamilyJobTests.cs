@@ -164,4 +164,52 @@ public class FamilyJobTests : IDisposable
         Assert.Equal(30, saved.Clans[0].Members[0].TotalContribution);
         Assert.Equal(120, saved.Clans[0].ConstructProgress);
     }
+
+    // Job 61: a boss tapped shows its panel; its fight (the lineup against the boss's health left) is reported, the damage
+    // comes off the boss and is shown back on the boss screen, and the member heads the boss's rankings.
+    [Fact]
+    public void AMemberFightsTheFamilyBossAndLeadsItsRanking()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } }, BossHp = new long[] { 50000, 0, 0, 0 } });
+        });
+
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nclick juntuanfuben(Clone)/1\nclick startButton\nwait 8s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\nshow\nwait 1s\nclick continue_panel\nwait 4s\n" +
+            "click juntuanfuben(Clone)/1\nclick paihangButton\nwait 1\nshow");
+
+        Assert.Contains("FightEndUI(Clone)/FirstScreen/FightPanel_5(Clone)", shown[1]);
+        Stand.Clan wolves = Saved().Clans[0];
+        long damage = Assert.Single(wolves.BossHits).Damage;
+        Assert.True(damage > 0);
+        Assert.Equal(50000 - damage, wolves.BossHp[0]);
+        Assert.Equal(1, Saved().Accounts["fam"].Role.ClanBossAttacks);
+        Assert.Contains("RootPanel/familydamage(Clone)/damage <dfLabel> \"" + damage + "\"", shown[2]);
+        Assert.Contains("ContextPanel_1/ScrollPanel/onefubenrPanel(Clone)/Fightingnumber <dfLabel> \"" + damage + "\"", shown[2]);
+        Assert.Contains("ContextPanel_2/ScrollPanel/onefubenrPanel(Clone)/name/familyName <dfLabel> \"Wolves\"", shown[2]);
+    }
+
+    // Job 61: with the round's bosses all down, the chest shows its cards; the member turns one and gets its prize, shown
+    // with the member's name; the server keeps who took it.
+    [Fact]
+    public void AMemberTakesACardFromTheBossChest()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4, TotalContribution = 40 } }, BossHp = new long[] { 0, 0, 0, 0 },
+                BossCards = { new Stand.ClanBossCard { ObjectType = 12, AttachCount = 2000 }, new Stand.ClanBossCard { ObjectType = 11, AttachCount = 20 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nclick juntuanfuben(Clone)/Trophy\nwait 1s\nshow\nclick OneCardPanel(Clone) 2\nwait 1s\nshow");
+
+        Assert.Contains("familyprecious(Clone)/Contributiontext <dfLabel> \"40\"", shown[1]);
+        Assert.Contains("familyprecious(Clone)/membernumber <dfLabel> \"2/2\"", shown[1]);
+        Assert.Contains("familyprecious(Clone)/membernumber <dfLabel> \"1/2\"", shown[2]);
+        Assert.Contains("OneCardPanel(Clone)/NameLabel <dfLabel> \"Famer\"", shown[2]);
+        Stand.Players saved = Saved();
+        Assert.Equal(saved.Accounts["fam"].Role.Id, saved.Clans[0].BossCards[1].Owner);
+        Assert.Equal(1020, saved.Accounts["fam"].Role[Prop.goldCoin]);
+    }
 }
