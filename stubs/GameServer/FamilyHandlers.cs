@@ -164,6 +164,7 @@ namespace GameServer
                 { "get_boss_construction_flag", false }, { "construct_prize_record", string.Join(",", r.ClanConstructPrizes) }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
                 { "praised_list", praised },
             });
+            FamilyShopHandlers.PushRecord(s, r);
         }
 
         // eMsgEventID_NoticeClanInfo: the family's details (GameData.RecvClanDetailData).

@@ -212,4 +212,31 @@ public class FamilyJobTests : IDisposable
         Assert.Equal(saved.Accounts["fam"].Role.Id, saved.Clans[0].BossCards[1].Owner);
         Assert.Equal(1020, saved.Accounts["fam"].Role[Prop.goldCoin]);
     }
+
+    // Job 62: the shop lists clan_shop_config's goods, a higher family level's locked; one bought takes its contribution,
+    // comes into the bag and counts against its limit; goods dearer than the contribution left give the code's hint.
+    [Fact]
+    public void AMemberBuysInTheFamilyShop()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r[Prop.constribution] = 100;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick shangcheng\nwait 1\nshow\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\nclick ExchangeBtn2\nwait 1\nshow");
+
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"200\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 2\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"family_limited_shop_need_level\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 1\"", shown[2]);
+        Assert.Contains("FamilyShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"50\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughcontribution\"", shown[3]);
+        Stand.Role me = Saved().Accounts["fam"].Role;
+        Assert.Equal(50, me[Prop.constribution]);
+        Assert.Equal(1, me.ClanShopBought["1,1"]);
+        Assert.Contains(me.Bag, i => i.TypeId == 1090001);
+    }
 }
