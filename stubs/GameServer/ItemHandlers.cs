@@ -592,6 +592,7 @@ namespace GameServer
             { VipProperty.loyalFreeVisitCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.randomCardCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.buyClanBossAttackCount, new[] { 0, 0, 0, 0, 0 } },
+            { VipProperty.buyClanPVPAttackCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.vipBagTypeId, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.vipBagPrice, new[] { 0, 50, 200, 500, 800 } },
         };

@@ -239,4 +239,57 @@ public class FamilyJobTests : IDisposable
         Assert.Equal(1, me.ClanShopBought["1,1"]);
         Assert.Contains(me.Bag, i => i.TypeId == 1090001);
     }
+
+    // Job 63: the guard battle's screen shows the family's guard boss; an attack confirmed is a fight whose damage comes
+    // off the boss and earns honour, shown when the screen comes back; the family then heads the honour ranking.
+    [Fact]
+    public void AMemberFightsTheGuardBossForHonour()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick pvp-piao/pvp\nwait 1s\nshow\nclick TouchPad\nclick ButtonOk\nwait 8s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\n" +
+            "wait 1s\nclick continue_panel\nwait 3s\nshow\nclick Rank\nwait 1\nshow");
+
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/enemyLife <dfLabel> \"20000/20000\"", shown[1]);
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/RemainCount <dfLabel> \"3\"", shown[1]);
+        Stand.Players saved = Saved();
+        Stand.Clan wolves = saved.Clans[0];
+        long honour = 1 + (20000 - wolves.GuardHp) / 100;
+        Assert.True(wolves.GuardHp > 0 && wolves.GuardHp < 20000);
+        Assert.Equal(honour, wolves.GuardHonour);
+        Assert.Equal(honour, saved.Accounts["fam"].Role.GuardHonour);
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/enemyLife <dfLabel> \"" + wolves.GuardHp + "/20000\"", shown[2]);
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/RemainCount <dfLabel> \"2\"", shown[2]);
+        Assert.Matches("bossAttackResult/damage <dfRichTextLabel> \"In [0-9]+s you won " + honour + " honour.\"", shown[2]);
+        Assert.Contains("FamilyPVPRank(Clone)/TabContextPanel/onePVPRank(Clone)/FamilyName <dfLabel> \"Wolves\"", shown[3]);
+    }
+
+    // Job 63: an honour prize reached is taken once (silver) and leaves the list; buying an attack past the VIP's limit
+    // (none at VIP 0) gives the code's own hint.
+    [Fact]
+    public void AMemberTakesAGuardHonourPrize()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r.GuardHonour = 10;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", GuardHonour = 10, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick pvp-piao/pvp\nwait 1s\nclick Reward\nwait 1\nshow\nclick onePVPreward(Clone)/GetReward\nwait 1s\nshow\n" +
+            "click FamilyPVPreward(Clone)/CloseButton\nclick BuyCount\nwait 1\nshow");
+
+        Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[1]);
+        Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/5000\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_pvp_reward_receive\"", shown[2]);
+        Assert.DoesNotContain("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_buy_limit_exceeded\"", shown[3]);
+        Stand.Role me = Saved().Accounts["fam"].Role;
+        Assert.Equal(new[] { 1 }, me.GuardPrizes);
+        Assert.Equal(51000, me[Prop.silverCoin]);
+    }
 }
