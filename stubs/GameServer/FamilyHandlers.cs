@@ -174,7 +174,7 @@ namespace GameServer
             {
                 { "clan_id", c.Id }, { "name", c.Name }, { "icon", c.Icon }, { "level", c.Level }, { "member_count", c.Members.Count },
                 { "member_max_count", MaxMembers }, { "leader_name", LeaderName(players, c) }, { "bulletin", c.Bulletin }, { "need_exp", NeedExp(c.Level) },
-                { "cur_exp", c.Exp }, { "construct_progress", c.ConstructProgress }, { "construct_count", c.ConstructCount }, { "is_boss_dead", false }, { "limited_shop_opened", false },
+                { "cur_exp", c.Exp }, { "construct_progress", c.ConstructProgress }, { "construct_count", c.ConstructCount }, { "is_boss_dead", false }, { "limited_shop_opened", FamilyShopHandlers.LimitedOpen(c) },
             });
         }
 

@@ -292,4 +292,33 @@ public class FamilyJobTests : IDisposable
         Assert.Equal(new[] { 1 }, me.GuardPrizes);
         Assert.Equal(51000, me[Prop.silverCoin]);
     }
+
+    // Job 62: the limited shop shows its goods closed; the leader opens it for the day, buys goods for gold (once, from the
+    // family's stock); goods dearer than the gold left give the code's charge tip.
+    [Fact]
+    public void TheLeaderOpensTheLimitedShopAndBuys()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r[Prop.goldCoin] = 200;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick 4006/Model/body\nwait 1s\nshow\nclick LimitedShopOpenBtn\nwait 1s\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
+            "click ExchangeBtn2\nwait 1\nshow");
+
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_not_open_tip_2\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"300\"", shown[1]);
+        Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"open\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_has_bought\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 4\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[3]);
+        Stand.Players saved = Saved();
+        Stand.Role me = saved.Accounts["fam"].Role;
+        Assert.Equal(100, me[Prop.goldCoin]);
+        Assert.Equal(new[] { 1 }, me.LimitedBought);
+        Assert.Equal(4, saved.Clans[0].LimitedGoods[0].Count);
+        Assert.Contains(me.Bag, i => i.TypeId == 1090005);
+    }
 }
