@@ -88,7 +88,7 @@ public class FamilyJobTests : IDisposable
     }
 
     // Job 61: the family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
-    // limit (none at VIP 0) gives the code's own message.
+    // limit (none at VIP 0) gives the code's own message; the prize preview lists clan_boss_prize_config's round.
     [Fact]
     public void AMemberOpensTheFamilyBoss()
     {
@@ -99,11 +99,12 @@ public class FamilyJobTests : IDisposable
             players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } }, BossHp = new long[] { 50000, -1, -1, 0 } });
         });
 
-        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nshow\nclick PlusButton\nwait 1\nshow");
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nshow\nclick PlusButton\nwait 1\nshow\nclick PrizePreviewButton\nwait 1\nshow");
 
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/nandunumber <dfLabel> \"1\"", shown[1]);
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/exp_value <dfLabel> \"37%\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_buy_count_desc1\"", shown[2]);
+        Assert.Contains("familypreview(Clone)/ScrollPanel/oneFamilystagePanel(Clone)/IconName <dfLabel> \"Gold\"", shown[3]);
     }
 
     // Job 59: the hall building opens the hall from the server's data: the members, each a row; praising the other member
@@ -269,7 +270,7 @@ public class FamilyJobTests : IDisposable
     }
 
     // Job 63: an honour prize reached is taken once (silver) and leaves the list; buying an attack past the VIP's limit
-    // (none at VIP 0) gives the code's own hint.
+    // (none at VIP 0) gives the code's own hint; the report names who struck the first level's boss down.
     [Fact]
     public void AMemberTakesAGuardHonourPrize()
     {
@@ -277,17 +278,20 @@ public class FamilyJobTests : IDisposable
         {
             r.ClanId = 1;
             r.GuardHonour = 10;
-            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", GuardHonour = 10, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", GuardHonour = 10, GuardLevel = 2, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } },
+                GuardReports = { new Stand.ClanGuardReport { Level = 1, Lucky = "Famer", Died = 1 } } });
         });
 
         string[] shown = Play("wait 4s\nclick pvp-piao/pvp\nwait 1s\nclick Reward\nwait 1\nshow\nclick onePVPreward(Clone)/GetReward\nwait 1s\nshow\n" +
-            "click FamilyPVPreward(Clone)/CloseButton\nclick BuyCount\nwait 1\nshow");
+            "click FamilyPVPreward(Clone)/CloseButton\nclick BuyCount\nwait 1\nshow\nclick ShowNewsBtn\nwait 1\nshow");
 
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[1]);
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/5000\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_pvp_reward_receive\"", shown[2]);
         Assert.DoesNotContain("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_buy_limit_exceeded\"", shown[3]);
+        Assert.Contains("FamilyPVPreport(Clone)/TabContextPanel/LogRichTextLabel(Clone) <dfRichTextLabel>", shown[4]);
+        Assert.Contains("Famerfamily_pvp_lukcy_strike", shown[4]);
         Stand.Role me = Saved().Accounts["fam"].Role;
         Assert.Equal(new[] { 1 }, me.GuardPrizes);
         Assert.Equal(51000, me[Prop.silverCoin]);
