@@ -160,7 +160,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgEventID_NoticeClanRoleInfo, new Dictionary<string, object>
             {
                 { "rank", me.Rank }, { "praise_back_count", 0 }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
-                { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", ConstructsADay - r.ClanConstructs }, { "get_boss_prize_flag", false },
+                { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", ConstructsADay - r.ClanConstructs }, { "get_boss_prize_flag", c.BossCards.Exists(x => x.Owner == r.Id) },
                 { "get_boss_construction_flag", false }, { "construct_prize_record", string.Join(",", r.ClanConstructPrizes) }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
                 { "praised_list", praised },
             });
@@ -174,7 +174,7 @@ namespace GameServer
             {
                 { "clan_id", c.Id }, { "name", c.Name }, { "icon", c.Icon }, { "level", c.Level }, { "member_count", c.Members.Count },
                 { "member_max_count", MaxMembers }, { "leader_name", LeaderName(players, c) }, { "bulletin", c.Bulletin }, { "need_exp", NeedExp(c.Level) },
-                { "cur_exp", c.Exp }, { "construct_progress", c.ConstructProgress }, { "construct_count", c.ConstructCount }, { "is_boss_dead", false }, { "limited_shop_opened", FamilyShopHandlers.LimitedOpen(c) },
+                { "cur_exp", c.Exp }, { "construct_progress", c.ConstructProgress }, { "construct_count", c.ConstructCount }, { "is_boss_dead", Array.TrueForAll(c.BossHp, h => h == 0) }, { "limited_shop_opened", FamilyShopHandlers.LimitedOpen(c) },
             });
         }
 
