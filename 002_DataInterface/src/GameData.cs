@@ -275,6 +275,7 @@ public class GameData : MonoBehaviour
 		MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_NoticeClanEventList, RecvClanLogList);
 		MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_NoticeClanRoleInfo, RecvClanPlayerData);
 		MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_NoticeClanLosePower, RecvClanBeKicked);
+		MsgHandler.UnRegistRequestFun(eMsgRequestType.eMsgRequestType_ClanGoodsRecord, RecvClanGoodsRecord);
 	}
 
 	public static void RecvClanGoodsRecord(Dictionary<string,object> msg){
