@@ -268,7 +268,8 @@ public class FamilyJobTests : PlayerRun
     }
 
     // Job 63: an honour prize reached is taken once (silver) and leaves the list; buying an attack past the VIP's limit
-    // (none at VIP 0) gives the code's own hint; the report names who struck the first level's boss down.
+    // (none at VIP 0) gives the code's own hint; the report names who struck the first level's boss down;
+    // the titles list title_base_index_data's.
     [Fact]
     public void AMemberTakesAGuardHonourPrize()
     {
@@ -281,7 +282,8 @@ public class FamilyJobTests : PlayerRun
         });
 
         string[] shown = Play("wait 4s\nclick pvp-piao/pvp\nwait 1s\nclick Reward\nwait 1\nshow\nclick onePVPreward(Clone)/GetReward\nwait 1s\nshow\n" +
-            "click FamilyPVPreward(Clone)/CloseButton\nclick BuyCount\nwait 1\nshow\nclick ShowNewsBtn\nwait 1\nshow");
+            "click FamilyPVPreward(Clone)/CloseButton\nclick BuyCount\nwait 1\nshow\nclick ShowNewsBtn\nwait 1\nshow\n" +
+            "click FamilyPVPreport(Clone)/CloseButton\nclick DeatilsBtn\nwait 1\nshow");
 
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[1]);
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/5000\"", shown[1]);
@@ -290,6 +292,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_buy_limit_exceeded\"", shown[3]);
         Assert.Contains("FamilyPVPreport(Clone)/TabContextPanel/LogRichTextLabel(Clone) <dfRichTextLabel>", shown[4]);
         Assert.Contains("Famerfamily_pvp_lukcy_strike", shown[4]);
+        Assert.Contains("onePVPshengwang(Clone)/desc <dfLabel> \"title_desc_102\"", shown[5]);
         Stand.Role me = Saved().Accounts["fam"].Role;
         Assert.Equal(new[] { 1 }, me.GuardPrizes);
         Assert.Equal(51000, me[Prop.silverCoin]);
