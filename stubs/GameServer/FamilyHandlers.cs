@@ -6,7 +6,7 @@ using System.Text.Json;
 
 namespace GameServer
 {
-    public class Clan
+    public partial class Clan
     {
         public long Id;
         public string Name = string.Empty, Bulletin = string.Empty;
@@ -160,10 +160,11 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgEventID_NoticeClanRoleInfo, new Dictionary<string, object>
             {
                 { "rank", me.Rank }, { "praise_back_count", 0 }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
-                { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", ConstructsADay - r.ClanConstructs }, { "get_boss_prize_flag", false },
+                { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", ConstructsADay - r.ClanConstructs }, { "get_boss_prize_flag", c.BossCards.Exists(x => x.Owner == r.Id) },
                 { "get_boss_construction_flag", false }, { "construct_prize_record", string.Join(",", r.ClanConstructPrizes) }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
                 { "praised_list", praised },
             });
+            FamilyShopHandlers.PushRecord(s, r);
         }
 
         // eMsgEventID_NoticeClanInfo: the family's details (GameData.RecvClanDetailData).
@@ -173,7 +174,7 @@ namespace GameServer
             {
                 { "clan_id", c.Id }, { "name", c.Name }, { "icon", c.Icon }, { "level", c.Level }, { "member_count", c.Members.Count },
                 { "member_max_count", MaxMembers }, { "leader_name", LeaderName(players, c) }, { "bulletin", c.Bulletin }, { "need_exp", NeedExp(c.Level) },
-                { "cur_exp", c.Exp }, { "construct_progress", c.ConstructProgress }, { "construct_count", c.ConstructCount }, { "is_boss_dead", false }, { "limited_shop_opened", false },
+                { "cur_exp", c.Exp }, { "construct_progress", c.ConstructProgress }, { "construct_count", c.ConstructCount }, { "is_boss_dead", Array.TrueForAll(c.BossHp, h => h == 0) }, { "limited_shop_opened", FamilyShopHandlers.LimitedOpen(c) },
             });
         }
 
@@ -300,14 +301,14 @@ namespace GameServer
                         long cur = h < 0 ? init : h;
                         left += cur;
                         hp[(hp.Count + 1).ToString()] = new Dictionary<string, object> { { "cur_hp", cur }, { "init_hp", init } };
-                        tops[hp.Count.ToString()] = D();
-                        serverTops[hp.Count.ToString()] = D();
+                        tops[hp.Count.ToString()] = FamilyBossHandlers.Tops(s.Server.Players, c, hp.Count, false);
+                        serverTops[hp.Count.ToString()] = FamilyBossHandlers.Tops(s.Server.Players, c, hp.Count, true);
                     }
                     reply["boss_data"] = new Dictionary<string, object>
                     {
                         { "left_time", (long)(DateTime.Today.AddDays(1) - DateTime.Now).TotalSeconds }, { "cur_difficulty", c.BossDifficulty },
                         { "next_difficulty", c.BossNextDifficulty }, { "max_difficulty", c.BossMaxDifficulty }, { "total_hp", (float)left / (init * c.BossHp.Length) },
-                        { "left_attack_count", BossAttacks + r.ClanBossBuys - r.ClanBossAttacks }, { "is_get_boss_prize", false },
+                        { "left_attack_count", BossAttacks + r.ClanBossBuys - r.ClanBossAttacks }, { "is_get_boss_prize", c.BossCards.Exists(x => x.Owner == r.Id) },
                         { "is_get_construction", false }, { "buy_attack_count", r.ClanBossBuys },
                     };
                     reply["boss_hp"] = hp;
