@@ -117,7 +117,7 @@ namespace GameServer
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
                 };
                 activities = TutorialHandlers.ActivityStatus(r);
-                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 2 the pay items, 3 customer-service lines (none), 4 the check-in record, 7 the charge flag, 5 the activities' time windows (the recruit's and the world's), 10 the faction recruit event.
+                // config_list rows GameData.RecvServerConfig hands on: 1 the VIP table, 2 the pay items, 3 customer-service lines (none), 4 the check-in record, 7 the charge flag, 5 the activities' time windows (the recruit's and the world's), 10 the faction recruit event, 8 and 9 the charge and spend tiers.
                 config = new Dictionary<string, object>
                 {
                     { "config_list", new Dictionary<string, object>
@@ -127,6 +127,7 @@ namespace GameServer
                             { "3", new Dictionary<string, object>() }, { "4", CheckinHandlers.CheckinData(r) },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
                             { "5", ActivityHandlers.Limits(players, RecruitHandlers.ActivityLimits()) }, { "10", RecruitHandlers.ZyzjServiceConfig() },
+                            { "8", ChargeRewardHandlers.Tiers(players.ChargeSum) }, { "9", ChargeRewardHandlers.Tiers(players.SpendSum) },
                         }
                     },
                 };

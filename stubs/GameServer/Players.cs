@@ -37,7 +37,7 @@ namespace GameServer
         public long this[RolePropertyDef type]
         {
             get { long v; Properties.TryGetValue(type, out v); return v; }
-            set { Properties[type] = value; }
+            set { if (type == RolePropertyDef.goldCoin && value < this[type]) GoldSpent(this[type] - value); Properties[type] = value; }
         }
     }
 

@@ -14,6 +14,7 @@ namespace GameServer
             r[type] = value;
             Dictionary<string, object> attr = new Dictionary<string, object> { { "1", new Dictionary<string, object> { { "type", (int)type }, { "value", value } } } };
             s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", r.Id }, { "unit_type", (int)ObjectType.role }, { "attr_list", attr } });
+            if (r.SpendDirty) s.SendRoleAttributes(r);
         }
 
         public static void AddProperty(Session s, Role r, RolePropertyDef type, long delta)

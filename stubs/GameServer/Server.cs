@@ -53,6 +53,7 @@ namespace GameServer
         // eMsgPlayerAttributeUpdate (GameData.RecvModifyAttribute): the listed properties of the role, as they are now.
         public void SendRoleAttributes(Role r, params RolePropertyDef[] types)
         {
+            types = ChargeRewardHandlers.WithSpend(r, types);
             Dictionary<string, object> attrs = new Dictionary<string, object>();
             foreach (RolePropertyDef t in types)
                 attrs[(attrs.Count + 1).ToString()] = new Dictionary<string, object> { { "type", (int)t }, { "value", r[t] } };

@@ -238,4 +238,74 @@ public class ChargeJobTests : IDisposable
         Assert.Equal(480, r[Prop.goldCoin]);
         Assert.Equal(new[] { 1 }, r.DailyChargeTaken);
     }
+
+    static Stand.TierEvent Tiers(long close, int need1, int need2)
+    {
+        Stand.TierEvent e = new Stand.TierEvent { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + close };
+        e.Tiers.Add(new Stand.Tier { Need = need1, Prizes = { new Stand.Prize { Type = 12, Count = 5000 } } });
+        e.Tiers.Add(new Stand.Tier { Need = need2, Prizes = { new Stand.Prize { Type = 11, Count = 50 } } });
+        return e;
+    }
+
+    // Job 52: the cumulative charge page in the hall: the paid 300-gold order (30 yuan) reaches the first tier, whose prize is taken once.
+    [Fact]
+    public void TheCumulativeChargeTierFollowsThePaidOrder()
+    {
+        Player(100, r => r.PaidOrders.Add(3));
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[10] = new Stand.ActivityLimit();
+        world.ChargeSum = Tiers(3 * 24 * 3600, 30, 100);
+        world.Save(state);
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel3/Button\nwait 1s\nclick CloseButton\nclick huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow\n" +
+            "click GetPresent/button 1\nwait 1s\nshow\nclick GetPresent/button 2\nwait 1");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChongZLJView(Clone)/ZongErLabel <dfLabel> \"Charged so far: 30 yuan\"", shown[1]);
+        Assert.Contains("ItemHorizontal(Clone)/Des <dfLabel> \"Charge 100 yuan\"", shown[1]);
+        Assert.Contains("sliver_value <dfLabel> \"55000\"", shown[2]);
+        Assert.Contains("? GetPresent/button can't be clicked", output);
+        Stand.Role r = Saved();
+        Assert.Equal(55000, r[Prop.silverCoin]);
+        Assert.Equal(new[] { 1 }, r.ChargeSumTaken);
+    }
+
+    void SpendEvent(long close)
+    {
+        Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; });
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[11] = new Stand.ActivityLimit();
+        world.SpendSum = Tiers(close, 100, 500);
+        world.Save(state);
+    }
+
+    // Job 52: gold spent on the VIP bag counts toward the cumulative spend page, whose first tier's prize is then taken.
+    [Fact]
+    public void GoldSpentReachesTheCumulativeSpendTier()
+    {
+        SpendEvent(3 * 24 * 3600);
+
+        string output = Play("click vip\nwait 1\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nclick CloseBtn\nclick huodong\nwait 1s\n" +
+            "click \"ItemButton(Clone)\" 2\nwait 1s\nshow\nclick GetPresent/button 1\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("XiaoFeiLJView(Clone)/ZongErLabel <dfLabel> \"Spent so far: 200 gold\"", shown[1]);
+        Assert.Contains("sliver_value <dfLabel> \"75000\"", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(200, r[Prop.xiaofei_count]);
+        Assert.Equal(1 << 1, r[Prop.xiaofei_prize]);
+        Assert.Equal(75000, r[Prop.silverCoin]);
+    }
+
+    // Once the spend event has closed the page gives its own hint and no tier opens.
+    [Fact]
+    public void AClosedSpendEventGivesItsHint()
+    {
+        SpendEvent(-60);
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"The cumulative spend event is not running.\"", output);
+        Assert.Equal(0, Saved()[Prop.xiaofei_time]);
+    }
 }
