@@ -98,6 +98,7 @@ namespace GameServer
                 if (r[RolePropertyDef.firstChargeGiftFlag] == 0)
                     r[RolePropertyDef.firstChargeGiftFlag] = 1;
                 Charged(r, Field(item, "gold_count"));
+                r.ChargeLog.Add(new long[] { Players.Now(), Field(item, "gold_count") });
                 long yuan;
                 r.YuanByDay.TryGetValue(Players.Now() / Day, out yuan);
                 r.YuanByDay[Players.Now() / Day] = yuan + Convert.ToInt64(item["item_price"]);

@@ -308,4 +308,56 @@ public class ChargeJobTests : IDisposable
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"The cumulative spend event is not running.\"", output);
         Assert.Equal(0, Saved()[Prop.xiaofei_time]);
     }
+
+    // Job 52: the charge ranking page: the paid 300-gold order ranks the player second behind a rival's 500; the last period's standings pop up.
+    [Fact]
+    public void ThePaidOrderEntersTheChargeRanking()
+    {
+        Player(100, r => r.PaidOrders.Add(3));
+        Stand.Players world = Stand.Players.Load(state);
+        Stand.Role rival = new Stand.Role { Id = 99, Name = "Rival" };
+        rival.ChargeLog.Add(new long[] { Stand.Players.Now() - 60, 500 });
+        world.Accounts["rival"] = new Stand.Account { Name = "rival", Password = "x", Role = rival };
+        world.Activities[23] = new Stand.ActivityLimit();
+        world.Rank = new Stand.ChargeRank { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 24 * 3600, Limit = 100 };
+        for (int i = 0; i < 3; i++) world.Rank.Prizes.Add(new System.Collections.Generic.List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 300 - 100 * i } });
+        world.Rank.Last.Add(new Stand.RankEntry { Name = "Champion", ShowType = Stand.Players.MainHeroType(0), Gold = 123456 });
+        world.Save(state);
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel3/Button\nwait 1s\nclick CloseButton\nclick huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\n" +
+            "click LastRankBtn\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChongZRankPanel(Clone)/CurRank <dfLabel> \"You charged 300 gold: rank 2\"", shown[1]);
+        Assert.Contains("RankNum/Name <dfLabel> \"Rival\"", shown[1]);
+        Assert.Contains("YuanBao/Count <dfLabel> \"500\"", shown[1]);
+        Assert.Contains("Prizes/Prize1/Count <dfLabel> \"200\"", shown[1]);
+        Assert.Contains("RankSlot(Clone)/Name <dfLabel> \"Champion\"", shown[2]);
+        Assert.Contains("RankSlot(Clone)/YuanBao/Count <dfLabel> \"12\u4e07\"", shown[2]);
+    }
+
+    // Job 52: the double charge page: an order paid during today's running slot puts the player on that slot's list.
+    [Fact]
+    public void APaidOrderJoinsTheRunningDoubleChargeSlot()
+    {
+        Player(100, r => r.PaidOrders.Add(2));
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[24] = new Stand.ActivityLimit();
+        world.Double = new Stand.DoubleCharge { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 24 * 3600 };
+        world.Double.Slots.Add(new[] { 0, 0, 23, 59 });
+        for (int i = 0; i < 3; i++) world.Double.Slots.Add(new[] { 1, 5, 1, 5 });
+        world.Save(state);
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick ChargeBtn\nwait 1\nclick ItemPanel2/Button\nwait 1s\nclick CloseButton\n" +
+            "click \"ItemButton(Clone)\" 3\nwait 1s\nclick RankBtn1\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("Times/TimeLabel1 <dfLabel> \"0:00\u2014\u201423:59\"", shown[1]);
+        Assert.Contains("Times/TimeLabel2 <dfLabel> \"1:05\u2014\u20141:05\"", shown[1]);
+        Assert.DoesNotContain("RankBtn1", shown[1]);
+        Assert.Contains("RankPop(Clone)/Title <dfLabel> \"Charged in this slot\"", shown[2]);
+        Assert.Contains("RankSlot(Clone)/Name <dfLabel> \"Payer\"", shown[2]);
+        Assert.Contains("RankSlot(Clone)/YuanBao/Count <dfLabel> \"60\"", shown[2]);
+        Assert.Equal(160, Saved()[Prop.goldCoin]);
+    }
 }
