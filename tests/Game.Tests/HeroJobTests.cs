@@ -367,4 +367,42 @@ public class HeroJobTests : IDisposable
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"No equipment in the bag fits this hero.\"", Last(output));
     }
+
+    // Job 30: the famous generals from the daily list: a visit and a gift raise a hero's loyalty (the gift to level 2), and
+    // for 20 gold that loyalty is moved onto another hero.
+    [Fact]
+    public void VisitsAndGiftsRaiseLoyaltyThatMovesToAnotherHero()
+    {
+        Player((p, r) => { Hero(p, r, 110013001); Hero(p, r, 110013002); Bag(p, r, 1100007, 2); r.Loyalty[110013001] = new[] { 1, 5 }; });
+
+        string output = GameRun.Run(GameRun.Login("hero", "pw1234") + "wait 4s\nclick richanghuodong\nwait 1s\nclick ItemImage 4\nwait 1s\nshow\nclick MINGJIANG_Visit\nwait 1s\nshow\n" +
+            "click MINGJIANG_PresentItem(Clone)\nwait 1s\nshow\nclick MINGJIANG_Transit\nclick MINGJIANG_Transit\nclick LeftCortege\nclick ChooseBtn\nclick RightCortege\nclick ChooseBtn\n" +
+            "click Transit\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"5/30\"", shown[1]);
+        Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"15/30\"", shown[2]);
+        Assert.Contains("MINGJIANG_VisitCount <dfLabel> \"4\"", shown[2]);
+        Assert.Contains("MINGJIANG_Loyalty <dfLabel> \"Loyalty 2\"", shown[3]);
+        Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"15/40\"", shown[3]);
+        Assert.Contains("minjiang_hintfly(Clone) <dfLabel> \"loyalty_exchange_success\"", shown[4]);
+        Stand.Role role = Saved();
+        Assert.Equal(new[] { 2, 15 }, role.Loyalty[110013002]);
+        Assert.Equal(new[] { 0, 0 }, role.Loyalty[110013001]);
+        Assert.Equal(980, role[Prop.goldCoin]);
+        Assert.Equal(1, role.CountOf(1100007));
+        Assert.Equal(1, role.LoyaltyVisits);
+    }
+
+    // Below level 19 the famous generals stay shut with the screen's own hint, though the daily list offers them from 15.
+    [Fact]
+    public void TheFamousGeneralsWaitForLevel19()
+    {
+        Player((p, r) => { r[Prop.Level] = 16; r.Corteges[0][server::cortegePropertyDef.level] = 16; Hero(p, r, 110013001); });
+
+        string output = Run(state, "richanghuodong", "click ItemImage 4\nwait 1");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 19 to open this.\"", Last(output));
+        Assert.DoesNotContain("MingjiangView", output);
+    }
 }
