@@ -668,7 +668,7 @@ namespace GameServer
             s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", id }, { "unit_type", (int)unit }, { "attr_list", attrs } });
         }
 
-        static void RemoveCorteges(Session s, List<Cortege> list)
+        public static void RemoveCorteges(Session s, List<Cortege> list)
         {
             if (list.Count == 0)
                 return;

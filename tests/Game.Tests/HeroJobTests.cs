@@ -405,4 +405,33 @@ public class HeroJobTests : IDisposable
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 19 to open this.\"", Last(output));
         Assert.DoesNotContain("MingjiangView", output);
     }
+
+    // Job 33: the altar from the daily list: an idle hero put on it is resolved, after the good hero's warning, into spirit coins.
+    [Fact]
+    public void TheAltarResolvesAnIdleHeroIntoSpiritCoins()
+    {
+        Player((p, r) => Hero(p, r, 110013001));
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick AddButton\nwait 1\ncheck CheckBox on\nshow\nclick LIANHUN_SelectConfirmButton\n" +
+            "click ResolveButton\nwait 1\nshow\nclick confirm_Button\nwait 1s");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"1/4\"", shown[1]);
+        Assert.Contains("Rich Text Label <dfRichTextLabel> \"Resolve [CORTEGE_NAME_110013001] ? Good heroes go for good.\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx160\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(160, role[Prop.spiritCoin]);
+        Assert.DoesNotContain(role.Corteges, c => c.TypeId == 110013001);
+    }
+
+    // Resolving with nothing on the altar gets the altar's own hint.
+    [Fact]
+    public void AnEmptyAltarAsksForSomethingFirst()
+    {
+        Player((p, r) => { });
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick ResolveButton\nwait 1");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Put something on the altar first.\"", Last(output));
+    }
 }
