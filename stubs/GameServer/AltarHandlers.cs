@@ -1,5 +1,5 @@
 // The altar, as ResolveAltarUIHandle reads it: heroes out of the lineup resolved into spirit coins (recovery_cortege_config, by the
-// hero's rarity), for the spirit shop beside it.
+// hero's rarity), for the spirit shop beside it; a hero reverted to a fresh card with the refund RevertPreview shows (recovery_config_data's rates).
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -11,6 +11,7 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.eMsgResolve] = Resolve;
+            server.Events[eMsgEventID.eMsgRevert] = Revert;
         }
 
         // {type 1, id_list{n: hero id}}: up to four idle heroes (not the role's own, not in the lineup or a cheer slot) go; prize{1: spirit coins}.
@@ -50,6 +51,76 @@ namespace GameServer
             {
                 { "prize", new Dictionary<string, object> { { "1", ActivityHandlers.PrizeData(new Prize { Type = (int)ObjectType.spiritCoin, Count = spirit }) } } },
             });
+        }
+
+        static int Ceil(double v, string rate)
+        {
+            return (int)Math.Ceiling((float)(v * Config.Json("recovery_config_data").GetProperty(rate).GetDouble() / 100));
+        }
+
+        static int Sum(string table, int rows, string column)
+        {
+            int n = 0;
+            for (int j = 0; j < rows; j++) n += Config.Json(table)[j].GetProperty(column).GetInt32();
+            return n;
+        }
+
+        // {type 1, id}: an idle hero goes back as a fresh card of its type; its levels, skills and advances come back as exp items
+        // (1090005, one per 4500 exp), silver, advance tokens (1090003), cards and advance items.
+        static void Revert(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            Players players = s.Server.Players;
+            Cortege c;
+            List<Prize> refund = new List<Prize>();
+            lock (players.Lock)
+            {
+                c = r.Corteges.Find(h => h.Id.ToString() == msg["id"] as string && h[cortegePropertyDef.equipOrder] == 0 && h[cortegePropertyDef.cheerOrder] == 0);
+                if (msg["type"] as string != "1" || c == null)
+                {
+                    s.SendCommon(eMsgRequestType.revertAltar, eMsgResponseType.illegalParams, new Dictionary<string, object>());
+                    return;
+                }
+                int level = (int)c[cortegePropertyDef.level], advance = (int)c[cortegePropertyDef.advanceLevel], silver = 0;
+                if (level > 1)
+                {
+                    int exp = Sum("cortege_experience", level - 1, "need_exp"), lvSilver = 0;
+                    for (int j = 0; j < level - 1; j++)
+                        lvSilver += Config.Json("cortege_experience")[j].GetProperty("need_exp").GetInt32() * Config.Json("cortege_experience")[j].GetProperty("silver_rate").GetInt32();
+                    int items = Ceil(exp + c[cortegePropertyDef.curExp], "cortege_level_to_experience") / 4500;
+                    if (items > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090005, Count = items });
+                    silver = Ceil(lvSilver, "cortege_level_to_silver_coin");
+                }
+                if (c[cortegePropertyDef.awakeSkillLevel] > 1)
+                    silver += Ceil(Sum("skill_enhance_cost_learned", (int)c[cortegePropertyDef.awakeSkillLevel] - 1, "silver_coin"), "cortege_skill_level_to_silver_coin");
+                if (c[cortegePropertyDef.talentSkillLevel] > 1)
+                    silver += Ceil(Sum("skill_enhance_cost_protogenic", (int)c[cortegePropertyDef.talentSkillLevel] - 1, "silver_coin"), "cortege_skill_level_to_silver_coin");
+                if (advance > 0)
+                {
+                    JsonElement other;
+                    if (Config.Json("cortege_advance_need_other").TryGetProperty(c.TypeId.ToString(), out other))
+                        for (int j = 0; j < advance; j++)
+                            if (other[j].ValueKind == JsonValueKind.Object)
+                                refund.Add(new Prize { Type = other[j].GetProperty("object_type").GetInt32(), Attach = other[j].GetProperty("attach_type").GetInt32(), Count = other[j].GetProperty("attach_count").GetInt32() });
+                    silver += Ceil(Sum("cortege_advance_need", advance, "silver_coin"), "cortege_advance_level_to_silver_coin");
+                    int tokens = Ceil(Sum("cortege_advance_need", advance, "tokens"), "cortege_advance_level_to_tokens");
+                    int cards = Ceil(Sum("cortege_advance_need", advance, "cards"), "cortege_advance_level_to_cards");
+                    if (tokens > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090003, Count = tokens });
+                    if (cards > 0) refund.Add(new Prize { Type = (int)ObjectType.cortege, Attach = c.TypeId, Count = cards });
+                }
+                if (silver > 0) refund.Add(new Prize { Type = (int)ObjectType.silverCoin, Count = silver });
+                refund.Add(new Prize { Type = (int)ObjectType.cortege, Attach = c.TypeId, Count = 1 });
+                r.Corteges.Remove(c);
+            }
+            HeroHandlers.RemoveCorteges(s, new List<Cortege> { c });
+            Dictionary<string, object> prize = new Dictionary<string, object>();
+            lock (players.Lock)
+                foreach (Prize p in refund)
+                {
+                    RolePush.Grant(s, players, r, p.Type, p.Attach, (int)p.Count);
+                    prize[(prize.Count + 1).ToString()] = ActivityHandlers.PrizeData(p);
+                }
+            s.SendCommon(eMsgRequestType.revertAltar, eMsgResponseType.success, new Dictionary<string, object> { { "prize", prize } });
         }
     }
 }

@@ -434,4 +434,23 @@ public class HeroJobTests : IDisposable
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Put something on the altar first.\"", Last(output));
     }
+
+    // Job 33: reverting a level-5 hero on the altar: the preview's refund (an exp item, silver, the hero's card) comes in for the hero.
+    [Fact]
+    public void RevertingAHeroReturnsItsRefundAndAFreshCard()
+    {
+        Player((p, r) => Hero(p, r, 110013001, 5));
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick RevertTab\nclick AddButton\nwait 1\nclick SelectButton\nclick ResolveButton\nwait 1\nshow\n" +
+            "click SureButton\nwait 1s");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_1090005x1\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx2600\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"CORTEGE_NAME_110013001x1\"", output);
+        Stand.Role role = Saved();
+        Assert.Equal(52600, role[Prop.silverCoin]);
+        Assert.Equal(1, role.CountOf(1090005));
+        Assert.Single(role.Corteges, c => c.TypeId == 110013001 && c[server::cortegePropertyDef.level] == 1);
+    }
 }
