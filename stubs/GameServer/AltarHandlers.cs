@@ -1,5 +1,5 @@
-// The altar, as ResolveAltarUIHandle reads it: heroes out of the lineup resolved into spirit coins (recovery_cortege_config, by the
-// hero's rarity), for the spirit shop beside it; a hero reverted to a fresh card with the refund RevertPreview shows (recovery_config_data's rates).
+// The altar, as ResolveAltarUIHandle reads it: heroes out of the lineup and equipment not worn resolved into spirit coins (and
+// the equipment's silver), for the spirit shop beside it; a hero reverted to a fresh card with the refund RevertPreview shows (recovery_config_data's rates).
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -14,30 +14,41 @@ namespace GameServer
             server.Events[eMsgEventID.eMsgRevert] = Revert;
         }
 
-        // {type 1, id_list{n: hero id}}: up to four idle heroes (not the role's own, not in the lineup or a cheer slot) go; prize{1: spirit coins}.
+        // {type, id_list{n: id}}: up to four idle heroes (type 1: not the role's own, not in the lineup or a cheer slot) or pieces of
+        // equipment not worn (type 3: weapons to shields) go; prize: spirit coins (recovery_cortege_config by the hero's rarity;
+        // recovery_equip_config's count by the equipment's rarity) and the equipment's silver.
         static void Resolve(Session s, Dictionary<string, object> msg)
         {
             Role r = s.Account.Role;
             Dictionary<string, object> ids = msg.ContainsKey("id_list") ? msg["id_list"] as Dictionary<string, object> : null;
+            bool hero = msg["type"] as string == "1";
             List<Cortege> heroes = new List<Cortege>();
+            List<BagItem> items = new List<BagItem>();
             eMsgResponseType result = eMsgResponseType.success;
-            long spirit = 0;
+            long spirit = 0, silver = 0;
             lock (s.Server.Players.Lock)
             {
-                JsonElement table = Config.Json("recovery_cortege_config"), gain;
-                if (msg["type"] as string != "1" || ids == null || ids.Count == 0 || ids.Count > 4) result = eMsgResponseType.illegalParams;
+                JsonElement table = Config.Json(hero ? "recovery_cortege_config" : "recovery_equip_config"), gain;
+                if (!hero && msg["type"] as string != "3" || ids == null || ids.Count == 0 || ids.Count > 4) result = eMsgResponseType.illegalParams;
                 else
                     foreach (object id in ids.Values)
                     {
-                        Cortege c = r.Corteges.Find(h => h.Id.ToString() == id as string && h[cortegePropertyDef.equipOrder] == 0 && h[cortegePropertyDef.cheerOrder] == 0);
-                        if (c == null || heroes.Contains(c)) { result = eMsgResponseType.illegalParams; break; }
-                        heroes.Add(c);
-                        if (table.TryGetProperty(HeroConfig.Cortege(c.TypeId, cortegePropertyDef.rarity).ToString(), out gain)) spirit += gain.GetInt64();
+                        Cortege c = hero ? r.Corteges.Find(h => h.Id.ToString() == id as string && h[cortegePropertyDef.equipOrder] == 0 && h[cortegePropertyDef.cheerOrder] == 0) : null;
+                        BagItem i = hero ? null : r.Bag.Find(o => o.Id.ToString() == id as string && o[ItemPropertyDef.equipOrder] == 0 &&
+                            Config.Int(Config.Item(o.TypeId), "subType") >= 1 && Config.Int(Config.Item(o.TypeId), "subType") <= 5);
+                        if (c == null && i == null || heroes.Contains(c) || items.Contains(i)) { result = eMsgResponseType.illegalParams; break; }
+                        if (hero) heroes.Add(c); else items.Add(i);
+                        string rarity = hero ? HeroConfig.Cortege(c.TypeId, cortegePropertyDef.rarity).ToString() : Config.Item(i.TypeId)["rarity"];
+                        if (!table.TryGetProperty(rarity, out gain)) continue;
+                        spirit += hero ? gain.GetInt64() : gain.GetProperty("count").GetInt64();
+                        if (!hero) silver += gain.GetProperty("silver").GetInt64();
                     }
                 if (result == eMsgResponseType.success)
                 {
                     foreach (Cortege c in heroes) r.Corteges.Remove(c);
+                    foreach (BagItem i in items) r.Bag.Remove(i);
                     r[RolePropertyDef.spiritCoin] += spirit;
+                    r[RolePropertyDef.silverCoin] += silver;
                 }
             }
             if (result != eMsgResponseType.success)
@@ -46,11 +57,12 @@ namespace GameServer
                 return;
             }
             HeroHandlers.RemoveCorteges(s, heroes);
-            s.SendRoleAttributes(r, RolePropertyDef.spiritCoin);
-            s.SendCommon(eMsgRequestType.resolveAltar, result, new Dictionary<string, object>
-            {
-                { "prize", new Dictionary<string, object> { { "1", ActivityHandlers.PrizeData(new Prize { Type = (int)ObjectType.spiritCoin, Count = spirit }) } } },
-            });
+            foreach (BagItem i in items)
+                s.Send(eMsgEventID.eMsgEventID_RemoveItem, new Dictionary<string, object> { { "id", i.Id }, { "type_id", i.TypeId } });
+            s.SendRoleAttributes(r, RolePropertyDef.spiritCoin, RolePropertyDef.silverCoin);
+            Dictionary<string, object> prize = new Dictionary<string, object> { { "1", ActivityHandlers.PrizeData(new Prize { Type = (int)ObjectType.spiritCoin, Count = spirit }) } };
+            if (silver > 0) prize["2"] = ActivityHandlers.PrizeData(new Prize { Type = (int)ObjectType.silverCoin, Count = silver });
+            s.SendCommon(eMsgRequestType.resolveAltar, result, new Dictionary<string, object> { { "prize", prize } });
         }
 
         static int Ceil(double v, string rate)

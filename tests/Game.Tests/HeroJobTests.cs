@@ -453,4 +453,20 @@ public class HeroJobTests : IDisposable
         Assert.Equal(1, role.CountOf(1090005));
         Assert.Single(role.Corteges, c => c.TypeId == 110013001 && c[server::cortegePropertyDef.level] == 1);
     }
+
+    // Equipment not worn resolves on the altar's second tab, without the warning for a common piece, into spirit coins and silver.
+    [Fact]
+    public void TheAltarResolvesIdleEquipmentIntoSpiritAndSilver()
+    {
+        Player((p, r) => Bag(p, r, 2011002, 1));
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick EquipTab\nclick AddButton\nwait 1\ncheck CheckBox on\n" +
+            "click LIANHUN_SelectConfirmButton\nclick ResolveButton\nwait 1s");
+
+        Assert.Contains("ItemPanel1/Name1 <dfLabel> \"ghostx40\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(40, role[Prop.spiritCoin]);
+        Assert.Equal(58000, role[Prop.silverCoin]);
+        Assert.Equal(0, role.CountOf(2011002));
+    }
 }
