@@ -1,5 +1,5 @@
 // The altar, as ResolveAltarUIHandle reads it: heroes out of the lineup and equipment not worn resolved into spirit coins (and
-// the equipment's silver), for the spirit shop beside it; a hero reverted to a fresh card with the refund RevertPreview shows (recovery_config_data's rates).
+// the equipment's silver), for the spirit shop beside it; a hero or piece of equipment reverted to a fresh one with the refund RevertPreview shows.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -78,53 +78,33 @@ namespace GameServer
         }
 
         // {type 1, id}: an idle hero goes back as a fresh card of its type; its levels, skills and advances come back as exp items
-        // (1090005, one per 4500 exp), silver, advance tokens (1090003), cards and advance items.
+        // (1090005, one per 4500 exp), silver, advance tokens (1090003), cards and advance items. {type 3, id}: equipment not worn
+        // goes back as a fresh piece; its levels (equip_upgrade_all_cost) come back as upgrade items (1090001) and silver, its refines
+        // as refine stones (1090002).
         static void Revert(Session s, Dictionary<string, object> msg)
         {
             Role r = s.Account.Role;
             Players players = s.Server.Players;
-            Cortege c;
-            List<Prize> refund = new List<Prize>();
+            Cortege c = null;
+            BagItem item = null;
+            List<Prize> refund = null;
             lock (players.Lock)
             {
-                c = r.Corteges.Find(h => h.Id.ToString() == msg["id"] as string && h[cortegePropertyDef.equipOrder] == 0 && h[cortegePropertyDef.cheerOrder] == 0);
-                if (msg["type"] as string != "1" || c == null)
-                {
-                    s.SendCommon(eMsgRequestType.revertAltar, eMsgResponseType.illegalParams, new Dictionary<string, object>());
-                    return;
-                }
-                int level = (int)c[cortegePropertyDef.level], advance = (int)c[cortegePropertyDef.advanceLevel], silver = 0;
-                if (level > 1)
-                {
-                    int exp = Sum("cortege_experience", level - 1, "need_exp"), lvSilver = 0;
-                    for (int j = 0; j < level - 1; j++)
-                        lvSilver += Config.Json("cortege_experience")[j].GetProperty("need_exp").GetInt32() * Config.Json("cortege_experience")[j].GetProperty("silver_rate").GetInt32();
-                    int items = Ceil(exp + c[cortegePropertyDef.curExp], "cortege_level_to_experience") / 4500;
-                    if (items > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090005, Count = items });
-                    silver = Ceil(lvSilver, "cortege_level_to_silver_coin");
-                }
-                if (c[cortegePropertyDef.awakeSkillLevel] > 1)
-                    silver += Ceil(Sum("skill_enhance_cost_learned", (int)c[cortegePropertyDef.awakeSkillLevel] - 1, "silver_coin"), "cortege_skill_level_to_silver_coin");
-                if (c[cortegePropertyDef.talentSkillLevel] > 1)
-                    silver += Ceil(Sum("skill_enhance_cost_protogenic", (int)c[cortegePropertyDef.talentSkillLevel] - 1, "silver_coin"), "cortege_skill_level_to_silver_coin");
-                if (advance > 0)
-                {
-                    JsonElement other;
-                    if (Config.Json("cortege_advance_need_other").TryGetProperty(c.TypeId.ToString(), out other))
-                        for (int j = 0; j < advance; j++)
-                            if (other[j].ValueKind == JsonValueKind.Object)
-                                refund.Add(new Prize { Type = other[j].GetProperty("object_type").GetInt32(), Attach = other[j].GetProperty("attach_type").GetInt32(), Count = other[j].GetProperty("attach_count").GetInt32() });
-                    silver += Ceil(Sum("cortege_advance_need", advance, "silver_coin"), "cortege_advance_level_to_silver_coin");
-                    int tokens = Ceil(Sum("cortege_advance_need", advance, "tokens"), "cortege_advance_level_to_tokens");
-                    int cards = Ceil(Sum("cortege_advance_need", advance, "cards"), "cortege_advance_level_to_cards");
-                    if (tokens > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090003, Count = tokens });
-                    if (cards > 0) refund.Add(new Prize { Type = (int)ObjectType.cortege, Attach = c.TypeId, Count = cards });
-                }
-                if (silver > 0) refund.Add(new Prize { Type = (int)ObjectType.silverCoin, Count = silver });
-                refund.Add(new Prize { Type = (int)ObjectType.cortege, Attach = c.TypeId, Count = 1 });
-                r.Corteges.Remove(c);
+                if (msg["type"] as string == "1")
+                    c = r.Corteges.Find(h => h.Id.ToString() == msg["id"] as string && h[cortegePropertyDef.equipOrder] == 0 && h[cortegePropertyDef.cheerOrder] == 0);
+                else if (msg["type"] as string == "3")
+                    item = r.Bag.Find(o => o.Id.ToString() == msg["id"] as string && o[ItemPropertyDef.equipOrder] == 0 &&
+                        Config.Int(Config.Item(o.TypeId), "subType") >= 1 && Config.Int(Config.Item(o.TypeId), "subType") <= 5);
+                if (c != null) { refund = HeroRefund(c); r.Corteges.Remove(c); }
+                if (item != null) { refund = EquipRefund(item); r.Bag.Remove(item); }
             }
-            HeroHandlers.RemoveCorteges(s, new List<Cortege> { c });
+            if (refund == null)
+            {
+                s.SendCommon(eMsgRequestType.revertAltar, eMsgResponseType.illegalParams, new Dictionary<string, object>());
+                return;
+            }
+            if (c != null) HeroHandlers.RemoveCorteges(s, new List<Cortege> { c });
+            else s.Send(eMsgEventID.eMsgEventID_RemoveItem, new Dictionary<string, object> { { "id", item.Id }, { "type_id", item.TypeId } });
             Dictionary<string, object> prize = new Dictionary<string, object>();
             lock (players.Lock)
                 foreach (Prize p in refund)
@@ -133,6 +113,61 @@ namespace GameServer
                     prize[(prize.Count + 1).ToString()] = ActivityHandlers.PrizeData(p);
                 }
             s.SendCommon(eMsgRequestType.revertAltar, eMsgResponseType.success, new Dictionary<string, object> { { "prize", prize } });
+        }
+
+        static List<Prize> HeroRefund(Cortege c)
+        {
+            List<Prize> refund = new List<Prize>();
+            int level = (int)c[cortegePropertyDef.level], advance = (int)c[cortegePropertyDef.advanceLevel], silver = 0;
+            if (level > 1)
+            {
+                int exp = Sum("cortege_experience", level - 1, "need_exp"), lvSilver = 0;
+                for (int j = 0; j < level - 1; j++)
+                    lvSilver += Config.Json("cortege_experience")[j].GetProperty("need_exp").GetInt32() * Config.Json("cortege_experience")[j].GetProperty("silver_rate").GetInt32();
+                int items = Ceil(exp + c[cortegePropertyDef.curExp], "cortege_level_to_experience") / 4500;
+                if (items > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090005, Count = items });
+                silver = Ceil(lvSilver, "cortege_level_to_silver_coin");
+            }
+            if (c[cortegePropertyDef.awakeSkillLevel] > 1)
+                silver += Ceil(Sum("skill_enhance_cost_learned", (int)c[cortegePropertyDef.awakeSkillLevel] - 1, "silver_coin"), "cortege_skill_level_to_silver_coin");
+            if (c[cortegePropertyDef.talentSkillLevel] > 1)
+                silver += Ceil(Sum("skill_enhance_cost_protogenic", (int)c[cortegePropertyDef.talentSkillLevel] - 1, "silver_coin"), "cortege_skill_level_to_silver_coin");
+            if (advance > 0)
+            {
+                JsonElement other;
+                if (Config.Json("cortege_advance_need_other").TryGetProperty(c.TypeId.ToString(), out other))
+                    for (int j = 0; j < advance; j++)
+                        if (other[j].ValueKind == JsonValueKind.Object)
+                            refund.Add(new Prize { Type = other[j].GetProperty("object_type").GetInt32(), Attach = other[j].GetProperty("attach_type").GetInt32(), Count = other[j].GetProperty("attach_count").GetInt32() });
+                silver += Ceil(Sum("cortege_advance_need", advance, "silver_coin"), "cortege_advance_level_to_silver_coin");
+                int tokens = Ceil(Sum("cortege_advance_need", advance, "tokens"), "cortege_advance_level_to_tokens");
+                int cards = Ceil(Sum("cortege_advance_need", advance, "cards"), "cortege_advance_level_to_cards");
+                if (tokens > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090003, Count = tokens });
+                if (cards > 0) refund.Add(new Prize { Type = (int)ObjectType.cortege, Attach = c.TypeId, Count = cards });
+            }
+            if (silver > 0) refund.Add(new Prize { Type = (int)ObjectType.silverCoin, Count = silver });
+            refund.Add(new Prize { Type = (int)ObjectType.cortege, Attach = c.TypeId, Count = 1 });
+            return refund;
+        }
+
+        static List<Prize> EquipRefund(BagItem i)
+        {
+            List<Prize> refund = new List<Prize>();
+            JsonElement all = Config.Json("equip_upgrade_all_cost");
+            double expectation = all.GetProperty("expectation").GetDouble();
+            int level = (int)i[ItemPropertyDef.level], silver = 0;
+            if (level > 1)
+            {
+                JsonElement cost = all.GetProperty(Config.Item(i.TypeId)["rarity"]).GetProperty((level - 1).ToString());
+                int items = (int)Math.Ceiling((float)(Ceil(cost.GetProperty("need_item").GetInt32(), "equip_level_to_upgrade_item") * expectation));
+                silver = (int)Math.Ceiling((float)(Ceil(cost.GetProperty("need_coin").GetInt32(), "equip_level_to_silver_coin") * expectation));
+                if (items > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090001, Count = items });
+            }
+            int refine = Ceil(i[ItemPropertyDef.intensifyCount], "equip_refine_to_refine_item");
+            if (refine > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090002, Count = refine });
+            if (silver > 0) refund.Add(new Prize { Type = (int)ObjectType.silverCoin, Count = silver });
+            refund.Add(new Prize { Type = (int)ObjectType.item, Attach = i.TypeId, Count = 1 });
+            return refund;
         }
     }
 }

@@ -447,4 +447,20 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(58000, role[Prop.silverCoin]);
         Assert.Equal(0, role.CountOf(2011002));
     }
+
+    // Reverting a level-3 piece of equipment: its upgrade items and half its silver come back with a fresh piece.
+    [Fact]
+    public void RevertingEquipmentReturnsItsUpgradeCost()
+    {
+        Player((p, r) => Stand.ItemHandlers.Give(p, r, 2011002, 1)[server::ItemPropertyDef.level] = 3);
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick RevertTab\nclick AddButton\nwait 1\nclick LIANHUN_SingleSelectPanel(Clone)/Tabstrip/EquipTab\n" +
+            "wait 1\nclick SelectButton\nclick ResolveButton\nwait 1\nshow\nclick SureButton\nwait 1s");
+
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx600\"", output);
+        Stand.Role role = Saved();
+        Assert.Equal(50600, role[Prop.silverCoin]);
+        Assert.Equal(2, role.CountOf(1090001));
+        Assert.Single(role.Bag, i => i.TypeId == 2011002 && i[server::ItemPropertyDef.level] <= 1);
+    }
 }
