@@ -80,7 +80,7 @@ namespace GameServer
         // {type 1, id}: an idle hero goes back as a fresh card of its type; its levels, skills and advances come back as exp items
         // (1090005, one per 4500 exp), silver, advance tokens (1090003), cards and advance items. {type 3, id}: equipment not worn
         // goes back as a fresh piece; its levels (equip_upgrade_all_cost) come back as upgrade items (1090001) and silver, its refines
-        // as refine stones (1090002).
+        // as refine stones (1090002); a horse or book's exp as silver and an exp item, its intensifies as silver and their items.
         static void Revert(Session s, Dictionary<string, object> msg)
         {
             Role r = s.Account.Role;
@@ -94,9 +94,9 @@ namespace GameServer
                     c = r.Corteges.Find(h => h.Id.ToString() == msg["id"] as string && h[cortegePropertyDef.equipOrder] == 0 && h[cortegePropertyDef.cheerOrder] == 0);
                 else if (msg["type"] as string == "3")
                     item = r.Bag.Find(o => o.Id.ToString() == msg["id"] as string && o[ItemPropertyDef.equipOrder] == 0 &&
-                        Config.Int(Config.Item(o.TypeId), "subType") >= 1 && Config.Int(Config.Item(o.TypeId), "subType") <= 5);
+                        Config.Int(Config.Item(o.TypeId), "subType") >= 1 && Config.Int(Config.Item(o.TypeId), "subType") <= 7);
                 if (c != null) { refund = HeroRefund(c); r.Corteges.Remove(c); }
-                if (item != null) { refund = EquipRefund(item); r.Bag.Remove(item); }
+                if (item != null) { refund = Config.Int(Config.Item(item.TypeId), "subType") <= 5 ? EquipRefund(item) : TalismanRefund(item); r.Bag.Remove(item); }
             }
             if (refund == null)
             {
@@ -165,6 +165,36 @@ namespace GameServer
             }
             int refine = Ceil(i[ItemPropertyDef.intensifyCount], "equip_refine_to_refine_item");
             if (refine > 0) refund.Add(new Prize { Type = (int)ObjectType.item, Attach = 1090002, Count = refine });
+            if (silver > 0) refund.Add(new Prize { Type = (int)ObjectType.silverCoin, Count = silver });
+            refund.Add(new Prize { Type = (int)ObjectType.item, Attach = i.TypeId, Count = 1 });
+            return refund;
+        }
+
+        static List<Prize> TalismanRefund(BagItem i)
+        {
+            List<Prize> refund = new List<Prize>();
+            Dictionary<string, string> cfg = Config.Item(i.TypeId);
+            string sub = cfg["subType"];
+            int level = (int)i[ItemPropertyDef.level], intensify = (int)i[ItemPropertyDef.intensifyLevel], quality = Config.Int(cfg, "quality"), silver = 0;
+            if (level > 1)
+            {
+                JsonElement rows = Config.Json("talisman_upgrade_cost").GetProperty(sub).GetProperty(cfg["rarity"]);
+                for (int n = 1; n < level; n++) silver += rows[n - 1].GetProperty("exp").GetInt32() * rows[n - 1].GetProperty("money_rate").GetInt32();
+                silver = Ceil(silver + i[ItemPropertyDef.curExp] * rows[level - 1].GetProperty("money_rate").GetInt32(), "talisman_level_to_silver_coin");
+                refund.Add(new Prize { Type = (int)ObjectType.item, Attach = sub == "7" ? 3071014 : 3061017, Count = 1 });
+            }
+            if (intensify > 0)
+            {
+                JsonElement levels = Config.Json("talisman_intensify_cost").GetProperty(sub)[quality - 1];
+                int money = 0, items = 0;
+                for (int n = 0; n < intensify; n++)
+                {
+                    money += levels.GetProperty(n.ToString()).GetProperty("need_money").GetInt32();
+                    items += levels.GetProperty(n.ToString()).GetProperty("need_item").GetInt32();
+                }
+                silver += Ceil(money, "talisman_intensify_to_silver_coin");
+                refund.Add(new Prize { Type = (int)ObjectType.item, Attach = quality != 1 ? i.TypeId : sub == "6" ? 1090020 : 1090021, Count = Ceil(items, "talisman_intensify_to_item") });
+            }
             if (silver > 0) refund.Add(new Prize { Type = (int)ObjectType.silverCoin, Count = silver });
             refund.Add(new Prize { Type = (int)ObjectType.item, Attach = i.TypeId, Count = 1 });
             return refund;

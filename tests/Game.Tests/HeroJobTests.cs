@@ -448,19 +448,32 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(0, role.CountOf(2011002));
     }
 
-    // Reverting a level-3 piece of equipment: its upgrade items and half its silver come back with a fresh piece.
+    // Reverting a level-3 piece of equipment, then a level-3 horse: the equipment's upgrade items and half its silver, the horse's exp
+    // as half its silver and a horse exp item come back, with a fresh piece and a fresh horse.
     [Fact]
-    public void RevertingEquipmentReturnsItsUpgradeCost()
+    public void RevertingEquipmentAndAHorseReturnsTheirCosts()
     {
-        Player((p, r) => Stand.ItemHandlers.Give(p, r, 2011002, 1)[server::ItemPropertyDef.level] = 3);
+        Player((p, r) =>
+        {
+            Stand.ItemHandlers.Give(p, r, 2011002, 1)[server::ItemPropertyDef.level] = 3;
+            Stand.BagItem h = Stand.ItemHandlers.Give(p, r, 3061002, 1);
+            h[server::ItemPropertyDef.level] = 3;
+            h[server::ItemPropertyDef.curExp] = 50;
+        });
+        string revert = "click AddButton\nwait 1\nclick LIANHUN_SingleSelectPanel(Clone)/Tabstrip/{0}\nwait 1\nclick SelectButton\nclick ResolveButton\nwait 1\nshow\nclick RevertPreview(Clone)/SureButton\nwait 1s\n";
 
-        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick RevertTab\nclick AddButton\nwait 1\nclick LIANHUN_SingleSelectPanel(Clone)/Tabstrip/EquipTab\n" +
-            "wait 1\nclick SelectButton\nclick ResolveButton\nwait 1\nshow\nclick SureButton\nwait 1s");
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick RevertTab\n" + string.Format(revert, "EquipTab") + string.Format(revert, "TalismanTab"));
 
-        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx600\"", output);
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_1090001x2\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx600\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_3061017x1\"", shown[2]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx350\"", shown[2]);
         Stand.Role role = Saved();
-        Assert.Equal(50600, role[Prop.silverCoin]);
+        Assert.Equal(50950, role[Prop.silverCoin]);
         Assert.Equal(2, role.CountOf(1090001));
+        Assert.Equal(1, role.CountOf(3061017));
         Assert.Single(role.Bag, i => i.TypeId == 2011002 && i[server::ItemPropertyDef.level] <= 1);
+        Assert.Single(role.Bag, i => i.TypeId == 3061002 && i[server::ItemPropertyDef.level] <= 1);
     }
 }
