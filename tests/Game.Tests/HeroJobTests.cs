@@ -345,4 +345,135 @@ public class HeroJobTests : PlayerRun
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"No equipment in the bag fits this hero.\"", Last(output));
     }
+
+    // Job 30: the famous generals from the daily list: a visit and a gift raise a hero's loyalty (the gift to level 2), and
+    // for 20 gold that loyalty is moved onto another hero.
+    [Fact]
+    public void VisitsAndGiftsRaiseLoyaltyThatMovesToAnotherHero()
+    {
+        Player((p, r) => { Hero(p, r, 110013001); Hero(p, r, 110013002); Bag(p, r, 1100007, 2); r.Loyalty[110013001] = new[] { 1, 5 }; });
+
+        string output = GameRun.Run(GameRun.Login("hero", "pw1234") + "wait 4s\nclick richanghuodong\nwait 1s\nclick ItemImage 4\nwait 1s\nshow\nclick MINGJIANG_Visit\nwait 1s\nshow\n" +
+            "click MINGJIANG_PresentItem(Clone)\nwait 1s\nshow\nclick MINGJIANG_Transit\nclick MINGJIANG_Transit\nclick LeftCortege\nclick ChooseBtn\nclick RightCortege\nclick ChooseBtn\n" +
+            "click Transit\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"5/30\"", shown[1]);
+        Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"15/30\"", shown[2]);
+        Assert.Contains("MINGJIANG_VisitCount <dfLabel> \"4\"", shown[2]);
+        Assert.Contains("MINGJIANG_Loyalty <dfLabel> \"Loyalty 2\"", shown[3]);
+        Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"15/40\"", shown[3]);
+        Assert.Contains("minjiang_hintfly(Clone) <dfLabel> \"loyalty_exchange_success\"", shown[4]);
+        Stand.Role role = Saved();
+        Assert.Equal(new[] { 2, 15 }, role.Loyalty[110013002]);
+        Assert.Equal(new[] { 0, 0 }, role.Loyalty[110013001]);
+        Assert.Equal(980, role[Prop.goldCoin]);
+        Assert.Equal(1, role.CountOf(1100007));
+        Assert.Equal(1, role.LoyaltyVisits);
+    }
+
+    // Below level 19 the famous generals stay shut with the screen's own hint, though the daily list offers them from 15.
+    [Fact]
+    public void TheFamousGeneralsWaitForLevel19()
+    {
+        Player((p, r) => { r[Prop.Level] = 16; r.Corteges[0][server::cortegePropertyDef.level] = 16; Hero(p, r, 110013001); });
+
+        string output = Run(state, "richanghuodong", "click ItemImage 4\nwait 1");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 19 to open this.\"", Last(output));
+        Assert.DoesNotContain("MingjiangView", output);
+    }
+
+    // Job 33: the altar from the daily list: an idle hero put on it is resolved, after the good hero's warning, into spirit coins.
+    [Fact]
+    public void TheAltarResolvesAnIdleHeroIntoSpiritCoins()
+    {
+        Player((p, r) => Hero(p, r, 110013001));
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick AddButton\nwait 1\ncheck CheckBox on\nshow\nclick LIANHUN_SelectConfirmButton\n" +
+            "click ResolveButton\nwait 1\nshow\nclick confirm_Button\nwait 1s");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"1/4\"", shown[1]);
+        Assert.Contains("Rich Text Label <dfRichTextLabel> \"Resolve [CORTEGE_NAME_110013001] ? Good heroes go for good.\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx160\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(160, role[Prop.spiritCoin]);
+        Assert.DoesNotContain(role.Corteges, c => c.TypeId == 110013001);
+    }
+
+    // Resolving with nothing on the altar gets the altar's own hint.
+    [Fact]
+    public void AnEmptyAltarAsksForSomethingFirst()
+    {
+        Player((p, r) => { });
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick ResolveButton\nwait 1");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Put something on the altar first.\"", Last(output));
+    }
+
+    // Job 33: reverting a level-5 hero on the altar: the preview's refund (an exp item, silver, the hero's card) comes in for the hero.
+    [Fact]
+    public void RevertingAHeroReturnsItsRefundAndAFreshCard()
+    {
+        Player((p, r) => Hero(p, r, 110013001, 5));
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick RevertTab\nclick AddButton\nwait 1\nclick SelectButton\nclick ResolveButton\nwait 1\nshow\n" +
+            "click SureButton\nwait 1s");
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_1090005x1\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx2600\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"CORTEGE_NAME_110013001x1\"", output);
+        Stand.Role role = Saved();
+        Assert.Equal(52600, role[Prop.silverCoin]);
+        Assert.Equal(1, role.CountOf(1090005));
+        Assert.Single(role.Corteges, c => c.TypeId == 110013001 && c[server::cortegePropertyDef.level] == 1);
+    }
+
+    // Equipment not worn resolves on the altar's second tab, without the warning for a common piece, into spirit coins and silver.
+    [Fact]
+    public void TheAltarResolvesIdleEquipmentIntoSpiritAndSilver()
+    {
+        Player((p, r) => Bag(p, r, 2011002, 1));
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick EquipTab\nclick AddButton\nwait 1\ncheck CheckBox on\n" +
+            "click LIANHUN_SelectConfirmButton\nclick ResolveButton\nwait 1s");
+
+        Assert.Contains("ItemPanel1/Name1 <dfLabel> \"ghostx40\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(40, role[Prop.spiritCoin]);
+        Assert.Equal(58000, role[Prop.silverCoin]);
+        Assert.Equal(0, role.CountOf(2011002));
+    }
+
+    // Reverting a level-3 piece of equipment, then a level-3 horse: the equipment's upgrade items and half its silver, the horse's exp
+    // as half its silver and a horse exp item come back, with a fresh piece and a fresh horse.
+    [Fact]
+    public void RevertingEquipmentAndAHorseReturnsTheirCosts()
+    {
+        Player((p, r) =>
+        {
+            Stand.ItemHandlers.Give(p, r, 2011002, 1)[server::ItemPropertyDef.level] = 3;
+            Stand.BagItem h = Stand.ItemHandlers.Give(p, r, 3061002, 1);
+            h[server::ItemPropertyDef.level] = 3;
+            h[server::ItemPropertyDef.curExp] = 50;
+        });
+        string revert = "click AddButton\nwait 1\nclick LIANHUN_SingleSelectPanel(Clone)/Tabstrip/{0}\nwait 1\nclick SelectButton\nclick ResolveButton\nwait 1\nshow\nclick RevertPreview(Clone)/SureButton\nwait 1s\n";
+
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick RevertTab\n" + string.Format(revert, "EquipTab") + string.Format(revert, "TalismanTab"));
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_1090001x2\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx600\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_3061017x1\"", shown[2]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx350\"", shown[2]);
+        Stand.Role role = Saved();
+        Assert.Equal(50950, role[Prop.silverCoin]);
+        Assert.Equal(2, role.CountOf(1090001));
+        Assert.Equal(1, role.CountOf(3061017));
+        Assert.Single(role.Bag, i => i.TypeId == 2011002 && i[server::ItemPropertyDef.level] <= 1);
+        Assert.Single(role.Bag, i => i.TypeId == 3061002 && i[server::ItemPropertyDef.level] <= 1);
+    }
 }
