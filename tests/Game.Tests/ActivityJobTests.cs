@@ -326,4 +326,171 @@ public class ActivityJobTests : PlayerRun
         role[59] = now - 86400;
         Assert.False(LoginPrizeUI.GetHotDotState());
     }
+
+    // Job 86: with the server's clock on a Wednesday 13:00, the daily list's exam opens with no top three yet (the screen's own
+    // hint), asks the bank's two subjects, both answered right: the round passed, its title, the silver.
+    [Fact]
+    public void ExamAnsweredInItsHoursPassesTheRound()
+    {
+        DateTime now = DateTime.Now, wednesday = now.Date.AddDays(((int)DayOfWeek.Wednesday - (int)now.DayOfWeek + 7) % 7).AddHours(13);
+        Player(30, null, w =>
+        {
+            w.ClockOffset = (long)(wednesday - now).TotalSeconds;
+            for (int i = 1; i <= 2; i++)
+                w.ExamSubjects.Add(new Stand.ExamSubject { Id = i, Text = "Subject " + i, Right = 1, Answers = new List<string> { "Right", "Wrong" } });
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nshow\nclick viewHistoryBtn\nclick startCoundDownBtn\nwait 4s\nshow\nclick answerBtn1\nwait 2s\nclick answerBtn1\nwait 2s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"exam_no_title\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_top_no_data\"", shown[2]);
+        Assert.Contains("ExamUIPanel(Clone)/examPanel/answer1/answerDes1 <dfLabel> \"Right\"", shown[2]);
+        Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurScore <dfLabel> \"2 right: 20 points\"", shown[3]);
+        Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
+        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(3, r.ExamTitle);
+        Assert.Equal(20, r.ExamRounds[3][0]);
+        Assert.Equal(50000 + 20000, r[Prop.silverCoin]);
+    }
+
+    // The exam's hours by the server's clock: on a Saturday at 13:00 the server sends no subjects and the start button gives the
+    // screen's own hint.
+    [Fact]
+    public void ExamRefusedOnTheWeekend()
+    {
+        DateTime now = DateTime.Now, saturday = now.Date.AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7).AddHours(13);
+        Player(30, null, w =>
+        {
+            w.ClockOffset = (long)(saturday - now).TotalSeconds;
+            w.ExamSubjects.Add(new Stand.ExamSubject { Id = 1, Text = "Subject 1", Right = 1, Answers = new List<string> { "Right", "Wrong" } });
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nclick startCoundDownBtn\nwait 1\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_time_tip\"", Shown(output)[1]);
+        Assert.Empty(Saved().ExamAsked);
+    }
+
+    // Job 87 (a spin takes up to 301 frames): on the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
+    // a second spin the same day gives the screen's own hint.
+    [Fact]
+    public void RouletteSpinsOnceADay()
+    {
+        Player(20, null, w =>
+        {
+            w.Activities[13] = new Stand.ActivityLimit();
+            for (int i = 1; i <= 9; i++) w.Roulette.Add(new Stand.Prize { Type = 12, Count = 1000 });
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick spinnerBtn\nwait 14s\nshow\nclick spinnerBtn\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Stand.Role r = Saved();
+        long sector = r[Prop.turnplateRecord];
+        Assert.InRange(sector, 1, 9);
+        Assert.Contains("RouletteRootPanel(Clone)/spinner/spinnerBtn <dfButton>\n", shown[1]);
+        Assert.Contains("RouletteRootPanel(Clone)/reward" + sector + " <dfSprite> [gray]", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"roulette_not_available_hint\"", shown[3]);
+        Assert.True(r[Prop.turnplateTime] > 0);
+        Assert.Equal(51000, r[Prop.silverCoin]);
+    }
+
+    // Job 87: with 10 yuan charged today the first fortune wheel spins once for one of its prizes and the one-day prize is taken;
+    // a second spin gives the screen's own hint.
+    [Fact]
+    public void FortuneWheelSpinsWhatTodaysChargeOpens()
+    {
+        Player(20, r => r.YuanByDay[Stand.Players.Now() / 86400] = 10, w =>
+        {
+            w.Activities[14] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 3600 };
+            foreach (int yuan in new[] { 6, 10, 50 })
+            {
+                Stand.LuckWheel wheel = new Stand.LuckWheel { Yuan = yuan };
+                for (int i = 1; i <= 9; i++) wheel.Prizes.Add(new Stand.Prize { Type = 11, Count = yuan });
+                w.Wheels.Add(wheel);
+            }
+            w.WheelRuns[1] = new List<Stand.Prize> { new Stand.Prize { Type = 5, Attach = 1090001, Count = 3 } };
+            w.WheelRuns[3] = new List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 300 } };
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick PlayeButton\nwait 14s\nshow\nclick PlayeButton\nwait 1\nshow\nclick SureButton\nclick prize_btn_1\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/ChargeDay <dfLabel> \"1/3\"", shown[1]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton>\n", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx6\"", shown[2]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton> [gray]", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"fortune_chongzhi_not_available\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090001x3\"", shown[4]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/prize_btn_1 <dfButton> [gray]", shown[4]);
+        Stand.Role r = Saved();
+        Assert.Equal(new[] { 1 }, r.WheelsTaken);
+        Assert.Equal(new[] { 1 }, r.RunsTaken);
+        Assert.Equal(1006, r[Prop.goldCoin]);
+        Assert.Equal(3, r.CountOf(1090001));
+    }
+
+    // Job 88: at 13:00 by the server's clock the daily list's meal opens at the table of three; five buns in the round give
+    // 30 strength, the meal is marked taken and the role the day's champion; a second meal in the window gives the screen's hint.
+    [Fact]
+    public void EatingBunsGivesStrengthOnceAMeal()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        Player(20, null, w => w.ClockOffset = (13 * 3600 - (now + 8 * 3600) % 86400 + 86400) % 86400);
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 1\nwait 1s\nshow\nclick EBZKaiChiBtn\nclick EatBaoZiButton\nclick EatBaoZiButton\nclick EatBaoZiButton\n" +
+            "click EatBaoZiButton\nclick EatBaoZiButton\nwait 13s\nshow\nclick ZourenBtn\nclick EBZKaiChiBtn\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("EatBaoZiInfoPanel/name_two <dfLabel> \"Player\"", shown[1]);
+        Assert.Contains("EatBaoZiInfoPanel/WuFanShiJianTimeInfo <dfLabel> \"12:00-14:00\"", shown[1]);
+        Assert.Contains("EatBaoZiInfoPanel/YouAreFirst <dfLabel>", shown[1]);
+        Assert.Contains("EatBaoZiBasicPanel(Clone)/EatBaoZiNumber <dfLabel> \"5\"", shown[2]);
+        Assert.Contains("EndEattingPanel(Clone)/TiliValue <dfLabel> \"30\"", shown[2]);
+        Assert.Contains("EatBaoZiInfoPanel/ZuiGaoHitsLabel <dfLabel> \"5\"", shown[3]);
+        Assert.Contains("EatBaoZiInfoPanel/YiWanChengPic <dfSprite>", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"First Time Used\"", shown[3]);
+        Stand.Players w = World();
+        Stand.Role r = w.Accounts["player"].Role;
+        Assert.Equal(60 + 30, r[Prop.strength]);
+        Assert.Equal(new[] { 1 }, r.Feeds);
+        Assert.Equal("Player", w.Champion);
+    }
+
+    // Job 88: the spicy skewers' page in the hall tells of the event and its hours; its button goes on to the tavern's recruiting.
+    [Fact]
+    public void SpicySkewersPageGoesToTheTavern()
+    {
+        Player(20, null, w => w.Activities[4] = new Stand.ActivityLimit { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 86400 });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 1\nwait 1s\nshow\nclick Goto\nwait 2s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MaLaChuanCai(Clone)/Content/DescContent <dfRichTextLabel> \"fanbei_desc_content_mlcc\"", shown[1]);
+        Assert.Contains("jiuguan_view(Clone)/JiuGuanView(Clone)/RootPanel/UI/Bottom/RecruitBtn <dfButton>", shown[2]);
+    }
+
+    // Job 88: the lantern gift's button on the main screen opens the free heroes to choose from, the day after the role's creation
+    // (a hero is chosen by tapping its model, which the host cannot do); closing returns to the main screen.
+    [Fact]
+    public void LanternGiftShowsTheFreeHeroes()
+    {
+        Player(20, r => r.CreateTime -= 2 * 86400, w =>
+        {
+            w.Activities[5] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 86400 };
+            w.FreeCorteges.AddRange(new[] { 110011003, 110014031 });
+        });
+
+        string output = Play("click cidengsongjia\nwait 1s\nshow\nclick close\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info0/Name <dfLabel> \"CORTEGE_NAME_110011003\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_110014031\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton> [disabled] [gray]", shown[1]);
+        Assert.DoesNotContain("CiDengSongJia(Clone)", shown[2]);
+        Assert.Contains("accout_fuli(Clone)/cidengsongjia <dfButton>", shown[2]);
+    }
 }
