@@ -153,7 +153,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"120\"", shown[3]);
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobairenshu/num <dfLabel> \"1/1\"", shown[3]);
         Assert.DoesNotContain("mobai1/button", shown[3]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[4]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"" + Str("getprice") + "\"", shown[4]);
         Assert.Contains("jindu/baoxiang0/num <dfLabel> \"gift_received\"", shown[4]);
         Stand.Players saved = Saved();
         Stand.Role me = saved.Accounts["fam"].Role;
