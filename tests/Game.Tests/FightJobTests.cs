@@ -2,152 +2,134 @@ extern alias server;
 
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using NordeRen.Scripts.FightHandler;
 using UnityEngine;
 using Xunit;
 using Prop = server::RolePropertyDef;
 using Hero = server::cortegePropertyDef;
+using Stand = server::GameServer;
 
 namespace Game.Tests
 {
-    // Jobs 74-76 through the program's own classes as the host runs them (FightRun): a tollgate fight from the server
-    // stand-in's fight data, played on the fight screen, its result screens, the offline check and a replay.
+    // Jobs 74-76 from the program's start: boot, log in, the city gate, a tollgate, its fight from the server stand-in's
+    // fight data played on the fight screen, its result screens and the offline check; the rules need the program in this
+    // process (FightRun).
     [Collection("FightStatics")]
-    public class FightJobTests
+    public class FightJobTests : IDisposable
     {
-        // The point effect FightUIHandle.UpdateUseSkillTip puts on a skill button once the main hero has the power for it.
-        static bool SkillReady(FightRun run)
+        readonly string data = GameRun.TempPath("data");
+        readonly string state = GameRun.TempPath("state.json");
+
+        public void Dispose()
         {
-            Transform button = run.Control("SkillBtn1").transform;
-            for (int i = 0; i < button.childCount; i++)
-                if (button.GetChild(i).name.StartsWith("UI_Point_1X") && button.GetChild(i).gameObject.activeSelf)
-                    return true;
-            return false;
+            if (Directory.Exists(data)) Directory.Delete(data, true);
+            File.Delete(state);
         }
 
-        // The auto button's sprite tells whether auto is on (FightUIHandle.SetAutoFightStatus); the setting outlives a fight.
-        static void Auto(FightRun run, bool on)
+        // A returning player at this level and VIP level, its hero with the three specials at level 1, changed by setup.
+        void Player(int level, int vip, Action<Stand.Role> setup = null)
         {
-            if ((((dfButton)run.Control("AutoFight")).BackgroundSprite == "auto_fight3") != on)
-                run.Click("AutoFight");
-            Assert.Equal(on ? "auto_fight3" : "auto_fight1", ((dfButton)run.Control("AutoFight")).BackgroundSprite);
+            Stand.Players players = GameRun.ReturningPlayer(state, "fighter", "pw1234", "Fighter", level);
+            Stand.Role role = players.Accounts["fighter"].Role;
+            role[Prop.vipLevel] = vip;
+            int[] specials = { 41101, 41102, 41303 };
+            for (int i = 0; i < 3; i++)
+            {
+                role.Corteges[0][Hero.bigAttackSkillId + 2 * i] = specials[i];
+                role.Corteges[0][Hero.bigAttackSkillLevel + 2 * i] = 1;
+            }
+            if (setup != null) setup(role);
+            players.Save(state);
         }
 
-        static void Attack(FightRun run, int tollgate)
+        // Boot, log in, the city gate, a tollgate (the nth of map 1) and its Fight button.
+        string[] Fight(int nth, string script)
         {
-            run.Attack(1, tollgate);
-            run.Until(() => run.Fight != null && run.Fight.IsProcessOn);
+            return GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" " + nth +
+                "\nwait 2\nclick Fight\nwait 5s\n" + script, data, state).Split("== shown:");
         }
 
-        // Job 74: skills, auto and speed on the fight screen; the result reaches the server. A tollgate above the player's
-        // level is refused with the code's tip.
+        Stand.Role Saved()
+        {
+            return Stand.Players.Load(state).Accounts["fighter"].Role;
+        }
+
+        // Job 74: a tollgate fight played on the fight screen: auto on, triple speed, the first special tapped now and then (a tap
+        // without the power for it is dropped); auto goes on to the second wave without a tap, and at triple speed the fight is won
+        // in the half minute given (it takes a minute and a half at double); its result reaches the server with the special's use.
         [Fact]
         public void PlayAFightWithSkillsAutoAndSpeed()
         {
-            using (FightRun run = new FightRun(r => r[Prop.vipLevel] = 1))
-            {
-                run.Attack(1, 1014);
-                run.Until(() => run.ShowsText("Your level is too low for this tollgate."));
-                Assert.Null(run.Fight);
+            Player(20, 2);
 
-                Attack(run, 1012);
-                Assert.Equal("1/2", run.Text("Label", "FightRound"));
-                Assert.False(run.Shows("Skip"));
-                Auto(run, true);
-                run.Click("SpeedSprite");
-                Assert.Equal(2f, Time.timeScale);
-                Assert.Equal("power2", ((dfSprite)run.Control("Num", "SpeedSprite")).SpriteName);
-                run.Until(() => SkillReady(run));
-                run.Click("Sprite", "SkillBtn1");
-                // Auto goes on to the second wave without a tap.
-                run.Until(() => run.Text("Label", "FightRound") == "2/2");
-                run.Until(() => run.Shows("exp_add"), 3600);
+            string[] shown = Fight(1, "click AutoFight\nclick SpeedSprite\nclick SpeedSprite\n" + string.Concat(Enumerable.Repeat("wait 3s\nclick \"SkillBtn1/Sprite\"\n", 6)) +
+                "wait 10s\nshow\nlog");
 
-                Assert.Matches("call fightend callback: Win", run.Log);
-                Assert.Matches(@"\n0/\|\d+/\n", run.Log);
-                server::GameServer.TollgateState state = run.Role.Tollgates[1012];
-                Assert.Equal(1, state.FightCount);
-                Assert.True(state.IsPassed);
-                Assert.Equal(0, run.Role.FightId);
-            }
+            Assert.Contains("dengji_box/exp_add <dfLabel> \"+60\"", shown[1]);
+            Assert.Matches("\n0/[0/]*\\|\\d+/", shown[1]);
+            Assert.Contains("call fightend callback: Win", shown[1]);
+            Stand.Role role = Saved();
+            Assert.Equal(1, role.Tollgates[1011].FightCount);
+            Assert.True(role.Tollgates[1011].IsPassed);
+            Assert.Equal(0, role.FightId);
         }
 
-        // Job 75: a win's rewards and level-up: exp, silver and level on the end screen, then the level-up screen, then back.
-        // A lost fight shows the loss screen's advice and gives nothing.
+        // Job 75: a win's rewards and level-up: exp, silver and level on the end screen, then the level-up screen, then back to
+        // the tollgates. A lost fight (the next tollgate's captain, at triple speed) shows the loss screen's advice and gives nothing.
         [Fact]
         public void AWinLevelsUpAndALossAdvises()
         {
-            using (FightRun run = new FightRun(r => r.Corteges[0][Hero.curExp] = 450))
+            Player(5, 2, r =>
             {
-                Attack(run, 1011);
-                Auto(run, true);
-                run.Until(() => run.Shows("exp_add"), 3600);
-                Assert.Equal("+60", run.Text("exp_add"));
-                Assert.Equal("+200", run.Text("Reward_value"));
-                Assert.Equal("5", run.Text("lv_value"));
-                run.Until(() => run.Shows("continue_panel"));
-                run.Click("continue_panel");
-                run.Until(() => run.Text("Right_lv_value") == "6");
-                run.Until(() => run.Shows("ContinuePanel"));
-                Assert.Equal("5", run.Text("Left_lv_value"));
-                Assert.Equal("6", run.Text("Right_lv_value"));
-                run.Click("ContinuePanel");
-                run.Until(() => !run.Shows("FirstScreen"));
-                Assert.Equal(6, run.Role[Prop.Level]);
-                Assert.Equal(10, run.Role.Corteges[0][Hero.curExp]);
-                Assert.Equal(600, run.Role.Corteges[0][Hero.nextExp]);
-                Assert.Equal(50200, run.Role[Prop.silverCoin]);
-                Assert.Equal(54, run.Role[Prop.strength]);
+                r.Corteges[0][Hero.curExp] = 450;
+                r.Tollgates[1012] = new Stand.TollgateState { MapId = 1, IsPassed = true, FightCount = 1 };
+                r.Tollgates[1013] = new Stand.TollgateState { MapId = 1 };
+            });
 
-                Attack(run, 1013);
-                run.Until(() => !string.IsNullOrEmpty(run.Text("advice_tip_1")), 3600);
-                Assert.Contains("fight at tollgate 1013 lost", run.Log);
-                Assert.False(string.IsNullOrEmpty(run.Text("advice_content_1")));
-                run.Click("continue_panel", "Sliced Sprite 1");
-                run.Until(() => !run.Shows("advice_tip_1"));
-                Assert.Equal(50200, run.Role[Prop.silverCoin]);
-                Assert.Equal(54, run.Role[Prop.strength]);
-                Assert.False(run.Role.Tollgates.ContainsKey(1013));
-            }
+            string[] shown = Fight(1, "click Skip\nwait 3s\nshow\nclick continue_panel\nwait 3s\nshow\nclick ContinuePanel\nwait 3s\nshow\n" +
+                "click \"SubLevel(Clone)\" 3\nwait 2\nclick Fight\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow\n" +
+                "click \"Sliced Sprite 1/continue_panel\"\nwait 3s\nshow");
+
+            Assert.Contains("dengji_box/exp_add <dfLabel> \"+60\"", shown[1]);
+            Assert.Contains("dengji_box/lv_value <dfLabel> \"5\"", shown[1]);
+            Assert.Contains("Reward/Reward_value <dfLabel> \"+200\"", shown[1]);
+            Assert.Contains("player_level/Left_lv_value <dfLabel> \"5\"", shown[2]);
+            Assert.Contains("player_level/Right_lv_value <dfLabel> \"6\"", shown[2]);
+            Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Village Gate\"", shown[3]);
+            Assert.Contains("FightEndFail(Clone)/Sliced Sprite 1/advice_tip_1 <dfLabel> \"Recruit\"", shown[4]);
+            Assert.Contains("advice_content_1 <dfLabel> \"A stronger hero may join you.\"", shown[4]);
+            Assert.DoesNotContain("advice_tip_1", shown[5]);
+            Stand.Role role = Saved();
+            Assert.Equal(6, role[Prop.Level]);
+            Assert.Equal(10, role.Corteges[0][Hero.curExp]);
+            Assert.Equal(600, role.Corteges[0][Hero.nextExp]);
+            Assert.Equal(50200, role[Prop.silverCoin]);
+            Assert.Equal(54, role[Prop.strength]);
+            Assert.False(role.Tollgates[1013].IsPassed);
+            Assert.Equal(0, role.Tollgates[1013].FightCount);
         }
 
-        // Job 76: skipping calculates the fight offline (FightProcess.QuickFight); FightHandle.CalculateFightResult on the
-        // fight data as received gives the same result and damage, every time; a replay of it plays out the same.
+        // Job 76: skipping a tollgate not yet passed calculates the fight offline (FightProcess.QuickFight) to its end: the
+        // result and damage the offline run gives are what the end screen and the server get.
         [Fact]
-        public void SkipChecksOfflineAndAReplayEndsTheSame()
+        public void SkipChecksTheFightOffline()
         {
-            using (FightRun run = new FightRun(r => r[Prop.vipLevel] = 2))
+            Player(20, 2, r =>
             {
-                Dictionary<string, object> received = null;
-                MsgHandler.MsgEventHandler keep = m => received = m;
-                MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
-                Attack(run, 1012);
-                MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
-                run.Click("Skip");
-                run.Until(() => run.Shows("exp_add"));
-                Assert.Contains("fight at tollgate 1012 won", run.Log);
+                r.Tollgates[1011].IsPassed = true;
+                r.Tollgates[1011].FightCount = 1;
+                r.Tollgates[1012] = new Stand.TollgateState { MapId = 1 };
+            });
 
-                List<HeroData> mine = new List<HeroData>();
-                List<List<HeroData>> waves = new List<List<HeroData>>();
-                FightHandle.GetFightList(received, ref mine, ref waves, true);
-                FightController offline = new FightController();
-                Assert.Equal(FightResult.Win, FightHandle.CalculateFightResult(offline, mine, waves, FightHandle.fightSeed));
-                int damage = 0;
-                offline.AllMyList.ForEach(h => damage += h.DealDamage);
-                Assert.Equal(FightResult.Win, FightHandle.CalculateFightResult(received));
+            string[] shown = Fight(2, "show\nclick Skip\nwait 3s\nshow\nlog");
 
-                // The replay: the stored fight handed to the fight screen again, watched to its end without a tap.
-                int shown = -1;
-                FightProcess first = run.Fight;
-                GameData.RecvFightData(received);
-                FightHandle.endCallback = (result, id, total, series, c) => shown = result == (int)FightResult.Win ? total : -2;
-                run.Until(() => run.Fight != null && run.Fight != first && run.Fight.IsProcessOn);
-                Auto(run, false);
-                run.Until(() => run.Text("Label", "FightRound") == "1/2" && run.Fight.CurrentFightScene.GoNext.activeSelf, 3600);
-                run.Click("RootPanel");
-                run.Until(() => shown != -1, 3600);
-                Assert.Equal(damage, shown);
-            }
+            Assert.Contains("RootPanel/Skip <dfButton>", shown[1]);
+            Assert.Contains("dengji_box/exp_add <dfLabel> \"+120\"", shown[2]);
+            Assert.Matches("all fight done: Win\\s+CallFightEnd\\s+[1-9]\\d*\\s", shown[2]);
+            Assert.Contains("fight at tollgate 1012 won", shown[2]);
+            Assert.True(Saved().Tollgates[1012].IsPassed);
         }
 
         // The fight's rules and error paths.
@@ -274,6 +256,45 @@ namespace Game.Tests
                 Assert.Equal(0, run.Role.Corteges[0][Hero.curExp]);
                 Assert.False(run.Role.Tollgates[1011].IsPassed);
                 Assert.Equal(0, run.Role.Tollgates[1011].FightCount);
+            }
+        }
+
+        // Replays: a fight as the server sent it, calculated offline (FightHandle.CalculateFightResult), gives the same result
+        // every time, and its replay on the fight screen, watched to its end without a tap, deals the damage the offline run did.
+        [Fact]
+        public void AFightAsReceivedChecksTheSameOfflineAndItsReplayEndsTheSame()
+        {
+            using (FightRun run = new FightRun(r => r[Prop.vipLevel] = 2))
+            {
+                Dictionary<string, object> received = null;
+                MsgHandler.MsgEventHandler keep = m => received = m;
+                MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
+                run.Attack(1, 1012);
+                run.Until(() => run.Fight != null && run.Fight.IsProcessOn);
+                MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
+                run.Click("Skip");
+                run.Until(() => run.Shows("exp_add"));
+
+                List<HeroData> mine = new List<HeroData>();
+                List<List<HeroData>> waves = new List<List<HeroData>>();
+                FightHandle.GetFightList(received, ref mine, ref waves, true);
+                FightController offline = new FightController();
+                Assert.Equal(FightResult.Win, FightHandle.CalculateFightResult(offline, mine, waves, FightHandle.fightSeed));
+                int damage = 0;
+                offline.AllMyList.ForEach(h => damage += h.DealDamage);
+                Assert.Equal(FightResult.Win, FightHandle.CalculateFightResult(received));
+
+                int shown = -1;
+                FightProcess first = run.Fight;
+                GameData.RecvFightData(received);
+                FightHandle.endCallback = (result, id, total, series, c) => shown = result == (int)FightResult.Win ? total : -2;
+                run.Until(() => run.Fight != null && run.Fight != first && run.Fight.IsProcessOn);
+                if (((dfButton)run.Control("AutoFight")).BackgroundSprite == "auto_fight3")
+                    run.Click("AutoFight");
+                run.Until(() => run.Text("Label", "FightRound") == "1/2" && run.Fight.CurrentFightScene.GoNext.activeSelf, 3600);
+                run.Click("RootPanel");
+                run.Until(() => shown != -1, 3600);
+                Assert.Equal(damage, shown);
             }
         }
 

@@ -118,12 +118,6 @@ namespace Game.Tests
             }
         }
 
-        public void Frames(int n)
-        {
-            for (int i = 0; i < n; i++)
-                Player.RunFrame(1f / 30);
-        }
-
         string Tail()
         {
             string l = Log;
