@@ -229,6 +229,7 @@ namespace GameServer
             {
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
                 CampaignHandlers.Won(s, tollgate);
+                TutorialHandlers.TollgateWon(s);
             }
             s.SendCommon(eMsgRequestType.FIGHT_MSG_REQUEST, result, new Dictionary<string, object>
             {

@@ -70,49 +70,48 @@ public class TutorialJobTests : IDisposable
         Assert.Equal(2, Stand.Players.Load(state).Accounts["fighter"].Role[Prop.mainGuideStep]);
     }
 
-    // Job 15: in the main city at step 1 the guide dims the city, tells its story, then points at the city gate; the
-    // step and the guide point reached are kept.
+    // Job 15 from step 1 to step 4: in the main city the guide dims the city, tells its story and points at the city gate;
+    // its shades lead to the first tollgate and its Fight (the fight skipped, at VIP 2); the won fight ends the battle step and
+    // the lineup step's story and new-function popup follow; Goto leads to the lineup, where the new hero is put in; closing
+    // the lineup leads on to the second battle's city gate. Steps and guide points are kept.
     [Fact]
-    public void TheGuideLeadsANewRoleToTheCityGate()
+    public void TheGuideLeadsANewRoleThroughItsFirstBattleAndLineup()
     {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 1, 0, 0);
-        players.Accounts["pupil"].Role[Prop.mainGuideStep] = 1;
-        players.Accounts["pupil"].Role[Prop.extraGuideStep] = 0;
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 4, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 1;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        pupil.Corteges.Add(recruit);
         players.Save(state);
 
         string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nwait 7s\nshow\nclick \"StoryPanel(Clone)\"\n" +
-            "click \"StoryPanel(Clone)\"\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s", null, state);
+            "click \"StoryPanel(Clone)\"\nwait 1\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\n" +
+            "wait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 6s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
         Assert.Contains("Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
         Assert.DoesNotContain("MainCityPanel(Clone)/RootPanel <dfPanel>", shown[1]);
         Assert.Contains("ContentPanel/Content <dfLabel> \"The raiders fled north. Rebuild and gather your men.\"", shown[2]);
         Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"set_off_and_battle\"", shown[3]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.Contains("ContentPanel/Content <dfLabel> \"A new hero answered your call. Put him in your lineup.\"", shown[5]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_18\"", shown[6]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_inline_tutorial\"", shown[7]);
+        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[7]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"add_lineup_tutorial\"", shown[8]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", shown[9]);
+        Assert.Contains("HeroList/HeroCell2/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[11]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(2, role[Prop.mainGuideStep]);
-        Assert.Equal(6, role[Prop.mainGuidPoint]);
-        Assert.Equal(1, role[Prop.subGuidPoint]);
-    }
-
-    // Job 15: a step that opens a feature shows its new-function popup after the story; Goto leads on to the feature's button.
-    [Fact]
-    public void TheLineupStepShowsItsNewFunctionPopup()
-    {
-        Stand.Players players = GameRun.ReturningPlayer(state, "learner", "pw1234", "Learner", 2, 0, 0);
-        players.Accounts["learner"].Role[Prop.mainGuideStep] = 3;
-        players.Accounts["learner"].Role[Prop.extraGuideStep] = 0;
-        players.Save(state);
-
-        string output = GameRun.Run(GameRun.Login("learner", "pw1234") + "wait 4s\nclick \"StoryPanel(Clone)\"\nwait 1\nshow\n" +
-            "click Tutorial_NewGameplayGoto\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s", null, state);
-
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[1]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_18\"", shown[1]);
-        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[2]);
-        Assert.Contains("Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["learner"].Role;
+        Assert.Equal(4, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1011].IsPassed);
+        Assert.Equal(2, role.FindCortege(recruit.Id)[Hero.equipOrder]);
         Assert.Equal(11, role[Prop.mainGuidPoint]);
-        Assert.Equal(1, role[Prop.subGuidPoint]);
+        Assert.Equal(4, role[Prop.subGuidPoint]);
     }
 }
