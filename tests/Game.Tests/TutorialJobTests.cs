@@ -115,3 +115,102 @@ public class TutorialJobTests : IDisposable
         Assert.Equal(4, role[Prop.subGuidPoint]);
     }
 }
+
+// The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
+// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, and a battle step ends
+// with a won tollgate fight only.
+[Collection("GameScriptProxy")]
+public class TutorialRulesTests : IDisposable
+{
+    readonly Stand.Server server = new Stand.Server();
+    readonly System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> received =
+        new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
+
+    public TutorialRulesTests()
+    {
+        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+        if (ResourceManager._sVersionControllIndex == null)
+            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new System.Collections.Generic.Dictionary<string, string>() };
+        InitGameProxy.InitGameProxyImpl();
+        MsgHandler.RegistEventFun(eMsgEventID.eMsgCommonTriggerInfo, received.Add);
+        MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, received.Add);
+        MsgHandler.RegistRequestFun(eMsgRequestType.MsgPutOnCortegeReq, received.Add);
+        MsgHandler.RegistRequestFun(eMsgRequestType.FIGHT_MSG_REQUEST, received.Add);
+        server.Start(0);
+    }
+
+    public void Dispose()
+    {
+        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgCommonTriggerInfo, received.Add);
+        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, received.Add);
+        MsgHandler.UnRegistRequestFun(eMsgRequestType.MsgPutOnCortegeReq, received.Add);
+        MsgHandler.UnRegistRequestFun(eMsgRequestType.FIGHT_MSG_REQUEST, received.Add);
+        Network.Disconnect();
+        Network.ResetLoginStatus();
+        server.Stop();
+    }
+
+    void Send(eMsgEventID id, int replies, params object[] fields)
+    {
+        System.Collections.Generic.Dictionary<string, object> msg = new System.Collections.Generic.Dictionary<string, object>();
+        for (int i = 0; i < fields.Length; i += 2)
+            msg[(string)fields[i]] = fields[i + 1];
+        int wanted = received.Count + replies;
+        Network.SendCommonMsg(id, msg);
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (received.Count < wanted || (replies == 0 && DateTime.UtcNow < end.AddSeconds(-9.7)))
+        {
+            Assert.True(DateTime.UtcNow < end, "no reply to " + id);
+            NetworkManager.Instance.Update();
+            System.Threading.Thread.Sleep(5);
+        }
+    }
+
+    void Trigger(int step, long hero, int replies)
+    {
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, replies, "step", step, "type", 0, "int_args1", hero, "str_args1", "");
+    }
+
+    // A tollgate fight at 1011, reported won or lost.
+    void Fight(bool win)
+    {
+        Send(eMsgEventID.MSGEVENT_TOLLGATE, 1, "tollgate_id", 1011);
+        Send(eMsgEventID.MSGEVENT_BATTLE, win ? 2 : 1, "tollgate_id", 1011, "fight_id", received[received.Count - 1]["fight_id"].ToInt(),
+            "skill_series", "|", "is_win", win);
+    }
+
+    [Fact]
+    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    {
+        LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
+            LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
+        Network.LoginGame(data);
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (Network.Status != NetworkStatus.Indide_Game)
+        {
+            Assert.True(DateTime.UtcNow < end, "not in the game");
+            NetworkManager.Instance.Update();
+            System.Threading.Thread.Sleep(5);
+        }
+        Stand.Role role = server.Players.Get("pupil").Role;
+        Stand.Cortege recruit = server.Players.NewCortege(110013028);
+        role.Corteges.Add(recruit);
+        role[Prop.mainGuideStep] = 3;
+        role[Prop.strength] = 60;
+
+        Trigger(3, role.Corteges[0].Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Trigger(2, recruit.Id, 0);
+        Assert.Equal(3, role[Prop.mainGuideStep]);
+        Assert.Equal(0, recruit[Hero.equipOrder]);
+        Trigger(3, recruit.Id, 2);
+        Assert.Equal(4, received[received.Count - 2]["main_guide_step"].ToInt());
+        Assert.Equal(2, recruit[Hero.equipOrder]);
+
+        Fight(false);
+        Assert.Equal(4, role[Prop.mainGuideStep]);
+        Fight(true);
+        Assert.Equal(5, role[Prop.mainGuideStep]);
+        Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
+    }
+}
