@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NordeRen.Scripts.FightHandler;
-using UnityEngine;
 using Xunit;
 using Prop = server::RolePropertyDef;
 using Hero = server::cortegePropertyDef;

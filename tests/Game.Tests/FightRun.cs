@@ -14,8 +14,8 @@ namespace Game.Tests
 {
     // The program as the host runs it, in this process: the Unity stand-in's player loop with the scenes a tollgate fight
     // goes through (Login's GameController, Loading, MainCity, the fight scene, as host/Scenes.cs builds them), the game's
-    // own login and network layer against the server stand-in on 127.0.0.1 (FIGHTRUN_LOG=FILE keeps the game's log). Until the tollgate screen is in (branch
-    // campaign), Attack plays its part as TollgateUIHandle.FightClickEventHandler and FightEndCallBack do.
+    // own login and network layer against the server stand-in on 127.0.0.1 (FIGHTRUN_LOG=FILE keeps the game's log), for the
+    // fight rules tests; Attack plays the tollgate screen's part as TollgateUIHandle.FightClickEventHandler and FightEndCallBack do.
     sealed class FightRun : IDisposable
     {
         public readonly Stand.Server Server;
