@@ -9,15 +9,10 @@ using Prop = server::RolePropertyDef;
 
 // Jobs 77 to 88 from the program's start: a returning player logs in to the main city and opens the activity hall
 // (or the event's own entry), against the server stand-in.
-public class ActivityJobTests : IDisposable
+public class ActivityJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public ActivityJobTests() : base("player")
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     Stand.Role Player(int level, Action<Stand.Role> setup = null, Action<Stand.Players> world = null)
@@ -30,19 +25,9 @@ public class ActivityJobTests : IDisposable
         return role;
     }
 
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("player", "pw1234") + "wait 4s\n" + script, data, state);
-    }
-
     Stand.Players World()
     {
         return Stand.Players.Load(state);
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     static Stand.Prize Gold(long n) { return new Stand.Prize { Type = 11, Count = n }; }
@@ -200,5 +185,312 @@ public class ActivityJobTests : IDisposable
         Assert.Equal(7, shown[2].Split("ItemPanel(Clone)/ItemImage").Length - 1);
         Assert.Contains("ItemPanel(Clone)/Description <dfLabel> \"March on Loulan\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 22\"", shown[3]);
+    }
+
+    // Job 80: the login-day page in the hall (after the recruit's and the exchange's); day 1 is taken (its gold, the stamp, the
+    // record's bit 1); day 2 is not open until tomorrow: the screen's own hint.
+    [Fact]
+    public void LoginPrizeTakesDayOneAndRefusesDayTwo()
+    {
+        Player(20, null, w =>
+        {
+            w.Activities[18] = new Stand.ActivityLimit();
+            w.LoginPrizes.Add(new List<Stand.Prize> { Gold(40) });
+            w.LoginPrizes.Add(new List<Stand.Prize> { Gold(60) });
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick TakeButton\nwait 1s\nshow\nclick SureButton\nclick TakeButton\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("LoginItemList(Clone)/TakeButton/UIEffectLingqu(Clone)", shown[1]);
+        Assert.Contains("LoginItemList(Clone)/TakeButton <dfButton> [gray]", shown[1]);
+        Assert.Contains("LoginItemList(Clone)/TakedStamp <dfSprite>", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx40\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"login_prize_wrongtime\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(1040, r[Prop.goldCoin]);
+        Assert.Equal(2, r[Prop.loginPrizeRecord]);
+    }
+
+    // Job 85: the three visits from the daily list (its fifth slot): the finished visit's prize is taken (shards, item, silver); with
+    // no visit left the chosen hero's start gives the screen's own hint; one more bought for 50 gold starts a visit.
+    [Fact]
+    public void SangumaoluTakesTheVisitBuysOneMoreAndStartsIt()
+    {
+        Player(20, r =>
+        {
+            r.SgmlDay = Stand.Players.Now() / 86400;
+            r.SgmlHero = 110013001;
+            r.SgmlStart = Stand.Players.Now() - 400;
+        }, w =>
+        {
+            Stand.Cortege hero = w.NewCortege(110013001);
+            hero[server::cortegePropertyDef.advanceLevel] = 4;
+            w.Accounts["player"].Role.Corteges.Add(hero);
+            w.Sangumaolu = new Stand.SangumaoluPrize { ItemTypeId = 1090001, ItemCount = 2 };
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 5\nwait 1s\nshow\nclick Button\nwait 1s\nshow\nclick SureButton\nclick Shadow\nwait 1\n" +
+            "click \"MAIN_ShowTypeScrollItem(Clone)\"\nwait 1\nclick Button\nwait 1\nshow\nclick buyTime\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick Button\nwait 1\nclick ButtonOk\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_get_reward\"", shown[1]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"CORTEGE_DEBRIS_NAME_110013001x10\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_start\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_no_available_time\"", shown[3]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"1/1\"", shown[4]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/banner/countdownTitle", shown[5]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[5]);
+        Stand.Role r = Saved();
+        Assert.Equal(950, r[Prop.goldCoin]);
+        Assert.Equal(51000, r[Prop.silverCoin]);
+        Assert.Equal(10, r.CortegeDebris[110013001]);
+        Assert.Equal(2, r.CountOf(1090001));
+        Assert.Equal(110013001, r.SgmlHero);
+        Assert.Equal(1, r.SgmlBought);
+    }
+
+    // Job 81: the tasks button at level 21 lists the open daily tasks; the done one's prize is taken (its silver, its activeness
+    // reaching the first weekly tier), then that tier's gold; taking the tier again gives the screen's own hint.
+    [Fact]
+    public void DailyTaskAndWeeklyPrizeTakenThenTakenAgainRefused()
+    {
+        Player(21, r =>
+        {
+            r.DailyTasks[1] = new Stand.TaskLine { Status = 2, CurStep = 2 };
+            r.DailyTasks[2] = new Stand.TaskLine { Status = 1, CurStep = 1 };
+            r.Activeness = 90;
+        });
+
+        string output = Play("click renwu\nwait 1s\nshow\nclick MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick MEIRI_rewardImage1\nwait 1s\nshow\n" +
+            "click SureButton\nclick MEIRI_rewardImage1\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowProgress <dfLabel> \"1/3\"", shown[1]);
+        Assert.DoesNotContain("DAILY_TASK_NAME_3", shown[1]);
+        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"100\"", shown[1]);
+        Assert.DoesNotContain("DAILY_TASK_NAME_1", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx2000\"", shown[2]);
+        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"gift_available\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"gift_received\"", shown[4]);
+        Stand.Role r = Saved();
+        Assert.Equal(52000, r[Prop.silverCoin]);
+        Assert.Equal(1050, r[Prop.goldCoin]);
+        Assert.Equal(100, r.Activeness);
+        Assert.Equal(3, r.DailyTasks[1].Status);
+        Assert.Equal(3, r.WeeklyPrizes[1]);
+    }
+
+    // Job 81: the main quest line: the featured line's done step gives its gold and shows the next step to go to; another
+    // line's step leads to the central plains, not open below level 18: the screen's own hint.
+    [Fact]
+    public void MainQuestStepTakenAndLockedGoToRefused()
+    {
+        Player(15, r =>
+        {
+            r.TaskLines[0] = new Stand.TaskLine { CurStep = 1, IsDone = true };
+            r.TaskLines[1] = new Stand.TaskLine { CurStep = 1, IsDone = false };
+        });
+
+        string output = Play("click ZhuXian\nwait 1s\nshow\nclick MainCourse/MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick \"Maincourse_RowPanel(Clone)/MEIRI_RowQianwang\"\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("Maincourse_RowPanel(Clone)/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_1_1\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx20\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"go_to\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"quest_gameplay_unavailable\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(1020, r[Prop.goldCoin]);
+        Assert.Equal(2, r.TaskLines[0].CurStep);
+        Assert.False(r.TaskLines[0].IsDone);
+    }
+
+    // Job 80's rule, as the hall's and the main bar's dot read it: day n is bit n of the record; the first day not taken is on
+    // offer once a server day; none once every listed day is taken.
+    [Fact]
+    public void LoginPrizeOffersTheFirstDayNotTakenOnceADay()
+    {
+        GameData.ServiceData[13] = new Dictionary<string, object> { { "1", null }, { "2", null }, { "3", null } };
+        Dictionary<int, int> role = GameData.roleProperty.roleData;
+        int now = (int)TimeUtil.GetServerStandardTimeStamp();
+        role[58] = 6;
+        role[59] = now - 86400;
+        Assert.True(LoginPrizeUI.GetHotDotState());
+        role[59] = now;
+        Assert.False(LoginPrizeUI.GetHotDotState());
+        role[58] = 14;
+        role[59] = now - 86400;
+        Assert.False(LoginPrizeUI.GetHotDotState());
+    }
+
+    // Job 86: with the server's clock on a Wednesday 13:00, the daily list's exam opens with no top three yet (the screen's own
+    // hint), asks the bank's two subjects, both answered right: the round passed, its title, the silver.
+    [Fact]
+    public void ExamAnsweredInItsHoursPassesTheRound()
+    {
+        DateTime now = DateTime.Now, wednesday = now.Date.AddDays(((int)DayOfWeek.Wednesday - (int)now.DayOfWeek + 7) % 7).AddHours(13);
+        Player(30, null, w =>
+        {
+            w.ClockOffset = (long)(wednesday - now).TotalSeconds;
+            for (int i = 1; i <= 2; i++)
+                w.ExamSubjects.Add(new Stand.ExamSubject { Id = i, Text = "Subject " + i, Right = 1, Answers = new List<string> { "Right", "Wrong" } });
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nshow\nclick viewHistoryBtn\nclick startCoundDownBtn\nwait 4s\nshow\nclick answerBtn1\nwait 2s\nclick answerBtn1\nwait 2s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"exam_no_title\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_top_no_data\"", shown[2]);
+        Assert.Contains("ExamUIPanel(Clone)/examPanel/answer1/answerDes1 <dfLabel> \"Right\"", shown[2]);
+        Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurScore <dfLabel> \"2 right: 20 points\"", shown[3]);
+        Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
+        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
+        Stand.Role r = Saved();
+        Assert.Equal(3, r.ExamTitle);
+        Assert.Equal(20, r.ExamRounds[3][0]);
+        Assert.Equal(50000 + 20000, r[Prop.silverCoin]);
+    }
+
+    // The exam's hours by the server's clock: on a Saturday at 13:00 the server sends no subjects and the start button gives the
+    // screen's own hint.
+    [Fact]
+    public void ExamRefusedOnTheWeekend()
+    {
+        DateTime now = DateTime.Now, saturday = now.Date.AddDays(((int)DayOfWeek.Saturday - (int)now.DayOfWeek + 7) % 7).AddHours(13);
+        Player(30, null, w =>
+        {
+            w.ClockOffset = (long)(saturday - now).TotalSeconds;
+            w.ExamSubjects.Add(new Stand.ExamSubject { Id = 1, Text = "Subject 1", Right = 1, Answers = new List<string> { "Right", "Wrong" } });
+        });
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nclick startCoundDownBtn\nwait 1\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_time_tip\"", Shown(output)[1]);
+        Assert.Empty(Saved().ExamAsked);
+    }
+
+    // Job 87 (a spin takes up to 301 frames): on the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
+    // a second spin the same day gives the screen's own hint.
+    [Fact]
+    public void RouletteSpinsOnceADay()
+    {
+        Player(20, null, w =>
+        {
+            w.Activities[13] = new Stand.ActivityLimit();
+            for (int i = 1; i <= 9; i++) w.Roulette.Add(new Stand.Prize { Type = 12, Count = 1000 });
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick spinnerBtn\nwait 14s\nshow\nclick spinnerBtn\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Stand.Role r = Saved();
+        long sector = r[Prop.turnplateRecord];
+        Assert.InRange(sector, 1, 9);
+        Assert.Contains("RouletteRootPanel(Clone)/spinner/spinnerBtn <dfButton>\n", shown[1]);
+        Assert.Contains("RouletteRootPanel(Clone)/reward" + sector + " <dfSprite> [gray]", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"roulette_not_available_hint\"", shown[3]);
+        Assert.True(r[Prop.turnplateTime] > 0);
+        Assert.Equal(51000, r[Prop.silverCoin]);
+    }
+
+    // Job 87: with 10 yuan charged today the first fortune wheel spins once for one of its prizes and the one-day prize is taken;
+    // a second spin gives the screen's own hint.
+    [Fact]
+    public void FortuneWheelSpinsWhatTodaysChargeOpens()
+    {
+        Player(20, r => r.YuanByDay[Stand.Players.Now() / 86400] = 10, w =>
+        {
+            w.Activities[14] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 3600 };
+            foreach (int yuan in new[] { 6, 10, 50 })
+            {
+                Stand.LuckWheel wheel = new Stand.LuckWheel { Yuan = yuan };
+                for (int i = 1; i <= 9; i++) wheel.Prizes.Add(new Stand.Prize { Type = 11, Count = yuan });
+                w.Wheels.Add(wheel);
+            }
+            w.WheelRuns[1] = new List<Stand.Prize> { new Stand.Prize { Type = 5, Attach = 1090001, Count = 3 } };
+            w.WheelRuns[3] = new List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 300 } };
+        });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick PlayeButton\nwait 14s\nshow\nclick PlayeButton\nwait 1\nshow\nclick SureButton\nclick prize_btn_1\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/ChargeDay <dfLabel> \"1/3\"", shown[1]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton>\n", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx6\"", shown[2]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton> [gray]", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"fortune_chongzhi_not_available\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090001x3\"", shown[4]);
+        Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/prize_btn_1 <dfButton> [gray]", shown[4]);
+        Stand.Role r = Saved();
+        Assert.Equal(new[] { 1 }, r.WheelsTaken);
+        Assert.Equal(new[] { 1 }, r.RunsTaken);
+        Assert.Equal(1006, r[Prop.goldCoin]);
+        Assert.Equal(3, r.CountOf(1090001));
+    }
+
+    // Job 88: at 13:00 by the server's clock the daily list's meal opens at the table of three; five buns in the round give
+    // 30 strength, the meal is marked taken and the role the day's champion; a second meal in the window gives the screen's hint.
+    [Fact]
+    public void EatingBunsGivesStrengthOnceAMeal()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        Player(20, null, w => w.ClockOffset = (13 * 3600 - (now + 8 * 3600) % 86400 + 86400) % 86400);
+
+        string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 1\nwait 1s\nshow\nclick EBZKaiChiBtn\nclick EatBaoZiButton\nclick EatBaoZiButton\nclick EatBaoZiButton\n" +
+            "click EatBaoZiButton\nclick EatBaoZiButton\nwait 13s\nshow\nclick ZourenBtn\nclick EBZKaiChiBtn\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("EatBaoZiInfoPanel/name_two <dfLabel> \"Player\"", shown[1]);
+        Assert.Contains("EatBaoZiInfoPanel/WuFanShiJianTimeInfo <dfLabel> \"12:00-14:00\"", shown[1]);
+        Assert.Contains("EatBaoZiInfoPanel/YouAreFirst <dfLabel>", shown[1]);
+        Assert.Contains("EatBaoZiBasicPanel(Clone)/EatBaoZiNumber <dfLabel> \"5\"", shown[2]);
+        Assert.Contains("EndEattingPanel(Clone)/TiliValue <dfLabel> \"30\"", shown[2]);
+        Assert.Contains("EatBaoZiInfoPanel/ZuiGaoHitsLabel <dfLabel> \"5\"", shown[3]);
+        Assert.Contains("EatBaoZiInfoPanel/YiWanChengPic <dfSprite>", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"First Time Used\"", shown[3]);
+        Stand.Players w = World();
+        Stand.Role r = w.Accounts["player"].Role;
+        Assert.Equal(60 + 30, r[Prop.strength]);
+        Assert.Equal(new[] { 1 }, r.Feeds);
+        Assert.Equal("Player", w.Champion);
+    }
+
+    // Job 88: the spicy skewers' page in the hall tells of the event and its hours; its button goes on to the tavern's recruiting.
+    [Fact]
+    public void SpicySkewersPageGoesToTheTavern()
+    {
+        Player(20, null, w => w.Activities[4] = new Stand.ActivityLimit { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 86400 });
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 1\nwait 1s\nshow\nclick Goto\nwait 2s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("MaLaChuanCai(Clone)/Content/DescContent <dfRichTextLabel> \"fanbei_desc_content_mlcc\"", shown[1]);
+        Assert.Contains("jiuguan_view(Clone)/JiuGuanView(Clone)/RootPanel/UI/Bottom/RecruitBtn <dfButton>", shown[2]);
+    }
+
+    // Job 88: the lantern gift's button on the main screen opens the free heroes to choose from, the day after the role's creation
+    // (a hero is chosen by tapping its model, which the host cannot do); closing returns to the main screen.
+    [Fact]
+    public void LanternGiftShowsTheFreeHeroes()
+    {
+        Player(20, r => r.CreateTime -= 2 * 86400, w =>
+        {
+            w.Activities[5] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 86400 };
+            w.FreeCorteges.AddRange(new[] { 110011003, 110014031 });
+        });
+
+        string output = Play("click cidengsongjia\nwait 1s\nshow\nclick close\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info0/Name <dfLabel> \"CORTEGE_NAME_110011003\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_110014031\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton> [disabled] [gray]", shown[1]);
+        Assert.DoesNotContain("CiDengSongJia(Clone)", shown[2]);
+        Assert.Contains("accout_fuli(Clone)/cidengsongjia <dfButton>", shown[2]);
     }
 }

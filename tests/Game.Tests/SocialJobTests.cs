@@ -1,7 +1,9 @@
 extern alias server;
 
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -9,15 +11,10 @@ using ObjType = server::ObjectType;
 
 // Jobs 55 to 57 from the program's start: a returning player logs in to the main city and opens mail, chat and social
 // from the main UI, against the server stand-in; other players are other accounts in the same state file.
-public class SocialJobTests : IDisposable
+public class SocialJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public SocialJobTests() : base("social", 6)
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     // The player "social" and another account's role "Friendly", changed by setup before the state file is written.
@@ -33,21 +30,6 @@ public class SocialJobTests : IDisposable
         setup(me, other);
         players.Save(state);
         return players;
-    }
-
-    string Play(string script)
-    {
-        return GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + script, data, state);
-    }
-
-    Stand.Role Saved(string account = "social")
-    {
-        return Stand.Players.Load(state).Accounts[account].Role;
-    }
-
-    static string[] Shown(string output)
-    {
-        return output.Split("== shown:");
     }
 
     static Stand.Mail Mail(long id, string body, string icon = "0", long srcId = 0)
@@ -120,5 +102,218 @@ public class SocialJobTests : IDisposable
         Stand.Role role = Saved();
         Assert.Equal(new[] { friendId }, role.Friends);
         Assert.Equal("Hi there", role.Signature);
+    }
+
+    // Job 56's report: a private line Friendly sent (kept in the player's data) opens the player menu from its portrait;
+    // the report puts Friendly on the blacklist, after which the menu refuses a private chat.
+    [Fact]
+    public void ThePlayerMenuReportsALine()
+    {
+        long me = 0, friendId = 0, said = Stand.Players.Now() - 100;
+        World((m, other) =>
+        {
+            me = m.Id;
+            friendId = other.Id;
+            m.Friends.Add(other.Id);
+            other.ChatLog.Add(new Stand.ChatLine { Channel = 4, DesId = m.Id, Time = said, Text = "Buy gold here" });
+        });
+        Directory.CreateDirectory(Path.Combine(data, "Persistent"));
+        File.WriteAllText(Path.Combine(data, "Persistent", "chat_private_" + me + ".txt"), "[{\"channel\":4,\"time\":" + said +
+            ",\"chatMsg\":\"Buy gold here\",\"showType\":" + Stand.Players.MainHeroType(1) + ",\"srcVip\":0,\"srcLevel\":22,\"desId\":" + me + ",\"desName\":\"\",\"srcId\":" +
+            friendId + ",\"srcName\":\"Friendly\",\"friendType\":0,\"isRead\":false,\"union_name\":\"\",\"title\":0}]");
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardChat\nwait 1\n" +
+            "click ChatInfoSlotPic\nwait 1\nshow\nclick SHEJIAO_menuReport\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow\nclick SHEJIAO_menuChat\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Buy gold here\"", shown[1]);
+        Assert.Contains("SHEJIAO_menuPanel(Clone)/SHEJIAO_menuName <dfLabel> \"Friendly\"", shown[1]);
+        Assert.Contains("SHEJIAO_menuAddfriend <dfButton> \"removefriend\"", shown[1]);
+        Assert.Contains("ShowTextCommon <dfLabel> \"report_tip\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"report_sucess\"", shown[3]);
+        Assert.Contains("SHEJIAO_menuAddblacklist <dfButton> \"already_black\" [disabled]", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"already_black\"", shown[4]);
+        Stand.Role role = Saved();
+        Assert.Equal(new[] { friendId }, role.Blacklist);
+        Assert.Empty(role.Friends);
+        Assert.Equal("Buy gold here", Assert.Single(role.Reports).Text);
+    }
+
+    // Job 57's duel: the friend's card starts a duel against the friend's lineup, played in the client; its end is reported
+    // and the friend gets a fight mail.
+    [Fact]
+    public void DuelAFriend()
+    {
+        World((me, other) =>
+        {
+            me.Friends.Add(other.Id);
+            other.Corteges[0][server::cortegePropertyDef.level] = 1;
+        });
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1s\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardDuel\n" +
+            "wait 6s\nshow\nclick Skip\nwait 3s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("scene qiuling", shown[1]);
+        Assert.Contains("FightUI(Clone)/RootPanel/Skip <dfButton>", shown[1]);
+        Assert.Contains("FightEndUI(Clone)/FirstScreen/FightPanel_5(Clone)", shown[2]);
+        Assert.Equal(0, Saved().DuelTarget);
+        Stand.Mail mail = Assert.Single(Saved("other").Mails);
+        Assert.Equal("1", mail.ShowIcon);
+        Assert.Equal("Socialite won a duel with you.", mail.Body);
+    }
+
+    // Job 57: the friend's card removes the friend, then blacklists the role, which the blacklist tab then lists.
+    [Fact]
+    public void RemoveAFriendAndBlacklistIt()
+    {
+        long friendId = 0;
+        World((me, other) =>
+        {
+            friendId = other.Id;
+            me.Friends.Add(other.Id);
+        });
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nshow\n" +
+            "click SHEJIAO_cardAddfriend\nwait 1s\nshow\nclick SHEJIAO_cardAddblacklist\nwait 1s\nclick SHEJIAO_cardCloseButton\ncheck SHEJIAO_BlackCheckbox on\nwait 1\nshow");
+        string[] shown = Shown(output);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"removefriend\"", shown[1]);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"already_removed\" [disabled]", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"remove_success\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"add_black_list_success\"", shown[3]);
+        Assert.Contains("SHEJIAO_blacklistContent/SHEJIAO_rowPanel(Clone)/SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Empty(role.Friends);
+        Assert.Equal(new[] { friendId }, role.Blacklist);
+    }
+
+    // Job 55's boss-assist invite: Friendly's mail asks for help against its city boss; going fights that boss (its damage
+    // comes off Friendly's boss) and answers the invite.
+    [Fact]
+    public void ABossAssistMailLeadsToTheFight()
+    {
+        World((me, other) =>
+        {
+            Stand.Mail invite = Mail(1, "Friendly asks for your help against a city boss.", "4", 1);
+            invite.From = other.Id;
+            invite.BossType = 14;
+            me.Mails.Add(invite);
+            me[Prop.vipLevel] = 2;
+            Stand.EliteBoss boss = new Stand.EliteBoss { Id = 1, City = 10001, Hp = 3000, MaxHp = 3000, FightChance = 3 };
+            boss.Invited.Add(me.Id);
+            other.EliteBosses.Add(boss);
+        });
+
+        string output = Play("click Message(Clone)/Email\nwait 1\nshow\nclick ConfirmButton\nwait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 14s\nshow\n" +
+            "click continue_panel\nwait 4s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("EmailInfoContentLabel <dfLabel> \"Friendly asks for your help against a city boss.\"", shown[1]);
+        Assert.Contains("EmailFriedPanel/ConfirmButton <dfButton>", shown[1]);
+        Assert.Contains("scene qiuling", shown[2]);
+        Assert.Contains("FightEndUI(Clone)/FirstScreen", shown[2]);
+        Assert.Matches("ZhuluAssistRewardNoPrize\\(Clone\\)/Desc <dfLabel> \"You dealt [1-9][0-9]* damage.", shown[3]);
+        Assert.True(Saved().Mails[0].Taken);
+        Stand.EliteBoss boss = Saved("other").EliteBosses[0];
+        Assert.True(boss.Hp < 3000);
+        Assert.Equal(2, boss.FightChance);
+    }
+}
+
+// The rules the duel, the report and the boss-assist mail rest on, through the game's own network layer against the server
+// stand-in run in this process.
+[Collection("GameScriptProxy")]
+public class SocialRuleTests : IDisposable
+{
+    readonly Stand.Server server = new Stand.Server();
+    readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
+    static readonly eMsgRequestType[] Replies =
+    {
+        eMsgRequestType.compareFightResult, eMsgRequestType.compareMailResult, eMsgRequestType.roleReportMsg, eMsgRequestType.eliteBossAttackRequest,
+    };
+
+    public SocialRuleTests()
+    {
+        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+        if (ResourceManager._sVersionControllIndex == null)
+            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
+        InitGameProxy.InitGameProxyImpl();
+        MsgHandler.RegistAllFun();
+        foreach (eMsgRequestType r in Replies)
+            MsgHandler.RegistRequestFun(r, Receive);
+        server.Start(0);
+    }
+
+    public void Dispose()
+    {
+        foreach (eMsgRequestType r in Replies)
+            MsgHandler.UnRegistRequestFun(r, Receive);
+        Network.Disconnect();
+        Network.ResetLoginStatus();
+        server.Stop();
+    }
+
+    void Receive(Dictionary<string, object> msg)
+    {
+        received.Add(msg);
+    }
+
+    Stand.Role Enter(string name)
+    {
+        Network.Disconnect();
+        LoginData data = new LoginData();
+        data.UserName = name;
+        data.PassWordMD5 = CommonUtil.StringToMD5("pw1234");
+        data.LoginAction = LoginData.LoginType.AccountLogin;
+        data.LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port };
+        Network.LoginGame(data);
+        Pump(() => Network.Status == NetworkStatus.Indide_Game);
+        return server.Players.Get(name).Role;
+    }
+
+    static void Pump(Func<bool> done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            NetworkManager.Instance.Update();
+            Thread.Sleep(5);
+        }
+    }
+
+    // The response type of the reply to a request sent in the game.
+    int Ask(eMsgEventID id, params object[] fields)
+    {
+        received.Clear();
+        Dictionary<string, object> msg = new Dictionary<string, object>();
+        for (int i = 0; i < fields.Length; i += 2)
+            msg[(string)fields[i]] = fields[i + 1];
+        Network.SendCommonMsg(id, msg);
+        Pump(() => received.Count > 0);
+        return received[0]["response_type"].ToInt();
+    }
+
+    // A duel's end is taken once, for the role dueled; a line the other role never said cannot be reported; a mail that is
+    // no boss-assist invite starts no boss fight.
+    [Fact]
+    public void ADuelEndsOnceAndOnlyWhatWasSaidOrInvitedCounts()
+    {
+        Stand.Role other = Enter("other01"), me = Enter("social01");
+        int refused = (int)eMsgResponseType.illegalParams;
+
+        Assert.Equal(refused, Ask(eMsgEventID.eAskCompareResult, "role_id", other.Id, "host_win", true));
+        Assert.Equal(0, Ask(eMsgEventID.eAskCompare, "role_id", other.Id));
+        Assert.Equal(0, Ask(eMsgEventID.eAskCompareResult, "role_id", other.Id, "host_win", true));
+        Assert.Equal(refused, Ask(eMsgEventID.eAskCompareResult, "role_id", other.Id, "host_win", true));
+        Assert.Single(other.Mails);
+
+        Assert.Equal((int)eMsgResponseType.noExist, Ask(eMsgEventID.eAskChatReport, "channel", 4, "des_id", other.Id, "chat_time", 123, "chat_msg", "Hi"));
+        Assert.Empty(me.Blacklist);
+
+        me.Mails.Add(new Stand.Mail { Id = 1, ShowIcon = "0", SrcId = 1, From = other.Id });
+        other.EliteBosses.Add(new Stand.EliteBoss { Id = 1, City = 10001, Hp = 3000, MaxHp = 3000, FightChance = 3 });
+        Assert.Equal(refused, Ask(eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss, "boss_id", 1, "mail_id", 1));
+        Assert.Equal(0, me.EliteBossFightId);
     }
 }
