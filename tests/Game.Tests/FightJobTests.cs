@@ -2,7 +2,6 @@ extern alias server;
 
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using NordeRen.Scripts.FightHandler;
 using Xunit;
@@ -16,15 +15,10 @@ namespace Game.Tests
     // fight data played on the fight screen, its result screens and the offline check; the rules need the program in this
     // process (FightRun).
     [Collection("FightStatics")]
-    public class FightJobTests : IDisposable
+    public class FightJobTests : PlayerRun
     {
-        readonly string data = GameRun.TempPath("data");
-        readonly string state = GameRun.TempPath("state.json");
-
-        public void Dispose()
+        public FightJobTests() : base("fighter")
         {
-            if (Directory.Exists(data)) Directory.Delete(data, true);
-            File.Delete(state);
         }
 
         // A returning player at this level and VIP level, its hero with the three specials at level 1, changed by setup.
@@ -46,13 +40,7 @@ namespace Game.Tests
         // Boot, log in, the city gate, a tollgate (the nth of map 1) and its Fight button.
         string[] Fight(int nth, string script)
         {
-            return GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" " + nth +
-                "\nwait 2\nclick Fight\nwait 5s\n" + script, data, state).Split("== shown:");
-        }
-
-        Stand.Role Saved()
-        {
-            return Stand.Players.Load(state).Accounts["fighter"].Role;
+            return Shown(Play("click chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" " + nth + "\nwait 2\nclick Fight\nwait 5s\n" + script));
         }
 
         // Job 74: a tollgate fight played on the fight screen: auto on, triple speed, the first special tapped now and then (a tap
