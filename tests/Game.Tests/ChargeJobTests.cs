@@ -218,4 +218,126 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(480, r[Prop.goldCoin]);
         Assert.Equal(new[] { 1 }, r.DailyChargeTaken);
     }
+
+    static Stand.TierEvent Tiers(long close, int need1, int need2)
+    {
+        Stand.TierEvent e = new Stand.TierEvent { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + close };
+        e.Tiers.Add(new Stand.Tier { Need = need1, Prizes = { new Stand.Prize { Type = 12, Count = 5000 } } });
+        e.Tiers.Add(new Stand.Tier { Need = need2, Prizes = { new Stand.Prize { Type = 11, Count = 50 } } });
+        return e;
+    }
+
+    // Job 52: the cumulative charge page in the hall: the paid 300-gold order (30 yuan) reaches the first tier, whose prize is taken once.
+    [Fact]
+    public void TheCumulativeChargeTierFollowsThePaidOrder()
+    {
+        Player(100, r => r.PaidOrders.Add(3));
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[10] = new Stand.ActivityLimit();
+        world.ChargeSum = Tiers(3 * 24 * 3600, 30, 100);
+        world.Save(state);
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel3/Button\nwait 1s\nclick CloseButton\nclick huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow\n" +
+            "click GetPresent/button 1\nwait 1s\nshow\nclick GetPresent/button 2\nwait 1");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChongZLJView(Clone)/ZongErLabel <dfLabel> \"Charged so far: 30 yuan\"", shown[1]);
+        Assert.Contains("ItemHorizontal(Clone)/Des <dfLabel> \"Charge 100 yuan\"", shown[1]);
+        Assert.Contains("sliver_value <dfLabel> \"55000\"", shown[2]);
+        Assert.Contains("? GetPresent/button can't be clicked", output);
+        Stand.Role r = Saved();
+        Assert.Equal(55000, r[Prop.silverCoin]);
+        Assert.Equal(new[] { 1 }, r.ChargeSumTaken);
+    }
+
+    void SpendEvent(long close)
+    {
+        Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; });
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[11] = new Stand.ActivityLimit();
+        world.SpendSum = Tiers(close, 100, 500);
+        world.Save(state);
+    }
+
+    // Job 52: gold spent on the VIP bag counts toward the cumulative spend page, whose first tier's prize is then taken.
+    [Fact]
+    public void GoldSpentReachesTheCumulativeSpendTier()
+    {
+        SpendEvent(3 * 24 * 3600);
+
+        string output = Play("click vip\nwait 1\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nclick CloseBtn\nclick huodong\nwait 1s\n" +
+            "click \"ItemButton(Clone)\" 2\nwait 1s\nshow\nclick GetPresent/button 1\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("XiaoFeiLJView(Clone)/ZongErLabel <dfLabel> \"Spent so far: 200 gold\"", shown[1]);
+        Assert.Contains("sliver_value <dfLabel> \"75000\"", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(200, r[Prop.xiaofei_count]);
+        Assert.Equal(1 << 1, r[Prop.xiaofei_prize]);
+        Assert.Equal(75000, r[Prop.silverCoin]);
+    }
+
+    // Once the spend event has closed the page gives its own hint and no tier opens.
+    [Fact]
+    public void AClosedSpendEventGivesItsHint()
+    {
+        SpendEvent(-60);
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"The cumulative spend event is not running.\"", output);
+        Assert.Equal(0, Saved()[Prop.xiaofei_time]);
+    }
+
+    // Job 52: the charge ranking page: the paid 300-gold order ranks the player second behind a rival's 500; the last period's standings pop up.
+    [Fact]
+    public void ThePaidOrderEntersTheChargeRanking()
+    {
+        Player(100, r => r.PaidOrders.Add(3));
+        Stand.Players world = Stand.Players.Load(state);
+        Stand.Role rival = new Stand.Role { Id = 99, Name = "Rival" };
+        rival.ChargeLog.Add(new long[] { Stand.Players.Now() - 60, 500 });
+        world.Accounts["rival"] = new Stand.Account { Name = "rival", Password = "x", Role = rival };
+        world.Activities[23] = new Stand.ActivityLimit();
+        world.Rank = new Stand.ChargeRank { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 24 * 3600, Limit = 100 };
+        for (int i = 0; i < 3; i++) world.Rank.Prizes.Add(new System.Collections.Generic.List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 300 - 100 * i } });
+        world.Rank.Last.Add(new Stand.RankEntry { Name = "Champion", ShowType = Stand.Players.MainHeroType(0), Gold = 123456 });
+        world.Save(state);
+
+        string output = Play("click gold_add\nwait 1\nclick ItemPanel3/Button\nwait 1s\nclick CloseButton\nclick huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\n" +
+            "click LastRankBtn\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("ChongZRankPanel(Clone)/CurRank <dfLabel> \"You charged 300 gold: rank 2\"", shown[1]);
+        Assert.Contains("RankNum/Name <dfLabel> \"Rival\"", shown[1]);
+        Assert.Contains("YuanBao/Count <dfLabel> \"500\"", shown[1]);
+        Assert.Contains("Prizes/Prize1/Count <dfLabel> \"200\"", shown[1]);
+        Assert.Contains("RankSlot(Clone)/Name <dfLabel> \"Champion\"", shown[2]);
+        Assert.Contains("RankSlot(Clone)/YuanBao/Count <dfLabel> \"12\u4e07\"", shown[2]);
+    }
+
+    // Job 52: the double charge page: an order paid during today's running slot puts the player on that slot's list.
+    [Fact]
+    public void APaidOrderJoinsTheRunningDoubleChargeSlot()
+    {
+        Player(100, r => r.PaidOrders.Add(2));
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[24] = new Stand.ActivityLimit();
+        world.Double = new Stand.DoubleCharge { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 24 * 3600 };
+        world.Double.Slots.Add(new[] { 0, 0, 23, 59 });
+        for (int i = 0; i < 3; i++) world.Double.Slots.Add(new[] { 1, 5, 1, 5 });
+        world.Save(state);
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick ChargeBtn\nwait 1\nclick ItemPanel2/Button\nwait 1s\nclick CloseButton\n" +
+            "click \"ItemButton(Clone)\" 3\nwait 1s\nclick RankBtn1\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("Times/TimeLabel1 <dfLabel> \"0:00\u2014\u201423:59\"", shown[1]);
+        Assert.Contains("Times/TimeLabel2 <dfLabel> \"1:05\u2014\u20141:05\"", shown[1]);
+        Assert.DoesNotContain("RankBtn1", shown[1]);
+        Assert.Contains("RankPop(Clone)/Title <dfLabel> \"Charged in this slot\"", shown[2]);
+        Assert.Contains("RankSlot(Clone)/Name <dfLabel> \"Payer\"", shown[2]);
+        Assert.Contains("RankSlot(Clone)/YuanBao/Count <dfLabel> \"60\"", shown[2]);
+        Assert.Equal(160, Saved()[Prop.goldCoin]);
+    }
 }

@@ -86,7 +86,7 @@ public class FamilyJobTests : PlayerRun
     }
 
     // Job 61: the family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
-    // limit (none at VIP 0) gives the code's own message.
+    // limit (none at VIP 0) gives the code's own message; the prize preview lists clan_boss_prize_config's round.
     [Fact]
     public void AMemberOpensTheFamilyBoss()
     {
@@ -97,11 +97,12 @@ public class FamilyJobTests : PlayerRun
             players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } }, BossHp = new long[] { 50000, -1, -1, 0 } });
         });
 
-        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nshow\nclick PlusButton\nwait 1\nshow");
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nshow\nclick PlusButton\nwait 1\nshow\nclick PrizePreviewButton\nwait 1\nshow");
 
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/nandunumber <dfLabel> \"1\"", shown[1]);
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/exp_value <dfLabel> \"37%\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_buy_count_desc1\"", shown[2]);
+        Assert.Contains("familypreview(Clone)/ScrollPanel/oneFamilystagePanel(Clone)/IconName <dfLabel> \"Gold\"", shown[3]);
     }
 
     // Job 59: the hall building opens the hall from the server's data: the members, each a row; praising the other member
@@ -161,5 +162,168 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(new[] { 1 }, me.ClanConstructPrizes);
         Assert.Equal(30, saved.Clans[0].Members[0].TotalContribution);
         Assert.Equal(120, saved.Clans[0].ConstructProgress);
+    }
+
+    // Job 61: a boss tapped shows its panel; its fight (the lineup against the boss's health left) is reported, the damage
+    // comes off the boss and is shown back on the boss screen, and the member heads the boss's rankings.
+    [Fact]
+    public void AMemberFightsTheFamilyBossAndLeadsItsRanking()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } }, BossHp = new long[] { 50000, 0, 0, 0 } });
+        });
+
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nclick juntuanfuben(Clone)/1\nclick startButton\nwait 8s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\nshow\nwait 1s\nclick continue_panel\nwait 4s\n" +
+            "click juntuanfuben(Clone)/1\nclick paihangButton\nwait 1\nshow");
+
+        Assert.Contains("FightEndUI(Clone)/FirstScreen/FightPanel_5(Clone)", shown[1]);
+        Stand.Clan wolves = Saved().Clans[0];
+        long damage = Assert.Single(wolves.BossHits).Damage;
+        Assert.True(damage > 0);
+        Assert.Equal(50000 - damage, wolves.BossHp[0]);
+        Assert.Equal(1, Saved().Accounts["fam"].Role.ClanBossAttacks);
+        Assert.Contains("RootPanel/familydamage(Clone)/damage <dfLabel> \"" + damage + "\"", shown[2]);
+        Assert.Contains("ContextPanel_1/ScrollPanel/onefubenrPanel(Clone)/Fightingnumber <dfLabel> \"" + damage + "\"", shown[2]);
+        Assert.Contains("ContextPanel_2/ScrollPanel/onefubenrPanel(Clone)/name/familyName <dfLabel> \"Wolves\"", shown[2]);
+    }
+
+    // Job 61: with the round's bosses all down, the chest shows its cards; the member turns one and gets its prize, shown
+    // with the member's name; the server keeps who took it.
+    [Fact]
+    public void AMemberTakesACardFromTheBossChest()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4, TotalContribution = 40 } }, BossHp = new long[] { 0, 0, 0, 0 },
+                BossCards = { new Stand.ClanBossCard { ObjectType = 12, AttachCount = 2000 }, new Stand.ClanBossCard { ObjectType = 11, AttachCount = 20 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick fuben\nwait 2s\nclick juntuanfuben(Clone)/Trophy\nwait 1s\nshow\nclick OneCardPanel(Clone) 2\nwait 1s\nshow");
+
+        Assert.Contains("familyprecious(Clone)/Contributiontext <dfLabel> \"40\"", shown[1]);
+        Assert.Contains("familyprecious(Clone)/membernumber <dfLabel> \"2/2\"", shown[1]);
+        Assert.Contains("familyprecious(Clone)/membernumber <dfLabel> \"1/2\"", shown[2]);
+        Assert.Contains("OneCardPanel(Clone)/NameLabel <dfLabel> \"Famer\"", shown[2]);
+        Stand.Players saved = Saved();
+        Assert.Equal(saved.Accounts["fam"].Role.Id, saved.Clans[0].BossCards[1].Owner);
+        Assert.Equal(1020, saved.Accounts["fam"].Role[Prop.goldCoin]);
+    }
+
+    // Job 62: the shop lists clan_shop_config's goods, a higher family level's locked; one bought takes its contribution,
+    // comes into the bag and counts against its limit; goods dearer than the contribution left give the code's hint.
+    [Fact]
+    public void AMemberBuysInTheFamilyShop()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r[Prop.constribution] = 100;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick shangcheng\nwait 1\nshow\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\nclick ExchangeBtn2\nwait 1\nshow");
+
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"200\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 2\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"family_limited_shop_need_level\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 1\"", shown[2]);
+        Assert.Contains("FamilyShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"50\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughcontribution\"", shown[3]);
+        Stand.Role me = Saved().Accounts["fam"].Role;
+        Assert.Equal(50, me[Prop.constribution]);
+        Assert.Equal(1, me.ClanShopBought["1,1"]);
+        Assert.Contains(me.Bag, i => i.TypeId == 1090001);
+    }
+
+    // Job 63: the guard battle's screen shows the family's guard boss; an attack confirmed is a fight whose damage comes
+    // off the boss and earns honour, shown when the screen comes back; the family then heads the honour ranking.
+    [Fact]
+    public void AMemberFightsTheGuardBossForHonour()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick pvp-piao/pvp\nwait 1s\nshow\nclick TouchPad\nclick ButtonOk\nwait 8s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\n" +
+            "wait 1s\nclick continue_panel\nwait 3s\nshow\nclick Rank\nwait 1\nshow");
+
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/enemyLife <dfLabel> \"20000/20000\"", shown[1]);
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/RemainCount <dfLabel> \"3\"", shown[1]);
+        Stand.Players saved = Saved();
+        Stand.Clan wolves = saved.Clans[0];
+        long honour = 1 + (20000 - wolves.GuardHp) / 100;
+        Assert.True(wolves.GuardHp > 0 && wolves.GuardHp < 20000);
+        Assert.Equal(honour, wolves.GuardHonour);
+        Assert.Equal(honour, saved.Accounts["fam"].Role.GuardHonour);
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/enemyLife <dfLabel> \"" + wolves.GuardHp + "/20000\"", shown[2]);
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/RemainCount <dfLabel> \"2\"", shown[2]);
+        Assert.Matches("bossAttackResult/damage <dfRichTextLabel> \"In [0-9]+s you won " + honour + " honour.\"", shown[2]);
+        Assert.Contains("FamilyPVPRank(Clone)/TabContextPanel/onePVPRank(Clone)/FamilyName <dfLabel> \"Wolves\"", shown[3]);
+    }
+
+    // Job 63: an honour prize reached is taken once (silver) and leaves the list; buying an attack past the VIP's limit
+    // (none at VIP 0) gives the code's own hint; the report names who struck the first level's boss down;
+    // the titles list title_base_index_data's.
+    [Fact]
+    public void AMemberTakesAGuardHonourPrize()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r.GuardHonour = 10;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", GuardHonour = 10, GuardLevel = 2, Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } },
+                GuardReports = { new Stand.ClanGuardReport { Level = 1, Lucky = "Famer", Died = 1 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick pvp-piao/pvp\nwait 1s\nclick Reward\nwait 1\nshow\nclick onePVPreward(Clone)/GetReward\nwait 1s\nshow\n" +
+            "click FamilyPVPreward(Clone)/CloseButton\nclick BuyCount\nwait 1\nshow\nclick ShowNewsBtn\nwait 1\nshow\n" +
+            "click FamilyPVPreport(Clone)/CloseButton\nclick DeatilsBtn\nwait 1\nshow");
+
+        Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[1]);
+        Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/5000\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_pvp_reward_receive\"", shown[2]);
+        Assert.DoesNotContain("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_buy_limit_exceeded\"", shown[3]);
+        Assert.Contains("FamilyPVPreport(Clone)/TabContextPanel/LogRichTextLabel(Clone) <dfRichTextLabel>", shown[4]);
+        Assert.Contains("Famerfamily_pvp_lukcy_strike", shown[4]);
+        Assert.Contains("onePVPshengwang(Clone)/desc <dfLabel> \"title_desc_102\"", shown[5]);
+        Stand.Role me = Saved().Accounts["fam"].Role;
+        Assert.Equal(new[] { 1 }, me.GuardPrizes);
+        Assert.Equal(51000, me[Prop.silverCoin]);
+    }
+
+    // Job 62: the limited shop shows its goods closed; the leader opens it for the day, buys goods for gold (once, from the
+    // family's stock); goods dearer than the gold left give the code's charge tip.
+    [Fact]
+    public void TheLeaderOpensTheLimitedShopAndBuys()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r[Prop.goldCoin] = 200;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
+        });
+
+        string[] shown = Play("wait 4s\nclick 4006/Model/body\nwait 1s\nshow\nclick LimitedShopOpenBtn\nwait 1s\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
+            "click ExchangeBtn2\nwait 1\nshow");
+
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_not_open_tip_2\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"300\"", shown[1]);
+        Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"open\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_has_bought\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 4\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[3]);
+        Stand.Players saved = Saved();
+        Stand.Role me = saved.Accounts["fam"].Role;
+        Assert.Equal(100, me[Prop.goldCoin]);
+        Assert.Equal(new[] { 1 }, me.LimitedBought);
+        Assert.Equal(4, saved.Clans[0].LimitedGoods[0].Count);
+        Assert.Contains(me.Bag, i => i.TypeId == 1090005);
     }
 }
