@@ -63,49 +63,147 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(2, Stand.Players.Load(state).Accounts["fighter"].Role[Prop.mainGuideStep]);
     }
 
-    // Job 15: in the main city at step 1 the guide dims the city, tells its story, then points at the city gate; the
-    // step and the guide point reached are kept.
+    // Job 15 from step 1 to step 4: in the main city the guide dims the city, tells its story and points at the city gate;
+    // its shades lead to the first tollgate and its Fight (the fight skipped, at VIP 2); the won fight ends the battle step and
+    // the lineup step's story and new-function popup follow; Goto leads to the lineup, where the new hero is put in; closing
+    // the lineup leads on to the second battle's city gate. Steps and guide points are kept.
     [Fact]
-    public void TheGuideLeadsANewRoleToTheCityGate()
+    public void TheGuideLeadsANewRoleThroughItsFirstBattleAndLineup()
     {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 1, 0, 0);
-        players.Accounts["pupil"].Role[Prop.mainGuideStep] = 1;
-        players.Accounts["pupil"].Role[Prop.extraGuideStep] = 0;
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 4, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 1;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        pupil.Corteges.Add(recruit);
         players.Save(state);
 
         string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nwait 7s\nshow\nclick \"StoryPanel(Clone)\"\n" +
-            "click \"StoryPanel(Clone)\"\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s", null, state);
+            "click \"StoryPanel(Clone)\"\nwait 1\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\n" +
+            "wait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 6s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
         Assert.Contains("Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
         Assert.DoesNotContain("MainCityPanel(Clone)/RootPanel <dfPanel>", shown[1]);
         Assert.Contains("ContentPanel/Content <dfLabel> \"The raiders fled north. Rebuild and gather your men.\"", shown[2]);
         Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"set_off_and_battle\"", shown[3]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.Contains("ContentPanel/Content <dfLabel> \"A new hero answered your call. Put him in your lineup.\"", shown[5]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_18\"", shown[6]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_inline_tutorial\"", shown[7]);
+        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[7]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"add_lineup_tutorial\"", shown[8]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", shown[9]);
+        Assert.Contains("HeroList/HeroCell2/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[11]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(2, role[Prop.mainGuideStep]);
-        Assert.Equal(6, role[Prop.mainGuidPoint]);
-        Assert.Equal(1, role[Prop.subGuidPoint]);
+        Assert.Equal(4, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1011].IsPassed);
+        Assert.Equal(2, role.FindCortege(recruit.Id)[Hero.equipOrder]);
+        Assert.Equal(11, role[Prop.mainGuidPoint]);
+        Assert.Equal(4, role[Prop.subGuidPoint]);
+    }
+}
+
+// The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
+// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, and a battle step ends
+// with a won tollgate fight only.
+[Collection("GameScriptProxy")]
+public class TutorialRulesTests : IDisposable
+{
+    readonly Stand.Server server = new Stand.Server();
+    readonly System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> received =
+        new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
+
+    public TutorialRulesTests()
+    {
+        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+        if (ResourceManager._sVersionControllIndex == null)
+            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new System.Collections.Generic.Dictionary<string, string>() };
+        InitGameProxy.InitGameProxyImpl();
+        MsgHandler.RegistEventFun(eMsgEventID.eMsgCommonTriggerInfo, received.Add);
+        MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, received.Add);
+        MsgHandler.RegistRequestFun(eMsgRequestType.MsgPutOnCortegeReq, received.Add);
+        MsgHandler.RegistRequestFun(eMsgRequestType.FIGHT_MSG_REQUEST, received.Add);
+        server.Start(0);
     }
 
-    // Job 15: a step that opens a feature shows its new-function popup after the story; Goto leads on to the feature's button.
-    [Fact]
-    public void TheLineupStepShowsItsNewFunctionPopup()
+    public void Dispose()
     {
-        Stand.Players players = GameRun.ReturningPlayer(state, "learner", "pw1234", "Learner", 2, 0, 0);
-        players.Accounts["learner"].Role[Prop.mainGuideStep] = 3;
-        players.Accounts["learner"].Role[Prop.extraGuideStep] = 0;
-        players.Save(state);
+        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgCommonTriggerInfo, received.Add);
+        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, received.Add);
+        MsgHandler.UnRegistRequestFun(eMsgRequestType.MsgPutOnCortegeReq, received.Add);
+        MsgHandler.UnRegistRequestFun(eMsgRequestType.FIGHT_MSG_REQUEST, received.Add);
+        Network.Disconnect();
+        Network.ResetLoginStatus();
+        server.Stop();
+    }
 
-        string output = GameRun.Run(GameRun.Login("learner", "pw1234") + "wait 4s\nclick \"StoryPanel(Clone)\"\nwait 1\nshow\n" +
-            "click Tutorial_NewGameplayGoto\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s", null, state);
+    void Send(eMsgEventID id, int replies, params object[] fields)
+    {
+        System.Collections.Generic.Dictionary<string, object> msg = new System.Collections.Generic.Dictionary<string, object>();
+        for (int i = 0; i < fields.Length; i += 2)
+            msg[(string)fields[i]] = fields[i + 1];
+        int wanted = received.Count + replies;
+        Network.SendCommonMsg(id, msg);
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (received.Count < wanted || (replies == 0 && DateTime.UtcNow < end.AddSeconds(-9.7)))
+        {
+            Assert.True(DateTime.UtcNow < end, "no reply to " + id);
+            NetworkManager.Instance.Update();
+            System.Threading.Thread.Sleep(5);
+        }
+    }
 
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[1]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_18\"", shown[1]);
-        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[2]);
-        Assert.Contains("Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["learner"].Role;
-        Assert.Equal(11, role[Prop.mainGuidPoint]);
-        Assert.Equal(1, role[Prop.subGuidPoint]);
+    void Trigger(int step, long hero, int replies)
+    {
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, replies, "step", step, "type", 0, "int_args1", hero, "str_args1", "");
+    }
+
+    // A tollgate fight at 1011, reported won or lost.
+    void Fight(bool win)
+    {
+        Send(eMsgEventID.MSGEVENT_TOLLGATE, 1, "tollgate_id", 1011);
+        Send(eMsgEventID.MSGEVENT_BATTLE, win ? 2 : 1, "tollgate_id", 1011, "fight_id", received[received.Count - 1]["fight_id"].ToInt(),
+            "skill_series", "|", "is_win", win);
+    }
+
+    [Fact]
+    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    {
+        LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
+            LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
+        Network.LoginGame(data);
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (Network.Status != NetworkStatus.Indide_Game)
+        {
+            Assert.True(DateTime.UtcNow < end, "not in the game");
+            NetworkManager.Instance.Update();
+            System.Threading.Thread.Sleep(5);
+        }
+        Stand.Role role = server.Players.Get("pupil").Role;
+        Stand.Cortege recruit = server.Players.NewCortege(110013028);
+        role.Corteges.Add(recruit);
+        role[Prop.mainGuideStep] = 3;
+        role[Prop.strength] = 60;
+
+        Trigger(3, role.Corteges[0].Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Trigger(2, recruit.Id, 0);
+        Assert.Equal(3, role[Prop.mainGuideStep]);
+        Assert.Equal(0, recruit[Hero.equipOrder]);
+        Trigger(3, recruit.Id, 2);
+        Assert.Equal(4, received[received.Count - 2]["main_guide_step"].ToInt());
+        Assert.Equal(2, recruit[Hero.equipOrder]);
+
+        Fight(false);
+        Assert.Equal(4, role[Prop.mainGuideStep]);
+        Fight(true);
+        Assert.Equal(5, role[Prop.mainGuideStep]);
+        Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
     }
 }
