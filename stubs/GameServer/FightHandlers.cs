@@ -21,7 +21,7 @@ namespace GameServer
         static readonly Dictionary<int, int[][]> waves = new Dictionary<int, int[][]>
         {
             { 1011, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
-            { 1012, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
+            { 1021, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
         };
 
         public static int nextFightId = 1;

@@ -50,7 +50,7 @@ public class CampaignJobTests : PlayerRun
         r.Tollgates[1011].IsPassed = true;
         r.Tollgates[1011].FightCount = 1;
         r.Maps[1].StarCount = 1;
-        r.Tollgates[1012] = new Stand.TollgateState { MapId = 1 };
+        r.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
     }
 
     const string Gate = "click chengmen/chengmen\nwait 1s\n";
@@ -83,7 +83,7 @@ public class CampaignJobTests : PlayerRun
         Stand.Role role = Saved();
         Assert.True(role.Tollgates[1011].IsPassed);
         Assert.Equal(10, role.Tollgates[1011].FightCount);
-        Assert.False(role.Tollgates[1012].IsPassed);
+        Assert.False(role.Tollgates[1021].IsPassed);
         Assert.Equal(1, role.Maps[1].StarCount);
         Assert.True(role.Maps[1].LowPrize);
         Assert.False(role.Maps[1].MidPrize);

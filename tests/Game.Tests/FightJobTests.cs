@@ -71,8 +71,8 @@ namespace Game.Tests
             Player(5, 2, r =>
             {
                 r.Corteges[0][Hero.curExp] = 450;
-                r.Tollgates[1012] = new Stand.TollgateState { MapId = 1, IsPassed = true, FightCount = 1 };
-                r.Tollgates[1013] = new Stand.TollgateState { MapId = 1 };
+                r.Tollgates[1021] = new Stand.TollgateState { MapId = 1, IsPassed = true, FightCount = 1 };
+                r.Tollgates[1031] = new Stand.TollgateState { MapId = 1 };
             });
 
             string[] shown = Fight(1, "click Skip\nwait 3s\nshow\nclick continue_panel\nwait 3s\nshow\nclick ContinuePanel\nwait 3s\nshow\n" +
@@ -94,8 +94,8 @@ namespace Game.Tests
             Assert.Equal(600, role.Corteges[0][Hero.nextExp]);
             Assert.Equal(50200, role[Prop.silverCoin]);
             Assert.Equal(54, role[Prop.strength]);
-            Assert.False(role.Tollgates[1013].IsPassed);
-            Assert.Equal(0, role.Tollgates[1013].FightCount);
+            Assert.False(role.Tollgates[1031].IsPassed);
+            Assert.Equal(0, role.Tollgates[1031].FightCount);
         }
 
         // Job 76: skipping a tollgate not yet passed calculates the fight offline (FightProcess.QuickFight) to its end: the
@@ -107,7 +107,7 @@ namespace Game.Tests
             {
                 r.Tollgates[1011].IsPassed = true;
                 r.Tollgates[1011].FightCount = 1;
-                r.Tollgates[1012] = new Stand.TollgateState { MapId = 1 };
+                r.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
             });
 
             string[] shown = Fight(2, "show\nclick Skip\nwait 3s\nshow\nlog");
@@ -115,8 +115,8 @@ namespace Game.Tests
             Assert.Contains("RootPanel/Skip <dfButton>", shown[1]);
             Assert.Contains("dengji_box/exp_add <dfLabel> \"+120\"", shown[2]);
             Assert.Matches("all fight done: Win\\s+CallFightEnd\\s+[1-9]\\d*\\s", shown[2]);
-            Assert.Contains("fight at tollgate 1012 won", shown[2]);
-            Assert.True(Saved().Tollgates[1012].IsPassed);
+            Assert.Contains("fight at tollgate 1021 won", shown[2]);
+            Assert.True(Saved().Tollgates[1021].IsPassed);
         }
 
         // The fight's rules and error paths.
@@ -187,12 +187,12 @@ namespace Game.Tests
                 List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
                 MsgHandler.MsgEventHandler keep = m => received.Add(m);
                 MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
-                run.Attack(1, 1012);
+                run.Attack(1, 1021);
                 run.Until(() => received.Count == 1);
                 run.Until(() => run.Fight != null && run.Fight.IsProcessOn);
                 run.Click("Pause");
                 run.Click("Giveup");
-                run.Attack(1, 1013);
+                run.Attack(1, 1031);
                 run.Until(() => received.Count == 2);
                 MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
 
@@ -225,12 +225,12 @@ namespace Game.Tests
             {
                 r[Prop.strength] = 5;
                 r.Maps[1] = new server::GameServer.MapState();
-                r.Tollgates[1012] = new server::GameServer.TollgateState { MapId = 1, FightCount = 10 };
+                r.Tollgates[1021] = new server::GameServer.TollgateState { MapId = 1, FightCount = 10 };
             }))
             {
                 run.Attack(1, 1011);
                 run.Until(() => run.ShowsText("Not enough strength."));
-                run.Attack(1, 1012);
+                run.Attack(1, 1021);
                 run.Until(() => run.ShowsText("No attacks left at this tollgate today."));
                 Network.SendCommonMsg(eMsgEventID.MSGEVENT_BATTLE, new Dictionary<string, object>
                 {
@@ -256,7 +256,7 @@ namespace Game.Tests
                 Dictionary<string, object> received = null;
                 MsgHandler.MsgEventHandler keep = m => received = m;
                 MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
-                run.Attack(1, 1012);
+                run.Attack(1, 1021);
                 run.Until(() => run.Fight != null && run.Fight.IsProcessOn);
                 MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
                 run.Click("Skip");

@@ -327,7 +327,7 @@ public class ItemJobTests : PlayerRun
             "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
 
         Assert.Contains("HERO_yingxiongInfoName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", shown[1]);
-        Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1012") + "\"", shown[1]);
+        Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1021") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/activity/empty <dfLabel>", shown[1]);
         Assert.DoesNotContain("HeroSourceUIPanel(Clone)", shown[2]);
