@@ -107,6 +107,49 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(11, role[Prop.mainGuidPoint]);
         Assert.Equal(4, role[Prop.subGuidPoint]);
     }
+
+    // Job 15 from step 4 (a saved role at level 8): the second battle's city gate, stage and Fight; the won fight ends the step
+    // and the level-up to 9 brings its new-function popup over the third battle's stage pointer; the popup closed, the pointers
+    // lead to the third battle, where the guide pauses the fight for its camera tip.
+    [Fact]
+    public void TheSecondBattleLevelsUpToANewFunctionAndLeadsToTheThirdBattlesCameraTip()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 8, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 4;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 11;
+        pupil[Prop.subGuidPoint] = 4;
+        pupil.Corteges[0][Hero.curExp] = 700;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        pupil.Tollgates[1011] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 1 };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\n" +
+            "click Tutorial_NewGameplayClose\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\n" +
+            "wait 12s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[1]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_20\"", shown[2]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_20\"", shown[2]);
+        Assert.Contains("FightUI(Clone)/Tutorial_SlideRevert(Clone) <dfPanel>", shown[3]);
+        Assert.Contains("FightUI(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"camera_tutorial\"", shown[3]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(5, role[Prop.mainGuideStep]);
+        Assert.Equal(9, role[Prop.Level]);
+        Assert.True(role.Tollgates[1021].IsPassed);
+        Assert.Equal(1031, role.FightTollgate);
+        Assert.Equal(13, role[Prop.mainGuidPoint]);
+        Assert.Equal(2, role[Prop.subGuidPoint]);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
