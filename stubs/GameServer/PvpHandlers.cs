@@ -13,11 +13,15 @@ namespace GameServer
         public List<TopNews> TopNews = new List<TopNews>();
         // The day (days since 1970) the training-ground counts were last given out.
         public long ShachangDay;
+        // The arena fight handed out and not reported yet (0: none): its rival (type, id) and seed.
+        public int TopFightId, TopFightSeed, TopFightDesType;
+        public long TopFightDesId;
     }
 
     public class TopNews
     {
-        public long SrcId, VideoId, Time;
+        public long SrcId, VideoId, Time, DesId;
+        public int DesType, Seed;
         public bool SrcWin;
         public string DesName = string.Empty;
         public int DesLevel, DesShowType, OldOrder, NewOrder;
@@ -36,6 +40,168 @@ namespace GameServer
             server.Events[eMsgEventID.msgEventID_GetHeroTopTop20List] = Top20;
             server.Events[eMsgEventID.msgEventID_GetHeroTopRelation] = Relation;
             server.Events[eMsgEventID.eMsg_CMShachangBuyFight] = ShachangBuy;
+            server.Events[eMsgEventID.eMsgEventIDTopFight] = TopFight;
+            server.Events[eMsgEventID.msgEventID_SendHeroTopFightResult] = TopFightResult;
+            server.Events[eMsgEventID.eMsgEventIDTopGetPlayback] = Replay;
+        }
+
+        // A challenge costs this much stamina; a win gives reputation, and silver by the role's level.
+        const int TopFightEnergy = 2, TopWinReputation = 10, TopWinSilverPerLevel = 50;
+
+        // The order a rival (type 1 role, 2 robot) holds now; 0 when it holds none.
+        static int OrderOf(Dictionary<int, Role> held, int type, long id)
+        {
+            foreach (KeyValuePair<int, Role> h in held)
+                if (type == 1 && h.Value.Id == id) return h.Key;
+            return type == Robot && id >= 1 && id <= Robots && !held.ContainsKey((int)id) ? (int)id : 0;
+        }
+
+        // The role's lineup against the rival's: a role's lineup heroes, or a robot's figure at its level.
+        static Dictionary<string, object> TopFightData(Players players, Role r, int type, long id, int fightId, int seed)
+        {
+            Dictionary<string, object> robot = Entry(new Dictionary<int, Role>(), (int)id);
+            Role rival = null;
+            foreach (Account a in players.Accounts.Values)
+                if (type == 1 && a.Role != null && a.Role.Id == id) rival = a.Role;
+            List<int> wave = new List<int>();
+            if (rival != null)
+                foreach (Cortege c in rival.Corteges)
+                    if (c[cortegePropertyDef.equipOrder] > 0) wave.Add(c.TypeId);
+            if (wave.Count == 0) wave.Add(Convert.ToInt32(robot["show_type"]));
+            int level = rival != null ? (int)rival[RolePropertyDef.Level] : Convert.ToInt32(robot["level"]);
+            return FightHandlers.FightData(r, (int)FightType.heroTopFight, fightId, seed, new[] { wave.ToArray() }, level);
+        }
+
+        // gsTopRequestFight {des_type, des_id} -> topFight {fight_data}: only a rival above the role, with the stamina a fight takes.
+        static void TopFight(Session s, Dictionary<string, object> msg)
+        {
+            int type = int.Parse((string)msg["des_type"]);
+            long id = long.Parse((string)msg["des_id"]);
+            eMsgResponseType answer = eMsgResponseType.success;
+            Dictionary<string, object> fight = null;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                int order = OrderOf(Ranked(s.Server.Players), type, id);
+                if (order == 0 || order >= r.TopOrder)
+                    answer = eMsgResponseType.errorOrder;
+                else if (r[RolePropertyDef.energy] < TopFightEnergy)
+                    answer = eMsgResponseType.noEnoughEnergy;
+                else
+                {
+                    r.TopFightId = FightHandlers.nextFightId++;
+                    r.TopFightSeed = Random.Shared.Next(1, int.MaxValue);
+                    r.TopFightDesType = type;
+                    r.TopFightDesId = id;
+                    fight = TopFightData(s.Server.Players, r, type, id, r.TopFightId, r.TopFightSeed);
+                }
+            }
+            Dictionary<string, object> reply = D();
+            if (fight != null) reply["fight_data"] = fight;
+            s.SendCommon(eMsgRequestType.eMsgRequestType_GetHeroTopFight, answer, reply);
+        }
+
+        // gsTopFightFinished {des_type, des_id, fight_id, is_win, flag} -> topFightFinished {is_win, add_reputation, add_silver_coin,
+        // add_exp, up_prize, old_order, new_order}: the stamina taken; a win over a rival still above takes its order, the rival
+        // (a role) the role's; both get the fight in their news.
+        static void TopFightResult(Session s, Dictionary<string, object> msg)
+        {
+            int type = int.Parse((string)msg["des_type"]);
+            long id = long.Parse((string)msg["des_id"]);
+            bool win = (string)msg["is_win"] == "1";
+            eMsgResponseType answer = eMsgResponseType.success;
+            int reputation = 0, silver = 0, oldOrder, newOrder;
+            Dictionary<string, object> cards = D();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                if (r.TopFightId == 0 || r.TopFightId.ToString() != (string)msg["fight_id"] || r.TopFightDesType != type || r.TopFightDesId != id)
+                {
+                    answer = eMsgResponseType.illegalParams;
+                    win = false;
+                }
+                Dictionary<int, Role> held = Ranked(s.Server.Players);
+                int order = OrderOf(held, type, id);
+                oldOrder = newOrder = r.TopOrder;
+                if (answer == eMsgResponseType.success)
+                {
+                    RolePush.AddProperty(s, r, RolePropertyDef.energy, -TopFightEnergy);
+                    Dictionary<string, object> rival = Entry(held, order > 0 ? order : (int)id);
+                    if (win)
+                    {
+                        reputation = TopWinReputation;
+                        silver = TopWinSilverPerLevel * (int)r[RolePropertyDef.Level];
+                        RolePush.AddProperty(s, r, RolePropertyDef.reputation, reputation);
+                        RolePush.AddProperty(s, r, RolePropertyDef.silverCoin, silver);
+                        cards = Cards(order > 0 ? order : (int)id, r.TopFightSeed);
+                        Dictionary<string, object> card = (Dictionary<string, object>)cards["1"];
+                        RolePush.Grant(s, s.Server.Players, r, (int)card["object_type"], 0, (int)card["attach_count"]);
+                        if (order > 0 && order < r.TopOrder)
+                        {
+                            if (type == 1) held[order].TopOrder = r.TopOrder;
+                            r.TopOrder = newOrder = order;
+                        }
+                    }
+                    TopNews news = new TopNews
+                    {
+                        SrcId = r.Id, SrcWin = win, DesName = (string)rival["name"], DesLevel = Convert.ToInt32(rival["level"]),
+                        DesShowType = Convert.ToInt32(rival["show_type"]), OldOrder = oldOrder, NewOrder = newOrder, Time = Players.Now(),
+                        VideoId = r.TopFightId, DesType = type, DesId = id, Seed = r.TopFightSeed,
+                    };
+                    r.TopNews.Insert(0, news);
+                    if (type == 1 && order > 0)
+                        held[order].TopNews.Insert(0, new TopNews
+                        {
+                            SrcId = r.Id, SrcWin = win, DesName = r.Name, DesLevel = (int)r[RolePropertyDef.Level], DesShowType = (int)r[RolePropertyDef.showType],
+                            OldOrder = order, NewOrder = win ? oldOrder : order, Time = news.Time, VideoId = news.VideoId, DesType = type, DesId = id, Seed = news.Seed,
+                        });
+                }
+                r.TopFightId = 0;
+            }
+            s.SendCommon(eMsgRequestType.eMsgRequestType_GetHeroTopFightResult, answer, new Dictionary<string, object>
+            {
+                { "is_win", win ? 1 : 0 }, { "add_reputation", reputation }, { "add_silver_coin", silver }, { "add_exp", 0 }, { "up_prize", 0 },
+                { "old_order", oldOrder }, { "new_order", newOrder }, { "random_card_count", cards.Count > 0 ? 1 : 0 }, { "random_card_prize", cards },
+            });
+        }
+
+        // A win's five cards (the first is the one picked): the silver and gold of the rival order's prize row, a tenth each, in
+        // an order drawn from the fight's seed.
+        static Dictionary<string, object> Cards(int order, int seed)
+        {
+            List<Dictionary<string, object>> prizes = new List<Dictionary<string, object>>();
+            foreach (JsonElement row in Config.Json("hero_top_order_prize").EnumerateArray())
+                if (row.GetProperty("begin_order").GetInt32() <= order && row.GetProperty("end_order").GetInt32() >= order)
+                    foreach (JsonElement p in row.GetProperty("prize_list").EnumerateArray())
+                    {
+                        int type = p.GetProperty("object_type").GetInt32();
+                        if (type == (int)ObjectType.silverCoin || type == (int)ObjectType.goldCoin)
+                            prizes.Add(new Dictionary<string, object> { { "object_type", type }, { "attach_type", 0 }, { "attach_count", p.GetProperty("attach_count").GetInt32() / 10 } });
+                    }
+            Dictionary<string, object> cards = D();
+            Random draw = new Random(seed);
+            for (int i = 1; i <= 5 && prizes.Count > 0; i++)
+                cards[i.ToString()] = prizes[draw.Next(prizes.Count)];
+            return cards;
+        }
+
+        // gsTopQueryReplay {replay_id} -> topFightVideo, then the fight again (eMsgEventID_FightData) from its news record.
+        static void Replay(Session s, Dictionary<string, object> msg)
+        {
+            Dictionary<string, object> fight = null;
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                TopNews n = r.TopNews.Find(x => x.VideoId.ToString() == (string)msg["replay_id"]);
+                Account src = null;
+                foreach (Account a in s.Server.Players.Accounts.Values)
+                    if (n != null && a.Role != null && a.Role.Id == n.SrcId) src = a;
+                if (src != null)
+                    fight = TopFightData(s.Server.Players, src.Role, n.DesType, n.DesId, (int)n.VideoId, n.Seed);
+            }
+            s.SendCommon(eMsgRequestType.eMsgRequestType_GetHeroTopFightVideo, fight == null ? eMsgResponseType.illegalParams : eMsgResponseType.success, D());
+            if (fight != null)
+                s.Send(eMsgEventID.eMsgEventID_FightData, fight);
         }
 
         static Dictionary<string, object> D()

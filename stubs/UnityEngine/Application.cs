@@ -83,7 +83,7 @@ namespace UnityEngine
             return null;
         }
 
-        // A prefab in plain text: one object a line, "name: Component Component #tag", children indented under their parent.
+        // A prefab in plain text: one object a line, "name: Component Component #tag @x,y,z (local position)", children indented under their parent.
         static GameObject LoadPrefab(string file)
         {
             List<KeyValuePair<int, GameObject>> open = new List<KeyValuePair<int, GameObject>>();
@@ -101,6 +101,7 @@ namespace UnityEngine
                 if (colon >= 0)
                     foreach (string type in item.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                         if (type.StartsWith("#")) g.tag = type.Substring(1);
+                        else if (type.StartsWith("@")) g.tr.localPosition = ParseVector(type.Substring(1));
                         else if (type.Contains("=")) links.Add(new KeyValuePair<GameObject, string>(g, type));
                         else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
@@ -117,6 +118,12 @@ namespace UnityEngine
                 }
             }
             return root;
+        }
+
+        static Vector3 ParseVector(string xyz)
+        {
+            float[] v = Array.ConvertAll(xyz.Split(','), n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture));
+            return new Vector3(v[0], v[1], v[2]);
         }
 
         internal static GameObject Placeholder(string path)

@@ -241,7 +241,9 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Transform transform { get { return null; } }
+        readonly Transform hit;
+        internal RaycastHit(Transform hit) { this.hit = hit; }
+        public Transform transform { get { return hit; } }
     }
 
     public struct LayerMask

@@ -319,6 +319,7 @@ namespace UnityEngine
             return cur;
         }
 
+        public Vector3 TransformPoint(Vector3 p) { return position + Quaternion.Rotate(rotation, Vector3.Scale(LossyScale, p)); }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition)
         {

@@ -279,6 +279,26 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        // The ray's distance to the box (turned and scaled with its transform), by the slab test in the box's own space.
+        internal bool Hit(Ray ray, out float distance)
+        {
+            Transform t = transform;
+            Quaternion inv = t.rotation.Inverse();
+            Vector3 o = Vector3.Unscale(Quaternion.Rotate(inv, ray.origin - t.position), t.LossyScale) - center;
+            Vector3 d = Vector3.Unscale(Quaternion.Rotate(inv, ray.direction), t.LossyScale);
+            float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, hs = { size.x / 2, size.y / 2, size.z / 2 };
+            float near = 0f, far = float.MaxValue;
+            for (int i = 0; i < 3; i++)
+            {
+                if (ds[i] == 0f) { if (Math.Abs(os[i]) > hs[i]) far = -1f; continue; }
+                float a = (-hs[i] - os[i]) / ds[i], b = (hs[i] - os[i]) / ds[i];
+                near = Math.Max(near, Math.Min(a, b));
+                far = Math.Min(far, Math.Max(a, b));
+            }
+            distance = near;
+            return near <= far;
+        }
     }
 
     public class SphereCollider : Collider
@@ -289,8 +309,18 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // No colliders are simulated, so a ray hits nothing.
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
+        // The nearest enabled box collider of a live object on the ray.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            hitInfo = new RaycastHit();
+            float best = float.MaxValue, d;
+            foreach (GameObject g in Player.LiveObjects())
+            {
+                BoxCollider box = g.GetComponent<BoxCollider>();
+                if (box != null && box.enabled && box.Hit(ray, out d) && d < best) { best = d; hitInfo = new RaycastHit(g.transform); }
+            }
+            return best < float.MaxValue;
+        }
     }
 
     public static class Gizmos

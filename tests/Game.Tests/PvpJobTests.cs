@@ -88,4 +88,72 @@ public class PvpJobTests : IDisposable
         Assert.Equal(1, role[Prop.shachangdianbingWuBuyCount]);
         Assert.Equal(980, role[Prop.goldCoin]);
     }
+
+    // Job 65, the challenge: a tap on a rival's figure opens the challenge, the fight is played and won in the client, and the
+    // role takes the rival's order (the rival the role's), for the stamina a fight takes, with reputation and silver.
+    [Fact]
+    public void ATapOnARivalChallengesHimAndAWinTakesHisOrder()
+    {
+        Stand.Players all = Player(20);
+        for (int order = 2; order <= 3; order++)
+        {
+            Stand.Cortege hero = all.NewCortege(110013000 + order);
+            hero[server::cortegePropertyDef.level] = 20;
+            hero[server::cortegePropertyDef.equipOrder] = order;
+            all.Accounts["fighter"].Role.Corteges.Add(hero);
+        }
+        all.Save(state);
+        all = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 1);
+        all.Accounts["rival"].Role.TopOrder = 13;
+        all.Accounts["rival"].Role[Prop.showType] = 110013001;
+        all.Save(state);
+
+        string[] shown = Play("click \"110013001(Clone)\"\nwait 1s\nshow\nclick FightBtn\nwait 6s\nclick Skip\nwait 3s\nshow\nclick continue_panel\nwait 2s\nclick RewardControl_3\nwait 2s\nshow\nclick continue_panel\nwait 3s\nshow");
+        Assert.Contains("HeroVS(Clone)/Name <dfLabel> \"Rival\"", shown[1]);
+        Assert.Contains("HeroVS(Clone)/PaiMing <dfLabel> \"13\"", shown[1]);
+        Assert.Contains("Player_right/player_name <dfLabel> \"Rival\"", shown[2]);
+        Assert.Contains("Reward_1/Reward_value <dfLabel> \"+10\"", shown[2]);
+        Assert.Contains("Reward_3/Reward_value <dfLabel> \"+1000\"", shown[2]);
+        bool silverCard = shown[3].Contains("reward_name_3 <dfLabel> \"Silverx1000\"");
+        Assert.True(silverCard || shown[3].Contains("reward_name_3 <dfLabel> \"Goldx5\""), shown[3]);
+        Assert.Contains("RootPanel/MyRanking <dfLabel> \"13\"", shown[4]);
+        Assert.Contains("energy_value <dfLabel> \"58/30\"", shown[4]);
+        Stand.Players after = Stand.Players.Load(state);
+        Stand.Role role = after.Accounts["fighter"].Role, rival = after.Accounts["rival"].Role;
+        Assert.Equal(13, role.TopOrder);
+        Assert.Equal(21, rival.TopOrder);
+        Assert.Equal(10, role[Prop.reputation]);
+        Assert.Equal(silverCard ? 52000 : 51000, role[Prop.silverCoin]);
+        Assert.Equal(silverCard ? 1000 : 1005, role[Prop.goldCoin]);
+        Assert.Equal(21, rival.TopNews[0].NewOrder);
+        Assert.True(role.TopNews[0].SrcWin);
+    }
+
+    // Job 65: a fight in the news replays (the fight scene, then the arena again); the honour shop opens from the arena; a challenge
+    // with less stamina than a fight takes offers the stamina purchase and sends nothing.
+    [Fact]
+    public void TheNewsReplaysAFightAndTooLittleStaminaOffersThePurchase()
+    {
+        Player(20, r =>
+        {
+            r[Prop.energy] = 1;
+            r.TopNews.Add(new Stand.TopNews { SrcId = r.Id, SrcWin = false, DesName = "LiYun", DesLevel = 30, DesShowType = Stand.Players.MainHeroType(0), OldOrder = 21, NewOrder = 21, Time = 1700000000, VideoId = 7, DesType = 2, DesId = 15, Seed = 1234 });
+        });
+        Stand.Players all = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 1);
+        all.Accounts["rival"].Role.TopOrder = 13;
+        all.Accounts["rival"].Role[Prop.showType] = 110013001;
+        all.Save(state);
+        string[] shown = Play("click ShowNewsBtn\nwait 1s\nclick CheckBtn\nwait 6s\nshow\nclick Skip\nwait 3s\nclick HonourShopBtn\nwait 1s\nshow\n" +
+            "click \"TokenShop(Clone)/CloseBtn\"\nwait 1\nclick \"110013001(Clone)\"\nwait 1s\nclick FightBtn\nwait 1s\nshow");
+
+        Assert.Contains("scene gongdian", shown[1]);
+        Assert.Contains("FightUI(Clone)/RootPanel/Skip <dfButton>", shown[1]);
+        Assert.Contains("RootPanel/MyRanking <dfLabel> \"21\"", shown[2]);
+        Assert.Contains("TokenShop(Clone)/ScrollPanel/TokenShopItem(Clone)/Item1/Price1 <dfLabel> \"50\"", shown[2]);
+        Assert.Contains("buy_item(Clone)/cur_price <dfLabel> \"20\"", shown[3]);
+        Assert.DoesNotContain("HeroVS(Clone)", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(1, role[Prop.energy]);
+        Assert.Equal(21, role.TopOrder);
+    }
 }
