@@ -8,6 +8,12 @@ using System.Text.Json;
 
 namespace GameServer
 {
+    public partial class Role
+    {
+        // The exploit shop's goods (ExploitShopUIHandle), filled from json shop_exploit on the first visit.
+        public List<ShopGoodsState> ExploitGoods = new List<ShopGoodsState>();
+    }
+
     public static class ShopHandlers
     {
         // VIP shop goods: type id, object type, attach type, count, coin type (MysticalCoinType), price, open level,
@@ -37,6 +43,8 @@ namespace GameServer
             server.Events[eMsgEventID.gsVipShopRequest] = VipShop;
             server.Events[eMsgEventID.gsRequestSpiritShopData] = SpiritShop;
             server.Events[eMsgEventID.gsBuySpiritGoods] = SpiritShop;
+            server.Events[eMsgEventID.eAskExploitShop] = ExploitShop;
+            server.Events[eMsgEventID.eAskBuyGoods] = ExploitShop;
             server.Events[eMsgEventID.reqBuySilver] = BuySilver;
             server.Events[eMsgEventID.eMsgEventID_RequestExchangeData] = Exchange;
             server.Events[eMsgEventID.eMsgEventID_RequestExchangeRefresh] = Exchange;
@@ -254,6 +262,48 @@ namespace GameServer
             }
             s.Send(eMsgEventID.gsUpdateSpiritShopData, shop);
             s.SendCommon(buy ? eMsgRequestType.buySpiritGoods : eMsgRequestType.requestSpiritShopData, result, new Dictionary<string, object>());
+        }
+
+        // gsRequestExploitShopData {flag} / gsBuyExploitGoods {order, goods_id}: answered by gsUpdateExploitShopData and the
+        // request's reply. The goods are json shop_exploit's rows, bought once each for exploit.
+        static void ExploitShop(Session s, Dictionary<string, object> msg)
+        {
+            bool buy = msg.ContainsKey("goods_id");
+            eMsgResponseType result = eMsgResponseType.success;
+            Dictionary<string, object> shop = new Dictionary<string, object>(), list = new Dictionary<string, object>();
+            Players players = s.Server.Players;
+            lock (players.Lock)
+            {
+                Role r = s.Account.Role;
+                JsonElement config = RolePush.ConfigJson("shop_exploit");
+                if (r.ExploitGoods.Count == 0)
+                    foreach (JsonProperty p in config.EnumerateObject())
+                        r.ExploitGoods.Add(new ShopGoodsState { Order = r.ExploitGoods.Count + 1, TypeId = int.Parse(p.Name) });
+                ShopGoodsState goods = buy ? r.ExploitGoods.Find(g => g.Order == Int(msg, "order") && g.TypeId == Int(msg, "goods_id")) : null;
+                JsonElement row = goods == null ? default(JsonElement) : config.GetProperty(goods.TypeId.ToString());
+                if (buy && goods == null)
+                    result = eMsgResponseType.wrongGoodsId;
+                else if (buy && goods.SoldOut)
+                    result = eMsgResponseType.soldOut;
+                else if (buy && r[RolePropertyDef.exploit] < row[(int)eShopGoodsColumn.Price].GetInt32())
+                    result = eMsgResponseType.noEnoughExploit;
+                else if (buy)
+                {
+                    RolePush.AddProperty(s, r, RolePropertyDef.exploit, -row[(int)eShopGoodsColumn.Price].GetInt32());
+                    goods.SoldOut = true;
+                    RolePush.Grant(s, players, r, row[(int)eShopGoodsColumn.ObjectType].GetInt32(), row[(int)eShopGoodsColumn.AttachType].GetInt32(),
+                        row[(int)eShopGoodsColumn.AttachCount].GetInt32());
+                }
+                foreach (ShopGoodsState g in r.ExploitGoods)
+                    list[g.Order.ToString()] = new Dictionary<string, object> { { "order", g.Order }, { "type_id", g.TypeId }, { "sold_out", g.SoldOut } };
+                shop["buy_token"] = r[RolePropertyDef.exploitTokenRefreshCount];
+                shop["free_refresh"] = r[RolePropertyDef.exploitFreeRefreshCount];
+                shop["refresh_time"] = 0;
+                shop["next_day"] = false;
+                shop["goods_list"] = list;
+            }
+            s.Send(eMsgEventID.eAskShowShop, shop);
+            s.SendCommon(buy ? eMsgRequestType.eRequestBuyGoods : eMsgRequestType.eRequestShowShop, result, new Dictionary<string, object>());
         }
 
         // The columns of a shop_spirit row (DataInterface.eShopGoodsProperties).

@@ -156,4 +156,75 @@ public class PvpJobTests : IDisposable
         Assert.Equal(1, role[Prop.energy]);
         Assert.Equal(21, role.TopOrder);
     }
+
+    // A level-30 VIP 2 player (fights at double speed) with three heroes in the lineup; Ggzj opens pass-and-slay (the trial hall's
+    // seventh slot).
+    Stand.Players GgzjPlayer(Action<Stand.Role> setup)
+    {
+        Stand.Players all = Player(30, r =>
+        {
+            r[Prop.vipLevel] = 2;
+            if (setup != null) setup(r);
+        });
+        for (int order = 2; order <= 3; order++)
+        {
+            Stand.Cortege hero = all.NewCortege(110013000 + order);
+            hero[server::cortegePropertyDef.level] = 30;
+            hero[server::cortegePropertyDef.equipOrder] = order;
+            all.Accounts["fighter"].Role.Corteges.Add(hero);
+        }
+        all.Save(state);
+        return all;
+    }
+
+    const string Ggzj = "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 2s\n";
+
+    // Job 69: a round ahead of the current one is refused with the code's tip; the current round's fight is played and won in the
+    // client for its coins; the passed round's box gives silver; the buff shop sells a buff for coins, put on the hero chosen.
+    [Fact]
+    public void PassAndSlayWinsARoundOpensItsBoxAndBuysABuff()
+    {
+        GgzjPlayer(null);
+        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + Ggzj + "click guoguanzhanjiang(Clone)/collider/2\nwait 1\nshow\n" +
+            "click guoguanzhanjiang(Clone)/collider/1\nwait 1\nshow\nclick root_panel/FightPanel/ChoosePanel/0\nwait 6s\nclick SpeedSprite\nwait 25s\n" +
+            "click continue_panel\nwait 3s\nshow\nclick guoguanzhanjiang(Clone)/box/prize_1\nwait 1s\nshow\nclick root_panel/FightPanel/BuffShopBtn\nwait 1\n" +
+            "click GGZJBuffShop(Clone)/goods/goods3/buy\nclick ChooseTargetPanel/MyLineupPanel/Panel/cortege2\n" +
+            "click ChooseTargetPanel/MyLineupPanel/BufBtn\nwait 1s\nshow", data, state).Split("== shown:");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip\"", shown[1]);
+        Assert.Contains("FightPanel/EnemyPanel/level <dfLabel> \"2\"", shown[2]);
+        Assert.Contains("scene qiuling", shown[3]);
+        Assert.Contains("root_panel/CurCoin/value <dfLabel> \"10\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx500\"", shown[4]);
+        Assert.Contains("GGZJBuffShop(Clone)/CurCoin/value <dfLabel> \"0\"", shown[5]);
+        Assert.Contains("GGZJBuffShop(Clone)/goods/goods3/soldout <dfPanel>", shown[5]);
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.GgzjRound);
+        Assert.Equal(0, role.GgzjCoin);
+        Assert.Empty(role.GgzjBoxes);
+        Assert.Equal(50500, role[Prop.silverCoin]);
+        Assert.True(role.GgzjShop[2].Sold);
+    }
+
+    // Job 44, the exploit shop (opened from pass-and-slay): goods bought for exploit once each; one dearer than the exploit left
+    // gives the code's tip and sends nothing.
+    [Fact]
+    public void TheExploitShopSellsForExploit()
+    {
+        GgzjPlayer(r => r[Prop.exploit] = 60);
+        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + Ggzj + "click ExploitShopBtn\nwait 1s\nshow\nclick Exchange 2\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
+            "click SureButton\nwait 1\nclick Exchange 1\nwait 1\nshow", data, state).Split("== shown:");
+
+        Assert.Contains("ExploitShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"60\"", shown[1]);
+        Assert.Contains("SpiritGoodsScrollItem(Clone)/Goods2/Price <dfLabel> \"50\"", shown[1]);
+        Assert.Contains("ExploitShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"10\"", shown[2]);
+        Assert.Contains("SpiritGoodsScrollItem(Clone)/Goods2/SoldOut <dfSprite>", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1100003x1\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughexploit\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(10, role[Prop.exploit]);
+        Assert.True(role.ExploitGoods[1].SoldOut);
+        Assert.False(role.ExploitGoods[0].SoldOut);
+        Assert.Contains(role.Bag, i => i.TypeId == 1100003);
+    }
 }
