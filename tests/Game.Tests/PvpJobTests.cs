@@ -206,6 +206,32 @@ public class PvpJobTests : IDisposable
         Assert.True(role.GgzjShop[2].Sold);
     }
 
+    // Job 69's reset: refused while a passed round's box is closed (the code's tip); once it is opened, the coins become exploit
+    // (a hundredth, rounded up) and as much silver, and the run starts again; a second reset the same day is refused.
+    [Fact]
+    public void PassAndSlayResetsOnceADayWithEveryBoxOpened()
+    {
+        GgzjPlayer(r =>
+        {
+            r.GgzjRound = 5;
+            r.GgzjCoin = 150;
+            r.GgzjBoxes.Add(4);
+        });
+        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + Ggzj + "click ResetBtn\nwait 1\nshow\nclick guoguanzhanjiang(Clone)/box/prize_4\nwait 1s\n" +
+            "click SureButton\nclick ResetBtn\nwait 1\nshow\nclick root_panel/ResetPanel/main/btn\nwait 1s\nclick ResetBtn\nwait 1\nshow", data, state).Split("== shown:");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip_3\"", shown[1]);
+        Assert.Contains("ResetPanel/main/count/jungong/value <dfLabel> \"2\"", shown[2]);
+        Assert.Contains("ResetPanel/main/count/junliang/value <dfLabel> \"150\"", shown[2]);
+        Assert.Contains("root_panel/CurCoin/value <dfLabel> \"0\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip_2\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(1, role.GgzjRound);
+        Assert.Equal(0, role.GgzjCoin);
+        Assert.Equal(2, role[Prop.exploit]);
+        Assert.Equal(50000 + 2000 + 150, role[Prop.silverCoin]);
+    }
+
     // Job 44, the exploit shop (opened from pass-and-slay): goods bought for exploit once each; one dearer than the exploit left
     // gives the code's tip and sends nothing.
     [Fact]
