@@ -26,6 +26,20 @@ public class PvpJobTests : IDisposable
         return players;
     }
 
+    // The player with two more heroes of its level in the lineup (places 2 and 3).
+    void ThreeHeroes(int level, Action<Stand.Role> setup = null)
+    {
+        Stand.Players all = Player(level, setup);
+        for (int order = 2; order <= 3; order++)
+        {
+            Stand.Cortege hero = all.NewCortege(110013000 + order);
+            hero[server::cortegePropertyDef.level] = level;
+            hero[server::cortegePropertyDef.equipOrder] = order;
+            all.Accounts["fighter"].Role.Corteges.Add(hero);
+        }
+        all.Save(state);
+    }
+
     string[] Play(string script)
     {
         return GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick zhuchengdiaoxiang\nwait 1s\n" + script, data, state)
@@ -94,16 +108,8 @@ public class PvpJobTests : IDisposable
     [Fact]
     public void ATapOnARivalChallengesHimAndAWinTakesHisOrder()
     {
-        Stand.Players all = Player(20);
-        for (int order = 2; order <= 3; order++)
-        {
-            Stand.Cortege hero = all.NewCortege(110013000 + order);
-            hero[server::cortegePropertyDef.level] = 20;
-            hero[server::cortegePropertyDef.equipOrder] = order;
-            all.Accounts["fighter"].Role.Corteges.Add(hero);
-        }
-        all.Save(state);
-        all = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 1);
+        ThreeHeroes(20);
+        Stand.Players all = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 1);
         all.Accounts["rival"].Role.TopOrder = 13;
         all.Accounts["rival"].Role[Prop.showType] = 110013001;
         all.Save(state);
@@ -157,24 +163,29 @@ public class PvpJobTests : IDisposable
         Assert.Equal(21, role.TopOrder);
     }
 
+    // Job 65's tutorial on a first visit: its pointer goes through the arena (who may be challenged, the top three) to a rival's
+    // figure, whose challenge opens.
+    [Fact]
+    public void TheFirstVisitsTutorialPointsToARivalsChallenge()
+    {
+        Player(20, r => r.Activities.Remove(1));
+        string[] shown = Play("wait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow");
+
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"challengeable\"", shown[1]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"top_three\"", shown[2]);
+        Assert.DoesNotContain("HeroVS(Clone)", shown[2]);
+        Assert.Contains("HeroVS(Clone)/PaiMing <dfLabel> \"13\"", shown[3]);
+    }
+
     // A level-30 VIP 2 player (fights at double speed) with three heroes in the lineup; Ggzj opens pass-and-slay (the trial hall's
     // seventh slot).
-    Stand.Players GgzjPlayer(Action<Stand.Role> setup)
+    void GgzjPlayer(Action<Stand.Role> setup)
     {
-        Stand.Players all = Player(30, r =>
+        ThreeHeroes(30, r =>
         {
             r[Prop.vipLevel] = 2;
             if (setup != null) setup(r);
         });
-        for (int order = 2; order <= 3; order++)
-        {
-            Stand.Cortege hero = all.NewCortege(110013000 + order);
-            hero[server::cortegePropertyDef.level] = 30;
-            hero[server::cortegePropertyDef.equipOrder] = order;
-            all.Accounts["fighter"].Role.Corteges.Add(hero);
-        }
-        all.Save(state);
-        return all;
     }
 
     const string Ggzj = "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 2s\n";
