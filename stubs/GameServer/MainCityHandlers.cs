@@ -54,7 +54,6 @@ namespace GameServer
             server.Events[eMsgEventID.eMR_ProblemQuery] = QuestionList;
             server.Events[eMsgEventID.eMR_ProblemSubmit] = SubmitQuestion;
             server.Events[eMsgEventID.eMR_ProblemReply] = ReplyQuestion;
-            server.Events[eMsgEventID.eQueryFeedMsgReq] = Feed;
             server.Events[eMsgEventID.eActivityInformReq] = ActivityStatus;
         }
 
@@ -63,7 +62,7 @@ namespace GameServer
             return new Dictionary<string, object>();
         }
 
-        // request type 56 (dailyTask): task_system_data "0".."24" ("0": no task on that line), daily, weekly, activeness.
+        // request type 56 (dailyTask): task_system_data "0".."24" ("0": no task on that line), daily "1".."22" (1: not done), weekly, activeness.
         static void TaskList(Session s, Dictionary<string, object> msg)
         {
             Dictionary<string, object> lines = D(), daily = D(), weekly = D(), reply;
@@ -76,14 +75,14 @@ namespace GameServer
                     lines[i.ToString()] = r.TaskLines.TryGetValue(i, out t)
                         ? (object)new Dictionary<string, object> { { "cur_step", t.CurStep }, { "is_done", t.IsDone ? 1 : 0 } } : 0;
                 }
-                foreach (KeyValuePair<int, TaskLine> d in r.DailyTasks)
-                    daily[d.Key.ToString()] = new Dictionary<string, object> { { "status", d.Value.Status }, { "cur_step", d.Value.CurStep } };
-                for (int i = 1; i <= 4; i++)
+                for (int i = 1; i <= 22; i++)
                 {
-                    int status;
-                    r.WeeklyPrizes.TryGetValue(i, out status);
-                    weekly[i.ToString()] = status;
+                    TaskLine d;
+                    if (!r.DailyTasks.TryGetValue(i, out d)) d = new TaskLine { Status = 1, CurStep = 0 };
+                    daily[i.ToString()] = new Dictionary<string, object> { { "status", d.Status }, { "cur_step", d.CurStep } };
                 }
+                for (int i = 1; i <= 4; i++)
+                    weekly[i.ToString()] = TaskHandlers.WeeklyStatus(r, i);
                 reply = new Dictionary<string, object> { { "task_system_data", lines }, { "daily", daily }, { "weekly", weekly }, { "activeness", r.Activeness } };
             }
             s.SendCommon(eMsgRequestType.MeriHotDot, eMsgResponseType.success, reply);
@@ -248,25 +247,6 @@ namespace GameServer
                     q.Asks.Add(content);
             }
             s.SendCommon(eMsgRequestType.eMR_ProblemReply, result, D());
-        }
-
-        // feed_count -1 asks which meals are taken today: result_data{feed_data{feed_list{"1"|"2": 1}}}.
-        static void Feed(Session s, Dictionary<string, object> msg)
-        {
-            Dictionary<string, object> feeds = D();
-            lock (s.Server.Players.Lock)
-            {
-                Role r = s.Account.Role;
-                if (r.FeedDay != Players.Now() / 86400)
-                {
-                    r.Feeds.Clear();
-                    r.FeedDay = Players.Now() / 86400;
-                }
-                foreach (int meal in r.Feeds)
-                    feeds[meal.ToString()] = 1;
-            }
-            Dictionary<string, object> data = new Dictionary<string, object> { { "feed_data", new Dictionary<string, object> { { "feed_list", feeds } } } };
-            s.SendCommon(eMsgRequestType.eActivityEvent_FeedMsgRequest, eMsgResponseType.success, new Dictionary<string, object> { { "result_data", data } });
         }
 
         static void ActivityStatus(Session s, Dictionary<string, object> msg)

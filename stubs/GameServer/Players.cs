@@ -37,7 +37,7 @@ namespace GameServer
         public long this[RolePropertyDef type]
         {
             get { long v; Properties.TryGetValue(type, out v); return v; }
-            set { Properties[type] = value; }
+            set { if (type == RolePropertyDef.goldCoin && value < this[type]) GoldSpent(this[type] - value); Properties[type] = value; }
         }
     }
 
@@ -112,6 +112,8 @@ namespace GameServer
             r[RolePropertyDef.energy] = 0;
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
+            r[RolePropertyDef.loginPrizeRecord] = r[RolePropertyDef.loginPrizeTime] = 0;
+            r[RolePropertyDef.turnplateRecord] = r[RolePropertyDef.turnplateTime] = r[RolePropertyDef.getFreeCortegeRecord] = 0;
             r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;
@@ -151,7 +153,7 @@ namespace GameServer
 
         public static long Now()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + Offset;
         }
     }
 }

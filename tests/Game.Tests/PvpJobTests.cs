@@ -7,15 +7,10 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
 // Jobs 65 to 69 from the program's start: a returning player in the main city taps the hero statue or the trial hall, against the server stand-in.
-public class PvpJobTests : IDisposable
+public class PvpJobTests : PlayerRun
 {
-    readonly string data = GameRun.TempPath("data");
-    readonly string state = GameRun.TempPath("state.json");
-
-    public void Dispose()
+    public PvpJobTests() : base("fighter")
     {
-        if (Directory.Exists(data)) Directory.Delete(data, true);
-        File.Delete(state);
     }
 
     Stand.Players Player(int level, Action<Stand.Role> setup = null)
@@ -40,15 +35,10 @@ public class PvpJobTests : IDisposable
         all.Save(state);
     }
 
-    string[] Play(string script)
+    // From the hero statue: what each "show" printed.
+    new string[] Play(string script)
     {
-        return GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick zhuchengdiaoxiang\nwait 1s\n" + script, data, state)
-            .Split("== shown:");
-    }
-
-    Stand.Role Saved()
-    {
-        return Stand.Players.Load(state).Accounts["fighter"].Role;
+        return Shown(base.Play("click zhuchengdiaoxiang\nwait 1s\n" + script));
     }
 
     // Job 65: the statue opens the arena; a first visit enters the role after the last order held, with that order's prize;
@@ -188,7 +178,7 @@ public class PvpJobTests : IDisposable
         });
     }
 
-    const string Ggzj = "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 2s\n";
+    const string Ggzj = "click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 2s\n";
 
     // Job 69: a round ahead of the current one is refused with the code's tip; the current round's fight is played and won in the
     // client for its coins; the passed round's box gives silver; the buff shop sells a buff for coins, put on the hero chosen.
@@ -196,11 +186,11 @@ public class PvpJobTests : IDisposable
     public void PassAndSlayWinsARoundOpensItsBoxAndBuysABuff()
     {
         GgzjPlayer(null);
-        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + Ggzj + "click guoguanzhanjiang(Clone)/collider/2\nwait 1\nshow\n" +
+        string[] shown = Shown(base.Play(Ggzj + "click guoguanzhanjiang(Clone)/collider/2\nwait 1\nshow\n" +
             "click guoguanzhanjiang(Clone)/collider/1\nwait 1\nshow\nclick root_panel/FightPanel/ChoosePanel/0\nwait 6s\nclick SpeedSprite\nwait 25s\n" +
             "click continue_panel\nwait 3s\nshow\nclick guoguanzhanjiang(Clone)/box/prize_1\nwait 1s\nshow\nclick root_panel/FightPanel/BuffShopBtn\nwait 1\n" +
             "click GGZJBuffShop(Clone)/goods/goods3/buy\nclick ChooseTargetPanel/MyLineupPanel/Panel/cortege2\n" +
-            "click ChooseTargetPanel/MyLineupPanel/BufBtn\nwait 1s\nshow", data, state).Split("== shown:");
+            "click ChooseTargetPanel/MyLineupPanel/BufBtn\nwait 1s\nshow"));
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip\"", shown[1]);
         Assert.Contains("FightPanel/EnemyPanel/level <dfLabel> \"2\"", shown[2]);
@@ -228,8 +218,8 @@ public class PvpJobTests : IDisposable
             r.GgzjCoin = 150;
             r.GgzjBoxes.Add(4);
         });
-        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + Ggzj + "click ResetBtn\nwait 1\nshow\nclick guoguanzhanjiang(Clone)/box/prize_4\nwait 1s\n" +
-            "click SureButton\nclick ResetBtn\nwait 1\nshow\nclick root_panel/ResetPanel/main/btn\nwait 1s\nclick ResetBtn\nwait 1\nshow", data, state).Split("== shown:");
+        string[] shown = Shown(base.Play(Ggzj + "click ResetBtn\nwait 1\nshow\nclick guoguanzhanjiang(Clone)/box/prize_4\nwait 1s\n" +
+            "click SureButton\nclick ResetBtn\nwait 1\nshow\nclick root_panel/ResetPanel/main/btn\nwait 1s\nclick ResetBtn\nwait 1\nshow"));
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip_3\"", shown[1]);
         Assert.Contains("ResetPanel/main/count/jungong/value <dfLabel> \"2\"", shown[2]);
@@ -249,8 +239,8 @@ public class PvpJobTests : IDisposable
     public void TheExploitShopSellsForExploit()
     {
         GgzjPlayer(r => r[Prop.exploit] = 60);
-        string[] shown = GameRun.Run(GameRun.Login("fighter", "pw1234") + Ggzj + "click ExploitShopBtn\nwait 1s\nshow\nclick Exchange 2\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
-            "click SureButton\nwait 1\nclick Exchange 1\nwait 1\nshow", data, state).Split("== shown:");
+        string[] shown = Shown(base.Play(Ggzj + "click ExploitShopBtn\nwait 1s\nshow\nclick Exchange 2\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
+            "click SureButton\nwait 1\nclick Exchange 1\nwait 1\nshow"));
 
         Assert.Contains("ExploitShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"60\"", shown[1]);
         Assert.Contains("SpiritGoodsScrollItem(Clone)/Goods2/Price <dfLabel> \"50\"", shown[1]);
