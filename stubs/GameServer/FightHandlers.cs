@@ -21,7 +21,7 @@ namespace GameServer
         static readonly Dictionary<int, int[][]> waves = new Dictionary<int, int[][]>
         {
             { 1011, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
-            { 1012, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
+            { 1021, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
         };
 
         public static int nextFightId = 1;
@@ -229,6 +229,7 @@ namespace GameServer
             {
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
                 CampaignHandlers.Won(s, tollgate);
+                TutorialHandlers.TollgateWon(s);
             }
             s.SendCommon(eMsgRequestType.FIGHT_MSG_REQUEST, result, new Dictionary<string, object>
             {

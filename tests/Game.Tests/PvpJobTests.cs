@@ -254,4 +254,193 @@ public class PvpJobTests : PlayerRun
         Assert.False(role.ExploitGoods[0].SoldOut);
         Assert.Contains(role.Bag, i => i.TypeId == 1100003);
     }
+
+    // Job 67: the muster's fight: a side with no entries left is refused by the screen; the other is fought at the difficulty
+    // the role's level allows (at triple speed) and won, taking an entry and paying that difficulty's prize.
+    [Fact]
+    public void TheMusterFightTakesAnEntryAndPaysItsPrize()
+    {
+        Player(20, r =>
+        {
+            r.ShachangDay = Stand.Players.Now() / 86400;
+            r[Prop.shachangdianbingWuCanCount] = 2;
+            r[Prop.vipLevel] = 2;
+        });
+
+        string output = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 4\nwait 1\n" +
+            "click Goin 2\nwait 1\nclick SureBtn\nwait 1\nshow\nclick \"DianBingDetail/CloseBtn\"\nclick Goin\nwait 1\nclick SureBtn\n" +
+            "wait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 18s\nclick continue_panel\nwait 2s\nshow\nclick continue_panel\nwait 3s\nshow");
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("DianBingDetail/Title/TitleText <dfLabel> \"wendebingchang\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"no_fight_count\"", shown[1]);
+        Assert.Contains("Reward_odd(Clone)/reward_name1 <dfLabel> \"Silver\\nx2000\"", shown[2]);
+        Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 1/2\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(1, role[Prop.shachangdianbingWuCanCount]);
+        Assert.Equal(52000, role[Prop.silverCoin]);
+        Assert.Equal(0, role.ShachangFightId);
+    }
+
+    // Job 68: the trial hall's Loulan slot opens the expedition; the march shows three rivals (a refresh, with none left today,
+    // is refused by the screen); the weakest is challenged, the fight reckoned by the client is played (skipped to its end)
+    // and won: a chance used, its score and silver, a streak begun and the role first in the top list.
+    [Fact]
+    public void TheExpeditionFightsARivalAndScores()
+    {
+        Stand.Players players = Player(40);
+        Stand.Role role = players.Accounts["fighter"].Role;
+        role.LoulanDay = Stand.Players.Now() / 86400;
+        role.LoulanChances = 5;
+        role.LoulanSeed = 1000;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[server::cortegePropertyDef.level] = 40;
+            hero[server::cortegePropertyDef.equipOrder] = order++;
+            role.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+            "click Arrow\nwait 2s\nclick RefreshBtn\nshow\nclick Touch2\nwait 1\nshow\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nshow\n" +
+            "click continue_panel\nwait 3s\nclick ListBtn\nwait 1\nshow").Split("== shown:");
+
+        Assert.Contains("Info/RefreshBtn <dfButton> \"Refresh (0/3)\" [gray]", shown[1]);
+        Assert.Contains("Info/Times <dfLabel> \"5/5\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_refresh_tip\"", shown[1]);
+        Assert.Contains("EnemyDetail(Clone)/DesPanel/Name <dfLabel> \"QianBao\"", shown[2]);
+        Assert.Contains("EnemyDetail(Clone)/DesPanel/Level <dfLabel> \"Lv.37\"", shown[2]);
+        Assert.Contains("Player_right/player_name <dfLabel> \"QianBao\"", shown[3]);
+        Assert.Contains("Reward_1/Reward_value <dfLabel> \"+10\"", shown[3]);
+        Assert.Contains("Reward_3/Reward_value <dfLabel> \"+100\"", shown[3]);
+        Assert.Contains("Info/Times <dfLabel> \"4/5\"", shown[4]);
+        Assert.Contains("Info/PaiMing <dfLabel> \"1\"", shown[4]);
+        Assert.Contains("Buttom/ExternPoint <dfLabel> \"Streak bonus: +2\"", shown[4]);
+        Assert.Contains("TopItem(Clone)/Name <dfLabel> \"Fighter\"", shown[4]);
+        Assert.Contains("TopItem(Clone)/Point <dfLabel> \"10\"", shown[4]);
+        Stand.Role saved = Saved();
+        Assert.Equal(10, saved.LoulanScore);
+        Assert.Equal(1, saved.LoulanStreak);
+        Assert.Equal(4, saved.LoulanChances);
+        Assert.Equal(50100, saved[Prop.silverCoin]);
+        Assert.Equal(0, saved.LoulanFightId);
+    }
+
+    // Job 66: the trial hall's treasure slot opens the snatch; horses: a report of a shard robbed, its fight replayed (skipped to
+    // its end) and the report read; five shards composed into their treasure, too few of the next refused by the screen, a rob of the weakest rival (rate 100) played (skipped to
+    // its end) and won: its shard, silver and a card; then two hours of protection bought for gold.
+    [Fact]
+    public void TheSnatchRobsAShardAndComposesATreasure()
+    {
+        long rival = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 25).Accounts["rival"].Role.Id;
+        Stand.Players players = Player(20, r =>
+        {
+            r.ItemDebris[3063004] = 2;
+            r.ItemDebris[3063005] = 5;
+            r.DuobaoReports.Add(new Stand.DuobaoReport
+            {
+                DebrisTypeId = 3063004, IsWin = true, IsRob = true, Level = 25, Name = "Rival", ShowType = Stand.Players.MainHeroType(0), Time = Stand.Players.Now() - 60,
+                ReplayId = 77, AttackerId = rival, Seed = 12345, FightType = 5, Heroes = new[] { 110013001 }, RivalLevel = 20,
+            });
+            r.DuobaoUnread = 1;
+        });
+        Stand.Role role = players.Accounts["fighter"].Role;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[server::cortegePropertyDef.level] = 20;
+            hero[server::cortegePropertyDef.equipOrder] = order++;
+            role.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
+            "click HorseSprite\nwait 2s\nshow\nclick ReportBtn\nwait 1\nshow\nclick play\nwait 6s\nclick Skip\nwait 3s\nshow\nclick ReportBtn\nclick close_btn\n" +
+            "click \"SelectPanel/ComposeButton\"\nwait 1s\nshow\n" +
+            "click \"hecheng_result(Clone)/bkg\"\nwait 1s\nclick \"SelectPanel/ComposeButton\"\nclick zhangpeng_small_4/Object01\nclick zhangpeng_small_5/Object01\n" +
+            "wait 1\nshow\nclick qiangx1\nwait 6s\nclick Skip\nwait 3s\nshow\nclick continue_panel\nwait 2s\nclick RewardControl_3\nwait 2s\nshow\n" +
+            "click continue_panel\nwait 3s\nclick ProtectBtn\nclick use_gold\nwait 1s\nshow").Split("== shown:");
+        Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"5/5\"", shown[1]);
+        Assert.Contains("TalismanInfoSlot(Clone)/CountLabel <dfLabel> \"2/3\"", shown[1]);
+        Assert.Contains("report(Clone)/Name <dfLabel> \"Rival\"", shown[2]);
+        Assert.Contains("report(Clone)/HotDotNew(Clone)", shown[2]);
+        Assert.Contains("scene qiuling", shown[3]);
+        Assert.Contains("DuoBao_View(Clone)/root_panel/MainPanel/SelectPanel/HaveCountLabel <dfLabel> \"5/5\"", shown[3]);
+        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3063005\"", shown[4]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"no_enough_debris\"", shown[5]);
+        Assert.Contains("enemy_info/possibility <dfLabel> \"high_rate\"", shown[5]);
+        Assert.Contains("enemy_info/lvnum <dfLabel> \"4\"", shown[5]);
+        Assert.Contains("Player_right/lv_value <dfLabel> \"4\"", shown[6]);
+        Assert.Contains("Reward/Reward_2/Reward_value <dfLabel> \"+400\"", shown[6]);
+        Assert.Contains("reward_name_3 <dfLabel> \"Silverx200\"", shown[7]);
+        Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"1/3\"", shown[8]);
+        Assert.Contains("MainPanel/ProtectTime <dfLabel> \"01:59:", shown[8]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"protect_time_tip_5\"", shown[8]);
+        Stand.Role saved = Saved();
+        Assert.Equal(1, saved.ItemDebris[3063006]);
+        Assert.False(saved.ItemDebris.ContainsKey(3063005));
+        Assert.Contains(saved.Bag, i => i.TypeId == 3063005);
+        Assert.Equal(role[Prop.energy] - 2, saved[Prop.energy]);
+        Assert.Equal(50600, saved[Prop.silverCoin]);
+        Assert.Equal(980, saved[Prop.goldCoin]);
+        Assert.True(saved.DuobaoProtectUntil > Stand.Players.Now() + 7000);
+        Assert.Equal(0, saved.DuobaoUnread);
+    }
+
+    // The expedition's purchases and prize: a chance bought for the first order's gold (the count past the day's five); the prize
+    // hero changed from level 40, the rank prizes then showing its shards.
+    [Fact]
+    public void TheExpeditionSellsAChanceAndChangesItsPrize()
+    {
+        Player(40, r =>
+        {
+            r.LoulanDay = Stand.Players.Now() / 86400;
+            r.LoulanChances = 5;
+            r.LoulanRefreshes = 3;
+        });
+
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+            "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow\nclick ShowPrize\nwait 1\nshow").Split("== shown:");
+        Assert.Contains("Info/Times <dfLabel> \"6/5\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_buy_time_succ\"", shown[1]);
+        Assert.Contains("PrizeChange(Clone)/Icon1/UI_btn_splash(Clone)", shown[2]);
+        Assert.Contains("PrizeChange(Clone)/Des2 <dfLabel> \"CORTEGE_NAME_110013028\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"change_prize_success\"", shown[3]);
+        Assert.Contains("PrizeItem(Clone)/Des1 <dfLabel> \"CORTEGE_DEBRIS_NAME_110013028\"", shown[4]);
+        Stand.Role saved = Saved();
+        Assert.Equal(1, saved.LoulanBought);
+        Assert.Equal(6, saved.LoulanChances);
+        Assert.Equal(990, saved[Prop.goldCoin]);
+        Assert.Equal(2, saved.LoulanPrizeIndex);
+    }
+
+    // The snatch's ten robs: a role holding the shard (unprotected) is listed first; robbed until the shard is got, two energy a
+    // round; each round is in its reports; the shards only change hands.
+    [Fact]
+    public void TheSnatchRushesARoleRivalAndReportsEachRound()
+    {
+        Player(20);
+        Stand.Players players = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 20);
+        players.Accounts["rival"].Role.ItemDebris[3063006] = 5;
+        players.Save(state);
+        long energy = players.Accounts["fighter"].Role[Prop.energy];
+
+        string output = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
+            "click HorseSprite\nwait 2s\nclick zhangpeng_big_1\nclick zhangpeng_big_2\nclick zhangpeng_big_3\nwait 1\nshow\nclick qiangx10\nwait 1s\nshow");
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("enemy_info/name <dfLabel> \"Rival\"", shown[1]);
+        Assert.Contains("enemy_info/qiangx10 <dfButton>", shown[1]);
+        int rounds = shown[2].Split("sequal_Slot(Clone)/times").Length - 1;
+        Assert.InRange(rounds, 1, 10);
+        Stand.Role fighter = Saved(), rival = Saved("rival");
+        Assert.Equal(energy - 2 * rounds, fighter[Prop.energy]);
+        Assert.Equal(rounds, rival.DuobaoReports.Count);
+        Assert.Equal(rounds, rival.DuobaoUnread);
+        int mine, theirs;
+        fighter.ItemDebris.TryGetValue(3063006, out mine);
+        rival.ItemDebris.TryGetValue(3063006, out theirs);
+        Assert.Equal(5, mine + theirs);
+    }
 }
