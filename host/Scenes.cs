@@ -185,7 +185,8 @@ static class Scenes
     }
 
     // A touch where the newest camera that shows the object's box collider (its ray hits that collider first) shows it,
-    // raised on the newest GUI's first shown control, as the GUI hands a touch on no control to the screen under it.
+    // raised on the newest GUI's first shown control (if any), as the GUI hands a touch on no control to the screen under it,
+    // and as the touch Input reports (screens that cast their own rays).
     public static bool Tap(GameObject model)
     {
         BoxCollider box = model.GetComponents<BoxCollider>().Length > 0 ? model.GetComponents<BoxCollider>()[0] : null;
@@ -194,17 +195,21 @@ static class Scenes
             foreach (dfControl c in m.GetComponentsInChildren<dfControl>(false))
                 if (c.Parent == null && c.IsVisibleInHierarchy) { panel = c; break; }
         GameObject[] roots = Player.RootObjects();
-        for (int i = roots.Length - 1; box != null && panel != null && i >= 0; i--)
+        for (int i = roots.Length - 1; box != null && i >= 0; i--)
             foreach (Camera cam in roots[i].GetComponentsInChildren<Camera>(false))
             {
                 Vector3 p = cam.WorldToScreenPoint(box.transform.TransformPoint(box.center));
                 RaycastHit hit;
                 if (!cam.enabled || p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height
                     || !Physics.Raycast(cam.ScreenPointToRay(p), out hit) || hit.transform != model.transform) continue;
-                dfMouseEventArgs args = new dfMouseEventArgs(panel) { Position = new Vector2(p.x, p.y) };
-                panel.RaiseMouseDown(args);
-                panel.RaiseMouseUp(args);
-                panel.RaiseClick(args);
+                if (panel != null)
+                {
+                    dfMouseEventArgs args = new dfMouseEventArgs(panel) { Position = new Vector2(p.x, p.y) };
+                    panel.RaiseMouseDown(args);
+                    panel.RaiseMouseUp(args);
+                    panel.RaiseClick(args);
+                }
+                Input.Tap(new Vector2(p.x, p.y));
                 return true;
             }
         return false;

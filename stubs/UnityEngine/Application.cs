@@ -83,7 +83,7 @@ namespace UnityEngine
             return null;
         }
 
-        // A prefab in plain text: one object a line, "name: Component Component #tag @x,y,z (local position)", children indented under their parent.
+        // A prefab in plain text: one object a line, "name: Component Component #tag @x,y,z (local position) layer=N", children indented under their parent.
         static GameObject LoadPrefab(string file)
         {
             List<KeyValuePair<int, GameObject>> open = new List<KeyValuePair<int, GameObject>>();
@@ -102,6 +102,7 @@ namespace UnityEngine
                     foreach (string type in item.Substring(colon + 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                         if (type.StartsWith("#")) g.tag = type.Substring(1);
                         else if (type.StartsWith("@")) g.tr.localPosition = ParseVector(type.Substring(1));
+                        else if (type.StartsWith("layer=")) g.layer = int.Parse(type.Substring(6));
                         else if (type.Contains("=")) links.Add(new KeyValuePair<GameObject, string>(g, type));
                         else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
@@ -229,13 +230,17 @@ namespace UnityEngine
     public static class Input
     {
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static Touch[] touches { get { return new Touch[0]; } }
+        static Touch[] tap = new Touch[0];
+        static int tapFrame = -1;
+        public static Touch[] touches { get { return Time.frameCount == tapFrame ? tap : new Touch[0]; } }
         public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
         static KeyCode pressed;
         static int pressedFrame = -1;
         // Host hook: the key is down during the next frame only.
         public static void PressKey(KeyCode key) { pressed = key; pressedFrame = Time.frameCount + 1; }
         public static bool GetKeyDown(KeyCode key) { return key == pressed && Time.frameCount == pressedFrame; }
+        // Host hook: a finger lifts at the screen point during the next frame only.
+        public static void Tap(Vector2 position) { tap = new[] { new Touch { position = position, phase = TouchPhase.Ended } }; tapFrame = Time.frameCount + 1; }
         public static bool GetMouseButtonDown(int button) { return false; }
     }
 

@@ -3,6 +3,7 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -473,8 +474,8 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("jiuguan_view(Clone)/JiuGuanView(Clone)/RootPanel/UI/Bottom/RecruitBtn <dfButton>", shown[2]);
     }
 
-    // Job 88: the lantern gift's button on the main screen opens the free heroes to choose from, the day after the role's creation
-    // (a hero is chosen by tapping its model, which the host cannot do); closing returns to the main screen.
+    // Job 88: the lantern gift's button on the main screen opens the free heroes to choose from, the day after the role's creation;
+    // a tap on a hero's model picks it, and Confirm gives that hero once: the button leaves the main screen.
     [Fact]
     public void LanternGiftShowsTheFreeHeroes()
     {
@@ -484,13 +485,96 @@ public class ActivityJobTests : PlayerRun
             w.FreeCorteges.AddRange(new[] { 110011003, 110014031 });
         });
 
-        string output = Play("click cidengsongjia\nwait 1s\nshow\nclick close\nwait 1\nshow");
+        string output = Play("click cidengsongjia\nwait 1s\nshow\nclick \"1002(Clone)\"\nwait 1\nshow\nclick Confirm\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info0/Name <dfLabel> \"CORTEGE_NAME_110011003\"", shown[1]);
         Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_110014031\"", shown[1]);
         Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton> [disabled] [gray]", shown[1]);
-        Assert.DoesNotContain("CiDengSongJia(Clone)", shown[2]);
-        Assert.Contains("accout_fuli(Clone)/cidengsongjia <dfButton>", shown[2]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton>\n", shown[2]);
+        Assert.DoesNotContain("CiDengSongJia(Clone)", shown[3]);
+        Assert.DoesNotContain("accout_fuli(Clone)/cidengsongjia <dfButton>", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"prize_success\"", shown[3]);
+        Stand.Role role = Saved();
+        Assert.Equal(1, role[Prop.getFreeCortegeRecord]);
+        Assert.Contains(role.Corteges, c => c.TypeId == 110014031);
+    }
+}
+
+// The lantern gift's rule, through the game's own network layer against the server stand-in run in this process: the hero is
+// given once, and not on the role's creation day; a refusal shows the code's own tip.
+[Collection("GameScriptProxy")]
+public class ActivityRuleTests : IDisposable
+{
+    readonly Stand.Server server = new Stand.Server();
+    readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
+
+    public ActivityRuleTests()
+    {
+        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+        if (ResourceManager._sVersionControllIndex == null)
+            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
+        InitGameProxy.InitGameProxyImpl();
+        MsgHandler.RegistAllFun();
+        MsgHandler.RegistRequestFun(eMsgRequestType.WC_Wand_ReturnLooks, Receive);
+        server.Start(0);
+    }
+
+    public void Dispose()
+    {
+        MsgHandler.UnRegistRequestFun(eMsgRequestType.WC_Wand_ReturnLooks, Receive);
+        Network.Disconnect();
+        Network.ResetLoginStatus();
+        server.Stop();
+    }
+
+    void Receive(Dictionary<string, object> msg)
+    {
+        received.Add(msg);
+    }
+
+    static void Pump(Func<bool> done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            NetworkManager.Instance.Update();
+            Thread.Sleep(5);
+        }
+    }
+
+    // The claim's response type, and the tip the game shows for it.
+    int Claim(out string tip)
+    {
+        received.Clear();
+        Network.SendCommonMsg(eMsgEventID.TEAM_WC_EXEC, new Dictionary<string, object> { { "flag", "110014031" } });
+        Pump(() => received.Count > 0);
+        int response = received[0]["response_type"].ToInt();
+        tip = CommonUtil.GetTipString((int)eMsgRequestType.WC_Wand_ReturnLooks, response);
+        return response;
+    }
+
+    [Fact]
+    public void TheLanternHeroIsGivenOnceFromTheDayAfterCreation()
+    {
+        server.Players.FreeCorteges.Add(110014031);
+        LoginData data = new LoginData();
+        data.UserName = "lantern01";
+        data.PassWordMD5 = CommonUtil.StringToMD5("pw1234");
+        data.LoginAction = LoginData.LoginType.AccountLogin;
+        data.LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port };
+        Network.LoginGame(data);
+        Pump(() => Network.Status == NetworkStatus.Indide_Game);
+        Stand.Role role = server.Players.Get("lantern01").Role;
+        string tip;
+
+        Assert.Equal((int)eMsgResponseType.wrongTime, Claim(out tip));
+        Assert.Equal("The free hero can be chosen from tomorrow.", tip);
+        role.CreateTime -= 86400;
+        Assert.Equal(0, Claim(out tip));
+        Assert.Equal((int)eMsgResponseType.hasBeingUsed, Claim(out tip));
+        Assert.Equal("The free hero was already taken.", tip);
+        Assert.Single(role.Corteges, c => c.TypeId == 110014031);
     }
 }
