@@ -237,7 +237,7 @@ public class MainCityJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("EventPanel(Clone)/EventInformer <dfButton>", shown[1]);
         Assert.Contains("EventInformerPanel(Clone)/List/Event(Clone)/Title <dfLabel> \"EventInformerTitle1\"", shown[2]);
-        Assert.Equal(1, Count(shown[2], "Event(Clone)/Qianwang"));
+        Assert.True(1 == Count(shown[2], "Event(Clone)/Qianwang"), shown[2]);
         Assert.DoesNotContain("EventInformerPanel(Clone)", shown[3]);
     }
 
