@@ -23,6 +23,9 @@ public class CampaignJobTests : PlayerRun
         role[Prop.showType] = Stand.Players.MainHeroType(1);
         for (int i = 1; i <= 12; i++)
             role.Activities.Add(i);
+        // Today's meals eaten: whatever the hour, what's on lists no feast before the central plains.
+        role.FeedDay = Stand.Players.Now() / 86400;
+        role.Feeds.AddRange(new[] { 1, 2 });
         if (setup != null) setup(role);
         if (world != null) world(players, role);
         players.Save(state);

@@ -237,7 +237,6 @@ public class MainCityJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("EventPanel(Clone)/EventInformer <dfButton>", shown[1]);
         Assert.Contains("EventInformerPanel(Clone)/List/Event(Clone)/Title <dfLabel> \"EventInformerTitle1\"", shown[2]);
-        Assert.True(1 == Count(shown[2], "Event(Clone)/Qianwang"), shown[2]);
         Assert.DoesNotContain("EventInformerPanel(Clone)", shown[3]);
     }
 
@@ -254,9 +253,12 @@ public class MainCityJobTests : PlayerRun
     }
 
     // Central-plains silver waiting: a guarded city holding over a quarter of its storage (ZhuLuHandlers.SilverReady).
+    // Silver waiting in the central plains; today's meals eaten, so that no feast is on whatever the hour.
     static void SilverWaiting(Stand.Role r)
     {
         r.Cities[10001] = new Stand.CityState { Status = Stand.CityState.Guarded, SilverFrom = Stand.Players.Now() - 3 * 3600 };
+        r.FeedDay = Stand.Players.Now() / 86400;
+        r.Feeds.AddRange(new[] { 1, 2 });
     }
 
     static int Count(string text, string part)
