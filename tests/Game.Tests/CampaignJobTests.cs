@@ -57,16 +57,16 @@ public class CampaignJobTests : PlayerRun
 
     // Job 70: from the city gate, the first tollgate is fought (skipped to its end) and won: a star, the next tollgate open;
     // the map's one-star prize is taken; the tollgate is swept for the attempts left. A tollgate above the player's level
-    // says so.
+    // (map 2's last) says so.
     [Fact]
     public void ATollgateIsWonItsStarPrizeTakenAndItIsSwept()
     {
-        Player(20, 2);
+        Player(20, 2, r => r.Maps[2] = new Stand.MapState());
 
-        string output = Play(Gate + "show\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nshow\n" +
+        string output = Play(Gate + "click \"MainLevel(Clone)\" 1\nwait 1\nshow\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nshow\n" +
             "click StarBox\nwait 2\nclick \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange1/Button\"\nwait 1s\nshow\n" +
             "click SureButton\nclick \"SubLevel(Clone)\"\nwait 2\nclick MultiFight\nwait 3s\nshow\n" +
-            "click \"SweepPanel/Close\"\nclick \"SubLevel(Clone)\" 4\nwait 1\nshow");
+            "click \"SweepPanel/Close\"\nclick \"MainLevel(Clone)\" 2\nwait 1\nclick \"SubLevel(Clone)\" 3\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"0/4\"", shown[1]);

@@ -40,7 +40,7 @@ namespace Game.Tests
         // Boot, log in, the city gate, a tollgate (the nth of map 1) and its Fight button.
         string[] Fight(int nth, string script)
         {
-            return Shown(Play("click chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" " + nth + "\nwait 2\nclick Fight\nwait 5s\n" + script));
+            return Shown(Play("click chengmen/chengmen\nwait 1s\nclick \"MainLevel(Clone)\" 1\nwait 1\nclick \"SubLevel(Clone)\" " + nth + "\nwait 2\nclick Fight\nwait 5s\n" + script));
         }
 
         // Job 74: a tollgate fight played on the fight screen: auto on, triple speed, the first special tapped now and then (a tap
@@ -64,7 +64,7 @@ namespace Game.Tests
         }
 
         // Job 75: a win's rewards and level-up: exp, silver and level on the end screen, then the level-up screen, then back to
-        // the tollgates. A lost fight (the next tollgate's captain, at triple speed) shows the loss screen's advice and gives nothing.
+        // the tollgates. A lost fight (map 2's boss, at triple speed) shows the loss screen's advice and gives nothing.
         [Fact]
         public void AWinLevelsUpAndALossAdvises()
         {
@@ -72,11 +72,12 @@ namespace Game.Tests
             {
                 r.Corteges[0][Hero.curExp] = 450;
                 r.Tollgates[1021] = new Stand.TollgateState { MapId = 1, IsPassed = true, FightCount = 1 };
-                r.Tollgates[1031] = new Stand.TollgateState { MapId = 1 };
+                r.Maps[2] = new Stand.MapState();
+                r.Tollgates[2012] = new Stand.TollgateState { MapId = 2 };
             });
 
             string[] shown = Fight(1, "click Skip\nwait 3s\nshow\nclick continue_panel\nwait 3s\nshow\nclick ContinuePanel\nwait 3s\nshow\n" +
-                "click \"SubLevel(Clone)\" 3\nwait 2\nclick Fight\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow\n" +
+                "click \"MainLevel(Clone)\" 2\nwait 1\nclick \"SubLevel(Clone)\" 2\nwait 2\nclick Fight\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow\n" +
                 "click \"Sliced Sprite 1/continue_panel\"\nwait 3s\nshow");
 
             Assert.Contains("dengji_box/exp_add <dfLabel> \"+60\"", shown[1]);
@@ -94,8 +95,8 @@ namespace Game.Tests
             Assert.Equal(600, role.Corteges[0][Hero.nextExp]);
             Assert.Equal(50200, role[Prop.silverCoin]);
             Assert.Equal(54, role[Prop.strength]);
-            Assert.False(role.Tollgates[1031].IsPassed);
-            Assert.Equal(0, role.Tollgates[1031].FightCount);
+            Assert.False(role.Tollgates[2012].IsPassed);
+            Assert.Equal(0, role.Tollgates[2012].FightCount);
         }
 
         // Job 76: skipping a tollgate not yet passed calculates the fight offline (FightProcess.QuickFight) to its end: the
@@ -192,7 +193,7 @@ namespace Game.Tests
                 run.Until(() => run.Fight != null && run.Fight.IsProcessOn);
                 run.Click("Pause");
                 run.Click("Giveup");
-                run.Attack(1, 1031);
+                run.Attack(2, 2012);
                 run.Until(() => received.Count == 2);
                 MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, keep);
 

@@ -31,6 +31,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(1, role[Prop.gender]);
         Assert.Equal(1, role[Prop.mainGuideStep]);
         Assert.Equal(Stand.Players.MainHeroType(1), role.Corteges[0][Hero.typeId]);
+        Assert.Equal(41101, role.Corteges[0][Hero.bigAttackSkillId]);
     }
 
     // Job 14: after naming, the intro's story speaks with the role's name and goes on by clicks; Skip goes to the main city.
