@@ -151,6 +151,46 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(13, role[Prop.mainGuidPoint]);
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
+
+    // Job 15 from step 6 (a saved role at level 9, map 1's third stage won, VIP 2 for triple speed): the guide's pointers lead
+    // from the city gate to the fourth stage's fight, played to its win; the step ends, and back in the main city the next
+    // step's story and its new-function popup follow.
+    [Fact]
+    public void TheFourthBattleIsWonAndLeadsToTheHeroUpgradeStep()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 9, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 6;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 13;
+        pupil[Prop.subGuidPoint] = 4;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        foreach (int passed in new[] { 1011, 1021, 1031 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[1041] = new Stand.TollgateState { MapId = 1 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 3 };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow\nclick continue_panel\nwait 4s\nshow\n" +
+            "click \"StoryPanel(Clone)\"\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("scene hebian", shown[2]);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+300\"", shown[2]);
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Your hero can grow stronger still. Train him.\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"cortege_upgrade\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_5\"", shown[4]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(7, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1041].IsPassed);
+        Assert.Equal(14, role[Prop.mainGuidPoint]);
+        Assert.Equal(2, role[Prop.subGuidPoint]);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
