@@ -37,10 +37,10 @@ namespace Game.Tests
             players.Save(state);
         }
 
-        // Boot, log in, the city gate, a tollgate (the nth of map 1) and its Fight button.
-        string[] Fight(int nth, string script)
+        // Boot, log in, the city gate (on map 1 when another map is open), a tollgate (the nth of map 1) and its Fight button.
+        string[] Fight(int nth, string script, bool otherMap = false)
         {
-            return Shown(Play("click chengmen/chengmen\nwait 1s\nclick \"MainLevel(Clone)\" 1\nwait 1\nclick \"SubLevel(Clone)\" " + nth + "\nwait 2\nclick Fight\nwait 5s\n" + script));
+            return Shown(Play("click chengmen/chengmen\nwait 1s\n" + (otherMap ? "click \"MainLevel(Clone)\" 1\nwait 1\n" : "") + "click \"SubLevel(Clone)\" " + nth + "\nwait 2\nclick Fight\nwait 5s\n" + script));
         }
 
         // Job 74: a tollgate fight played on the fight screen: auto on, triple speed, the first special tapped now and then (a tap
@@ -78,7 +78,7 @@ namespace Game.Tests
 
             string[] shown = Fight(1, "click Skip\nwait 3s\nshow\nclick continue_panel\nwait 3s\nshow\nclick ContinuePanel\nwait 3s\nshow\n" +
                 "click \"MainLevel(Clone)\" 2\nwait 1\nclick \"SubLevel(Clone)\" 2\nwait 2\nclick Fight\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow\n" +
-                "click \"Sliced Sprite 1/continue_panel\"\nwait 3s\nshow");
+                "click \"Sliced Sprite 1/continue_panel\"\nwait 3s\nshow", true);
 
             Assert.Contains("dengji_box/exp_add <dfLabel> \"+60\"", shown[1]);
             Assert.Contains("dengji_box/lv_value <dfLabel> \"5\"", shown[1]);
