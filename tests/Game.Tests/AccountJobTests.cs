@@ -3,7 +3,6 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 
@@ -156,53 +155,16 @@ public class AccountJobTests : PlayerRun
 
 // The rules the account jobs rest on, through the game's own network layer against the server stand-in run in this process.
 [Collection("GameScriptProxy")]
-public class AccountRuleTests : IDisposable
+public class AccountRuleTests : ServerRun
 {
-    readonly Stand.Server server = new Stand.Server();
-    readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
     static readonly eMsgRequestType[] Replies =
     {
         eMsgRequestType.eRegisterAccount, eMsgRequestType.eRequestActivateAccount, eMsgRequestType.eChangePassword,
         eMsgRequestType.eCS_RegisterReal, eMsgRequestType.eTelephone,
     };
 
-    public AccountRuleTests()
+    public AccountRuleTests() : base(new[] { eMsgEventID.eMsgInsideGame }, Replies)
     {
-        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
-        if (ResourceManager._sVersionControllIndex == null)
-            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
-        InitGameProxy.InitGameProxyImpl();
-        MsgHandler.RegistAllFun();
-        MsgHandler.RegistEventFun(eMsgEventID.eMsgInsideGame, Receive);
-        foreach (eMsgRequestType r in Replies)
-            MsgHandler.RegistRequestFun(r, Receive);
-        server.Start(0);
-    }
-
-    public void Dispose()
-    {
-        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgInsideGame, Receive);
-        foreach (eMsgRequestType r in Replies)
-            MsgHandler.UnRegistRequestFun(r, Receive);
-        Network.Disconnect();
-        Network.ResetLoginStatus();
-        server.Stop();
-    }
-
-    void Receive(Dictionary<string, object> msg)
-    {
-        received.Add(msg);
-    }
-
-    static void Pump(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(10);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            NetworkManager.Instance.Update();
-            Thread.Sleep(5);
-        }
     }
 
     Dictionary<string, object> Enter(string name, string password, LoginData.LoginType type)

@@ -2,8 +2,6 @@ extern alias server;
 
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -504,44 +502,11 @@ public class ActivityJobTests : PlayerRun
 // The lantern gift's rule, through the game's own network layer against the server stand-in run in this process: the hero is
 // given once, and not on the role's creation day; a refusal shows the code's own tip.
 [Collection("GameScriptProxy")]
-public class ActivityRuleTests : IDisposable
+public class ActivityRuleTests : ServerRun
 {
-    readonly Stand.Server server = new Stand.Server();
-    readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
 
-    public ActivityRuleTests()
+    public ActivityRuleTests() : base(new eMsgEventID[0], eMsgRequestType.WC_Wand_ReturnLooks)
     {
-        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
-        if (ResourceManager._sVersionControllIndex == null)
-            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
-        InitGameProxy.InitGameProxyImpl();
-        MsgHandler.RegistAllFun();
-        MsgHandler.RegistRequestFun(eMsgRequestType.WC_Wand_ReturnLooks, Receive);
-        server.Start(0);
-    }
-
-    public void Dispose()
-    {
-        MsgHandler.UnRegistRequestFun(eMsgRequestType.WC_Wand_ReturnLooks, Receive);
-        Network.Disconnect();
-        Network.ResetLoginStatus();
-        server.Stop();
-    }
-
-    void Receive(Dictionary<string, object> msg)
-    {
-        received.Add(msg);
-    }
-
-    static void Pump(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(10);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            NetworkManager.Instance.Update();
-            Thread.Sleep(5);
-        }
     }
 
     // The claim's response type, and the tip the game shows for it.

@@ -1,9 +1,11 @@
 extern alias server;
 
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
@@ -168,5 +170,58 @@ public abstract class PlayerRun : IDisposable
                 return node.InnerText;
         }
         return key;
+    }
+}
+
+// A rule test class's game server stand-in, run in this process on 127.0.0.1, and the game's own network layer that joins
+// it; what arrives for the events and request types watched is collected in `received`.
+public abstract class ServerRun : IDisposable
+{
+    protected readonly Stand.Server server = new Stand.Server();
+    protected readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
+    readonly eMsgEventID[] events;
+    readonly eMsgRequestType[] requests;
+
+    protected ServerRun(eMsgEventID[] events, params eMsgRequestType[] requests)
+    {
+        this.events = events;
+        this.requests = requests;
+        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
+        if (ResourceManager._sVersionControllIndex == null)
+            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
+        InitGameProxy.InitGameProxyImpl();
+        foreach (eMsgEventID id in events)
+            MsgHandler.RegistEventFun(id, Receive);
+        foreach (eMsgRequestType r in requests)
+            MsgHandler.RegistRequestFun(r, Receive);
+        server.Start(0);
+    }
+
+    public void Dispose()
+    {
+        foreach (eMsgEventID id in events)
+            MsgHandler.UnRegistEventFun(id, Receive);
+        foreach (eMsgRequestType r in requests)
+            MsgHandler.UnRegistRequestFun(r, Receive);
+        Network.Disconnect();
+        Network.ResetLoginStatus();
+        server.Stop();
+    }
+
+    protected virtual void Receive(Dictionary<string, object> msg)
+    {
+        received.Add(msg);
+    }
+
+    // Runs the network layer until done holds (at most ten seconds).
+    protected static void Pump(Func<bool> done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(10);
+        while (!done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            NetworkManager.Instance.Update();
+            Thread.Sleep(5);
+        }
     }
 }

@@ -2,10 +2,8 @@ extern alias server;
 
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 
@@ -14,10 +12,8 @@ namespace Game.Tests
     // Logging in and entering the game (jobs 8 and 11) through the game's own network layer, against the
     // game server stand-in (stubs/GameServer) run in this process on 127.0.0.1.
     [Collection("GameScriptProxy")]
-    public class GameServerTests : IDisposable
+    public class GameServerTests : ServerRun
     {
-        readonly Stand.Server server = new Stand.Server();
-        readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
         static readonly eMsgEventID[] Watched =
         {
             eMsgEventID.eMsgLoginResponse, eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgGetMapList,
@@ -26,35 +22,14 @@ namespace Game.Tests
             eMsgEventID.gsKeepAlive,
         };
 
-        public GameServerTests()
+        public GameServerTests() : base(Watched, eMsgRequestType.eMsgServerConfig)
         {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Game.csproj")))
-                dir = Path.GetDirectoryName(dir);
-            UnityEngine.Player.ResourcesRoot = Path.Combine(dir, "Resources");
-            if (ResourceManager._sVersionControllIndex == null)
-                ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
-            InitGameProxy.InitGameProxyImpl();
-            foreach (eMsgEventID id in Watched)
-                MsgHandler.RegistEventFun(id, Receive);
-            MsgHandler.RegistRequestFun(eMsgRequestType.eMsgServerConfig, Receive);
-            server.Start(0);
-        }
-
-        public void Dispose()
-        {
-            foreach (eMsgEventID id in Watched)
-                MsgHandler.UnRegistEventFun(id, Receive);
-            MsgHandler.UnRegistRequestFun(eMsgRequestType.eMsgServerConfig, Receive);
-            Network.Disconnect();
-            Network.ResetLoginStatus();
-            server.Stop();
         }
 
         // Being kicked or forced out disconnects, as MainUIHandle.RecvKickPlayerMsg / RecvForceQuitMsg do.
-        void Receive(Dictionary<string, object> msg)
+        protected override void Receive(Dictionary<string, object> msg)
         {
-            received.Add(msg);
+            base.Receive(msg);
             int id = msg["event_id"].ToInt();
             if (id == (int)eMsgEventID.eMsgKickPlayer || id == (int)eMsgEventID.eMsgForceQuitResponse)
                 Network.Disconnect();
@@ -66,17 +41,6 @@ namespace Game.Tests
                 if (received[i]["event_id"].ToInt() == (int)id)
                     return received[i];
             return null;
-        }
-
-        static void Pump(Func<bool> done)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(10);
-            while (!done())
-            {
-                Assert.True(DateTime.UtcNow < end, "timed out");
-                NetworkManager.Instance.Update();
-                Thread.Sleep(5);
-            }
         }
 
         LoginData Account(string name, string passwordMd5, LoginData.LoginType type)

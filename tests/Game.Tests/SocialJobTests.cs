@@ -3,7 +3,6 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -223,39 +222,15 @@ public class SocialJobTests : PlayerRun
 // The rules the duel, the report and the boss-assist mail rest on, through the game's own network layer against the server
 // stand-in run in this process.
 [Collection("GameScriptProxy")]
-public class SocialRuleTests : IDisposable
+public class SocialRuleTests : ServerRun
 {
-    readonly Stand.Server server = new Stand.Server();
-    readonly List<Dictionary<string, object>> received = new List<Dictionary<string, object>>();
     static readonly eMsgRequestType[] Replies =
     {
         eMsgRequestType.compareFightResult, eMsgRequestType.compareMailResult, eMsgRequestType.roleReportMsg, eMsgRequestType.eliteBossAttackRequest,
     };
 
-    public SocialRuleTests()
+    public SocialRuleTests() : base(new eMsgEventID[0], Replies)
     {
-        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
-        if (ResourceManager._sVersionControllIndex == null)
-            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new Dictionary<string, string>() };
-        InitGameProxy.InitGameProxyImpl();
-        MsgHandler.RegistAllFun();
-        foreach (eMsgRequestType r in Replies)
-            MsgHandler.RegistRequestFun(r, Receive);
-        server.Start(0);
-    }
-
-    public void Dispose()
-    {
-        foreach (eMsgRequestType r in Replies)
-            MsgHandler.UnRegistRequestFun(r, Receive);
-        Network.Disconnect();
-        Network.ResetLoginStatus();
-        server.Stop();
-    }
-
-    void Receive(Dictionary<string, object> msg)
-    {
-        received.Add(msg);
     }
 
     Stand.Role Enter(string name)
@@ -269,17 +244,6 @@ public class SocialRuleTests : IDisposable
         Network.LoginGame(data);
         Pump(() => Network.Status == NetworkStatus.Indide_Game);
         return server.Players.Get(name).Role;
-    }
-
-    static void Pump(Func<bool> done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(10);
-        while (!done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            NetworkManager.Instance.Update();
-            Thread.Sleep(5);
-        }
     }
 
     // The response type of the reply to a request sent in the game.

@@ -1,7 +1,6 @@
 extern alias server;
 
 using System;
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 using Stand = server::GameServer;
@@ -197,34 +196,11 @@ public class TutorialJobTests : PlayerRun
 // the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, and a battle step ends
 // with a won tollgate fight only.
 [Collection("GameScriptProxy")]
-public class TutorialRulesTests : IDisposable
+public class TutorialRulesTests : ServerRun
 {
-    readonly Stand.Server server = new Stand.Server();
-    readonly System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> received =
-        new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
-
-    public TutorialRulesTests()
+    public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST)
     {
-        UnityEngine.Player.ResourcesRoot = Path.Combine(GameRun.Repo, "Resources");
-        if (ResourceManager._sVersionControllIndex == null)
-            ResourceManager._sVersionControllIndex = new VersionControllIndex { FileMD5Map = new System.Collections.Generic.Dictionary<string, string>() };
-        InitGameProxy.InitGameProxyImpl();
-        MsgHandler.RegistEventFun(eMsgEventID.eMsgCommonTriggerInfo, received.Add);
-        MsgHandler.RegistEventFun(eMsgEventID.eMsgEventID_FightData, received.Add);
-        MsgHandler.RegistRequestFun(eMsgRequestType.MsgPutOnCortegeReq, received.Add);
-        MsgHandler.RegistRequestFun(eMsgRequestType.FIGHT_MSG_REQUEST, received.Add);
-        server.Start(0);
-    }
-
-    public void Dispose()
-    {
-        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgCommonTriggerInfo, received.Add);
-        MsgHandler.UnRegistEventFun(eMsgEventID.eMsgEventID_FightData, received.Add);
-        MsgHandler.UnRegistRequestFun(eMsgRequestType.MsgPutOnCortegeReq, received.Add);
-        MsgHandler.UnRegistRequestFun(eMsgRequestType.FIGHT_MSG_REQUEST, received.Add);
-        Network.Disconnect();
-        Network.ResetLoginStatus();
-        server.Stop();
     }
 
     void Send(eMsgEventID id, int replies, params object[] fields)
