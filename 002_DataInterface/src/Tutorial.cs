@@ -74,9 +74,10 @@ public class Tutorial : MonoBehaviour
     public enum eClickUI { eClickShenwangShop1 = 3 }
     // Scenarios of extra 12 (ExtraEquipUpgrade, TutorialID.PanelGuid).
     public enum ePanelGuidStage { EquipDetailInfo = 1, EquipRefine = 2, EquipRefineGuide = 12 }
-    // No extra below handles these yet: they take unused extra ids.
-    public enum Activity { CHAMPION_ARENA = 14, FUSION = 15 }
-    public enum ChampionArena { CORTEGE_JINJIE = 1 }
+    // CHAMPION_ARENA is extra 10 (ExtraBattleLose), whose scenario 5 presses the advance screen's confirm; no extra
+    // below handles FUSION yet: it takes an unused extra id.
+    public enum Activity { CHAMPION_ARENA = 10, FUSION = 15 }
+    public enum ChampionArena { CORTEGE_JINJIE = 5 }
     public enum Fusion { OTHER_WU = 1 }
 
     public delegate void CallbackFunc(int attr = 0);

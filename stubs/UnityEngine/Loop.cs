@@ -63,6 +63,8 @@ namespace UnityEngine
             Time.deltaTime = deltaTime * Time.timeScale;
             clock += (double)deltaTime * Time.timeScale;
             Time.time = (float)clock;
+            // Input between frames acts as in Unity's Update: what it destroyed is gone before the new frame's starts.
+            DestroyPending();
             RunStarts();
             float frameDelta = Time.deltaTime;
             while (fixedClock + Time.fixedDeltaTime <= clock + 1e-6)

@@ -190,6 +190,54 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(14, role[Prop.mainGuidPoint]);
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
+
+    // Job 15, extra 10, for a returning role (past the main tutorial) at level 5, VIP 2, a second hero in the lineup and its
+    // duplicate: the first lost fight (map 2's boss, at triple speed) points at the loss screen's advice; the shades lead to
+    // the lineup, the second hero, its details and its advance screen, whose confirm advances the hero and records the extra.
+    [Fact]
+    public void AFirstLostFightGuidesToTheLineupAndAHerosAdvance()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 5, 50000, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil.Activities.Remove(10);
+        pupil[Prop.vipLevel] = 2;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        recruit[Hero.level] = 5;
+        pupil.Corteges.Add(recruit);
+        int[] specials = { 41101, 41102, 41303 };
+        for (int i = 0; i < 3; i++)
+        {
+            pupil.Corteges[0][Hero.bigAttackSkillId + 2 * i] = specials[i];
+            pupil.Corteges[0][Hero.bigAttackSkillLevel + 2 * i] = 1;
+        }
+        pupil.Corteges.Add(players.NewCortege(110013028));
+        pupil.Tollgates[1011].IsPassed = true;
+        pupil.Tollgates[1011].FightCount = 1;
+        pupil.Tollgates[1021] = new Stand.TollgateState { MapId = 1, IsPassed = true, FightCount = 1 };
+        pupil.Maps[2] = new Stand.MapState();
+        pupil.Tollgates[2012] = new Stand.TollgateState { MapId = 2 };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" 2\nwait 2\nclick Fight\nwait 4s\n" +
+            "click SpeedSprite\nclick SpeedSprite\nwait 24s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("FightEndFail(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_battle_lose_tip\"", shown[1]);
+        Assert.Contains("FightEndFail(Clone)/Sliced Sprite 1/advice_tip_1 <dfLabel> \"Try again\"", shown[1]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("LineupView(Clone)/HeroListPanel/HeroList/HeroCell2/AddHero <dfSprite>", shown[2]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
+        Assert.Contains("HeroUIPanel(Clone)/RootPanel/HERO_RootPanel/HERO_jinjieButton <dfButton>", shown[3]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.Contains("HERO_jinjieMainPanel/HERO_jinjieCard/HERO_jinjieCardNumber <dfLabel> \"1/1\"", shown[4]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[5]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Contains(10, role.Activities);
+        Assert.Equal(1, role.FindCortege(recruit.Id).Advance);
+        Assert.False(role.Tollgates[2012].IsPassed);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
