@@ -40,7 +40,7 @@ public enum TutorialPosi
 /// <summary>ExtraFirstHeroRank scenario that starts the ranking fight from its callback.</summary>
 public enum PosiExtra
 {
-    BattleFight = 1,
+    BattleFight = 2,
 }
 
 public enum QuestType

@@ -238,6 +238,57 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(1, role.FindCortege(recruit.Id).Advance);
         Assert.False(role.Tollgates[2012].IsPassed);
     }
+
+    // Job 15, extras 8, 9 and 1, for a returning role (past the main tutorial, level 30, in a family, the invasion's bosses
+    // up, three heroes in the lineup): the family home's first visit walks through its five tips; the invasion's first
+    // visit points at its skill button and then the skill setup; the hero rank's first visit shows its three tips and taps
+    // a rival, whose panel points at Fight. Each extra's end is recorded, and the family's second visit shows no guide.
+    [Fact]
+    public void AReturningRolesFirstFamilyInvasionAndHeroRankVisitsAreGuidedOnce()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 30, 50000, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil.Activities.RemoveAll(a => a == 1 || a == 8 || a == 9);
+        pupil.ClanId = 1;
+        players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = pupil.Id, Rank = 4 } } });
+        long now = Stand.Players.Now();
+        for (int tag = 1; tag <= 5; tag++)
+            players.ManyiBosses.Add(new Stand.ManyiBoss { Tag = tag, Day = now / 86400, ProduceTime = now - 60, Hp = 20000, MaxHp = 20000 });
+        pupil.FeedDay = now / 86400;
+        pupil.Feeds.AddRange(new[] { 1, 2 });
+        for (int order = 2; order <= 3; order++)
+        {
+            Stand.Cortege hero = players.NewCortege(110013000 + order);
+            hero[Hero.level] = 30;
+            hero[Hero.equipOrder] = order;
+            pupil.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick zhucheng_bingying/bingying\nwait 5s\nshow\nclick Tutorial_Trigger\nwait 1\n" +
+            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s\nclick BackButton\nwait 4s\n" +
+            "click EventInformer\nwait 1\nclick Qianwang\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nclick GoBack\nwait 4s\n" +
+            "click zhucheng_bingying/bingying\nwait 5s\nshow\nclick BackButton\nwait 4s\nclick zhuchengdiaoxiang\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1\nshow\n" +
+            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip1\"", shown[1]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip5\"", shown[2]);
+        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_1\"", shown[3]);
+        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_2\"", shown[4]);
+        Assert.Contains("Manyi(Clone)/ManYiPanel/SkillConfigTreePanel(Clone) <dfPanel>", shown[4]);
+        Assert.Contains("scene juntuan", shown[5]);
+        Assert.DoesNotContain("Tutorial", shown[5]);
+        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"challengeable\"", shown[6]);
+        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"top_three\"", shown[7]);
+        Assert.Contains("HeroRanking(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
+        Assert.Contains("HeroRanking(Clone)/RootPanel/HeroVS(Clone)/FightBtn <dfButton>", shown[8]);
+        Assert.Contains("scene gongdian", shown[9]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Contains(8, role.Activities);
+        Assert.Contains(9, role.Activities);
+        Assert.Contains(1, role.Activities);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
