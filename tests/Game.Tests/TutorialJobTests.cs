@@ -289,6 +289,49 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains(9, role.Activities);
         Assert.Contains(1, role.Activities);
     }
+
+    // Job 15, extras 6 and 13, for a returning role (level 20, three of map 1's stars unspent, Luoyang taken): the central
+    // plains' first visit points at the official rank and twice at its upgrade; the second upgrade opens Xuchang (10002),
+    // which ends extra 6 and starts 13; the new city's first tap ends 13. The next login's visit closes extra 6 without a
+    // shade and records it.
+    [Fact]
+    public void TheCentralPlainsFirstVisitGuidesTheRankUpToANewCityOnce()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 20, 50000, 1000);
+        Stand.Role r = players.Accounts["pupil"].Role;
+        r.Activities.Remove(6);
+        r.FeedDay = Stand.Players.Now() / 86400;
+        r.Feeds.AddRange(new[] { 1, 2 });
+        r.Tollgates[1011].IsPassed = true;
+        r.Tollgates[1011].FightCount = 1;
+        r.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
+        r.Maps[1].StarCount = 4;
+        r[Prop.officialLevel] = 1;
+        r[Prop.tollgateStarsUsed] = 1;
+        Stand.Cortege guard = players.NewCortege(110013020);
+        guard[Hero.taishouOrder] = 10001;
+        r.Corteges.Add(guard);
+        r.Cities[10001] = new Stand.CityState { Status = Stand.CityState.Guarded, GuardId = guard.Id, SilverFrom = Stand.Players.Now() - 3 * 3600 };
+        players.Save(state);
+        const string ToPlains = "wait 4s\nclick EventInformer\nwait 1\nclick Qianwang\nwait 2s\nshow\n";
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + ToPlains + "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1s\nshow\nclick level_hint_panel/Button\nclick 10002\nwait 1s\nlog", null, state);
+        string again = GameRun.Run(GameRun.Login("pupil", "pw1234") + ToPlains + "wait 1s", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ZhuLu_View(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("ZhuLu_View(Clone)/root_panel/officer(Clone)/panel/UpgradeBtn <dfButton>", shown[2]);
+        Assert.Contains("ZhuLu_View(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("ZhuLu_View(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[4]);
+        Assert.Equal(2, Regex.Matches(output, "tutorial: Pupil main step 1000, extra 1000").Count);
+        Assert.DoesNotContain("Tutorial_Shade", again);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(3, role[Prop.officialLevel]);
+        Assert.Equal(Stand.CityState.Opened, role.Cities[10002].Status);
+        Assert.Contains(6, role.Activities);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
