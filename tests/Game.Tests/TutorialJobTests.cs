@@ -239,18 +239,16 @@ public class TutorialJobTests : PlayerRun
         Assert.False(role.Tollgates[2012].IsPassed);
     }
 
-    // Job 15, extras 8, 9 and 1, for a returning role (past the main tutorial, level 30, in a family, the invasion's bosses
-    // up, three heroes in the lineup): the family home's first visit walks through its five tips; the invasion's first
-    // visit points at its skill button and then the skill setup; the hero rank's first visit shows its three tips and taps
-    // a rival, whose panel points at Fight. Each extra's end is recorded, and the family's second visit shows no guide.
+    // Job 15, extras 9 and 1, for a returning role (past the main tutorial, level 30, the invasion's bosses up, three heroes
+    // in the lineup): the invasion's first visit points at its skill button and then the skill setup, and its second visit
+    // shows no guide; the hero rank's first visit shows its three tips and taps a rival, whose panel points at Fight. Each
+    // extra's end is recorded.
     [Fact]
-    public void AReturningRolesFirstFamilyInvasionAndHeroRankVisitsAreGuidedOnce()
+    public void AReturningRolesFirstInvasionAndHeroRankVisitsAreGuidedOnce()
     {
         Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 30, 50000, 1000);
         Stand.Role pupil = players.Accounts["pupil"].Role;
-        pupil.Activities.RemoveAll(a => a == 1 || a == 8 || a == 9);
-        pupil.ClanId = 1;
-        players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = pupil.Id, Rank = 4 } } });
+        pupil.Activities.RemoveAll(a => a == 1 || a == 9);
         long now = Stand.Players.Now();
         for (int tag = 1; tag <= 5; tag++)
             players.ManyiBosses.Add(new Stand.ManyiBoss { Tag = tag, Day = now / 86400, ProduceTime = now - 60, Hp = 20000, MaxHp = 20000 });
@@ -264,28 +262,24 @@ public class TutorialJobTests : PlayerRun
             pupil.Corteges.Add(hero);
         }
         players.Save(state);
+        const string ToInvasion = "click EventInformer\nwait 1\nclick Qianwang\nwait 2s\nshow\n";
 
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick zhucheng_bingying/bingying\nwait 5s\nshow\nclick Tutorial_Trigger\nwait 1\n" +
-            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s\nclick BackButton\nwait 4s\n" +
-            "click EventInformer\nwait 1\nclick Qianwang\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nclick GoBack\nwait 4s\n" +
-            "click zhucheng_bingying/bingying\nwait 5s\nshow\nclick BackButton\nwait 4s\nclick zhuchengdiaoxiang\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1\nshow\n" +
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\n" + ToInvasion + "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\n" +
+            "click GoBack\nwait 4s\n" + ToInvasion + "click GoBack\nwait 4s\nclick zhuchengdiaoxiang\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1\nshow\n" +
             "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip1\"", shown[1]);
-        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip5\"", shown[2]);
-        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_1\"", shown[3]);
-        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_2\"", shown[4]);
-        Assert.Contains("Manyi(Clone)/ManYiPanel/SkillConfigTreePanel(Clone) <dfPanel>", shown[4]);
-        Assert.Contains("scene juntuan", shown[5]);
-        Assert.DoesNotContain("Tutorial", shown[5]);
-        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"challengeable\"", shown[6]);
-        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"top_three\"", shown[7]);
-        Assert.Contains("HeroRanking(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
-        Assert.Contains("HeroRanking(Clone)/RootPanel/HeroVS(Clone)/FightBtn <dfButton>", shown[8]);
-        Assert.Contains("scene gongdian", shown[9]);
+        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_1\"", shown[1]);
+        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_2\"", shown[2]);
+        Assert.Contains("Manyi(Clone)/ManYiPanel/SkillConfigTreePanel(Clone) <dfPanel>", shown[2]);
+        Assert.Contains("Manyi(Clone)/ManYiPanel <dfPanel>", shown[3]);
+        Assert.DoesNotContain("Tutorial", shown[3]);
+        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"challengeable\"", shown[4]);
+        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"top_three\"", shown[5]);
+        Assert.Contains("HeroRanking(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
+        Assert.Contains("HeroRanking(Clone)/RootPanel/HeroVS(Clone)/FightBtn <dfButton>", shown[6]);
+        Assert.Contains("scene gongdian", shown[7]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Contains(8, role.Activities);
         Assert.Contains(9, role.Activities);
         Assert.Contains(1, role.Activities);
     }
@@ -331,6 +325,68 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(3, role[Prop.officialLevel]);
         Assert.Equal(Stand.CityState.Opened, role.Cities[10002].Status);
         Assert.Contains(6, role.Activities);
+    }
+
+    // Job 15, the level-up popup (extra 777) and extra 8, for a returning role at level 21 in a family, a tollgate's exp short
+    // of level 22 (VIP 2 to skip the fight): the won fight's level-up brings the family's new-function popup to the tollgate
+    // screen; Goto leads to the main city, whose pointer leads to the family home; its first visit walks through its five tips
+    // and records the extra.
+    [Fact]
+    public void ALevelUpPopupLeadsToTheFamilyWhoseFirstVisitIsGuided()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 21, 50000, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil.Activities.Remove(8);
+        pupil[Prop.vipLevel] = 2;
+        pupil.Corteges[0][Hero.curExp] = 2095;
+        pupil.Tollgates[1011].IsPassed = true;
+        pupil.Tollgates[1011].FightCount = 1;
+        pupil.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
+        pupil.ClanId = 1;
+        players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = pupil.Id, Rank = 4 } } });
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" 2\nwait 2\nclick Fight\nwait 5s\nclick Skip\nwait 3s\n" +
+            "click continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\nclick Tutorial_NewGameplayGoto\nwait 4s\nshow\nclick Tutorial_Trigger\nwait 5s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_22\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_22\"", shown[1]);
+        Assert.Contains("MainManager/MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("scene juntuan", shown[3]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip1\"", shown[3]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip5\"", shown[4]);
+        Assert.DoesNotContain("Tutorial", shown[5]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(22, role[Prop.Level]);
+        Assert.Contains(8, role.Activities);
+    }
+
+    // Job 15, extra 12, for a returning role at level 38 holding a helmet at level 50: the helmet's detail points at the
+    // refine tab, and the refine screen's four tips follow; the last records the extra.
+    [Fact]
+    public void ALevelFiftyItemsDetailGuidesToItsRefine()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 38, 50000, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil.Activities.Remove(12);
+        Stand.ItemHandlers.Give(players, pupil, 2021001, 1);
+        Stand.BagItem helmet = pupil.Bag.Find(i => i.TypeId == 2021001);
+        helmet[server::ItemPropertyDef.level] = 50;
+        Stand.ItemHandlers.Restat(helmet);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick zhuangbei\nwait 5\nclick Armet\nwait 5\nclick InfoPic\nwait 5\nshow\n" +
+            "click Tutorial_Trigger\nwait 5\nshow\nclick Tutorial_Trigger\nwait 5\nclick Tutorial_Trigger\nwait 5\nclick Tutorial_Trigger\nwait 5\nshow\nclick Tutorial_Trigger\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_equip_upgrade_tip_1\"", shown[1]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_equip_upgrade_tip_2\"", shown[2]);
+        Assert.Contains("EquipRefinePanel", shown[2]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_equip_upgrade_tip_5\"", shown[3]);
+        Assert.DoesNotContain("Tutorial", shown[4]);
+        Assert.Contains(12, Stand.Players.Load(state).Accounts["pupil"].Role.Activities);
     }
 }
 
