@@ -45,9 +45,10 @@ public class eEvent
 }
 
 /// <summary>
-/// Activity list kinds sent as "type" by ActivityListUIHandleBase.OnActivityOpen (1 daily, 2 trial).
+/// Activity list kinds sent as "type" by ActivityListUIHandleBase.OnActivityOpen (1 daily, 2 trial); the sangumaolu
+/// popup's Goto opens this one, whose list (RichangListUIHandle) carries extra 7's pointer.
 /// </summary>
 public class huodongType
 {
-    public const int HUODONG_GUOGUANZHANJIANG = 2;
+    public const int HUODONG_GUOGUANZHANJIANG = 1;
 }

@@ -388,6 +388,41 @@ public class TutorialJobTests : PlayerRun
         Assert.DoesNotContain("Tutorial", shown[4]);
         Assert.Contains(12, Stand.Players.Load(state).Accounts["pupil"].Role.Activities);
     }
+
+    // Job 15, the level-up popup (extra 777) at level 37 and extra 7, for a returning role at level 36 with a famed hero (quality
+    // 1) advanced four times, a tollgate's exp short of level 37 (VIP 2 to skip the fight): the level-up brings the sangumaolu
+    // popup; Goto opens the daily list, whose pointer opens the sangumaolu visit and records the extra.
+    [Fact]
+    public void TheLevelThirtySevenPopupLeadsToTheSangumaoluVisit()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 36, 50000, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil.Activities.Remove(7);
+        pupil[Prop.vipLevel] = 2;
+        pupil.Corteges[0][Hero.curExp] = 3595;
+        pupil.Tollgates[1011].IsPassed = true;
+        pupil.Tollgates[1011].FightCount = 1;
+        pupil.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
+        pupil.FeedDay = Stand.Players.Now() / 86400;
+        pupil.Feeds.AddRange(new[] { 1, 2 });
+        Stand.Cortege famed = players.NewCortege(110013001);
+        famed[Hero.advanceLevel] = 4;
+        pupil.Corteges.Add(famed);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" 2\nwait 2\nclick Fight\nwait 5s\nclick Skip\nwait 3s\n" +
+            "click continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\nclick Tutorial_NewGameplayGoto\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"sangumaolu\"", shown[1]);
+        Assert.Contains("ActivityView(Clone)/RootPanel/BackBtn <dfButton>", shown[2]);
+        Assert.Contains("ActivityView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"1/1\"", shown[3]);
+        Assert.DoesNotContain("Tutorial", shown[3]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(37, role[Prop.Level]);
+        Assert.Contains(7, role.Activities);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
