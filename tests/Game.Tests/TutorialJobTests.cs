@@ -190,6 +190,93 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(14, role[Prop.mainGuidPoint]);
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
+
+    // A saved role at level 9 past map 1's fourth stage, at this main step and guide point, its recruit in the lineup, VIP 2 for
+    // triple speed; map 1's stages before `open` passed and `open` open.
+    static Stand.Players SavedPupil(string state, int step, int point, int sub, long exp, int open)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 9, 50000, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = step;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = point;
+        pupil[Prop.subGuidPoint] = sub;
+        pupil.Corteges[0][Hero.curExp] = exp;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        for (int passed = 1011; passed < open; passed += 10)
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[open] = new Stand.TollgateState { MapId = 1 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = (open - 1011) / 10 };
+        return players;
+    }
+
+    // Job 15 from step 10: the pointers lead from the city gate to map 1's fifth stage and its Fight; the guide pauses the fight
+    // for its auto-fight tip, whose tap turns auto on; the won fight ends the step, and back in the main city the equipment
+    // step's story and its new-function popup follow.
+    [Fact]
+    public void TheFifthBattlesAutoFightTipAndWinLeadToTheEquipmentStep()
+    {
+        SavedPupil(state, 10, 16, 6, 300, 1051).Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\nshow\nclick Tutorial_Trigger\nwait 14s\nshow\n" +
+            "click continue_panel\nwait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("scene changcheng", shown[2]);
+        Assert.Contains("FightUI(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"autofight_tutorial\"", shown[2]);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+250\"", shown[3]);
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"equipment_qianghua\"", shown[5]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_15\"", shown[5]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(11, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1051].IsPassed);
+        Assert.Equal(17, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 11 (a sword in the bag, ten upgrade stones): the popup's Goto leads to the lineup, whose pointers put the
+    // sword on, open it and auto-upgrade it (the guide's trigger has the server upgrade it); the pointers close the sword and
+    // the lineup, and lead from the city gate to map 1's sixth stage, whose won fight ends the sixth battle step.
+    [Fact]
+    public void TheEquipmentStepUpgradesTheSwordAndLeadsToTheSixthBattle()
+    {
+        Stand.Players players = SavedPupil(state, 11, 17, 3, 550, 1061);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.silverCoin] = 51000;
+        long sword = Stand.ItemHandlers.Give(players, pupil, 2011001, 1).Id;
+        Stand.ItemHandlers.Give(players, pupil, 1090001, 10);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nclick Tutorial_NewGameplayGoto\n" +
+            "wait 1s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\n" +
+            "wait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[1]);
+        Assert.Contains("LineupView(Clone)/HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"ITEM_NAME_2011001\"", shown[2]);
+        Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/AttrPanel/attr0/CurValue <dfLabel> \"200\"", shown[3]);
+        Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/consume/CurCopper <dfLabel> \"1/0\"", shown[3]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.DoesNotContain("LineupView(Clone)", shown[4]);
+        Assert.Contains("scene qiuling", shown[5]);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+300\"", shown[5]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(13, role[Prop.mainGuideStep]);
+        Assert.Equal(11, role.FindItem(sword)[server::ItemPropertyDef.level]);
+        Assert.Equal(1, role.FindItem(sword)[server::ItemPropertyDef.equipOrder]);
+        Assert.Equal(0, role.CountOf(1090001));
+        Assert.Equal(51000 - 11000 + 1200, role[Prop.silverCoin]);
+        Assert.True(role.Tollgates[1061].IsPassed);
+        Assert.Equal(19, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
