@@ -286,7 +286,7 @@ public class TutorialJobTests : PlayerRun
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.upgradeEquip)
     {
     }
 
@@ -319,8 +319,8 @@ public class TutorialRulesTests : ServerRun
             "skill_series", "|", "is_win", win);
     }
 
-    [Fact]
-    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    // Logs pupil in through the game's network layer; the role as the server keeps it.
+    Stand.Role LogIn()
     {
         LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
             LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
@@ -332,7 +332,13 @@ public class TutorialRulesTests : ServerRun
             NetworkManager.Instance.Update();
             System.Threading.Thread.Sleep(5);
         }
-        Stand.Role role = server.Players.Get("pupil").Role;
+        return server.Players.Get("pupil").Role;
+    }
+
+    [Fact]
+    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    {
+        Stand.Role role = LogIn();
         Stand.Cortege recruit = server.Players.NewCortege(110013028);
         role.Corteges.Add(recruit);
         role[Prop.mainGuideStep] = 3;
@@ -352,5 +358,27 @@ public class TutorialRulesTests : ServerRun
         Fight(true);
         Assert.Equal(5, role[Prop.mainGuideStep]);
         Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
+    }
+
+    // The equipment step auto-upgrades only the role's worn equipment it names: a piece in the bag is refused and the step stays.
+    [Fact]
+    public void TheEquipmentStepUpgradesOnlyTheRolesWornEquipment()
+    {
+        Stand.Role role = LogIn();
+        Stand.BagItem sword = Stand.ItemHandlers.Give(server.Players, role, 2011001, 1);
+        Stand.ItemHandlers.Give(server.Players, role, 1090001, 10);
+        role[Prop.mainGuideStep] = 11;
+        role[Prop.silverCoin] = 50000;
+
+        Trigger(11, sword.Id, 1);
+        Assert.Equal((int)eMsgResponseType.noItem, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(11, role[Prop.mainGuideStep]);
+        Assert.Equal(1, sword[server::ItemPropertyDef.level]);
+        sword[server::ItemPropertyDef.equipOrder] = 1;
+        Trigger(11, sword.Id, 2);
+        Assert.Equal(12, received[received.Count - 2]["main_guide_step"].ToInt());
+        Assert.Equal(11, received[received.Count - 1]["new_level"].ToInt());
+        Assert.Equal(12, role[Prop.mainGuideStep]);
+        Assert.Equal(0, role.CountOf(1090001));
     }
 }
