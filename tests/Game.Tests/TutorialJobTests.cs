@@ -219,7 +219,7 @@ public class TutorialJobTests : PlayerRun
     [Fact]
     public void TheFifthBattlesAutoFightTipAndWinLeadToTheEquipmentStep()
     {
-        SavedPupil(state, 10, 16, 6, 300, 1051).Save(state);
+        SavedPupil(state, 10, 16, 10, 300, 1051).Save(state);
 
         string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
             "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\nshow\nclick Tutorial_Trigger\nwait 14s\nshow\n" +
