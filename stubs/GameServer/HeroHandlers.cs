@@ -95,18 +95,23 @@ namespace GameServer
         // (1 attack, 2 defence, 3 both: skill_base column 5), at its level.
         static void EquipSkill(Session s, Dictionary<string, object> msg)
         {
+            EquipSkill(s, msg, null);
+        }
+
+        public static void EquipSkill(Session s, Dictionary<string, object> msg, Action succeeded)
+        {
             int slot = Int(msg, "effect_type");
             EquipRoleSkill(s, msg, eMsgRequestType.eMsg_CS_RequestEquipSkill, slot,
-                slot == 1 ? cortegePropertyDef.bigAttackSkillId : slot == 2 ? cortegePropertyDef.bigDefenceSkillId : cortegePropertyDef.bigAllSkillId);
+                slot == 1 ? cortegePropertyDef.bigAttackSkillId : slot == 2 ? cortegePropertyDef.bigDefenceSkillId : cortegePropertyDef.bigAllSkillId, succeeded);
         }
 
         // eMsg_CS_EQUIP_SKILL_PVP {skill_id}: a learned role skill of any type into the PvP slot.
         static void EquipPvpSkill(Session s, Dictionary<string, object> msg)
         {
-            EquipRoleSkill(s, msg, eMsgRequestType.eMsg_SC_RequestEquipPVPSkill, 0, cortegePropertyDef.pvpAutoSkillId);
+            EquipRoleSkill(s, msg, eMsgRequestType.eMsg_SC_RequestEquipPVPSkill, 0, cortegePropertyDef.pvpAutoSkillId, null);
         }
 
-        static void EquipRoleSkill(Session s, Dictionary<string, object> msg, eMsgRequestType reply, int type, cortegePropertyDef slot)
+        static void EquipRoleSkill(Session s, Dictionary<string, object> msg, eMsgRequestType reply, int type, cortegePropertyDef slot, Action succeeded)
         {
             Role r = s.Account.Role;
             int skillId = Int(msg, "skill_id");
@@ -131,7 +136,11 @@ namespace GameServer
                 }
             }
             if (result == eMsgResponseType.success)
+            {
                 PushCorteges(s, main);
+                if (succeeded != null)
+                    succeeded();
+            }
             s.SendCommon(reply, result, new Dictionary<string, object> { { "skill_id", skillId } });
         }
 
@@ -242,8 +251,14 @@ namespace GameServer
 
         // eMsgReqGetCortegeAdvanced {cortege_id, cur_advance_level}: the next advance level, paid as the advance need
         // row of the current level says (the role's own table for the role's hero): silver, duplicate heroes not in
-        // the lineup (cards), advance tokens, and the type's extra item.
+        // the lineup (cards), advance tokens, and the type's extra item. Here and in EquipSkill and EnhanceSkill, succeeded
+        // runs before the reply (TutorialHandlers moves the guide on there).
         static void Advance(Session s, Dictionary<string, object> msg)
+        {
+            Advance(s, msg, null);
+        }
+
+        public static void Advance(Session s, Dictionary<string, object> msg, Action succeeded)
         {
             Players players = s.Server.Players;
             Role r = s.Account.Role;
@@ -317,6 +332,8 @@ namespace GameServer
                 PushItems(s, changed, removed);
                 PushRole(s, r, RolePropertyDef.silverCoin);
                 PushCorteges(s, c);
+                if (succeeded != null)
+                    succeeded();
             }
             s.SendCommon(eMsgRequestType.eReqGetCortegeAdvanced, result, new Dictionary<string, object> { { "cortege_id", msg["cortege_id"] } });
         }
@@ -325,6 +342,11 @@ namespace GameServer
         // and level limits and HeroShengJiUIHandle's advance/level rule, paid in silver by the skill's cost type), or for
         // one of the role's own skills.
         static void EnhanceSkill(Session s, Dictionary<string, object> msg)
+        {
+            EnhanceSkill(s, msg, null);
+        }
+
+        public static void EnhanceSkill(Session s, Dictionary<string, object> msg, Action succeeded)
         {
             Role r = s.Account.Role;
             eMsgResponseType result;
@@ -343,6 +365,8 @@ namespace GameServer
                 if (role)
                     PushSkills(s, r);
                 PushCorteges(s, c);
+                if (succeeded != null)
+                    succeeded();
             }
             s.SendCommon(eMsgRequestType.MSG_REQUEST_COMMON, result, new Dictionary<string, object> { { "cortege_id", msg["cortege_id"] }, { "skill_id", msg["skill_id"] } });
         }
