@@ -256,13 +256,13 @@ public class TutorialJobTests : PlayerRun
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
-// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, and a battle step ends
-// with a won tollgate fight only.
+// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, a battle step ends
+// with a won tollgate fight only, and the advance step with the role's own hero advanced and paid.
 [Collection("GameScriptProxy")]
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.eReqGetCortegeAdvanced)
     {
     }
 
@@ -295,8 +295,7 @@ public class TutorialRulesTests : ServerRun
             "skill_series", "|", "is_win", win);
     }
 
-    [Fact]
-    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    Stand.Role LogIn()
     {
         LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
             LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
@@ -308,7 +307,13 @@ public class TutorialRulesTests : ServerRun
             NetworkManager.Instance.Update();
             System.Threading.Thread.Sleep(5);
         }
-        Stand.Role role = server.Players.Get("pupil").Role;
+        return server.Players.Get("pupil").Role;
+    }
+
+    [Fact]
+    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    {
+        Stand.Role role = LogIn();
         Stand.Cortege recruit = server.Players.NewCortege(110013028);
         role.Corteges.Add(recruit);
         role[Prop.mainGuideStep] = 3;
@@ -328,5 +333,34 @@ public class TutorialRulesTests : ServerRun
         Fight(true);
         Assert.Equal(5, role[Prop.mainGuideStep]);
         Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
+    }
+
+    // Step 7's trigger advances the hero it names: another hero, or an advance the role can't pay, is refused with the advance's
+    // own code and the step stays; paid, the step moves on before the advance's reply.
+    [Fact]
+    public void TheAdvanceStepEndsOnlyWithTheRolesOwnHeroAdvancedAndPaid()
+    {
+        Stand.Role role = LogIn();
+        Stand.Cortege hero = role.Corteges[0];
+        Stand.Cortege recruit = server.Players.NewCortege(110013028);
+        role.Corteges.Add(recruit);
+        role[Prop.mainGuideStep] = 7;
+        hero[Hero.level] = 10;
+        Stand.ItemHandlers.Give(server.Players, role, 1090003, 10);
+
+        Trigger(7, recruit.Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Trigger(7, hero.Id, 1);
+        Assert.Equal((int)eMsgResponseType.noEnoughSilver, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(7, role[Prop.mainGuideStep]);
+        Assert.Equal(0, hero.Advance);
+
+        role[Prop.silverCoin] = 3000;
+        Trigger(7, hero.Id, 2);
+        Assert.Equal(8, received[received.Count - 2]["main_guide_step"].ToInt());
+        Assert.Equal((int)eMsgResponseType.success, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(1, hero.Advance);
+        Assert.Equal(0, role[Prop.silverCoin]);
+        Assert.Equal(0, role.CountOf(1090003));
     }
 }
