@@ -277,7 +277,7 @@ public class SkillConfigUI : MonoBehaviour
 
         MainUIHandle.MainHotDot();
 
-        Tutorial.GetInstance().ProcessExtra(701, 40);
+        Tutorial.GetInstance().ProcessExtra(717, 40);
     }
 
     private void OnDestroy()
@@ -708,7 +708,7 @@ public class SkillConfigUI : MonoBehaviour
             { "cortege_id", GameData.RoleCortegeId }
         };
         HeroShengJiUIHandle.Create(root.gameObject, data, shengjiCallback);
-        Tutorial.GetInstance().ProcessExtra(701, 26);
+        Tutorial.GetInstance().ProcessExtra(717, 26);
     }
 
     private void shengjiCallback()
