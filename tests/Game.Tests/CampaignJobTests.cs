@@ -72,10 +72,10 @@ public class CampaignJobTests : PlayerRun
             "click \"SweepPanel/Close\"\nclick \"MainLevel(Clone)\" 2\nwait 1\nclick \"SubLevel(Clone)\" 3\nwait 1\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"0/4\"", shown[1]);
+        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"0/5\"", shown[1]);
         Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Village Gate\"", shown[1]);
         Assert.Contains("scene qiuling", shown[2]);
-        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"1/4\"", shown[2]);
+        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"1/5\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
         Assert.Contains("StarExchangePanel/Bkg/Exchange1/Got <dfSprite>", shown[3]);
         Assert.Contains("SweepPanel/TollgateName <dfLabel> \"Village Gate\"", shown[4]);

@@ -190,6 +190,104 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(14, role[Prop.mainGuidPoint]);
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
+
+    // Job 15 from step 18 (a saved role at level 15, map 1's first four stages won): the guide's pointers lead from the city gate
+    // to map 1's last stage, played to its win; back at the tollgates, the star chest's popup flies to the map's star box, whose
+    // shade opens the chest; the guide claims its first two prizes and ends the step at the third, which the player takes; the
+    // next step's shade closes the chest, its quest popup's Goto leads to the main city, where the quest shade waits.
+    [Fact]
+    public void TheSeventhBattleIsWonAndTheGuideOpensTheMapsStarChest()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 15, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 18;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 27;
+        pupil[Prop.subGuidPoint] = 3;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[1071] = new Stand.TollgateState { MapId = 1 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 4 };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 19s\nclick continue_panel\nwait 4s\nshow\n" +
+            "click \"Tutorial_NewSkillRoot(Clone)\"\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 1s\nclick SureButton\nwait 1\n" +
+            "click Tutorial_Trigger\nwait 1s\nclick SureButton\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange3/Button\"\nwait 1s\nshow\nclick SureButton\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 4s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("scene changcheng", shown[2]);
+        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"5/5\"", shown[2]);
+        Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Border Fort\"", shown[2]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkillIcon <dfSprite>", shown[2]);
+        Assert.Contains("StarExchangePanel/Bkg/Exchange2/Got <dfSprite>", shown[3]);
+        Assert.DoesNotContain("StarExchangePanel/Bkg/Exchange3/Got", shown[3]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_17\"", shown[5]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_17\"", shown[5]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(20, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1071].IsPassed);
+        Assert.True(role.Maps[1].LowPrize && role.Maps[1].MidPrize && role.Maps[1].HighPrize);
+        Assert.Equal(1200 + 1000 + 2000, role[Prop.silverCoin]);
+        Assert.Equal(20 + 50, role[Prop.goldCoin]);
+        Assert.Equal(29, role[Prop.mainGuidPoint]);
+        Assert.Equal(1, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 20 (map 1 done, map 2 open, the main quest's first step done): the quest shade opens the main quest
+    // (step 703 follows); closing it, the guide leads from the city gate to map 2's card and its first stage, played to its win,
+    // which ends 703; at step 21 the guide waits: no shade at the tollgates nor in the main city.
+    [Fact]
+    public void TheMainQuestLeadsToMapTwosFirstBattleAndTheGuideWaits()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 15, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 20;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 29;
+        pupil[Prop.subGuidPoint] = 1;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041, 1071 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[2011] = new Stand.TollgateState { MapId = 2 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 5, LowPrize = true, MidPrize = true, HighPrize = true };
+        pupil.Maps[2] = new Stand.MapState();
+        pupil.TaskLines[0] = new Stand.TaskLine { CurStep = 1, IsDone = true };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick MEIRI_closeButton\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\n" +
+            "click SpeedSprite\nclick SpeedSprite\nwait 17s\nshow\nclick continue_panel\nwait 3s\nshow\nclick \"RootPanel/Close\"\nwait 3s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_1\"", shown[2]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.Contains("scene junying", shown[5]);
+        Assert.Contains("TollgatePanel(Clone) <dfPanel>", shown[6]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[6]);
+        Assert.Contains("MainCityPanel(Clone)/RootPanel <dfPanel>", shown[7]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[7]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(21, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[2011].IsPassed);
+        Assert.Equal(30, role[Prop.mainGuidPoint]);
+        Assert.Equal(5, role[Prop.subGuidPoint]);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
