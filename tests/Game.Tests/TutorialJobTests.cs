@@ -204,7 +204,7 @@ public class TutorialJobTests : PlayerRun
         pupil[Prop.extraGuideStep] = 0;
         pupil[Prop.vipLevel] = 2;
         pupil[Prop.mainGuidPoint] = 27;
-        pupil[Prop.subGuidPoint] = 3;
+        pupil[Prop.subGuidPoint] = 4;
         Stand.Cortege recruit = players.NewCortege(110013028);
         recruit[Hero.equipOrder] = 2;
         pupil.Corteges.Add(recruit);
