@@ -191,6 +191,167 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
 
+    // Job 15 from step 7 (a saved role at level 10, the level its hero's advance asks, with the silver and tokens it costs and
+    // its three lineup places filled): the story's popup leads by the guide's pointers through the lineup and the hero screen
+    // to the advance, whose confirm ends the step; step 8's new skill goes to the hero screen's skill face (by its arrow: the
+    // host has no swipe) and is dragged into its slot; step 9's pointers level it up, and step 10 points at the exit.
+    [Fact]
+    public void TheGuideAdvancesTheHeroAndSetsAndLevelsItsNewSkill()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 10, 4000, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 7;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 14;
+        pupil[Prop.subGuidPoint] = 2;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        Stand.Cortege archer = players.NewCortege(110022074);
+        archer[Hero.equipOrder] = 3;
+        pupil.Corteges.Add(archer);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 4 };
+        Stand.ItemHandlers.Give(players, pupil, 1090003, 10);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick \"StoryPanel(Clone)\"\nwait 1s\nclick Tutorial_NewGameplayGoto\n" +
+            "wait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 3s\nshow\nclick close\nwait 1s\nshow\nclick \"Tutorial_NewSkillRoot(Clone)\"\nwait 1s\nshow\n" +
+            "click HERO_rightRotate\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        string skill = Str("SKILL_NAME_41303");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[1]);
+        Assert.Contains("LineupView(Clone)/HeroListPanel/HeroList/HeroCell1/HeroIcon/levelbg/Label <dfLabel> \"10\"", shown[2]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("HERO_jinjieToken/HERO_jinjieTokenNumber <dfLabel> \"10/10\"", shown[3]);
+        Assert.Contains("HERO_jinjieMainPanel/HERO_jinjieYinliangLabel <dfLabel> \"3000\"", shown[3]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
+        Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/success/after <dfLabel> \"+1\"", shown[4]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[4]);
+        Assert.Contains("Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkill/Tutorial_NewSkillName <dfLabel> \"" + skill + "\"", shown[5]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"slide_tutorial\"", shown[6]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"drag_tutorial\"", shown[7]);
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"no_equip_skill\"", shown[7]);
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"" + skill + "\"", shown[8]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
+        Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.1/10\"", shown[9]);
+        Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.2/10\"", shown[10]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[10]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(10, role[Prop.mainGuideStep]);
+        Assert.Equal(1, role.Corteges[0].Advance);
+        Assert.Equal(0, role.CountOf(1090003));
+        Assert.Equal(41303, role.Corteges[0][Hero.bigAllSkillId]);
+        Assert.Equal(2, role.Corteges[0][Hero.bigAllSkillLevel]);
+        Assert.Equal(2, role.RoleSkills[41303]);
+        Assert.Equal(0, role[Prop.silverCoin]);
+        Assert.Equal(16, role[Prop.mainGuidPoint]);
+        Assert.Equal(6, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 18 (a saved role at level 15, map 1's first six stages won): the guide's pointers lead from the city gate
+    // to map 1's last stage, played to its win; back at the tollgates, the star chest's popup flies to the map's star box, whose
+    // shade opens the chest; the guide claims its first two prizes and ends the step at the third, which the player takes; the
+    // next step's shade closes the chest, its quest popup's Goto leads to the main city, where the quest shade waits.
+    [Fact]
+    public void TheSeventhBattleIsWonAndTheGuideOpensTheMapsStarChest()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 15, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 18;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 27;
+        pupil[Prop.subGuidPoint] = 4;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041, 1051, 1061 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[1071] = new Stand.TollgateState { MapId = 1 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 6 };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 19s\nclick continue_panel\nwait 4s\nshow\n" +
+            "click \"Tutorial_NewSkillRoot(Clone)\"\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 1s\nclick SureButton\nwait 1\n" +
+            "click Tutorial_Trigger\nwait 1s\nclick SureButton\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange3/Button\"\nwait 1s\nshow\nclick SureButton\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 4s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("scene changcheng", shown[2]);
+        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"7/7\"", shown[2]);
+        Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Border Fort\"", shown[2]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkillIcon <dfSprite>", shown[2]);
+        Assert.Contains("StarExchangePanel/Bkg/Exchange2/Got <dfSprite>", shown[3]);
+        Assert.DoesNotContain("StarExchangePanel/Bkg/Exchange3/Got", shown[3]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_17\"", shown[5]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_17\"", shown[5]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(20, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1071].IsPassed);
+        Assert.True(role.Maps[1].LowPrize && role.Maps[1].MidPrize && role.Maps[1].HighPrize);
+        Assert.Equal(1200 + 1000 + 2000, role[Prop.silverCoin]);
+        Assert.Equal(20 + 50, role[Prop.goldCoin]);
+        Assert.Equal(29, role[Prop.mainGuidPoint]);
+        Assert.Equal(1, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 20 (map 1 done, map 2 open, the main quest's first step done): the quest shade opens the main quest
+    // (step 703 follows); closing it, the guide leads from the city gate to map 2's card and its first stage, played to its win,
+    // which ends 703; at step 21 the guide waits: no shade at the tollgates nor in the main city.
+    [Fact]
+    public void TheMainQuestLeadsToMapTwosFirstBattleAndTheGuideWaits()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 15, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 20;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 29;
+        pupil[Prop.subGuidPoint] = 1;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041, 1051, 1061, 1071 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[2011] = new Stand.TollgateState { MapId = 2 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 7, LowPrize = true, MidPrize = true, HighPrize = true };
+        pupil.Maps[2] = new Stand.MapState();
+        pupil.TaskLines[0] = new Stand.TaskLine { CurStep = 1, IsDone = true };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick MEIRI_closeButton\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\n" +
+            "click SpeedSprite\nclick SpeedSprite\nwait 17s\nshow\nclick continue_panel\nwait 3s\nshow\nclick \"RootPanel/Close\"\nwait 3s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_1\"", shown[2]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.Contains("scene junying", shown[5]);
+        Assert.Contains("TollgatePanel(Clone) <dfPanel>", shown[6]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[6]);
+        Assert.Contains("MainCityPanel(Clone)/RootPanel <dfPanel>", shown[7]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[7]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(21, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[2011].IsPassed);
+        Assert.Equal(30, role[Prop.mainGuidPoint]);
+        Assert.Equal(5, role[Prop.subGuidPoint]);
+    }
+
     // A saved role at level 9 past map 1's fourth stage, at this main step and guide point, its recruit in the lineup, VIP 2 for
     // triple speed; map 1's stages before `open` passed and `open` open.
     static Stand.Players SavedPupil(string state, int step, int point, int sub, long exp, int open)
@@ -280,13 +441,15 @@ public class TutorialJobTests : PlayerRun
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
-// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, and a battle step ends
-// with a won tollgate fight only.
+// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, a battle step ends
+// with a won tollgate fight only, and the advance step with the role's own hero advanced and paid;
+// the equipment step upgrades the role's worn equipment only.
 [Collection("GameScriptProxy")]
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.upgradeEquip)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.eReqGetCortegeAdvanced,
+        eMsgRequestType.upgradeEquip)
     {
     }
 
@@ -319,7 +482,6 @@ public class TutorialRulesTests : ServerRun
             "skill_series", "|", "is_win", win);
     }
 
-    // Logs pupil in through the game's network layer; the role as the server keeps it.
     Stand.Role LogIn()
     {
         LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
@@ -360,6 +522,34 @@ public class TutorialRulesTests : ServerRun
         Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
     }
 
+    // Step 7's trigger advances the hero it names: another hero, or an advance the role can't pay, is refused with the advance's
+    // own code and the step stays; paid, the step moves on before the advance's reply.
+    [Fact]
+    public void TheAdvanceStepEndsOnlyWithTheRolesOwnHeroAdvancedAndPaid()
+    {
+        Stand.Role role = LogIn();
+        Stand.Cortege hero = role.Corteges[0];
+        Stand.Cortege recruit = server.Players.NewCortege(110013028);
+        role.Corteges.Add(recruit);
+        role[Prop.mainGuideStep] = 7;
+        hero[Hero.level] = 10;
+        Stand.ItemHandlers.Give(server.Players, role, 1090003, 10);
+
+        Trigger(7, recruit.Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Trigger(7, hero.Id, 1);
+        Assert.Equal((int)eMsgResponseType.noEnoughSilver, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(7, role[Prop.mainGuideStep]);
+        Assert.Equal(0, hero.Advance);
+
+        role[Prop.silverCoin] = 3000;
+        Trigger(7, hero.Id, 2);
+        Assert.Equal(8, received[received.Count - 2]["main_guide_step"].ToInt());
+        Assert.Equal((int)eMsgResponseType.success, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(1, hero.Advance);
+        Assert.Equal(0, role[Prop.silverCoin]);
+        Assert.Equal(0, role.CountOf(1090003));
+    }
     // The equipment step auto-upgrades only the role's worn equipment it names: a piece in the bag is refused and the step stays.
     [Fact]
     public void TheEquipmentStepUpgradesOnlyTheRolesWornEquipment()
