@@ -52,7 +52,12 @@ namespace GameServer
         // level reaches its attach_level, 2 takes the bonus of a day the count has reached.
         static void Checkin(Session s, Dictionary<string, object> msg)
         {
-            int type = int.Parse((string)msg["checkin_type"]), day = int.Parse((string)msg["day_index"]);
+            Checkin(s, int.Parse((string)msg["checkin_type"]), int.Parse((string)msg["day_index"]));
+        }
+
+        // Also the check-in step of the tutorial (TutorialHandlers.Trigger): today's check-in, day `day`.
+        public static eMsgResponseType Checkin(Session s, int type, int day)
+        {
             Players players = s.Server.Players;
             eMsgResponseType result = eMsgResponseType.success;
             HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
@@ -95,6 +100,7 @@ namespace GameServer
             }
             ActivityHandlers.Push(s, props, items);
             s.SendCommon(eMsgRequestType.updateCheckinInfo, result, new Dictionary<string, object> { { "checkin_type", type }, { "checkin_data", data } });
+            return result;
         }
 
         // eMsgUpLevelGiftList (GameData.GiftData): receive_info_list{n: {level, time}}, the gifts taken.
@@ -112,7 +118,12 @@ namespace GameServer
         // Takes upgrade_gift_bag's gift for `level` once, at that level or above.
         static void LevelGift(Session s, Dictionary<string, object> msg)
         {
-            int level = int.Parse((string)msg["level"]);
+            LevelGift(s, int.Parse((string)msg["level"]));
+        }
+
+        // Also the level-prize step of the tutorial (TutorialHandlers.Trigger), whose gift is the first row's.
+        public static eMsgResponseType LevelGift(Session s, int level)
+        {
             Players players = s.Server.Players;
             eMsgResponseType result = eMsgResponseType.success;
             HashSet<RolePropertyDef> props = new HashSet<RolePropertyDef>();
@@ -133,6 +144,7 @@ namespace GameServer
             ActivityHandlers.Push(s, props, items);
             SendGiftList(s);
             s.SendCommon(eMsgRequestType.receiveUpgradeGift, result, new Dictionary<string, object> { { "level", level } });
+            return result;
         }
     }
 }

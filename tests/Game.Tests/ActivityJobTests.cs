@@ -118,12 +118,12 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(50000 + 1000, r[Prop.silverCoin]);
     }
 
-    // Job 79: the level gifts' page opens the hall at level 20; the level 10 gift is taken (its gold, the row gone, the taken list
-    // pushed); the level 30 row is refused by the screen.
+    // Job 79: the level gifts' page opens the hall at level 20 (the level 6 gift taken); the level 10 gift is taken (its gold, the row
+    // gone, the taken list pushed); the level 30 row is refused by the screen.
     [Fact]
     public void LevelGiftTakenAndTooHighRefused()
     {
-        Player(20, null, w => w.Activities[1] = new Stand.ActivityLimit());
+        Player(20, r => r.LevelGifts[6] = 1, w => w.Activities[1] = new Stand.ActivityLimit());
 
         string output = Play("click huodong\nwait 1s\nshow\nclick LIBAO_RowLingqu\nwait 1s\nshow\nclick LIBAO_RowLingqu 2\nwait 1\nshow");
         string[] shown = Shown(output);
@@ -133,7 +133,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"not_enough_level\"", shown[3]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(1030, r[Prop.goldCoin]);
-        Assert.Equal(new[] { 10 }, r.LevelGifts.Keys);
+        Assert.Equal(new[] { 6, 10 }, r.LevelGifts.Keys);
     }
 
     // Job 82: the mid-autumn page in the hall; the first goods row is bought for qi coins (the row's chances drop), the gift bag for

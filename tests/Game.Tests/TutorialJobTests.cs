@@ -190,6 +190,47 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(14, role[Prop.mainGuidPoint]);
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
+
+    // Job 15 from step 22 (a saved role at level 12, the hall's level gifts and check-in open): the level prize's popup, Goto, the
+    // guide's shades on the hall's button and the first gift's take button: the level 6 gift is taken and the step ends; back in the
+    // main city from the item list, the check-in's popup and shades lead to today's check-in, which ends step 24.
+    [Fact]
+    public void TheLevelPrizeAndTheFirstCheckInAreTakenThroughTheGuide()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 22;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 30;
+        pupil[Prop.subGuidPoint] = 2;
+        players.Activities[1] = new Stand.ActivityLimit();
+        players.Activities[2] = new Stand.ActivityLimit();
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick SureButton\nclick Close\nclick daoju\nwait 5\nclick Close_itemlist_btn\nwait 5\n" +
+            "show\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"dengjilibao\"", shown[1]);
+        Assert.Contains("LIBAO_RowTitle <dfLabel> \"6libao_row_title\"", shown[2]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.DoesNotContain("6libao_row_title", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"daily_check_in\"", shown[4]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"0\"", shown[5]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"1\"", shown[6]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(26, role[Prop.mainGuideStep]);
+        Assert.Equal(new[] { 6 }, role.LevelGifts.Keys);
+        Assert.Equal(1, role.CheckinCount);
+        Assert.Equal(2000, role[Prop.silverCoin]);
+        Assert.Equal(32, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
@@ -199,7 +240,7 @@ public class TutorialJobTests : PlayerRun
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.receiveUpgradeGift, eMsgRequestType.updateCheckinInfo)
     {
     }
 
@@ -232,8 +273,7 @@ public class TutorialRulesTests : ServerRun
             "skill_series", "|", "is_win", win);
     }
 
-    [Fact]
-    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    void Login()
     {
         LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
             LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
@@ -245,6 +285,12 @@ public class TutorialRulesTests : ServerRun
             NetworkManager.Instance.Update();
             System.Threading.Thread.Sleep(5);
         }
+    }
+
+    [Fact]
+    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    {
+        Login();
         Stand.Role role = server.Players.Get("pupil").Role;
         Stand.Cortege recruit = server.Players.NewCortege(110013028);
         role.Corteges.Add(recruit);
@@ -265,5 +311,33 @@ public class TutorialRulesTests : ServerRun
         Fight(true);
         Assert.Equal(5, role[Prop.mainGuideStep]);
         Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
+    }
+
+    // The level prize's step takes its gift only at the gift's level, the check-in's step only today's first check-in; refused, the
+    // step stays.
+    [Fact]
+    public void TheLevelPrizeAndCheckInStepsEndOnlyWithTheGiftAndTheCheckInTaken()
+    {
+        Login();
+        Stand.Role role = server.Players.Get("pupil").Role;
+        role[Prop.mainGuideStep] = 22;
+        role[Prop.Level] = 5;
+
+        Trigger(22, 6, 1);
+        Assert.Equal((int)eMsgResponseType.roleLessLevel, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(22, role[Prop.mainGuideStep]);
+        role[Prop.Level] = 6;
+        Trigger(22, 6, 2);
+        Assert.Equal(24, role[Prop.mainGuideStep]);
+        Assert.True(role.LevelGifts.ContainsKey(6));
+
+        role.CheckinTime = Stand.Players.Now();
+        Trigger(24, 1, 1);
+        Assert.Equal((int)eMsgResponseType.outofLimit, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(24, role[Prop.mainGuideStep]);
+        role.CheckinTime = 0;
+        Trigger(24, 1, 2);
+        Assert.Equal(26, role[Prop.mainGuideStep]);
+        Assert.Equal(1, role.CheckinCount);
     }
 }
