@@ -15,6 +15,8 @@ namespace GameServer
         public long DuobaoProtectUntil;
         public List<DuobaoReport> DuobaoReports = new List<DuobaoReport>();
         public int DuobaoUnread, DuobaoDebrisType, DuobaoFightId, DuobaoFightIndex, DuobaoFightSeed;
+        // The tutorial's rob (TutorialHandlers.Trigger): its shard, got if the fight is won (0: none).
+        public int DuobaoGuided;
         public List<DuobaoRival> DuobaoRivals = new List<DuobaoRival>();
     }
 
@@ -183,19 +185,25 @@ namespace GameServer
         // rival (horse or book by the shard's treasure) for the client to reckon; {fight_data}.
         static void Rob(Session s, Dictionary<string, object> msg)
         {
-            int index = Convert.ToInt32(msg["enemy_index"]);
+            Rob(s, Convert.ToInt32(msg["enemy_index"]), 0);
+        }
+
+        // Also the snatch step of the tutorial: the rob of rival `index` for shard `guided`, the one the rivals were listed for.
+        public static eMsgResponseType Rob(Session s, int index, int guided)
+        {
             eMsgResponseType answer = eMsgResponseType.success;
             Dictionary<string, object> reply = D();
             lock (s.Server.Players.Lock)
             {
                 Role r = s.Account.Role;
-                if (index < 1 || index > r.DuobaoRivals.Count)
+                if (index < 1 || index > r.DuobaoRivals.Count || guided != 0 && guided != r.DuobaoDebrisType)
                     answer = eMsgResponseType.illegalParams;
                 else if (r[RolePropertyDef.energy] < RobEnergy)
                     answer = eMsgResponseType.noEnoughEnergy;
                 else
                 {
                     DuobaoRival v = r.DuobaoRivals[index - 1];
+                    r.DuobaoGuided = guided;
                     RolePush.AddProperty(s, r, RolePropertyDef.energy, -RobEnergy);
                     r.DuobaoProtectUntil = 0;
                     r.DuobaoFightId = FightHandlers.nextFightId++;
@@ -205,10 +213,11 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.DuobaoRobDebrisRequest, answer, reply);
+            return answer;
         }
 
-        // gsDuobaoqibingRobFinished {enemy_index, fight_id, is_win}: a won rob pays silver and gets the shard at the rival's rate
-        // (a role rival loses it, and is told in a report); its five cards are silver, the first picked paid.
+        // gsDuobaoqibingRobFinished {enemy_index, fight_id, is_win}: a won rob pays silver and gets the shard at the rival's rate, the
+        // tutorial's for sure (a role rival loses it, and is told in a report); its five cards are silver, the first picked paid.
         // {is_win, is_get, type_id, silver, exp, guest_name, guest_level, guest_fight_capacity, random_card_count, random_card_prize}.
         static void RobFinished(Session s, Dictionary<string, object> msg)
         {
@@ -233,7 +242,7 @@ namespace GameServer
                     foreach (Account a in s.Server.Players.Accounts.Values)
                         if (v.Type == RoleRival && a.Role != null && a.Role.Id == v.Id) victim = a.Role;
                     int held = 0;
-                    got = Random.Shared.Next(100) < v.Rate && (victim == null || victim.ItemDebris.TryGetValue(r.DuobaoDebrisType, out held) && held > 0);
+                    got = (r.DuobaoGuided != 0 || Random.Shared.Next(100) < v.Rate) && (victim == null || victim.ItemDebris.TryGetValue(r.DuobaoDebrisType, out held) && held > 0);
                     if (victim != null)
                     {
                         if (got && held > 1) victim.ItemDebris[r.DuobaoDebrisType] = held - 1;
@@ -267,7 +276,7 @@ namespace GameServer
                 reply["guest_fight_capacity"] = v == null ? 0 : v.Level * 100 * v.Heroes.Length;
                 reply["random_card_count"] = win ? 1 : 0;
                 reply["random_card_prize"] = cards;
-                r.DuobaoFightId = 0;
+                r.DuobaoFightId = r.DuobaoGuided = 0;
             }
             s.SendCommon(eMsgRequestType.DuobaoRobFinishedRequest, answer, reply);
         }

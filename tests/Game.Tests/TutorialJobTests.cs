@@ -231,6 +231,53 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(32, role[Prop.mainGuidPoint]);
         Assert.Equal(3, role[Prop.subGuidPoint]);
     }
+
+    // Job 15 from step 26 (a saved role at level 12 holding two of the three shards of treasure 3073004, its lineup's heroes strong
+    // enough to beat the first rival): the snatch's popup, the pointers to the trial hall, its treasure slot and the books, where the
+    // guide's dialogs pick the shard and the first rival's ship; the rob button's shade robs that rival, the fight (skipped) is won
+    // and the guided rob gets the shard: step 27 follows.
+    [Fact]
+    public void TheGuidedSnatchRobsTheFirstRivalForTheMissingShard()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 26;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 32;
+        pupil[Prop.subGuidPoint] = 3;
+        pupil.ItemDebris[3073004] = 2;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[Hero.level] = 40;
+            hero[Hero.equipOrder] = order++;
+            pupil.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 6s\nclick Skip\nwait 3s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"duobaoqibing\"", shown[1]);
+        Assert.Contains("ActivityView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("SelectPanel/SelectNameLabel <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"2/3\"", shown[3]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_item\"", shown[3]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_opponent\"", shown[4]);
+        Assert.Contains("enemy_info/debris_name <dfLabel> \"ITEM_DEBRIS_NAME_3073004\"", shown[5]);
+        Assert.Contains("enemy_info/lvnum <dfLabel> \"12\"", shown[5]);
+        Assert.Contains("DuoBao_View(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("Reward/Reward_1/Reward_name <dfLabel> \"getItemName\"", shown[6]);
+        Assert.Contains("Player_right/lv_value <dfLabel> \"12\"", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(3, role.ItemDebris[3073004]);
+        Assert.Equal(58, role[Prop.energy]);
+        Assert.Equal(0, role.DuobaoGuided);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
@@ -240,7 +287,8 @@ public class TutorialJobTests : PlayerRun
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.receiveUpgradeGift, eMsgRequestType.updateCheckinInfo)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.receiveUpgradeGift, eMsgRequestType.updateCheckinInfo,
+        eMsgRequestType.DuobaoDebrisListRequest, eMsgRequestType.DuobaoRobDebrisRequest, eMsgRequestType.DuobaoRobFinishedRequest)
     {
     }
 
@@ -339,5 +387,27 @@ public class TutorialRulesTests : ServerRun
         Trigger(24, 1, 2);
         Assert.Equal(26, role[Prop.mainGuideStep]);
         Assert.Equal(1, role.CheckinCount);
+    }
+
+    // The snatch's step robs the first rival for the shard the rivals were listed for only; that rob, won, gets the shard.
+    [Fact]
+    public void TheSnatchStepRobsForTheListedShardAndTheWonRobGetsIt()
+    {
+        Login();
+        Stand.Role role = server.Players.Get("pupil").Role;
+        role[Prop.mainGuideStep] = 26;
+        role[Prop.energy] = 10;
+        Send(eMsgEventID.eMsg_DuobaoDebrisList, 1, "debris_type_id", 3073004);
+
+        Trigger(26, 3073007, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(26, role[Prop.mainGuideStep]);
+        Trigger(26, 3073004, 2);
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(8, role[Prop.energy]);
+        Send(eMsgEventID.eMsg_DuobaoRobFinished, 1, "enemy_index", 1, "fight_id", role.DuobaoFightId, "is_win", true);
+        Assert.Equal(1, received[received.Count - 1]["is_get"].ToInt());
+        Assert.Equal(1, role.ItemDebris[3073004]);
+        Assert.Equal(0, role.DuobaoGuided);
     }
 }
