@@ -59,7 +59,7 @@ public enum TipType
     NINETH_BATTLE = 10,
     EIGHTEENTH_BATTLE = 12,
     SIXTEENTH_BATTLE = 18,
-    TT_DUOBAO = 26,
+    TT_DUOBAO = 29,
 }
 
 /// <summary>Equipment guide: extra 12 (ExtraEquipUpgrade) and the step 702 scenarios 16 and 35.</summary>

@@ -361,8 +361,8 @@ namespace GameServer
         }
 
         // gsDebrisCompose {object_type 17, type_id} (HeroHandlers.Compose hands treasure shards here): composeCount shards make
-        // the treasure; DEBRIS_COMPOSE_REQUEST {object_type, type_id}.
-        public static void Compose(Session s, int typeId)
+        // the treasure; DEBRIS_COMPOSE_REQUEST {object_type, type_id}. True when composed.
+        public static bool Compose(Session s, int typeId)
         {
             eMsgResponseType answer = eMsgResponseType.success;
             lock (s.Server.Players.Lock)
@@ -383,6 +383,7 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.DuobaoDebrisComposeRequest, answer, new Dictionary<string, object> { { "object_type", Debris }, { "type_id", typeId } });
+            return answer == eMsgResponseType.success;
         }
     }
 }

@@ -190,6 +190,48 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(14, role[Prop.mainGuidPoint]);
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
+
+    // Job 15 from step 27 (a saved role at level 12, its three lineup places filled, a treasure's three shards): the guide leads
+    // from the trial hall to the book snatch's compose; composing sends the step, the server composes the book, and its next step
+    // is held back for step 720: the new equipment's popup, the lineup's book slot and the book put on; then the held step's
+    // new-function popup follows in the main city.
+    [Fact]
+    public void TheFirstComposeMakesABookThatTheGuidePutsOn()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 27;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil.ItemDebris[3073004] = 3;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[Hero.equipOrder] = order++;
+            pupil.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick \"hecheng_result(Clone)/bkg\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 5s\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click CloseBtn\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("BeSelectedPanel2(Clone)/HaveCountLabel <dfLabel> \"3/3\"", shown[2]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"compose_tutorial\"", shown[2]);
+        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplay/Title <dfLabel> \"get_new_equipment\"", shown[4]);
+        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[5]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[7]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(29, role[Prop.mainGuideStep]);
+        Assert.False(role.ItemDebris.ContainsKey(3073004));
+        Assert.Equal(1, role.Bag.Find(i => i.TypeId == 3073004)[server::ItemPropertyDef.equipOrder]);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
