@@ -66,6 +66,8 @@ static class Scenes
                 MainCamera();
                 // The camera the tutorial's intro animates, and the titles it hides while that plays.
                 Obj("MainCityCamera", "MainCityCamera", typeof(Camera), typeof(Animator));
+                // The sphere the city turns on, which the hero-rank step's animation turns to the statue.
+                Obj("MainCitySphere", "MainCitySphere", typeof(Animator));
                 GameObject main = Obj("MainManager", null, typeof(MainManager));
                 Child(main, "City").tag = "City";
                 foreach (string title in new[] { "ShangDianTitle", "HeroTitle", "RiChangTitle", "ShiLianTitle", "QiuXianTitle" })

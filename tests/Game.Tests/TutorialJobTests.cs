@@ -232,6 +232,40 @@ public class TutorialJobTests : PlayerRun
         Assert.False(role.ItemDebris.ContainsKey(3073004));
         Assert.Equal(1, role.Bag.Find(i => i.TypeId == 3073004)[server::ItemPropertyDef.equipOrder]);
     }
+
+    // Job 15 from step 29 to the end (a saved role at level 13, gold to recruit): the tavern's new-function popup leads to the
+    // tavern, where the guide turns to the second place and seeks a hero there (step 30), recruits him for gold (step 31) and
+    // seeks the next one (step 33); back in the main city the last step turns the city to the statue and ends the guide, and
+    // the statue opens the heroes' ranking.
+    [Fact]
+    public void TheTavernStepsFillTheSecondPlaceAndTheGuideEndsAtTheHeroRanking()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 13, 0, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 29;
+        pupil[Prop.extraGuideStep] = 0;
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 3s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 8s\nshow\nclick Confirm\n" +
+            "wait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Close\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[1]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        string recruited = Regex.Match(shown[3], "RecruitedPanel\\(Clone\\)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string sought = Regex.Match(shown[4], "Slot2/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("HeroRanking(Clone)/RootPanel/MyRanking <dfLabel>", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(Stand.TutorialHandlers.Done, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.Corteges.Count);
+        Assert.Equal(recruited, role.Corteges[1][Hero.typeId].ToString());
+        Assert.True(role[Prop.goldCoin] < 1000);
+        Assert.Equal(sought, role.RecruitSlots[1].CortegeTypeId.ToString());
+        Assert.Equal(0, role.RecruitSlots[0].CortegeTypeId);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
