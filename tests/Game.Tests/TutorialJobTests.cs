@@ -275,7 +275,7 @@ public class TutorialJobTests : PlayerRun
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.DuobaoDebrisComposeRequest, eMsgRequestType.MSG_REQUEST_CHUANCAI_ZHAOMU)
     {
     }
 
@@ -308,8 +308,7 @@ public class TutorialRulesTests : ServerRun
             "skill_series", "|", "is_win", win);
     }
 
-    [Fact]
-    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    Stand.Role LogIn()
     {
         LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
             LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
@@ -321,7 +320,13 @@ public class TutorialRulesTests : ServerRun
             NetworkManager.Instance.Update();
             System.Threading.Thread.Sleep(5);
         }
-        Stand.Role role = server.Players.Get("pupil").Role;
+        return server.Players.Get("pupil").Role;
+    }
+
+    [Fact]
+    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    {
+        Stand.Role role = LogIn();
         Stand.Cortege recruit = server.Players.NewCortege(110013028);
         role.Corteges.Add(recruit);
         role[Prop.mainGuideStep] = 3;
@@ -341,5 +346,28 @@ public class TutorialRulesTests : ServerRun
         Fight(true);
         Assert.Equal(5, role[Prop.mainGuideStep]);
         Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
+    }
+
+    // The compose step composes only a treasure whose shards the role holds, and a tavern step's recruit needs the hero's price
+    // in gold; a refusal keeps the step.
+    [Fact]
+    public void TheComposeStepNeedsTheShardsAndATavernRecruitItsPrice()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 27;
+        role.ItemDebris[3073004] = 2;
+        Trigger(27, 3073004, 1);
+        Assert.Equal((int)eMsgResponseType.noEnoughItem, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.ItemDebris[3073004]);
+
+        role[Prop.mainGuideStep] = 30;
+        role[Prop.goldCoin] = 0;
+        role.RecruitSlots[1].CortegeTypeId = 110013001;
+        role.RecruitSlots[1].PickTime = Stand.Players.Now();
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 1, "step", 30, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal((int)eMsgResponseType.noEnoughGold, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(30, role[Prop.mainGuideStep]);
+        Assert.Single(role.Corteges);
     }
 }
