@@ -59,6 +59,7 @@ public enum TipType
     NINETH_BATTLE = 10,
     EIGHTEENTH_BATTLE = 12,
     SIXTEENTH_BATTLE = 18,
+    // Where step 720 (AfterFirstCompose) hands back to: the step held back at 27 (the snatch step 26 is played before 27).
     TT_DUOBAO = 29,
 }
 
