@@ -439,6 +439,82 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(58, role[Prop.energy]);
         Assert.Equal(0, role.DuobaoGuided);
     }
+
+    // Job 15 from step 27 (a saved role at level 12, its three lineup places filled, a treasure's three shards): the guide leads
+    // from the trial hall to the book snatch's compose; composing sends the step, the server composes the book, and its next step
+    // is held back for step 720: the new equipment's popup, the lineup's book slot and the book put on; then the held step's
+    // new-function popup follows in the main city.
+    [Fact]
+    public void TheFirstComposeMakesABookThatTheGuidePutsOn()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 27;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil.ItemDebris[3073004] = 3;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[Hero.equipOrder] = order++;
+            pupil.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick \"hecheng_result(Clone)/bkg\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 5s\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click CloseBtn\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("BeSelectedPanel2(Clone)/HaveCountLabel <dfLabel> \"3/3\"", shown[2]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"compose_tutorial\"", shown[2]);
+        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplay/Title <dfLabel> \"get_new_equipment\"", shown[4]);
+        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[5]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[7]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(29, role[Prop.mainGuideStep]);
+        Assert.False(role.ItemDebris.ContainsKey(3073004));
+        Assert.Equal(1, role.Bag.Find(i => i.TypeId == 3073004)[server::ItemPropertyDef.equipOrder]);
+    }
+
+    // Job 15 from step 29 to the end (a saved role at level 13, gold to recruit): the tavern's new-function popup leads to the
+    // tavern, where the guide turns to the second place and seeks a hero there (step 30), recruits him for gold (step 31) and
+    // seeks the next one (step 33); back in the main city the last step turns the city to the statue and ends the guide, and
+    // the statue opens the heroes' ranking.
+    [Fact]
+    public void TheTavernStepsFillTheSecondPlaceAndTheGuideEndsAtTheHeroRanking()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 13, 0, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 29;
+        pupil[Prop.extraGuideStep] = 0;
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 3s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 8s\nshow\nclick Confirm\n" +
+            "wait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Close\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[1]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        string recruited = Regex.Match(shown[3], "RecruitedPanel\\(Clone\\)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string sought = Regex.Match(shown[4], "Slot2/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("HeroRanking(Clone)/RootPanel/MyRanking <dfLabel>", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(Stand.TutorialHandlers.Done, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.Corteges.Count);
+        Assert.Equal(recruited, role.Corteges[1][Hero.typeId].ToString());
+        Assert.True(role[Prop.goldCoin] < 1000);
+        Assert.Equal(sought, role.RecruitSlots[1].CortegeTypeId.ToString());
+        Assert.Equal(0, role.RecruitSlots[0].CortegeTypeId);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
@@ -450,7 +526,8 @@ public class TutorialRulesTests : ServerRun
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
         eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.eReqGetCortegeAdvanced,
         eMsgRequestType.receiveUpgradeGift, eMsgRequestType.updateCheckinInfo,
-        eMsgRequestType.DuobaoDebrisListRequest, eMsgRequestType.DuobaoRobDebrisRequest, eMsgRequestType.DuobaoRobFinishedRequest)
+        eMsgRequestType.DuobaoDebrisListRequest, eMsgRequestType.DuobaoRobDebrisRequest, eMsgRequestType.DuobaoRobFinishedRequest,
+        eMsgRequestType.DuobaoDebrisComposeRequest, eMsgRequestType.MSG_REQUEST_CHUANCAI_ZHAOMU)
     {
     }
 
@@ -598,5 +675,28 @@ public class TutorialRulesTests : ServerRun
         Assert.Equal(1, received[received.Count - 1]["is_get"].ToInt());
         Assert.Equal(1, role.ItemDebris[3073004]);
         Assert.Equal(0, role.DuobaoGuided);
+    }
+
+    // The compose step composes only a treasure whose shards the role holds, and a tavern step's recruit needs the hero's price
+    // in gold; a refusal keeps the step.
+    [Fact]
+    public void TheComposeStepNeedsTheShardsAndATavernRecruitItsPrice()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 27;
+        role.ItemDebris[3073004] = 2;
+        Trigger(27, 3073004, 1);
+        Assert.Equal((int)eMsgResponseType.noEnoughItem, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.ItemDebris[3073004]);
+
+        role[Prop.mainGuideStep] = 30;
+        role[Prop.goldCoin] = 0;
+        role.RecruitSlots[1].CortegeTypeId = 110013001;
+        role.RecruitSlots[1].PickTime = Stand.Players.Now();
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 1, "step", 30, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal((int)eMsgResponseType.noEnoughGold, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(30, role[Prop.mainGuideStep]);
+        Assert.Single(role.Corteges);
     }
 }
