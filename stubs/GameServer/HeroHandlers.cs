@@ -12,7 +12,7 @@ namespace GameServer
     {
         const int CortegeDebris = (int)ObjectType.cortegeDebris;
         const int AdvanceToken = 1090003;
-        static readonly int[] UpgradeItems = { 1090004, 1090005, 1090006 };
+        public static readonly int[] UpgradeItems = { 1090004, 1090005, 1090006 };
         static readonly int[] UpgradeExp = { 1500, 4500, 20000 };
         // HeroShengJiUIHandle.limitList: what the next skill level needs, by the current one (1 advance level, 2 level).
         static readonly int[,] SkillLimits = { { 1, 0 }, { 1, 0 }, { 1, 1 }, { 1, 2 }, { 1, 3 }, { 1, 5 }, { 1, 6 }, { 1, 7 }, { 1, 8 }, { 2, 75 }, { 2, 85 } };
@@ -187,7 +187,7 @@ namespace GameServer
 
         // MSG_CORTEGE_UPGRADE_REQ {cortege_id, low/mid/high_item_count}: the items' exp goes into the hero; each level
         // passed costs that level's need_exp * silver_rate; the hero stops at the player's level, spare exp kept.
-        static void Upgrade(Session s, Dictionary<string, object> msg)
+        public static void Upgrade(Session s, Dictionary<string, object> msg)
         {
             Players players = s.Server.Players;
             Role r = s.Account.Role;

@@ -123,7 +123,7 @@ namespace GameServer
         }
 
         // MSG_EVENT_BTN_FREE {order}: one open empty slot; MSG_EVENT_ZBTN_FREE {flag}: every open empty slot.
-        static void Seek(Session s, Dictionary<string, object> msg)
+        public static void Seek(Session s, Dictionary<string, object> msg)
         {
             bool one = msg.ContainsKey("order");
             eMsgRequestType reply = one ? eMsgRequestType.MSG_REQUEST_CHUANCAI_FREE : eMsgRequestType.MSG_REQUEST_CHUANCAI_FREE_COST;
@@ -163,7 +163,7 @@ namespace GameServer
 
         // MSG_EVENT_BTN_RECRUIT {order}: the hero of one slot, at its price now; MSG_EVENT_ZBTN_RECRUIT_COST {flag}:
         // the free ones if any is free, else every waiting hero (as RecruitHeroUIHandle's AutoRecruit picks them).
-        static void Recruit(Session s, Dictionary<string, object> msg)
+        public static void Recruit(Session s, Dictionary<string, object> msg)
         {
             bool one = msg.ContainsKey("order");
             eMsgRequestType reply = one ? eMsgRequestType.MSG_REQUEST_CHUANCAI_ZHAOMU : eMsgRequestType.MSG_REQUEST_CHUANCAI_ZHAOMU_COST;

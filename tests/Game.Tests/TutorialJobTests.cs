@@ -190,6 +190,69 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(14, role[Prop.mainGuidPoint]);
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
+
+    // Job 15 from step 13 (a saved role at level 12, gold, two small upgrade items): the tavern's story and new-function popup;
+    // the pointers lead into the tavern, where the guide's seek draws a hero, its recruit takes him for his price, and a second
+    // seek draws another; the tavern's tips and its close lead back to the lineup, where the recruit is put in; the lineup goes
+    // on to his enhancement, one small item taking him to level 2, and the enhancement screen closes on the next step's pointer.
+    [Fact]
+    public void TheGuideDrawsAndRecruitsAHeroThenPutsHimInTheLineupAndEnhancesHim()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 13;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 19;
+        pupil[Prop.subGuidPoint] = 1;
+        Stand.Cortege first = players.NewCortege(110013028);
+        first[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(first);
+        Stand.ItemHandlers.Give(players, pupil, 1090004, 2);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nclick Screen\nshow\nclick Confirm\nwait 1\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Heroes gather at the tavern. Seek one out.\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"yingxiongzhaomu\"", shown[2]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_14\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_draw_tutorial\"", shown[3]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
+        string hero = Regex.Match(shown[4], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        int price = int.Parse(Regex.Match(shown[4], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_recruit_tutorial\"", shown[4]);
+        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[5]);
+        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[6]);
+        string second = Regex.Match(shown[7], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"tutorial_tip1\"", shown[7]);
+        Assert.Contains("MainCityPanel(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"second_cortege_inline_tutorial\"", shown[8]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[9]);
+        Assert.Contains("HeroList/HeroCell3/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
+        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[10]);
+        Assert.Contains("HERO_qianghuaInfoName <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[11]);
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"1/12\"", shown[11]);
+        Assert.Contains("HERO_qianghuaLowNumber <dfLabel> \"2\"", shown[11]);
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"2/12\"", shown[12]);
+        Assert.DoesNotContain("HERO_qianghuaRootPanel_fixed", shown[13]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[13]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(18, role[Prop.mainGuideStep]);
+        Assert.Equal(1000 - price, role[Prop.goldCoin]);
+        Stand.Cortege recruited = role.Corteges.Find(c => c[Hero.typeId] == long.Parse(hero) && c.Id != first.Id);
+        Assert.Equal(3, recruited[Hero.equipOrder]);
+        Assert.Equal(2, recruited.Level);
+        Assert.Equal(1, role.CountOf(1090004));
+        Assert.Equal(int.Parse(second), role.RecruitSlots[0].CortegeTypeId);
+        Assert.Equal(2, role.RecruitPickCount);
+        Assert.Equal(27, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
