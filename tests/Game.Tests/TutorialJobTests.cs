@@ -262,7 +262,8 @@ public class TutorialJobTests : PlayerRun
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.MSG_REQUEST_CHUANCAI_FREE,
+        eMsgRequestType.MSG_REQUEST_CHUANCAI_ZHAOMU, eMsgRequestType.REQUEST_CORTEGE_UPGRADE)
     {
     }
 
@@ -328,5 +329,50 @@ public class TutorialRulesTests : ServerRun
         Fight(true);
         Assert.Equal(5, role[Prop.mainGuideStep]);
         Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
+    }
+
+    Stand.Role LogIn()
+    {
+        Network.LoginGame(new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
+            LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } });
+        Pump(() => Network.Status == NetworkStatus.Indide_Game);
+        return server.Players.Get("pupil").Role;
+    }
+
+    // The guide's tavern trigger (type 28) seeks into slot 1, then recruits its hero for his price: without the gold it is
+    // refused and the step kept. The enhancement step's trigger needs a hero other than the role's own and a small upgrade item.
+    [Fact]
+    public void TheGuidesRecruitIsPaidForAndItsEnhancementNeedsAnotherHeroAndTheItem()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 13;
+        role[Prop.goldCoin] = 0;
+
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 2, "step", 13, "type", 28, "int_args1", 0, "str_args1", "");
+        int hero = received[received.Count - 1]["cortege_type_id"].ToInt();
+        Assert.Equal(hero, role.RecruitSlots[0].CortegeTypeId);
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 1, "step", 14, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal((int)eMsgResponseType.noEnoughGold, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(14, role[Prop.mainGuideStep]);
+        role[Prop.goldCoin] = 1000;
+        long price = Stand.RecruitHandlers.Price(role.RecruitSlots[0], Stand.Players.Now());
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 2, "step", 14, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal(15, role[Prop.mainGuideStep]);
+        Assert.Equal(1000 - price, role[Prop.goldCoin]);
+        Stand.Cortege recruit = role.Corteges.Find(c => c[Hero.typeId] == hero);
+
+        role[Prop.mainGuideStep] = 17;
+        role.Corteges[0][Hero.level] = 12;
+        role[Prop.silverCoin] = 5000;
+        Trigger(17, recruit.Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Stand.ItemHandlers.Give(server.Players, role, 1090004, 1);
+        Trigger(17, role.Corteges[0].Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(17, role[Prop.mainGuideStep]);
+        Trigger(17, recruit.Id, 2);
+        Assert.Equal(18, role[Prop.mainGuideStep]);
+        Assert.Equal(2, recruit.Level);
+        Assert.Equal(0, role.CountOf(1090004));
     }
 }
