@@ -59,7 +59,8 @@ public enum TipType
     NINETH_BATTLE = 10,
     EIGHTEENTH_BATTLE = 12,
     SIXTEENTH_BATTLE = 18,
-    TT_DUOBAO = 26,
+    // Where step 720 (AfterFirstCompose) hands back to: the step held back at 27 (the snatch step 26 is played before 27).
+    TT_DUOBAO = 29,
 }
 
 /// <summary>Equipment guide: extra 12 (ExtraEquipUpgrade) and the step 702 scenarios 16 and 35.</summary>

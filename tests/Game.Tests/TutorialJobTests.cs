@@ -440,6 +440,145 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(0, role.DuobaoGuided);
     }
 
+    // Job 15 from step 27 (a saved role at level 12, its three lineup places filled, a treasure's three shards): the guide leads
+    // from the trial hall to the book snatch's compose; composing sends the step, the server composes the book, and its next step
+    // is held back for step 720: the new equipment's popup, the lineup's book slot and the book put on; then the held step's
+    // new-function popup follows in the main city.
+    [Fact]
+    public void TheFirstComposeMakesABookThatTheGuidePutsOn()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 27;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil.ItemDebris[3073004] = 3;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[Hero.equipOrder] = order++;
+            pupil.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick \"hecheng_result(Clone)/bkg\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 5s\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click CloseBtn\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("BeSelectedPanel2(Clone)/HaveCountLabel <dfLabel> \"3/3\"", shown[2]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"compose_tutorial\"", shown[2]);
+        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplay/Title <dfLabel> \"get_new_equipment\"", shown[4]);
+        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[5]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[7]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(29, role[Prop.mainGuideStep]);
+        Assert.False(role.ItemDebris.ContainsKey(3073004));
+        Assert.Equal(1, role.Bag.Find(i => i.TypeId == 3073004)[server::ItemPropertyDef.equipOrder]);
+    }
+
+    // Job 15 from step 29 to the end (a saved role at level 13, gold to recruit): the tavern's new-function popup leads to the
+    // tavern, where the guide turns to the second place and seeks a hero there (step 30), recruits him for gold (step 31) and
+    // seeks the next one (step 33); back in the main city the last step turns the city to the statue and ends the guide, and
+    // the statue opens the heroes' ranking.
+    [Fact]
+    public void TheTavernStepsFillTheSecondPlaceAndTheGuideEndsAtTheHeroRanking()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 13, 0, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 29;
+        pupil[Prop.extraGuideStep] = 0;
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 3s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 8s\nshow\nclick Confirm\n" +
+            "wait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Close\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[1]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        string recruited = Regex.Match(shown[3], "RecruitedPanel\\(Clone\\)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string sought = Regex.Match(shown[4], "Slot2/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("HeroRanking(Clone)/RootPanel/MyRanking <dfLabel>", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(Stand.TutorialHandlers.Done, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.Corteges.Count);
+        Assert.Equal(recruited, role.Corteges[1][Hero.typeId].ToString());
+        Assert.True(role[Prop.goldCoin] < 1000);
+        Assert.Equal(sought, role.RecruitSlots[1].CortegeTypeId.ToString());
+        Assert.Equal(0, role.RecruitSlots[0].CortegeTypeId);
+    }
+
+    // Job 15 from step 13 (a saved role at level 12, gold, two small upgrade items): the tavern's story and new-function popup;
+    // the pointers lead into the tavern, where the guide's seek draws a hero, its recruit takes him for his price, and a second
+    // seek draws another; the tavern's tips and its close lead back to the lineup, where the recruit is put in; the lineup goes
+    // on to his enhancement, one small item taking him to level 2, and the enhancement screen closes on the next step's pointer.
+    [Fact]
+    public void TheGuideDrawsAndRecruitsAHeroThenPutsHimInTheLineupAndEnhancesHim()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 13;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 19;
+        pupil[Prop.subGuidPoint] = 1;
+        Stand.Cortege first = players.NewCortege(110013028);
+        first[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(first);
+        Stand.ItemHandlers.Give(players, pupil, 1090004, 2);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nclick Screen\nshow\nclick Confirm\nwait 1\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Heroes gather at the tavern. Seek one out.\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"yingxiongzhaomu\"", shown[2]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_14\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_draw_tutorial\"", shown[3]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
+        string hero = Regex.Match(shown[4], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        int price = int.Parse(Regex.Match(shown[4], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_recruit_tutorial\"", shown[4]);
+        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[5]);
+        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[6]);
+        string second = Regex.Match(shown[7], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"tutorial_tip1\"", shown[7]);
+        Assert.Contains("MainCityPanel(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"second_cortege_inline_tutorial\"", shown[8]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[9]);
+        Assert.Contains("HeroList/HeroCell3/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
+        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[10]);
+        Assert.Contains("HERO_qianghuaInfoName <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[11]);
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"1/12\"", shown[11]);
+        Assert.Contains("HERO_qianghuaLowNumber <dfLabel> \"2\"", shown[11]);
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"2/12\"", shown[12]);
+        Assert.DoesNotContain("HERO_qianghuaRootPanel_fixed", shown[13]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[13]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(18, role[Prop.mainGuideStep]);
+        Assert.Equal(1000 - price, role[Prop.goldCoin]);
+        Stand.Cortege recruited = role.Corteges.Find(c => c[Hero.typeId] == long.Parse(hero) && c.Id != first.Id);
+        Assert.Equal(3, recruited[Hero.equipOrder]);
+        Assert.Equal(2, recruited.Level);
+        Assert.Equal(1, role.CountOf(1090004));
+        Assert.Equal(int.Parse(second), role.RecruitSlots[0].CortegeTypeId);
+        Assert.Equal(2, role.RecruitPickCount);
+        Assert.Equal(27, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
+
     // A saved role at level 9 past map 1's fourth stage, at this main step and guide point, its recruit in the lineup, VIP 2 for
     // triple speed; map 1's stages before `open` passed and `open` open.
     static Stand.Players SavedPupil(string state, int step, int point, int sub, long exp, int open)
@@ -529,9 +668,9 @@ public class TutorialJobTests : PlayerRun
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
-// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, a battle step ends
-// with a won tollgate fight only, and the advance step with the role's own hero advanced and paid; the equipment step
-// upgrades the role's worn equipment only.
+// a stale step changes nothing, and a step that the server carries out for the guide (the lineup's hero, a battle, the advance,
+// the level prize, the check-in, the snatch, the compose, the tavern, the enhancement, the equipment's upgrade) ends only when
+// that is done.
 [Collection("GameScriptProxy")]
 public class TutorialRulesTests : ServerRun
 {
@@ -539,6 +678,8 @@ public class TutorialRulesTests : ServerRun
         eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.eReqGetCortegeAdvanced,
         eMsgRequestType.receiveUpgradeGift, eMsgRequestType.updateCheckinInfo,
         eMsgRequestType.DuobaoDebrisListRequest, eMsgRequestType.DuobaoRobDebrisRequest, eMsgRequestType.DuobaoRobFinishedRequest,
+        eMsgRequestType.DuobaoDebrisComposeRequest, eMsgRequestType.MSG_REQUEST_CHUANCAI_ZHAOMU,
+        eMsgRequestType.MSG_REQUEST_CHUANCAI_FREE, eMsgRequestType.REQUEST_CORTEGE_UPGRADE,
         eMsgRequestType.upgradeEquip)
     {
     }
@@ -687,6 +828,56 @@ public class TutorialRulesTests : ServerRun
         Assert.Equal(1, received[received.Count - 1]["is_get"].ToInt());
         Assert.Equal(1, role.ItemDebris[3073004]);
         Assert.Equal(0, role.DuobaoGuided);
+    }
+
+    // The compose step composes only a treasure whose shards the role holds; a refusal keeps the step.
+    [Fact]
+    public void TheComposeStepNeedsTheShards()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 27;
+        role.ItemDebris[3073004] = 2;
+        Trigger(27, 3073004, 1);
+        Assert.Equal((int)eMsgResponseType.noEnoughItem, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.ItemDebris[3073004]);
+    }
+
+    // The guide's tavern trigger (type 28) seeks into slot 1, then recruits its hero for his price: without the gold it is
+    // refused and the step kept. The enhancement step's trigger needs a hero other than the role's own and a small upgrade item.
+    [Fact]
+    public void TheGuidesRecruitIsPaidForAndItsEnhancementNeedsAnotherHeroAndTheItem()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 13;
+        role[Prop.goldCoin] = 0;
+
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 2, "step", 13, "type", 28, "int_args1", 0, "str_args1", "");
+        int hero = received[received.Count - 1]["cortege_type_id"].ToInt();
+        Assert.Equal(hero, role.RecruitSlots[0].CortegeTypeId);
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 1, "step", 14, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal((int)eMsgResponseType.noEnoughGold, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(14, role[Prop.mainGuideStep]);
+        role[Prop.goldCoin] = 1000;
+        long price = Stand.RecruitHandlers.Price(role.RecruitSlots[0], Stand.Players.Now());
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 2, "step", 14, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal(15, role[Prop.mainGuideStep]);
+        Assert.Equal(1000 - price, role[Prop.goldCoin]);
+        Stand.Cortege recruit = role.Corteges.Find(c => c[Hero.typeId] == hero);
+
+        role[Prop.mainGuideStep] = 17;
+        role.Corteges[0][Hero.level] = 12;
+        role[Prop.silverCoin] = 5000;
+        Trigger(17, recruit.Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Stand.ItemHandlers.Give(server.Players, role, 1090004, 1);
+        Trigger(17, role.Corteges[0].Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(17, role[Prop.mainGuideStep]);
+        Trigger(17, recruit.Id, 2);
+        Assert.Equal(18, role[Prop.mainGuideStep]);
+        Assert.Equal(2, recruit.Level);
+        Assert.Equal(0, role.CountOf(1090004));
     }
     // The equipment step auto-upgrades only the role's worn equipment it names: a piece in the bag is refused and the step stays.
     [Fact]
