@@ -12,7 +12,7 @@ namespace GameServer
     {
         const int CortegeDebris = (int)ObjectType.cortegeDebris;
         const int AdvanceToken = 1090003;
-        static readonly int[] UpgradeItems = { 1090004, 1090005, 1090006 };
+        public static readonly int[] UpgradeItems = { 1090004, 1090005, 1090006 };
         static readonly int[] UpgradeExp = { 1500, 4500, 20000 };
         // HeroShengJiUIHandle.limitList: what the next skill level needs, by the current one (1 advance level, 2 level).
         static readonly int[,] SkillLimits = { { 1, 0 }, { 1, 0 }, { 1, 1 }, { 1, 2 }, { 1, 3 }, { 1, 5 }, { 1, 6 }, { 1, 7 }, { 1, 8 }, { 2, 75 }, { 2, 85 } };
@@ -95,18 +95,23 @@ namespace GameServer
         // (1 attack, 2 defence, 3 both: skill_base column 5), at its level.
         static void EquipSkill(Session s, Dictionary<string, object> msg)
         {
+            EquipSkill(s, msg, null);
+        }
+
+        public static void EquipSkill(Session s, Dictionary<string, object> msg, Action succeeded)
+        {
             int slot = Int(msg, "effect_type");
             EquipRoleSkill(s, msg, eMsgRequestType.eMsg_CS_RequestEquipSkill, slot,
-                slot == 1 ? cortegePropertyDef.bigAttackSkillId : slot == 2 ? cortegePropertyDef.bigDefenceSkillId : cortegePropertyDef.bigAllSkillId);
+                slot == 1 ? cortegePropertyDef.bigAttackSkillId : slot == 2 ? cortegePropertyDef.bigDefenceSkillId : cortegePropertyDef.bigAllSkillId, succeeded);
         }
 
         // eMsg_CS_EQUIP_SKILL_PVP {skill_id}: a learned role skill of any type into the PvP slot.
         static void EquipPvpSkill(Session s, Dictionary<string, object> msg)
         {
-            EquipRoleSkill(s, msg, eMsgRequestType.eMsg_SC_RequestEquipPVPSkill, 0, cortegePropertyDef.pvpAutoSkillId);
+            EquipRoleSkill(s, msg, eMsgRequestType.eMsg_SC_RequestEquipPVPSkill, 0, cortegePropertyDef.pvpAutoSkillId, null);
         }
 
-        static void EquipRoleSkill(Session s, Dictionary<string, object> msg, eMsgRequestType reply, int type, cortegePropertyDef slot)
+        static void EquipRoleSkill(Session s, Dictionary<string, object> msg, eMsgRequestType reply, int type, cortegePropertyDef slot, Action succeeded)
         {
             Role r = s.Account.Role;
             int skillId = Int(msg, "skill_id");
@@ -131,7 +136,11 @@ namespace GameServer
                 }
             }
             if (result == eMsgResponseType.success)
+            {
                 PushCorteges(s, main);
+                if (succeeded != null)
+                    succeeded();
+            }
             s.SendCommon(reply, result, new Dictionary<string, object> { { "skill_id", skillId } });
         }
 
@@ -187,7 +196,7 @@ namespace GameServer
 
         // MSG_CORTEGE_UPGRADE_REQ {cortege_id, low/mid/high_item_count}: the items' exp goes into the hero; each level
         // passed costs that level's need_exp * silver_rate; the hero stops at the player's level, spare exp kept.
-        static void Upgrade(Session s, Dictionary<string, object> msg)
+        public static void Upgrade(Session s, Dictionary<string, object> msg)
         {
             Players players = s.Server.Players;
             Role r = s.Account.Role;
@@ -242,8 +251,14 @@ namespace GameServer
 
         // eMsgReqGetCortegeAdvanced {cortege_id, cur_advance_level}: the next advance level, paid as the advance need
         // row of the current level says (the role's own table for the role's hero): silver, duplicate heroes not in
-        // the lineup (cards), advance tokens, and the type's extra item.
+        // the lineup (cards), advance tokens, and the type's extra item. Here and in EquipSkill and EnhanceSkill, succeeded
+        // runs before the reply (TutorialHandlers moves the guide on there).
         static void Advance(Session s, Dictionary<string, object> msg)
+        {
+            Advance(s, msg, null);
+        }
+
+        public static void Advance(Session s, Dictionary<string, object> msg, Action succeeded)
         {
             Players players = s.Server.Players;
             Role r = s.Account.Role;
@@ -317,6 +332,8 @@ namespace GameServer
                 PushItems(s, changed, removed);
                 PushRole(s, r, RolePropertyDef.silverCoin);
                 PushCorteges(s, c);
+                if (succeeded != null)
+                    succeeded();
             }
             s.SendCommon(eMsgRequestType.eReqGetCortegeAdvanced, result, new Dictionary<string, object> { { "cortege_id", msg["cortege_id"] } });
         }
@@ -325,6 +342,11 @@ namespace GameServer
         // and level limits and HeroShengJiUIHandle's advance/level rule, paid in silver by the skill's cost type), or for
         // one of the role's own skills.
         static void EnhanceSkill(Session s, Dictionary<string, object> msg)
+        {
+            EnhanceSkill(s, msg, null);
+        }
+
+        public static void EnhanceSkill(Session s, Dictionary<string, object> msg, Action succeeded)
         {
             Role r = s.Account.Role;
             eMsgResponseType result;
@@ -343,6 +365,8 @@ namespace GameServer
                 if (role)
                     PushSkills(s, r);
                 PushCorteges(s, c);
+                if (succeeded != null)
+                    succeeded();
             }
             s.SendCommon(eMsgRequestType.MSG_REQUEST_COMMON, result, new Dictionary<string, object> { { "cortege_id", msg["cortege_id"] }, { "skill_id", msg["skill_id"] } });
         }

@@ -191,6 +191,481 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(2, role[Prop.subGuidPoint]);
     }
 
+    // Job 15 from step 7 (a saved role at level 10, the level its hero's advance asks, with the silver and tokens it costs and
+    // its three lineup places filled): the story's popup leads by the guide's pointers through the lineup and the hero screen
+    // to the advance, whose confirm ends the step; step 8's new skill goes to the hero screen's skill face (by its arrow: the
+    // host has no swipe) and is dragged into its slot; step 9's pointers level it up, and step 10 points at the exit.
+    [Fact]
+    public void TheGuideAdvancesTheHeroAndSetsAndLevelsItsNewSkill()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 10, 4000, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 7;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 14;
+        pupil[Prop.subGuidPoint] = 2;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        Stand.Cortege archer = players.NewCortege(110022074);
+        archer[Hero.equipOrder] = 3;
+        pupil.Corteges.Add(archer);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 4 };
+        Stand.ItemHandlers.Give(players, pupil, 1090003, 10);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick \"StoryPanel(Clone)\"\nwait 1s\nclick Tutorial_NewGameplayGoto\n" +
+            "wait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 3s\nshow\nclick close\nwait 1s\nshow\nclick \"Tutorial_NewSkillRoot(Clone)\"\nwait 1s\nshow\n" +
+            "click HERO_rightRotate\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        string skill = Str("SKILL_NAME_41303");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[1]);
+        Assert.Contains("LineupView(Clone)/HeroListPanel/HeroList/HeroCell1/HeroIcon/levelbg/Label <dfLabel> \"10\"", shown[2]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("HERO_jinjieToken/HERO_jinjieTokenNumber <dfLabel> \"10/10\"", shown[3]);
+        Assert.Contains("HERO_jinjieMainPanel/HERO_jinjieYinliangLabel <dfLabel> \"3000\"", shown[3]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
+        Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/success/after <dfLabel> \"+1\"", shown[4]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[4]);
+        Assert.Contains("Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkill/Tutorial_NewSkillName <dfLabel> \"" + skill + "\"", shown[5]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"slide_tutorial\"", shown[6]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"drag_tutorial\"", shown[7]);
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"no_equip_skill\"", shown[7]);
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"" + skill + "\"", shown[8]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
+        Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.1/10\"", shown[9]);
+        Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.2/10\"", shown[10]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[10]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(10, role[Prop.mainGuideStep]);
+        Assert.Equal(1, role.Corteges[0].Advance);
+        Assert.Equal(0, role.CountOf(1090003));
+        Assert.Equal(41303, role.Corteges[0][Hero.bigAllSkillId]);
+        Assert.Equal(2, role.Corteges[0][Hero.bigAllSkillLevel]);
+        Assert.Equal(2, role.RoleSkills[41303]);
+        Assert.Equal(0, role[Prop.silverCoin]);
+        Assert.Equal(16, role[Prop.mainGuidPoint]);
+        Assert.Equal(6, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 18 (a saved role at level 15, map 1's first six stages won): the guide's pointers lead from the city gate
+    // to map 1's last stage, played to its win; back at the tollgates, the star chest's popup flies to the map's star box, whose
+    // shade opens the chest; the guide claims its first two prizes and ends the step at the third, which the player takes; the
+    // next step's shade closes the chest, its quest popup's Goto leads to the main city, where the quest shade waits.
+    [Fact]
+    public void TheSeventhBattleIsWonAndTheGuideOpensTheMapsStarChest()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 15, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 18;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 27;
+        pupil[Prop.subGuidPoint] = 4;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041, 1051, 1061 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[1071] = new Stand.TollgateState { MapId = 1 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 6 };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 19s\nclick continue_panel\nwait 4s\nshow\n" +
+            "click \"Tutorial_NewSkillRoot(Clone)\"\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 1s\nclick SureButton\nwait 1\n" +
+            "click Tutorial_Trigger\nwait 1s\nclick SureButton\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange3/Button\"\nwait 1s\nshow\nclick SureButton\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 4s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("scene changcheng", shown[2]);
+        Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"7/7\"", shown[2]);
+        Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Border Fort\"", shown[2]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkillIcon <dfSprite>", shown[2]);
+        Assert.Contains("StarExchangePanel/Bkg/Exchange2/Got <dfSprite>", shown[3]);
+        Assert.DoesNotContain("StarExchangePanel/Bkg/Exchange3/Got", shown[3]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_17\"", shown[5]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_17\"", shown[5]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(20, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1071].IsPassed);
+        Assert.True(role.Maps[1].LowPrize && role.Maps[1].MidPrize && role.Maps[1].HighPrize);
+        Assert.Equal(1200 + 1000 + 2000, role[Prop.silverCoin]);
+        Assert.Equal(20 + 50, role[Prop.goldCoin]);
+        Assert.Equal(29, role[Prop.mainGuidPoint]);
+        Assert.Equal(1, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 20 (map 1 done, map 2 open, the main quest's first step done): the quest shade opens the main quest
+    // (step 703 follows); closing it, the guide leads from the city gate to map 2's card and its first stage, played to its win,
+    // which ends 703; at step 21 the guide waits: no shade at the tollgates nor in the main city.
+    [Fact]
+    public void TheMainQuestLeadsToMapTwosFirstBattleAndTheGuideWaits()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 15, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 20;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = 29;
+        pupil[Prop.subGuidPoint] = 1;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        foreach (int passed in new[] { 1011, 1021, 1031, 1041, 1051, 1061, 1071 })
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[2011] = new Stand.TollgateState { MapId = 2 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = 7, LowPrize = true, MidPrize = true, HighPrize = true };
+        pupil.Maps[2] = new Stand.MapState();
+        pupil.TaskLines[0] = new Stand.TaskLine { CurStep = 1, IsDone = true };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick MEIRI_closeButton\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\n" +
+            "click SpeedSprite\nclick SpeedSprite\nwait 17s\nshow\nclick continue_panel\nwait 3s\nshow\nclick \"RootPanel/Close\"\nwait 3s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_1\"", shown[2]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.Contains("scene junying", shown[5]);
+        Assert.Contains("TollgatePanel(Clone) <dfPanel>", shown[6]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[6]);
+        Assert.Contains("MainCityPanel(Clone)/RootPanel <dfPanel>", shown[7]);
+        Assert.DoesNotContain("Tutorial_Shade", shown[7]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(21, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[2011].IsPassed);
+        Assert.Equal(30, role[Prop.mainGuidPoint]);
+        Assert.Equal(5, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 22 (a saved role at level 12, the hall's level gifts and check-in open): the level prize's popup, Goto, the
+    // guide's shades on the hall's button and the first gift's take button: the level 6 gift is taken and the step ends; back in the
+    // main city from the item list, the check-in's popup and shades lead to today's check-in, which ends step 24.
+    [Fact]
+    public void TheLevelPrizeAndTheFirstCheckInAreTakenThroughTheGuide()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 22;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 30;
+        pupil[Prop.subGuidPoint] = 2;
+        players.Activities[1] = new Stand.ActivityLimit();
+        players.Activities[2] = new Stand.ActivityLimit();
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick SureButton\nclick Close\nclick daoju\nwait 5\nclick Close_itemlist_btn\nwait 5\n" +
+            "show\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"dengjilibao\"", shown[1]);
+        Assert.Contains("LIBAO_RowTitle <dfLabel> \"6libao_row_title\"", shown[2]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.DoesNotContain("6libao_row_title", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"daily_check_in\"", shown[4]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"0\"", shown[5]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"1\"", shown[6]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(26, role[Prop.mainGuideStep]);
+        Assert.Equal(new[] { 6 }, role.LevelGifts.Keys);
+        Assert.Equal(1, role.CheckinCount);
+        Assert.Equal(2000, role[Prop.silverCoin]);
+        Assert.Equal(32, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 26 (a saved role at level 12 holding two of the three shards of treasure 3073004, its lineup's heroes strong
+    // enough to beat the first rival): the snatch's popup, the pointers to the trial hall, its treasure slot and the books, where the
+    // guide's dialogs pick the shard and the first rival's ship; the rob button's shade robs that rival, the fight (skipped) is won
+    // and the guided rob gets the shard: step 27 follows.
+    [Fact]
+    public void TheGuidedSnatchRobsTheFirstRivalForTheMissingShard()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 26;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 32;
+        pupil[Prop.subGuidPoint] = 3;
+        pupil.ItemDebris[3073004] = 2;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[Hero.level] = 40;
+            hero[Hero.equipOrder] = order++;
+            pupil.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 6s\nclick Skip\nwait 3s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"duobaoqibing\"", shown[1]);
+        Assert.Contains("ActivityView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("SelectPanel/SelectNameLabel <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"2/3\"", shown[3]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_item\"", shown[3]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_opponent\"", shown[4]);
+        Assert.Contains("enemy_info/debris_name <dfLabel> \"ITEM_DEBRIS_NAME_3073004\"", shown[5]);
+        Assert.Contains("enemy_info/lvnum <dfLabel> \"12\"", shown[5]);
+        Assert.Contains("DuoBao_View(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("Reward/Reward_1/Reward_name <dfLabel> \"getItemName\"", shown[6]);
+        Assert.Contains("Player_right/lv_value <dfLabel> \"12\"", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(3, role.ItemDebris[3073004]);
+        Assert.Equal(58, role[Prop.energy]);
+        Assert.Equal(0, role.DuobaoGuided);
+    }
+
+    // Job 15 from step 27 (a saved role at level 12, its three lineup places filled, a treasure's three shards): the guide leads
+    // from the trial hall to the book snatch's compose; composing sends the step, the server composes the book, and its next step
+    // is held back for step 720: the new equipment's popup, the lineup's book slot and the book put on; then the held step's
+    // new-function popup follows in the main city.
+    [Fact]
+    public void TheFirstComposeMakesABookThatTheGuidePutsOn()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12, 0, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 27;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil.ItemDebris[3073004] = 3;
+        int order = 2;
+        foreach (int type in new[] { 110013028, 110022074 })
+        {
+            Stand.Cortege hero = players.NewCortege(type);
+            hero[Hero.equipOrder] = order++;
+            pupil.Corteges.Add(hero);
+        }
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick \"hecheng_result(Clone)/bkg\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 5s\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
+            "click CloseBtn\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("BeSelectedPanel2(Clone)/HaveCountLabel <dfLabel> \"3/3\"", shown[2]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"compose_tutorial\"", shown[2]);
+        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplay/Title <dfLabel> \"get_new_equipment\"", shown[4]);
+        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[5]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[7]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(29, role[Prop.mainGuideStep]);
+        Assert.False(role.ItemDebris.ContainsKey(3073004));
+        Assert.Equal(1, role.Bag.Find(i => i.TypeId == 3073004)[server::ItemPropertyDef.equipOrder]);
+    }
+
+    // Job 15 from step 29 to the end (a saved role at level 13, gold to recruit): the tavern's new-function popup leads to the
+    // tavern, where the guide turns to the second place and seeks a hero there (step 30), recruits him for gold (step 31) and
+    // seeks the next one (step 33); back in the main city the last step turns the city to the statue and ends the guide, and
+    // the statue opens the heroes' ranking.
+    [Fact]
+    public void TheTavernStepsFillTheSecondPlaceAndTheGuideEndsAtTheHeroRanking()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 13, 0, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 29;
+        pupil[Prop.extraGuideStep] = 0;
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\n" +
+            "wait 3s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 8s\nshow\nclick Confirm\n" +
+            "wait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Close\nwait 3s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[1]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        string recruited = Regex.Match(shown[3], "RecruitedPanel\\(Clone\\)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string sought = Regex.Match(shown[4], "Slot2/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
+        Assert.Contains("HeroRanking(Clone)/RootPanel/MyRanking <dfLabel>", shown[6]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(Stand.TutorialHandlers.Done, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.Corteges.Count);
+        Assert.Equal(recruited, role.Corteges[1][Hero.typeId].ToString());
+        Assert.True(role[Prop.goldCoin] < 1000);
+        Assert.Equal(sought, role.RecruitSlots[1].CortegeTypeId.ToString());
+        Assert.Equal(0, role.RecruitSlots[0].CortegeTypeId);
+    }
+
+    // Job 15 from step 13 (a saved role at level 12, gold, two small upgrade items): the tavern's story and new-function popup;
+    // the pointers lead into the tavern, where the guide's seek draws a hero, its recruit takes him for his price, and a second
+    // seek draws another; the tavern's tips and its close lead back to the lineup, where the recruit is put in; the lineup goes
+    // on to his enhancement, one small item taking him to level 2, and the enhancement screen closes on the next step's pointer.
+    [Fact]
+    public void TheGuideDrawsAndRecruitsAHeroThenPutsHimInTheLineupAndEnhancesHim()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = 13;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.mainGuidPoint] = 19;
+        pupil[Prop.subGuidPoint] = 1;
+        Stand.Cortege first = players.NewCortege(110013028);
+        first[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(first);
+        Stand.ItemHandlers.Give(players, pupil, 1090004, 2);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\n" +
+            "click Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nclick Screen\nshow\nclick Confirm\nwait 1\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Heroes gather at the tavern. Seek one out.\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"yingxiongzhaomu\"", shown[2]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_14\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_draw_tutorial\"", shown[3]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
+        string hero = Regex.Match(shown[4], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        int price = int.Parse(Regex.Match(shown[4], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_recruit_tutorial\"", shown[4]);
+        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[5]);
+        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[6]);
+        string second = Regex.Match(shown[7], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"tutorial_tip1\"", shown[7]);
+        Assert.Contains("MainCityPanel(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"second_cortege_inline_tutorial\"", shown[8]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[9]);
+        Assert.Contains("HeroList/HeroCell3/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
+        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[10]);
+        Assert.Contains("HERO_qianghuaInfoName <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[11]);
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"1/12\"", shown[11]);
+        Assert.Contains("HERO_qianghuaLowNumber <dfLabel> \"2\"", shown[11]);
+        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"2/12\"", shown[12]);
+        Assert.DoesNotContain("HERO_qianghuaRootPanel_fixed", shown[13]);
+        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[13]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(18, role[Prop.mainGuideStep]);
+        Assert.Equal(1000 - price, role[Prop.goldCoin]);
+        Stand.Cortege recruited = role.Corteges.Find(c => c[Hero.typeId] == long.Parse(hero) && c.Id != first.Id);
+        Assert.Equal(3, recruited[Hero.equipOrder]);
+        Assert.Equal(2, recruited.Level);
+        Assert.Equal(1, role.CountOf(1090004));
+        Assert.Equal(int.Parse(second), role.RecruitSlots[0].CortegeTypeId);
+        Assert.Equal(2, role.RecruitPickCount);
+        Assert.Equal(27, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
+
+    // A saved role at level 9 past map 1's fourth stage, at this main step and guide point, its recruit in the lineup, VIP 2 for
+    // triple speed; map 1's stages before `open` passed and `open` open.
+    static Stand.Players SavedPupil(string state, int step, int point, int sub, long exp, int open)
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 9, 50000, 0);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.mainGuideStep] = step;
+        pupil[Prop.extraGuideStep] = 0;
+        pupil[Prop.vipLevel] = 2;
+        pupil[Prop.mainGuidPoint] = point;
+        pupil[Prop.subGuidPoint] = sub;
+        pupil.Corteges[0][Hero.curExp] = exp;
+        Stand.Cortege recruit = players.NewCortege(110013028);
+        recruit[Hero.equipOrder] = 2;
+        pupil.Corteges.Add(recruit);
+        for (int passed = 1011; passed < open; passed += 10)
+            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
+        pupil.Tollgates[open] = new Stand.TollgateState { MapId = 1 };
+        pupil.Maps[1] = new Stand.MapState { StarCount = (open - 1011) / 10 };
+        return players;
+    }
+
+    // Job 15 from step 10: the pointers lead from the city gate to map 1's fifth stage and its Fight; the guide pauses the fight
+    // for its auto-fight tip, whose tap turns auto on; the won fight ends the step, and back in the main city the equipment
+    // step's story and its new-function popup follow.
+    [Fact]
+    public void TheFifthBattlesAutoFightTipAndWinLeadToTheEquipmentStep()
+    {
+        SavedPupil(state, 10, 16, 10, 300, 1051).Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\nshow\nclick Tutorial_Trigger\nwait 14s\nshow\n" +
+            "click continue_panel\nwait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
+        Assert.Contains("scene changcheng", shown[2]);
+        Assert.Contains("FightUI(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"autofight_tutorial\"", shown[2]);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+250\"", shown[3]);
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"equipment_qianghua\"", shown[5]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_15\"", shown[5]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(11, role[Prop.mainGuideStep]);
+        Assert.True(role.Tollgates[1051].IsPassed);
+        Assert.Equal(17, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
+
+    // Job 15 from step 11 (a sword in the bag, ten upgrade stones): the popup's Goto leads to the lineup, whose pointers put the
+    // sword on, open it and auto-upgrade it (the guide's trigger has the server upgrade it); the pointers close the sword and
+    // the lineup, and lead from the city gate to map 1's sixth stage, whose won fight ends the sixth battle step.
+    [Fact]
+    public void TheEquipmentStepUpgradesTheSwordAndLeadsToTheSixthBattle()
+    {
+        Stand.Players players = SavedPupil(state, 11, 17, 3, 550, 1061);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.silverCoin] = 51000;
+        long sword = Stand.ItemHandlers.Give(players, pupil, 2011001, 1).Id;
+        Stand.ItemHandlers.Give(players, pupil, 1090001, 10);
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nclick Tutorial_NewGameplayGoto\n" +
+            "wait 1s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\n" +
+            "wait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[1]);
+        Assert.Contains("LineupView(Clone)/HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"ITEM_NAME_2011001\"", shown[2]);
+        Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/AttrPanel/attr0/CurValue <dfLabel> \"200\"", shown[3]);
+        Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/consume/CurCopper <dfLabel> \"1/0\"", shown[3]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        Assert.DoesNotContain("LineupView(Clone)", shown[4]);
+        Assert.Contains("scene qiuling", shown[5]);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+300\"", shown[5]);
+        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        Assert.Equal(13, role[Prop.mainGuideStep]);
+        Assert.Equal(11, role.FindItem(sword)[server::ItemPropertyDef.level]);
+        Assert.Equal(1, role.FindItem(sword)[server::ItemPropertyDef.equipOrder]);
+        Assert.Equal(0, role.CountOf(1090001));
+        Assert.Equal(51000 - 11000 + 1200, role[Prop.silverCoin]);
+        Assert.True(role.Tollgates[1061].IsPassed);
+        Assert.Equal(19, role[Prop.mainGuidPoint]);
+        Assert.Equal(3, role[Prop.subGuidPoint]);
+    }
+
     // Job 15, extra 10, for a returning role (past the main tutorial) at level 5, VIP 2, a second hero in the lineup and its
     // duplicate: the first lost fight (map 2's boss, at triple speed) points at the loss screen's advice; the shades lead to
     // the lineup, the second hero, its details and its advance screen, whose confirm advances the hero and records the extra.
@@ -426,13 +901,19 @@ public class TutorialJobTests : PlayerRun
 }
 
 // The rules the guided tutorial rests on, through the game's own network layer against the server stand-in in this process:
-// the lineup step's hero must be the role's own and out of the lineup, a stale step changes nothing, and a battle step ends
-// with a won tollgate fight only.
+// a stale step changes nothing, and a step that the server carries out for the guide (the lineup's hero, a battle, the advance,
+// the level prize, the check-in, the snatch, the compose, the tavern, the enhancement, the equipment's upgrade) ends only when
+// that is done.
 [Collection("GameScriptProxy")]
 public class TutorialRulesTests : ServerRun
 {
     public TutorialRulesTests() : base(new[] { eMsgEventID.eMsgCommonTriggerInfo, eMsgEventID.eMsgEventID_FightData },
-        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST)
+        eMsgRequestType.MsgPutOnCortegeReq, eMsgRequestType.FIGHT_MSG_REQUEST, eMsgRequestType.eReqGetCortegeAdvanced,
+        eMsgRequestType.receiveUpgradeGift, eMsgRequestType.updateCheckinInfo,
+        eMsgRequestType.DuobaoDebrisListRequest, eMsgRequestType.DuobaoRobDebrisRequest, eMsgRequestType.DuobaoRobFinishedRequest,
+        eMsgRequestType.DuobaoDebrisComposeRequest, eMsgRequestType.MSG_REQUEST_CHUANCAI_ZHAOMU,
+        eMsgRequestType.MSG_REQUEST_CHUANCAI_FREE, eMsgRequestType.REQUEST_CORTEGE_UPGRADE,
+        eMsgRequestType.upgradeEquip)
     {
     }
 
@@ -465,8 +946,7 @@ public class TutorialRulesTests : ServerRun
             "skill_series", "|", "is_win", win);
     }
 
-    [Fact]
-    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    Stand.Role LogIn()
     {
         LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
             LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
@@ -478,7 +958,13 @@ public class TutorialRulesTests : ServerRun
             NetworkManager.Instance.Update();
             System.Threading.Thread.Sleep(5);
         }
-        Stand.Role role = server.Players.Get("pupil").Role;
+        return server.Players.Get("pupil").Role;
+    }
+
+    [Fact]
+    public void TheLineupStepTakesOnlyTheRolesFreeHeroAndABattleStepEndsWithAWonFight()
+    {
+        Stand.Role role = LogIn();
         Stand.Cortege recruit = server.Players.NewCortege(110013028);
         role.Corteges.Add(recruit);
         role[Prop.mainGuideStep] = 3;
@@ -498,5 +984,153 @@ public class TutorialRulesTests : ServerRun
         Fight(true);
         Assert.Equal(5, role[Prop.mainGuideStep]);
         Assert.Equal(5, received[received.Count - 2]["main_guide_step"].ToInt());
+    }
+
+    // Step 7's trigger advances the hero it names: another hero, or an advance the role can't pay, is refused with the advance's
+    // own code and the step stays; paid, the step moves on before the advance's reply.
+    [Fact]
+    public void TheAdvanceStepEndsOnlyWithTheRolesOwnHeroAdvancedAndPaid()
+    {
+        Stand.Role role = LogIn();
+        Stand.Cortege hero = role.Corteges[0];
+        Stand.Cortege recruit = server.Players.NewCortege(110013028);
+        role.Corteges.Add(recruit);
+        role[Prop.mainGuideStep] = 7;
+        hero[Hero.level] = 10;
+        Stand.ItemHandlers.Give(server.Players, role, 1090003, 10);
+
+        Trigger(7, recruit.Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Trigger(7, hero.Id, 1);
+        Assert.Equal((int)eMsgResponseType.noEnoughSilver, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(7, role[Prop.mainGuideStep]);
+        Assert.Equal(0, hero.Advance);
+
+        role[Prop.silverCoin] = 3000;
+        Trigger(7, hero.Id, 2);
+        Assert.Equal(8, received[received.Count - 2]["main_guide_step"].ToInt());
+        Assert.Equal((int)eMsgResponseType.success, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(1, hero.Advance);
+        Assert.Equal(0, role[Prop.silverCoin]);
+        Assert.Equal(0, role.CountOf(1090003));
+    }
+
+    // The level prize's step takes its gift only at the gift's level, the check-in's step only today's first check-in; refused, the
+    // step stays.
+    [Fact]
+    public void TheLevelPrizeAndCheckInStepsEndOnlyWithTheGiftAndTheCheckInTaken()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 22;
+        role[Prop.Level] = 5;
+
+        Trigger(22, 6, 1);
+        Assert.Equal((int)eMsgResponseType.roleLessLevel, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(22, role[Prop.mainGuideStep]);
+        role[Prop.Level] = 6;
+        Trigger(22, 6, 2);
+        Assert.Equal(24, role[Prop.mainGuideStep]);
+        Assert.True(role.LevelGifts.ContainsKey(6));
+
+        role.CheckinTime = Stand.Players.Now();
+        Trigger(24, 1, 1);
+        Assert.Equal((int)eMsgResponseType.outofLimit, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(24, role[Prop.mainGuideStep]);
+        role.CheckinTime = 0;
+        Trigger(24, 1, 2);
+        Assert.Equal(26, role[Prop.mainGuideStep]);
+        Assert.Equal(1, role.CheckinCount);
+    }
+
+    // The snatch's step robs the first rival for the shard the rivals were listed for only; that rob, won, gets the shard.
+    [Fact]
+    public void TheSnatchStepRobsForTheListedShardAndTheWonRobGetsIt()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 26;
+        role[Prop.energy] = 10;
+        Send(eMsgEventID.eMsg_DuobaoDebrisList, 1, "debris_type_id", 3073004);
+
+        Trigger(26, 3073007, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(26, role[Prop.mainGuideStep]);
+        Trigger(26, 3073004, 2);
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(8, role[Prop.energy]);
+        Send(eMsgEventID.eMsg_DuobaoRobFinished, 1, "enemy_index", 1, "fight_id", role.DuobaoFightId, "is_win", true);
+        Assert.Equal(1, received[received.Count - 1]["is_get"].ToInt());
+        Assert.Equal(1, role.ItemDebris[3073004]);
+        Assert.Equal(0, role.DuobaoGuided);
+    }
+
+    // The compose step composes only a treasure whose shards the role holds; a refusal keeps the step.
+    [Fact]
+    public void TheComposeStepNeedsTheShards()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 27;
+        role.ItemDebris[3073004] = 2;
+        Trigger(27, 3073004, 1);
+        Assert.Equal((int)eMsgResponseType.noEnoughItem, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(27, role[Prop.mainGuideStep]);
+        Assert.Equal(2, role.ItemDebris[3073004]);
+    }
+
+    // The guide's tavern trigger (type 28) seeks into slot 1, then recruits its hero for his price: without the gold it is
+    // refused and the step kept. The enhancement step's trigger needs a hero other than the role's own and a small upgrade item.
+    [Fact]
+    public void TheGuidesRecruitIsPaidForAndItsEnhancementNeedsAnotherHeroAndTheItem()
+    {
+        Stand.Role role = LogIn();
+        role[Prop.mainGuideStep] = 13;
+        role[Prop.goldCoin] = 0;
+
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 2, "step", 13, "type", 28, "int_args1", 0, "str_args1", "");
+        int hero = received[received.Count - 1]["cortege_type_id"].ToInt();
+        Assert.Equal(hero, role.RecruitSlots[0].CortegeTypeId);
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 1, "step", 14, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal((int)eMsgResponseType.noEnoughGold, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(14, role[Prop.mainGuideStep]);
+        role[Prop.goldCoin] = 1000;
+        long price = Stand.RecruitHandlers.Price(role.RecruitSlots[0], Stand.Players.Now());
+        Send(eMsgEventID.eMsgCommonTriggerInfoRequest, 2, "step", 14, "type", 28, "int_args1", 0, "str_args1", "");
+        Assert.Equal(15, role[Prop.mainGuideStep]);
+        Assert.Equal(1000 - price, role[Prop.goldCoin]);
+        Stand.Cortege recruit = role.Corteges.Find(c => c[Hero.typeId] == hero);
+
+        role[Prop.mainGuideStep] = 17;
+        role.Corteges[0][Hero.level] = 12;
+        role[Prop.silverCoin] = 5000;
+        Trigger(17, recruit.Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Stand.ItemHandlers.Give(server.Players, role, 1090004, 1);
+        Trigger(17, role.Corteges[0].Id, 1);
+        Assert.Equal((int)eMsgResponseType.illegalParams, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(17, role[Prop.mainGuideStep]);
+        Trigger(17, recruit.Id, 2);
+        Assert.Equal(18, role[Prop.mainGuideStep]);
+        Assert.Equal(2, recruit.Level);
+        Assert.Equal(0, role.CountOf(1090004));
+    }
+    // The equipment step auto-upgrades only the role's worn equipment it names: a piece in the bag is refused and the step stays.
+    [Fact]
+    public void TheEquipmentStepUpgradesOnlyTheRolesWornEquipment()
+    {
+        Stand.Role role = LogIn();
+        Stand.BagItem sword = Stand.ItemHandlers.Give(server.Players, role, 2011001, 1);
+        Stand.ItemHandlers.Give(server.Players, role, 1090001, 10);
+        role[Prop.mainGuideStep] = 11;
+        role[Prop.silverCoin] = 50000;
+
+        Trigger(11, sword.Id, 1);
+        Assert.Equal((int)eMsgResponseType.noItem, received[received.Count - 1]["response_type"].ToInt());
+        Assert.Equal(11, role[Prop.mainGuideStep]);
+        Assert.Equal(1, sword[server::ItemPropertyDef.level]);
+        sword[server::ItemPropertyDef.equipOrder] = 1;
+        Trigger(11, sword.Id, 2);
+        Assert.Equal(12, received[received.Count - 2]["main_guide_step"].ToInt());
+        Assert.Equal(11, received[received.Count - 1]["new_level"].ToInt());
+        Assert.Equal(12, role[Prop.mainGuideStep]);
+        Assert.Equal(0, role.CountOf(1090001));
     }
 }
