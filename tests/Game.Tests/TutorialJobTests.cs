@@ -114,21 +114,7 @@ public class TutorialJobTests : PlayerRun
     [Fact]
     public void TheSecondBattleLevelsUpToANewFunctionAndLeadsToTheThirdBattlesCameraTip()
     {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 8, 0, 0);
-        Stand.Role pupil = players.Accounts["pupil"].Role;
-        pupil[Prop.mainGuideStep] = 4;
-        pupil[Prop.extraGuideStep] = 0;
-        pupil[Prop.vipLevel] = 2;
-        pupil[Prop.mainGuidPoint] = 11;
-        pupil[Prop.subGuidPoint] = 4;
-        pupil.Corteges[0][Hero.curExp] = 700;
-        Stand.Cortege recruit = players.NewCortege(110013028);
-        recruit[Hero.equipOrder] = 2;
-        pupil.Corteges.Add(recruit);
-        pupil.Tollgates[1011] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
-        pupil.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
-        pupil.Maps[1] = new Stand.MapState { StarCount = 1 };
-        players.Save(state);
+        SavedPupil(state, 8, 4, 11, 4, 700, 1021).Save(state);
 
         string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
             "click Tutorial_Trigger\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\n" +
@@ -157,21 +143,7 @@ public class TutorialJobTests : PlayerRun
     [Fact]
     public void TheFourthBattleIsWonAndLeadsToTheHeroUpgradeStep()
     {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 9, 0, 0);
-        Stand.Role pupil = players.Accounts["pupil"].Role;
-        pupil[Prop.mainGuideStep] = 6;
-        pupil[Prop.extraGuideStep] = 0;
-        pupil[Prop.vipLevel] = 2;
-        pupil[Prop.mainGuidPoint] = 13;
-        pupil[Prop.subGuidPoint] = 4;
-        Stand.Cortege recruit = players.NewCortege(110013028);
-        recruit[Hero.equipOrder] = 2;
-        pupil.Corteges.Add(recruit);
-        foreach (int passed in new[] { 1011, 1021, 1031 })
-            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
-        pupil.Tollgates[1041] = new Stand.TollgateState { MapId = 1 };
-        pupil.Maps[1] = new Stand.MapState { StarCount = 3 };
-        players.Save(state);
+        SavedPupil(state, 9, 6, 13, 4, 0, 1041).Save(state);
 
         string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
             "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow\nclick continue_panel\nwait 4s\nshow\n" +
@@ -579,11 +551,11 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(3, role[Prop.subGuidPoint]);
     }
 
-    // A saved role at level 9 past map 1's fourth stage, at this main step and guide point, its recruit in the lineup, VIP 2 for
-    // triple speed; map 1's stages before `open` passed and `open` open.
-    static Stand.Players SavedPupil(string state, int step, int point, int sub, long exp, int open)
+    // A saved role at this level, main step and guide point, its recruit in the lineup, VIP 2 for triple speed; map 1's stages
+    // before `open` passed and `open` open.
+    static Stand.Players SavedPupil(string state, int level, int step, int point, int sub, long exp, int open)
     {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 9, 50000, 0);
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", level, 50000, 0);
         Stand.Role pupil = players.Accounts["pupil"].Role;
         pupil[Prop.mainGuideStep] = step;
         pupil[Prop.extraGuideStep] = 0;
@@ -607,7 +579,7 @@ public class TutorialJobTests : PlayerRun
     [Fact]
     public void TheFifthBattlesAutoFightTipAndWinLeadToTheEquipmentStep()
     {
-        SavedPupil(state, 10, 16, 10, 300, 1051).Save(state);
+        SavedPupil(state, 9, 10, 16, 10, 300, 1051).Save(state);
 
         string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
             "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\nshow\nclick Tutorial_Trigger\nwait 14s\nshow\n" +
@@ -634,7 +606,7 @@ public class TutorialJobTests : PlayerRun
     [Fact]
     public void TheEquipmentStepUpgradesTheSwordAndLeadsToTheSixthBattle()
     {
-        Stand.Players players = SavedPupil(state, 11, 17, 3, 550, 1061);
+        Stand.Players players = SavedPupil(state, 9, 11, 17, 3, 550, 1061);
         Stand.Role pupil = players.Accounts["pupil"].Role;
         pupil[Prop.silverCoin] = 51000;
         long sword = Stand.ItemHandlers.Give(players, pupil, 2011001, 1).Id;
@@ -924,13 +896,8 @@ public class TutorialRulesTests : ServerRun
             msg[(string)fields[i]] = fields[i + 1];
         int wanted = received.Count + replies;
         Network.SendCommonMsg(id, msg);
-        DateTime end = DateTime.UtcNow.AddSeconds(10);
-        while (received.Count < wanted || (replies == 0 && DateTime.UtcNow < end.AddSeconds(-9.7)))
-        {
-            Assert.True(DateTime.UtcNow < end, "no reply to " + id);
-            NetworkManager.Instance.Update();
-            System.Threading.Thread.Sleep(5);
-        }
+        DateTime quiet = DateTime.UtcNow.AddSeconds(0.3);
+        Pump(() => received.Count >= wanted && (replies > 0 || DateTime.UtcNow >= quiet));
     }
 
     void Trigger(int step, long hero, int replies)
@@ -951,13 +918,7 @@ public class TutorialRulesTests : ServerRun
         LoginData data = new LoginData { UserName = "pupil", PassWordMD5 = CommonUtil.StringToMD5("pw1234"), LoginAction = LoginData.LoginType.AccountLogin,
             LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port } };
         Network.LoginGame(data);
-        DateTime end = DateTime.UtcNow.AddSeconds(10);
-        while (Network.Status != NetworkStatus.Indide_Game)
-        {
-            Assert.True(DateTime.UtcNow < end, "not in the game");
-            NetworkManager.Instance.Update();
-            System.Threading.Thread.Sleep(5);
-        }
+        Pump(() => Network.Status == NetworkStatus.Indide_Game);
         return server.Players.Get("pupil").Role;
     }
 
