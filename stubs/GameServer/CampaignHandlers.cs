@@ -232,6 +232,7 @@ namespace GameServer
                 if (levelUp)
                     s.SendCortegeAttributes(hero, cortegePropertyDef.level);
                 s.SendCortegeAttributes(hero, cortegePropertyDef.curExp, cortegePropertyDef.nextExp);
+                RolePush.TeamFightCapacity(s, r);
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
             }
             s.SendCommon(eMsgRequestType.rushTollgate, result, new Dictionary<string, object> { { "fight_prize_list", fights }, { "monster_prize_list", monsters } });

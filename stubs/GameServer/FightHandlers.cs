@@ -223,6 +223,7 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, Attrs(s.Account.Role.Id, ObjectType.role, roleAttrs));
             if (heroAttrs.Count > 0)
                 s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, Attrs(heroId, ObjectType.cortege, heroAttrs));
+            RolePush.TeamFightCapacity(s, s.Account.Role);
             if (mapData != null)
                 s.Send(eMsgEventID.eMsgGetMapData, mapData);
             if (tollgateData != null)
@@ -252,6 +253,8 @@ namespace GameServer
             hero[cortegePropertyDef.level] = level;
             hero[cortegePropertyDef.curExp] = cur;
             hero[cortegePropertyDef.nextExp] = need[(int)level - 1];
+            if (up)
+                hero.Refresh();
             return up;
         }
 

@@ -51,6 +51,7 @@ namespace GameServer
                     if (!r.CollectedCorteges.Contains(c.TypeId))
                         r.CollectedCorteges.Add(c.TypeId);
                 }
+                r[RolePropertyDef.teamFightCapacity] = r.TeamFightCapacity();
                 r[RolePropertyDef.cortegeCount] = LevelCount(r, "cortege_count");
                 r[RolePropertyDef.cheerCortegeCount] = LevelCount(r, "cheer_cortege_count");
                 foreach (int id in RoleSkillIds())
@@ -629,6 +630,7 @@ namespace GameServer
         public static void PushCorteges(Session s, params Cortege[] list)
         {
             s.Send(eMsgEventID.eMsgEventID_CortegeList, LoginHandlers.CortegeList(list));
+            RolePush.TeamFightCapacity(s, s.Account.Role);
         }
 
         // The role's hero shards (all, or one type with its new count; 0 deletes the entry).

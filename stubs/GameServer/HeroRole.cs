@@ -24,6 +24,15 @@ namespace GameServer
         {
             return Corteges.Find(c => c.Id == id);
         }
+
+        // Field 22, teamFightCapacity: the lined-up heroes' fightCapacity summed.
+        public long TeamFightCapacity()
+        {
+            long sum = 0;
+            foreach (Cortege c in Corteges.FindAll(c => c[cortegePropertyDef.equipOrder] > 0))
+                sum += c[cortegePropertyDef.fightCapacity];
+            return sum;
+        }
     }
 
     public partial class Cortege

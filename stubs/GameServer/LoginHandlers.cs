@@ -113,6 +113,7 @@ namespace GameServer
             lock (players.Lock)
             {
                 Role r = s.Account.Role;
+                Players.Refill(r);
                 trigger = new Dictionary<string, object>
                 {
                     { "main_guide_step", r[RolePropertyDef.mainGuideStep] }, { "extra_guide_step", r[RolePropertyDef.extraGuideStep] },
@@ -236,11 +237,16 @@ namespace GameServer
         static void KeepAlive(Session s, Dictionary<string, object> msg)
         {
             s.Send(eMsgEventID.gsKeepAlive, new Dictionary<string, object>());
+            bool refilled;
+            lock (s.Server.Players.Lock)
+                refilled = s.InGame && Players.Refill(s.Account.Role);
+            if (refilled)
+                s.SendRoleAttributes(s.Account.Role, RolePropertyDef.strength, RolePropertyDef.energy);
         }
 
         static void SystemTime(Session s, Dictionary<string, object> msg)
         {
-            s.Send(eMsgEventID.eMsgEventID_SystemTime, new Dictionary<string, object> { { "flag", msg["flag"] }, { "server_time", Players.Now() } });
+            s.Send(eMsgEventID.eMsgEventID_SystemTime, new Dictionary<string, object> { { "flag", msg["flag"] } });
         }
 
         // MainUIHandle.RecvKickPlayerMsg: the reason is a result code, shown with the tip of request type 0.

@@ -33,6 +33,8 @@ namespace GameServer
         public long LastRushTime;
         public int FreeResetCount;
         public int TodayBuyTollgateCount;
+        // When the stamina and energy refills were last counted (Players.Refill).
+        public long RefillTime;
 
         public long this[RolePropertyDef type]
         {
@@ -96,20 +98,22 @@ namespace GameServer
             }
         }
 
-        // A role as a new account gets it: level 1, nothing owned, the tutorial at its first step (0: create the role).
+        // A role as a new account gets it: level 1, nothing owned but full stamina and energy, the tutorial at its first step (0: create the role).
         public Role NewRole()
         {
             Role r = new Role();
             r.Id = NextRoleId++;
-            r.CreateTime = Now();
+            r.CreateTime = r.RefillTime = Now();
             r[RolePropertyDef.Level] = 1;
             r[RolePropertyDef.gender] = 0;
             r[RolePropertyDef.silverCoin] = 0;
             r[RolePropertyDef.goldCoin] = 0;
             r[RolePropertyDef.vipLevel] = 0;
             r[RolePropertyDef.vipBagFlag] = 0;
-            r[RolePropertyDef.strength] = 0;
-            r[RolePropertyDef.energy] = 0;
+            r[RolePropertyDef.strength] = StrengthCap;
+            r[RolePropertyDef.energy] = EnergyCap;
+            r[RolePropertyDef.spiritCoin] = 0;
+            ChargeHandlers.Charged(r, 0);
             r[RolePropertyDef.mainGuideStep] = 0;
             r[RolePropertyDef.extraGuideStep] = 0;
             r[RolePropertyDef.loginPrizeRecord] = r[RolePropertyDef.loginPrizeTime] = 0;
@@ -117,8 +121,31 @@ namespace GameServer
             r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;
+            hero.Refresh();
             r.Corteges.Add(hero);
+            r[RolePropertyDef.teamFightCapacity] = r.TeamFightCapacity();
             return r;
+        }
+
+        // The caps PlayerInfoUIHandle counts its refill countdowns to, and the seconds a point takes.
+        const long StrengthCap = 150, EnergyCap = 30, StrengthRenew = 360, EnergyRenew = 1800;
+
+        // Stamina and energy come back a point at each boundary of their interval on the server clock passed since the last
+        // count, up to their caps; true when either grew.
+        public static bool Refill(Role r)
+        {
+            long now = Now(), from = r.RefillTime;
+            r.RefillTime = now;
+            return Refill(r, RolePropertyDef.strength, StrengthCap, StrengthRenew, from, now) | Refill(r, RolePropertyDef.energy, EnergyCap, EnergyRenew, from, now);
+        }
+
+        static bool Refill(Role r, RolePropertyDef type, long cap, long interval, long from, long now)
+        {
+            long points = Math.Min(now / interval - from / interval, cap - r[type]);
+            if (points <= 0)
+                return false;
+            r[type] += points;
+            return true;
         }
 
         // The role's own hero by gender (0 male, 1 female), as FirstScene and CreateRole build it.

@@ -22,6 +22,13 @@ namespace GameServer
             SetProperty(s, r, type, r[type] + delta);
         }
 
+        // Field 22 kept the lineup's sum (Role.TeamFightCapacity), pushed when it changed.
+        public static void TeamFightCapacity(Session s, Role r)
+        {
+            if (r.TeamFightCapacity() != r[RolePropertyDef.teamFightCapacity])
+                SetProperty(s, r, RolePropertyDef.teamFightCapacity, r.TeamFightCapacity());
+        }
+
         public static void AddItem(Session s, Players players, Role r, int typeId, int count)
         {
             int before = r.Bag.Count;

@@ -130,7 +130,6 @@ namespace Game.Tests
             Network.SendCommonMsg(eMsgEventID.gsKeepAlive, new Dictionary<string, object>());
             Pump(() => Last(eMsgEventID.eMsgEventID_SystemTime) != null && Last(eMsgEventID.gsKeepAlive) != null);
             Assert.Equal(1, Last(eMsgEventID.eMsgEventID_SystemTime)["flag"].ToInt());
-            Assert.InRange(Last(eMsgEventID.eMsgEventID_SystemTime)["server_time"].ToLong() - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -5, 5);
         }
 
         [Fact]
