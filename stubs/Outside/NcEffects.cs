@@ -42,7 +42,8 @@ public class NcInfoCurve
 public class NcCurveAnimation : NcEffectAniBehaviour
 {
 	public float m_fDurationTime;
-	public List<NcInfoCurve> m_CurveInfoList = new List<NcInfoCurve>();
+	// One curve, as an animation made in FXMaker's editor holds it.
+	public List<NcInfoCurve> m_CurveInfoList = new List<NcInfoCurve> { new NcInfoCurve() };
 
 	public void SetCurveStatus(bool bEnabled)
 	{

@@ -45,7 +45,7 @@ public static class GameRun
                 host.ErrorDataReceived += (s, e) => { lock (lines) lines.AppendLine(e.Data); };
                 host.BeginOutputReadLine();
                 host.BeginErrorReadLine();
-                bool quit = host.WaitForExit(90000);
+                bool quit = host.WaitForExit(240000);
                 if (quit) host.WaitForExit();
                 else host.Kill(true);
                 lock (lines)

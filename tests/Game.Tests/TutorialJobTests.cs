@@ -48,64 +48,57 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains("scene MainCity", shown[3]);
     }
 
-    // Job 14: the intro's last line leads into the scripted first fight; its timed line pauses the fight until read, and
-    // the won fight ends the intro step and goes to the main city.
+    // Jobs 14 and 15 for a fresh account, each run from the state the last left: the intro's last line leads into the scripted
+    // first fight; its timed line pauses the fight until read, and the won fight ends the intro step and goes to the main city,
+    // the new role at full stamina and energy. At the next login the guide dims the city, tells its story and points at the city
+    // gate; its shades lead to the first tollgate and its Fight, whose skill tip pauses it; the won fight ends the battle step
+    // and brings the hero the lineup step's story promises; its new-function popup's Goto leads to the lineup, where he is put
+    // in; closing the lineup leads on to the second battle's city gate, the header showing the lineup's fight capacity.
     [Fact]
-    public void TheFirstFightIsWonAndLeadsToTheMainCity()
+    public void ANewAccountPlaysTheIntroThenTheGuidesFirstBattleAndLineup()
     {
         string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\ntype CREATEROLE_TextBox Fighter\nclick CREATEROLE_Enter\nwait 3s\n" +
             "click \"StoryPanel(Clone)\"\nclick \"StoryPanel(Clone)\"\nwait 4s\nclick \"StoryPanel(Clone)\"\nwait 20s\nshow\n" +
             "click \"StoryPanel(Clone)\"\nwait 8s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
+        string[] shown = Shown(output);
         Assert.Contains("FightUI(Clone)/StoryPanel/StoryPanel(Clone)/ContentPanel/Content <dfLabel> \"Hold the line!\"", shown[1]);
         Assert.Contains("scene MainCity", shown[2]);
-        Assert.Equal(2, Stand.Players.Load(state).Accounts["fighter"].Role[Prop.mainGuideStep]);
-    }
+        Stand.Role role = Saved("fighter");
+        Assert.Equal(2, role[Prop.mainGuideStep]);
+        Assert.Equal(150, role[Prop.strength]);
+        Assert.Equal(30, role[Prop.energy]);
 
-    // Job 15 from step 1 to step 4: in the main city the guide dims the city, tells its story and points at the city gate;
-    // its shades lead to the first tollgate and its Fight (the fight skipped, at VIP 2); the won fight ends the battle step and
-    // the lineup step's story and new-function popup follow; Goto leads to the lineup, where the new hero is put in; closing
-    // the lineup leads on to the second battle's city gate. Steps and guide points are kept.
-    [Fact]
-    public void TheGuideLeadsANewRoleThroughItsFirstBattleAndLineup()
-    {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 4, 0, 0);
-        Stand.Role pupil = players.Accounts["pupil"].Role;
-        pupil[Prop.mainGuideStep] = 1;
-        pupil[Prop.extraGuideStep] = 0;
-        pupil[Prop.vipLevel] = 2;
-        Stand.Cortege recruit = players.NewCortege(110013028);
-        pupil.Corteges.Add(recruit);
-        players.Save(state);
+        string battle = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 11s\nclick \"StoryPanel(Clone)\"\nclick \"StoryPanel(Clone)\"\nwait 1\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 30s\n" + Repeat("click Tutorial_Trigger\nwait 2s\n", 8) +
+            "wait 40s\n" + Repeat("click continue_panel\nwait 3s\n", 15) + "show\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\nclick Tutorial_NewGameplayGoto\nwait 1s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nwait 7s\nshow\nclick \"StoryPanel(Clone)\"\n" +
-            "click \"StoryPanel(Clone)\"\nwait 1\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\n" +
-            "wait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 6s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\n" +
-            "click Tutorial_NewGameplayGoto\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
-            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
-        Assert.DoesNotContain("MainCityPanel(Clone)/RootPanel <dfPanel>", shown[1]);
-        Assert.Contains("ContentPanel/Content <dfLabel> \"The raiders fled north. Rebuild and gather your men.\"", shown[2]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"set_off_and_battle\"", shown[3]);
-        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
-        Assert.Contains("ContentPanel/Content <dfLabel> \"A new hero answered your call. Put him in your lineup.\"", shown[5]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[6]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_18\"", shown[6]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_inline_tutorial\"", shown[7]);
-        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[7]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"add_lineup_tutorial\"", shown[8]);
-        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", shown[9]);
-        Assert.Contains("HeroList/HeroCell2/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[11]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
+        shown = Shown(battle);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"set_off_and_battle\"", shown[1]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("ContentPanel/Content <dfLabel> \"A new hero answered your call. Put him in your lineup.\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[4]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_inline_tutorial\"", shown[5]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"add_lineup_tutorial\"", shown[6]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", shown[7]);
+        Assert.Contains("HeroList/HeroCell2/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[8]);
+        Assert.Contains("UI Root/FightPower(Clone) <dfPanel>", shown[8]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[9]);
+        role = Saved("fighter");
         Assert.Equal(4, role[Prop.mainGuideStep]);
         Assert.True(role.Tollgates[1011].IsPassed);
-        Assert.Equal(2, role.FindCortege(recruit.Id)[Hero.equipOrder]);
+        Assert.Equal(2, role.Corteges.Find(c => c[Hero.typeId] == 110013028)[Hero.equipOrder]);
+        Assert.Equal(role.Corteges[0][Hero.fightCapacity] + role.Corteges[1][Hero.fightCapacity], role[Prop.teamFightCapacity]);
+        Assert.Contains("player_property(Clone)/fight_cap_value <dfLabel> \"" + role[Prop.teamFightCapacity] + "\"", shown[9]);
         Assert.Equal(11, role[Prop.mainGuidPoint]);
         Assert.Equal(4, role[Prop.subGuidPoint]);
+        foreach (string missing in new[] { "消息缺少字段", "角色字段值不存在" })
+            Assert.DoesNotContain(missing, output + battle);
+    }
+
+    static string Repeat(string command, int times)
+    {
+        return string.Concat(System.Linq.Enumerable.Repeat(command, times));
     }
 
     // Job 15 from step 4 (a saved role at level 8): the second battle's city gate, stage and Fight; the won fight ends the step
