@@ -252,9 +252,10 @@ namespace GameServer
             }
             hero[cortegePropertyDef.level] = level;
             hero[cortegePropertyDef.curExp] = cur;
-            hero[cortegePropertyDef.nextExp] = need[(int)level - 1];
+            // The stats follow the new level (Refresh's next exp is a hero's, the role's own is role_level_config's).
             if (up)
                 hero.Refresh();
+            hero[cortegePropertyDef.nextExp] = need[(int)level - 1];
             return up;
         }
 

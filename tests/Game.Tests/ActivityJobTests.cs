@@ -454,7 +454,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"First Time Used\"", shown[3]);
         Stand.Players w = World();
         Stand.Role r = w.Accounts["player"].Role;
-        Assert.Equal(60 + 30, r[Prop.strength]);
+        Assert.InRange(r[Prop.strength], 60 + 30, 60 + 31); // and a refill point, if the server clock passed a 360 s boundary
         Assert.Equal(new[] { 1 }, r.Feeds);
         Assert.Equal("Player", w.Champion);
     }

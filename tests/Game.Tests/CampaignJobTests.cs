@@ -91,7 +91,7 @@ public class CampaignJobTests : PlayerRun
         Assert.True(role.Maps[1].LowPrize);
         Assert.False(role.Maps[1].MidPrize);
         Assert.Equal(50000 + 200 + 1000 + 9 * 200, role[Prop.silverCoin]);
-        Assert.Equal(0, role[Prop.strength]);
+        Assert.InRange(role[Prop.strength], 0, 1); // and a refill point, if the server clock passed a 360 s boundary
         Assert.NotEqual(0, role.LastRushTime);
     }
     // Sweeps cool down for an hour unless paid off (10 gold); attempts used up are bought back with gold while the VIP level
@@ -124,7 +124,7 @@ public class CampaignJobTests : PlayerRun
         Assert.Equal(970, role[Prop.goldCoin]);
         Assert.Equal(1, role.TodayBuyTollgateCount);
         Assert.Equal(10, role.Tollgates[1011].FightCount);
-        Assert.Equal(0, role[Prop.strength]);
+        Assert.InRange(role[Prop.strength], 0, 1); // and a refill point, if the server clock passed a 360 s boundary
     }
 
     // A challenge token, while the player has one, refills a tollgate's attempts instead of gold.

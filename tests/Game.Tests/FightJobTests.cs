@@ -94,7 +94,7 @@ namespace Game.Tests
             Assert.Equal(10, role.Corteges[0][Hero.curExp]);
             Assert.Equal(600, role.Corteges[0][Hero.nextExp]);
             Assert.Equal(50200, role[Prop.silverCoin]);
-            Assert.Equal(54, role[Prop.strength]);
+            Assert.InRange(role[Prop.strength], 54, 55); // and a refill point, if the server clock passed a 360 s boundary
             Assert.False(role.Tollgates[2012].IsPassed);
             Assert.Equal(0, role.Tollgates[2012].FightCount);
         }

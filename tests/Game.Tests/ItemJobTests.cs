@@ -215,7 +215,7 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("OtherPage/PropSlot(Clone)/Count <dfLabel> \"10\"", shown[2]);
         Assert.DoesNotContain(Str("ITEM_NAME_1140001"), shown[2]);
         Stand.Role r = Saved();
-        Assert.Equal(60 + 15, r[Prop.strength]);
+        Assert.InRange(r[Prop.strength], 60 + 15, 60 + 16); // and a refill point, if the server clock passed a 360 s boundary
         Assert.Null(Item(r, 1100001));
         Assert.Null(Item(r, 1140001));
         Assert.Equal(10, Item(r, 1090002)[ItemProp.count]);
@@ -292,7 +292,7 @@ public class ItemJobTests : PlayerRun
         Stand.Role r = Saved();
         Assert.Equal(1000 - 20 - 40, r[Prop.goldCoin]);
         Assert.Equal(2, r[Prop.buyStrengthItemCount]);
-        Assert.Equal(60 + 20, r[Prop.strength]);
+        Assert.InRange(r[Prop.strength], 60 + 20, 60 + 21); // and a refill point, if the server clock passed a 360 s boundary
         Assert.Equal(1, Item(r, 1100003)[ItemProp.count]);
     }
 

@@ -48,7 +48,6 @@ public class PvpJobTests : PlayerRun
     {
         Player(20, r =>
         {
-            r[Prop.teamFightCapacity] = 1234;
             r.TopNews.Add(new Stand.TopNews { SrcId = r.Id, SrcWin = true, DesName = "Rival", DesLevel = 30, DesShowType = Stand.Players.MainHeroType(0), OldOrder = 30, NewOrder = 25, Time = 1700000000 });
         });
         Stand.Players all = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 30);
@@ -58,7 +57,7 @@ public class PvpJobTests : PlayerRun
         string[] shown = Play("show\nclick LineupBtn\nwait 1s\nshow\nclick \"HeroRankingList(Clone)/CloseBtn\"\nclick ShowNewsBtn\nwait 1s\nshow");
 
         Assert.Contains("RootPanel/MyRanking <dfLabel> \"21\"", shown[1]);
-        Assert.Contains("RootPanel/MyFightPoint <dfLabel> \"1234\"", shown[1]);
+        Assert.Contains("RootPanel/MyFightPoint <dfLabel> \"" + Saved()[Prop.teamFightCapacity] + "\"", shown[1]);
         Assert.Contains("Price2 <dfLabel> \"50\"", shown[1]);
         Assert.Contains("PlayerName <dfLabel> \"Rival\"", shown[2]);
         Assert.Contains("PlayerRanking <dfLabel>", shown[2]);
