@@ -438,7 +438,11 @@ public class ActivityJobTests : PlayerRun
     public void EatingBunsGivesStrengthOnceAMeal()
     {
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        Player(20, null, w => w.ClockOffset = (13 * 3600 - (now + 8 * 3600) % 86400 + 86400) % 86400);
+        Player(20, null, w =>
+        {
+            w.ClockOffset = (13 * 3600 - (now + 8 * 3600) % 86400 + 86400) % 86400;
+            w.Accounts["player"].Role.RefillTime += w.ClockOffset; // its stamina counted up to the moved clock's now
+        });
 
         string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 1\nwait 1s\nshow\nclick EBZKaiChiBtn\nclick EatBaoZiButton\nclick EatBaoZiButton\nclick EatBaoZiButton\n" +
             "click EatBaoZiButton\nclick EatBaoZiButton\nwait 13s\nshow\nclick ZourenBtn\nclick EBZKaiChiBtn\nwait 1\nshow");
