@@ -55,10 +55,10 @@ public class ActivityJobTests : PlayerRun
         string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick BuyBtn\nwait 1s\nshow\nclick Reward1/Get\nwait 1s\nshow\nclick BuyBtn\nwait 1\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("MainPanel/Favor/PriceAfter <dfLabel> \"sale_price100\"", shown[1]);
+        Assert.Contains("MainPanel/Favor/PriceAfter <dfLabel> \"" + Str("sale_price") + "100\"", shown[1]);
         Assert.Contains("MainPanel/Favor/TimeLeft <dfLabel> \"1 purchases left\"", shown[1]);
         Assert.Contains("GroupBuyingPanel(Clone)/Tip <dfLabel> \"0 bought in all, 1 more for the next prize at 1\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090001x5\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090001") + "x5\"", shown[2]);
         Assert.Contains("MainPanel/Reward1/Get <dfButton>", shown[2]);
         Assert.Contains("MainPanel/Reward1/Received <dfSprite>", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"No purchases left at this tier.\"", shown[4]);
@@ -87,7 +87,7 @@ public class ActivityJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"Free (1/1)\"", shown[1]);
         Assert.Contains("treasureHuntMainPanel(Clone)/tip <dfLabel> \"Paid hunts today: 0/3\"", shown[1]);
-        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"tanbaojieguo\"", shown[2]);
+        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"" + Str("tanbaojieguo") + "\"", shown[2]);
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"(    20)\"", shown[2]);
         Assert.Contains("treasureHuntMainPanel(Clone)/tip <dfLabel> \"Paid hunts today: 1/3\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"treasure_hunt_tip2\"", shown[4]);
@@ -156,7 +156,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("MidAutumnPanel(Clone)/Back/coin_zhong <dfLabel> \"100\"", shown[1]);
         Assert.Contains("MidAutumnItemPanel(Clone)/coinxi/free <dfLabel> \"80\"", shown[1]);
         Assert.Contains("MidAutumnPanel(Clone)/Back/coin_zhong <dfLabel> \"70\"", shown[2]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090001x2\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090001") + "x2\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"mid_autumn_tip3\"", shown[3]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[4]);
         Stand.Role r = World().Accounts["player"].Role;
@@ -204,7 +204,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("LoginItemList(Clone)/TakeButton <dfButton> [gray]", shown[1]);
         Assert.Contains("LoginItemList(Clone)/TakedStamp <dfSprite>", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx40\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"login_prize_wrongtime\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("login_prize_wrongtime"), 2) + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(1040, r[Prop.goldCoin]);
         Assert.Equal(2, r[Prop.loginPrizeRecord]);
@@ -232,12 +232,12 @@ public class ActivityJobTests : PlayerRun
             "click \"MAIN_ShowTypeScrollItem(Clone)\"\nwait 1\nclick Button\nwait 1\nshow\nclick buyTime\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick Button\nwait 1\nclick ButtonOk\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_get_reward\"", shown[1]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"" + Str("sangumaolu_get_reward") + "\"", shown[1]);
         Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"CORTEGE_DEBRIS_NAME_110013001x10\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("CORTEGE_DEBRIS_NAME_110013001") + "x10\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"Silverx1000\"", shown[2]);
-        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"sangumaolu_start\"", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_no_available_time\"", shown[3]);
+        Assert.Contains("SangumaoluView(Clone)/RootPanel/btnPanel/Button <dfButton> \"" + Str("sangumaolu_start") + "\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sangumaolu_no_available_time") + "\"", shown[3]);
         Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"1/1\"", shown[4]);
         Assert.Contains("SangumaoluView(Clone)/RootPanel/banner/countdownTitle", shown[5]);
         Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"0/1\"", shown[5]);
@@ -268,9 +268,9 @@ public class ActivityJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
         Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowProgress <dfLabel> \"1/3\"", shown[1]);
-        Assert.DoesNotContain("DAILY_TASK_NAME_3", shown[1]);
+        Assert.DoesNotContain(Str("DAILY_TASK_NAME_3"), shown[1]);
         Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"100\"", shown[1]);
-        Assert.DoesNotContain("DAILY_TASK_NAME_1", shown[2]);
+        Assert.DoesNotContain(Str("DAILY_TASK_NAME_1"), shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx2000\"", shown[2]);
         Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"gift_available\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[3]);
@@ -297,11 +297,11 @@ public class ActivityJobTests : PlayerRun
         string output = Play("click ZhuXian\nwait 1s\nshow\nclick MainCourse/MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick \"Maincourse_RowPanel(Clone)/MEIRI_RowQianwang\"\nwait 1\nshow");
         string[] shown = Shown(output);
         Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
-        Assert.Contains("Maincourse_RowPanel(Clone)/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_1_1\"", shown[1]);
+        Assert.Contains("Maincourse_RowPanel(Clone)/MEIRI_RowTitle <dfLabel> \"" + Str("CZ_TASK_NAME_1_1") + "\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx20\"", shown[2]);
-        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"" + Str("CZ_TASK_NAME_0_2") + "\"", shown[2]);
         Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"go_to\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"quest_gameplay_unavailable\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("quest_gameplay_unavailable"), 18) + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(1020, r[Prop.goldCoin]);
         Assert.Equal(2, r.TaskLines[0].CurStep);
@@ -343,7 +343,7 @@ public class ActivityJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"exam_no_title\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_top_no_data\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("exam_top_no_data") + "\"", shown[2]);
         Assert.Contains("ExamUIPanel(Clone)/examPanel/answer1/answerDes1 <dfLabel> \"Right\"", shown[2]);
         Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurScore <dfLabel> \"2 right: 20 points\"", shown[3]);
         Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
@@ -368,7 +368,7 @@ public class ActivityJobTests : PlayerRun
 
         string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nclick startCoundDownBtn\nwait 1\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exam_time_tip\"", Shown(output)[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("exam_time_tip") + "\"", Shown(output)[1]);
         Assert.Empty(Saved().ExamAsked);
     }
 
@@ -423,7 +423,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx6\"", shown[2]);
         Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton> [gray]", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"fortune_chongzhi_not_available\"", shown[3]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090001x3\"", shown[4]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090001") + "x3\"", shown[4]);
         Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/prize_btn_1 <dfButton> [gray]", shown[4]);
         Stand.Role r = Saved();
         Assert.Equal(new[] { 1 }, r.WheelsTaken);
@@ -486,8 +486,8 @@ public class ActivityJobTests : PlayerRun
         string output = Play("click cidengsongjia\nwait 1s\nshow\nclick \"1002(Clone)\"\nwait 1\nshow\nclick Confirm\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info0/Name <dfLabel> \"CORTEGE_NAME_110011003\"", shown[1]);
-        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_110014031\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info0/Name <dfLabel> \"" + Str("CORTEGE_NAME_110011003") + "\"", shown[1]);
+        Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/HeroInfo/Info1/Name <dfLabel> \"" + Str("CORTEGE_NAME_110014031") + "\"", shown[1]);
         Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton> [disabled] [gray]", shown[1]);
         Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton>\n", shown[2]);
         Assert.DoesNotContain("CiDengSongJia(Clone)", shown[3]);

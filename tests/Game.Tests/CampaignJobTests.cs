@@ -196,7 +196,7 @@ public class CampaignJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("ProgressBarBack/TotalSilver <dfLabel> \"150", shown[1]);
-        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"CORTEGE_NAME_110013020\"", output);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
         Assert.Contains("officer_level/cur_level <dfLabel> \"Magistrate\"", shown[2]);
         Assert.Contains("panel/my_star/value <dfLabel> \"1\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough stars.\"", shown[2]);
@@ -234,7 +234,7 @@ public class CampaignJobTests : PlayerRun
             "click 10001\nwait 1\nclick attack\nwait 1\nclick attack_button\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"CORTEGE_NAME_110013028\"", shown[1]);
+        Assert.Contains("banner/change_guard/guard_name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", shown[1]);
         Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[2]);
         Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[2]);
         Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[3]);

@@ -53,7 +53,7 @@ public class FamilyJobTests : PlayerRun
             "click Icon_3\nclick CreateButton\nwait 5s\nshow");
 
         Assert.Contains("ContextPanel_1/ScrollPanel/OneFamilyInfoPanel(Clone)/NameLabel <dfLabel> \"Wolves(ID1)\"", shown[1]);
-        Assert.Contains("OneFamilyInfoPanel(Clone)/CountLabel <dfLabel> \"family_member_count:1/30\"", shown[1]);
+        Assert.Contains("OneFamilyInfoPanel(Clone)/CountLabel <dfLabel> \"" + Str("family_member_count") + ":1/30\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_create_desc1\"", shown[2]);
         Assert.Contains("== shown: scene juntuan".Substring(11), shown[3]);
         Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Tigers\"", shown[3]);
@@ -149,12 +149,12 @@ public class FamilyJobTests : PlayerRun
             "click baoxiang0\nwait 1s\nshow");
 
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"90\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughsilver\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("notenoughsilver") + "\"", shown[2]);
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"120\"", shown[3]);
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobairenshu/num <dfLabel> \"1/1\"", shown[3]);
         Assert.DoesNotContain("mobai1/button", shown[3]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"" + Str("getprice") + "\"", shown[4]);
-        Assert.Contains("jindu/baoxiang0/num <dfLabel> \"gift_received\"", shown[4]);
+        Assert.Contains("jindu/baoxiang0/num <dfLabel> \"" + Str("gift_received") + "\"", shown[4]);
         Stand.Players saved = Saved();
         Stand.Role me = saved.Accounts["fam"].Role;
         Assert.Equal(980, me[Prop.goldCoin]);
@@ -228,7 +228,7 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"200\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 2\"", shown[1]);
-        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"family_limited_shop_need_level\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"" + string.Format(Str("family_limited_shop_need_level"), 2) + "\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 1\"", shown[2]);
         Assert.Contains("FamilyShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"50\"", shown[2]);
@@ -287,12 +287,12 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[1]);
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/5000\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_pvp_reward_receive\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("family_pvp_reward_receive") + "\"", shown[2]);
         Assert.DoesNotContain("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_buy_limit_exceeded\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sangumaolu_buy_limit_exceeded") + "\"", shown[3]);
         Assert.Contains("FamilyPVPreport(Clone)/TabContextPanel/LogRichTextLabel(Clone) <dfRichTextLabel>", shown[4]);
-        Assert.Contains("Famerfamily_pvp_lukcy_strike", shown[4]);
-        Assert.Contains("onePVPshengwang(Clone)/desc <dfLabel> \"title_desc_102\"", shown[5]);
+        Assert.Contains("Famer" + Str("family_pvp_lukcy_strike"), shown[4]);
+        Assert.Contains("onePVPshengwang(Clone)/desc <dfLabel> \"" + Str("title_desc_102") + "\"", shown[5]);
         Stand.Role me = Saved().Accounts["fam"].Role;
         Assert.Equal(new[] { 1 }, me.GuardPrizes);
         Assert.Equal(51000, me[Prop.silverCoin]);
@@ -313,10 +313,10 @@ public class FamilyJobTests : PlayerRun
         string[] shown = Play("wait 4s\nclick 4006/Model/body\nwait 1s\nshow\nclick LimitedShopOpenBtn\nwait 1s\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
             "click ExchangeBtn2\nwait 1\nshow");
 
-        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_not_open_tip_2\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"" + Str("family_limited_shop_not_open_tip_2") + "\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"300\"", shown[1]);
         Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"open\"", shown[2]);
-        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_has_bought\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"" + Str("family_limited_shop_has_bought") + "\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 4\"", shown[2]);
         Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[3]);
         Stand.Players saved = Saved();

@@ -220,7 +220,7 @@ public class HeroJobTests : PlayerRun
 
         string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nclick HeroLeftBtn\nwait 1s");
 
-        Assert.Contains("HeroLeftBtn <dfButton> \"compose_name_btn\" [disabled] [gray]", output);
+        Assert.Contains("HeroLeftBtn <dfButton> \"" + Str("compose_name_btn") + "\" [disabled] [gray]", output);
         Assert.Contains("? HeroLeftBtn can't be clicked", output);
         Stand.Role role = Saved();
         Assert.Equal(5, role.CortegeDebris[Zhang]);
@@ -262,7 +262,7 @@ public class HeroJobTests : PlayerRun
 
         string output = Run(state, "hero", "click HeroRightBtn\nwait 2\nclick HERO_jinjieConfirm\nwait 1s");
 
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("go_to_buy_sliver") + "\"", Last(output));
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"go_to_buy_sliver\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.FindAll(c => c.TypeId == Guan).Count);
         Assert.Equal(100, role[Prop.silverCoin]);
@@ -395,7 +395,7 @@ public class HeroJobTests : PlayerRun
 
         string[] shown = output.Split("== shown:");
         Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"1/4\"", shown[1]);
-        Assert.Contains("Rich Text Label <dfRichTextLabel> \"Resolve [CORTEGE_NAME_110013001] ? Good heroes go for good.\"", shown[2]);
+        Assert.Contains("Rich Text Label <dfRichTextLabel> \"Resolve [" + Str("CORTEGE_NAME_110013001") + "] ? Good heroes go for good.\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx160\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Equal(160, role[Prop.spiritCoin]);
@@ -423,9 +423,9 @@ public class HeroJobTests : PlayerRun
             "click SureButton\nwait 1s");
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_1090005x1\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090005") + "x1\"", shown[1]);
         Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx2600\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"CORTEGE_NAME_110013001x1\"", output);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel3/Name3 <dfLabel> \"" + Str("CORTEGE_NAME_110013001") + "x1\"", output);
         Stand.Role role = Saved();
         Assert.Equal(52600, role[Prop.silverCoin]);
         Assert.Equal(1, role.CountOf(1090005));
@@ -465,9 +465,9 @@ public class HeroJobTests : PlayerRun
         string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick RevertTab\n" + string.Format(revert, "EquipTab") + string.Format(revert, "TalismanTab"));
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_1090001x2\"", shown[1]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090001") + "x2\"", shown[1]);
         Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx600\"", shown[1]);
-        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"ITEM_NAME_3061017x1\"", shown[2]);
+        Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"" + Str("ITEM_NAME_3061017") + "x1\"", shown[2]);
         Assert.Contains("RevertPreviewItem(Clone)/Name1 <dfLabel> \"Silverx350\"", shown[2]);
         Stand.Role role = Saved();
         Assert.Equal(50950, role[Prop.silverCoin]);

@@ -59,14 +59,14 @@ public class ShopJobTests : ShopRun
             "click Confirm\nwait 1\nshow");
 
         int price = int.Parse(Regex.Match(shown[1], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
-        string hero = Regex.Match(shown[1], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string hero = Regex.Match(shown[1], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
         Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[1]);
-        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[2]);
+        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"" + hero + "\"", shown[2]);
         Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(1000 - price, r[Prop.goldCoin]);
-        Assert.Equal(int.Parse(hero), r.Corteges[1][Cortege.typeId]);
+        Assert.Equal(hero, Str("CORTEGE_NAME_" + r.Corteges[1][Cortege.typeId]));
         Assert.Equal(0, r.RecruitSlots[0].CortegeTypeId);
         Assert.Equal(1, r.RecruitPickCount);
     }
@@ -81,11 +81,14 @@ public class ShopJobTests : ShopRun
 
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/LeftChanceDesc/Value <dfLabel> \"20\"", shown[1]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/Recruit/Free <dfButton>", shown[1]);
-        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_", shown[2]);
+        Assert.DoesNotContain("Name <dfLabel> \"CORTEGE_NAME_", shown[2]);
+        Assert.Matches("TopLeft/LeftTimeDesc/Value <dfLabel> \"Left: \\d+d \\d\\d:\\d\\d:\\d\\d\"", shown[1]);
+        Assert.Matches("Bottom/Left/FreeTime <dfLabel> \"Free after \\d\\d:\\d\\d:\\d\\d\"", shown[3]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Score <dfLabel> \"10\"", shown[3]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/Recruit/Pay/Cost <dfLabel> \"30\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(2, r.Corteges.Count);
+        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"" + Str("CORTEGE_NAME_" + r.Corteges[1][Cortege.typeId]) + "\"", shown[2]);
         Assert.Equal(19, r[Prop.zyzjChance]);
         Assert.Equal(10, r.ZyzjScore);
         Assert.Equal(1000, r[Prop.goldCoin]);
@@ -100,10 +103,10 @@ public class ShopJobTests : ShopRun
         string[] shown = Play("click shangcheng/shangcheng\nwait 1\nclick TokenShopPanel\nwait 1s\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
             "click SureButton\nclick TokenShop(Clone)/CloseBtn\nclick MysticalShopPanel\nwait 1s\nclick Exchange\nwait 1\nclick SureBtn\nwait 1s\nshow");
 
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090018x1\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x1\"", shown[1]);
         Assert.Contains("TokenShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"150\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1100003x1\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1100003") + "x1\"", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(150, r[Prop.reputation]);
         Assert.Equal(1, r.CountOf(1090018));
@@ -159,7 +162,7 @@ public class ShopJobTests : ShopRun
         string[] shown = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick ChargeBtn\nwait 1\nclick SureBtn\nwait 1s\nshow");
 
         Assert.Contains("BusinessmanUIPanel(Clone)/Back/TotalReputaiton <dfLabel> \"300\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090019x1\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090019") + "x1\"", shown[2]);
         Assert.Contains("BusinessmanUIPanel(Clone)/Back/TotalReputaiton <dfLabel> \"200\"", shown[2]);
         Assert.Contains("ChartePanel_1/ChargeBtn <dfButton> [gray]", shown[2]);
         Stand.Role r = Saved();
@@ -197,7 +200,7 @@ public class ShopRuleTests : ShopRun
 
         string[] shown = Play("click jiuguan/jiuguan\nwait 1s\nclick Cai\nwait 1\nshow\nclick Ensure\nwait 1s\nshow");
 
-        Assert.Contains("JiuGuanChuanCai(Clone)/Bkg/Ensure <dfButton> \"jiuguan_zhaomu\"", shown[1]);
+        Assert.Contains("JiuGuanChuanCai(Clone)/Bkg/Ensure <dfButton> \"" + Str("jiuguan_zhaomu") + "\"", shown[1]);
         Assert.Contains("RecruitedPanel(Clone)", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(0, r.CountOf(1090017));
@@ -214,7 +217,7 @@ public class ShopRuleTests : ShopRun
 
         string[] shown = Play("click huodong\nwait 1s\nclick Take\nwait 1s\nshow\nclick SureButton\nclick Free\nwait 1\nshow");
 
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ITEM_NAME_1090018x2\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x2\"", shown[1]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Take <dfButton> [gray]", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"zyzj_lack_chance\"", shown[2]);
         Stand.Role r = Saved();
@@ -244,7 +247,7 @@ public class ShopRuleTests : ShopRun
 
         string[] shown = Play("click jiuguan/jiuguan\nwait 1s\nclick sliver_add\nwait 1\nshow");
 
-        Assert.Contains("ChangeRootPanel(Clone)/OverRichLabel <dfRichTextLabel> \"zhaocaidesc_3", shown[1]);
+        Assert.Contains("ChangeRootPanel(Clone)/OverRichLabel <dfRichTextLabel> \"" + string.Format(Str("zhaocaidesc_3"), "<span style=\"color: #EDA801;\">" + Str("vip_level") + "</span>"), shown[1]);
         Assert.DoesNotContain("ChangeRootPanel(Clone)/OneButton", shown[1]);
     }
 

@@ -128,8 +128,8 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Buy gold here\"", shown[1]);
         Assert.Contains("SHEJIAO_menuPanel(Clone)/SHEJIAO_menuName <dfLabel> \"Friendly\"", shown[1]);
         Assert.Contains("SHEJIAO_menuAddfriend <dfButton> \"removefriend\"", shown[1]);
-        Assert.Contains("ShowTextCommon <dfLabel> \"report_tip\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"report_sucess\"", shown[3]);
+        Assert.Contains("ShowTextCommon <dfLabel> \"" + string.Format(Str("report_tip"), "Friendly") + "\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("report_sucess"), "Friendly") + "\"", shown[3]);
         Assert.Contains("SHEJIAO_menuAddblacklist <dfButton> \"already_black\" [disabled]", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"already_black\"", shown[4]);
         Stand.Role role = Saved();

@@ -97,7 +97,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_inline_tutorial\"", shown[7]);
         Assert.DoesNotContain("Tutorial_NewGameplayName", shown[7]);
         Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"add_lineup_tutorial\"", shown[8]);
-        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_110013028\"", shown[9]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", shown[9]);
         Assert.Contains("HeroList/HeroCell2/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
         Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[11]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
@@ -208,7 +208,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains("Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkill/Tutorial_NewSkillName <dfLabel> \"" + skill + "\"", shown[5]);
         Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"slide_tutorial\"", shown[6]);
         Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"drag_tutorial\"", shown[7]);
-        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"no_equip_skill\"", shown[7]);
+        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"" + Str("no_equip_skill") + "\"", shown[7]);
         Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"" + skill + "\"", shown[8]);
         Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
         Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.1/10\"", shown[9]);
@@ -309,7 +309,7 @@ public class TutorialJobTests : PlayerRun
 
         string[] shown = output.Split("== shown:");
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
-        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"CZ_TASK_NAME_0_1\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"" + Str("CZ_TASK_NAME_0_1") + "\"", shown[2]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
         Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
         Assert.Contains("scene junying", shown[5]);
@@ -347,7 +347,7 @@ public class TutorialJobTests : PlayerRun
 
         string[] shown = output.Split("== shown:");
         Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"dengjilibao\"", shown[1]);
-        Assert.Contains("LIBAO_RowTitle <dfLabel> \"6libao_row_title\"", shown[2]);
+        Assert.Contains("LIBAO_RowTitle <dfLabel> \"6" + Str("libao_row_title") + "\"", shown[2]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.DoesNotContain("6libao_row_title", shown[3]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
@@ -396,14 +396,14 @@ public class TutorialJobTests : PlayerRun
         string[] shown = output.Split("== shown:");
         Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"duobaoqibing\"", shown[1]);
         Assert.Contains("ActivityView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
-        Assert.Contains("SelectPanel/SelectNameLabel <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("SelectPanel/SelectNameLabel <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[3]);
         Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"2/3\"", shown[3]);
         Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_item\"", shown[3]);
         Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_opponent\"", shown[4]);
-        Assert.Contains("enemy_info/debris_name <dfLabel> \"ITEM_DEBRIS_NAME_3073004\"", shown[5]);
+        Assert.Contains("enemy_info/debris_name <dfLabel> \"" + Str("ITEM_DEBRIS_NAME_3073004") + "\"", shown[5]);
         Assert.Contains("enemy_info/lvnum <dfLabel> \"12\"", shown[5]);
         Assert.Contains("DuoBao_View(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
-        Assert.Contains("Reward/Reward_1/Reward_name <dfLabel> \"getItemName\"", shown[6]);
+        Assert.Contains("Reward/Reward_1/Reward_name <dfLabel> \"" + string.Format(Str("getItemName"), Str("ITEM_DEBRIS_NAME_3073004")) + "\"", shown[6]);
         Assert.Contains("Player_right/lv_value <dfLabel> \"12\"", shown[6]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
         Assert.Equal(27, role[Prop.mainGuideStep]);
@@ -442,11 +442,11 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
         Assert.Contains("BeSelectedPanel2(Clone)/HaveCountLabel <dfLabel> \"3/3\"", shown[2]);
         Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"compose_tutorial\"", shown[2]);
-        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"ITEM_NAME_3073004\"", shown[3]);
+        Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[3]);
         Assert.Contains("Tutorial_NewGameplay/Title <dfLabel> \"get_new_equipment\"", shown[4]);
-        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[5]);
+        Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[5]);
         Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
-        Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"ITEM_NAME_3073004\"", shown[6]);
+        Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[6]);
         Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[7]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
         Assert.Equal(29, role[Prop.mainGuideStep]);
@@ -475,16 +475,16 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[1]);
         Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[2]);
         Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
-        string recruited = Regex.Match(shown[3], "RecruitedPanel\\(Clone\\)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
-        string sought = Regex.Match(shown[4], "Slot2/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string recruited = Regex.Match(shown[3], "RecruitedPanel\\(Clone\\)/UI/HeroInfo/Info1/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
+        string sought = Regex.Match(shown[4], "Slot2/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
         Assert.Contains("HeroRanking(Clone)/RootPanel/MyRanking <dfLabel>", shown[6]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
         Assert.Equal(Stand.TutorialHandlers.Done, role[Prop.mainGuideStep]);
         Assert.Equal(2, role.Corteges.Count);
-        Assert.Equal(recruited, role.Corteges[1][Hero.typeId].ToString());
+        Assert.Equal(recruited, Str("CORTEGE_NAME_" + role.Corteges[1][Hero.typeId]));
         Assert.True(role[Prop.goldCoin] < 1000);
-        Assert.Equal(sought, role.RecruitSlots[1].CortegeTypeId.ToString());
+        Assert.Equal(sought, Str("CORTEGE_NAME_" + role.RecruitSlots[1].CortegeTypeId));
         Assert.Equal(0, role.RecruitSlots[0].CortegeTypeId);
     }
 
@@ -520,19 +520,19 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_14\"", shown[2]);
         Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_draw_tutorial\"", shown[3]);
         Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
-        string hero = Regex.Match(shown[4], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string hero = Regex.Match(shown[4], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
         int price = int.Parse(Regex.Match(shown[4], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
         Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_recruit_tutorial\"", shown[4]);
-        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[5]);
+        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"" + hero + "\"", shown[5]);
         Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[6]);
-        string second = Regex.Match(shown[7], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
+        string second = Regex.Match(shown[7], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
         Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"tutorial_tip1\"", shown[7]);
         Assert.Contains("MainCityPanel(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"second_cortege_inline_tutorial\"", shown[8]);
-        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[9]);
+        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"" + hero + "\"", shown[9]);
         Assert.Contains("HeroList/HeroCell3/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
-        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[10]);
-        Assert.Contains("HERO_qianghuaInfoName <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[11]);
+        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + hero + "\"", shown[10]);
+        Assert.Contains("HERO_qianghuaInfoName <dfLabel> \"" + hero + "\"", shown[11]);
         Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"1/12\"", shown[11]);
         Assert.Contains("HERO_qianghuaLowNumber <dfLabel> \"2\"", shown[11]);
         Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"2/12\"", shown[12]);
@@ -541,11 +541,11 @@ public class TutorialJobTests : PlayerRun
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
         Assert.Equal(18, role[Prop.mainGuideStep]);
         Assert.Equal(1000 - price, role[Prop.goldCoin]);
-        Stand.Cortege recruited = role.Corteges.Find(c => c[Hero.typeId] == long.Parse(hero) && c.Id != first.Id);
+        Stand.Cortege recruited = role.Corteges.Find(c => Str("CORTEGE_NAME_" + c[Hero.typeId]) == hero && c.Id != first.Id);
         Assert.Equal(3, recruited[Hero.equipOrder]);
         Assert.Equal(2, recruited.Level);
         Assert.Equal(1, role.CountOf(1090004));
-        Assert.Equal(int.Parse(second), role.RecruitSlots[0].CortegeTypeId);
+        Assert.Equal(second, Str("CORTEGE_NAME_" + role.RecruitSlots[0].CortegeTypeId));
         Assert.Equal(2, role.RecruitPickCount);
         Assert.Equal(27, role[Prop.mainGuidPoint]);
         Assert.Equal(3, role[Prop.subGuidPoint]);
@@ -620,7 +620,7 @@ public class TutorialJobTests : PlayerRun
 
         string[] shown = output.Split("== shown:");
         Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[1]);
-        Assert.Contains("LineupView(Clone)/HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"ITEM_NAME_2011001\"", shown[2]);
+        Assert.Contains("LineupView(Clone)/HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", shown[2]);
         Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/AttrPanel/attr0/CurValue <dfLabel> \"200\"", shown[3]);
         Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/consume/CurCopper <dfLabel> \"1/0\"", shown[3]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
