@@ -116,9 +116,10 @@ public class LoginUIHandle : MonoBehaviour
     IEnumerator DownloadServerList()
     {
         string[] urls = { LoginConfig.server_list_url1, LoginConfig.server_list_url2, LoginConfig.server_list_url3, LoginConfig.server_list_url4 };
-        foreach (string url in urls)
+        foreach (string template in urls)
         {
-            WWW www = new WWW(string.Format(url, LoginSetting.PlatformNo));
+            string url = string.Format(template, LoginSetting.PlatformNo);
+            WWW www = new WWW(url);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {

@@ -1,5 +1,5 @@
-// Stands in for the game's web hosts: the update list and its packages, install activation, crash reports and network
-// checks, served over HTTP on 127.0.0.1 beside the socket side (--http-port N, else env
+// Stands in for the game's web hosts: the server list, the update list and its packages, install activation, crash
+// reports and network checks, served over HTTP on 127.0.0.1 beside the socket side (--http-port N, else env
 // GAMESERVER_HTTP_PORT, else 4502). What it holds and records lives in the players' state.
 using System;
 using System.Collections.Generic;
@@ -93,7 +93,9 @@ namespace GameServer
             byte[] reply = null;
             lock (players.Lock)
             {
-                if (path == "/mlyx_tw/update/update_list/update_list.txt")
+                if (path.StartsWith("/mlyx_tw/serverlist/") && path.EndsWith("/server_list.txt"))
+                    reply = Text(ServerList());
+                else if (path == "/mlyx_tw/update/update_list/update_list.txt")
                     reply = Text(UpdateList(players));
                 else if (path.StartsWith("/mlyx_tw/update/update_file/"))
                 {
@@ -117,6 +119,18 @@ namespace GameServer
             }
             server.SaveState();
             c.Response.OutputStream.Write(reply, 0, reply.Length);
+        }
+
+        // The remote server list (any platform's), as LoginSetting.JasonToServerInfo reads it: the one server the stand-in
+        // knows, itself (id 1, as the host's local list has it).
+        string ServerList()
+        {
+            Dictionary<string, object> notice = new Dictionary<string, object> { { "Title", "" }, { "Content", "" }, { "Team", "" }, { "Date", "" } };
+            return JsonSerializer.Serialize(new[] { new Dictionary<string, object>
+            {
+                { "ID", 1 }, { "Name", "127.0.0.1:" + server.Port }, { "IP", "127.0.0.1" }, { "Port", server.Port }, { "Status", 1 },
+                { "Status_Name", "" }, { "Pri", 1 }, { "Version", 0 }, { "Notice", notice },
+            } });
         }
 
         static string UpdateList(Players players)

@@ -32,7 +32,7 @@ public class LoginJobTests : PlayerRun
     public void APickedServerIsKeptForTheNextStart()
     {
         Directory.CreateDirectory(Path.Combine(data, "Persistent"));
-        File.WriteAllText(Path.Combine(data, "Persistent", "server_list.txt"), "[" + Server(1, "North") + "," + Server(2, "South") + "]");
+        File.WriteAllText(Path.Combine(data, "Persistent", "server_list.txt"), "[" + Server(11, "North") + "," + Server(12, "South") + "]");
         GameRun.ReturningPlayer(state, "walker", "pw1234", "Walker");
 
         string output = GameRun.Run("wait 3s\nclick CurAreaPanel\nclick \"ServerItem(Clone)\" 2\nshow\n" +
@@ -46,13 +46,41 @@ public class LoginJobTests : PlayerRun
         Assert.True(output.IndexOf("ServerItem(Clone)/Name <dfLabel> \"North\"") < output.IndexOf("ServerItem(Clone)/Name <dfLabel> \"South\""));
     }
 
+    // Job 7: the list the stand-in's HTTP side serves refreshes the local entry of its server (whose port here has no
+    // server) and is logged in to; nothing is missing on the way.
+    [Fact]
+    public void TheServedServerListIsShownAndLoggedInTo()
+    {
+        Stand.Server server = new Stand.Server(state);
+        server.Start(0);
+        int port = server.Port, httpPort = GameRun.FreePort();
+        Stand.HttpSide http = new Stand.HttpSide(server);
+        http.Start(httpPort);
+        string output;
+        try
+        {
+            output = GameRun.Run("wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\nshow\nclick LoginButton\nwait 4s\nshow", data, null,
+                "--no-server", "--port", GameRun.FreePort().ToString(), "--http-port", httpPort.ToString());
+        }
+        finally
+        {
+            http.Stop();
+            server.Stop();
+        }
+
+        Assert.Contains("CurAreaPanel/Name <dfLabel> \"127.0.0.1:" + port + "\"", output);
+        Assert.Contains("== shown: scene FirstScene", output);
+        Assert.DoesNotContain("404", output);
+    }
+
     static string Server(int id, string name)
     {
         return "{\"ID\":" + id + ",\"Name\":\"" + name + "\",\"Status\":1,\"Status_Name\":\"open\",\"Pri\":1,\"Version\":0,\"IP\":\"\",\"Port\":0," +
             "\"Notice\":{\"Title\":\"\",\"Content\":\"" + name + " notice\",\"Team\":\"\",\"Date\":\"\"}}";
     }
 
-    // Job 8: a new account gets a role at guide step 0 and the first scene; a returning one its main city.
+    // Job 8: a new account gets a role at guide step 0 and the first scene; a returning one its main city (on the iOS
+    // build, whose entry reads the server's order table by product id).
     [Fact]
     public void ANewAccountStartsInTheFirstSceneAndAReturningOneInTheMainCity()
     {
