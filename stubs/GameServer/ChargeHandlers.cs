@@ -45,7 +45,7 @@ namespace GameServer
             return new Dictionary<string, object>
             {
                 { "item_name", name }, { "gold_count", gold }, { "plus_count", plus }, { "order_mode", 1 }, { "first_charge", 2 },
-                { "item_price", price }, { "product_id", "pay." + gold }, { "item_type", type },
+                { "item_price", price }, { "product_id", "pay." + type + "." + gold }, { "item_type", type },
             };
         }
 

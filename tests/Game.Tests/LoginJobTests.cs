@@ -92,8 +92,9 @@ public class LoginJobTests : PlayerRun
         Assert.Equal(1, role[Prop.Level]);
 
         GameRun.ReturningPlayer(state, "oldhand", "pw1234");
-        output = GameRun.Run(GameRun.Login("oldhand", "pw1234") + "wait 4s\nshow", null, state);
+        output = GameRun.Run(GameRun.Login("oldhand", "pw1234") + "wait 4s\nshow", null, state, "--platform", ((int)PlatformType.ios).ToString());
         Assert.Contains("== shown: scene MainCity", output);
+        Assert.DoesNotContain("ArgumentException", output);
     }
 
     // Job 8's refusal: a wrong password gets the login result's tip in a message box; OK goes back to the login screen.
