@@ -181,9 +181,9 @@ public class LoginUIHandle : MonoBehaviour
             {
                 target = Math.Max(target, Convert.ToInt32(p["To"]));
             }
-            if (target < vc.CurVersion && vc.HasVersionControlOld(target))
+            if (target < vc.CurVersion && vc.HasVersionControlOld(target) && vc.RollbackVersion(target))
             {
-                vc.RollbackVersion(target);
+                ClearConfigCaches();
             }
             while (vc.CurVersion < target)
             {
@@ -211,9 +211,19 @@ public class LoginUIHandle : MonoBehaviour
                 {
                     yield break;
                 }
+                ClearConfigCaches();
             }
             yield break;
         }
+    }
+
+    // What an installed update or a rollback changed is read again, at once: the JSON configs, the strings, the CSV tables.
+    static void ClearConfigCaches()
+    {
+        JSONConfigManager.ClearConfigCache();
+        StrDict.IsInit = false;
+        CsvConfigManager.ClearAllConfig();
+        FightConfigHelper.ClearAllConfig();
     }
 
     void SelectServer(ServerInfo server)

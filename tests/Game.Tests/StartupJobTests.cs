@@ -100,7 +100,8 @@ public class StartupJobTests : PlayerRun
         Assert.False(File.Exists(Persistent("MainAsset/VersionControll.xml.100")));
     }
 
-    // A version the update server withdraws is rolled back to the kept index, which is kept in turn.
+    // A version the update server withdraws is rolled back to the kept index, which is kept in turn; the loading screen
+    // after login reads the old tips at once (this start's first loading screen had read the withdrawn ones).
     [Fact]
     public void AWithdrawnVersionIsRolledBack()
     {
@@ -111,9 +112,11 @@ public class StartupJobTests : PlayerRun
         Stand.Players players = Stand.Players.Load(state);
         players.Releases.Clear();
         players.Save(state);
-        string output = GameRun.Run("wait 3s\nshow", data, state);
+        string output = GameRun.Run("wait 3s\nshow\n" + GameRun.Login("rolled", "pw1234").Replace("wait 3s\n", "") + Shows(30), data, state);
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"roll_back_success\"", output);
+        Assert.Contains("LoadUI(Clone)/Panel/tip_lable", output);
+        Assert.DoesNotContain(NewTip, output);
         Assert.Equal(new[] { 100, 100 }, Index());
         Assert.True(File.Exists(Persistent("MainAsset/VersionControll.xml.101")));
     }
