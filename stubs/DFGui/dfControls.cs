@@ -94,6 +94,9 @@ public class dfCheckbox : dfControl
 
     private bool isChecked;
 
+    // The control grouping radio boxes (set in the prefab): a click ticks this box and unticks the group's others.
+    public dfControl GroupContainer;
+
     // Host side: assigning IsChecked (or clicking) raises CheckChanged when the value changes.
     public bool IsChecked
     {
@@ -114,7 +117,11 @@ public class dfCheckbox : dfControl
 
     protected override void OnClicked(dfMouseEventArgs args)
     {
-        IsChecked = !IsChecked;
+        if (GroupContainer == null) { IsChecked = !IsChecked; return; }
+        if (IsChecked) return;
+        foreach (var box in GroupContainer.GetComponentsInChildren<dfCheckbox>(true))
+            if (box != this && box.GroupContainer == GroupContainer) box.IsChecked = false;
+        IsChecked = true;
     }
 }
 

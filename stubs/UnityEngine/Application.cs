@@ -107,8 +107,9 @@ namespace UnityEngine
                         else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
             }
-            // "field=Child": a component's field (a serialized reference) set to the named child's component of the field's type;
-            // "Width=600": a component's number property set to the value.
+            // "field=Child": a component's field (a serialized reference) set to the component of the field's type on the named
+            // child, else on the named ancestor; "Width=600", "IsVisible=false", "TweenName=a": a component's number, flag or
+            // string property set to the value (a control saved hidden: IsVisible=false).
             foreach (KeyValuePair<GameObject, string> link in links)
             {
                 string[] parts = link.Value.Split('=');
@@ -117,8 +118,10 @@ namespace UnityEngine
                     System.Reflection.FieldInfo f = c.GetType().GetField(parts[0]);
                     System.Reflection.PropertyInfo p = c.GetType().GetProperty(parts[0]);
                     Transform child = link.Key.transform.Find(parts[1]);
+                    for (Transform up = link.Key.transform; child == null && up != null; up = up.parent) if (up.name == parts[1]) child = up;
                     if (f != null && child != null) f.SetValue(c, child.gameObject.GetComponent(f.FieldType));
-                    else if (p != null && p.PropertyType == typeof(float)) p.SetValue(c, float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture));
+                    else if (p != null && (p.PropertyType == typeof(float) || p.PropertyType == typeof(bool) || p.PropertyType == typeof(string)))
+                        p.SetValue(c, Convert.ChangeType(parts[1], p.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
             return root;

@@ -92,22 +92,27 @@ public class ChargeJobTests : PlayerRun
         Assert.NotEqual(0, r[Prop.monthCardRecord]);
     }
 
-    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag and buys it for its gold: the bag's silver comes in.
+    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag, pages to the level-1 bag and back, and buys the
+    // level-2 bag for its gold: the bag's silver comes in.
     [Fact]
     public void TheVipBagIsBoughtForItsGold()
     {
         Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; r[Prop.nextChargeGold] = 700; });
 
-        string output = Play("click vip\nwait 1\nshow\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+        string output = Play("click vip\nwait 1\nshow\nclick LeftBtn\nwait 2s\nshow\nclick RightBtn\nwait 2s\nclick VIPPackagePurchase\nwait 1\n" +
+            "click HintButton\nwait 1s\nshow");
 
         string[] shown = Shown(output);
+        Assert.DoesNotContain("HintPanel", shown[1]);
+        Assert.DoesNotContain("VIPPanel(Clone)/Shade", shown[1]);
         Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP2 bag\"", shown[1]);
         Assert.Contains("RightPanel/VIPPackageBestPrice <dfLabel> \"200\"", shown[1]);
         Assert.Contains("RightPanel/IconNum1 <dfLabel> \"20k\"", shown[1]);
         Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Elite fights to buy a day: 3<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
-        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[2]);
-        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[2]);
-        Assert.DoesNotContain("VIPPackagePurchase", shown[2]);
+        Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP1 bag\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[3]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
+        Assert.DoesNotContain("VIPPackagePurchase", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(50, r[Prop.goldCoin]);
         Assert.Equal(70000, r[Prop.silverCoin]);

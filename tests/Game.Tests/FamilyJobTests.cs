@@ -34,7 +34,8 @@ public class FamilyJobTests : PlayerRun
         return Stand.Players.Load(state);
     }
 
-    // Job 58: with no family the join screen lists the server's families; the create tab refuses an empty name, then
+    // Job 58: with no family the join screen lists the server's families, whose row applies and cancels; the create
+    // tab refuses an empty name, then
     // creates one for the gold: the role leads it and the family's hall shows it.
     [Fact]
     public void APlayerFindsFamiliesAndCreatesOne()
@@ -49,15 +50,18 @@ public class FamilyJobTests : PlayerRun
             players.NextClanId = 2;
         });
 
-        string[] shown = Play("show\nclick Button_3\nclick CreateButton\nwait 1\nshow\ntype ContextPanel_3/NameTextbox Tigers\ntype BulletinTextbox Roar\n" +
+        string[] shown = Play("show\nclick OneFamilyInfoPanel(Clone)/Button\nwait 1s\nshow\nclick OneFamilyInfoPanel(Clone)/Button\nwait 1s\nshow\n" +
+            "click Button_3\nclick CreateButton\nwait 1\nshow\ntype ContextPanel_3/NameTextbox Tigers\ntype BulletinTextbox Roar\n" +
             "click Icon_3\nclick CreateButton\nwait 5s\nshow");
 
         Assert.Contains("ContextPanel_1/ScrollPanel/OneFamilyInfoPanel(Clone)/NameLabel <dfLabel> \"Wolves(ID1)\"", shown[1]);
         Assert.Contains("OneFamilyInfoPanel(Clone)/CountLabel <dfLabel> \"family_member_count:1/30\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_create_desc1\"", shown[2]);
-        Assert.Contains("== shown: scene juntuan".Substring(11), shown[3]);
-        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Tigers\"", shown[3]);
-        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyBoard/Content <dfLabel> \"Roar\"", shown[3]);
+        Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("cancel") + "\"", shown[2]);
+        Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("apply") + "\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_create_desc1\"", shown[4]);
+        Assert.Contains("== shown: scene juntuan".Substring(11), shown[5]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Tigers\"", shown[5]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyBoard/Content <dfLabel> \"Roar\"", shown[5]);
         Stand.Players saved = Saved();
         Stand.Role me = saved.Accounts["fam"].Role;
         Stand.Clan tigers = saved.Clans.Find(c => c.Name == "Tigers");

@@ -49,16 +49,17 @@ public class HeroJobTests : PlayerRun
         return output.Substring(output.LastIndexOf("== shown:"));
     }
 
-    // Job 23: the shards tab lists the shards held; composing takes a hero's worth of shards and gives the hero.
+    // Job 23: the shards tab (the hero tab unticked) lists the shards held; composing takes a hero's worth of shards and gives the hero.
     [Fact]
     public void ComposingAHeroFromShardsTakesItsShards()
     {
         Player((p, r) => { r.CortegeDebris[Archer] = 12; r.CortegeDebris[Zhang] = 5; });
 
-        string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
+        string output = Run(state, "hero", "click PiecePageCheckBox\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
 
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + Str("fragment") + "\"", output);
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroPowerLine/HeroPowerLabel <dfLabel> \"12/10\"", output);
+        Assert.Contains("root_panel/HeroPageCheckBox <dfCheckbox> [ ]", output);
         Stand.Role role = Saved();
         Assert.Equal(2, role.CortegeDebris[Archer]);
         Assert.Equal(5, role.CortegeDebris[Zhang]);

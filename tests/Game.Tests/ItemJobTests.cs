@@ -105,7 +105,7 @@ public class ItemJobTests : PlayerRun
     }
 
     // Job 36: at item level 50 a refine takes a stone and rolls the three refine values, and saving makes the roll the
-    // item's; with no stone left the server refuses with its tip.
+    // item's; with no stone left the server refuses with its tip; the refine types tick one at a time.
     [Fact]
     public void ARefineRollIsKeptWhenSaved()
     {
@@ -113,7 +113,7 @@ public class ItemJobTests : PlayerRun
         SetLevel(2021001, 50);
 
         string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Armet\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\n" +
-            "click SingleRefineBtn\nwait 1s\nshow\nclick SaveRefineResultBtn\nwait 1s\nshow\nclick SingleRefineBtn\nwait 1s\nshow"));
+            "click SingleRefineBtn\nwait 1s\nshow\nclick SaveRefineResultBtn\nwait 1s\nshow\nclick SingleRefineBtn\nwait 1s\nshow\nclick AdvanceRefineCheckbox\nshow"));
 
         Assert.Contains("ResultPanel/SaveRefineResultBtn <dfButton>", shown[1]);
         Assert.Contains("ResultPanel/ItemCount <dfLabel> \"0\"", shown[1]);
@@ -121,6 +121,8 @@ public class ItemJobTests : PlayerRun
         Assert.DoesNotContain("ResultPanel", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough refine stones.\"", shown[3]);
         Assert.DoesNotContain("ResultPanel", shown[3]);
+        Assert.Contains("ChoosePanel/NormalRefineCheckbox <dfCheckbox> [ ]", shown[4]);
+        Assert.Contains("ChoosePanel/AdvanceRefineCheckbox <dfCheckbox> [x]", shown[4]);
         Stand.Role r = Saved();
         Stand.BagItem helmet = Item(r, 2021001);
         Assert.Null(Item(r, 1090002));

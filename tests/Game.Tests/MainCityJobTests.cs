@@ -174,7 +174,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Equal(50000, Saved()[Prop.silverCoin]);
     }
 
-    // Job 20: the settings turn the music off for good, show the device panel after the four hidden taps in order,
+    // Job 20: the settings turn the music off for good, show the device panel (hidden at first) after the four hidden taps in order,
     // and return to the login screen.
     [Fact]
     public void SettingsTurnTheMusicOffAndReturnToLogin()
@@ -187,6 +187,7 @@ public class MainCityJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("ConfigPanel/MusicPanel/CheckBox <dfCheckbox> [x]", shown[1]);
+        Assert.DoesNotContain("SecretPanel/InfoPanel", shown[1]);
         Assert.DoesNotContain("SecretPanel/InfoPanel", shown[2]);
         Assert.Contains("SecretPanel/InfoPanel/RightPanel/Model <dfLabel>", shown[3]);
         Assert.Contains("scene Login", shown[4]);
