@@ -215,8 +215,8 @@ public class CampaignJobTests : PlayerRun
         Assert.Equal(10001, role.EliteBosses[0].City);
     }
 
-    // A city's guard is changed from the city panel's hero list; a treasure-map search of the taken capital pays silver; the
-    // day's elite fights used up, one more is bought with gold.
+    // A city's guard is changed from the city panel's hero list; treasure-map searches (ten, then one) of the taken
+    // capital pay silver; the day's elite fights used up, one more is bought with gold.
     [Fact]
     public void AGuardIsChangedTheCapitalSearchedAndAnEliteFightBought()
     {
@@ -226,19 +226,21 @@ public class CampaignJobTests : PlayerRun
             r.Cities[10003] = new Stand.CityState { Status = Stand.CityState.Taken };
             r[Prop.EliteCanFightCount] = 0;
             r.ZhuluDay = Stand.Players.Now() / 86400;
-            Stand.ItemHandlers.Give(players, r, 1090015, 3);
+            Stand.ItemHandlers.Give(players, r, 1090015, 13);
         });
 
         string output = Play(ToPlains + "click 10001\nwait 1s\nclick 10001\nwait 1\nclick change_guard\nwait 1\nclick ChangeGuard\nwait 1\nclick ChooseBtn\nwait 1s\nshow\n" +
-            "click \"ExplorerBtn/Button\"\nwait 1\nclick \"LowExplorer/ExplorerBtn\"\nwait 3s\nshow\nclick Close_Panel\nclick \"search_panel(Clone)/close\"\n" +
+            "click \"ExplorerBtn/Button\"\nwait 1\nclick \"LowExplorer/MultipleBtn\"\nwait 6s\nshow\nclick Close_Panel\nclick \"LowExplorer/ExplorerBtn\"\nwait 3s\nshow\n" +
+            "click Close_Panel\nclick \"search_panel(Clone)/close\"\n" +
             "click 10001\nwait 1\nclick attack\nwait 1\nclick attack_button\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("banner/change_guard/guard_name <dfLabel> \"CORTEGE_NAME_110013028\"", shown[1]);
-        Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[2]);
-        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[2]);
-        Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[3]);
-        Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"1\"", shown[4]);
+        Assert.Contains("TianJinagSearch(Clone)/Reward_Screen/Reward_even_Search(Clone)/reward_name10 <dfLabel>", shown[2]);
+        Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[3]);
+        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[3]);
+        Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[4]);
+        Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"1\"", shown[5]);
 
         Stand.Role role = Saved();
         Stand.Cortege newGuard = role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013028);

@@ -134,19 +134,20 @@ public class ChargeJobTests : PlayerRun
     }
 
     // Job 51: after the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
-    // second mount picked the mount and the prizes come in and the gift is taken.
+    // second mount picked (and marked) the mount and the prizes come in and the gift is taken.
     [Fact]
     public void TheFirstChargeGiftGivesThePickedMount()
     {
         Player(100, r => r[Prop.firstChargeGiftFlag] = 1);
 
-        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nclick Content/Button\nwait 1s\nshow");
+        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nshow\nclick Content/Button\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("Content/Button <dfButton> \"huodong_button4\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Pick a mount first.\"", shown[2]);
-        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
-        Assert.DoesNotContain("FirstCharge(Clone)", shown[3]);
+        Assert.Contains("ItemPanel/Item2/UIEffect_Jia(Clone) <dfSprite>", shown[3]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[4]);
+        Assert.DoesNotContain("FirstCharge(Clone)", shown[4]);
         Stand.Role r = Saved();
         Assert.Equal(2, r[Prop.firstChargeGiftFlag]);
         Assert.Equal(70000, r[Prop.silverCoin]);

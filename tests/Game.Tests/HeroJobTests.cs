@@ -180,17 +180,19 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
-    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once.
+    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once; the equipment tab
+    // pages the equipment.
     [Fact]
     public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
     {
         Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
 
-        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s\nshow\nclick EquipmentTab\nwait 1s");
 
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
         Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
-        Assert.DoesNotContain("TuJianShouJiBtn", Last(output));
+        Assert.DoesNotContain("TuJianShouJiBtn", output.Split("== shown:")[2]);
+        Assert.Contains("TuJianEquipment/BottomPanel/PageIndexLabel <dfLabel> \". 1/2 .\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(new[] { 1 }, role.TakenCombinePrizes);
         Assert.Equal(50000 + 5000, role[Prop.silverCoin]);

@@ -49,14 +49,15 @@ public abstract class ShopRun : PlayerRun
 // Jobs 42-47 from the program's start: main city -> tavern, shop, activity hall -> the screen, against the server stand-in.
 public class ShopJobTests : ShopRun
 {
-    // Job 42: a free seek puts a hero in the first slot; recruiting him costs his price in gold and adds him to the heroes.
+    // Job 42: a free seek puts a hero in the first slot; recruiting him costs his price in gold and adds him to the heroes;
+    // the rules and the preview open.
     [Fact]
     public void TheTavernSeeksAHeroAndRecruitsHimForGold()
     {
         Player();
 
         string[] shown = Play("click jiuguan/jiuguan\nwait 1s\nclick RecruitBtn\nwait 2s\nshow\nclick RecruitBtn\nwait 1s\nclick Screen\nshow\n" +
-            "click Confirm\nwait 1\nshow");
+            "click Confirm\nwait 1\nshow\nclick Tip\nwait 1\nshow\nclick DesPanelBack/CloseButton\nclick Preview\nwait 1s\nshow");
 
         int price = int.Parse(Regex.Match(shown[1], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
         string hero = Regex.Match(shown[1], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"CORTEGE_NAME_(\\d+)\"").Groups[1].Value;
@@ -64,6 +65,8 @@ public class ShopJobTests : ShopRun
         Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_" + hero + "\"", shown[2]);
         Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[3]);
+        Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"" + Str("zhaojiang_desc_title") + "\"", shown[4]);
+        Assert.Contains("RecruitPreview(Clone)/TuJianBase/TuJianCortege(Clone)/BottomPanel/PageIndexLabel <dfLabel> \". 1/6 .\"", shown[5]);
         Stand.Role r = Saved();
         Assert.Equal(1000 - price, r[Prop.goldCoin]);
         Assert.Equal(int.Parse(hero), r.Corteges[1][Cortege.typeId]);
@@ -71,19 +74,23 @@ public class ShopJobTests : ShopRun
         Assert.Equal(1, r.RecruitPickCount);
     }
 
-    // Job 43: the event's free draw gives a hero, score and takes a chance; the next draw is paid.
+    // Job 43: the event's free draw gives a hero, score and takes a chance; the next draw is paid; the rules and the
+    // preview open.
     [Fact]
     public void TheFactionRecruitEventsFreeDrawGivesAHero()
     {
         Player();
 
-        string[] shown = Play("click huodong\nwait 1s\nshow\nclick Free\nwait 1s\nclick Screen\nshow\nclick Confirm\nwait 1\nshow");
+        string[] shown = Play("click huodong\nwait 1s\nshow\nclick Free\nwait 1s\nclick Screen\nshow\nclick Confirm\nwait 1\nshow\n" +
+            "click Tip\nwait 1\nshow\nclick DesPanelBack/CloseButton\nclick Preview\nwait 1s\nshow");
 
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/LeftChanceDesc/Value <dfLabel> \"20\"", shown[1]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/Recruit/Free <dfButton>", shown[1]);
         Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"CORTEGE_NAME_", shown[2]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Score <dfLabel> \"10\"", shown[3]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/Recruit/Pay/Cost <dfLabel> \"30\"", shown[3]);
+        Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"" + Str("zyzj_desc_title") + "\"", shown[4]);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013001") + "\"", shown[5]);
         Stand.Role r = Saved();
         Assert.Equal(2, r.Corteges.Count);
         Assert.Equal(19, r[Prop.zyzjChance]);
