@@ -92,22 +92,27 @@ public class ChargeJobTests : PlayerRun
         Assert.NotEqual(0, r[Prop.monthCardRecord]);
     }
 
-    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag and buys it for its gold: the bag's silver comes in.
+    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag, pages to the level-1 bag and back, and buys the
+    // level-2 bag for its gold: the bag's silver comes in.
     [Fact]
     public void TheVipBagIsBoughtForItsGold()
     {
         Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; r[Prop.nextChargeGold] = 700; });
 
-        string output = Play("click vip\nwait 1\nshow\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+        string output = Play("click vip\nwait 1\nshow\nclick LeftBtn\nwait 2s\nshow\nclick RightBtn\nwait 2s\nclick VIPPackagePurchase\nwait 1\n" +
+            "click HintButton\nwait 1s\nshow");
 
         string[] shown = Shown(output);
+        Assert.DoesNotContain("HintPanel", shown[1]);
+        Assert.DoesNotContain("VIPPanel(Clone)/Shade", shown[1]);
         Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP2 bag\"", shown[1]);
         Assert.Contains("RightPanel/VIPPackageBestPrice <dfLabel> \"200\"", shown[1]);
         Assert.Contains("RightPanel/IconNum1 <dfLabel> \"20k\"", shown[1]);
         Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Elite fights to buy a day: 3<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
-        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[2]);
-        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[2]);
-        Assert.DoesNotContain("VIPPackagePurchase", shown[2]);
+        Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP1 bag\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[3]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
+        Assert.DoesNotContain("VIPPackagePurchase", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(50, r[Prop.goldCoin]);
         Assert.Equal(70000, r[Prop.silverCoin]);
@@ -129,19 +134,20 @@ public class ChargeJobTests : PlayerRun
     }
 
     // Job 51: after the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
-    // second mount picked the mount and the prizes come in and the gift is taken.
+    // second mount picked (and marked) the mount and the prizes come in and the gift is taken.
     [Fact]
     public void TheFirstChargeGiftGivesThePickedMount()
     {
         Player(100, r => r[Prop.firstChargeGiftFlag] = 1);
 
-        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nclick Content/Button\nwait 1s\nshow");
+        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nshow\nclick Content/Button\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("Content/Button <dfButton> \"huodong_button4\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Pick a mount first.\"", shown[2]);
-        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
-        Assert.DoesNotContain("FirstCharge(Clone)", shown[3]);
+        Assert.Contains("ItemPanel/Item2/UIEffect_Jia(Clone) <dfSprite>", shown[3]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[4]);
+        Assert.DoesNotContain("FirstCharge(Clone)", shown[4]);
         Stand.Role r = Saved();
         Assert.Equal(2, r[Prop.firstChargeGiftFlag]);
         Assert.Equal(70000, r[Prop.silverCoin]);

@@ -49,16 +49,17 @@ public class HeroJobTests : PlayerRun
         return output.Substring(output.LastIndexOf("== shown:"));
     }
 
-    // Job 23: the shards tab lists the shards held; composing takes a hero's worth of shards and gives the hero.
+    // Job 23: the shards tab (the hero tab unticked) lists the shards held; composing takes a hero's worth of shards and gives the hero.
     [Fact]
     public void ComposingAHeroFromShardsTakesItsShards()
     {
         Player((p, r) => { r.CortegeDebris[Archer] = 12; r.CortegeDebris[Zhang] = 5; });
 
-        string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
+        string output = Run(state, "hero", "click PiecePageCheckBox\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
 
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + Str("fragment") + "\"", output);
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroPowerLine/HeroPowerLabel <dfLabel> \"12/10\"", output);
+        Assert.Contains("root_panel/HeroPageCheckBox <dfCheckbox> [ ]", output);
         Stand.Role role = Saved();
         Assert.Equal(2, role.CortegeDebris[Archer]);
         Assert.Equal(5, role.CortegeDebris[Zhang]);
@@ -179,17 +180,19 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
-    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once.
+    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once; the equipment tab
+    // pages the equipment.
     [Fact]
     public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
     {
         Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
 
-        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s\nshow\nclick EquipmentTab\nwait 1s");
 
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
         Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
-        Assert.DoesNotContain("TuJianShouJiBtn", Last(output));
+        Assert.DoesNotContain("TuJianShouJiBtn", output.Split("== shown:")[2]);
+        Assert.Contains("TuJianEquipment/BottomPanel/PageIndexLabel <dfLabel> \". 1/2 .\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(new[] { 1 }, role.TakenCombinePrizes);
         Assert.Equal(50000 + 5000, role[Prop.silverCoin]);
