@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace GameServer
@@ -51,6 +52,7 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.SEND_EQUIP_UPGRADE] = (s, m) => Run(s, m, eMsgRequestType.upgradeEquip, UpgradeEquip);
+            server.Events[eMsgEventID.MsgAutoUpgradeEquipReq] = (s, m) => Run(s, m, eMsgRequestType.MsgAutoUpgradeEquipReq, AutoUpgradeEquip);
             server.Events[eMsgEventID.eMsgEventID_ItemRefine] = (s, m) => Run(s, m, eMsgRequestType.intensifyEquip, RefineEquip);
             server.Events[eMsgEventID.eMsgEventID_ItemRefineSave] = (s, m) => Run(s, m, eMsgRequestType.saveIntensifyEquip, SaveRefine);
             server.Events[eMsgEventID.gsChangeItemOrder] = (s, m) => Run(s, m, eMsgRequestType.changeItemOrder, ChangeOrder);
@@ -316,6 +318,49 @@ namespace GameServer
             c.Reply["old_level"] = old;
             c.Reply["new_level"] = i[ItemPropertyDef.level];
             c.Reply["is_auto"] = auto ? 1 : 0;
+            return eMsgResponseType.success;
+        }
+
+        // MsgAutoUpgradeEquipReq {order}: the equipment the hero at that lineup order wears goes up a level at a time, the
+        // lowest piece first, for the single upgrade's cost, while silver and upgrade items last. Reply upgrade_list{n:{type_id,
+        // old_level, new_level, cost_item, cost_money}}, total_cost_item, total_cost_money.
+        static eMsgResponseType AutoUpgradeEquip(Change c)
+        {
+            long order = c.Long("order");
+            List<BagItem> worn = c.R.Bag.FindAll(i => order > 0 && i[ItemPropertyDef.equipOrder] == order &&
+                Config.Int(Config.Item(i.TypeId), "mainType") == (int)ItemMainType.equip);
+            Dictionary<BagItem, long[]> ups = new Dictionary<BagItem, long[]>();
+            eMsgResponseType result = eMsgResponseType.outofLimit;
+            while (true)
+            {
+                BagItem i = worn.FindAll(w => w[ItemPropertyDef.level] < Config.Int(Config.Item(w.TypeId), "topLevel"))
+                    .OrderBy(w => w[ItemPropertyDef.level]).FirstOrDefault();
+                if (i == null) break;
+                JsonElement cost = Config.Json("equip_upgrade_base_cost").GetProperty(Config.Item(i.TypeId)["rarity"])[(int)i[ItemPropertyDef.level] - 1];
+                int item = cost.GetProperty("need_item").GetInt32(), money = cost.GetProperty("need_money").GetInt32();
+                if (c.R.CountOf(UpgradeItem) < item) result = eMsgResponseType.noEnoughItem;
+                else if (c.R[RolePropertyDef.silverCoin] < money) result = eMsgResponseType.noEnoughSilver;
+                else result = eMsgResponseType.success;
+                if (result != eMsgResponseType.success) break;
+                Take(c, UpgradeItem, item);
+                Pay(c, RolePropertyDef.silverCoin, money);
+                if (!ups.ContainsKey(i)) ups[i] = new long[] { i[ItemPropertyDef.level], 0, 0 };
+                ups[i][1] += item;
+                ups[i][2] += money;
+                i[ItemPropertyDef.level]++;
+            }
+            if (ups.Count == 0) return result;
+            Dictionary<string, object> list = new Dictionary<string, object>();
+            foreach (KeyValuePair<BagItem, long[]> u in ups)
+            {
+                Restat(u.Key);
+                c.Changed[u.Key.Id] = u.Key;
+                list[(list.Count + 1).ToString()] = new Dictionary<string, object> { { "type_id", u.Key.TypeId }, { "old_level", u.Value[0] },
+                    { "new_level", u.Key[ItemPropertyDef.level] }, { "cost_item", u.Value[1] }, { "cost_money", u.Value[2] } };
+            }
+            c.Reply["upgrade_list"] = list;
+            c.Reply["total_cost_item"] = ups.Values.Sum(u => u[1]);
+            c.Reply["total_cost_money"] = ups.Values.Sum(u => u[2]);
             return eMsgResponseType.success;
         }
 

@@ -146,18 +146,23 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
     }
 
-    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1).
+    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1); auto-enhance
+    // then levels them up, the lowest first, while the silver (1000) lasts.
     [Fact]
-    public void AutoEquipDressesTheHeroShown()
+    public void AutoEquipDressesTheHeroShownAndAutoEnhanceLevelsItUp()
     {
-        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); });
+        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); Bag(p, r, 1090001, 10); r[Prop.silverCoin] = 1000; });
 
-        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s\nshow\nclick AutoEnhanceButton\nwait 3s");
 
-        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Last(output));
-        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Last(output));
+        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Shown(output)[1]);
+        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Shown(output)[1]);
+        Assert.Contains("UpgradeListPanel/UpgradeConsume/sivler_num <dfLabel> \"800\"", Last(output));
         Stand.Role role = Saved();
         Assert.All(role.Bag.FindAll(i => i.TypeId == Sword || i.TypeId == Helmet), i => Assert.Equal(1, i[server::ItemPropertyDef.equipOrder]));
+        Assert.Equal(3, role.Bag.Find(i => i.TypeId == Sword)[server::ItemPropertyDef.level]);
+        Assert.Equal(2, role.Bag.Find(i => i.TypeId == Helmet)[server::ItemPropertyDef.level]);
+        Assert.Equal(200, role[Prop.silverCoin]);
     }
 
     // Job 29: the role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
