@@ -288,15 +288,16 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 28: a lineup place the role's level has not opened tells the level it opens at (role_level_config).
+    // Job 28: a lineup place or cheer slot the role's level (30) has not opened tells the level it opens at (role_level_config).
     [Fact]
     public void ALockedLineupPlaceTellsItsLevel()
     {
-        Player((p, r) => { r[Prop.Level] = 3; r.Corteges[0][Def.level] = 3; Hero(p, r, Guan, 3); });
+        Player((p, r) => { r[Prop.Level] = 30; r.Corteges[0][Def.level] = 30; });
 
-        string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2");
+        string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2\nshow\nclick bagua\nwait 2\nclick slot7\nwait 2");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 5) + "\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 45) + "\"", Shown(output)[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 50) + "\"", Last(output));
     }
 
     // Job 29: a role skill's next level waits for the player level its limits name; short of it, the hint.
