@@ -303,13 +303,14 @@ public class AllCortegeList : MonoBehaviour {
 
 	void OnDestroy()
 	{
-		// The three server replies are registered in Start and unregistered here so a destroyed
+		// The four server replies are registered in Start and unregistered here so a destroyed
 		// list gets no callbacks.
 		CloseBtn.Click -= OnClickCloseBtn;
 		
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.eMRT_changeCortege, OnChangeResult);
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.eMRT_changeTaishouCortege, OnChangeResult);
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.eMRT_changeCityGuard, OnChangeResult);
+		MsgHandler.UnRegistRequestFun(eMsgRequestType.MsgChangeCheerOrderReq, OnChangeResult);
 	}
 
 	private void OnClickCloseBtn(dfControl control, dfMouseEventArgs mouseEvent)
@@ -349,6 +350,7 @@ public class AllCortegeList : MonoBehaviour {
 		MsgHandler.RegistRequestFun(eMsgRequestType.eMRT_changeCortege, OnChangeResult);
 		MsgHandler.RegistRequestFun(eMsgRequestType.eMRT_changeTaishouCortege, OnChangeResult);
 		MsgHandler.RegistRequestFun(eMsgRequestType.eMRT_changeCityGuard, OnChangeResult);
+		MsgHandler.RegistRequestFun(eMsgRequestType.MsgChangeCheerOrderReq, OnChangeResult);
 		
 		// Must run after the handlers are set up and before the tutorial calls, which read
 		// TutorialControl.

@@ -130,7 +130,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 500, role[Prop.silverCoin]);
     }
 
-    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers.
+    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers, and the picker closes.
     [Fact]
     public void HeroesJoinTheLineupAndACheerSlot()
     {
@@ -141,6 +141,8 @@ public class HeroJobTests : PlayerRun
 
         Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", Last(output));
+        Assert.DoesNotContain("AllCortegeList(Clone)", Last(output));
+        Assert.DoesNotContain("WaitForServerBasicPanel", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.equipOrder]);
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
