@@ -186,15 +186,16 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
-    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once.
+    // Job 31: the collection book lists the heroes by era (the sanguo tab its own); a completed set's prize is taken once.
     [Fact]
     public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
     {
         Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
 
-        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nclick sanguo\nwait 1\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
 
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013001") + "\"", output);
         Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.DoesNotContain("TuJianShouJiBtn", Last(output));
         Stand.Role role = Saved();
