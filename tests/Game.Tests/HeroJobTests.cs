@@ -131,7 +131,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 500, role[Prop.silverCoin]);
     }
 
-    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers.
+    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers, and the picker closes.
     [Fact]
     public void HeroesJoinTheLineupAndACheerSlot()
     {
@@ -142,23 +142,30 @@ public class HeroJobTests : PlayerRun
 
         Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", Last(output));
+        Assert.DoesNotContain("AllCortegeList(Clone)", Last(output));
+        Assert.DoesNotContain("WaitForServerBasicPanel", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.equipOrder]);
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
     }
 
-    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1).
+    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1); auto-enhance
+    // then levels them up, the lowest first, while the silver (1000) lasts.
     [Fact]
-    public void AutoEquipDressesTheHeroShown()
+    public void AutoEquipDressesTheHeroShownAndAutoEnhanceLevelsItUp()
     {
-        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); });
+        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); Bag(p, r, 1090001, 10); r[Prop.silverCoin] = 1000; });
 
-        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s\nshow\nclick AutoEnhanceButton\nwait 3s");
 
-        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Last(output));
-        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Last(output));
+        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Shown(output)[1]);
+        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Shown(output)[1]);
+        Assert.Contains("UpgradeListPanel/UpgradeConsume/sivler_num <dfLabel> \"800\"", Last(output));
         Stand.Role role = Saved();
         Assert.All(role.Bag.FindAll(i => i.TypeId == Sword || i.TypeId == Helmet), i => Assert.Equal(1, i[server::ItemPropertyDef.equipOrder]));
+        Assert.Equal(3, role.Bag.Find(i => i.TypeId == Sword)[server::ItemPropertyDef.level]);
+        Assert.Equal(2, role.Bag.Find(i => i.TypeId == Helmet)[server::ItemPropertyDef.level]);
+        Assert.Equal(200, role[Prop.silverCoin]);
     }
 
     // Job 29: the role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
@@ -180,16 +187,17 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
-    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once; the equipment tab
-    // pages the equipment.
+    // Job 31: the collection book lists the heroes by era (the sanguo tab its own); a completed set's prize is taken once;
+    // the equipment tab pages the equipment.
     [Fact]
     public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
     {
         Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
 
-        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s\nshow\nclick EquipmentTab\nwait 1s");
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nclick sanguo\nwait 1\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s\nshow\nclick EquipmentTab\nwait 1s");
 
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013001") + "\"", output);
         Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.DoesNotContain("TuJianShouJiBtn", output.Split("== shown:")[2]);
         Assert.Contains("TuJianEquipment/BottomPanel/PageIndexLabel <dfLabel> \". 1/2 .\"", Last(output));
@@ -286,15 +294,16 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 28: a lineup place the role's level has not opened tells the level it opens at (role_level_config).
+    // Job 28: a lineup place or cheer slot the role's level (30) has not opened tells the level it opens at (role_level_config).
     [Fact]
     public void ALockedLineupPlaceTellsItsLevel()
     {
-        Player((p, r) => { r[Prop.Level] = 3; r.Corteges[0][Def.level] = 3; Hero(p, r, Guan, 3); });
+        Player((p, r) => { r[Prop.Level] = 30; r.Corteges[0][Def.level] = 30; });
 
-        string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2");
+        string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2\nshow\nclick bagua\nwait 2\nclick slot7\nwait 2");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 5) + "\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 45) + "\"", Shown(output)[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 50) + "\"", Last(output));
     }
 
     // Job 29: a role skill's next level waits for the player level its limits name; short of it, the hint.
