@@ -11,6 +11,7 @@ using System;
 public class TreasureHuntUIHandle : MonoBehaviour
 {
     private dfButton YuLanBtn;
+    private dfButton ShouMingBtn;
     private dfButton HuntBtn;
     private dfButton HuntFiveBtn;
 
@@ -74,6 +75,8 @@ public class TreasureHuntUIHandle : MonoBehaviour
         HuntBtn = this.gameObject.FindCtl("HuntBtn") as dfButton;
         HuntFiveBtn = this.gameObject.FindCtl("HuntFiveBtn") as dfButton;
         YuLanBtn.Click += YuLanBtn_Click;
+        ShouMingBtn = this.gameObject.FindCtl("ShouMingBtn") as dfButton;
+        ShouMingBtn.Click += ShouMingBtn_Click;
         price = this.gameObject.FindCtl("price") as dfLabel;
         priceFive = this.gameObject.FindCtl("pricefive") as dfLabel;
         goldNum = this.gameObject.FindCtl("goldNum") as dfLabel;

@@ -467,7 +467,7 @@ public class CheckUIHandle : MonoBehaviour
                     {//签到
 
                         // Uses vip_level here, while Init_CheckIn reads attach_level for the same
-                        // decision.
+                        // decision; checkin_prize rows carry both with one value.
                         if (vip_level == 0 || GameData.GetRoleProperty((int)RolePropertyDef.eRolePropertyType_VipLevel) < vip_level)
                         {
                             dfSprite OKPicSprite = CheckInSlotControl.Parent.Find("QianDaoSlotBtnPic") as dfSprite;

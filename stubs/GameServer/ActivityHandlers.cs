@@ -96,7 +96,7 @@ namespace GameServer
         static readonly Dictionary<int, SortedDictionary<int, int>> Lists = new Dictionary<int, SortedDictionary<int, int>>
         {
             { 1, new SortedDictionary<int, int> { { 4, 1 }, { 2, 5 }, { 15, 10 }, { 11, 15 }, { 13, 20 } } },
-            { 2, new SortedDictionary<int, int> { { 5, 8 }, { 6, 10 }, { 7, 12 }, { 8, 15 }, { 9, 18 }, { 10, 22 }, { 12, 25 } } },
+            { 2, new SortedDictionary<int, int> { { 5, 8 }, { 6, 10 }, { 7, 12 }, { 8, 15 }, { 9, 18 }, { 10, 35 }, { 12, 25 } } },
         };
 
         // status_list{type: {is_opened, is_open_time, min_level, plus_info}}: the meal (4, manhanquanxi) is on from 12:00 to

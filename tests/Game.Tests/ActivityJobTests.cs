@@ -71,7 +71,7 @@ public class ActivityJobTests : PlayerRun
     }
 
     // Job 84: the treasure hunt's page in the hall; the first hunt is the VIP's free one, the next single one costs gold;
-    // five more would pass the paid hunts left: the grayed button gives the screen's own hint.
+    // five more would pass the paid hunts left: the grayed button gives the screen's own hint; the help button opens the rules.
     [Fact]
     public void TreasureHuntFreeThenPaidAndFiveRefusedPastTheLimit()
     {
@@ -82,7 +82,7 @@ public class ActivityJobTests : PlayerRun
             w.Hunt.Pool.Add(new Stand.Prize { Type = 5, Attach = 1090002, Count = 2 });
         });
 
-        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow");
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntBtn\nwait 1s\nshow\nclick HuntFiveBtn\nwait 1\nshow\nclick ShouMingBtn\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"Free (1/1)\"", shown[1]);
@@ -91,6 +91,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"(    20)\"", shown[2]);
         Assert.Contains("treasureHuntMainPanel(Clone)/tip <dfLabel> \"Paid hunts today: 1/3\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"treasure_hunt_tip2\"", shown[4]);
+        Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"loulan_desc_title\"", shown[5]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(980, r[Prop.goldCoin]);
         Assert.Equal(4, r.CountOf(1090002));
@@ -116,6 +117,20 @@ public class ActivityJobTests : PlayerRun
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(1, r.CheckinCount);
         Assert.Equal(50000 + 1000, r[Prop.silverCoin]);
+    }
+
+    // Job 78: a VIP2 role checks in on day 16, a VIP day of the third week: its silver, and the slot offers the VIP's second take.
+    [Fact]
+    public void CheckinOnAVipDayOffersTheVipTake()
+    {
+        Player(20, r => { r[Prop.vipLevel] = 2; r.CheckinCount = 15; r.CheckinTime = Stand.Players.Now() - 86400; }, w => w.Activities[2] = new Stand.ActivityLimit());
+
+        string output = Play("click huodong\nwait 1s\nclick QianDaoSlotBtn\nwait 1s\nshow");
+
+        Assert.Contains("QianDaoSlotBtn <dfButton> \"recheckin\"", output);
+        Stand.Role r = World().Accounts["player"].Role;
+        Assert.Equal(16, r.CheckinCount);
+        Assert.Equal(50000 + 16000, r[Prop.silverCoin]);
     }
 
     // Job 79: the level gifts' page opens the hall at level 20 (the level 6 gift taken); the level 10 gift is taken (its gold, the row
@@ -174,7 +189,7 @@ public class ActivityJobTests : PlayerRun
     {
         Player(12);
 
-        string output = Play("click richanghuodong\nwait 1s\nshow\nclick BackBtn\nwait 1\nclick pijingzhanji/pijingzhanji\nwait 1s\nshow\nclick ItemImage 6\nwait 1\nshow");
+        string output = Play("click richanghuodong\nwait 1s\nshow\nclick BackBtn\nwait 1\nclick pijingzhanji/pijingzhanji\nwait 1s\nshow\nclick ItemImage 7\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Equal(5, shown[1].Split("ItemPanel(Clone)/ItemImage").Length - 1);
@@ -183,7 +198,7 @@ public class ActivityJobTests : PlayerRun
         Assert.DoesNotContain("Opens at level 10", shown[1]);
         Assert.Equal(7, shown[2].Split("ItemPanel(Clone)/ItemImage").Length - 1);
         Assert.Contains("ItemPanel(Clone)/Description <dfLabel> \"March on Loulan\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 22\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 35\"", shown[3]);
     }
 
     // Job 80: the login-day page in the hall (after the recruit's and the exchange's); day 1 is taken (its gold, the stamp, the
