@@ -59,8 +59,10 @@ namespace GameServer
             server.Events[eMsgEventID.gsOrderRequest] = CreateOrder;
             server.Events[eMsgEventID.gsTakeMonthcardGold] = TakeMonthCardGold;
             server.Events[eMsgEventID.ePick_VIP_Bag] = BuyVipBag;
+            server.Events[eMsgEventID.MsgEventId_BuySpecialVip] = BuySpecialVipBag;
             server.Events[eMsgEventID.eRecvFirstChargeGift] = TakeFirstChargeGift;
             server.Events[eMsgEventID.Event_Packet_GrowFundBuy] = BuyGrowFund;
+            server.Events[eMsgEventID.Event_Packet_GrowFundGet] = TakeGrowFund;
             server.Events[eMsgEventID.gsMrczRequest] = DailyChargeRequest;
         }
 
@@ -166,6 +168,39 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.eReceiveVipBagReward, result, new Dictionary<string, object>());
         }
 
+        // MsgEventId_BuySpecialVip {buy_level}: a VIP level's special bag (VIPTeHuiUI), once (specialVipBagFlag bit), at that
+        // level or above, for its sale price in gold.
+        static void BuySpecialVipBag(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            int level;
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if (!int.TryParse(msg["buy_level"] as string, out level) || level < 0 || level > 31 || !ItemHandlers.VipTable.ContainsKey(level.ToString()))
+                    result = eMsgResponseType.illegalParams;
+                else if (level > r[RolePropertyDef.vipLevel])
+                    result = eMsgResponseType.noPrecondition;
+                else if ((r[RolePropertyDef.specialVipBagFlag] & (1L << level)) != 0)
+                    result = eMsgResponseType.outofLimit;
+                else if (r[RolePropertyDef.goldCoin] < VipValue(level, VipProperty.SpecialVipBagPrice))
+                    result = eMsgResponseType.noEnoughGold;
+                else
+                {
+                    r[RolePropertyDef.goldCoin] -= VipValue(level, VipProperty.SpecialVipBagPrice);
+                    r[RolePropertyDef.specialVipBagFlag] |= 1L << level;
+                    foreach (object prize in ((Dictionary<string, object>)((Dictionary<string, object>)ItemHandlers.VipTable[level.ToString()])[((int)VipProperty.SpecialVipBagPrize).ToString()]).Values)
+                    {
+                        Dictionary<string, object> p = (Dictionary<string, object>)prize;
+                        RolePush.Grant(s, s.Server.Players, r, Field(p, "object_type"), Field(p, "attach_type"), Field(p, "attach_count"));
+                    }
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.specialVipBagFlag);
+            s.SendCommon(eMsgRequestType.Type_Vip_Prize_Num, result, new Dictionary<string, object>());
+        }
+
         // eRecvFirstChargeGift {flag}: once the first order is paid (firstChargeGiftFlag 1), the mount chosen from
         // first_charge_gift's cortege_list (flag 1 to 3) and its prizes; the flag then turns 2.
         static void TakeFirstChargeGift(Session s, Dictionary<string, object> msg)
@@ -216,6 +251,36 @@ namespace GameServer
             if (result == eMsgResponseType.success)
                 s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.growupFoundationRecord);
             s.SendCommon(eMsgRequestType.eReqReward_GrowFundBuy, result, new Dictionary<string, object>());
+        }
+
+        // Event_Packet_GrowFundGet {level}: once the fund is bought and the role has reached the tier's level, the tier's gold,
+        // once (growupFoundationRecord bit tier + 1).
+        static void TakeGrowFund(Session s, Dictionary<string, object> msg)
+        {
+            Role r = s.Account.Role;
+            int level, tier = -1;
+            int.TryParse(msg["level"] as string, out level);
+            JsonElement tiers = JsonDocument.Parse(GrowFund).RootElement.GetProperty("fund_config");
+            for (int i = 0; i < tiers.GetArrayLength(); i++)
+                if (tiers[i].GetProperty("level").GetInt32() == level) tier = i;
+            eMsgResponseType result = eMsgResponseType.success;
+            lock (s.Server.Players.Lock)
+            {
+                if (tier < 0)
+                    result = eMsgResponseType.illegalParams;
+                else if ((r[RolePropertyDef.growupFoundationRecord] & 1) == 0 || r[RolePropertyDef.Level] < level)
+                    result = eMsgResponseType.noPrecondition;
+                else if ((r[RolePropertyDef.growupFoundationRecord] & (1L << (tier + 1))) != 0)
+                    result = eMsgResponseType.outofLimit;
+                else
+                {
+                    r[RolePropertyDef.growupFoundationRecord] |= 1L << (tier + 1);
+                    r[RolePropertyDef.goldCoin] += tiers[tier].GetProperty("gold").GetInt32();
+                }
+            }
+            if (result == eMsgResponseType.success)
+                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.growupFoundationRecord);
+            s.SendCommon(eMsgRequestType.eReqReward_GrowFundGet, result, new Dictionary<string, object>());
         }
 
         // gsMrczRequest {request, day}: 0 shows the event, 1 takes row `day` once the role paid the standard on that many days.

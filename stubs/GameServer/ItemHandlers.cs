@@ -569,7 +569,8 @@ namespace GameServer
         // skipped; the training ground its entries bought a day; the campaign, whether sweeps cool down, tollgate attempts and
         // elite fights bought a day; group buying its purchases per tier, the mid-autumn event its gift bags, the treasure hunt
         // its free hunts a day, the three visits the visits bought a day; VIPUI compares the perk columns between levels and reads a level's bag: its price in gold, and
-        // its prize, silver worth a hundred times the price.
+        // its prize, silver worth a hundred times the price; VIPTeHuiUI a level's special bag: its sale price (24), its
+        // original price (25) and its prize (26), items 1090001.
         static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
             { VipProperty.ChargeGold, new[] { 0, 60, 300, 1000, 2000 } },
@@ -596,6 +597,8 @@ namespace GameServer
             { VipProperty.buyClanPVPAttackCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.vipBagTypeId, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.vipBagPrice, new[] { 0, 50, 200, 500, 800 } },
+            { VipProperty.SpecialVipBagPrice, new[] { 10, 50, 100, 200, 300 } },
+            { VipProperty.SpecialVipBagPrice2, new[] { 20, 100, 200, 400, 600 } },
         };
 
         public static readonly Dictionary<string, object> VipTable = BuildVipTable();
@@ -610,6 +613,8 @@ namespace GameServer
                     row[((int)c.Key).ToString()] = c.Value[level];
                 row[((int)VipProperty.vipBagPrize).ToString()] = new Dictionary<string, object> { { "1", new Dictionary<string, object>
                     { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", VipColumns[VipProperty.vipBagPrice][level] * 100 } } } };
+                row[((int)VipProperty.SpecialVipBagPrize).ToString()] = new Dictionary<string, object> { { "1", new Dictionary<string, object>
+                    { { "object_type", (int)ObjectType.item }, { "attach_type", 1090001 }, { "attach_count", 2 * (level + 1) } } } };
                 table[level.ToString()] = row;
             }
             return table;

@@ -108,6 +108,7 @@ namespace GameServer
             r[RolePropertyDef.goldCoin] = 0;
             r[RolePropertyDef.vipLevel] = 0;
             r[RolePropertyDef.vipBagFlag] = 0;
+            r[RolePropertyDef.specialVipBagFlag] = 0;
             r[RolePropertyDef.strength] = 0;
             r[RolePropertyDef.energy] = 0;
             r[RolePropertyDef.mainGuideStep] = 0;

@@ -128,6 +128,29 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(0, r[Prop.vipBagFlag]);
     }
 
+    // Job 49: the VIP specials' page in the hall (after the recruit's) opens on the VIP2 player's own level; its bag is bought once for its sale price.
+    [Fact]
+    public void TheVipSpecialBagIsBoughtOnce()
+    {
+        Player(250, r => r[Prop.vipLevel] = 2);
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[6] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 3600 };
+        world.Save(state);
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow\nclick Content/Buy\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("Bkg/SalePrice/Price <dfLabel> \"100", shown[1]);
+        Assert.Contains("Content/Item/Count <dfLabel> \"6\"", shown[1]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"150\"", shown[2]);
+        Assert.Contains("Content/GotTip <dfSprite>", shown[2]);
+        Assert.DoesNotContain("Content/Buy", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(150, r[Prop.goldCoin]);
+        Assert.Equal(1 << 2, r[Prop.specialVipBagFlag]);
+        Assert.Equal(6, r.CountOf(1090001));
+    }
+
     // Job 51: after the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
     // second mount picked the mount and the prizes come in and the gift is taken.
     [Fact]
@@ -157,13 +180,14 @@ public class ChargeJobTests : PlayerRun
         world.Save(state);
     }
 
-    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog.
+    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog, then takes
+    // the level-20 tier's 600 gold from its detail panel.
     [Fact]
     public void TheGrowthFundIsBoughtForItsGold()
     {
         GrowFundOpen(1500, 4);
 
-        string output = Play("click huodong\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
+        string output = Play("click huodong\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nclick GetItem(Clone)/Button\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("ChengZhangJiJin(Clone)/Content/Price <dfLabel> \"1200\"", shown[1]);
@@ -172,9 +196,11 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"300\"", shown[3]);
         Assert.Contains("Btns/Buy <dfButton> \"Take\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Growth fund bought: gold comes back as you level up.\"", shown[3]);
+        Assert.Contains("GetItem(Clone)/Taken <dfSprite>", shown[4]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"900\"", shown[4]);
         Stand.Role r = Saved();
-        Assert.Equal(300, r[Prop.goldCoin]);
-        Assert.Equal(1, r[Prop.growupFoundationRecord]);
+        Assert.Equal(900, r[Prop.goldCoin]);
+        Assert.Equal(1 | 1 << 1, r[Prop.growupFoundationRecord]);
     }
 
     // Below VIP4 the page refuses with its own hint and sends nothing.
