@@ -339,6 +339,7 @@ public partial class CommonUtil : MonoBehaviour
                 }
                 break;
             case (int)ObjectType.ENTITY_EQUIPED: //穿戴了的装备
+            case (int)ObjectType.itemDebris: // a treasure shard: its item's icon
                 SetItemIcon(sprite, typeID);
                 break;
             case (int)ObjectType.ENTITY_COIN1:  //金币

@@ -329,7 +329,7 @@ public class PvpJobTests : PlayerRun
 
     // Job 66: the trial hall's treasure slot opens the snatch; horses: a report of a shard robbed, its fight replayed (skipped to
     // its end) and the report read; five shards composed into their treasure, too few of the next refused by the screen, a rob of the weakest rival (rate 100) played (skipped to
-    // its end) and won: its shard, silver and a card; then two hours of protection bought for gold.
+    // its end) and won: its shard (its icon drawn), silver and a card; then two hours of protection bought for gold.
     [Fact]
     public void TheSnatchRobsAShardAndComposesATreasure()
     {
@@ -361,7 +361,7 @@ public class PvpJobTests : PlayerRun
             "click \"SelectPanel/ComposeButton\"\nwait 1s\nshow\n" +
             "click \"hecheng_result(Clone)/bkg\"\nwait 1s\nclick \"SelectPanel/ComposeButton\"\nclick zhangpeng_small_4/Object01\nclick zhangpeng_small_5/Object01\n" +
             "wait 1\nshow\nclick qiangx1\nwait 6s\nclick Skip\nwait 3s\nshow\nclick continue_panel\nwait 2s\nclick RewardControl_3\nwait 2s\nshow\n" +
-            "click continue_panel\nwait 3s\nclick ProtectBtn\nclick use_gold\nwait 1s\nshow").Split("== shown:");
+            "click continue_panel\nwait 3s\nclick ProtectBtn\nclick use_gold\nwait 1s\nshow\nlog").Split("== shown:");
         Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"5/5\"", shown[1]);
         Assert.Contains("TalismanInfoSlot(Clone)/CountLabel <dfLabel> \"2/3\"", shown[1]);
         Assert.Contains("report(Clone)/Name <dfLabel> \"Rival\"", shown[2]);
@@ -378,6 +378,7 @@ public class PvpJobTests : PlayerRun
         Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"1/3\"", shown[8]);
         Assert.Contains("MainPanel/ProtectTime <dfLabel> \"01:59:", shown[8]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"protect_time_tip_5\"", shown[8]);
+        Assert.DoesNotContain("no objectType 17", shown[8]);
         Stand.Role saved = Saved();
         Assert.Equal(1, saved.ItemDebris[3063006]);
         Assert.False(saved.ItemDebris.ContainsKey(3063005));
