@@ -166,16 +166,18 @@ static class Scenes
     }
 
     // A control by path ("Login(Clone)/LoginButton", from any object down) or by name; visible ones first.
-    // nth > 0: the nth visible control of that name (a list's rows share one name).
+    // nth > 0: the nth visible control of that name or path (a list's rows share one name).
     public static dfControl FindControl(string target, int nth = 0)
     {
-        if (target.Contains("/"))
+        if (target.Contains("/") && nth == 0)
         {
             GameObject g = GameObject.Find(target);
             return g == null ? null : g.GetComponent<dfControl>();
         }
         List<dfControl> found = new List<dfControl>();
-        foreach (GameObject root in Player.RootObjects()) Collect(root.transform, target, found);
+        foreach (GameObject root in Player.RootObjects()) Collect(root.transform, target.Substring(target.LastIndexOf('/') + 1), found);
+        // A path's nth: the nth visible control whose own path ends with it.
+        found.RemoveAll(c => !("/" + Path(c.transform)).EndsWith("/" + target));
         if (nth > 0)
         {
             found.RemoveAll(c => !c.IsVisibleInHierarchy);
@@ -216,6 +218,8 @@ static class Scenes
             }
         return false;
     }
+
+    static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
 
     static void Collect(Transform t, string name, List<dfControl> found)
     {

@@ -238,7 +238,7 @@ public class ChargeJobTests : PlayerRun
         world.Save(state);
 
         string output = Play("click gold_add\nwait 1\nclick ItemPanel3/Button\nwait 1s\nclick CloseButton\nclick huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow\n" +
-            "click GetPresent/button 1\nwait 1s\nshow\nclick GetPresent/button 2\nwait 1");
+            "click GetPresent/button 2\nclick GetPresent/button 1\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("ChongZLJView(Clone)/ZongErLabel <dfLabel> \"Charged so far: 30 yuan\"", shown[1]);
