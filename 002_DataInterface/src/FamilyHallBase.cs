@@ -112,6 +112,50 @@ class FamilyHallMemberList : FamilyHallBase
     }
 }
 
+/// <summary>
+/// Applications tab, for a leader or an elder (the ranks that manage members): one row per applicant, each answered
+/// with E_MSG_REQUEST_CLAN_APPLY_ANSWER.
+/// </summary>
+class FamilyHallApplyList : FamilyHallBase
+{
+    public dfScrollPanel ScrollPanel;
+    public static FamilyHallApplyList Instance;
+
+    public static FamilyHallApplyList Create(dfControl RootPanel, dfControl MainPanel, int tIndex)
+    {
+        var cp = MainPanel.Find(CommonUtil.Strcat("{0}{1}", ContextPreStr, tIndex + 1));
+        var handle = cp.AddComponent<FamilyHallApplyList>();
+        Instance = handle;
+        handle.RootPanel = RootPanel;
+        handle.MainPanel = MainPanel;
+        handle.index = tIndex;
+        handle.ContextPanel = cp;
+        handle.Init();
+        return handle;
+    }
+
+    new void Init()
+    {
+        base.Init();
+        ScrollPanel = ContextPanel.Find("ScrollPanel") as dfScrollPanel;
+        Refresh();
+    }
+
+    public new void Refresh()
+    {
+        ScrollPanel.RemoveAllControl();
+        foreach (FamilyApplicationInfo info in FamilyInfoData.Instance.ApplycationList)
+        {
+            OneApplyInfoUIHandle.Create(RootPanel, ScrollPanel, info);
+        }
+    }
+
+    void OnDestroy()
+    {
+        Instance = null;
+    }
+}
+
 class FamilyHallLog : FamilyHallBase
 {
     public static FamilyHallLog Instance;

@@ -3,7 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// The family hall, opened once the whole clan data has arrived: tab 0 the member list
-/// (FamilyHallMemberList), tab 1 the clan log (FamilyHallLog), built like FamilyJoinUI.
+/// (FamilyHallMemberList), tab 1 the clan log (FamilyHallLog), tab 2 the applications for a leader or
+/// an elder (FamilyHallApplyList), built like FamilyJoinUI. The members' and applications' answers
+/// (the server pushes the family's data first) refresh them; the role's own leaving returns to the city.
 /// </summary>
 class FamilyHallUI : MonoBehaviour
 {
@@ -34,6 +36,18 @@ class FamilyHallUI : MonoBehaviour
         TabContextList = new List<FamilyHallBase>();
         TabContextList.Add(FamilyHallMemberList.Create(RootPanel, MainPanel, 0));
         TabContextList.Add(FamilyHallLog.Create(RootPanel, MainPanel, 1));
+        if (FamilyInfoData.Instance.RoleFamilyDataObject.JobType >= 3)
+        {
+            TabContextList.Add(FamilyHallApplyList.Create(RootPanel, MainPanel, 2));
+        }
+        else
+        {
+            MainPanel.Find("Button_3").IsVisible = MainPanel.Find("ContextPanel_3").IsVisible = false;
+        }
+        foreach (eMsgRequestType type in answers)
+        {
+            MsgHandler.RegistRequestFun(type, OnAnswer);
+        }
 
         CloseButton.Click += OnClose;
         for (int i = 0; i < TabContextList.Count; i++)
@@ -49,8 +63,38 @@ class FamilyHallUI : MonoBehaviour
         TabContextList[CurIndex].Tab.TextColor = TabContextList[CurIndex].Tab.PressedTextColor;
     }
 
+    static readonly eMsgRequestType[] answers = { eMsgRequestType.clanDealWithApplication, eMsgRequestType.clanKickMember,
+        eMsgRequestType.clanChangeRank, eMsgRequestType.clanAbdicateLeader, eMsgRequestType.clanResignManager };
+
+    void OnAnswer(Dictionary<string, object> msg)
+    {
+        WaitUIHandle.Stop();
+        if (ManageUIHandle.Instance != null)
+        {
+            GameObject.Destroy(ManageUIHandle.Instance.gameObject);
+        }
+        if (msg["response_type"].ToInt() != 0)
+        {
+            return;
+        }
+        if (msg["target_id"].ToLong() == GameData.roleProperty.ID && msg["request_type"].ToInt() == (int)eMsgRequestType.clanKickMember)
+        {
+            GameData.BeKickedOk();
+            return;
+        }
+        FamilyHallMemberList.Instance.Refresh();
+        if (FamilyHallApplyList.Instance != null)
+        {
+            FamilyHallApplyList.Instance.Refresh();
+        }
+    }
+
     void OnDestroy()
     {
+        foreach (eMsgRequestType type in answers)
+        {
+            MsgHandler.UnRegistRequestFun(type, OnAnswer);
+        }
         CloseButton.Click -= OnClose;
         for (int i = 0; i < TabContextList.Count; i++)
         {

@@ -79,6 +79,13 @@ namespace GameServer
             server.Events[eMsgEventID.gsClanPraiseOther] = PraiseOther;
             server.Events[eMsgEventID.eConstructHandel] = Construct;
             server.Events[eMsgEventID.eConstructPirzeHandel] = ConstructPrize;
+            server.Events[eMsgEventID.MSG_EVENT_FAMILY_REPLY_HUI_ZAN] = PraiseBack;
+            server.Events[eMsgEventID.E_MSG_REQUEST_FAMILY_REPLAY] = PraiseBack;
+            server.Events[eMsgEventID.E_MSG_REQUEST_CLAN_APPLY_ANSWER] = (s, msg) => Manage(s, msg, eMsgRequestType.clanDealWithApplication);
+            server.Events[eMsgEventID.E_MSG_REQUEST_CLAN_KICK_OUT] = (s, msg) => Manage(s, msg, eMsgRequestType.clanKickMember);
+            server.Events[eMsgEventID.E_MSG_REQUEST_CLAN_MEMBER_RANKING_RDIT] = (s, msg) => Manage(s, msg, eMsgRequestType.clanChangeRank);
+            server.Events[eMsgEventID.E_MSG_REQUEST_PASS_CLANLEADER_POS] = (s, msg) => Manage(s, msg, eMsgRequestType.clanAbdicateLeader);
+            server.Events[eMsgEventID.gsClanResignManager] = (s, msg) => Manage(s, msg, eMsgRequestType.clanResignManager);
         }
 
         static Dictionary<string, object> D()
@@ -159,7 +166,7 @@ namespace GameServer
                 praised[(praised.Count + 1).ToString()] = new Dictionary<string, object> { { "role_id", p.RoleId }, { "is_praise_back", p.Back }, { "time", p.Time } };
             s.Send(eMsgEventID.eMsgEventID_NoticeClanRoleInfo, new Dictionary<string, object>
             {
-                { "rank", me.Rank }, { "praise_back_count", 0 }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
+                { "rank", me.Rank }, { "praise_back_count", r.ClanPraisedBy.FindAll(p => !p.Back).Count }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
                 { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", ConstructsADay - r.ClanConstructs }, { "get_boss_prize_flag", c.BossCards.Exists(x => x.Owner == r.Id) },
                 { "get_boss_construction_flag", false }, { "construct_prize_record", string.Join(",", r.ClanConstructPrizes) }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
                 { "praised_list", praised },
@@ -465,6 +472,80 @@ namespace GameServer
                 }
             }
             s.SendCommon(eMsgRequestType.eRequestFamilyconstruct_prize, result, D());
+        }
+
+        // MSG_EVENT_FAMILY_REPLY_HUI_ZAN {target_id}: one praise returned; E_MSG_REQUEST_FAMILY_REPLAY {flag}: all of them
+        // (FamilyReplyZanUIHandle.GetAllMsg reads real_count).
+        static void PraiseBack(Session s, Dictionary<string, object> msg)
+        {
+            int count = 0;
+            lock (s.Server.Players.Lock)
+                foreach (ClanPraise p in s.Account.Role.ClanPraisedBy)
+                    if (!p.Back && (!msg.ContainsKey("target_id") || p.RoleId.ToString() == (string)msg["target_id"]))
+                    {
+                        p.Back = true;
+                        count++;
+                    }
+            s.SendCommon(msg.ContainsKey("target_id") ? eMsgRequestType.clanPraiseBack : eMsgRequestType.clanAutoPraiseBack,
+                count > 0 ? eMsgResponseType.success : eMsgResponseType.illegalParams, new Dictionary<string, object> { { "real_count", count } });
+        }
+
+        // The leader's and elders' requests, with the ranks OneMemberInfoUIHandle and ManageUIHandle offer them to
+        // (4 leader, 3 elder, 2 elite, 1 member): an application answered {target_id, is_passed}, a member kicked or the
+        // role leaving {target_id} (a leader only as the last member: the family goes), a rank set {target_id, new_rank},
+        // the leadership passed to an elder {target_id}, an elder resigning {flag}. The family's data is pushed again.
+        static void Manage(Session s, Dictionary<string, object> msg, eMsgRequestType type)
+        {
+            long target = msg.ContainsKey("target_id") ? long.Parse((string)msg["target_id"]) : s.Account.Role.Id;
+            bool ok;
+            lock (s.Server.Players.Lock)
+            {
+                Players players = s.Server.Players;
+                Role r = s.Account.Role, t = SocialHandlers.FindRole(players, target);
+                Clan c = ClanOf(players, r.ClanId);
+                ClanMember me = c == null ? null : c.Members.Find(m => m.RoleId == r.Id), other = c == null ? null : c.Members.Find(m => m.RoleId == target);
+                int rank = me == null ? 0 : me.Rank;
+                switch (type)
+                {
+                    case eMsgRequestType.clanDealWithApplication:
+                        ok = rank >= 3 && t != null && c.Applicants.Remove(target);
+                        if (ok) t.ClanApplies.Remove(c.Id);
+                        if (ok && (string)msg["is_passed"] == "1" && t.ClanId == 0 && c.Members.Count < MaxMembers)
+                        {
+                            c.Members.Add(new ClanMember { RoleId = target });
+                            Join(players, t, c);
+                        }
+                        break;
+                    case eMsgRequestType.clanKickMember:
+                        ok = other != null && (target == r.Id ? rank < 4 || c.Members.Count == 1 : rank >= 3 && rank > other.Rank);
+                        if (ok)
+                        {
+                            c.Members.Remove(other);
+                            t.ClanId = 0;
+                            if (c.Members.Count == 0) players.Clans.Remove(c);
+                        }
+                        break;
+                    case eMsgRequestType.clanChangeRank:
+                        int rankTo = int.Parse((string)msg["new_rank"]);
+                        ok = other != null && rank >= 3 && rank > other.Rank && rankTo >= 1 && rankTo < rank;
+                        if (ok) other.Rank = rankTo;
+                        break;
+                    case eMsgRequestType.clanAbdicateLeader:
+                        ok = other != null && rank == 4 && other.Rank == 3;
+                        if (ok)
+                        {
+                            me.Rank = 3;
+                            other.Rank = 4;
+                        }
+                        break;
+                    default:
+                        ok = rank == 3;
+                        if (ok) me.Rank = 1;
+                        break;
+                }
+                if (ok && r.ClanId != 0) PushClan(s, players, c, r);
+            }
+            s.SendCommon(type, ok ? eMsgResponseType.success : eMsgResponseType.illegalParams, new Dictionary<string, object> { { "target_id", target } });
         }
     }
 }

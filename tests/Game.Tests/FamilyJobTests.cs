@@ -85,6 +85,67 @@ public class FamilyJobTests : PlayerRun
         Assert.DoesNotContain("FamilyJoinPanel", shown[1]);
     }
 
+    // Job 58/59: a second account applies from the join screen; the leader's hall lists the application and accepts it:
+    // the applicant is a member.
+    [Fact]
+    public void TheLeaderAcceptsAnApplicationInTheHall()
+    {
+        World((players, r) =>
+        {
+            Stand.Players other = GameRun.ReturningPlayer(state, "lead", "pw1234", "Leader", 40);
+            players.Accounts["lead"] = other.Accounts["lead"];
+            players.Accounts["lead"].Role.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = other.Accounts["lead"].Role.Id, Rank = 4 } } });
+        });
+
+        Play("click OneFamilyInfoPanel(Clone)/Button\nwait 1s");
+        string[] shown = Shown(GameRun.Run(GameRun.Login("lead", "pw1234") + "wait 4s\nclick zhucheng_bingying/bingying\nwait 5s\nclick dating\nwait 1s\n" +
+            "click Button_3\nshow\nclick oneApplymemberPanel(Clone)/Button1\nwait 1s\nclick Button_1\nshow", null, state));
+
+        Assert.Contains("ContextPanel_3/ScrollPanel/oneApplymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
+        Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[2]);
+        Assert.DoesNotContain("oneApplymemberPanel(Clone)", shown[2]);
+        Stand.Players saved = Saved();
+        Assert.Equal(1, saved.Accounts["fam"].Role.ClanId);
+        Assert.Equal(2, saved.Clans[0].Members.Count);
+    }
+
+    // Job 59: the leader makes a member an elder and passes the leadership to it; as an elder kicks another member, resigns,
+    // and leaves the family, back to the city.
+    [Fact]
+    public void TheLeaderPassesTheLeadershipKicksAndLeaves()
+    {
+        long a = 0;
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            Stand.Clan wolves = new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } };
+            foreach (string name in new[] { "ann", "bob" })
+            {
+                players.Accounts[name] = GameRun.ReturningPlayer(state, name, "pw1234", name, 20).Accounts[name];
+                players.Accounts[name].Role.ClanId = 1;
+                wolves.Members.Add(new Stand.ClanMember { RoleId = players.Accounts[name].Role.Id });
+            }
+            players.Clans.Add(wolves);
+            a = players.Accounts["ann"].Role.Id;
+        });
+        const string confirm = "click MessageBox(Clone)/ButtonOk\nwait 1s\n";
+
+        string[] shown = Play("wait 4s\nclick dating\nwait 1s\nclick oneFamilymemberPanel(Clone)/ManageButton 1\nclick ManagePanel(Clone)/Button1\nwait 1s\n" +
+            "click oneFamilymemberPanel(Clone)/ManageButton 1\nclick ManagePanel(Clone)/Button1\nwait 1s\nshow\n" +
+            "click oneFamilymemberPanel(Clone)/ManageButton 2\nclick ManagePanel(Clone)/Button3\n" + confirm + "show\n" +
+            "click oneFamilymemberPanel(Clone)/ManageButton 1\n" + confirm + "click oneFamilymemberPanel(Clone)/ManageButton 1\n" + confirm + "wait 2s\nshow");
+
+        Assert.Contains("oneFamilymemberPanel(Clone)/ManageButton <dfButton> \"resign\"", shown[1]);
+        Assert.DoesNotContain("oneFamilymemberPanel(Clone)/name <dfLabel> \"bob\"", shown[2]);
+        Assert.Contains("scene MainCity", shown[3]);
+        Stand.Players saved = Saved();
+        Assert.Equal(new[] { a }, saved.Clans[0].Members.ConvertAll(m => m.RoleId));
+        Assert.Equal(4, saved.Clans[0].Members[0].Rank);
+        Assert.Equal(0, saved.Accounts["fam"].Role.ClanId);
+        Assert.Equal(0, saved.Accounts["bob"].Role.ClanId);
+    }
+
     // Job 61: the family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
     // limit (none at VIP 0) gives the code's own message; the prize preview lists clan_boss_prize_config's round.
     [Fact]
