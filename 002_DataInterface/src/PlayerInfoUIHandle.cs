@@ -37,6 +37,7 @@ public class PlayerInfoUIHandle : GallaVanScriptBase
 		Service,
 		Community,
 		BlindPhone,
+		Title,
 	}
 	
 	private Dictionary<eCtlTags,dfControl> _clickCtls = new Dictionary<eCtlTags,dfControl>();
@@ -79,6 +80,7 @@ public class PlayerInfoUIHandle : GallaVanScriptBase
 			{eCtlTags.Service, "MAIN_playerInfoServiceButton"},
 			{eCtlTags.Community, "MAIN_playerInfoCommunityButton"},
 			{eCtlTags.BlindPhone, "MAIN_playerInfoBindPhoneButton"},
+			{eCtlTags.Title, "MAIN_playerInfoTitleButton"},
 		};
 		GameObject gameObject = this.gameObject;
 		
@@ -289,6 +291,9 @@ public class PlayerInfoUIHandle : GallaVanScriptBase
 			MsgHandler.UnRegistRequestFun (eMsgRequestType.eCS_ChangeShowType,new MsgHandler.MsgEventHandler(this.RequestReceiver));
 			MsgHandler.RegistRequestFun (eMsgRequestType.eCS_ChangeShowType,new MsgHandler.MsgEventHandler(this.RequestReceiver));
 			ShowTypeUIHandle.Create(RootGo);
+			break;
+		case eCtlTags.Title:
+			NameSysUIHandle.Create(RootGo.GetComponent<dfControl>());
 			break;
 		case eCtlTags.Config:
 			ConfigUIHandle.Create(RootGo);

@@ -152,6 +152,22 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("SPRING202601", role.UsedCoupons);
     }
 
+    // Job 19: the profile opens the titles; the exam's title (round 2 passed) is activated and kept as the role's.
+    [Fact]
+    public void TheProfileActivatesTheExamsTitle()
+    {
+        Player(25, r => r.ExamTitle = 2);
+
+        string output = Play("click \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoTitleButton\nwait 1s\nshow\n" +
+            "click NameSysInfo(Clone)/Button 1\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("NameSysInfo(Clone)/DesLabel <dfLabel> \"title_desc_2\"", shown[1]);
+        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"activate\"", shown[1]);
+        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"activated\"", shown[2]);
+        Assert.Equal(2, Saved()[Prop.curTitleID]);
+    }
+
     // Job 19's rules: a code must have 12 characters, must be the role's and is taken once.
     [Fact]
     public void ACouponOfTheWrongLengthUnknownOrUsedGivesNothing()
