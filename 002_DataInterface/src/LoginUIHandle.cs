@@ -28,6 +28,11 @@ public class LoginUIHandle : MonoBehaviour
 
     public static void Create()
     {
+        // The SDK answers the ThirdParty object, which a return to login destroys (MainUIHandle.ReturnToLoginUI).
+        if (GameObject.Find("ThirdParty") == null)
+        {
+            ThirdPartyAPI.Create();
+        }
         dfControl root = CommonUtil.GetDfControl("UIPanel/LoginUI/Login");
         root.AddComponent<LoginUIHandle>();
     }
@@ -295,8 +300,9 @@ public class LoginUIHandle : MonoBehaviour
     }
 
     /// <summary>
-    /// An account typed in logs in with it (a new password replaces the saved one); with no
-    /// account the device logs in as itself.
+    /// On an SDK build the SDK's user logs in with its id and token (through the platform's own
+    /// login event, Network.LoginEvent). An account typed in logs in with it (a new password
+    /// replaces the saved one); with no account the device logs in as itself.
     /// </summary>
     void Login()
     {
@@ -313,7 +319,13 @@ public class LoginUIHandle : MonoBehaviour
         LoginData data = LoginSetting.Login_Data;
         string account = _ui.AccounTextbox.GetText().Trim();
         string password = _ui.PasswordTextbox.GetText();
-        if (account.Length > 0)
+        if (LoginSetting.IsThirdParty())
+        {
+            data.UserName = ThirdPartyAPI.userInfo.userId;
+            data.PassWordMD5 = ThirdPartyAPI.userInfo.token;
+            data.LoginAction = LoginData.LoginType.AccountLogin;
+        }
+        else if (account.Length > 0)
         {
             if (account != data.UserName || password.Length > 0)
             {

@@ -29,6 +29,30 @@ public static class Network
 	private static long _nextKeepAlive;
 	private static long _lastReceive;
 	private static readonly string _guid = Guid.NewGuid().ToString("N");
+	// The login server's event of each SDK platform that has one of its own; any other SDK's user logs in as an
+	// official account, with the SDK's user id and token as account and password.
+	private static readonly Dictionary<PlatformType, eMsgEventID> _sdkLoginEvents = new Dictionary<PlatformType, eMsgEventID>
+	{
+		{ PlatformType.oppo_a, eMsgEventID.lsOppoAccountLogin }, { PlatformType.vivo_a, eMsgEventID.lsVivoAccountLogin },
+		{ PlatformType.p360_a, eMsgEventID.lsP360AccountLogin }, { PlatformType.xy_i, eMsgEventID.lsXyAccountLogin },
+		{ PlatformType.itools_i, eMsgEventID.lsIToolsAccountLogin }, { PlatformType.tb_i, eMsgEventID.lsTongbuAccountLogin },
+		{ PlatformType.pp_i, eMsgEventID.lsPpAccountLogin }, { PlatformType.ky_i, eMsgEventID.lsKyAccountLogin },
+		{ PlatformType.bd91_i, eMsgEventID.lsP91AcccountLogin }, { PlatformType.haima_i, eMsgEventID.lsHaimaAccountLogin },
+		{ PlatformType.as_i, eMsgEventID.lsAsAccountLogin }, { PlatformType.iiapple_i, eMsgEventID.lsIiappleAccountLogin },
+		{ PlatformType.baidu_a, eMsgEventID.lsBaiDuaAccountLogin }, { PlatformType.dj_a, eMsgEventID.lsDjaAccountLogin },
+		{ PlatformType.uc_a, eMsgEventID.lsUcaAccountLogin }, { PlatformType.xm_a, eMsgEventID.lsXmaAccountLogin },
+		{ PlatformType.lenovo_a, eMsgEventID.lsLxaAccountLogin }, { PlatformType.jl_a, eMsgEventID.lsjlaAccountLogin },
+		{ PlatformType.wdj_a, eMsgEventID.lsWdjaAccountLogin }, { PlatformType.hw_a, eMsgEventID.lshwaAccountLogin },
+		{ PlatformType.mz_a, eMsgEventID.lsMzaAccountLogin }, { PlatformType.az_a, eMsgEventID.lsAzaAccountLogin },
+		{ PlatformType.m4399_a, eMsgEventID.lsM4399aAccountLogin }, { PlatformType.kp_a, eMsgEventID.lsCoolPadaAccountLogin },
+		{ PlatformType.mzw_a, eMsgEventID.lsMzwaAccountLogin }, { PlatformType.yyb_QQ_a, eMsgEventID.lsQQaAccountLogin },
+		{ PlatformType.yyb_WX_a, eMsgEventID.lsWXaAccountLogin }, { PlatformType.sg_a, eMsgEventID.lsSgaAccountLogin },
+		{ PlatformType.yt_a, eMsgEventID.lsYtaAccountLogin }, { PlatformType.aqypps_a, eMsgEventID.lsPPSaAccountLogin },
+		{ PlatformType.yyh_a, eMsgEventID.lsYyhaAccountLogin }, { PlatformType.kg_a, eMsgEventID.lsKgaAccountLogin },
+		{ PlatformType.af_a, eMsgEventID.lsAfaAccountLogin }, { PlatformType.lt_a, eMsgEventID.lsLtaAccountLogin },
+		{ PlatformType.mh3g_a, eMsgEventID.lsMh3gaAccountLogin }, { PlatformType.dx_a, eMsgEventID.lsDxaAccountLogin },
+		{ PlatformType.gfan_a, eMsgEventID.lsGFanaAccountLogin }, { PlatformType.yl_a, eMsgEventID.lsYlaAccountLogin },
+	};
 
 	public static NetworkStatus Status
 	{
@@ -159,6 +183,9 @@ public static class Network
 		case LoginData.LoginType.FaceBookLogin:
 			return eMsgEventID.lsFBAccountLogin;
 		default:
+			eMsgEventID sdkEvent;
+			if (_sdkLoginEvents.TryGetValue((PlatformType)ThirdPartyAPI.platformFlag, out sdkEvent) && LoginSetting.IsThirdParty())
+				return sdkEvent;
 			return eMsgEventID.lsOfficialAccountLogin;
 		}
 	}

@@ -857,8 +857,9 @@ public class ThirdPartyAPI : MonoBehaviour
             {
                 case (int)PlatformType.yyb:
                 case (int)PlatformType.yyb_android:
-                    // For yyb, a successful login shows the login UI again on the Login(Clone)
-                    // object.
+                default:
+                    // A successful login shows the login UI again on the Login(Clone) object,
+                    // which LoginUIHandle hid for the SDK.
                     GameObject obj = GameObject.Find("Login(Clone)");
 
                     LoginUIHandle loginUIHandle = obj.GetComponent<LoginUIHandle>();
@@ -888,9 +889,15 @@ public class ThirdPartyAPI : MonoBehaviour
         if (code.Equals("0"))
         {
             Debug.Log("------------------------------logout cancel----------------------------------");
-            // A cancelled login counts as offline and closes the wait dialog.
+            // A cancelled login counts as offline, closes the wait dialog and shows the login
+            // screen again, whose login button asks the SDK again.
             userInfo.online = false;
             WaitUIHandle.Stop(false);
+            GameObject obj = GameObject.Find("Login(Clone)");
+            if (obj != null)
+            {
+                obj.GetComponent<LoginUIHandle>().ShowLoginUI();
+            }
         }
     }
 

@@ -19,13 +19,14 @@ namespace GameServer
             server.Events[eMsgEventID.eMsgEventID_SystemTime] = SystemTime;
         }
 
-        // 3001: uint serial, plain Lua {account, password}. An account not seen before is created with that password;
-        // a registration (lsRegisterAccount) of a name in use is refused.
+        // 3001: uint serial, plain Lua {account, password}: an official, device, Facebook or platform SDK login (the SDK's
+        // user id and token), or a registration. An account not seen before is created with that password; a registration
+        // (lsRegisterAccount) of a name in use is refused.
         static void LoginServer(Session s, byte[] body)
         {
             Dictionary<string, object> msg = Wire.Parse(Wire.Text(body, 4));
             eMsgEventID id = (eMsgEventID)int.Parse((string)msg["event_id"]);
-            if (id != eMsgEventID.lsOfficialAccountLogin && id != eMsgEventID.lsMobileAccountLogin && id != eMsgEventID.lsFBAccountLogin && id != eMsgEventID.lsRegisterAccount)
+            if (id < eMsgEventID.lsRegisterAccount || id > eMsgEventID.lsFBAccountLogin)
             {
                 Console.WriteLine("login server: event " + (int)id + " not handled");
                 return;
@@ -57,7 +58,7 @@ namespace GameServer
                     a.Seed = NextKey();
                 }
             }
-            Console.WriteLine("login server: " + name + " result " + (int)result);
+            Console.WriteLine("login server: " + name + " event " + (int)id + " result " + (int)result);
             bool ok = result == eMsgResponseType.success;
             s.Send(eMsgEventID.lsLoginResponse, new Dictionary<string, object>
             {

@@ -1,6 +1,7 @@
 // Stands in for the platform SDK's Android plugin, the activity ThirdPartyAPI calls (SDK_setDebug, SDK_init, SDK_login,
 // SDK_logout): a sign-in service that answers as the plugin does, by messages to the ThirdParty object on the next
-// frame. Nobody is signed in unless a test signs a user in (SignedInUser).
+// frame. Nobody is signed in unless the host's --sdk-user or a test signs a user in (SignedInUser); a user's token is the
+// MD5 of its name.
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -38,6 +39,7 @@ public static class PlatformSdk
                 }
                 Send("getIdCallback", SignedInUser);
                 Send("getNameCallback", SignedInUser);
+                Send("getTokenCallback", CommonUtil.StringToMD5(SignedInUser));
                 Send("onLoginCallback", "0");
                 break;
             case "SDK_logout":
