@@ -15,6 +15,7 @@ namespace GameServer
         public long DuobaoProtectUntil;
         public List<DuobaoReport> DuobaoReports = new List<DuobaoReport>();
         public int DuobaoUnread, DuobaoDebrisType, DuobaoFightId, DuobaoFightIndex, DuobaoFightSeed;
+        public Dictionary<string, object> DuobaoFight;
         // The tutorial's rob (TutorialHandlers.Trigger): its shard, got if the fight is won (0: none).
         public int DuobaoGuided;
         public List<DuobaoRival> DuobaoRivals = new List<DuobaoRival>();
@@ -30,6 +31,8 @@ namespace GameServer
         public long AttackerId;
         public int Seed, FightType, RivalLevel;
         public int[] Heroes = new int[0];
+        // The fight as the robber was handed it, replayed as it was (null: rebuilt from the above).
+        public Dictionary<string, object> Fight;
     }
 
     public class DuobaoRival
@@ -209,7 +212,7 @@ namespace GameServer
                     r.DuobaoFightId = FightHandlers.nextFightId++;
                     r.DuobaoFightIndex = index;
                     r.DuobaoFightSeed = Random.Shared.Next(1, int.MaxValue);
-                    reply["fight_data"] = FightHandlers.FightData(r, FightKind(r.DuobaoDebrisType), r.DuobaoFightId, r.DuobaoFightSeed, new[] { v.Heroes }, v.Level);
+                    reply["fight_data"] = r.DuobaoFight = FightHandlers.FightData(r, FightKind(r.DuobaoDebrisType), r.DuobaoFightId, r.DuobaoFightSeed, new[] { v.Heroes }, v.Level);
                 }
             }
             s.SendCommon(eMsgRequestType.DuobaoRobDebrisRequest, answer, reply);
@@ -251,7 +254,7 @@ namespace GameServer
                         {
                             DebrisTypeId = r.DuobaoDebrisType, IsWin = true, IsRob = got, Level = (int)r[RolePropertyDef.Level], Name = r.Name,
                             ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(), ReplayId = r.DuobaoFightId, AttackerId = r.Id,
-                            Seed = r.DuobaoFightSeed, FightType = FightKind(r.DuobaoDebrisType), Heroes = v.Heroes, RivalLevel = v.Level,
+                            Seed = r.DuobaoFightSeed, FightType = FightKind(r.DuobaoDebrisType), Heroes = v.Heroes, RivalLevel = v.Level, Fight = r.DuobaoFight,
                         });
                         victim.DuobaoUnread++;
                     }
@@ -344,7 +347,7 @@ namespace GameServer
             return (int)(Config.Int(Config.Item(debrisType), "subType") == 7 ? FightType.duobaoqibingFightBook : FightType.duobaoqibingFightHorse);
         }
 
-        // gsDuobaoqibingGetFightReplay {replay_id}: a report's rob fought again as it was (eNtfReq_DuobaoBattle, then the fight).
+        // gsDuobaoqibingGetFightReplay {replay_id}: a report's rob fought again as it was handed out (eNtfReq_DuobaoBattle, then the fight).
         static void Replay(Session s, Dictionary<string, object> msg)
         {
             long id = Convert.ToInt64(msg["replay_id"]);
@@ -354,7 +357,7 @@ namespace GameServer
                 DuobaoReport p = id == 0 ? null : s.Account.Role.DuobaoReports.Find(x => x.ReplayId == id);
                 foreach (Account a in s.Server.Players.Accounts.Values)
                     if (p != null && a.Role != null && a.Role.Id == p.AttackerId)
-                        fight = FightHandlers.FightData(a.Role, p.FightType, (int)p.ReplayId, p.Seed, new[] { p.Heroes }, p.RivalLevel);
+                        fight = p.Fight != null ? FightHandlers.Kept(p.Fight) : FightHandlers.FightData(a.Role, p.FightType, (int)p.ReplayId, p.Seed, new[] { p.Heroes }, p.RivalLevel);
             }
             s.SendCommon(eMsgRequestType.eNtfReq_DuobaoBattle, fight == null ? eMsgResponseType.illegalParams : eMsgResponseType.success, D());
             if (fight != null)

@@ -24,6 +24,7 @@ namespace GameServer
             { 1021, new[] { new[] { 300010001, 300010001 }, new[] { 300010002 } } },
         };
 
+        // Kept in the state file (Players.NextFightId), so fight and replay ids go on across server starts; they only go up.
         public static int nextFightId = 1;
 
         public static void Register(Server server)
@@ -110,6 +111,12 @@ namespace GameServer
                 }
                 attack[(attack.Count + 1).ToString()] = hero;
             }
+            // The arena, Loulan and Manyi sign their results with the lineup's slot fight_id % 3 + 1
+            // (CommonUtil.GetFightResultMsgKey): a lineup of fewer than three fills its slots with its first hero at no hp,
+            // whom the fight leaves out.
+            if (fightType == (int)FightType.heroTopFight || fightType == (int)FightType.loulanFight || fightType == (int)FightType.manyizhiluanFight)
+                for (int i = attack.Count + 1; i <= 3; i++)
+                    attack[i.ToString()] = new Dictionary<string, object>((Dictionary<string, object>)attack["1"]) { ["cur_hp"] = 0 };
             Dictionary<string, object> series = D();
             long monsterId = 0;
             foreach (int[] wave in monsters)
@@ -124,6 +131,18 @@ namespace GameServer
                 { "fight_id", fightId }, { "fight_type", fightType }, { "fight_seed", seed },
                 { "attack_lineup", attack }, { "defense_series", series },
             };
+        }
+
+        // A fight kept for a replay, as the wire sends it: one read back from the state file holds JsonElements.
+        public static Dictionary<string, object> Kept(Dictionary<string, object> fight)
+        {
+            Dictionary<string, object> plain = D();
+            foreach (KeyValuePair<string, object> f in fight)
+            {
+                object v = f.Value is JsonElement e && e.ValueKind == JsonValueKind.Object ? e.Deserialize<Dictionary<string, object>>() : f.Value;
+                plain[f.Key] = v is Dictionary<string, object> ? Kept((Dictionary<string, object>)v) : v is JsonElement ? v.ToString() : v;
+            }
+            return plain;
         }
 
         // A hero as FightHandle.ConvertToHeraData reads it: cortege_base's base stats, plus its deltas per level above 1.

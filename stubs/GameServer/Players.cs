@@ -85,6 +85,8 @@ namespace GameServer
         public int AreaCode = 86;
         public long NextRoleId = 10001;
         public long NextObjectId = 1;
+        // FightHandlers.nextFightId when the state was saved: fight and replay ids go on from it.
+        public int NextFightId = 1;
 
         public Account Get(string name)
         {

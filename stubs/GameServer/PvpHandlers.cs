@@ -16,6 +16,7 @@ namespace GameServer
         // The arena fight handed out and not reported yet (0: none): its rival (type, id) and seed.
         public int TopFightId, TopFightSeed, TopFightDesType;
         public long TopFightDesId;
+        public Dictionary<string, object> TopFight;
         // The training-ground fight handed out and not reported yet (0: none), its side and difficulty.
         public int ShachangFightId, ShachangType, ShachangLevel;
     }
@@ -27,6 +28,8 @@ namespace GameServer
         public bool SrcWin;
         public string DesName = string.Empty;
         public int DesLevel, DesShowType, OldOrder, NewOrder;
+        // The fight as the challenger was handed it, replayed as it was (null: rebuilt from the sides as they are).
+        public Dictionary<string, object> Fight;
     }
 
     public static class PvpHandlers
@@ -97,7 +100,7 @@ namespace GameServer
                     r.TopFightSeed = Random.Shared.Next(1, int.MaxValue);
                     r.TopFightDesType = type;
                     r.TopFightDesId = id;
-                    fight = TopFightData(s.Server.Players, r, type, id, r.TopFightId, r.TopFightSeed);
+                    fight = r.TopFight = TopFightData(s.Server.Players, r, type, id, r.TopFightId, r.TopFightSeed);
                 }
             }
             Dictionary<string, object> reply = D();
@@ -150,7 +153,7 @@ namespace GameServer
                     {
                         SrcId = r.Id, SrcWin = win, DesName = (string)rival["name"], DesLevel = Convert.ToInt32(rival["level"]),
                         DesShowType = Convert.ToInt32(rival["show_type"]), OldOrder = oldOrder, NewOrder = newOrder, Time = Players.Now(),
-                        VideoId = r.TopFightId, DesType = type, DesId = id, Seed = r.TopFightSeed,
+                        VideoId = r.TopFightId, DesType = type, DesId = id, Seed = r.TopFightSeed, Fight = r.TopFight,
                     };
                     r.TopNews.Insert(0, news);
                     if (type == 1 && order > 0)
@@ -158,6 +161,7 @@ namespace GameServer
                         {
                             SrcId = r.Id, SrcWin = win, DesName = r.Name, DesLevel = (int)r[RolePropertyDef.Level], DesShowType = (int)r[RolePropertyDef.showType],
                             OldOrder = order, NewOrder = win ? oldOrder : order, Time = news.Time, VideoId = news.VideoId, DesType = type, DesId = id, Seed = news.Seed,
+                            Fight = news.Fight,
                         });
                 }
                 r.TopFightId = 0;
@@ -189,7 +193,7 @@ namespace GameServer
             return cards;
         }
 
-        // gsTopQueryReplay {replay_id} -> topFightVideo, then the fight again (eMsgEventID_FightData) from its news record.
+        // gsTopQueryReplay {replay_id} -> topFightVideo, then the fight again (eMsgEventID_FightData) as its news record kept it.
         static void Replay(Session s, Dictionary<string, object> msg)
         {
             Dictionary<string, object> fight = null;
@@ -200,7 +204,9 @@ namespace GameServer
                 Account src = null;
                 foreach (Account a in s.Server.Players.Accounts.Values)
                     if (n != null && a.Role != null && a.Role.Id == n.SrcId) src = a;
-                if (src != null)
+                if (n != null && n.Fight != null)
+                    fight = FightHandlers.Kept(n.Fight);
+                else if (src != null)
                     fight = TopFightData(s.Server.Players, src.Role, n.DesType, n.DesId, (int)n.VideoId, n.Seed);
             }
             s.SendCommon(eMsgRequestType.eMsgRequestType_GetHeroTopFightVideo, fight == null ? eMsgResponseType.illegalParams : eMsgResponseType.success, D());

@@ -140,6 +140,7 @@ namespace GameServer
         {
             this.stateFile = stateFile;
             Players = stateFile == null ? new Players() : Players.Load(stateFile);
+            FightHandlers.nextFightId = Math.Max(FightHandlers.nextFightId, Players.NextFightId);
             Packets[Wire.CommonEventPacket] = OnCommonEvent;
             // Every area's handlers: each static class with public static void Register(Server).
             foreach (Type t in typeof(Server).Assembly.GetTypes())
@@ -180,6 +181,7 @@ namespace GameServer
 
         public void SaveState()
         {
+            Players.NextFightId = FightHandlers.nextFightId;
             if (stateFile != null)
                 Players.Save(stateFile);
         }

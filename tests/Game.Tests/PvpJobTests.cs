@@ -1,6 +1,7 @@
 extern alias server;
 
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 using Stand = server::GameServer;
@@ -93,13 +94,15 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(980, role[Prop.goldCoin]);
     }
 
-    // Job 65, the challenge: a tap on a rival's figure opens the challenge, the fight is played and won in the client, and the
-    // role takes the rival's order (the rival the role's), for the stamina a fight takes, with reputation and silver.
+    // Job 65, the challenge: a tap on a rival's figure opens the challenge, the fight (of the role's one hero, its id going on
+    // from the server's state) is played and won in the client, and the role takes the rival's order (the rival the role's), for
+    // the stamina a fight takes, with reputation and silver.
     [Fact]
     public void ATapOnARivalChallengesHimAndAWinTakesHisOrder()
     {
-        ThreeHeroes(20);
+        Player(20);
         Stand.Players all = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 1);
+        all.NextFightId = 40;
         all.Accounts["rival"].Role.TopOrder = 13;
         all.Accounts["rival"].Role[Prop.showType] = 110013001;
         all.Save(state);
@@ -123,6 +126,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(silverCard ? 1000 : 1005, role[Prop.goldCoin]);
         Assert.Equal(21, rival.TopNews[0].NewOrder);
         Assert.True(role.TopNews[0].SrcWin);
+        Assert.Equal(40, role.TopNews[0].VideoId);
     }
 
     // Job 65: a fight in the news replays (the fight scene, then the arena again); the honour shop opens from the arena; a challenge
@@ -168,7 +172,7 @@ public class PvpJobTests : PlayerRun
     }
 
     // A level-30 VIP 2 player (fights at double speed) with three heroes in the lineup; Ggzj opens pass-and-slay (the trial hall's
-    // seventh slot).
+    // sixth slot, before Loulan's).
     void GgzjPlayer(Action<Stand.Role> setup)
     {
         ThreeHeroes(30, r =>
@@ -178,7 +182,7 @@ public class PvpJobTests : PlayerRun
         });
     }
 
-    const string Ggzj = "click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 2s\n";
+    const string Ggzj = "click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 2s\n";
 
     // Job 69: a round ahead of the current one is refused with the code's tip; the current round's fight is played and won in the
     // client for its coins; the passed round's box gives silver; the buff shop sells a buff for coins, put on the hero chosen.
@@ -302,7 +306,7 @@ public class PvpJobTests : PlayerRun
         }
         players.Save(state);
 
-        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 1s\n" +
             "click Arrow\nwait 2s\nclick RefreshBtn\nshow\nclick Touch2\nwait 1\nshow\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nshow\n" +
             "click continue_panel\nwait 3s\nclick ListBtn\nwait 1\nshow").Split("== shown:");
 
@@ -402,7 +406,7 @@ public class PvpJobTests : PlayerRun
             r.LoulanRefreshes = 3;
         });
 
-        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 1s\n" +
+        string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 1s\n" +
             "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow\nclick ShowPrize\nwait 1\nshow").Split("== shown:");
         Assert.Contains("Info/Times <dfLabel> \"6/5\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_buy_time_succ\"", shown[1]);
@@ -443,5 +447,52 @@ public class PvpJobTests : PlayerRun
         fighter.ItemDebris.TryGetValue(3063006, out mine);
         rival.ItemDebris.TryGetValue(3063006, out theirs);
         Assert.Equal(5, mine + theirs);
+    }
+}
+
+// Job 76's replays, through the game's own network layer against the server stand-in run in this process.
+[Collection("GameScriptProxy")]
+public class PvpRuleTests : ServerRun
+{
+    public PvpRuleTests() : base(new[] { eMsgEventID.eMsgEventID_FightData }, eMsgRequestType.eMsgRequestType_GetHeroTopFight, eMsgRequestType.eMsgRequestType_GetHeroTopFightResult)
+    {
+    }
+
+    Dictionary<string, object> Send(eMsgEventID id, Dictionary<string, object> msg)
+    {
+        received.Clear();
+        Network.SendCommonMsg(id, msg);
+        Pump(() => received.Count > 0);
+        return received[0];
+    }
+
+    // An arena fight's news replays the fight the role was handed, after the role levelled up and the news went through the
+    // state file (a server restart).
+    [Fact]
+    public void TheNewsReplaysTheFightAsItWasAfterALevelUp()
+    {
+        LoginData data = new LoginData();
+        data.UserName = "replayer";
+        data.PassWordMD5 = CommonUtil.StringToMD5("pw1234");
+        data.LoginAction = LoginData.LoginType.AccountLogin;
+        data.LoginServer = new ServerInfo { IP = "127.0.0.1", Port = server.Port };
+        Network.LoginGame(data);
+        Pump(() => Network.Status == NetworkStatus.Indide_Game);
+        Stand.Role role = server.Players.Get("replayer").Role;
+        role.TopOrder = 30;
+        role[Prop.energy] = 10;
+
+        Dictionary<string, object> fight = Send(eMsgEventID.eMsgEventIDTopFight, new Dictionary<string, object> { { "des_type", 2 }, { "des_id", 15 } })["fight_data"].ToMsg();
+        Send(eMsgEventID.msgEventID_SendHeroTopFightResult, new Dictionary<string, object> { { "des_type", 2 }, { "des_id", 15 }, { "fight_id", fight["fight_id"] }, { "is_win", true }, { "flag", "" } });
+        string file = GameRun.TempPath("state");
+        server.Players.Save(file);
+        role.TopNews = Stand.Players.Load(file).Accounts["replayer"].Role.TopNews;
+        File.Delete(file);
+        role.Corteges[0][server::cortegePropertyDef.level] = 30;
+        Dictionary<string, object> replay = Send(eMsgEventID.eMsgEventIDTopGetPlayback, new Dictionary<string, object> { { "replay_id", fight["fight_id"] } });
+
+        Assert.Equal(fight["fight_id"], replay["fight_id"]);
+        Assert.Equal(fight["attack_lineup"].ToMsg()["1"].ToMsg()["level"], replay["attack_lineup"].ToMsg()["1"].ToMsg()["level"]);
+        Assert.Equal(fight["attack_lineup"].ToMsg().Count, replay["attack_lineup"].ToMsg().Count);
     }
 }
