@@ -36,8 +36,8 @@ public class SocialJobTests : PlayerRun
         return new Stand.Mail { Id = id, Body = body, ShowIcon = icon, SrcId = srcId, RecvTime = Stand.Players.Now() - 60 * id };
     }
 
-    // Job 55: the mail list comes in on entering; the first unread mail opens with its attachments; taking them adds the
-    // silver to the role and the mail is done.
+    // Job 55: the mail list comes in on entering; the first unread mail opens with its four attachments; taking them adds
+    // the silver and the items to the role and the mail is done.
     [Fact]
     public void AMailsAttachmentsAreTakenOnce()
     {
@@ -45,6 +45,9 @@ public class SocialJobTests : PlayerRun
         {
             Stand.Mail gift = Mail(1, "A gift for you");
             gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.silverCoin, AttachType = 0, Count = 500 });
+            gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.goldCoin, AttachType = 0, Count = 20 });
+            gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.item, AttachType = 1090001, Count = 2 });
+            gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.item, AttachType = 1090002, Count = 1 });
             me.Mails.Add(gift);
             me.Mails.Add(Mail(2, "Welcome"));
         });
@@ -54,11 +57,13 @@ public class SocialJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("EmailInfoContentLabel <dfLabel> \"A gift for you\"", shown[1]);
         Assert.Contains("AttachDesNumber <dfLabel> \"x500\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
+        Assert.Contains("PriceMoreThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
+        Assert.Contains("PriceMoreThanFourPanel(Clone)/ListPanel/PriceItemPanel(Clone)/Name <dfLabel> \"ITEM_NAME_1090002\"", shown[2]);
         Assert.Contains("sliver_value <dfLabel> \"50500\"", shown[2]);
         Stand.Role role = Saved();
         Assert.Equal(50500, role[Prop.silverCoin]);
         Assert.True(role.Mails[0].Taken);
+        Assert.Equal(2, role.CountOf(1090001));
     }
 
     // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
