@@ -810,6 +810,28 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains(8, role.Activities);
     }
 
+    // Job 15, the level-up popup (extra 777) at level 11, for a returning role a tollgate's exp short of it (VIP 2 to skip
+    // the fight): the won fight's level-up shows the three new skills on the tollgate screen; a tap closes them.
+    [Fact]
+    public void TheLevelElevenPopupShowsTheThreeNewSkills()
+    {
+        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 10, 50000, 1000);
+        Stand.Role pupil = players.Accounts["pupil"].Role;
+        pupil[Prop.vipLevel] = 2;
+        pupil.Corteges[0][Hero.curExp] = 995;
+        pupil.Tollgates[1011].IsPassed = true;
+        pupil.Tollgates[1011].FightCount = 1;
+        pupil.Tollgates[1021] = new Stand.TollgateState { MapId = 1 };
+        players.Save(state);
+
+        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick chengmen/chengmen\nwait 1s\nclick \"SubLevel(Clone)\" 2\nwait 2\nclick Fight\nwait 5s\nclick Skip\nwait 3s\n" +
+            "click continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\nclick \"Tutorial_NewSkillGroup(Clone)\"\nwait 1\nshow", null, state);
+
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("Tutorial_NewSkillGroup(Clone)/Tutorial_NewSkillName3 <dfLabel> \"" + Str("SKILL_NAME_41302") + "\"", shown[1]);
+        Assert.DoesNotContain("Tutorial_NewSkillGroup", shown[2]);
+    }
+
     // Job 15, extra 12, for a returning role at level 38 holding a helmet at level 50: the helmet's detail points at the
     // refine tab, and the refine screen's four tips follow; the last records the extra.
     [Fact]
