@@ -393,22 +393,23 @@ public class HeroJobTests : PlayerRun
         Assert.DoesNotContain("MingjiangView", output);
     }
 
-    // Job 33: the altar from the daily list: an idle hero put on it is resolved, after the good hero's warning, into spirit coins.
+    // Job 33: the altar from the daily list: idle heroes put on it are resolved, after the good hero's warning, into spirit coins
+    // by their rarity (5: 160, Guan's 11: 40).
     [Fact]
     public void TheAltarResolvesAnIdleHeroIntoSpiritCoins()
     {
-        Player((p, r) => Hero(p, r, 110013001));
+        Player((p, r) => { Hero(p, r, 110013001); Hero(p, r, Guan); });
 
-        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick AddButton\nwait 1\ncheck CheckBox on\nshow\nclick LIANHUN_SelectConfirmButton\n" +
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick AddButton\nwait 1\ncheck CheckBox on\nclick CheckBox 2\nshow\nclick LIANHUN_SelectConfirmButton\n" +
             "click ResolveButton\nwait 1\nshow\nclick confirm_Button\nwait 1s");
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"1/4\"", shown[1]);
+        Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"2/4\"", shown[1]);
         Assert.Contains("Rich Text Label <dfRichTextLabel> \"Resolve [CORTEGE_NAME_110013001] ? Good heroes go for good.\"", shown[2]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx160\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx200\"", shown[3]);
         Stand.Role role = Saved();
-        Assert.Equal(160, role[Prop.spiritCoin]);
-        Assert.DoesNotContain(role.Corteges, c => c.TypeId == 110013001);
+        Assert.Equal(200, role[Prop.spiritCoin]);
+        Assert.DoesNotContain(role.Corteges, c => c.TypeId == 110013001 || c.TypeId == Guan);
     }
 
     // Resolving with nothing on the altar gets the altar's own hint.

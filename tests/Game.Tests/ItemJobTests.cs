@@ -315,21 +315,24 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(50000, r[Prop.silverCoin]);
     }
 
-    // A hero's shards show where they come from (the hero source popup: the stage and the shop), and it closes.
+    // A hero's shards show where they come from (the hero source popup: the stage and the shop), and it closes; so does a
+    // second hero's (110021071, once of a quality the popup had no colour for).
     [Fact]
     public void AHerosShardsShowTheirSources()
     {
         Stand.Players players = GameRun.ReturningPlayer(state, Account, Password);
         players.Accounts[Account].Role.CortegeDebris[110022074] = 5;
+        players.Accounts[Account].Role.CortegeDebris[110021071] = 5;
         players.Save(state);
 
         string[] shown = Shown(Play("click hero\nwait 1s\ncheck PiecePageCheckBox on\nwait 2\nclick HeroRightBtn\nwait 2\nshow\n" +
-            "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
+            "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow\nclick HeroRightBtn 2\nwait 2\nclick HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
 
         Assert.Contains("HERO_yingxiongInfoName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1021") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/activity/empty <dfLabel>", shown[1]);
         Assert.DoesNotContain("HeroSourceUIPanel(Clone)", shown[2]);
+        Assert.DoesNotContain("HeroSourceUIPanel(Clone)", shown[3]);
     }
 }

@@ -188,19 +188,19 @@ public class ShopRuleTests : ShopRun
         Assert.Equal(110013001, r.RecruitSlots[0].CortegeTypeId);
     }
 
-    // A cai token of the hero's quality takes its hours off the wait (green: 18 of quality 4's 2); a wait cut to nothing
+    // A cai token of the hero's quality takes its hours off the wait (blue: 12 of quality 3's 6); a wait cut to nothing
     // recruits the hero for no gold.
     [Fact]
     public void ACaiTokenCutsTheWaitAndRecruitsTheHero()
     {
-        Player(r => Slot(r, 0, 110013004, Now()), 1090017, 1);
+        Player(r => Slot(r, 0, 110013004, Now()), 1090018, 1);
 
         string[] shown = Play("click jiuguan/jiuguan\nwait 1s\nclick Cai\nwait 1\nshow\nclick Ensure\nwait 1s\nshow");
 
         Assert.Contains("JiuGuanChuanCai(Clone)/Bkg/Ensure <dfButton> \"jiuguan_zhaomu\"", shown[1]);
         Assert.Contains("RecruitedPanel(Clone)", shown[2]);
         Stand.Role r = Saved();
-        Assert.Equal(0, r.CountOf(1090017));
+        Assert.Equal(0, r.CountOf(1090018));
         Assert.Equal(110013004, r.Corteges[1][Cortege.typeId]);
         Assert.Equal(0, r.RecruitSlots[0].CortegeTypeId);
         Assert.Equal(1000, r[Prop.goldCoin]);
