@@ -167,6 +167,7 @@ public class ItemJobTests : PlayerRun
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"haimeifangrucailiao\"", shown[1]);
         Assert.Contains("EquipUpgradePanel/ExpAdd <dfLabel> \"100\"", shown[1]);
+        Assert.Contains("BasicInfo/name <dfLabel> \"" + Str("ITEM_NAME_3061001") + "\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[2]);
         Assert.Contains("EquipRefinePanel/AttrPanel/value <dfLabel> \"" + Str("talisman_refine_level") + "1", shown[2]);
         Stand.Role r = Saved();
