@@ -180,6 +180,24 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(50000 - 100 * 2 - 1000, r[Prop.silverCoin]);
     }
 
+    // Job 38 for a book: fed with a lesser book it gains a level by the books' cost rows (sent when the panel closes), and a
+    // refine level takes a book refine item.
+    [Fact]
+    public void ABookIsFedAndRefined()
+    {
+        Player(40, 3071001, 1, 3073007, 2, 1090021, 5);
+
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Talisman\nwait 5\nclick InfoPic 1\nwait 5\nclick TabList/UpgradeBtn\n" +
+            "click AutoUpgradeBtn\nclick EquipUpgradePanel/UpgradeBtn\nwait 4s\nclick TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick CloseBtn\nwait 1s"));
+
+        Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[1]);
+        Stand.Role r = Saved();
+        Assert.Equal(2, Item(r, 3071001)[ItemProp.level]);
+        Assert.Equal(1, Item(r, 3071001)[ItemProp.intensifyLevel]);
+        Assert.Null(Item(r, 3073007));
+        Assert.Equal(4, Item(r, 1090021)[ItemProp.count]);
+    }
+
     // Job 39: a jewellery level takes a hammer and silver; with no hammer left the code's own hint shows.
     [Fact]
     public void JewelleryUpgradesWithHammers()
