@@ -216,6 +216,12 @@ public static class SourceUtil
 
 	public static void OnSwitchShop(int mainIndex, int subIndex, int level)
 	{
+		if (GameData.PlayerLevel < level)
+		{
+			CommonUtil.DisplayHint(CommonUtil.Strcat(StrDict.GetStr("activity_less_level"), level));
+			return;
+		}
+		ShopUnionUIHandle.Create(MainUIHandle.Instance.gameObject);
 	}
 
 

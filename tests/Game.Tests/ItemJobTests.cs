@@ -258,6 +258,18 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("TollgateView/TollgatePanel(Clone)/RootPanel/Scroll/SubLevelContainer(Clone)", shown[2]);
     }
 
+    // Job 41: a source row naming a shop (110022074's, from the recommended team's hero) opens the shop hub.
+    [Fact]
+    public void AShopSourceRowOpensTheShopHub()
+    {
+        Player(20);
+
+        string[] shown = Shown(Play("click TuiJian\nwait 1s\nclick HeroIcon3\nwait 2\nclick HeroSourcePanel/shop/0\nwait 2\nshow"));
+
+        Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
+        Assert.Contains("RootPanel/ShopUnionPanel(Clone) <dfPanel>", shown[1]);
+    }
+
     // The server refuses what the player can't pay for with the refusal's tip, and changes nothing.
     [Fact]
     public void AnUpgradeThePlayerCannotPayForIsRefused()
