@@ -117,6 +117,7 @@ namespace GameServer
             r[RolePropertyDef.extraGuideStep] = 0;
             r[RolePropertyDef.loginPrizeRecord] = r[RolePropertyDef.loginPrizeTime] = 0;
             r[RolePropertyDef.turnplateRecord] = r[RolePropertyDef.turnplateTime] = r[RolePropertyDef.getFreeCortegeRecord] = 0;
+            r[RolePropertyDef.xiaofei_time] = r[RolePropertyDef.xiaofei_count] = r[RolePropertyDef.xiaofei_prize] = 0;
             r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;

@@ -171,6 +171,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("ItemPanel/Item2/UIEffect_Jia(Clone) <dfSprite>", shown[3]);
         Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[4]);
         Assert.DoesNotContain("FirstCharge(Clone)", shown[4]);
+        Assert.DoesNotContain("Exception", output);
         Stand.Role r = Saved();
         Assert.Equal(2, r[Prop.firstChargeGiftFlag]);
         Assert.Equal(70000, r[Prop.silverCoin]);
@@ -318,6 +319,7 @@ public class ChargeJobTests : PlayerRun
         string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow");
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"The cumulative spend event is not running.\"", output);
+        Assert.DoesNotContain("Exception", output);
         Assert.Equal(0, Saved()[Prop.xiaofei_time]);
     }
 
