@@ -249,6 +249,7 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgGetTollgateData, tollgateData);
                 CampaignHandlers.Won(s, tollgate);
                 TutorialHandlers.TollgateWon(s);
+                TaskHandlers.TollgateWon(s);
             }
             s.SendCommon(eMsgRequestType.FIGHT_MSG_REQUEST, result, new Dictionary<string, object>
             {

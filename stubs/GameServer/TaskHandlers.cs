@@ -117,6 +117,28 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.ReqQuestReward, result, new Dictionary<string, object> { { "line_type", line }, { "line_data", data }, { "prize_list", prizes } });
         }
 
+        // A tollgate won does each line's current step of event_type 1 (its go-to is the tollgate screen) the role has the
+        // min_level for; the client is told each (mainCourseComplete {line_type, step}: QuestUIHandle.MainCourseComplete).
+        public static void TollgateWon(Session s)
+        {
+            List<int[]> done = new List<int[]>();
+            lock (s.Server.Players.Lock)
+            {
+                Role r = s.Account.Role;
+                foreach (KeyValuePair<int, TaskLine> t in r.TaskLines)
+                {
+                    JsonElement steps;
+                    if (t.Value.IsDone || !HeroConfig.Json("task_system_config_data").TryGetProperty(t.Key.ToString(), out steps)) continue;
+                    JsonElement step = steps[t.Value.CurStep - 1];
+                    if (HeroConfig.Number(step, "event_type") != 1 || r[RolePropertyDef.Level] < HeroConfig.Number(step, "min_level")) continue;
+                    t.Value.IsDone = true;
+                    done.Add(new[] { t.Key, t.Value.CurStep });
+                }
+            }
+            foreach (int[] d in done)
+                s.SendCommon(eMsgRequestType.eMsgRequestType_MainCourseComplete, eMsgResponseType.success, new Dictionary<string, object> { { "line_type", d[0] }, { "step", d[1] } });
+        }
+
         // config_list 13 (GameData.ServiceData[13]): {day: {n: prize}}.
         public static Dictionary<string, object> LoginPrizeData(Players players)
         {

@@ -60,13 +60,13 @@ public class CampaignJobTests : PlayerRun
 
     // Job 70: from the city gate, the first tollgate is fought (skipped to its end) and won: a star, the next tollgate open;
     // the map's one-star prize is taken; the tollgate is swept for the attempts left. A tollgate above the player's level
-    // (map 2's last) says so.
+    // (map 2's last) says so. The win does the main quest's tollgate step (job 81): its completion pops up.
     [Fact]
     public void ATollgateIsWonItsStarPrizeTakenAndItIsSwept()
     {
-        Player(20, 2, r => r.Maps[2] = new Stand.MapState());
+        Player(20, 2, r => { r.Maps[2] = new Stand.MapState(); r.TaskLines[0] = new Stand.TaskLine { CurStep = 2 }; });
 
-        string output = Play(Gate + "click \"MainLevel(Clone)\" 1\nwait 1\nshow\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nshow\n" +
+        string output = Play(Gate + "click \"MainLevel(Clone)\" 1\nwait 1\nshow\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 2s\nshow\n" +
             "click StarBox\nwait 2\nclick \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange1/Button\"\nwait 1s\nshow\n" +
             "click SureButton\nclick \"SubLevel(Clone)\"\nwait 2\nclick MultiFight\nwait 3s\nshow\n" +
             "click \"SweepPanel/Close\"\nclick \"MainLevel(Clone)\" 2\nwait 1\nclick \"SubLevel(Clone)\" 3\nwait 1\nshow");
@@ -76,6 +76,7 @@ public class CampaignJobTests : PlayerRun
         Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Village Gate\"", shown[1]);
         Assert.Contains("scene qiuling", shown[2]);
         Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"1/7\"", shown[2]);
+        Assert.Contains("TaskComplete(Clone)/TaskName <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
         Assert.Contains("StarExchangePanel/Bkg/Exchange1/Got <dfSprite>", shown[3]);
         Assert.Contains("SweepPanel/TollgateName <dfLabel> \"Village Gate\"", shown[4]);
@@ -93,6 +94,7 @@ public class CampaignJobTests : PlayerRun
         Assert.Equal(50000 + 200 + 1000 + 9 * 200, role[Prop.silverCoin]);
         Assert.Equal(0, role[Prop.strength]);
         Assert.NotEqual(0, role.LastRushTime);
+        Assert.True(role.TaskLines[0].IsDone);
     }
     // Sweeps cool down for an hour unless paid off (10 gold); attempts used up are bought back with gold while the VIP level
     // allows, then swept again.
