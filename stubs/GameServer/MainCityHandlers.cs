@@ -32,8 +32,16 @@ namespace GameServer
     public class Question
     {
         public long Id, CreateAt;
-        // The player's asks in order; the service's replies are not kept here.
+        // The player's asks in order; the service's replies (a service agent's answers, written into the state file).
         public List<string> Asks = new List<string>();
+        public List<QuestionReply> Replies = new List<QuestionReply>();
+    }
+
+    // A reply to the ask at index Ask; UserPoint: the player's rating (1-5), 0 until rated.
+    public class QuestionReply
+    {
+        public int Id, Ask, UserPoint;
+        public string Content = string.Empty;
     }
 
     public class TaskLine
@@ -54,6 +62,7 @@ namespace GameServer
             server.Events[eMsgEventID.eMR_ProblemQuery] = QuestionList;
             server.Events[eMsgEventID.eMR_ProblemSubmit] = SubmitQuestion;
             server.Events[eMsgEventID.eMR_ProblemReply] = ReplyQuestion;
+            server.Events[eMsgEventID.MsgEventID_UpdateFeedBackPoint] = RateReply;
             server.Events[eMsgEventID.eActivityInformReq] = ActivityStatus;
         }
 
@@ -190,7 +199,7 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.SubmitPlayerIdCenter, result, D());
         }
 
-        // problem_list: {problem{id, create_at}, detail{"1": {ask, replies{}}, ...}} per question.
+        // problem_list: {problem{id, create_at}, detail{"1": {ask, replies{"1": {id, user_point, content}}}, ...}} per question.
         static void QuestionList(Session s, Dictionary<string, object> msg)
         {
             Dictionary<string, object> list = D();
@@ -200,7 +209,12 @@ namespace GameServer
                 {
                     Dictionary<string, object> detail = D();
                     foreach (string ask in q.Asks)
-                        detail[(detail.Count + 1).ToString()] = new Dictionary<string, object> { { "ask", ask }, { "replies", D() } };
+                    {
+                        Dictionary<string, object> replies = D();
+                        foreach (QuestionReply a in q.Replies.FindAll(x => x.Ask == detail.Count))
+                            replies[(replies.Count + 1).ToString()] = new Dictionary<string, object> { { "id", a.Id }, { "user_point", a.UserPoint }, { "content", a.Content } };
+                        detail[(detail.Count + 1).ToString()] = new Dictionary<string, object> { { "ask", ask }, { "replies", replies } };
+                    }
                     list[(list.Count + 1).ToString()] = new Dictionary<string, object>
                     {
                         { "problem", new Dictionary<string, object> { { "id", q.Id }, { "create_at", q.CreateAt } } }, { "detail", detail },
@@ -223,7 +237,7 @@ namespace GameServer
                     result = eMsgResponseType.submit_question_duplicate;
                 else
                 {
-                    Question q = new Question { Id = (last == null ? 0 : last.Id) + 1, CreateAt = Players.Now() };
+                    Question q = new Question { Id = SocialHandlers.NextMailId(r), CreateAt = Players.Now() };
                     q.Asks.Add(content);
                     r.Questions.Add(q);
                 }
@@ -247,6 +261,24 @@ namespace GameServer
                     q.Asks.Add(content);
             }
             s.SendCommon(eMsgRequestType.eMR_ProblemReply, result, D());
+        }
+
+        // MsgEventID_UpdateFeedBackPoint {p_id, reply_id, user_point}: a reply not yet rated keeps its rating (1-5).
+        static void RateReply(Session s, Dictionary<string, object> msg)
+        {
+            int point = int.Parse((string)msg["user_point"]);
+            eMsgResponseType result = eMsgResponseType.illegalParams;
+            lock (s.Server.Players.Lock)
+            {
+                Question q = s.Account.Role.Questions.Find(x => x.Id.ToString() == (string)msg["p_id"]);
+                QuestionReply a = q == null ? null : q.Replies.Find(x => x.Id.ToString() == (string)msg["reply_id"] && x.UserPoint == 0);
+                if (a != null && point >= 1 && point <= 5)
+                {
+                    a.UserPoint = point;
+                    result = eMsgResponseType.success;
+                }
+            }
+            s.SendCommon(eMsgRequestType.Req_SendFeedBack, result, D());
         }
 
         static void ActivityStatus(Session s, Dictionary<string, object> msg)

@@ -224,11 +224,20 @@ namespace GameServer
         {
             if (to == null)
                 return;
-            m.Id = 1;
-            foreach (Mail x in to.Mails)
-                m.Id = Math.Max(m.Id, x.Id + 1);
+            m.Id = NextMailId(to);
             m.RecvTime = Players.Now();
             to.Mails.Add(m);
+        }
+
+        // The role's next mail id: its mails and its service questions (mails in the client's list) share one sequence.
+        public static long NextMailId(Role r)
+        {
+            long id = 1;
+            foreach (Mail x in r.Mails)
+                id = Math.Max(id, x.Id + 1);
+            foreach (Question q in r.Questions)
+                id = Math.Max(id, q.Id + 1);
+            return id;
         }
 
         // ER_CHAT {channel, des_id, chat_msg, des_name}: world (1) goes to every role in the game, private (4) to its

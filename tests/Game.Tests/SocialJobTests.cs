@@ -61,6 +61,29 @@ public class SocialJobTests : PlayerRun
         Assert.True(role.Mails[0].Taken);
     }
 
+    // Job 55: a service agent's reply to the player's question comes with it among the mails; its rating is kept and the
+    // stars go.
+    [Fact]
+    public void AServiceReplyIsRated()
+    {
+        World((me, other) =>
+        {
+            me.Mails.Add(Mail(1, "Welcome"));
+            Stand.Question q = new Stand.Question { Id = 2, CreateAt = Stand.Players.Now() - 60, Asks = { "Where is my mail?" } };
+            q.Replies.Add(new Stand.QuestionReply { Id = 7, Content = "It is on its way." });
+            me.Questions.Add(q);
+        });
+
+        string output = Play("click Message(Clone)/Email\nwait 1\ncheck EmailCheckBoxFour on\nwait 1\nclick EmailLeftPanelSlot(Clone)\nwait 1\nshow\n" +
+            "click StarIcon4\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"It is on its way.\"", shown[1]);
+        Assert.Contains("QuestionFeedbackPanel(Clone)/StarIcon4 <dfSprite>", shown[1]);
+        Assert.DoesNotContain("QuestionFeedbackPanel(Clone)", shown[2]);
+        Assert.Equal(4, Saved().Questions[0].Replies[0].UserPoint);
+    }
+
     // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
     // and the server keeps what was said.
     [Fact]
@@ -227,6 +250,7 @@ public class SocialRuleTests : ServerRun
     static readonly eMsgRequestType[] Replies =
     {
         eMsgRequestType.compareFightResult, eMsgRequestType.compareMailResult, eMsgRequestType.roleReportMsg, eMsgRequestType.eliteBossAttackRequest,
+        eMsgRequestType.eMR_ProblemSubmit,
     };
 
     public SocialRuleTests() : base(new eMsgEventID[0], Replies)
@@ -279,5 +303,17 @@ public class SocialRuleTests : ServerRun
         other.EliteBosses.Add(new Stand.EliteBoss { Id = 1, City = 10001, Hp = 3000, MaxHp = 3000, FightChance = 3 });
         Assert.Equal(refused, Ask(eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss, "boss_id", 1, "mail_id", 1));
         Assert.Equal(0, me.EliteBossFightId);
+    }
+
+    // A question takes the next id after the role's mails (QuestionDataQuery drops a cached mail of a question's id).
+    [Fact]
+    public void QuestionsAndMailsShareOneIdSequence()
+    {
+        Stand.Role me = Enter("social01");
+        me.Mails.Add(new Stand.Mail { Id = 1 });
+
+        Ask(eMsgEventID.eMR_ProblemSubmit, "content", "Where is my mail?");
+
+        Assert.Equal(2, Assert.Single(me.Questions).Id);
     }
 }
