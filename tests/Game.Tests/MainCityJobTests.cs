@@ -24,7 +24,8 @@ public class MainCityJobTests : PlayerRun
         return role;
     }
 
-    // Job 16: a tap on a building runs its entry; the hero statue wants level 13 and says so.
+    // Job 16: a tap on a building runs its entry, and only its: the hero statue wants level 13 and says so (the barracks'
+    // family request, which says level 22, does not follow).
     [Fact]
     public void TheHeroStatueBelowLevel13SaysTheLevelItWants()
     {
@@ -37,6 +38,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("RootPanel/main_interface(Clone)/hero <dfButton>", shown[1]);
         Assert.DoesNotContain("TipText(Clone)", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 13 to open this.\"", shown[2]);
+        Assert.DoesNotContain("Reach level 22", shown[2]);
     }
 
     // Job 17: the header shows the role's state; a finished task line and a finished daily task put dots on their buttons;
