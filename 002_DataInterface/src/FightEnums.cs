@@ -1,10 +1,10 @@
 /// <summary>Hero attribute keys of CortegeProperty.cortegeData shown by the lineup screen.</summary>
 public class eHeroAttr
 {
-    public const int eHeroAttr_CriRate = 1;
-    public const int eHeroAttr_CriDamage = 2;
-    public const int eHeroAttr_DoubleRate = 3;
-    public const int eHeroAttr_HarmfulSkillRate = 4;
+    public const int eHeroAttr_CriRate = (int)cortegePropertyDef.eruptRate;
+    public const int eHeroAttr_CriDamage = (int)cortegePropertyDef.eruptDamage;
+    public const int eHeroAttr_DoubleRate = (int)cortegePropertyDef.againstEruptRate;
+    public const int eHeroAttr_HarmfulSkillRate = (int)cortegePropertyDef.eruptTenacity;
 }
 
 /// <summary>Duobao enemy_type; players are 1.</summary>

@@ -36,7 +36,7 @@ namespace GameServer
         public int Advance { get { return (int)this[cortegePropertyDef.advanceLevel]; } }
 
         // The values the client reads that follow from type, level and advance level: the row's skills (level 1
-        // when first given), next level's exp, and the stats (base + per-level gain + advance gains).
+        // when first given), next level's exp, and the stats (base + per-level gain + advance gains, the crit rates from the row).
         public void Refresh()
         {
             int type = TypeId;
@@ -64,6 +64,11 @@ namespace GameServer
             this[cortegePropertyDef.magicDefence] = HeroConfig.Cortege(type, cortegePropertyDef.baseMagicDefence) + HeroConfig.Cortege(type, cortegePropertyDef.deltaMagicDefence) * up + gain[6];
             this[cortegePropertyDef.veracity] = HeroConfig.Cortege(type, cortegePropertyDef.baseVeracity) + gain[7];
             this[cortegePropertyDef.duck] = HeroConfig.Cortege(type, cortegePropertyDef.baseDuck) + gain[8];
+            // The crit stats the lineup shows (LineupConfig.PropertyList), as the fight data gives them: the row's rates, no extra damage.
+            this[cortegePropertyDef.eruptRate] = HeroConfig.Cortege(type, cortegePropertyDef.baseEruptRate);
+            this[cortegePropertyDef.againstEruptRate] = HeroConfig.Cortege(type, cortegePropertyDef.baseAgainstEruptRate);
+            this[cortegePropertyDef.eruptDamage] = this[cortegePropertyDef.eruptDamage];
+            this[cortegePropertyDef.eruptTenacity] = this[cortegePropertyDef.eruptTenacity];
             this[cortegePropertyDef.fightCapacity] = this[cortegePropertyDef.maxHp] / 10 + this[cortegePropertyDef.physicalAttack] + this[cortegePropertyDef.magicAttack]
                 + this[cortegePropertyDef.physicalDefence] + this[cortegePropertyDef.magicDefence];
         }

@@ -148,8 +148,8 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
     }
 
-    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1); auto-enhance
-    // then levels them up, the lowest first, while the silver (1000) lasts.
+    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1: crit rate 5,
+    // crit damage 0); auto-enhance then levels them up, the lowest first, while the silver (1000) lasts.
     [Fact]
     public void AutoEquipDressesTheHeroShownAndAutoEnhanceLevelsItUp()
     {
@@ -159,6 +159,8 @@ public class HeroJobTests : PlayerRun
 
         Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Shown(output)[1]);
         Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Shown(output)[1]);
+        Assert.Contains("PropertyInfo/property1/value <dfLabel> \"5\"", Shown(output)[1]);
+        Assert.Contains("PropertyInfo/property2/value <dfLabel> \"0\"", Shown(output)[1]);
         Assert.Contains("UpgradeListPanel/UpgradeConsume/sivler_num <dfLabel> \"800\"", Last(output));
         Stand.Role role = Saved();
         Assert.All(role.Bag.FindAll(i => i.TypeId == Sword || i.TypeId == Helmet), i => Assert.Equal(1, i[server::ItemPropertyDef.equipOrder]));
