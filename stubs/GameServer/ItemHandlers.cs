@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 
 namespace GameServer
@@ -51,6 +52,7 @@ namespace GameServer
         public static void Register(Server server)
         {
             server.Events[eMsgEventID.SEND_EQUIP_UPGRADE] = (s, m) => Run(s, m, eMsgRequestType.upgradeEquip, UpgradeEquip);
+            server.Events[eMsgEventID.MsgAutoUpgradeEquipReq] = (s, m) => Run(s, m, eMsgRequestType.MsgAutoUpgradeEquipReq, AutoUpgradeEquip);
             server.Events[eMsgEventID.eMsgEventID_ItemRefine] = (s, m) => Run(s, m, eMsgRequestType.intensifyEquip, RefineEquip);
             server.Events[eMsgEventID.eMsgEventID_ItemRefineSave] = (s, m) => Run(s, m, eMsgRequestType.saveIntensifyEquip, SaveRefine);
             server.Events[eMsgEventID.gsChangeItemOrder] = (s, m) => Run(s, m, eMsgRequestType.changeItemOrder, ChangeOrder);
@@ -319,6 +321,49 @@ namespace GameServer
             return eMsgResponseType.success;
         }
 
+        // MsgAutoUpgradeEquipReq {order}: the equipment the hero at that lineup order wears goes up a level at a time, the
+        // lowest piece first, for the single upgrade's cost, while silver and upgrade items last. Reply upgrade_list{n:{type_id,
+        // old_level, new_level, cost_item, cost_money}}, total_cost_item, total_cost_money.
+        static eMsgResponseType AutoUpgradeEquip(Change c)
+        {
+            long order = c.Long("order");
+            List<BagItem> worn = c.R.Bag.FindAll(i => order > 0 && i[ItemPropertyDef.equipOrder] == order &&
+                Config.Int(Config.Item(i.TypeId), "mainType") == (int)ItemMainType.equip);
+            Dictionary<BagItem, long[]> ups = new Dictionary<BagItem, long[]>();
+            eMsgResponseType result = eMsgResponseType.outofLimit;
+            while (true)
+            {
+                BagItem i = worn.FindAll(w => w[ItemPropertyDef.level] < Config.Int(Config.Item(w.TypeId), "topLevel"))
+                    .OrderBy(w => w[ItemPropertyDef.level]).FirstOrDefault();
+                if (i == null) break;
+                JsonElement cost = Config.Json("equip_upgrade_base_cost").GetProperty(Config.Item(i.TypeId)["rarity"])[(int)i[ItemPropertyDef.level] - 1];
+                int item = cost.GetProperty("need_item").GetInt32(), money = cost.GetProperty("need_money").GetInt32();
+                if (c.R.CountOf(UpgradeItem) < item) result = eMsgResponseType.noEnoughItem;
+                else if (c.R[RolePropertyDef.silverCoin] < money) result = eMsgResponseType.noEnoughSilver;
+                else result = eMsgResponseType.success;
+                if (result != eMsgResponseType.success) break;
+                Take(c, UpgradeItem, item);
+                Pay(c, RolePropertyDef.silverCoin, money);
+                if (!ups.ContainsKey(i)) ups[i] = new long[] { i[ItemPropertyDef.level], 0, 0 };
+                ups[i][1] += item;
+                ups[i][2] += money;
+                i[ItemPropertyDef.level]++;
+            }
+            if (ups.Count == 0) return result;
+            Dictionary<string, object> list = new Dictionary<string, object>();
+            foreach (KeyValuePair<BagItem, long[]> u in ups)
+            {
+                Restat(u.Key);
+                c.Changed[u.Key.Id] = u.Key;
+                list[(list.Count + 1).ToString()] = new Dictionary<string, object> { { "type_id", u.Key.TypeId }, { "old_level", u.Value[0] },
+                    { "new_level", u.Key[ItemPropertyDef.level] }, { "cost_item", u.Value[1] }, { "cost_money", u.Value[2] } };
+            }
+            c.Reply["upgrade_list"] = list;
+            c.Reply["total_cost_item"] = ups.Values.Sum(u => u[1]);
+            c.Reply["total_cost_money"] = ups.Values.Sum(u => u[2]);
+            return eMsgResponseType.success;
+        }
+
         // eMsgEventID_ItemRefine {equip_id, equip_order, type, count}: count rolls of the three refine properties the
         // refine screen shows, each costing a refine stone (type 1 also 1000 silver, type 2 also 10 gold); a value stays
         // within 0 and the top value for the item's level. Reply intensify_result{property: change}, kept until saved.
@@ -569,7 +614,8 @@ namespace GameServer
         // skipped; the training ground its entries bought a day; the campaign, whether sweeps cool down, tollgate attempts and
         // elite fights bought a day; group buying its purchases per tier, the mid-autumn event its gift bags, the treasure hunt
         // its free hunts a day, the three visits the visits bought a day; VIPUI compares the perk columns between levels and reads a level's bag: its price in gold, and
-        // its prize, silver worth a hundred times the price.
+        // its prize, silver worth a hundred times the price; VIPTeHuiUI a level's special bag: its sale price (24), its
+        // original price (25) and its prize (26), items 1090001.
         static readonly Dictionary<VipProperty, int[]> VipColumns = new Dictionary<VipProperty, int[]>
         {
             { VipProperty.ChargeGold, new[] { 0, 60, 300, 1000, 2000 } },
@@ -596,6 +642,8 @@ namespace GameServer
             { VipProperty.buyClanPVPAttackCount, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.vipBagTypeId, new[] { 0, 0, 0, 0, 0 } },
             { VipProperty.vipBagPrice, new[] { 0, 50, 200, 500, 800 } },
+            { VipProperty.SpecialVipBagPrice, new[] { 10, 50, 100, 200, 300 } },
+            { VipProperty.SpecialVipBagPrice2, new[] { 20, 100, 200, 400, 600 } },
         };
 
         public static readonly Dictionary<string, object> VipTable = BuildVipTable();
@@ -610,6 +658,8 @@ namespace GameServer
                     row[((int)c.Key).ToString()] = c.Value[level];
                 row[((int)VipProperty.vipBagPrize).ToString()] = new Dictionary<string, object> { { "1", new Dictionary<string, object>
                     { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", VipColumns[VipProperty.vipBagPrice][level] * 100 } } } };
+                row[((int)VipProperty.SpecialVipBagPrize).ToString()] = new Dictionary<string, object> { { "1", new Dictionary<string, object>
+                    { { "object_type", (int)ObjectType.item }, { "attach_type", 1090001 }, { "attach_count", 2 * (level + 1) } } } };
                 table[level.ToString()] = row;
             }
             return table;

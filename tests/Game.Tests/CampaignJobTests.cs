@@ -60,13 +60,13 @@ public class CampaignJobTests : PlayerRun
 
     // Job 70: from the city gate, the first tollgate is fought (skipped to its end) and won: a star, the next tollgate open;
     // the map's one-star prize is taken; the tollgate is swept for the attempts left. A tollgate above the player's level
-    // (map 2's last) says so.
+    // (map 2's last) says so. The win does the main quest's tollgate step (job 81): its completion pops up.
     [Fact]
     public void ATollgateIsWonItsStarPrizeTakenAndItIsSwept()
     {
-        Player(20, 2, r => r.Maps[2] = new Stand.MapState());
+        Player(20, 2, r => { r.Maps[2] = new Stand.MapState(); r.TaskLines[0] = new Stand.TaskLine { CurStep = 2 }; });
 
-        string output = Play(Gate + "click \"MainLevel(Clone)\" 1\nwait 1\nshow\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nshow\n" +
+        string output = Play(Gate + "click \"MainLevel(Clone)\" 1\nwait 1\nshow\nclick \"SubLevel(Clone)\"\nwait 2\nclick Fight\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 2s\nshow\n" +
             "click StarBox\nwait 2\nclick \"TollgatePanel(Clone)/StarExchangePanel/Bkg/Exchange1/Button\"\nwait 1s\nshow\n" +
             "click SureButton\nclick \"SubLevel(Clone)\"\nwait 2\nclick MultiFight\nwait 3s\nshow\n" +
             "click \"SweepPanel/Close\"\nclick \"MainLevel(Clone)\" 2\nwait 1\nclick \"SubLevel(Clone)\" 3\nwait 1\nshow");
@@ -76,6 +76,7 @@ public class CampaignJobTests : PlayerRun
         Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Village Gate\"", shown[1]);
         Assert.Contains("scene qiuling", shown[2]);
         Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"1/7\"", shown[2]);
+        Assert.Contains("TaskComplete(Clone)/TaskName <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
         Assert.Contains("StarExchangePanel/Bkg/Exchange1/Got <dfSprite>", shown[3]);
         Assert.Contains("SweepPanel/TollgateName <dfLabel> \"Village Gate\"", shown[4]);
@@ -93,6 +94,7 @@ public class CampaignJobTests : PlayerRun
         Assert.Equal(50000 + 200 + 1000 + 9 * 200, role[Prop.silverCoin]);
         Assert.Equal(0, role[Prop.strength]);
         Assert.NotEqual(0, role.LastRushTime);
+        Assert.True(role.TaskLines[0].IsDone);
     }
     // Sweeps cool down for an hour unless paid off (10 gold); attempts used up are bought back with gold while the VIP level
     // allows, then swept again.
@@ -215,8 +217,8 @@ public class CampaignJobTests : PlayerRun
         Assert.Equal(10001, role.EliteBosses[0].City);
     }
 
-    // A city's guard is changed from the city panel's hero list; a treasure-map search of the taken capital pays silver; the
-    // day's elite fights used up, one more is bought with gold.
+    // A city's guard is changed from the city panel's hero list; treasure-map searches (ten, then one) of the taken
+    // capital pay silver; the day's elite fights used up, one more is bought with gold.
     [Fact]
     public void AGuardIsChangedTheCapitalSearchedAndAnEliteFightBought()
     {
@@ -226,19 +228,21 @@ public class CampaignJobTests : PlayerRun
             r.Cities[10003] = new Stand.CityState { Status = Stand.CityState.Taken };
             r[Prop.EliteCanFightCount] = 0;
             r.ZhuluDay = Stand.Players.Now() / 86400;
-            Stand.ItemHandlers.Give(players, r, 1090015, 3);
+            Stand.ItemHandlers.Give(players, r, 1090015, 13);
         });
 
         string output = Play(ToPlains + "click 10001\nwait 1s\nclick 10001\nwait 1\nclick change_guard\nwait 1\nclick ChangeGuard\nwait 1\nclick ChooseBtn\nwait 1s\nshow\n" +
-            "click \"ExplorerBtn/Button\"\nwait 1\nclick \"LowExplorer/ExplorerBtn\"\nwait 3s\nshow\nclick Close_Panel\nclick \"search_panel(Clone)/close\"\n" +
+            "click \"ExplorerBtn/Button\"\nwait 1\nclick \"LowExplorer/MultipleBtn\"\nwait 6s\nshow\nclick Close_Panel\nclick \"LowExplorer/ExplorerBtn\"\nwait 3s\nshow\n" +
+            "click Close_Panel\nclick \"search_panel(Clone)/close\"\n" +
             "click 10001\nwait 1\nclick attack\nwait 1\nclick attack_button\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("banner/change_guard/guard_name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", shown[1]);
-        Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[2]);
-        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[2]);
-        Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[3]);
-        Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"1\"", shown[4]);
+        Assert.Contains("TianJinagSearch(Clone)/Reward_Screen/Reward_even_Search(Clone)/reward_name10 <dfLabel>", shown[2]);
+        Assert.Contains("search_panel(Clone)/info/value <dfLabel> \"x2\"", shown[3]);
+        Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"Search results\"", shown[3]);
+        Assert.Contains("MessageBox(Clone)/ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[4]);
+        Assert.Contains("attack(Clone)/panel/today_left_times/Label <dfLabel> \"1\"", shown[5]);
 
         Stand.Role role = Saved();
         Stand.Cortege newGuard = role.Corteges.Find(c => c[server::cortegePropertyDef.typeId] == 110013028);

@@ -49,16 +49,17 @@ public class HeroJobTests : PlayerRun
         return output.Substring(output.LastIndexOf("== shown:"));
     }
 
-    // Job 23: the shards tab lists the shards held; composing takes a hero's worth of shards and gives the hero.
+    // Job 23: the shards tab (the hero tab unticked) lists the shards held; composing takes a hero's worth of shards and gives the hero.
     [Fact]
     public void ComposingAHeroFromShardsTakesItsShards()
     {
         Player((p, r) => { r.CortegeDebris[Archer] = 12; r.CortegeDebris[Zhang] = 5; });
 
-        string output = Run(state, "hero", "check PiecePageCheckBox on\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
+        string output = Run(state, "hero", "click PiecePageCheckBox\nwait 2\nshow\nclick HeroLeftBtn\nwait 1s");
 
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + Str("fragment") + "\"", output);
         Assert.Contains("PieceListScrollPanel/HeroInfoPanel(Clone)/HeroPowerLine/HeroPowerLabel <dfLabel> \"12/10\"", output);
+        Assert.Contains("root_panel/HeroPageCheckBox <dfCheckbox> [ ]", output);
         Stand.Role role = Saved();
         Assert.Equal(2, role.CortegeDebris[Archer]);
         Assert.Equal(5, role.CortegeDebris[Zhang]);
@@ -130,7 +131,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 500, role[Prop.silverCoin]);
     }
 
-    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers.
+    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers, and the picker closes.
     [Fact]
     public void HeroesJoinTheLineupAndACheerSlot()
     {
@@ -141,23 +142,32 @@ public class HeroJobTests : PlayerRun
 
         Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", Last(output));
+        Assert.DoesNotContain("AllCortegeList(Clone)", Last(output));
+        Assert.DoesNotContain("WaitForServerBasicPanel", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.Find(c => c.TypeId == Guan)[Def.equipOrder]);
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
     }
 
-    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1).
+    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1: crit rate 5,
+    // crit damage 0); auto-enhance then levels them up, the lowest first, while the silver (1000) lasts.
     [Fact]
-    public void AutoEquipDressesTheHeroShown()
+    public void AutoEquipDressesTheHeroShownAndAutoEnhanceLevelsItUp()
     {
-        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); });
+        Player((p, r) => { Bag(p, r, Sword, 1); Bag(p, r, Helmet, 1); Bag(p, r, 1090001, 10); r[Prop.silverCoin] = 1000; });
 
-        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s\nshow\nclick AutoEnhanceButton\nwait 3s");
 
-        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Last(output));
-        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Last(output));
+        Assert.Contains("HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", Shown(output)[1]);
+        Assert.Contains("HeroInfoPanel/EquipList/Equip2/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", Shown(output)[1]);
+        Assert.Contains("PropertyInfo/property1/value <dfLabel> \"5\"", Shown(output)[1]);
+        Assert.Contains("PropertyInfo/property2/value <dfLabel> \"0\"", Shown(output)[1]);
+        Assert.Contains("UpgradeListPanel/UpgradeConsume/sivler_num <dfLabel> \"800\"", Last(output));
         Stand.Role role = Saved();
         Assert.All(role.Bag.FindAll(i => i.TypeId == Sword || i.TypeId == Helmet), i => Assert.Equal(1, i[server::ItemPropertyDef.equipOrder]));
+        Assert.Equal(3, role.Bag.Find(i => i.TypeId == Sword)[server::ItemPropertyDef.level]);
+        Assert.Equal(2, role.Bag.Find(i => i.TypeId == Helmet)[server::ItemPropertyDef.level]);
+        Assert.Equal(200, role[Prop.silverCoin]);
     }
 
     // Job 29: the role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
@@ -179,17 +189,20 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
-    // Job 31: the collection book lists the heroes collected; a completed set's prize is taken once.
+    // Job 31: the collection book lists the heroes by era (the sanguo tab its own); a completed set's prize is taken once;
+    // the equipment tab pages the equipment.
     [Fact]
     public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
     {
         Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
 
-        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s");
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nclick sanguo\nwait 1\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s\nshow\nclick EquipmentTab\nwait 1s");
 
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013001") + "\"", output);
         Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
-        Assert.DoesNotContain("TuJianShouJiBtn", Last(output));
+        Assert.DoesNotContain("TuJianShouJiBtn", output.Split("== shown:")[2]);
+        Assert.Contains("TuJianEquipment/BottomPanel/PageIndexLabel <dfLabel> \". 1/2 .\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(new[] { 1 }, role.TakenCombinePrizes);
         Assert.Equal(50000 + 5000, role[Prop.silverCoin]);
@@ -283,15 +296,16 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 28: a lineup place the role's level has not opened tells the level it opens at (role_level_config).
+    // Job 28: a lineup place or cheer slot the role's level (30) has not opened tells the level it opens at (role_level_config).
     [Fact]
     public void ALockedLineupPlaceTellsItsLevel()
     {
-        Player((p, r) => { r[Prop.Level] = 3; r.Corteges[0][Def.level] = 3; Hero(p, r, Guan, 3); });
+        Player((p, r) => { r[Prop.Level] = 30; r.Corteges[0][Def.level] = 30; });
 
-        string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2");
+        string output = Run(state, "zhengrong", "click LineupView(Clone)/HeroListPanel/HeroList/lock\nwait 2\nshow\nclick bagua\nwait 2\nclick slot7\nwait 2");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 5) + "\"", Last(output));
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 45) + "\"", Shown(output)[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 50) + "\"", Last(output));
     }
 
     // Job 29: a role skill's next level waits for the player level its limits name; short of it, the hint.
@@ -384,22 +398,23 @@ public class HeroJobTests : PlayerRun
         Assert.DoesNotContain("MingjiangView", output);
     }
 
-    // Job 33: the altar from the daily list: an idle hero put on it is resolved, after the good hero's warning, into spirit coins.
+    // Job 33: the altar from the daily list: idle heroes put on it are resolved, after the good hero's warning, into spirit coins
+    // by their rarity (5: 160, Guan's 11: 40).
     [Fact]
     public void TheAltarResolvesAnIdleHeroIntoSpiritCoins()
     {
-        Player((p, r) => Hero(p, r, 110013001));
+        Player((p, r) => { Hero(p, r, 110013001); Hero(p, r, Guan); });
 
-        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick AddButton\nwait 1\ncheck CheckBox on\nshow\nclick LIANHUN_SelectConfirmButton\n" +
+        string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick AddButton\nwait 1\ncheck CheckBox on\nclick CheckBox 2\nshow\nclick LIANHUN_SelectConfirmButton\n" +
             "click ResolveButton\nwait 1\nshow\nclick confirm_Button\nwait 1s");
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"1/4\"", shown[1]);
+        Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"2/4\"", shown[1]);
         Assert.Contains("Rich Text Label <dfRichTextLabel> \"Resolve [" + Str("CORTEGE_NAME_110013001") + "] ? Good heroes go for good.\"", shown[2]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx160\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx200\"", shown[3]);
         Stand.Role role = Saved();
-        Assert.Equal(160, role[Prop.spiritCoin]);
-        Assert.DoesNotContain(role.Corteges, c => c.TypeId == 110013001);
+        Assert.Equal(200, role[Prop.spiritCoin]);
+        Assert.DoesNotContain(role.Corteges, c => c.TypeId == 110013001 || c.TypeId == Guan);
     }
 
     // Resolving with nothing on the altar gets the altar's own hint.
