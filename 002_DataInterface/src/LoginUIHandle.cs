@@ -28,6 +28,11 @@ public class LoginUIHandle : MonoBehaviour
 
     public static void Create()
     {
+        // The SDK answers the ThirdParty object, which a return to login destroys (MainUIHandle.ReturnToLoginUI).
+        if (GameObject.Find("ThirdParty") == null)
+        {
+            ThirdPartyAPI.Create();
+        }
         dfControl root = CommonUtil.GetDfControl("UIPanel/LoginUI/Login");
         root.AddComponent<LoginUIHandle>();
     }
@@ -116,9 +121,10 @@ public class LoginUIHandle : MonoBehaviour
     IEnumerator DownloadServerList()
     {
         string[] urls = { LoginConfig.server_list_url1, LoginConfig.server_list_url2, LoginConfig.server_list_url3, LoginConfig.server_list_url4 };
-        foreach (string url in urls)
+        foreach (string template in urls)
         {
-            WWW www = new WWW(string.Format(url, LoginSetting.PlatformNo));
+            string url = string.Format(template, LoginSetting.PlatformNo);
+            WWW www = new WWW(url);
             yield return www;
             if (!string.IsNullOrEmpty(www.error))
             {
@@ -180,9 +186,9 @@ public class LoginUIHandle : MonoBehaviour
             {
                 target = Math.Max(target, Convert.ToInt32(p["To"]));
             }
-            if (target < vc.CurVersion && vc.HasVersionControlOld(target))
+            if (target < vc.CurVersion && vc.HasVersionControlOld(target) && vc.RollbackVersion(target))
             {
-                vc.RollbackVersion(target);
+                ClearConfigCaches();
             }
             while (vc.CurVersion < target)
             {
@@ -210,9 +216,19 @@ public class LoginUIHandle : MonoBehaviour
                 {
                     yield break;
                 }
+                ClearConfigCaches();
             }
             yield break;
         }
+    }
+
+    // What an installed update or a rollback changed is read again, at once: the JSON configs, the strings, the CSV tables.
+    static void ClearConfigCaches()
+    {
+        JSONConfigManager.ClearConfigCache();
+        StrDict.IsInit = false;
+        CsvConfigManager.ClearAllConfig();
+        FightConfigHelper.ClearAllConfig();
     }
 
     void SelectServer(ServerInfo server)
@@ -284,8 +300,9 @@ public class LoginUIHandle : MonoBehaviour
     }
 
     /// <summary>
-    /// An account typed in logs in with it (a new password replaces the saved one); with no
-    /// account the device logs in as itself.
+    /// On an SDK build the SDK's user logs in with its id and token (through the platform's own
+    /// login event, Network.LoginEvent). An account typed in logs in with it (a new password
+    /// replaces the saved one); with no account the device logs in as itself.
     /// </summary>
     void Login()
     {
@@ -302,7 +319,13 @@ public class LoginUIHandle : MonoBehaviour
         LoginData data = LoginSetting.Login_Data;
         string account = _ui.AccounTextbox.GetText().Trim();
         string password = _ui.PasswordTextbox.GetText();
-        if (account.Length > 0)
+        if (LoginSetting.IsThirdParty())
+        {
+            data.UserName = ThirdPartyAPI.userInfo.userId;
+            data.PassWordMD5 = ThirdPartyAPI.userInfo.token;
+            data.LoginAction = LoginData.LoginType.AccountLogin;
+        }
+        else if (account.Length > 0)
         {
             if (account != data.UserName || password.Length > 0)
             {

@@ -87,6 +87,8 @@ namespace GameServer
         public int AreaCode = 86;
         public long NextRoleId = 10001;
         public long NextObjectId = 1;
+        // FightHandlers.nextFightId when the state was saved: fight and replay ids go on from it.
+        public int NextFightId = 1;
 
         public Account Get(string name)
         {
@@ -110,6 +112,7 @@ namespace GameServer
             r[RolePropertyDef.goldCoin] = 0;
             r[RolePropertyDef.vipLevel] = 0;
             r[RolePropertyDef.vipBagFlag] = 0;
+            r[RolePropertyDef.specialVipBagFlag] = 0;
             r[RolePropertyDef.strength] = StrengthCap;
             r[RolePropertyDef.energy] = EnergyCap;
             r[RolePropertyDef.spiritCoin] = 0;
@@ -118,6 +121,7 @@ namespace GameServer
             r[RolePropertyDef.extraGuideStep] = 0;
             r[RolePropertyDef.loginPrizeRecord] = r[RolePropertyDef.loginPrizeTime] = 0;
             r[RolePropertyDef.turnplateRecord] = r[RolePropertyDef.turnplateTime] = r[RolePropertyDef.getFreeCortegeRecord] = 0;
+            r[RolePropertyDef.xiaofei_time] = r[RolePropertyDef.xiaofei_count] = r[RolePropertyDef.xiaofei_prize] = 0;
             r[RolePropertyDef.showType] = MainHeroType(0);
             Cortege hero = NewCortege(MainHeroType(0));
             hero[cortegePropertyDef.equipOrder] = 1;

@@ -92,22 +92,27 @@ public class ChargeJobTests : PlayerRun
         Assert.NotEqual(0, r[Prop.monthCardRecord]);
     }
 
-    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag and buys it for its gold: the bag's silver comes in.
+    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag, pages to the level-1 bag and back, and buys the
+    // level-2 bag for its gold: the bag's silver comes in.
     [Fact]
     public void TheVipBagIsBoughtForItsGold()
     {
         Player(250, r => { r[Prop.vipLevel] = 2; r[Prop.vipChargeGold] = 300; r[Prop.nextChargeGold] = 700; });
 
-        string output = Play("click vip\nwait 1\nshow\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
+        string output = Play("click vip\nwait 1\nshow\nclick LeftBtn\nwait 2s\nshow\nclick RightBtn\nwait 2s\nclick VIPPackagePurchase\nwait 1\n" +
+            "click HintButton\nwait 1s\nshow");
 
         string[] shown = Shown(output);
+        Assert.DoesNotContain("HintPanel", shown[1]);
+        Assert.DoesNotContain("VIPPanel(Clone)/Shade", shown[1]);
         Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP2 bag\"", shown[1]);
         Assert.Contains("RightPanel/VIPPackageBestPrice <dfLabel> \"200\"", shown[1]);
         Assert.Contains("RightPanel/IconNum1 <dfLabel> \"20k\"", shown[1]);
         Assert.Contains("VIPContent(Clone) <dfRichTextLabel> \"All perks below VIP2, and:<br>Elite fights to buy a day: 3<br>Fight speeds: 3<br>Skip fights: 1<br>\"", shown[1]);
-        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[2]);
-        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[2]);
-        Assert.DoesNotContain("VIPPackagePurchase", shown[2]);
+        Assert.Contains("RightPanel/VIPPackageTitle <dfLabel> \"VIP1 bag\"", shown[2]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"50\"", shown[3]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
+        Assert.DoesNotContain("VIPPackagePurchase", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(50, r[Prop.goldCoin]);
         Assert.Equal(70000, r[Prop.silverCoin]);
@@ -128,20 +133,45 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(0, r[Prop.vipBagFlag]);
     }
 
+    // Job 49: the VIP specials' page in the hall (after the recruit's) opens on the VIP2 player's own level; its bag is bought once for its sale price.
+    [Fact]
+    public void TheVipSpecialBagIsBoughtOnce()
+    {
+        Player(250, r => r[Prop.vipLevel] = 2);
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[6] = new Stand.ActivityLimit { Close = Stand.Players.Now() + 3600 };
+        world.Save(state);
+
+        string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow\nclick Content/Buy\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("Bkg/SalePrice/Price <dfLabel> \"100", shown[1]);
+        Assert.Contains("Content/Item/Count <dfLabel> \"6\"", shown[1]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"150\"", shown[2]);
+        Assert.Contains("Content/GotTip <dfSprite>", shown[2]);
+        Assert.DoesNotContain("Content/Buy", shown[2]);
+        Stand.Role r = Saved();
+        Assert.Equal(150, r[Prop.goldCoin]);
+        Assert.Equal(1 << 2, r[Prop.specialVipBagFlag]);
+        Assert.Equal(6, r.CountOf(1090001));
+    }
+
     // Job 51: after the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
-    // second mount picked the mount and the prizes come in and the gift is taken.
+    // second mount picked (and marked) the mount and the prizes come in and the gift is taken.
     [Fact]
     public void TheFirstChargeGiftGivesThePickedMount()
     {
         Player(100, r => r[Prop.firstChargeGiftFlag] = 1);
 
-        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nclick Content/Button\nwait 1s\nshow");
+        string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nshow\nclick Content/Button\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("Content/Button <dfButton> \"huodong_button4\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Pick a mount first.\"", shown[2]);
-        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[3]);
-        Assert.DoesNotContain("FirstCharge(Clone)", shown[3]);
+        Assert.Contains("ItemPanel/Item2/UIEffect_Jia(Clone) <dfSprite>", shown[3]);
+        Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[4]);
+        Assert.DoesNotContain("FirstCharge(Clone)", shown[4]);
+        Assert.DoesNotContain("Exception", output);
         Stand.Role r = Saved();
         Assert.Equal(2, r[Prop.firstChargeGiftFlag]);
         Assert.Equal(70000, r[Prop.silverCoin]);
@@ -157,13 +187,14 @@ public class ChargeJobTests : PlayerRun
         world.Save(state);
     }
 
-    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog.
+    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog, then takes
+    // the level-20 tier's 600 gold from its detail panel.
     [Fact]
     public void TheGrowthFundIsBoughtForItsGold()
     {
         GrowFundOpen(1500, 4);
 
-        string output = Play("click huodong\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow");
+        string output = Play("click huodong\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow\nclick Btns/Buy\nwait 1\nclick GetItem(Clone)/Button\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("ChengZhangJiJin(Clone)/Content/Price <dfLabel> \"1200\"", shown[1]);
@@ -172,9 +203,11 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"300\"", shown[3]);
         Assert.Contains("Btns/Buy <dfButton> \"Take\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Growth fund bought: gold comes back as you level up.\"", shown[3]);
+        Assert.Contains("GetItem(Clone)/Taken <dfSprite>", shown[4]);
+        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"900\"", shown[4]);
         Stand.Role r = Saved();
-        Assert.Equal(300, r[Prop.goldCoin]);
-        Assert.Equal(1, r[Prop.growupFoundationRecord]);
+        Assert.Equal(900, r[Prop.goldCoin]);
+        Assert.Equal(1 | 1 << 1, r[Prop.growupFoundationRecord]);
     }
 
     // Below VIP4 the page refuses with its own hint and sends nothing.
@@ -238,7 +271,7 @@ public class ChargeJobTests : PlayerRun
         world.Save(state);
 
         string output = Play("click gold_add\nwait 1\nclick ItemPanel3/Button\nwait 1s\nclick CloseButton\nclick huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow\n" +
-            "click GetPresent/button 1\nwait 1s\nshow\nclick GetPresent/button 2\nwait 1");
+            "click GetPresent/button 2\nclick GetPresent/button 1\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("ChongZLJView(Clone)/ZongErLabel <dfLabel> \"Charged so far: 30 yuan\"", shown[1]);
@@ -286,6 +319,7 @@ public class ChargeJobTests : PlayerRun
         string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nshow");
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"The cumulative spend event is not running.\"", output);
+        Assert.DoesNotContain("Exception", output);
         Assert.Equal(0, Saved()[Prop.xiaofei_time]);
     }
 

@@ -34,7 +34,8 @@ public class FamilyJobTests : PlayerRun
         return Stand.Players.Load(state);
     }
 
-    // Job 58: with no family the join screen lists the server's families; the create tab refuses an empty name, then
+    // Job 58: with no family the join screen lists the server's families, whose row applies and cancels; the create
+    // tab refuses an empty name, then
     // creates one for the gold: the role leads it and the family's hall shows it.
     [Fact]
     public void APlayerFindsFamiliesAndCreatesOne()
@@ -49,15 +50,18 @@ public class FamilyJobTests : PlayerRun
             players.NextClanId = 2;
         });
 
-        string[] shown = Play("show\nclick Button_3\nclick CreateButton\nwait 1\nshow\ntype ContextPanel_3/NameTextbox Tigers\ntype BulletinTextbox Roar\n" +
+        string[] shown = Play("show\nclick OneFamilyInfoPanel(Clone)/Button\nwait 1s\nshow\nclick OneFamilyInfoPanel(Clone)/Button\nwait 1s\nshow\n" +
+            "click Button_3\nclick CreateButton\nwait 1\nshow\ntype ContextPanel_3/NameTextbox Tigers\ntype BulletinTextbox Roar\n" +
             "click Icon_3\nclick CreateButton\nwait 5s\nshow");
 
         Assert.Contains("ContextPanel_1/ScrollPanel/OneFamilyInfoPanel(Clone)/NameLabel <dfLabel> \"Wolves(ID1)\"", shown[1]);
-        Assert.Contains("OneFamilyInfoPanel(Clone)/CountLabel <dfLabel> \"family_member_count:1/30\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_create_desc1\"", shown[2]);
-        Assert.Contains("== shown: scene juntuan".Substring(11), shown[3]);
-        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Tigers\"", shown[3]);
-        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyBoard/Content <dfLabel> \"Roar\"", shown[3]);
+        Assert.Contains("OneFamilyInfoPanel(Clone)/CountLabel <dfLabel> \"" + Str("family_member_count") + ":1/30\"", shown[1]);
+        Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("cancel") + "\"", shown[2]);
+        Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("apply") + "\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_create_desc1\"", shown[4]);
+        Assert.Contains("== shown: scene juntuan".Substring(11), shown[5]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Tigers\"", shown[5]);
+        Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyBoard/Content <dfLabel> \"Roar\"", shown[5]);
         Stand.Players saved = Saved();
         Stand.Role me = saved.Accounts["fam"].Role;
         Stand.Clan tigers = saved.Clans.Find(c => c.Name == "Tigers");
@@ -83,6 +87,67 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Wolves\"", shown[1]);
         Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/ExpLabel <dfLabel> \"25%\"", shown[1]);
         Assert.DoesNotContain("FamilyJoinPanel", shown[1]);
+    }
+
+    // Job 58/59: a second account applies from the join screen; the leader's hall lists the application and accepts it:
+    // the applicant is a member.
+    [Fact]
+    public void TheLeaderAcceptsAnApplicationInTheHall()
+    {
+        World((players, r) =>
+        {
+            Stand.Players other = GameRun.ReturningPlayer(state, "lead", "pw1234", "Leader", 40);
+            players.Accounts["lead"] = other.Accounts["lead"];
+            players.Accounts["lead"].Role.ClanId = 1;
+            players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = other.Accounts["lead"].Role.Id, Rank = 4 } } });
+        });
+
+        Play("click OneFamilyInfoPanel(Clone)/Button\nwait 1s");
+        string[] shown = Shown(GameRun.Run(GameRun.Login("lead", "pw1234") + "wait 4s\nclick zhucheng_bingying/bingying\nwait 5s\nclick dating\nwait 1s\n" +
+            "click Button_3\nshow\nclick oneApplymemberPanel(Clone)/Button1\nwait 1s\nclick Button_1\nshow", null, state));
+
+        Assert.Contains("ContextPanel_3/ScrollPanel/oneApplymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
+        Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[2]);
+        Assert.DoesNotContain("oneApplymemberPanel(Clone)", shown[2]);
+        Stand.Players saved = Saved();
+        Assert.Equal(1, saved.Accounts["fam"].Role.ClanId);
+        Assert.Equal(2, saved.Clans[0].Members.Count);
+    }
+
+    // Job 59: the leader makes a member an elder and passes the leadership to it; as an elder kicks another member, resigns,
+    // and leaves the family, back to the city.
+    [Fact]
+    public void TheLeaderPassesTheLeadershipKicksAndLeaves()
+    {
+        long a = 0;
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            Stand.Clan wolves = new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } };
+            foreach (string name in new[] { "ann", "bob" })
+            {
+                players.Accounts[name] = GameRun.ReturningPlayer(state, name, "pw1234", name, 20).Accounts[name];
+                players.Accounts[name].Role.ClanId = 1;
+                wolves.Members.Add(new Stand.ClanMember { RoleId = players.Accounts[name].Role.Id });
+            }
+            players.Clans.Add(wolves);
+            a = players.Accounts["ann"].Role.Id;
+        });
+        const string confirm = "click MessageBox(Clone)/ButtonOk\nwait 1s\n";
+
+        string[] shown = Play("wait 4s\nclick dating\nwait 1s\nclick oneFamilymemberPanel(Clone)/ManageButton 1\nclick ManagePanel(Clone)/Button1\nwait 1s\n" +
+            "click oneFamilymemberPanel(Clone)/ManageButton 1\nclick ManagePanel(Clone)/Button1\nwait 1s\nshow\n" +
+            "click oneFamilymemberPanel(Clone)/ManageButton 2\nclick ManagePanel(Clone)/Button3\n" + confirm + "show\n" +
+            "click oneFamilymemberPanel(Clone)/ManageButton 1\n" + confirm + "click oneFamilymemberPanel(Clone)/ManageButton 1\n" + confirm + "wait 2s\nshow");
+
+        Assert.Contains("oneFamilymemberPanel(Clone)/ManageButton <dfButton> \"resign\"", shown[1]);
+        Assert.DoesNotContain("oneFamilymemberPanel(Clone)/name <dfLabel> \"bob\"", shown[2]);
+        Assert.Contains("scene MainCity", shown[3]);
+        Stand.Players saved = Saved();
+        Assert.Equal(new[] { a }, saved.Clans[0].Members.ConvertAll(m => m.RoleId));
+        Assert.Equal(4, saved.Clans[0].Members[0].Rank);
+        Assert.Equal(0, saved.Accounts["fam"].Role.ClanId);
+        Assert.Equal(0, saved.Accounts["bob"].Role.ClanId);
     }
 
     // Job 61: the family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
@@ -149,12 +214,12 @@ public class FamilyJobTests : PlayerRun
             "click baoxiang0\nwait 1s\nshow");
 
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"90\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughsilver\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("notenoughsilver") + "\"", shown[2]);
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobaijindu/num <dfLabel> \"120\"", shown[3]);
         Assert.Contains("FamilyMobai(Clone)/up_lingqu/mobairenshu/num <dfLabel> \"1/1\"", shown[3]);
         Assert.DoesNotContain("mobai1/button", shown[3]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"" + Str("getprice") + "\"", shown[4]);
-        Assert.Contains("jindu/baoxiang0/num <dfLabel> \"gift_received\"", shown[4]);
+        Assert.Contains("jindu/baoxiang0/num <dfLabel> \"" + Str("gift_received") + "\"", shown[4]);
         Stand.Players saved = Saved();
         Stand.Role me = saved.Accounts["fam"].Role;
         Assert.Equal(980, me[Prop.goldCoin]);
@@ -228,7 +293,7 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"200\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 2\"", shown[1]);
-        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"family_limited_shop_need_level\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"" + string.Format(Str("family_limited_shop_need_level"), 2) + "\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 1\"", shown[2]);
         Assert.Contains("FamilyShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"50\"", shown[2]);
@@ -287,12 +352,12 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[1]);
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/5000\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_pvp_reward_receive\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("family_pvp_reward_receive") + "\"", shown[2]);
         Assert.DoesNotContain("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sangumaolu_buy_limit_exceeded\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sangumaolu_buy_limit_exceeded") + "\"", shown[3]);
         Assert.Contains("FamilyPVPreport(Clone)/TabContextPanel/LogRichTextLabel(Clone) <dfRichTextLabel>", shown[4]);
-        Assert.Contains("Famerfamily_pvp_lukcy_strike", shown[4]);
-        Assert.Contains("onePVPshengwang(Clone)/desc <dfLabel> \"title_desc_102\"", shown[5]);
+        Assert.Contains("Famer" + Str("family_pvp_lukcy_strike"), shown[4]);
+        Assert.Contains("onePVPshengwang(Clone)/desc <dfLabel> \"" + Str("title_desc_102") + "\"", shown[5]);
         Stand.Role me = Saved().Accounts["fam"].Role;
         Assert.Equal(new[] { 1 }, me.GuardPrizes);
         Assert.Equal(51000, me[Prop.silverCoin]);
@@ -313,10 +378,10 @@ public class FamilyJobTests : PlayerRun
         string[] shown = Play("wait 4s\nclick 4006/Model/body\nwait 1s\nshow\nclick LimitedShopOpenBtn\nwait 1s\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\n" +
             "click ExchangeBtn2\nwait 1\nshow");
 
-        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_not_open_tip_2\"", shown[1]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"" + Str("family_limited_shop_not_open_tip_2") + "\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"300\"", shown[1]);
         Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"open\"", shown[2]);
-        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"family_limited_shop_has_bought\"", shown[2]);
+        Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"" + Str("family_limited_shop_has_bought") + "\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 4\"", shown[2]);
         Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[3]);
         Stand.Players saved = Saved();

@@ -105,7 +105,7 @@ public class ItemJobTests : PlayerRun
     }
 
     // Job 36: at item level 50 a refine takes a stone and rolls the three refine values, and saving makes the roll the
-    // item's; with no stone left the server refuses with its tip.
+    // item's; with no stone left the server refuses with its tip; the refine types tick one at a time.
     [Fact]
     public void ARefineRollIsKeptWhenSaved()
     {
@@ -113,7 +113,7 @@ public class ItemJobTests : PlayerRun
         SetLevel(2021001, 50);
 
         string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Armet\nwait 5\nclick InfoPic\nwait 5\nclick TabList/RefineBtn\nwait 2\n" +
-            "click SingleRefineBtn\nwait 1s\nshow\nclick SaveRefineResultBtn\nwait 1s\nshow\nclick SingleRefineBtn\nwait 1s\nshow"));
+            "click SingleRefineBtn\nwait 1s\nshow\nclick SaveRefineResultBtn\nwait 1s\nshow\nclick SingleRefineBtn\nwait 1s\nshow\nclick AdvanceRefineCheckbox\nshow"));
 
         Assert.Contains("ResultPanel/SaveRefineResultBtn <dfButton>", shown[1]);
         Assert.Contains("ResultPanel/ItemCount <dfLabel> \"0\"", shown[1]);
@@ -121,6 +121,8 @@ public class ItemJobTests : PlayerRun
         Assert.DoesNotContain("ResultPanel", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough refine stones.\"", shown[3]);
         Assert.DoesNotContain("ResultPanel", shown[3]);
+        Assert.Contains("ChoosePanel/NormalRefineCheckbox <dfCheckbox> [ ]", shown[4]);
+        Assert.Contains("ChoosePanel/AdvanceRefineCheckbox <dfCheckbox> [x]", shown[4]);
         Stand.Role r = Saved();
         Stand.BagItem helmet = Item(r, 2021001);
         Assert.Null(Item(r, 1090002));
@@ -167,6 +169,7 @@ public class ItemJobTests : PlayerRun
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"haimeifangrucailiao\"", shown[1]);
         Assert.Contains("EquipUpgradePanel/ExpAdd <dfLabel> \"100\"", shown[1]);
+        Assert.Contains("BasicInfo/name <dfLabel> \"" + Str("ITEM_NAME_3061001") + "\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[2]);
         Assert.Contains("EquipRefinePanel/AttrPanel/value <dfLabel> \"" + Str("talisman_refine_level") + "1", shown[2]);
         Stand.Role r = Saved();
@@ -177,6 +180,24 @@ public class ItemJobTests : PlayerRun
         Assert.Null(Item(r, 3061002));
         Assert.Equal(4, Item(r, 1090020)[ItemProp.count]);
         Assert.Equal(50000 - 100 * 2 - 1000, r[Prop.silverCoin]);
+    }
+
+    // Job 38 for a book: fed with a lesser book it gains a level by the books' cost rows (sent when the panel closes), and a
+    // refine level takes a book refine item.
+    [Fact]
+    public void ABookIsFedAndRefined()
+    {
+        Player(40, 3071001, 1, 3073007, 2, 1090021, 5);
+
+        string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Talisman\nwait 5\nclick InfoPic 1\nwait 5\nclick TabList/UpgradeBtn\n" +
+            "click AutoUpgradeBtn\nclick EquipUpgradePanel/UpgradeBtn\nwait 4s\nclick TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick CloseBtn\nwait 1s"));
+
+        Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[1]);
+        Stand.Role r = Saved();
+        Assert.Equal(2, Item(r, 3071001)[ItemProp.level]);
+        Assert.Equal(1, Item(r, 3071001)[ItemProp.intensifyLevel]);
+        Assert.Null(Item(r, 3073007));
+        Assert.Equal(4, Item(r, 1090021)[ItemProp.count]);
     }
 
     // Job 39: a jewellery level takes a hammer and silver; with no hammer left the code's own hint shows.
@@ -237,6 +258,18 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("activity_less_level"), 30) + "\"", shown[2]);
         Assert.Contains("SetTargetTollgate requestMapID: 1 requestTollgateID: 1011", shown[2]);
         Assert.Contains("TollgateView/TollgatePanel(Clone)/RootPanel/Scroll/SubLevelContainer(Clone)", shown[2]);
+    }
+
+    // Job 41: a source row naming a shop (110022074's, from the recommended team's hero) opens the shop hub.
+    [Fact]
+    public void AShopSourceRowOpensTheShopHub()
+    {
+        Player(20);
+
+        string[] shown = Shown(Play("click TuiJian\nwait 1s\nclick HeroIcon3\nwait 2\nclick HeroSourcePanel/shop/0\nwait 2\nshow"));
+
+        Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
+        Assert.Contains("RootPanel/ShopUnionPanel(Clone) <dfPanel>", shown[1]);
     }
 
     // The server refuses what the player can't pay for with the refusal's tip, and changes nothing.
@@ -315,21 +348,24 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(50000, r[Prop.silverCoin]);
     }
 
-    // A hero's shards show where they come from (the hero source popup: the stage and the shop), and it closes.
+    // A hero's shards show where they come from (the hero source popup: the stage and the shop), and it closes; so does a
+    // second hero's (110021071, once of a quality the popup had no colour for).
     [Fact]
     public void AHerosShardsShowTheirSources()
     {
         Stand.Players players = GameRun.ReturningPlayer(state, Account, Password);
         players.Accounts[Account].Role.CortegeDebris[110022074] = 5;
+        players.Accounts[Account].Role.CortegeDebris[110021071] = 5;
         players.Save(state);
 
         string[] shown = Shown(Play("click hero\nwait 1s\ncheck PiecePageCheckBox on\nwait 2\nclick HeroRightBtn\nwait 2\nshow\n" +
-            "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
+            "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow\nclick HeroRightBtn 2\nwait 2\nclick HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
 
         Assert.Contains("HERO_yingxiongInfoName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1021") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/activity/empty <dfLabel>", shown[1]);
         Assert.DoesNotContain("HeroSourceUIPanel(Clone)", shown[2]);
+        Assert.DoesNotContain("HeroSourceUIPanel(Clone)", shown[3]);
     }
 }

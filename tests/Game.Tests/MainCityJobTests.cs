@@ -24,7 +24,8 @@ public class MainCityJobTests : PlayerRun
         return role;
     }
 
-    // Job 16: a tap on a building runs its entry; the hero statue wants level 13 and says so.
+    // Job 16: a tap on a building runs its entry, and only its: the hero statue wants level 13 and says so (the barracks'
+    // family request, which says level 22, does not follow).
     [Fact]
     public void TheHeroStatueBelowLevel13SaysTheLevelItWants()
     {
@@ -37,6 +38,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("RootPanel/main_interface(Clone)/hero <dfButton>", shown[1]);
         Assert.DoesNotContain("TipText(Clone)", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Reach level 13 to open this.\"", shown[2]);
+        Assert.DoesNotContain("Reach level 22", shown[2]);
     }
 
     // Job 17: the header shows the role's state; a finished task line and a finished daily task put dots on their buttons;
@@ -152,6 +154,22 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("SPRING202601", role.UsedCoupons);
     }
 
+    // Job 19: the profile opens the titles; the exam's title (round 2 passed) is activated and kept as the role's.
+    [Fact]
+    public void TheProfileActivatesTheExamsTitle()
+    {
+        Player(25, r => r.ExamTitle = 2);
+
+        string output = Play("click \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoTitleButton\nwait 1s\nshow\n" +
+            "click NameSysInfo(Clone)/Button 1\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("NameSysInfo(Clone)/DesLabel <dfLabel> \"title_desc_2\"", shown[1]);
+        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"activate\"", shown[1]);
+        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"activated\"", shown[2]);
+        Assert.Equal(2, Saved()[Prop.curTitleID]);
+    }
+
     // Job 19's rules: a code must have 12 characters, must be the role's and is taken once.
     [Fact]
     public void ACouponOfTheWrongLengthUnknownOrUsedGivesNothing()
@@ -174,7 +192,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Equal(50000, Saved()[Prop.silverCoin]);
     }
 
-    // Job 20: the settings turn the music off for good, show the device panel after the four hidden taps in order,
+    // Job 20: the settings turn the music off for good, show the device panel (hidden at first) after the four hidden taps in order,
     // and return to the login screen.
     [Fact]
     public void SettingsTurnTheMusicOffAndReturnToLogin()
@@ -187,6 +205,7 @@ public class MainCityJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("ConfigPanel/MusicPanel/CheckBox <dfCheckbox> [x]", shown[1]);
+        Assert.DoesNotContain("SecretPanel/InfoPanel", shown[1]);
         Assert.DoesNotContain("SecretPanel/InfoPanel", shown[2]);
         Assert.Contains("SecretPanel/InfoPanel/RightPanel/Model <dfLabel>", shown[3]);
         Assert.Contains("scene Login", shown[4]);

@@ -36,8 +36,8 @@ public class SocialJobTests : PlayerRun
         return new Stand.Mail { Id = id, Body = body, ShowIcon = icon, SrcId = srcId, RecvTime = Stand.Players.Now() - 60 * id };
     }
 
-    // Job 55: the mail list comes in on entering; the first unread mail opens with its attachments; taking them adds the
-    // silver to the role and the mail is done.
+    // Job 55: the mail list comes in on entering; the first unread mail opens with its four attachments; taking them adds
+    // the silver and the items to the role and the mail is done.
     [Fact]
     public void AMailsAttachmentsAreTakenOnce()
     {
@@ -45,6 +45,9 @@ public class SocialJobTests : PlayerRun
         {
             Stand.Mail gift = Mail(1, "A gift for you");
             gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.silverCoin, AttachType = 0, Count = 500 });
+            gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.goldCoin, AttachType = 0, Count = 20 });
+            gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.item, AttachType = 1090001, Count = 2 });
+            gift.Attach.Add(new Stand.MailAttach { ObjectType = (int)ObjType.item, AttachType = 1090002, Count = 1 });
             me.Mails.Add(gift);
             me.Mails.Add(Mail(2, "Welcome"));
         });
@@ -54,11 +57,36 @@ public class SocialJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("EmailInfoContentLabel <dfLabel> \"A gift for you\"", shown[1]);
         Assert.Contains("AttachDesNumber <dfLabel> \"x500\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
+        Assert.Contains("PriceMoreThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
+        Assert.Contains("PriceMoreThanFourPanel(Clone)/ListPanel/PriceItemPanel(Clone)/Name <dfLabel> \"ITEM_NAME_1090002\"", shown[2]);
         Assert.Contains("sliver_value <dfLabel> \"50500\"", shown[2]);
         Stand.Role role = Saved();
         Assert.Equal(50500, role[Prop.silverCoin]);
         Assert.True(role.Mails[0].Taken);
+        Assert.Equal(2, role.CountOf(1090001));
+    }
+
+    // Job 55: a service agent's reply to the player's question comes with it among the mails; its rating is kept and the
+    // stars go.
+    [Fact]
+    public void AServiceReplyIsRated()
+    {
+        World((me, other) =>
+        {
+            me.Mails.Add(Mail(1, "Welcome"));
+            Stand.Question q = new Stand.Question { Id = 2, CreateAt = Stand.Players.Now() - 60, Asks = { "Where is my mail?" } };
+            q.Replies.Add(new Stand.QuestionReply { Id = 7, Content = "It is on its way." });
+            me.Questions.Add(q);
+        });
+
+        string output = Play("click Message(Clone)/Email\nwait 1\ncheck EmailCheckBoxFour on\nwait 1\nclick EmailLeftPanelSlot(Clone)\nwait 1\nshow\n" +
+            "click StarIcon4\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"It is on its way.\"", shown[1]);
+        Assert.Contains("QuestionFeedbackPanel(Clone)/StarIcon4 <dfSprite>", shown[1]);
+        Assert.DoesNotContain("QuestionFeedbackPanel(Clone)", shown[2]);
+        Assert.Equal(4, Saved().Questions[0].Replies[0].UserPoint);
     }
 
     // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
@@ -128,8 +156,8 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Buy gold here\"", shown[1]);
         Assert.Contains("SHEJIAO_menuPanel(Clone)/SHEJIAO_menuName <dfLabel> \"Friendly\"", shown[1]);
         Assert.Contains("SHEJIAO_menuAddfriend <dfButton> \"removefriend\"", shown[1]);
-        Assert.Contains("ShowTextCommon <dfLabel> \"report_tip\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"report_sucess\"", shown[3]);
+        Assert.Contains("ShowTextCommon <dfLabel> \"" + string.Format(Str("report_tip"), "Friendly") + "\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("report_sucess"), "Friendly") + "\"", shown[3]);
         Assert.Contains("SHEJIAO_menuAddblacklist <dfButton> \"already_black\" [disabled]", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"already_black\"", shown[4]);
         Stand.Role role = Saved();
@@ -227,6 +255,7 @@ public class SocialRuleTests : ServerRun
     static readonly eMsgRequestType[] Replies =
     {
         eMsgRequestType.compareFightResult, eMsgRequestType.compareMailResult, eMsgRequestType.roleReportMsg, eMsgRequestType.eliteBossAttackRequest,
+        eMsgRequestType.eMR_ProblemSubmit,
     };
 
     public SocialRuleTests() : base(new eMsgEventID[0], Replies)
@@ -279,5 +308,17 @@ public class SocialRuleTests : ServerRun
         other.EliteBosses.Add(new Stand.EliteBoss { Id = 1, City = 10001, Hp = 3000, MaxHp = 3000, FightChance = 3 });
         Assert.Equal(refused, Ask(eMsgEventID.MsgEventID_ReqeustAssistDataFortheBoss, "boss_id", 1, "mail_id", 1));
         Assert.Equal(0, me.EliteBossFightId);
+    }
+
+    // A question takes the next id after the role's mails (QuestionDataQuery drops a cached mail of a question's id).
+    [Fact]
+    public void QuestionsAndMailsShareOneIdSequence()
+    {
+        Stand.Role me = Enter("social01");
+        me.Mails.Add(new Stand.Mail { Id = 1 });
+
+        Ask(eMsgEventID.eMR_ProblemSubmit, "content", "Where is my mail?");
+
+        Assert.Equal(2, Assert.Single(me.Questions).Id);
     }
 }
