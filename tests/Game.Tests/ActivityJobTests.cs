@@ -91,7 +91,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"(    20)\"", shown[2]);
         Assert.Contains("treasureHuntMainPanel(Clone)/tip <dfLabel> \"Paid hunts today: 1/3\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"treasure_hunt_tip2\"", shown[4]);
-        Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"loulan_desc_title\"", shown[5]);
+        Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"" + Str("loulan_desc_title") + "\"", shown[5]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(980, r[Prop.goldCoin]);
         Assert.Equal(4, r.CountOf(1090002));

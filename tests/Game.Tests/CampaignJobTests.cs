@@ -76,7 +76,7 @@ public class CampaignJobTests : PlayerRun
         Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Village Gate\"", shown[1]);
         Assert.Contains("scene qiuling", shown[2]);
         Assert.Contains("MainLevel(Clone)/StarCount <dfLabel> \"1/7\"", shown[2]);
-        Assert.Contains("TaskComplete(Clone)/TaskName <dfLabel> \"CZ_TASK_NAME_0_2\"", shown[2]);
+        Assert.Contains("TaskComplete(Clone)/TaskName <dfLabel> \"" + Str("CZ_TASK_NAME_0_2") + "\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
         Assert.Contains("StarExchangePanel/Bkg/Exchange1/Got <dfSprite>", shown[3]);
         Assert.Contains("SweepPanel/TollgateName <dfLabel> \"Village Gate\"", shown[4]);

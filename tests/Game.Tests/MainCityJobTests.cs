@@ -164,9 +164,9 @@ public class MainCityJobTests : PlayerRun
             "click NameSysInfo(Clone)/Button 1\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("NameSysInfo(Clone)/DesLabel <dfLabel> \"title_desc_2\"", shown[1]);
-        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"activate\"", shown[1]);
-        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"activated\"", shown[2]);
+        Assert.Contains("NameSysInfo(Clone)/DesLabel <dfLabel> \"" + Str("title_desc_2") + "\"", shown[1]);
+        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"" + Str("activate") + "\"", shown[1]);
+        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"" + Str("activated") + "\"", shown[2]);
         Assert.Equal(2, Saved()[Prop.curTitleID]);
     }
 

@@ -58,7 +58,7 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("EmailInfoContentLabel <dfLabel> \"A gift for you\"", shown[1]);
         Assert.Contains("AttachDesNumber <dfLabel> \"x500\"", shown[1]);
         Assert.Contains("PriceMoreThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
-        Assert.Contains("PriceMoreThanFourPanel(Clone)/ListPanel/PriceItemPanel(Clone)/Name <dfLabel> \"ITEM_NAME_1090002\"", shown[2]);
+        Assert.Contains("PriceMoreThanFourPanel(Clone)/ListPanel/PriceItemPanel(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_1090002") + "\"", shown[2]);
         Assert.Contains("sliver_value <dfLabel> \"50500\"", shown[2]);
         Stand.Role role = Saved();
         Assert.Equal(50500, role[Prop.silverCoin]);
