@@ -53,7 +53,9 @@ public class TutorialJobTests : PlayerRun
     // the new role at full stamina and energy. At the next login the guide dims the city, tells its story and points at the city
     // gate; its shades lead to the first tollgate and its Fight, whose skill tip pauses it; the won fight ends the battle step
     // and brings the hero the lineup step's story promises; its new-function popup's Goto leads to the lineup, where he is put
-    // in; closing the lineup leads on to the second battle's city gate, the header showing the lineup's fight capacity.
+    // in; closing the lineup leads on to the second battle's city gate, the header showing the lineup's fight capacity. The next
+    // login's pointers lead to the second battle (its first wave's end tapped on to the next), whose win and level-up lead back
+    // to the tollgate screen's third battle, whose camera tip a tap ends; its win leads on to the fourth battle's stage pointer.
     [Fact]
     public void ANewAccountPlaysTheIntroThenTheGuidesFirstBattleAndLineup()
     {
@@ -94,40 +96,25 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(4, role[Prop.subGuidPoint]);
         foreach (string missing in new[] { "消息缺少字段", "角色字段值不存在" })
             Assert.DoesNotContain(missing, output + battle);
+
+        string battles = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 40s\nclick \"FightUI(Clone)/RootPanel\"\nwait 40s\nshow\nclick continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\n" +
+            "click Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 10s\n" + Repeat("click \"FightUI(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger\"\nwait 2s\n", 10) +
+            "wait 30s\nshow\nclick continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow", null, state);
+        shown = Shown(battles);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+120\"", shown[1]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+200\"", shown[3]);
+        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
+        role = Saved("fighter");
+        Assert.Equal(6, role[Prop.mainGuideStep]);
+        Assert.Equal(3, role[Prop.Level]);
+        Assert.True(role.Tollgates[1031].IsPassed);
     }
 
     static string Repeat(string command, int times)
     {
         return string.Concat(System.Linq.Enumerable.Repeat(command, times));
-    }
-
-    // Job 15 from step 4 (a saved role at level 8): the second battle's city gate, stage and Fight; the won fight ends the step
-    // and the level-up to 9 brings its new-function popup over the third battle's stage pointer; the popup closed, the pointers
-    // lead to the third battle, where the guide pauses the fight for its camera tip.
-    [Fact]
-    public void TheSecondBattleLevelsUpToANewFunctionAndLeadsToTheThirdBattlesCameraTip()
-    {
-        SavedPupil(state, 8, 4, 11, 4, 700, 1021).Save(state);
-
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
-            "click Tutorial_Trigger\nwait 6s\nclick Skip\nwait 3s\nclick continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\n" +
-            "click Tutorial_NewGameplayClose\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\n" +
-            "wait 12s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[1]);
-        Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_20\"", shown[2]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_20\"", shown[2]);
-        Assert.Contains("FightUI(Clone)/Tutorial_SlideRevert(Clone) <dfPanel>", shown[3]);
-        Assert.Contains("FightUI(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"camera_tutorial\"", shown[3]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(5, role[Prop.mainGuideStep]);
-        Assert.Equal(9, role[Prop.Level]);
-        Assert.True(role.Tollgates[1021].IsPassed);
-        Assert.Equal(1031, role.FightTollgate);
-        Assert.Equal(13, role[Prop.mainGuidPoint]);
-        Assert.Equal(2, role[Prop.subGuidPoint]);
     }
 
     // Job 15 from step 6 (a saved role at level 9, map 1's third stage won, VIP 2 for triple speed): the guide's pointers lead
