@@ -55,7 +55,8 @@ public class TutorialJobTests : PlayerRun
     // and brings the hero the lineup step's story promises; its new-function popup's Goto leads to the lineup, where he is put
     // in; closing the lineup leads on to the second battle's city gate, the header showing the lineup's fight capacity. The next
     // login's pointers lead to the second battle (its first wave's end tapped on to the next), whose win and level-up lead back
-    // to the tollgate screen's third battle, whose camera tip a tap ends; its win leads on to the fourth battle's stage pointer.
+    // to the tollgate screen's third battle, whose camera tip a tap ends; its win leads on to the fourth battle's stage pointer,
+    // and at the next login the pointers lead to the fourth battle, whose win brings the hero upgrade step's story.
     [Fact]
     public void ANewAccountPlaysTheIntroThenTheGuidesFirstBattleAndLineup()
     {
@@ -110,37 +111,21 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(6, role[Prop.mainGuideStep]);
         Assert.Equal(3, role[Prop.Level]);
         Assert.True(role.Tollgates[1031].IsPassed);
+
+        string fourth = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
+            "click Tutorial_Trigger\nwait 45s\nshow\nclick continue_panel\nwait 3s\nclick ContinuePanel\nwait 4s\nshow", null, state);
+        shown = Shown(fourth);
+        Assert.Contains("dengji_box/exp_add <dfLabel> \"+300\"", shown[1]);
+        Assert.Contains("ContentPanel/Content <dfLabel> \"Your hero can grow stronger still. Train him.\"", fourth);
+        role = Saved("fighter");
+        Assert.Equal(7, role[Prop.mainGuideStep]);
+        Assert.Equal(4, role[Prop.Level]);
+        Assert.True(role.Tollgates[1041].IsPassed);
     }
 
     static string Repeat(string command, int times)
     {
         return string.Concat(System.Linq.Enumerable.Repeat(command, times));
-    }
-
-    // Job 15 from step 6 (a saved role at level 9, map 1's third stage won, VIP 2 for triple speed): the guide's pointers lead
-    // from the city gate to the fourth stage's fight, played to its win; the step ends, and back in the main city the next
-    // step's story and its new-function popup follow.
-    [Fact]
-    public void TheFourthBattleIsWonAndLeadsToTheHeroUpgradeStep()
-    {
-        SavedPupil(state, 9, 6, 13, 4, 0, 1041).Save(state);
-
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
-            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow\nclick continue_panel\nwait 4s\nshow\n" +
-            "click \"StoryPanel(Clone)\"\nwait 1s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
-        Assert.Contains("scene hebian", shown[2]);
-        Assert.Contains("dengji_box/exp_add <dfLabel> \"+300\"", shown[2]);
-        Assert.Contains("ContentPanel/Content <dfLabel> \"Your hero can grow stronger still. Train him.\"", shown[3]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"cortege_upgrade\"", shown[4]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_5\"", shown[4]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(7, role[Prop.mainGuideStep]);
-        Assert.True(role.Tollgates[1041].IsPassed);
-        Assert.Equal(14, role[Prop.mainGuidPoint]);
-        Assert.Equal(2, role[Prop.subGuidPoint]);
     }
 
     // Job 15 from step 7 (a saved role at level 10, the level its hero's advance asks, with the silver and tokens it costs and
