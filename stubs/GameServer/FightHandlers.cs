@@ -191,6 +191,7 @@ namespace GameServer
             eMsgResponseType result = eMsgResponseType.success;
             Dictionary<string, object> prize = D(), roleAttrs = D(), heroAttrs = D(), mapData = null, tollgateData = null;
             long heroId = 0;
+            List<int[]> firstPrizes = new List<int[]>();
             lock (s.Server.Players.Lock)
             {
                 Role r = s.Account.Role;
@@ -229,6 +230,10 @@ namespace GameServer
                             { "map_id", state.MapId }, { "star_count", 0 }, { "is_get_low_prize", false }, { "is_get_mid_prize", false }, { "is_get_high_prize", false },
                         };
                     }
+                    if (!state.IsPassed)
+                        firstPrizes = FirstPrizes(tollgate);
+                    foreach (int[] p in firstPrizes)
+                        prize[(prize.Count + 1).ToString()] = new Dictionary<string, object> { { "object_type", p[0] }, { "attach_type", p[1] }, { "attach_count", p[2] } };
                     state.FightCount++;
                     state.IsPassed = true;
                     tollgateData = new Dictionary<string, object>
@@ -242,6 +247,8 @@ namespace GameServer
                 s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, Attrs(s.Account.Role.Id, ObjectType.role, roleAttrs));
             if (heroAttrs.Count > 0)
                 s.Send(eMsgEventID.eMsgPlayerAttributeUpdate, Attrs(heroId, ObjectType.cortege, heroAttrs));
+            foreach (int[] p in firstPrizes)
+                RolePush.Grant(s, s.Server.Players, s.Account.Role, p[0], p[1], p[2]);
             RolePush.TeamFightCapacity(s, s.Account.Role);
             if (mapData != null)
                 s.Send(eMsgEventID.eMsgGetMapData, mapData);
@@ -318,6 +325,26 @@ namespace GameServer
                 return row;
             }
             return null;
+        }
+
+        // The first tier of tollgate_monster_prize_config's row ("type|attach|count/..."), given at the tollgate's first win
+        // beside its exp, but for its silver: the base config's silver column, paid at every win.
+        static List<int[]> FirstPrizes(int id)
+        {
+            List<int[]> prizes = new List<int[]>();
+            foreach (string line in File.ReadAllLines(Config("csv_config/tollgate_monster_prize_config.csv")))
+            {
+                string[] cells = line.Split(',');
+                if (cells[0] != id.ToString() || cells.Length < 2 || cells[1] == "")
+                    continue;
+                foreach (string prize in cells[1].Split('/'))
+                {
+                    int[] p = Array.ConvertAll(prize.Split('|'), int.Parse);
+                    if (p[0] != (int)ObjectType.silverCoin)
+                        prizes.Add(p);
+                }
+            }
+            return prizes;
         }
 
         // cortege_base by type id: its header names the cortegePropertyDef of each column.

@@ -80,6 +80,12 @@ namespace GameServer
                 case ObjectType.spiritCoin:
                     AddProperty(s, r, RolePropertyDef.spiritCoin, count);
                     break;
+                // Treasure shards: the snatch screen asks for the role's list when it opens.
+                case ObjectType.itemDebris:
+                    int held;
+                    r.ItemDebris.TryGetValue(attachType, out held);
+                    r.ItemDebris[attachType] = held + count;
+                    break;
                 default:
                     throw new ArgumentException("no grant for object type " + objectType);
             }

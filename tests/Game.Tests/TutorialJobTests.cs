@@ -8,7 +8,7 @@ using Prop = server::RolePropertyDef;
 using Hero = server::cortegePropertyDef;
 
 // Jobs 13-15 from the program's start: a new account creates its role in the first scene, then the intro and the tutorial.
-public class TutorialJobTests : PlayerRun
+public partial class TutorialJobTests : PlayerRun
 {
     // Job 13: pick the gender, roll a name, enter; an empty name or another role's name is refused and the screen stays.
     [Fact]
