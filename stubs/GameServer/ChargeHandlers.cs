@@ -134,71 +134,48 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.takeMonthcardGold, eMsgResponseType.success, new Dictionary<string, object>());
         }
 
-        // ePick_VIP_Bag {buy_level}: a VIP level's bag, once (vipBagFlag bit), at that level or above, for its price in gold.
+        // ePick_VIP_Bag {buy_level}: a VIP level's bag (VIP 1 up), once (vipBagFlag bit), at that level or above, for its price
+        // in gold; MsgEventId_BuySpecialVip {buy_level}: a VIP level's special bag (VIPTeHuiUI) the same way, from VIP 0, with
+        // specialVipBagFlag and its sale price.
         static void BuyVipBag(Session s, Dictionary<string, object> msg)
         {
-            Role r = s.Account.Role;
-            int level;
-            Dictionary<string, object> row = null;
-            eMsgResponseType result = eMsgResponseType.success;
-            lock (s.Server.Players.Lock)
-            {
-                if (!int.TryParse(msg["buy_level"] as string, out level) || level < 1 || level > 31 || !ItemHandlers.VipTable.ContainsKey(level.ToString()))
-                    result = eMsgResponseType.illegalParams;
-                else if (level > r[RolePropertyDef.vipLevel])
-                    result = eMsgResponseType.noPrecondition;
-                else if ((r[RolePropertyDef.vipBagFlag] & (1L << level)) != 0)
-                    result = eMsgResponseType.outofLimit;
-                else if (r[RolePropertyDef.goldCoin] < VipValue(level, VipProperty.vipBagPrice))
-                    result = eMsgResponseType.noEnoughGold;
-                else
-                {
-                    row = (Dictionary<string, object>)ItemHandlers.VipTable[level.ToString()];
-                    r[RolePropertyDef.goldCoin] -= VipValue(level, VipProperty.vipBagPrice);
-                    r[RolePropertyDef.vipBagFlag] |= 1L << level;
-                    foreach (object prize in ((Dictionary<string, object>)row[((int)VipProperty.vipBagPrize).ToString()]).Values)
-                    {
-                        Dictionary<string, object> p = (Dictionary<string, object>)prize;
-                        RolePush.Grant(s, s.Server.Players, r, Field(p, "object_type"), Field(p, "attach_type"), Field(p, "attach_count"));
-                    }
-                }
-            }
-            if (result == eMsgResponseType.success)
-                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.vipBagFlag);
-            s.SendCommon(eMsgRequestType.eReceiveVipBagReward, result, new Dictionary<string, object>());
+            BuyBag(s, msg, 1, RolePropertyDef.vipBagFlag, VipProperty.vipBagPrice, VipProperty.vipBagPrize, eMsgRequestType.eReceiveVipBagReward);
         }
 
-        // MsgEventId_BuySpecialVip {buy_level}: a VIP level's special bag (VIPTeHuiUI), once (specialVipBagFlag bit), at that
-        // level or above, for its sale price in gold.
         static void BuySpecialVipBag(Session s, Dictionary<string, object> msg)
+        {
+            BuyBag(s, msg, 0, RolePropertyDef.specialVipBagFlag, VipProperty.SpecialVipBagPrice, VipProperty.SpecialVipBagPrize, eMsgRequestType.Type_Vip_Prize_Num);
+        }
+
+        static void BuyBag(Session s, Dictionary<string, object> msg, int lowest, RolePropertyDef flag, VipProperty price, VipProperty prize, eMsgRequestType reply)
         {
             Role r = s.Account.Role;
             int level;
             eMsgResponseType result = eMsgResponseType.success;
             lock (s.Server.Players.Lock)
             {
-                if (!int.TryParse(msg["buy_level"] as string, out level) || level < 0 || level > 31 || !ItemHandlers.VipTable.ContainsKey(level.ToString()))
+                if (!int.TryParse(msg["buy_level"] as string, out level) || level < lowest || level > 31 || !ItemHandlers.VipTable.ContainsKey(level.ToString()))
                     result = eMsgResponseType.illegalParams;
                 else if (level > r[RolePropertyDef.vipLevel])
                     result = eMsgResponseType.noPrecondition;
-                else if ((r[RolePropertyDef.specialVipBagFlag] & (1L << level)) != 0)
+                else if ((r[flag] & (1L << level)) != 0)
                     result = eMsgResponseType.outofLimit;
-                else if (r[RolePropertyDef.goldCoin] < VipValue(level, VipProperty.SpecialVipBagPrice))
+                else if (r[RolePropertyDef.goldCoin] < VipValue(level, price))
                     result = eMsgResponseType.noEnoughGold;
                 else
                 {
-                    r[RolePropertyDef.goldCoin] -= VipValue(level, VipProperty.SpecialVipBagPrice);
-                    r[RolePropertyDef.specialVipBagFlag] |= 1L << level;
-                    foreach (object prize in ((Dictionary<string, object>)((Dictionary<string, object>)ItemHandlers.VipTable[level.ToString()])[((int)VipProperty.SpecialVipBagPrize).ToString()]).Values)
+                    r[RolePropertyDef.goldCoin] -= VipValue(level, price);
+                    r[flag] |= 1L << level;
+                    foreach (object p in ((Dictionary<string, object>)((Dictionary<string, object>)ItemHandlers.VipTable[level.ToString()])[((int)prize).ToString()]).Values)
                     {
-                        Dictionary<string, object> p = (Dictionary<string, object>)prize;
-                        RolePush.Grant(s, s.Server.Players, r, Field(p, "object_type"), Field(p, "attach_type"), Field(p, "attach_count"));
+                        Dictionary<string, object> d = (Dictionary<string, object>)p;
+                        RolePush.Grant(s, s.Server.Players, r, Field(d, "object_type"), Field(d, "attach_type"), Field(d, "attach_count"));
                     }
                 }
             }
             if (result == eMsgResponseType.success)
-                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, RolePropertyDef.specialVipBagFlag);
-            s.SendCommon(eMsgRequestType.Type_Vip_Prize_Num, result, new Dictionary<string, object>());
+                s.SendRoleAttributes(r, RolePropertyDef.goldCoin, flag);
+            s.SendCommon(reply, result, new Dictionary<string, object>());
         }
 
         // eRecvFirstChargeGift {flag}: once the first order is paid (firstChargeGiftFlag 1), the mount chosen from
