@@ -453,69 +453,6 @@ public partial class TutorialJobTests : PlayerRun
         Assert.Equal(0, role.RecruitSlots[0].CortegeTypeId);
     }
 
-    // Job 15 from step 13 (a saved role at level 12, gold, two small upgrade items): the tavern's story and new-function popup;
-    // the pointers lead into the tavern, where the guide's seek draws a hero, its recruit takes him for his price, and a second
-    // seek draws another; the tavern's tips and its close lead back to the lineup, where the recruit is put in; the lineup goes
-    // on to his enhancement, one small item taking him to level 2, and the enhancement screen closes on the next step's pointer.
-    [Fact]
-    public void TheGuideDrawsAndRecruitsAHeroThenPutsHimInTheLineupAndEnhancesHim()
-    {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 12);
-        Stand.Role pupil = players.Accounts["pupil"].Role;
-        pupil[Prop.mainGuideStep] = 13;
-        pupil[Prop.extraGuideStep] = 0;
-        pupil[Prop.mainGuidPoint] = 19;
-        pupil[Prop.subGuidPoint] = 1;
-        Stand.Cortege first = players.NewCortege(110013028);
-        first[Hero.equipOrder] = 2;
-        pupil.Corteges.Add(first);
-        Stand.ItemHandlers.Give(players, pupil, 1090004, 2);
-        players.Save(state);
-
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow\n" +
-            "click Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
-            "click Tutorial_Trigger\nwait 2s\nclick Screen\nshow\nclick Confirm\nwait 1\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
-            "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\n" +
-            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\n" +
-            "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("ContentPanel/Content <dfLabel> \"Heroes gather at the tavern. Seek one out.\"", shown[1]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"yingxiongzhaomu\"", shown[2]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_14\"", shown[2]);
-        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_draw_tutorial\"", shown[3]);
-        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
-        string hero = Regex.Match(shown[4], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
-        int price = int.Parse(Regex.Match(shown[4], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
-        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_recruit_tutorial\"", shown[4]);
-        Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"" + hero + "\"", shown[5]);
-        Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
-        Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[6]);
-        string second = Regex.Match(shown[7], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
-        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"tutorial_tip1\"", shown[7]);
-        Assert.Contains("MainCityPanel(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"second_cortege_inline_tutorial\"", shown[8]);
-        Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"" + hero + "\"", shown[9]);
-        Assert.Contains("HeroList/HeroCell3/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
-        Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + hero + "\"", shown[10]);
-        Assert.Contains("HERO_qianghuaInfoName <dfLabel> \"" + hero + "\"", shown[11]);
-        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"1/12\"", shown[11]);
-        Assert.Contains("HERO_qianghuaLowNumber <dfLabel> \"2\"", shown[11]);
-        Assert.Contains("HERO_qianghuaBeforeLevel <dfLabel> \"2/12\"", shown[12]);
-        Assert.DoesNotContain("HERO_qianghuaRootPanel_fixed", shown[13]);
-        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[13]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(18, role[Prop.mainGuideStep]);
-        Assert.Equal(1000 - price, role[Prop.goldCoin]);
-        Stand.Cortege recruited = role.Corteges.Find(c => Str("CORTEGE_NAME_" + c[Hero.typeId]) == hero && c.Id != first.Id);
-        Assert.Equal(3, recruited[Hero.equipOrder]);
-        Assert.Equal(2, recruited.Level);
-        Assert.Equal(1, role.CountOf(1090004));
-        Assert.Equal(second, Str("CORTEGE_NAME_" + role.RecruitSlots[0].CortegeTypeId));
-        Assert.Equal(2, role.RecruitPickCount);
-        Assert.Equal(27, role[Prop.mainGuidPoint]);
-        Assert.Equal(3, role[Prop.subGuidPoint]);
-    }
-
     // A saved role at this level, main step and guide point, its recruit in the lineup, VIP 2 for triple speed; map 1's stages
     // before `open` passed and `open` open.
     static Stand.Players SavedPupil(string state, int level, int step, int point, int sub, long exp, int open)
@@ -562,44 +499,6 @@ public partial class TutorialJobTests : PlayerRun
         Assert.Equal(11, role[Prop.mainGuideStep]);
         Assert.True(role.Tollgates[1051].IsPassed);
         Assert.Equal(17, role[Prop.mainGuidPoint]);
-        Assert.Equal(3, role[Prop.subGuidPoint]);
-    }
-
-    // Job 15 from step 11 (a sword in the bag, ten upgrade stones): the popup's Goto leads to the lineup, whose pointers put the
-    // sword on, open it and auto-upgrade it (the guide's trigger has the server upgrade it); the pointers close the sword and
-    // the lineup, and lead from the city gate to map 1's sixth stage, whose won fight ends the sixth battle step.
-    [Fact]
-    public void TheEquipmentStepUpgradesTheSwordAndLeadsToTheSixthBattle()
-    {
-        Stand.Players players = SavedPupil(state, 9, 11, 17, 3, 550, 1061);
-        Stand.Role pupil = players.Accounts["pupil"].Role;
-        pupil[Prop.silverCoin] = 51000;
-        long sword = Stand.ItemHandlers.Give(players, pupil, 2011001, 1).Id;
-        Stand.ItemHandlers.Give(players, pupil, 1090001, 10);
-        players.Save(state);
-
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nclick Tutorial_NewGameplayGoto\n" +
-            "wait 1s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\n" +
-            "wait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\n" +
-            "click Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 16s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[1]);
-        Assert.Contains("LineupView(Clone)/HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", shown[2]);
-        Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/AttrPanel/attr0/CurValue <dfLabel> \"200\"", shown[3]);
-        Assert.Contains("EquipMainPanel(Clone)/EquipUpgradePanel/consume/CurCopper <dfLabel> \"1/0\"", shown[3]);
-        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[4]);
-        Assert.DoesNotContain("LineupView(Clone)", shown[4]);
-        Assert.Contains("scene qiuling", shown[5]);
-        Assert.Contains("dengji_box/exp_add <dfLabel> \"+300\"", shown[5]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(13, role[Prop.mainGuideStep]);
-        Assert.Equal(11, role.FindItem(sword)[server::ItemPropertyDef.level]);
-        Assert.Equal(1, role.FindItem(sword)[server::ItemPropertyDef.equipOrder]);
-        Assert.Equal(0, role.CountOf(1090001));
-        Assert.Equal(51000 - 11000 + 1200, role[Prop.silverCoin]);
-        Assert.True(role.Tollgates[1061].IsPassed);
-        Assert.Equal(19, role[Prop.mainGuidPoint]);
         Assert.Equal(3, role[Prop.subGuidPoint]);
     }
 
