@@ -146,10 +146,17 @@ namespace GameServer
         }
 
         // config_list 5 (GameData.RecvHuoDongConfig): the world's activities added to row's huodong_limit{type: {open, begin,
-        // close, min_level, max_level, min_vip, max_vip}}.
-        public static Dictionary<string, object> Limits(Players players, Dictionary<string, object> row)
+        // close, min_level, max_level, min_vip, max_vip}}; the level gifts and the check-in open to a role whose guide has come
+        // to them (its level prize step), as a fresh world has them.
+        public static Dictionary<string, object> Limits(Players players, Dictionary<string, object> row, Role r)
         {
             Dictionary<string, object> limits = (Dictionary<string, object>)row["huodong_limit"];
+            if (TutorialHandlers.PastLevelPrize(r))
+                foreach (HuoDongType t in new[] { HuoDongType.DengJiLiBao, HuoDongType.QianDao })
+                    limits[((int)t).ToString()] = new Dictionary<string, object>
+                    {
+                        { "open", 1 }, { "begin", 0L }, { "close", 0L }, { "min_level", 0 }, { "max_level", 999 }, { "min_vip", 0 }, { "max_vip", 99 },
+                    };
             foreach (KeyValuePair<int, ActivityLimit> a in players.Activities)
             {
                 limits[a.Key.ToString()] = new Dictionary<string, object>

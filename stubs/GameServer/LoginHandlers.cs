@@ -129,7 +129,7 @@ namespace GameServer
                             { "2", ChargeHandlers.OrderTable },
                             { "3", new Dictionary<string, object>() }, { "4", CheckinHandlers.CheckinData(r) },
                             { "7", new Dictionary<string, object> { { "charge_flag", 1 }, { "inherit_flag", 1 } } },
-                            { "5", ActivityHandlers.Limits(players, RecruitHandlers.ActivityLimits()) }, { "10", RecruitHandlers.ZyzjServiceConfig() },
+                            { "5", ActivityHandlers.Limits(players, RecruitHandlers.ActivityLimits(), r) }, { "10", RecruitHandlers.ZyzjServiceConfig() },
                             { "11", LuckHandlers.RouletteTable(players) }, { "12", EventHandlers.FreeCorteges(players) },
                             { "13", TaskHandlers.LoginPrizeData(players) },
                             { "8", ChargeRewardHandlers.Tiers(players.ChargeSum) }, { "9", ChargeRewardHandlers.Tiers(players.SpendSum) },
