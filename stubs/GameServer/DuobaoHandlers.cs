@@ -134,7 +134,8 @@ namespace GameServer
         }
 
         // gsDuobaoqibingGetEnemyList {debris_type_id}: three rivals for the shard: roles holding it and not protected, then
-        // robots. {enemy_list{n: {id, enemy_type, name, level, fight_capacity, rate, cortege_1..3}}}.
+        // robots; at the guide's snatch step only robots, the first (the one it robs) a lone hero at level 1, a rival a beginner beats.
+        // {enemy_list{n: {id, enemy_type, name, level, fight_capacity, rate, cortege_1..3}}}.
         static void Rivals(Session s, Dictionary<string, object> msg)
         {
             int typeId = Convert.ToInt32(msg["debris_type_id"]);
@@ -143,11 +144,12 @@ namespace GameServer
             {
                 Role r = s.Account.Role;
                 List<DuobaoRival> rivals = new List<DuobaoRival>();
+                bool guided = r[RolePropertyDef.mainGuideStep] == TutorialHandlers.Snatch;
                 foreach (Account a in s.Server.Players.Accounts.Values)
                 {
                     Role o = a.Role;
                     int held;
-                    if (rivals.Count < 3 && o != null && o != r && o.ItemDebris.TryGetValue(typeId, out held) && held > 0 && ProtectLeft(o) == 0)
+                    if (rivals.Count < 3 && !guided && o != null && o != r && o.ItemDebris.TryGetValue(typeId, out held) && held > 0 && ProtectLeft(o) == 0)
                     {
                         List<Cortege> lineup = o.Corteges.FindAll(c => c[cortegePropertyDef.equipOrder] > 0);
                         rivals.Add(new DuobaoRival
@@ -162,10 +164,10 @@ namespace GameServer
                     int seed = Random.Shared.Next(1000);
                     rivals.Add(new DuobaoRival
                     {
-                        Id = -(i + 1), Type = Robot, Level = (int)Math.Max(1, r[RolePropertyDef.Level] + RobotLevel[i]), Rate = RobotRate[i],
+                        Id = -(i + 1), Type = Robot, Level = guided && i == 0 ? 1 : (int)Math.Max(1, r[RolePropertyDef.Level] + RobotLevel[i]), Rate = RobotRate[i],
                         Name = Config.Json("first_name_list")[seed % Config.Json("first_name_list").GetArrayLength()].GetString()
                             + Config.Json("male_second_name_list")[seed % Config.Json("male_second_name_list").GetArrayLength()].GetString(),
-                        Heroes = new[] { Heroes[seed % Heroes.Length], Heroes[(seed + 1) % Heroes.Length], Heroes[(seed + 2) % Heroes.Length] },
+                        Heroes = guided && i == 0 ? new[] { Heroes[seed % Heroes.Length] } : new[] { Heroes[seed % Heroes.Length], Heroes[(seed + 1) % Heroes.Length], Heroes[(seed + 2) % Heroes.Length] },
                     });
                 }
                 r.DuobaoRivals = rivals;

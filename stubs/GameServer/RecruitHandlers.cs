@@ -89,12 +89,20 @@ namespace GameServer
             return (int)Math.Max(Math.Min(price, max), c.GetProperty("min_price").GetInt32());
         }
 
-        static int Draw(Role r, bool counted)
+        // The guide's seek (guided) draws a common hero (the pool's lowest quality), whom a beginner's gold pays for.
+        static int Draw(Role r, bool counted, bool guided = false)
         {
             int loop = Config("main_loop").GetInt32();
-            if (counted && ++r.RecruitPickCount % loop == 0)
+            if (counted && ++r.RecruitPickCount % loop == 0 && !guided)
                 return Array.Find(Pool, t => Quality(t) == 1);
-            return Pool[Random.Shared.Next(Pool.Length)];
+            int[] pool = Pool;
+            if (guided)
+            {
+                int common = 0;
+                foreach (int t in Pool) common = Math.Max(common, Quality(t));
+                pool = Array.FindAll(Pool, t => Quality(t) == common);
+            }
+            return pool[Random.Shared.Next(pool.Length)];
         }
 
         // HERO_RECRUIT / MSG_EVENT_ZBTN_OPEN {flag} -> DrawLots: the slots as RecruitHeroUIHandle.BuildSlotInfo reads them.
@@ -143,7 +151,7 @@ namespace GameServer
                         result = eMsgResponseType.errorOrder;
                         break;
                     }
-                    slot.CortegeTypeId = Draw(r, true);
+                    slot.CortegeTypeId = Draw(r, true, msg.ContainsKey("guided"));
                     slot.PickTime = now;
                     slot.IsFirst = false;
                     slot.PickCount++;
