@@ -146,8 +146,8 @@ namespace GameServer
         }
 
         // config_list 5 (GameData.RecvHuoDongConfig): the world's activities added to row's huodong_limit{type: {open, begin,
-        // close, min_level, max_level, min_vip, max_vip}}; the level gifts and the check-in open to a role whose guide has come
-        // to them (its level prize step), as a fresh world has them.
+        // close, min_level, max_level, min_vip, max_vip}}; the level gifts and the check-in open to a role whose guide is at
+        // them (its level prize step) or past them, which a fresh world has not set.
         public static Dictionary<string, object> Limits(Players players, Dictionary<string, object> row, Role r)
         {
             Dictionary<string, object> limits = (Dictionary<string, object>)row["huodong_limit"];
