@@ -93,7 +93,8 @@ public partial class TutorialJobTests
     }
 
     // From about what segment C leaves: a fresh role at level 13 (its hero advanced once, a sword on), map 1's stages and star
-    // prizes and map 2's first stage done with its two shards of book 3073004, its two recruits at level 1-2 in the lineup.
+    // prizes and map 2's first stage done with its two shards of book 3073004, its two recruits at level 1-2 in the lineup, the
+    // tavern's first place sought again.
     [Fact]
     public void DevSegmentD()
     {
@@ -120,6 +121,9 @@ public partial class TutorialJobTests
         role.Tollgates[2011] = new Stand.TollgateState { MapId = 2, FightCount = 1, IsPassed = true };
         role.Maps[2] = new Stand.MapState { StarCount = 1 };
         role.ItemDebris[3073004] = 2;
+        // The tavern's first place as step 15's seek left it.
+        role.RecruitSlots[0] = new Stand.RecruitSlot { CortegeTypeId = 110013004, PickTime = Stand.Players.Now(), IsFirst = false, PickCount = 2 };
+        role.RecruitPickCount = 2;
         Stand.ItemHandlers.Give(players, role, 2011001, 1)[server::ItemPropertyDef.equipOrder] = 1;
         players.Save(state);
         SegmentD(state);
