@@ -7,12 +7,13 @@ using Hero = server::cortegePropertyDef;
 
 public partial class TutorialJobTests
 {
-    // Job 15 from step 18 (map 1's first six stages won): the pointers lead from the city gate to map 1's last stage, won at 1x
-    // (level 13); back at the tollgates the star chest's popup flies to the star box, whose shades open the chest and claim its
-    // first two prizes, the player the third (step 19); the quest popup's Goto leads to the main city's quest shade (step 20),
-    // which opens the main quest; closing it, the pointers lead to map 2's first stage (703), whose win gives two shards of book
-    // 3073004; at the gap step 21 no guide shows, and the next won tollgate fight (map 2's first stage again: its second, the
-    // Ford, is lost on time at 1x by the guide's lineup) ends it: the level prize's popup waits in the main city (step 22).
+    // Job 15 from step 18 (map 1's first six stages won): the pointers lead from the city gate to map 1's last stage, won at
+    // 1x (level 13); back at the tollgates the star chest's popup flies to the star box, whose shades open the chest and claim
+    // its first two prizes, the player the third (step 19); the quest popup's Goto leads to the main city's quest shade (step
+    // 20), which opens the main quest (its line started); closing it, the pointers lead to map 2's first stage (703), whose
+    // win gives two shards of book 3073004; at the gap step 21 no guide shows, and the next won tollgate fight (map 2's first
+    // stage again: its second, the Ford, is lost on time at 1x by the guide's lineup) ends it: the level prize's popup waits
+    // in the main city (step 22).
     static void SegmentC(string state)
     {
         string seventh = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\n" +
@@ -44,7 +45,7 @@ public partial class TutorialJobTests
             "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 45s\nshow\n" +
             "click continue_panel\nwait 3s\nshow\nclick continue_panel\nwait 3s\nshow", null, state);
         shown = Shown(quest);
-        Assert.Contains("MainCityPanel(Clone)/RootPanel/QuestPanel(Clone)/MEIRI_closeButton <dfButton>", shown[1]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"" + Str("CZ_TASK_NAME_0_1") + "\"", shown[1]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
         Assert.Contains("scene junying", shown[4]);
@@ -53,6 +54,7 @@ public partial class TutorialJobTests
         Assert.DoesNotContain("Tutorial_Shade", shown[6]);
         role = Stand.Players.Load(state).Accounts["fighter"].Role;
         Assert.Equal(21, role[Prop.mainGuideStep]);
+        Assert.True(role.TaskLines[0].IsDone);
         Assert.True(role.Tollgates[2011].IsPassed);
         Assert.Equal(2, role.ItemDebris[3073004]);
 
