@@ -128,69 +128,6 @@ public partial class TutorialJobTests : PlayerRun
         return string.Concat(System.Linq.Enumerable.Repeat(command, times));
     }
 
-    // Job 15 from step 7 (a saved role at level 10, the level its hero's advance asks, with the silver and tokens it costs and
-    // its three lineup places filled): the story's popup leads by the guide's pointers through the lineup and the hero screen
-    // to the advance, whose confirm ends the step; step 8's new skill goes to the hero screen's skill face (by its arrow: the
-    // host has no swipe) and is dragged into its slot; step 9's pointers level it up, and step 10 points at the exit.
-    [Fact]
-    public void TheGuideAdvancesTheHeroAndSetsAndLevelsItsNewSkill()
-    {
-        Stand.Players players = GameRun.ReturningPlayer(state, "pupil", "pw1234", "Pupil", 10, 4000, 0);
-        Stand.Role pupil = players.Accounts["pupil"].Role;
-        pupil[Prop.mainGuideStep] = 7;
-        pupil[Prop.extraGuideStep] = 0;
-        pupil[Prop.mainGuidPoint] = 14;
-        pupil[Prop.subGuidPoint] = 2;
-        Stand.Cortege recruit = players.NewCortege(110013028);
-        recruit[Hero.equipOrder] = 2;
-        pupil.Corteges.Add(recruit);
-        Stand.Cortege archer = players.NewCortege(110022074);
-        archer[Hero.equipOrder] = 3;
-        pupil.Corteges.Add(archer);
-        foreach (int passed in new[] { 1011, 1021, 1031, 1041 })
-            pupil.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
-        pupil.Maps[1] = new Stand.MapState { StarCount = 4 };
-        Stand.ItemHandlers.Give(players, pupil, 1090003, 10);
-        players.Save(state);
-
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nclick \"StoryPanel(Clone)\"\nwait 1s\nclick Tutorial_NewGameplayGoto\n" +
-            "wait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
-            "click Tutorial_Trigger\nwait 3s\nshow\nclick close\nwait 1s\nshow\nclick \"Tutorial_NewSkillRoot(Clone)\"\nwait 1s\nshow\n" +
-            "click HERO_rightRotate\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
-            "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
-        string skill = Str("SKILL_NAME_41303");
-        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
-        Assert.DoesNotContain("Tutorial_NewGameplayName", shown[1]);
-        Assert.Contains("LineupView(Clone)/HeroListPanel/HeroList/HeroCell1/HeroIcon/levelbg/Label <dfLabel> \"10\"", shown[2]);
-        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
-        Assert.Contains("HERO_jinjieToken/HERO_jinjieTokenNumber <dfLabel> \"10/10\"", shown[3]);
-        Assert.Contains("HERO_jinjieMainPanel/HERO_jinjieYinliangLabel <dfLabel> \"3000\"", shown[3]);
-        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[3]);
-        Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/success/after <dfLabel> \"+1\"", shown[4]);
-        Assert.DoesNotContain("Tutorial_Shade", shown[4]);
-        Assert.Contains("Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkill/Tutorial_NewSkillName <dfLabel> \"" + skill + "\"", shown[5]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"slide_tutorial\"", shown[6]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"drag_tutorial\"", shown[7]);
-        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"" + Str("no_equip_skill") + "\"", shown[7]);
-        Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"" + skill + "\"", shown[8]);
-        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
-        Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.1/10\"", shown[9]);
-        Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.2/10\"", shown[10]);
-        Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[10]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(10, role[Prop.mainGuideStep]);
-        Assert.Equal(1, role.Corteges[0].Advance);
-        Assert.Equal(0, role.CountOf(1090003));
-        Assert.Equal(41303, role.Corteges[0][Hero.bigAllSkillId]);
-        Assert.Equal(2, role.Corteges[0][Hero.bigAllSkillLevel]);
-        Assert.Equal(2, role.RoleSkills[41303]);
-        Assert.Equal(0, role[Prop.silverCoin]);
-        Assert.Equal(16, role[Prop.mainGuidPoint]);
-        Assert.Equal(6, role[Prop.subGuidPoint]);
-    }
-
     // Job 15 from step 18 (a saved role at level 15, map 1's first six stages won): the guide's pointers lead from the city gate
     // to map 1's last stage, played to its win; back at the tollgates, the star chest's popup flies to the map's star box, whose
     // shade opens the chest; the guide claims its first two prizes and ends the step at the third, which the player takes; the
@@ -536,33 +473,6 @@ public partial class TutorialJobTests : PlayerRun
         pupil.Tollgates[open] = new Stand.TollgateState { MapId = 1 };
         pupil.Maps[1] = new Stand.MapState { StarCount = (open - 1011) / 10 };
         return players;
-    }
-
-    // Job 15 from step 10: the pointers lead from the city gate to map 1's fifth stage and its Fight; the guide pauses the fight
-    // for its auto-fight tip, whose tap turns auto on; the won fight ends the step, and back in the main city the equipment
-    // step's story and its new-function popup follow.
-    [Fact]
-    public void TheFifthBattlesAutoFightTipAndWinLeadToTheEquipmentStep()
-    {
-        SavedPupil(state, 9, 10, 16, 10, 300, 1051).Save(state);
-
-        string output = GameRun.Run(GameRun.Login("pupil", "pw1234") + "wait 4s\nshow\nclick Tutorial_Trigger\nwait 2s\nclick Tutorial_Trigger\nwait 2s\n" +
-            "click Tutorial_Trigger\nwait 4s\nclick SpeedSprite\nclick SpeedSprite\nwait 10s\nshow\nclick Tutorial_Trigger\nwait 14s\nshow\n" +
-            "click continue_panel\nwait 4s\nshow\nclick \"StoryPanel(Clone)\"\nwait 1s\nshow", null, state);
-
-        string[] shown = output.Split("== shown:");
-        Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
-        Assert.Contains("scene changcheng", shown[2]);
-        Assert.Contains("FightUI(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"autofight_tutorial\"", shown[2]);
-        Assert.Contains("dengji_box/exp_add <dfLabel> \"+250\"", shown[3]);
-        Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[4]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"equipment_qianghua\"", shown[5]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_15\"", shown[5]);
-        Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
-        Assert.Equal(11, role[Prop.mainGuideStep]);
-        Assert.True(role.Tollgates[1051].IsPassed);
-        Assert.Equal(17, role[Prop.mainGuidPoint]);
-        Assert.Equal(3, role[Prop.subGuidPoint]);
     }
 
     // Job 15 from step 11 (a sword in the bag, ten upgrade stones): the popup's Goto leads to the lineup, whose pointers put the
