@@ -1,6 +1,5 @@
 extern alias server;
 
-using System.IO;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -61,18 +60,5 @@ public partial class TutorialJobTests
         Assert.Equal(10, role.CountOf(1090001));
         Assert.Equal(17, role[Prop.mainGuidPoint]);
         Assert.Equal(3, role[Prop.subGuidPoint]);
-    }
-
-    // The chain's step 7 state, made with the data before map 1's fourth stage paid 2600 silver and ten advance tokens.
-    [Fact]
-    public void DevSegmentA()
-    {
-        File.Copy("/work/state7.json", state, true);
-        Stand.Players players = Stand.Players.Load(state);
-        Stand.Role role = players.Accounts["fighter"].Role;
-        role[Prop.silverCoin] += 1600;
-        Stand.ItemHandlers.Give(players, role, 1090003, 10);
-        players.Save(state);
-        SegmentA(state);
     }
 }

@@ -94,48 +94,4 @@ public partial class TutorialJobTests
         Assert.Equal(27, role[Prop.mainGuidPoint]);
         Assert.Equal(3, role[Prop.subGuidPoint]);
     }
-
-    [Fact]
-    public void DevSegmentB()
-    {
-        Stand.Players players = GameRun.ReturningPlayer(state, "fighter", "pw1234", "Fighter", 6, 1000, 0);
-        Stand.Role role = players.Accounts["fighter"].Role;
-        // As the chain leaves it after map 1's fifth stage: a male role at level 6 (80 exp on), VIP 0, no extra tutorial done,
-        // its hero advanced once with its both-type skill at level 2, the called hero second in the lineup (level 1: his 430
-        // exp short of 1000), map 1's first five stages won (30 stamina spent), the fifth's sword and stones in the bag.
-        role[Prop.gender] = 0;
-        role[Prop.showType] = Stand.Players.MainHeroType(0);
-        Stand.Cortege main = role.Corteges[0];
-        main[Hero.typeId] = Stand.Players.MainHeroType(0);
-        main[Hero.curExp] = 80;
-        main[Hero.advanceLevel] = 1;
-        int[] specials = { 41101, 41102, 41303 };
-        for (int i = 0; i < 3; i++)
-        {
-            main[Hero.bigAttackSkillId + 2 * i] = specials[i];
-            main[Hero.bigAttackSkillLevel + 2 * i] = i == 2 ? 2 : 1;
-        }
-        role.RoleSkills[41303] = 2;
-        role[Prop.mainGuideStep] = 11;
-        role[Prop.extraGuideStep] = 0;
-        role[Prop.vipLevel] = 0;
-        role[Prop.strength] = 120;
-        role[Prop.energy] = 30;
-        role[Prop.mainGuidPoint] = 17;
-        role[Prop.subGuidPoint] = 3;
-        role.Activities.Clear();
-        Stand.Cortege called = players.NewCortege(110013028);
-        called[Hero.equipOrder] = 2;
-        called[Hero.curExp] = 430;
-        role.Corteges.Add(called);
-        for (int passed = 1011; passed < 1061; passed += 10)
-            role.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
-        role.Tollgates[1061] = new Stand.TollgateState { MapId = 1 };
-        role.Maps[1] = new Stand.MapState { StarCount = 5 };
-        Stand.ItemHandlers.Give(players, role, 2011001, 1);
-        Stand.ItemHandlers.Give(players, role, 1090001, 10);
-        players.Save(state);
-
-        SegmentB(state);
-    }
 }

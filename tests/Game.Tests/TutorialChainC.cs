@@ -76,36 +76,4 @@ public partial class TutorialJobTests
         foreach (string missing in new[] { "消息缺少字段", "角色字段值不存在" })
             Assert.DoesNotContain(missing, seventh + quest + gap);
     }
-
-    // The state segment B leaves, approximately: step 18, level 12, the called hero and the recruit in the lineup, map 1's first
-    // six stages won.
-    [Fact]
-    public void DevSegmentC()
-    {
-        Stand.Players players = GameRun.ReturningPlayer(state, "fighter", "pw1234", "Fighter", 12, 1500, 150);
-        Stand.Role role = players.Accounts["fighter"].Role;
-        role[Prop.mainGuideStep] = 18;
-        role[Prop.extraGuideStep] = 0;
-        role[Prop.vipLevel] = 0;
-        role[Prop.mainGuidPoint] = 27;
-        role[Prop.subGuidPoint] = 4;
-        role.Activities.Clear();
-        role.Corteges[0][Hero.curExp] = 80;
-        role.Corteges[0][Hero.advanceLevel] = 1;
-        role.Corteges[0].Refresh();
-        Stand.Cortege called = players.NewCortege(110013028);
-        called[Hero.equipOrder] = 2;
-        role.Corteges.Add(called);
-        Stand.Cortege recruit = players.NewCortege(110013001);
-        recruit[Hero.equipOrder] = 3;
-        recruit[Hero.level] = 2;
-        recruit.Refresh();
-        role.Corteges.Add(recruit);
-        foreach (int passed in new[] { 1011, 1021, 1031, 1041, 1051, 1061 })
-            role.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
-        role.Tollgates[1071] = new Stand.TollgateState { MapId = 1 };
-        role.Maps[1] = new Stand.MapState { StarCount = 6 };
-        players.Save(state);
-        SegmentC(state);
-    }
 }

@@ -91,41 +91,4 @@ public partial class TutorialJobTests
         Assert.Equal(robbed[Prop.goldCoin] - price, done[Prop.goldCoin]);
         Assert.Equal(sought, Str("CORTEGE_NAME_" + done.RecruitSlots[1].CortegeTypeId));
     }
-
-    // From about what segment C leaves: a fresh role at level 13 (its hero advanced once, a sword on), map 1's stages and star
-    // prizes and map 2's first stage done with its two shards of book 3073004, its two recruits at level 1-2 in the lineup, the
-    // tavern's first place sought again.
-    [Fact]
-    public void DevSegmentD()
-    {
-        Stand.Players players = GameRun.ReturningPlayer(state, "fighter", "pw1234", "Fighter", 13, 3000, 200);
-        Stand.Role role = players.Accounts["fighter"].Role;
-        role[Prop.mainGuideStep] = 22;
-        role[Prop.extraGuideStep] = 0;
-        role[Prop.vipLevel] = 0;
-        role[Prop.mainGuidPoint] = 30;
-        role[Prop.subGuidPoint] = 2;
-        role.Activities.Clear();
-        role.Corteges[0][Hero.advanceLevel] = 1;
-        int order = 2;
-        foreach (int type in new[] { 110013028, 110013001 })
-        {
-            Stand.Cortege hero = players.NewCortege(type);
-            hero[Hero.level] = order - 1;
-            hero[Hero.equipOrder] = order++;
-            role.Corteges.Add(hero);
-        }
-        for (int passed = 1011; passed <= 1071; passed += 10)
-            role.Tollgates[passed] = new Stand.TollgateState { MapId = 1, FightCount = 1, IsPassed = true };
-        role.Maps[1] = new Stand.MapState { StarCount = 7, LowPrize = true, MidPrize = true, HighPrize = true };
-        role.Tollgates[2011] = new Stand.TollgateState { MapId = 2, FightCount = 1, IsPassed = true };
-        role.Maps[2] = new Stand.MapState { StarCount = 1 };
-        role.ItemDebris[3073004] = 2;
-        // The tavern's first place as step 15's seek left it.
-        role.RecruitSlots[0] = new Stand.RecruitSlot { CortegeTypeId = 110013004, PickTime = Stand.Players.Now(), IsFirst = false, PickCount = 2 };
-        role.RecruitPickCount = 2;
-        Stand.ItemHandlers.Give(players, role, 2011001, 1)[server::ItemPropertyDef.equipOrder] = 1;
-        players.Save(state);
-        SegmentD(state);
-    }
 }

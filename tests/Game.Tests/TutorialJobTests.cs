@@ -56,9 +56,10 @@ public partial class TutorialJobTests : PlayerRun
     // in; closing the lineup leads on to the second battle's city gate, the header showing the lineup's fight capacity. The next
     // login's pointers lead to the second battle (its first wave's end tapped on to the next), whose win and level-up lead back
     // to the tollgate screen's third battle, whose camera tip a tap ends; its win leads on to the fourth battle's stage pointer,
-    // and at the next login the pointers lead to the fourth battle, whose win brings the hero upgrade step's story.
+    // and at the next login the pointers lead to the fourth battle, whose win brings the hero upgrade step's story. Segments A
+    // to D play on from there to the guide's end, each run from the state the last left (TutorialChainA-D.cs).
     [Fact]
-    public void ANewAccountPlaysTheIntroThenTheGuidesFirstBattleAndLineup()
+    public void ANewAccountPlaysTheIntroAndTheWholeGuide()
     {
         string output = GameRun.Run(GameRun.Login("fighter", "pw1234") + "wait 4s\ntype CREATEROLE_TextBox Fighter\nclick CREATEROLE_Enter\nwait 3s\n" +
             "click \"StoryPanel(Clone)\"\nclick \"StoryPanel(Clone)\"\nwait 4s\nclick \"StoryPanel(Clone)\"\nwait 20s\nshow\n" +
@@ -121,6 +122,11 @@ public partial class TutorialJobTests : PlayerRun
         Assert.Equal(7, role[Prop.mainGuideStep]);
         Assert.Equal(4, role[Prop.Level]);
         Assert.True(role.Tollgates[1041].IsPassed);
+
+        SegmentA(state);
+        SegmentB(state);
+        SegmentC(state);
+        SegmentD(state);
     }
 
     static string Repeat(string command, int times)
