@@ -151,13 +151,13 @@ namespace GameServer
         public static Dictionary<string, object> Limits(Players players, Dictionary<string, object> row, Role r)
         {
             Dictionary<string, object> limits = (Dictionary<string, object>)row["huodong_limit"];
+            Dictionary<int, ActivityLimit> open = new Dictionary<int, ActivityLimit>();
             if (TutorialHandlers.PastLevelPrize(r))
                 foreach (HuoDongType t in new[] { HuoDongType.DengJiLiBao, HuoDongType.QianDao })
-                    limits[((int)t).ToString()] = new Dictionary<string, object>
-                    {
-                        { "open", 1 }, { "begin", 0L }, { "close", 0L }, { "min_level", 0 }, { "max_level", 999 }, { "min_vip", 0 }, { "max_vip", 99 },
-                    };
+                    open[(int)t] = new ActivityLimit();
             foreach (KeyValuePair<int, ActivityLimit> a in players.Activities)
+                open[a.Key] = a.Value;
+            foreach (KeyValuePair<int, ActivityLimit> a in open)
             {
                 limits[a.Key.ToString()] = new Dictionary<string, object>
                 {

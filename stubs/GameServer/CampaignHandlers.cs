@@ -39,6 +39,12 @@ namespace GameServer
             server.Events[eMsgEventID.MSGEVENT_GET_MAP_PRIZE] = MapPrize;
         }
 
+        // A prize cell "type|id|count/...", as map_config and tollgate_monster_prize_config write them.
+        public static List<int[]> PrizeList(string cell)
+        {
+            return new List<int[]>(Array.ConvertAll(cell.Split('/'), prize => Array.ConvertAll(prize.Split('|'), int.Parse)));
+        }
+
         // map_config: id, tollgate_count, stages "a|b/c" (a stage's difficulties), need_star "1|2|3", three prize tiers "type|id|count/...".
         public static List<MapRow> Maps()
         {
@@ -53,11 +59,7 @@ namespace GameServer
                 foreach (string stage in cells[2].Split('/'))
                     m.Stages.Add(Array.ConvertAll(stage.Split('|'), int.Parse));
                 for (int t = 0; t < 3; t++)
-                {
-                    m.Prizes[t] = new List<int[]>();
-                    foreach (string prize in cells[4 + t].Split('/'))
-                        m.Prizes[t].Add(Array.ConvertAll(prize.Split('|'), int.Parse));
-                }
+                    m.Prizes[t] = PrizeList(cells[4 + t]);
                 rows.Add(m);
             }
             return maps = rows;

@@ -331,20 +331,13 @@ namespace GameServer
         // beside its exp, but for its silver: the base config's silver column, paid at every win.
         static List<int[]> FirstPrizes(int id)
         {
-            List<int[]> prizes = new List<int[]>();
             foreach (string line in File.ReadAllLines(Config("csv_config/tollgate_monster_prize_config.csv")))
             {
                 string[] cells = line.Split(',');
-                if (cells[0] != id.ToString() || cells.Length < 2 || cells[1] == "")
-                    continue;
-                foreach (string prize in cells[1].Split('/'))
-                {
-                    int[] p = Array.ConvertAll(prize.Split('|'), int.Parse);
-                    if (p[0] != (int)ObjectType.silverCoin)
-                        prizes.Add(p);
-                }
+                if (cells[0] == id.ToString() && cells.Length > 1 && cells[1] != "")
+                    return CampaignHandlers.PrizeList(cells[1]).FindAll(p => p[0] != (int)ObjectType.silverCoin);
             }
-            return prizes;
+            return new List<int[]>();
         }
 
         // cortege_base by type id: its header names the cortegePropertyDef of each column.
