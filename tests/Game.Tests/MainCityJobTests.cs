@@ -259,11 +259,13 @@ public class MainCityJobTests : PlayerRun
         Assert.DoesNotContain("EventInformerPanel(Clone)", shown[3]);
     }
 
-    // Job 22's rule: below level 18 central-plains silver lights nothing.
+    // Job 22's rule: below level 18 central-plains silver lights nothing. The server's clock is set to 10:00 (UTC+8), outside
+    // the informer's timed windows (the meals, 21:30 to 22:00 from level 13).
     [Fact]
     public void BelowLevel18SilverWaitingLightsNothing()
     {
-        Player(17, SilverWaiting);
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        Player(17, SilverWaiting, w => w.ClockOffset = (10 * 3600 - (now + 8 * 3600) % 86400 + 86400) % 86400);
 
         string output = Play("show");
 
