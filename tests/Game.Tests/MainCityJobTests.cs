@@ -245,18 +245,20 @@ public class MainCityJobTests : PlayerRun
         Assert.Equal(778899, role[Prop.ccbRoleId]);
     }
 
-    // Job 22: what's on now lights when the server has central-plains silver waiting; its list names it; close.
+    // Job 22: what's on now lights when the server has central-plains silver waiting; its list names it; close. The tap
+    // brings no family request: a level-25 role in no family sees no family join screen.
     [Fact]
     public void TheEventInformerListsWhatIsOn()
     {
         Player(25, SilverWaiting);
 
-        string output = Play("show\nclick EventInformer\nwait 1\nshow\nclick \"EventInformerPanel(Clone)/Close\"\nwait 1\nshow");
+        string output = Play("show\nclick EventInformer\nwait 1\nshow\nclick \"EventInformerPanel(Clone)/Close\"\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("EventPanel(Clone)/EventInformer <dfButton>", shown[1]);
         Assert.Contains("EventInformerPanel(Clone)/List/Event(Clone)/Title <dfLabel> \"EventInformerTitle1\"", shown[2]);
         Assert.DoesNotContain("EventInformerPanel(Clone)", shown[3]);
+        Assert.DoesNotContain("FamilyJoinPanel", shown[3]);
     }
 
     // Job 22's rule: below level 18 central-plains silver lights nothing. The server's clock is set to 10:00 (UTC+8), outside
