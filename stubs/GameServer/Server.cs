@@ -197,8 +197,9 @@ namespace GameServer
             while (true)
             {
                 TcpClient client;
+                // Stop() ends the loop, whether it comes during the accept or before the thread reached it (not listening).
                 try { client = listener.AcceptTcpClient(); }
-                catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { return; }
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException) { return; }
                 Session s = new Session(this, client);
                 lock (sessions)
                     sessions.Add(s);
