@@ -148,6 +148,7 @@ static class Scenes
     {
         GameObject ui = parent == null ? Obj("UI Root", null) : Child(parent.gameObject, "UI Root");
         ui.AddComponent<dfGUIManager>();
+        ui.AddComponent<dfLanguageManager>();
         Child(ui, "Camera").AddComponent<Camera>();
         return ui;
     }

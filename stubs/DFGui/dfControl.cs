@@ -28,6 +28,8 @@ public abstract class dfControl : MonoBehaviour, IComparable<dfControl>
     public bool IsVisible { get; set; } = true;
     public bool IsEnabled { get; set; } = true;
     public bool IsInteractive { get; set; } = true;
+    // Marked in the prefab: the control's text is a key the language manager translates.
+    public bool IsLocalized { get; set; }
     public int ZOrder { get; set; }
     public int TabIndex { get; set; } = -1;
     public Color32 Color { get; set; } = new Color32(255, 255, 255, 255);
@@ -112,6 +114,17 @@ public abstract class dfControl : MonoBehaviour, IComparable<dfControl>
             if (m != null) return m;
         }
         return null;
+    }
+
+    // A localized control's text through the language manager on its GUI manager's object (the first active
+    // manager's for a screen instantiated at the root); an unknown key stays as it is.
+    protected string Localize(string key)
+    {
+        if (!IsLocalized || string.IsNullOrEmpty(key)) return key;
+        var m = GetManager();
+        foreach (var active in dfGUIManager.ActiveManagers) if (m == null) m = active;
+        var lang = m != null ? m.GetComponent<dfLanguageManager>() : null;
+        return lang != null ? lang.GetValue(key) : key;
     }
 
     public dfControl Find(string name)

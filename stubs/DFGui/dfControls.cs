@@ -11,7 +11,9 @@ public class dfPanel : dfControl
 
 public class dfLabel : dfControl
 {
-    public string Text { get; set; } = "";
+    private string text = "";
+
+    public string Text { get { return Localize(text); } set { text = value; } }
     public float TextScale { get; set; } = 1f;
     public string BackgroundSprite { get; set; }
     public Color32 BackgroundColor { get; set; } = new Color32(255, 255, 255, 255);
@@ -22,7 +24,9 @@ public class dfLabel : dfControl
 
 public class dfRichTextLabel : dfControl
 {
-    public string Text { get; set; } = "";
+    private string text = "";
+
+    public string Text { get { return Localize(text); } set { text = value; } }
     public bool AutoHeight { get; set; }
 }
 
@@ -61,7 +65,9 @@ public class dfButton : dfInteractiveBase
     // Raised on every click of a button whose AudioEnable is set (the game plays its click sound).
     public static event MouseEventHandler ClickAudio;
 
-    public string Text { get; set; } = "";
+    private string text = "";
+
+    public string Text { get { return Localize(text); } set { text = value; } }
     public ButtonState State { get; set; }
     public string PressedSprite { get; set; }
     public Color32 TextColor { get; set; } = new Color32(255, 255, 255, 255);

@@ -131,6 +131,36 @@ public class dfGUIManager : MonoBehaviour, IDFControlHost
     }
 }
 
+// The language manager on the GUI manager's object: the game's string tables (Config/string_config), read once.
+public class dfLanguageManager : MonoBehaviour
+{
+    private static Dictionary<string, string> strings;
+
+    // A key's text (string.xml before name_string.xml, as StrDict looks it up); an unknown key is returned as it is.
+    public string GetValue(string key)
+    {
+        if (strings == null)
+        {
+            var table = new Dictionary<string, string>();
+            foreach (var file in new[] { "string", "name_string" })
+            {
+                var asset = Resources.Load(string.Format("Config/string_config/{0}", file)) as TextAsset;
+                if (asset == null) continue;
+                var doc = new System.Xml.XmlDocument { XmlResolver = null };
+                doc.LoadXml(asset.text);
+                foreach (System.Xml.XmlElement e in doc.DocumentElement.GetElementsByTagName("string"))
+                {
+                    var name = e.GetAttribute("name");
+                    if (!table.ContainsKey(name)) table[name] = e.InnerText.Replace("\\t", "\t").Replace("\\n", "\n");
+                }
+            }
+            strings = table;
+        }
+        string value;
+        return strings.TryGetValue(key, out value) ? value : key;
+    }
+}
+
 public class dfAtlas : MonoBehaviour { }
 
 public class dfTouchInfo { }

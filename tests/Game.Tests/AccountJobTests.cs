@@ -49,7 +49,7 @@ public class AccountJobTests : PlayerRun
             "click BindButton\nwait 1s\nshow\nclick MAIN_playerInfoCommunityButton\nwait 1\nshow");
 
         Assert.Contains("BindAccountPanel(Clone)/MainPanel/InnerPanel/BindButton <dfButton>", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"bind_success\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("bind_success") + "\"", shown[2]);
         Assert.DoesNotContain("BindAccountPanel(Clone)", shown[2]);
         Assert.Contains("PersonalCenterPanel(Clone)/MainPanel/InnerPanel/AccountLabel <dfLabel> \"bound01\"", shown[3]);
         Stand.Account a = Stand.Players.Load(state).Accounts["bound01"];
@@ -67,7 +67,7 @@ public class AccountJobTests : PlayerRun
             "type " + form + "InputPanel/NameTextbox quick01\ntype " + form + "InputPanel/PasswordTextbox pw1234\n" +
             "type " + form + "InputPanel/RPasswordTextbox pw1234\nclick " + form + "RegisterButton\nwait 1s\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"register_success\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("register_success") + "\"", shown[1]);
         Assert.DoesNotContain("QuickRegisterPanel(Clone)", shown[1]);
         Assert.False(Stand.Players.Load(state).Accounts["quick01"].Device);
     }
@@ -156,9 +156,9 @@ public class AccountJobTests : PlayerRun
             "type " + form + "InputPanel/RPasswordTextbox pw4321\nclick " + form + "RegisterButton\nwait 1\nshow\n" +
             "click " + form + "BackButton\nclick CloseButton\nclick MAIN_playerInfoBindPhoneButton\nwait 1\ntype TextboxPhone 91234x678\nclick GetVertify\nwait 1\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"password_desc2\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"password_desc1\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Phoneilegal1\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("password_desc2") + "\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("password_desc1") + "\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("Phoneilegal1") + "\"", shown[3]);
         Assert.True(Stand.Players.Load(state).Accounts[UnityEngine.SystemInfo.deviceUniqueIdentifier].Device);
     }
 
@@ -168,7 +168,7 @@ public class AccountJobTests : PlayerRun
     {
         string output = GameRun.Run(Register("bob", "secret1") + "wait 1\nshow", data, state);
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"password_desc6\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("password_desc6") + "\"", output);
         Assert.False(File.Exists(state) && Stand.Players.Load(state).Accounts.ContainsKey("bob"));
     }
 }

@@ -90,7 +90,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("TianJinagPanel(Clone)/Title/Content <dfLabel> \"" + Str("tanbaojieguo") + "\"", shown[2]);
         Assert.Contains("treasureHuntMainPanel(Clone)/price <dfLabel> \"(    20)\"", shown[2]);
         Assert.Contains("treasureHuntMainPanel(Clone)/tip <dfLabel> \"Paid hunts today: 1/3\"", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"treasure_hunt_tip2\"", shown[4]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("treasure_hunt_tip2") + "\"", shown[4]);
         Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"" + Str("loulan_desc_title") + "\"", shown[5]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(980, r[Prop.goldCoin]);
@@ -113,7 +113,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"1\"", shown[2]);
         Assert.Contains("QianDaoChiZhiYiHengNumber <dfLabel> \"6\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"infocantcheckin\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("infocantcheckin") + "\"", shown[3]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(1, r.CheckinCount);
         Assert.Equal(50000 + 1000, r[Prop.silverCoin]);
@@ -145,7 +145,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("LIBAO_RowTitle <dfLabel> \"10", shown[1]);
         Assert.DoesNotContain("LIBAO_RowTitle <dfLabel> \"10", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx30\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"not_enough_level\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("not_enough_level") + "\"", shown[3]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(1030, r[Prop.goldCoin]);
         Assert.Equal(new[] { 6, 10 }, r.LevelGifts.Keys);
@@ -172,7 +172,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("MidAutumnItemPanel(Clone)/coinxi/free <dfLabel> \"80\"", shown[1]);
         Assert.Contains("MidAutumnPanel(Clone)/Back/coin_zhong <dfLabel> \"70\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090001") + "x2\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"mid_autumn_tip3\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("mid_autumn_tip3") + "\"", shown[3]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[4]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(70, r[Prop.qiCoin]);
@@ -289,7 +289,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx2000\"", shown[2]);
         Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"gift_available\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"gift_received\"", shown[4]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("gift_received") + "\"", shown[4]);
         Stand.Role r = Saved();
         Assert.Equal(52000, r[Prop.silverCoin]);
         Assert.Equal(1050, r[Prop.goldCoin]);
@@ -407,7 +407,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("RouletteRootPanel(Clone)/spinner/spinnerBtn <dfButton>\n", shown[1]);
         Assert.Contains("RouletteRootPanel(Clone)/reward" + sector + " <dfSprite> [gray]", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"roulette_not_available_hint\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("roulette_not_available_hint") + "\"", shown[3]);
         Assert.True(r[Prop.turnplateTime] > 0);
         Assert.Equal(51000, r[Prop.silverCoin]);
     }
@@ -437,7 +437,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton>\n", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx6\"", shown[2]);
         Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/Instruction/PlayeButton <dfButton> [gray]", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"fortune_chongzhi_not_available\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("fortune_chongzhi_not_available") + "\"", shown[3]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090001") + "x3\"", shown[4]);
         Assert.Contains("FortuneWheelUIHandle(Clone)/PrizePanel/prize_btn_1 <dfButton> [gray]", shown[4]);
         Stand.Role r = Saved();
@@ -511,7 +511,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("CiDengSongJia(Clone)/RootPanel/UI/Confirm <dfButton>\n", shown[2]);
         Assert.DoesNotContain("CiDengSongJia(Clone)", shown[3]);
         Assert.DoesNotContain("accout_fuli(Clone)/cidengsongjia <dfButton>", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"prize_success\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("prize_success") + "\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Equal(1, role[Prop.getFreeCortegeRecord]);
         Assert.Contains(role.Corteges, c => c.TypeId == 110014031);

@@ -69,7 +69,7 @@ public class ChargeJobTests : PlayerRun
 
         string output = Play("click gold_add\nwait 1\nclick ItemPanel1/Button\nwait 1s\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"monthcard_no_more_charge\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("monthcard_no_more_charge") + "\"", output);
         Assert.DoesNotContain("MessageBox", output);
         Assert.Equal(new[] { 1 }, Saved().PaidOrders);
     }
@@ -86,7 +86,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("MonthCardPanel(Clone)/Receive <dfButton>", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Month card gold +100\"", shown[2]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"200\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"monthcard_unavailable\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("monthcard_unavailable") + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(200, r[Prop.goldCoin]);
         Assert.NotEqual(0, r[Prop.monthCardRecord]);

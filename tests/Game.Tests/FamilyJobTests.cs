@@ -58,7 +58,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("OneFamilyInfoPanel(Clone)/CountLabel <dfLabel> \"" + Str("family_member_count") + ":1/30\"", shown[1]);
         Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("cancel") + "\"", shown[2]);
         Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("apply") + "\"", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_create_desc1\"", shown[4]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("family_create_desc1") + "\"", shown[4]);
         Assert.Contains("== shown: scene juntuan".Substring(11), shown[5]);
         Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyInfo/Name <dfLabel> \"Tigers\"", shown[5]);
         Assert.Contains("FamilyHomeView(Clone)/RootPanel/FamilyBoard/Content <dfLabel> \"Roar\"", shown[5]);
@@ -166,7 +166,7 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/nandunumber <dfLabel> \"1\"", shown[1]);
         Assert.Contains("FamilyBossUIView(Clone)/RootPanel/exp_value <dfLabel> \"37%\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"family_buy_count_desc1\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("family_buy_count_desc1") + "\"", shown[2]);
         Assert.Contains("familypreview(Clone)/ScrollPanel/oneFamilystagePanel(Clone)/IconName <dfLabel> \"Gold\"", shown[3]);
     }
 
@@ -189,7 +189,7 @@ public class FamilyJobTests : PlayerRun
             "click DianzanButton\nwait 1s\nclick FamilyHallPanel(Clone)/CloseButton\nclick dating\nwait 1s\nshow");
 
         Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"hui_zan_null\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("hui_zan_null") + "\"", shown[2]);
         Assert.Contains("oneFamilymemberPanel(Clone)/AlreadySprite <dfSprite>", shown[3]);
         Assert.DoesNotContain("DianzanButton", shown[3]);
         Stand.Players saved = Saved();
@@ -297,7 +297,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 1\"", shown[2]);
         Assert.Contains("FamilyShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"50\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughcontribution\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("notenoughcontribution") + "\"", shown[3]);
         Stand.Role me = Saved().Accounts["fam"].Role;
         Assert.Equal(50, me[Prop.constribution]);
         Assert.Equal(1, me.ClanShopBought["1,1"]);

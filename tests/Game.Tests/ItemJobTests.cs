@@ -70,7 +70,7 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("BasicInfo/name <dfLabel> \"" + Str("ITEM_NAME_2021001") + "\"", shown[2]);
         Assert.Contains("AttrPanel/attr1/base <dfLabel> \"300\"", shown[2]);
         Assert.Contains("AttrPanel/attr2/base <dfLabel> \"50\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"IntensifyTip\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("IntensifyTip") + "\"", shown[2]);
         Assert.Contains("BasicInfo/OwnerDesc <dfLabel> \"(" + Str("zhuangbeiyu") + "Returner)\"", shown[3]);
         Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_2011002") + "\"", shown[3]);
         Assert.Contains("EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011002") + "\"", shown[4]);
@@ -96,7 +96,7 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("consume/CurSilver <dfLabel> \"400/49800\"", shown[1]);
         Assert.Contains("AttrPanel/attr0/CurValue <dfLabel> \"110\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"7\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"max_level_reached\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("max_level_reached") + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(7, Item(r, 2011001)[ItemProp.level]);
         Assert.Equal(100 + 6 * 10, Item(r, 2011001)[ItemProp.physicalAttackPlus]);
@@ -167,7 +167,7 @@ public class ItemJobTests : PlayerRun
             "click EquipUpgradePanel/UpgradeBtn\nclick AutoUpgradeBtn\nwait 2\nshow\nclick EquipUpgradePanel/UpgradeBtn\nwait 4s\n" +
             "click TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick CloseBtn\nwait 1s"));
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"haimeifangrucailiao\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("haimeifangrucailiao") + "\"", shown[1]);
         Assert.Contains("EquipUpgradePanel/ExpAdd <dfLabel> \"100\"", shown[1]);
         Assert.Contains("BasicInfo/name <dfLabel> \"" + Str("ITEM_NAME_3061001") + "\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[2]);
@@ -212,7 +212,7 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("BasicInfo/level <dfLabel> \"2\"", shown[1]);
         Assert.Contains("EquipUpgradePanel/AttrPanel/attr1/CurValue <dfLabel> \"55\"", shown[1]);
         Assert.Contains("consume/CurCopper <dfLabel> \"1/0\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughhammer\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("notenoughhammer") + "\"", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(2, Item(r, 3081001)[ItemProp.level]);
         Assert.Null(Item(r, 1090016));
@@ -231,7 +231,7 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("PropSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_1100001") + "\"", shown[1]);
         Assert.Contains("PropSlot(Clone)/Count <dfLabel> \"3\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("you_get_strength_number"), 15) + "\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"select_hero_fisrt\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("select_hero_fisrt") + "\"", shown[2]);
         Assert.Contains("OtherPage/PropSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_1090002") + "\"", shown[2]);
         Assert.Contains("OtherPage/PropSlot(Clone)/Count <dfLabel> \"10\"", shown[2]);
         Assert.DoesNotContain(Str("ITEM_NAME_1140001"), shown[2]);
@@ -321,7 +321,7 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("player_wealth(Clone)/strength_value <dfLabel> \"80/", shown[2]);
         Assert.Contains("buy_item(Clone)/left_count <dfLabel> \"1\"", shown[2]);
         Assert.Contains("buy_item(Clone)/left_buy_count <dfLabel> \"0\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"buy_strength_item_tip\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("buy_strength_item_tip") + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(1000 - 20 - 40, r[Prop.goldCoin]);
         Assert.Equal(2, r[Prop.buyStrengthItemCount]);

@@ -18,7 +18,7 @@ public class LoginJobTests : PlayerRun
         string output = GameRun.Run("wait 3s\nclick Confirm\nwait 1\nshow\ncheck CheckBox on\nclick Confirm\nwait 1\nshow", data);
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"taiwan_user_agreement_tip\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("taiwan_user_agreement_tip") + "\"", shown[1]);
         Assert.Contains("UserAgreement(Clone)/Panel/Check/Confirm <dfButton>", shown[1]);
         Assert.DoesNotContain("UserAgreement(Clone)", shown[2]);
 

@@ -143,7 +143,7 @@ public class MainCityJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Equal(2, Count(shown[1], "MAIN_ShowTypeScrollItem(Clone)/IconSprite"));
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"change_show_type_success\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("change_show_type_success") + "\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"use_coupon_success\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"50500\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"1020\"", shown[3]);
@@ -185,7 +185,7 @@ public class MainCityJobTests : PlayerRun
             string.Format(coupon, "SPRING202601"));
 
         string[] shown = Shown(output);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"invalid_coupon_input\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("invalid_coupon_input") + "\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"This code does not exist.\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"This code has already been used.\"", shown[3]);
         Assert.Contains("sliver_value <dfLabel> \"50000\"", shown[3]);
@@ -233,11 +233,11 @@ public class MainCityJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("MAIN_servicePlayerID <dfLabel> \"" + Saved().Id + "\"", shown[1]);
         Assert.Contains("MainPanel/SubmitPlayerId <dfButton>", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"please_input\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("please_input") + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Your question has been sent.\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"You have already sent this question.\"", shown[4]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"submit_player_id_invalid\"", shown[5]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"submit_player_id_done\"", shown[6]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("submit_player_id_invalid") + "\"", shown[5]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("submit_player_id_done") + "\"", shown[6]);
         Assert.DoesNotContain("MainPanel/SubmitPlayerId", shown[6]);
         Stand.Role role = Saved();
         Assert.Single(role.Questions);

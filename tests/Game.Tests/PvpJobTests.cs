@@ -85,7 +85,7 @@ public class PvpJobTests : PlayerRun
         string[] shown = output.Split("== shown:");
         Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 0/2\"", shown[1]);
         Assert.Contains("RightTimeCount <dfLabel> \"Entries left: 2/2\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"shachang_not_yet_buy\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("shachang_not_yet_buy") + "\"", shown[2]);
         Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 1/2\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Equal(1, role[Prop.shachangdianbingWuCanCount]);
@@ -195,7 +195,7 @@ public class PvpJobTests : PlayerRun
             "click GGZJBuffShop(Clone)/goods/goods3/buy\nclick ChooseTargetPanel/MyLineupPanel/Panel/cortege2\n" +
             "click ChooseTargetPanel/MyLineupPanel/BufBtn\nwait 1s\nshow"));
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("guoguan_tip") + "\"", shown[1]);
         Assert.Contains("FightPanel/EnemyPanel/level <dfLabel> \"2\"", shown[2]);
         Assert.Contains("scene qiuling", shown[3]);
         Assert.Contains("root_panel/CurCoin/value <dfLabel> \"10\"", shown[3]);
@@ -224,11 +224,11 @@ public class PvpJobTests : PlayerRun
         string[] shown = Shown(base.Play(Ggzj + "click ResetBtn\nwait 1\nshow\nclick guoguanzhanjiang(Clone)/box/prize_4\nwait 1s\n" +
             "click SureButton\nclick ResetBtn\nwait 1\nshow\nclick root_panel/ResetPanel/main/btn\nwait 1s\nclick ResetBtn\nwait 1\nshow"));
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip_3\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("guoguan_tip_3") + "\"", shown[1]);
         Assert.Contains("ResetPanel/main/count/jungong/value <dfLabel> \"2\"", shown[2]);
         Assert.Contains("ResetPanel/main/count/junliang/value <dfLabel> \"150\"", shown[2]);
         Assert.Contains("root_panel/CurCoin/value <dfLabel> \"0\"", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"guoguan_tip_2\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("guoguan_tip_2") + "\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Equal(1, role.GgzjRound);
         Assert.Equal(0, role.GgzjCoin);
@@ -250,7 +250,7 @@ public class PvpJobTests : PlayerRun
         Assert.Contains("ExploitShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"10\"", shown[2]);
         Assert.Contains("SpiritGoodsScrollItem(Clone)/Goods2/SoldOut <dfSprite>", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1100003") + "x1\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughexploit\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("notenoughexploit") + "\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Equal(10, role[Prop.exploit]);
         Assert.True(role.ExploitGoods[1].SoldOut);
@@ -275,7 +275,7 @@ public class PvpJobTests : PlayerRun
             "wait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 18s\nclick continue_panel\nwait 2s\nshow\nclick continue_panel\nwait 3s\nshow");
         string[] shown = output.Split("== shown:");
         Assert.Contains("DianBingDetail/Title/TitleText <dfLabel> \"wendebingchang\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"no_fight_count\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("no_fight_count") + "\"", shown[1]);
         Assert.Contains("Reward_odd(Clone)/reward_name1 <dfLabel> \"Silver\\nx2000\"", shown[2]);
         Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 1/2\"", shown[3]);
         Stand.Role role = Saved();
@@ -311,7 +311,7 @@ public class PvpJobTests : PlayerRun
 
         Assert.Contains("Info/RefreshBtn <dfButton> \"Refresh (0/3)\" [gray]", shown[1]);
         Assert.Contains("Info/Times <dfLabel> \"5/5\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_refresh_tip\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("loulan_refresh_tip") + "\"", shown[1]);
         Assert.Contains("EnemyDetail(Clone)/DesPanel/Name <dfLabel> \"QianBao\"", shown[2]);
         Assert.Contains("EnemyDetail(Clone)/DesPanel/Level <dfLabel> \"Lv.37\"", shown[2]);
         Assert.Contains("Player_right/player_name <dfLabel> \"QianBao\"", shown[3]);
@@ -408,10 +408,10 @@ public class PvpJobTests : PlayerRun
         string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 7\nwait 1s\n" +
             "click AddBtn\nwait 1\nclick ButtonOk\nwait 1s\nshow\nclick \"ChangePrize/RewardIcon\"\nwait 1\nshow\nclick Icon2\nwait 1s\nshow\nclick ShowPrize\nwait 1\nshow").Split("== shown:");
         Assert.Contains("Info/Times <dfLabel> \"6/5\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"loulan_buy_time_succ\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("loulan_buy_time_succ") + "\"", shown[1]);
         Assert.Contains("PrizeChange(Clone)/Icon1/UI_btn_splash(Clone)", shown[2]);
         Assert.Contains("PrizeChange(Clone)/Des2 <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"change_prize_success\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("change_prize_success") + "\"", shown[3]);
         Assert.Contains("PrizeItem(Clone)/Des1 <dfLabel> \"" + Str("CORTEGE_DEBRIS_NAME_110013028") + "\"", shown[4]);
         Stand.Role saved = Saved();
         Assert.Equal(1, saved.LoulanBought);

@@ -132,7 +132,7 @@ public class ShopJobTests : ShopRun
 
         Assert.Contains("ChangeRootPanel(Clone)/OneSilverPanel/OneSilverLabel <dfLabel> \"2000\"", shown[1]);
         Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"52000\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"buy_success\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("buy_success") + "\"", shown[2]);
         Assert.Contains("buy_item(Clone)/left_count <dfLabel> \"1\"", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(52000, r[Prop.silverCoin]);
@@ -149,7 +149,7 @@ public class ShopJobTests : ShopRun
 
         string[] shown = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nclick Exchange\nwait 1s\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exchange_success\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("exchange_success") + "\"", shown[1]);
         Assert.Contains("ExchangeRowPanel(Clone)/SourceNum <dfLabel> \"1/2\"", shown[1]);
         Stand.Role r = Saved();
         Stand.ExchangeSlot row = r.ExchangeSlots[0];
@@ -226,7 +226,7 @@ public class ShopRuleTests : ShopRun
 
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x2\"", shown[1]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Take <dfButton> [gray]", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"zyzj_lack_chance\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("zyzj_lack_chance") + "\"", shown[2]);
         Stand.Role r = Saved();
         Assert.True(r.ZyzjTakenPrizes[1]);
         Assert.Equal(2, r.CountOf(1090018));
@@ -241,7 +241,7 @@ public class ShopRuleTests : ShopRun
 
         string[] shown = Play("click shangcheng/shangcheng\nwait 1\nclick TokenShopPanel\nwait 1s\nclick ExchangeBtn1\nwait 1\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"notenoughreputation\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("notenoughreputation") + "\"", shown[1]);
         Assert.DoesNotContain("ExchangePatchPanel(Clone)", shown[1]);
         Assert.Equal(10, Saved()[Prop.reputation]);
     }
@@ -266,7 +266,7 @@ public class ShopRuleTests : ShopRun
 
         string[] shown = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 2\nwait 1s\nclick Exchange\nwait 1\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"exchange_condition_not_reached\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("exchange_condition_not_reached") + "\"", shown[1]);
         Assert.Equal(3, Saved().ExchangeSlots[0].Chance);
     }
 
@@ -278,7 +278,7 @@ public class ShopRuleTests : ShopRun
 
         string[] shown = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nshow");
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"businessman_end\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("businessman_end") + "\"", shown[1]);
         Assert.DoesNotContain("BusinessmanUIPanel(Clone)", shown[1]);
     }
 }

@@ -123,8 +123,8 @@ public class SocialJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[1]);
         Assert.Contains("SHEJIAO_cardName <dfLabel> \"Friendly\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"add_friend_success\"", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"sign_too_long\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("add_friend_success") + "\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sign_too_long") + "\"", shown[2]);
         Assert.Contains("SHEJIAO_infoSign <dfLabel> \"Hi there\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Equal(new[] { friendId }, role.Friends);
@@ -159,7 +159,7 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("ShowTextCommon <dfLabel> \"" + string.Format(Str("report_tip"), "Friendly") + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("report_sucess"), "Friendly") + "\"", shown[3]);
         Assert.Contains("SHEJIAO_menuAddblacklist <dfButton> \"already_black\" [disabled]", shown[3]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"already_black\"", shown[4]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("already_black") + "\"", shown[4]);
         Stand.Role role = Saved();
         Assert.Equal(new[] { friendId }, role.Blacklist);
         Assert.Empty(role.Friends);
@@ -206,8 +206,8 @@ public class SocialJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"removefriend\"", shown[1]);
         Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"already_removed\" [disabled]", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"remove_success\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"add_black_list_success\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("remove_success") + "\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("add_black_list_success") + "\"", shown[3]);
         Assert.Contains("SHEJIAO_blacklistContent/SHEJIAO_rowPanel(Clone)/SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Empty(role.Friends);

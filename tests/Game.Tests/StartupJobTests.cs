@@ -114,7 +114,7 @@ public class StartupJobTests : PlayerRun
         players.Save(state);
         string output = GameRun.Run("wait 3s\nshow\n" + GameRun.Login("rolled", "pw1234").Replace("wait 3s\n", "") + Shows(30), data, state);
 
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"roll_back_success\"", output);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("roll_back_success") + "\"", output);
         Assert.Contains("LoadUI(Clone)/Panel/tip_lable", output);
         Assert.DoesNotContain(NewTip, output);
         Assert.Equal(new[] { 100, 100 }, Index());
