@@ -322,7 +322,8 @@ namespace GameServer
         }
 
         // MsgAutoUpgradeEquipReq {order}: the equipment the hero at that lineup order wears goes up a level at a time, the
-        // lowest piece first, for the single upgrade's cost, while silver and upgrade items last. Reply upgrade_list{n:{type_id,
+        // lowest piece first, for the single upgrade's cost, while silver and upgrade items last (a hero wearing nothing is
+        // refused with noPrecondition, all at the top level with outofLimit). Reply upgrade_list{n:{type_id,
         // old_level, new_level, cost_item, cost_money}}, total_cost_item, total_cost_money.
         static eMsgResponseType AutoUpgradeEquip(Change c)
         {
@@ -330,7 +331,7 @@ namespace GameServer
             List<BagItem> worn = c.R.Bag.FindAll(i => order > 0 && i[ItemPropertyDef.equipOrder] == order &&
                 Config.Int(Config.Item(i.TypeId), "mainType") == (int)ItemMainType.equip);
             Dictionary<BagItem, long[]> ups = new Dictionary<BagItem, long[]>();
-            eMsgResponseType result = eMsgResponseType.outofLimit;
+            eMsgResponseType result = worn.Count == 0 ? eMsgResponseType.noPrecondition : eMsgResponseType.outofLimit;
             while (true)
             {
                 BagItem i = worn.FindAll(w => w[ItemPropertyDef.level] < Config.Int(Config.Item(w.TypeId), "topLevel"))

@@ -349,13 +349,18 @@ public class HeroJobTests : PlayerRun
         Assert.Contains("? advance can't be clicked", output);
     }
 
-    // Job 28: auto-equip with nothing in the bag that fits gets the server's refusal, shown as its tip.
+    // Job 28: auto-enhance for a hero wearing nothing, and auto-equip with nothing in the bag that fits, get the server's
+    // refusals, shown as their tips.
     [Fact]
     public void AutoEquipWithNothingToWearIsRefused()
     {
         Player((p, r) => { });
 
-        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEquipButton\nwait 1s");
+        string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEnhanceButton\nwait 1s\nshow\nclick AutoEquipButton\nwait 1s");
+
+        string tip = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(GameRun.Repo, "Resources", "Config", "json_config", "tip_string.json")))
+            .RootElement.GetProperty(((int)eMsgRequestType.MsgAutoUpgradeEquipReq).ToString()).GetProperty(((int)eMsgResponseType.noPrecondition).ToString()).GetString();
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + tip + "\"", Shown(output)[1]);
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"No equipment in the bag fits this hero.\"", Last(output));
     }

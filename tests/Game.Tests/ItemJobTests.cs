@@ -157,7 +157,8 @@ public class ItemJobTests : PlayerRun
     }
 
     // Job 38: the horse fed with its lesser copies gains their exp (sent when the panel closes), and a refine level
-    // takes a horse refine item and silver; feeding nothing gets the code's own hint.
+    // takes a horse refine item and silver; feeding nothing gets the code's own hint; reopened, the horse shows the
+    // level-2 base stats the server pushed.
     [Fact]
     public void ATalismanIsFedAndRefined()
     {
@@ -165,13 +166,15 @@ public class ItemJobTests : PlayerRun
 
         string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Talisman\nwait 5\nclick InfoPic 1\nwait 5\nclick TabList/UpgradeBtn\n" +
             "click EquipUpgradePanel/UpgradeBtn\nclick AutoUpgradeBtn\nwait 2\nshow\nclick EquipUpgradePanel/UpgradeBtn\nwait 4s\n" +
-            "click TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick CloseBtn\nwait 1s"));
+            "click TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick CloseBtn\nwait 1s\nclick InfoPic 1\nwait 5\nshow"));
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("haimeifangrucailiao") + "\"", shown[1]);
         Assert.Contains("EquipUpgradePanel/ExpAdd <dfLabel> \"100\"", shown[1]);
         Assert.Contains("BasicInfo/name <dfLabel> \"" + Str("ITEM_NAME_3061001") + "\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[2]);
         Assert.Contains("EquipRefinePanel/AttrPanel/value <dfLabel> \"" + Str("talisman_refine_level") + "1", shown[2]);
+        Assert.Contains("BasicPanel/AttrPanel/attr1/base <dfLabel> \"550\"", shown[3]);
+        Assert.Contains("BasicPanel/AttrPanel/attr2/base <dfLabel> \"110\"", shown[3]);
         Stand.Role r = Saved();
         Stand.BagItem horse = Item(r, 3061001);
         Assert.Equal(2, horse[ItemProp.level]);
