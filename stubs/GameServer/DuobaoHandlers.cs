@@ -222,7 +222,8 @@ namespace GameServer
         }
 
         // gsDuobaoqibingRobFinished {enemy_index, fight_id, is_win}: a won rob pays silver and gets the shard at the rival's rate, the
-        // tutorial's for sure (a role rival loses it, and is told in a report); its five cards are silver, the first picked paid.
+        // tutorial's for sure (a role rival loses it); a role rival is told of the rob, won or repelled, in a report; its five
+        // cards are silver, the first picked paid.
         // {is_win, is_get, type_id, silver, exp, guest_name, guest_level, guest_fight_capacity, random_card_count, random_card_prize}.
         static void RobFinished(Session s, Dictionary<string, object> msg)
         {
@@ -241,24 +242,29 @@ namespace GameServer
                 }
                 else
                     v = r.DuobaoRivals[r.DuobaoFightIndex - 1];
+                Role victim = null;
+                foreach (Account a in s.Server.Players.Accounts.Values)
+                    if (v != null && v.Type == RoleRival && a.Role != null && a.Role.Id == v.Id) victim = a.Role;
+                // The rival hears of the rob, won or repelled, and can replay it.
+                if (victim != null)
+                {
+                    victim.DuobaoReports.Insert(0, new DuobaoReport
+                    {
+                        DebrisTypeId = r.DuobaoDebrisType, IsWin = win, Level = (int)r[RolePropertyDef.Level], Name = r.Name,
+                        ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(), ReplayId = r.DuobaoFightId, AttackerId = r.Id,
+                        Seed = r.DuobaoFightSeed, FightType = FightKind(r.DuobaoDebrisType), Heroes = v.Heroes, RivalLevel = v.Level, Fight = r.DuobaoFight,
+                    });
+                    victim.DuobaoUnread++;
+                }
                 if (win)
                 {
-                    Role victim = null;
-                    foreach (Account a in s.Server.Players.Accounts.Values)
-                        if (v.Type == RoleRival && a.Role != null && a.Role.Id == v.Id) victim = a.Role;
                     int held = 0;
                     got = (r.DuobaoGuided != 0 || Random.Shared.Next(100) < v.Rate) && (victim == null || victim.ItemDebris.TryGetValue(r.DuobaoDebrisType, out held) && held > 0);
                     if (victim != null)
                     {
                         if (got && held > 1) victim.ItemDebris[r.DuobaoDebrisType] = held - 1;
                         else if (got) victim.ItemDebris.Remove(r.DuobaoDebrisType);
-                        victim.DuobaoReports.Insert(0, new DuobaoReport
-                        {
-                            DebrisTypeId = r.DuobaoDebrisType, IsWin = true, IsRob = got, Level = (int)r[RolePropertyDef.Level], Name = r.Name,
-                            ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(), ReplayId = r.DuobaoFightId, AttackerId = r.Id,
-                            Seed = r.DuobaoFightSeed, FightType = FightKind(r.DuobaoDebrisType), Heroes = v.Heroes, RivalLevel = v.Level, Fight = r.DuobaoFight,
-                        });
-                        victim.DuobaoUnread++;
+                        victim.DuobaoReports[0].IsRob = got;
                     }
                     if (got)
                     {

@@ -330,23 +330,17 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(0, saved.LoulanFightId);
     }
 
-    // Job 66: the trial hall's treasure slot opens the snatch; horses: a report of a shard robbed, its fight replayed (skipped to
-    // its end) and the report read; five shards composed into their treasure, too few of the next refused by the screen, a rob of the weakest rival (rate 100) played (skipped to
-    // its end) and won: its shard (its icon drawn), silver and a card; then two hours of protection bought for gold.
+    // Job 66: the trial hall's treasure slot opens the snatch; horses: a weaker role's rob of a shard, repelled, in a report, its
+    // fight replayed (skipped to its end) and the report read; five shards composed into their treasure, too few of the next refused by the screen, a rob of the weakest rival (rate 100) played (skipped to
+    // its end) and won: its shard (its icon drawn), silver and a card (no shard mark on the silver cards); then two hours of protection bought for gold.
     [Fact]
     public void TheSnatchRobsAShardAndComposesATreasure()
     {
-        long rival = GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 25).Accounts["rival"].Role.Id;
+        GameRun.ReturningPlayer(state, "rival", "pw1234", "Rival", 10);
         Stand.Players players = Player(20, r =>
         {
             r.ItemDebris[3063004] = 2;
             r.ItemDebris[3063005] = 5;
-            r.DuobaoReports.Add(new Stand.DuobaoReport
-            {
-                DebrisTypeId = 3063004, IsWin = true, IsRob = true, Level = 25, Name = "Rival", ShowType = Stand.Players.MainHeroType(0), Time = Stand.Players.Now() - 60,
-                ReplayId = 77, AttackerId = rival, Seed = 12345, FightType = 5, Heroes = new[] { 110013001 }, RivalLevel = 20,
-            });
-            r.DuobaoUnread = 1;
         });
         Stand.Role role = players.Accounts["fighter"].Role;
         int order = 2;
@@ -358,6 +352,11 @@ public class PvpJobTests : PlayerRun
             role.Corteges.Add(hero);
         }
         players.Save(state);
+        // The rival (a lone level-10 hero) robs the player's horse shard and is repelled by the three level-20 heroes.
+        string robbed = GameRun.Run(GameRun.Login("rival", "pw1234") + "wait 4s\nclick pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
+            "click HorseSprite\nwait 2s\nclick zhangpeng_big_1\nclick zhangpeng_big_2\nclick zhangpeng_big_3\nwait 1\nclick qiangx1\nwait 6s\nclick Skip\nwait 3s\nshow", null, state);
+
+        Assert.Contains("FightEndFail(Clone)", robbed);
 
         string[] shown = base.Play("click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 1\nwait 1s\n" +
             "click HorseSprite\nwait 2s\nshow\nclick ReportBtn\nwait 1\nshow\nclick play\nwait 6s\nclick Skip\nwait 3s\nshow\nclick ReportBtn\nclick close_btn\n" +
@@ -369,6 +368,7 @@ public class PvpJobTests : PlayerRun
         Assert.Contains("TalismanInfoSlot(Clone)/CountLabel <dfLabel> \"2/3\"", shown[1]);
         Assert.Contains("report(Clone)/Name <dfLabel> \"Rival\"", shown[2]);
         Assert.Contains("report(Clone)/HotDotNew(Clone)", shown[2]);
+        Assert.Contains("report(Clone)/content <dfRichTextLabel> \"" + string.Format(Str("duobaoqibing_report_lose"), 10, "Rival") + "\"", shown[2]);
         Assert.Contains("scene qiuling", shown[3]);
         Assert.Contains("DuoBao_View(Clone)/root_panel/MainPanel/SelectPanel/HaveCountLabel <dfLabel> \"5/5\"", shown[3]);
         Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"" + Str("ITEM_NAME_3063005") + "\"", shown[4]);
@@ -378,6 +378,7 @@ public class PvpJobTests : PlayerRun
         Assert.Contains("Player_right/lv_value <dfLabel> \"4\"", shown[6]);
         Assert.Contains("Reward/Reward_2/Reward_value <dfLabel> \"+400\"", shown[6]);
         Assert.Contains("reward_name_3 <dfLabel> \"Silverx200\"", shown[7]);
+        Assert.DoesNotContain("/fragment <dfSprite>", shown[7]);
         Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"1/3\"", shown[8]);
         Assert.Contains("MainPanel/ProtectTime <dfLabel> \"01:59:", shown[8]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("protect_time_tip_5") + "\"", shown[8]);
