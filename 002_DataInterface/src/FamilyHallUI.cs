@@ -64,7 +64,7 @@ class FamilyHallUI : MonoBehaviour
     }
 
     static readonly eMsgRequestType[] answers = { eMsgRequestType.clanDealWithApplication, eMsgRequestType.clanKickMember,
-        eMsgRequestType.clanChangeRank, eMsgRequestType.clanAbdicateLeader, eMsgRequestType.clanResignManager };
+        eMsgRequestType.clanChangeRank, eMsgRequestType.clanAbdicateLeader, eMsgRequestType.clanResignManager, eMsgRequestType.clanPraiseOther };
 
     void OnAnswer(Dictionary<string, object> msg)
     {

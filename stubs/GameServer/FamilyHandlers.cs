@@ -115,6 +115,7 @@ namespace GameServer
                 Players players = s.Server.Players;
                 Role r = s.Account.Role;
                 Clan c = ClanOf(players, r.ClanId);
+                PushClanList(s, players, r);
                 if (c != null)
                 {
                     PushClan(s, players, c, r);
@@ -122,20 +123,29 @@ namespace GameServer
                 }
                 else
                 {
-                    Dictionary<string, object> list = D(), applies = D();
-                    foreach (Clan x in players.Clans)
-                        list[(list.Count + 1).ToString()] = new Dictionary<string, object>
-                        {
-                            { "clan_id", x.Id }, { "name", x.Name }, { "icon", x.Icon }, { "level", x.Level }, { "member_count", x.Members.Count },
-                            { "member_max_count", MaxMembers }, { "left_application_count", MaxApplies - r.ClanApplies.Count }, { "leader_name", LeaderName(players, x) },
-                        };
+                    Dictionary<string, object> applies = D();
                     foreach (long id in r.ClanApplies)
                         applies[(applies.Count + 1).ToString()] = id;
-                    s.Send(eMsgEventID.eMsgEventID_NoticeClanInfoList, new Dictionary<string, object> { { "clan_list", list } });
                     reply["m_clan_apply_list"] = applies;
                 }
             }
             s.SendCommon(eMsgRequestType.E_MSG_REQUEST_GET_MY_FAMILY, eMsgResponseType.success, reply);
+        }
+
+        // eMsgEventID_NoticeClanInfoList: the server's families, highest level (then exp) first, as the join screen and
+        // the family home's ranking (FamilyRankUIHandle) read GameData.RecvClanList's FamilyList.
+        static void PushClanList(Session s, Players players, Role r)
+        {
+            Dictionary<string, object> list = D();
+            List<Clan> ranked = new List<Clan>(players.Clans);
+            ranked.Sort((a, b) => a.Level != b.Level ? b.Level.CompareTo(a.Level) : b.Exp.CompareTo(a.Exp));
+            foreach (Clan x in ranked)
+                list[(list.Count + 1).ToString()] = new Dictionary<string, object>
+                {
+                    { "clan_id", x.Id }, { "name", x.Name }, { "icon", x.Icon }, { "level", x.Level }, { "member_count", x.Members.Count },
+                    { "member_max_count", MaxMembers }, { "left_application_count", MaxApplies - r.ClanApplies.Count }, { "leader_name", LeaderName(players, x) },
+                };
+            s.Send(eMsgEventID.eMsgEventID_NoticeClanInfoList, new Dictionary<string, object> { { "clan_list", list } });
         }
 
         // The family's data as GameData.RecvClan* reads it: details, members, applications, events, the role's own part.
@@ -223,6 +233,7 @@ namespace GameServer
                     c.Members.Add(new ClanMember { RoleId = r.Id, Rank = 4 });
                     players.Clans.Add(c);
                     Join(players, r, c);
+                    PushClanList(s, players, r);
                     PushClan(s, players, c, r);
                 }
             }
@@ -403,11 +414,12 @@ namespace GameServer
                     PushClan(s, players, c, r);
                 }
             }
-            s.SendCommon(eMsgRequestType.clanPraiseOther, result, D());
+            s.SendCommon(eMsgRequestType.clanPraiseOther, result, new Dictionary<string, object> { { "target_id", target } });
         }
 
         // eConstructHandel {type}: a worship of clan_construct_config's row type-1 for its silver (or else gold): the family
-        // gets its progress and exp, the member its contribution; the family's details are pushed before the answer.
+        // gets its progress and exp, the member its contribution (its totals and the role's constribution, which the shops
+        // spend); the family's details are pushed before the answer.
         static void Construct(Session s, Dictionary<string, object> msg)
         {
             int type = int.Parse((string)msg["type"]);
@@ -442,6 +454,7 @@ namespace GameServer
                     int contribution = row.GetProperty("personal_contribution").GetInt32();
                     me.TotalContribution += contribution;
                     me.TodayContribution += contribution;
+                    RolePush.AddProperty(s, r, RolePropertyDef.constribution, contribution);
                     PushClanInfo(s, s.Server.Players, c);
                 }
             }

@@ -171,7 +171,8 @@ public class FamilyJobTests : PlayerRun
     }
 
     // Job 59: the hall building opens the hall from the server's data: the members, each a row; praising the other member
-    // is kept by the server and shown when the hall opens again; praising back with no one's praise gives the code's hint.
+    // is answered at once (no wait left), kept by the server and shown again when the hall reopens; praising back with no
+    // one's praise gives the code's hint; the home's ranking lists the server's families, the higher level first.
     [Fact]
     public void AMemberPraisesAnotherInTheHall()
     {
@@ -183,15 +184,23 @@ public class FamilyJobTests : PlayerRun
             otherId = other.Accounts["mate"].Role.Id;
             players.Accounts["mate"].Role.ClanId = r.ClanId = 1;
             players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 }, new Stand.ClanMember { RoleId = otherId, Rank = 1 } } });
+            players.Clans.Add(new Stand.Clan { Id = 2, Name = "Bears", Level = 3 });
         });
 
         string[] shown = Play("wait 4s\nclick dating\nwait 1s\nshow\nclick oneFamilymemberPanel(Clone)/HuizanButton\nwait 1\nshow\n" +
-            "click DianzanButton\nwait 1s\nclick FamilyHallPanel(Clone)/CloseButton\nclick dating\nwait 1s\nshow");
+            "click DianzanButton\nwait 1s\nshow\nclick FamilyHallPanel(Clone)/CloseButton\nclick dating\nwait 1s\nshow\n" +
+            "click FamilyHallPanel(Clone)/CloseButton\nclick Rank\nwait 1\nshow");
 
         Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("hui_zan_null") + "\"", shown[2]);
-        Assert.Contains("oneFamilymemberPanel(Clone)/AlreadySprite <dfSprite>", shown[3]);
-        Assert.DoesNotContain("DianzanButton", shown[3]);
+        foreach (string hall in new[] { shown[3], shown[4] })
+        {
+            Assert.Contains("oneFamilymemberPanel(Clone)/AlreadySprite <dfSprite>", hall);
+            Assert.DoesNotContain("DianzanButton", hall);
+        }
+        Assert.DoesNotContain(Str("wait_server_tip_default"), shown[3]);
+        int bears = shown[5].IndexOf("FamilyRank(Clone)/ScrollPanel/OneFamilyInfoPanel(Clone)/NameLabel <dfLabel> \"Bears(ID2)\"");
+        Assert.InRange(bears, 0, shown[5].IndexOf("FamilyRank(Clone)/ScrollPanel/OneFamilyInfoPanel(Clone)/NameLabel <dfLabel> \"Wolves(ID1)\""));
         Stand.Players saved = Saved();
         Assert.Equal(new[] { otherId }, saved.Accounts["fam"].Role.ClanPraiseOthers);
         Assert.Equal(saved.Accounts["fam"].Role.Id, Assert.Single(saved.Accounts["mate"].Role.ClanPraisedBy).RoleId);
@@ -277,19 +286,19 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(1020, saved.Accounts["fam"].Role[Prop.goldCoin]);
     }
 
-    // Job 62: the shop lists clan_shop_config's goods, a higher family level's locked; one bought takes its contribution,
-    // comes into the bag and counts against its limit; goods dearer than the contribution left give the code's hint.
+    // Job 62: a gold worship earns the contribution; the shop lists clan_shop_config's goods, a higher family level's
+    // locked; one bought takes its contribution, comes into the bag and counts against its limit; goods dearer than the
+    // contribution left give the code's hint.
     [Fact]
     public void AMemberBuysInTheFamilyShop()
     {
         World((players, r) =>
         {
             r.ClanId = 1;
-            r[Prop.constribution] = 100;
             players.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } });
         });
 
-        string[] shown = Play("wait 4s\nclick shangcheng\nwait 1\nshow\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\nclick ExchangeBtn2\nwait 1\nshow");
+        string[] shown = Play("wait 4s\nclick mobai\nwait 1\nclick mobai2/button\nwait 1s\nclick FamilyMobai(Clone)/close\nclick shangcheng\nwait 1\nshow\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\nclick ExchangeBtn2\nwait 1\nshow");
 
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"200\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 2\"", shown[1]);
