@@ -1,7 +1,7 @@
 // Stands in for the platform SDK's Android plugin, the activity ThirdPartyAPI calls (SDK_setDebug, SDK_init, SDK_login,
 // SDK_logout): a sign-in service that answers as the plugin does, by messages to the ThirdParty object on the next
 // frame. Nobody is signed in unless the host's --sdk-user or a test signs a user in (SignedInUser); a user's token is the
-// MD5 of its name.
+// MD5 of its name. SignedInUser is the phone's user: a logout ends that sign-in only, and the next SDK_login signs it in again.
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -43,7 +43,6 @@ public static class PlatformSdk
                 Send("onLoginCallback", "0");
                 break;
             case "SDK_logout":
-                SignedInUser = null;
                 Send("onLogoutCallback", "0");
                 break;
         }

@@ -128,14 +128,15 @@ public class AccountJobTests : PlayerRun
 
     // Job 12: on an SDK build the user the SDK signs in (--sdk-user) logs in with its id and token through the platform's
     // own login event, into its main city; returning to login from the settings signs it out of the SDK, and the login
-    // screen is shown again.
+    // screen is shown again, whose login button signs the same user in again.
     [Fact]
     public void AnSdkUserEntersTheGameAndItsLogoutReturnsToLogin()
     {
         // The SDK stand-in's token for a user is the MD5 of its name, kept as the account's password.
         GameRun.ReturningPlayer(state, "sdkfan", "sdkfan");
         string output = GameRun.Run("wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\nclick LoginButton\nwait 6s\nshow\n" +
-            "click \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoConfigButton\nwait 1\nclick ReturnLoginButton\nwait 3s\nshow\nlog",
+            "click \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoConfigButton\nwait 1\nclick ReturnLoginButton\nwait 3s\nshow\nlog\n" +
+            "click LoginButton\nwait 6s\nshow\nlog",
             data, state, "--platform", ((int)PlatformType.oppo_a).ToString(), "--sdk-user", "sdkfan");
 
         string[] shown = output.Split("== shown:");
@@ -144,6 +145,8 @@ public class AccountJobTests : PlayerRun
         Assert.Contains("SDKLogout-finish", shown[2]);
         Assert.Contains("scene Login", shown[2]);
         Assert.Contains("Login(Clone)/LoginButton <dfButton>", shown[2]);
+        Assert.Contains("scene MainCity", shown[3]);
+        Assert.DoesNotContain("logout cancel", shown[3]);
     }
 
     // The account screens check what is typed before asking the server, each with the code's own hint.
