@@ -127,7 +127,8 @@ namespace GameServer
                 s.SendCommon(eMsgRequestType.mailContent, eMsgResponseType.success, new Dictionary<string, object> { { "plus_data", mail } });
         }
 
-        // eMsgEventID_ReceiptMail {mail_id}: the mail is read; receiptMailList plus_data{"1": mail_id}.
+        // eMsgEventID_ReceiptMail {mail_id}: the mail is read; receiptMailList plus_data{"1": mail_id}. A service question is
+        // a mail in the client's list (QuestionDataQuery), read by its id too.
         static void ReceiptMail(Session s, Dictionary<string, object> msg)
         {
             long id = long.Parse((string)msg["mail_id"]);
@@ -135,8 +136,8 @@ namespace GameServer
             lock (s.Server.Players.Lock)
             {
                 Mail m = s.Account.Role.Mails.Find(x => x.Id == id);
-                found = m != null;
-                if (found)
+                found = m != null || s.Account.Role.Questions.Exists(x => x.Id == id);
+                if (m != null)
                     m.Read = true;
             }
             s.SendCommon(eMsgRequestType.receiptMailList, found ? eMsgResponseType.success : eMsgResponseType.noMail,

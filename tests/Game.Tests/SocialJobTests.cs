@@ -67,7 +67,7 @@ public class SocialJobTests : PlayerRun
     }
 
     // Job 55: a service agent's reply to the player's question comes with it among the mails; its rating is kept and the
-    // stars go.
+    // stars go. The box opens its first row, the question, and reading it is no missing mail (no hint).
     [Fact]
     public void AServiceReplyIsRated()
     {
@@ -84,6 +84,7 @@ public class SocialJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"It is on its way.\"", shown[1]);
+        Assert.DoesNotContain("TipText(Clone)", shown[1]);
         Assert.Contains("QuestionFeedbackPanel(Clone)/StarIcon4 <dfSprite>", shown[1]);
         Assert.DoesNotContain("QuestionFeedbackPanel(Clone)", shown[2]);
         Assert.Equal(4, Saved().Questions[0].Replies[0].UserPoint);
