@@ -31,7 +31,7 @@ namespace GameServer
         public List<Mail> Mails = new List<Mail>();
         public List<long> Friends = new List<long>();
         public List<long> Blacklist = new List<long>();
-        // What the role said: channel (1 world, 4 private), to whom, when, the text.
+        // What the role said: channel (1 world, 2 family, 4 private), to whom, when, the text.
         public List<ChatLine> ChatLog = new List<ChatLine>();
         // The role a duel was handed out against (0: none); the chat lines the role reported.
         public long DuelTarget;
@@ -241,9 +241,10 @@ namespace GameServer
             return id;
         }
 
-        // ER_CHAT {channel, des_id, chat_msg, des_name}: world (1) goes to every role in the game, private (4) to its
-        // partner, who must be in the game and not have the speaker on the blacklist (refusals under chatUpdate); the
-        // speaker gets the server's copy (eMsgEventID_ChatMessage), the others eMsgEventID_AddFriend.
+        // ER_CHAT {channel, des_id, chat_msg, des_name}: world (1) goes to every role in the game, family (2) to the
+        // speaker's family members in the game (a role in no family: noExist), private (4) to its partner, who must be in
+        // the game and not have the speaker on the blacklist (refusals under chatUpdate); the speaker gets the server's
+        // copy (eMsgEventID_ChatMessage), the others eMsgEventID_AddFriend.
         static void Chat(Session s, Dictionary<string, object> msg)
         {
             int channel = int.Parse((string)msg["channel"]);
@@ -257,23 +258,26 @@ namespace GameServer
             {
                 Role r = s.Account.Role;
                 Role des = null;
+                Clan clan = channel == 2 ? FamilyHandlers.ClanOf(s.Server.Players, r.ClanId) : null;
                 foreach (Session other in s.Server.Sessions())
                 {
                     if (other == s || !other.InGame || other.Account == null)
                         continue;
-                    if (channel == 1)
+                    if (channel == 1 || clan != null && clan.Members.Exists(m => m.RoleId == other.Account.Role.Id))
                         to.Add(other);
-                    else if (other.Account.Role.Id == desId)
+                    else if (channel != 2 && other.Account.Role.Id == desId)
                     {
                         to.Add(other);
                         des = other.Account.Role;
                     }
                 }
-                if (channel != 1 && des == null)
+                if (channel == 2 && clan == null)
+                    result = eMsgResponseType.noExist;
+                else if (channel != 1 && channel != 2 && des == null)
                     result = eMsgResponseType.roleOffline;
                 else if (des != null && des.Blacklist.Contains(r.Id))
                     result = eMsgResponseType.inOtherBlack;
-                else if (channel != 1 && channel != 4)
+                else if (channel != 1 && channel != 2 && channel != 4)
                     result = eMsgResponseType.illegalParams;
                 if (result == eMsgResponseType.success)
                     r.ChatLog.Add(new ChatLine { Channel = channel, DesId = desId, Time = now, Text = text });

@@ -3,6 +3,7 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Tasks = System.Threading.Tasks;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -91,20 +92,49 @@ public class SocialJobTests : PlayerRun
     }
 
     // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
-    // and the server keeps what was said.
+    // and the server keeps what was said. On the family page a role in no family gets the chat refusal of its own; in a
+    // family, its line reaches the member in the game.
     [Fact]
     public void AWorldMessageComesBackFiltered()
     {
         World((me, other) => { });
+        const string family = "click Message(Clone)/Chat\nwait 1\ncheck Tab3 on\nwait 1\n";
 
-        string output = Play("click Message(Clone)/Chat\nwait 1\ntype Input Hello idiot\nclick SendBtn\nwait 1s\nshow");
+        string output = Play("click Message(Clone)/Chat\nwait 1\ntype Input Hello idiot\nclick SendBtn\nwait 1s\nshow\n" +
+            "check Tab3 on\nwait 1\ntype Input Anyone here\nclick SendBtn\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerName <dfLabel> \"Socialite\"", shown[1]);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Hello **\"", shown[1]);
+        string tip = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(GameRun.Repo, "Resources", "Config", "json_config",
+            "tip_string.json")))[((int)eMsgRequestType.chatUpdate).ToString()][((int)eMsgResponseType.noExist).ToString()];
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + tip + "\"", shown[2]);
         Stand.ChatLine line = Assert.Single(Saved().ChatLog);
         Assert.Equal(1, line.Channel);
         Assert.Equal("Hello idiot", line.Text);
+
+        Stand.Players players = Stand.Players.Load(state);
+        Stand.Clan clan = new Stand.Clan { Id = 1, Name = "Kin" };
+        foreach (Stand.Role r in new[] { players.Accounts["social"].Role, players.Accounts["other"].Role })
+        {
+            clan.Members.Add(new Stand.ClanMember { RoleId = r.Id });
+            r.ClanId = clan.Id;
+        }
+        players.Clans.Add(clan);
+        players.Save(state);
+        Stand.Server server = new Stand.Server(state);
+        server.Start(0);
+        string port = server.Port.ToString();
+        Tasks.Task<string> member = Tasks.Task.Run(() => GameRun.Run(GameRun.Login("other", "pw1234") + "wait 6s\n" + family + "wait 25s\nshow",
+            null, null, "--no-server", "--port", port));
+        for (int i = 0; i < 300 && !server.Sessions().Exists(x => x.InGame); i++) System.Threading.Thread.Sleep(100);
+        GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + family + "type Input Anyone here\nclick SendBtn\nwait 1s", data, null,
+            "--no-server", "--port", port);
+        output = member.Result;
+        server.Stop();
+
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerName <dfLabel> \"Socialite\"", output);
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Anyone here\"", output);
     }
 
     // Job 57: the search finds the other player, the card adds it as a friend; a signature over 60 characters is
