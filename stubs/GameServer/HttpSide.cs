@@ -122,13 +122,13 @@ namespace GameServer
         }
 
         // The remote server list (any platform's), as LoginSetting.JasonToServerInfo reads it: the one server the stand-in
-        // knows, itself (id 1, as the host's local list has it).
+        // knows, itself (id 1 and the name the host's local list gives it: the same every run, whatever the port).
         string ServerList()
         {
             Dictionary<string, object> notice = new Dictionary<string, object> { { "Title", "" }, { "Content", "" }, { "Team", "" }, { "Date", "" } };
             return JsonSerializer.Serialize(new[] { new Dictionary<string, object>
             {
-                { "ID", 1 }, { "Name", "127.0.0.1:" + server.Port }, { "IP", "127.0.0.1" }, { "Port", server.Port }, { "Status", 1 },
+                { "ID", 1 }, { "Name", "127.0.0.1" }, { "IP", "127.0.0.1" }, { "Port", server.Port }, { "Status", 1 },
                 { "Status_Name", "" }, { "Pri", 1 }, { "Version", 0 }, { "Notice", notice },
             } });
         }

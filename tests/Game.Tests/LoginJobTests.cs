@@ -47,30 +47,38 @@ public class LoginJobTests : PlayerRun
     }
 
     // Job 7: the list the stand-in's HTTP side serves refreshes the local entry of its server (whose port here has no
-    // server) and is logged in to; nothing is missing on the way.
+    // server) and is logged in to; nothing is missing on the way. The next run's server, on another port, keeps its name:
+    // the recent server's row shows it as the list does.
     [Fact]
     public void TheServedServerListIsShownAndLoggedInTo()
     {
+        string output = Served("wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\nshow\nclick LoginButton\nwait 4s\nshow");
+
+        Assert.Contains("CurAreaPanel/Name <dfLabel> \"127.0.0.1\"", output);
+        Assert.Contains("== shown: scene FirstScene", output);
+        Assert.DoesNotContain("404", output);
+        string[] shown = Served("wait 3s\nclick CurAreaPanel\nshow").Split("== shown:");
+        Assert.Contains("ServerItem(Clone)/Name <dfLabel> \"127.0.0.1\"", shown[1]);
+        Assert.DoesNotContain("127.0.0.1:", shown[1]);
+    }
+
+    // A run against a server stand-in on a new port, whose HTTP side serves the server list.
+    string Served(string script)
+    {
         Stand.Server server = new Stand.Server(state);
         server.Start(0);
-        int port = server.Port, httpPort = GameRun.FreePort();
+        int httpPort = GameRun.FreePort();
         Stand.HttpSide http = new Stand.HttpSide(server);
         http.Start(httpPort);
-        string output;
         try
         {
-            output = GameRun.Run("wait 3s\ncheck CheckBox on\nclick Confirm\nwait 1\nshow\nclick LoginButton\nwait 4s\nshow", data, null,
-                "--no-server", "--port", GameRun.FreePort().ToString(), "--http-port", httpPort.ToString());
+            return GameRun.Run(script, data, null, "--no-server", "--port", GameRun.FreePort().ToString(), "--http-port", httpPort.ToString());
         }
         finally
         {
             http.Stop();
             server.Stop();
         }
-
-        Assert.Contains("CurAreaPanel/Name <dfLabel> \"127.0.0.1:" + port + "\"", output);
-        Assert.Contains("== shown: scene FirstScene", output);
-        Assert.DoesNotContain("404", output);
     }
 
     static string Server(int id, string name)
