@@ -32,6 +32,13 @@ public class SocialJobTests : PlayerRun
         return players;
     }
 
+    // The hint the client shows for a refusal: tip_string's text for the request and response types.
+    static string Tip(eMsgRequestType request, eMsgResponseType response)
+    {
+        string file = Path.Combine(GameRun.Repo, "Resources", "Config", "json_config", "tip_string.json");
+        return (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))[((int)request).ToString()][((int)response).ToString()];
+    }
+
     static Stand.Mail Mail(long id, string body, string icon = "0", long srcId = 0)
     {
         return new Stand.Mail { Id = id, Body = body, ShowIcon = icon, SrcId = srcId, RecvTime = Stand.Players.Now() - 60 * id };
@@ -68,7 +75,8 @@ public class SocialJobTests : PlayerRun
     }
 
     // Job 55: a service agent's reply to the player's question comes with it among the mails; its rating is kept and the
-    // stars go. The box opens its first row, the question, and reading it is no missing mail (no hint).
+    // stars go. The box opens its first row, the question, and reading it is no missing mail (no hint); so too with a
+    // question asked from the service screen, in the box from its next opening.
     [Fact]
     public void AServiceReplyIsRated()
     {
@@ -81,7 +89,10 @@ public class SocialJobTests : PlayerRun
         });
 
         string output = Play("click Message(Clone)/Email\nwait 1\ncheck EmailCheckBoxFour on\nwait 1\nclick EmailLeftPanelSlot(Clone)\nwait 1\nshow\n" +
-            "click StarIcon4\nwait 1s\nshow");
+            "click StarIcon4\nwait 1s\nshow\nclick EmailCloseBtn\nclick \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoServiceButton\nwait 1\n" +
+            "click MAIN_serviceQuestionButton\nwait 1\ntype \"MAIN_serviceQuestionPanel(Clone)/QuestionInputText\" Still-waiting\nclick QuestionSubmitBtn\n" +
+            "wait 1s\nclick MAIN_serviceCloseButton\nclick MAIN_playerInfoCloseButton\nclick Message(Clone)/Email\nwait 1s\nclick EmailCloseBtn\n" +
+            "click Message(Clone)/Email\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"It is on its way.\"", shown[1]);
@@ -89,6 +100,8 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("QuestionFeedbackPanel(Clone)/StarIcon4 <dfSprite>", shown[1]);
         Assert.DoesNotContain("QuestionFeedbackPanel(Clone)", shown[2]);
         Assert.Equal(4, Saved().Questions[0].Replies[0].UserPoint);
+        Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"Still-waiting\"", shown[3]);
+        Assert.DoesNotContain(Tip(eMsgRequestType.receiptMailList, eMsgResponseType.noMail), shown[3]);
     }
 
     // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
@@ -106,9 +119,7 @@ public class SocialJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerName <dfLabel> \"Socialite\"", shown[1]);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Hello **\"", shown[1]);
-        string tip = (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(GameRun.Repo, "Resources", "Config", "json_config",
-            "tip_string.json")))[((int)eMsgRequestType.chatUpdate).ToString()][((int)eMsgResponseType.noExist).ToString()];
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + tip + "\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Tip(eMsgRequestType.chatUpdate, eMsgResponseType.noExist) + "\"", shown[2]);
         Stand.ChatLine line = Assert.Single(Saved().ChatLog);
         Assert.Equal(1, line.Channel);
         Assert.Equal("Hello idiot", line.Text);
