@@ -3,6 +3,7 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Tasks = System.Threading.Tasks;
 using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
@@ -29,6 +30,13 @@ public class SocialJobTests : PlayerRun
         setup(me, other);
         players.Save(state);
         return players;
+    }
+
+    // The hint the client shows for a refusal: tip_string's text for the request and response types.
+    static string Tip(eMsgRequestType request, eMsgResponseType response)
+    {
+        string file = Path.Combine(GameRun.Repo, "Resources", "Config", "json_config", "tip_string.json");
+        return (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))[((int)request).ToString()][((int)response).ToString()];
     }
 
     static Stand.Mail Mail(long id, string body, string icon = "0", long srcId = 0)
@@ -67,7 +75,8 @@ public class SocialJobTests : PlayerRun
     }
 
     // Job 55: a service agent's reply to the player's question comes with it among the mails; its rating is kept and the
-    // stars go.
+    // stars go. The box opens its first row, the question, and reading it is no missing mail (no hint); so too with a
+    // question asked from the service screen, in the box from its next opening.
     [Fact]
     public void AServiceReplyIsRated()
     {
@@ -80,30 +89,63 @@ public class SocialJobTests : PlayerRun
         });
 
         string output = Play("click Message(Clone)/Email\nwait 1\ncheck EmailCheckBoxFour on\nwait 1\nclick EmailLeftPanelSlot(Clone)\nwait 1\nshow\n" +
-            "click StarIcon4\nwait 1s\nshow");
+            "click StarIcon4\nwait 1s\nshow\nclick EmailCloseBtn\nclick \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoServiceButton\nwait 1\n" +
+            "click MAIN_serviceQuestionButton\nwait 1\ntype \"MAIN_serviceQuestionPanel(Clone)/QuestionInputText\" Still-waiting\nclick QuestionSubmitBtn\n" +
+            "wait 1s\nclick MAIN_serviceCloseButton\nclick MAIN_playerInfoCloseButton\nclick Message(Clone)/Email\nwait 1s\nclick EmailCloseBtn\n" +
+            "click Message(Clone)/Email\nwait 1\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"It is on its way.\"", shown[1]);
+        Assert.DoesNotContain("TipText(Clone)", shown[1]);
         Assert.Contains("QuestionFeedbackPanel(Clone)/StarIcon4 <dfSprite>", shown[1]);
         Assert.DoesNotContain("QuestionFeedbackPanel(Clone)", shown[2]);
         Assert.Equal(4, Saved().Questions[0].Replies[0].UserPoint);
+        Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"Still-waiting\"", shown[3]);
+        Assert.DoesNotContain(Tip(eMsgRequestType.receiptMailList, eMsgResponseType.noMail), shown[3]);
     }
 
     // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
-    // and the server keeps what was said.
+    // and the server keeps what was said. On the family page a role in no family gets the chat refusal of its own; in a
+    // family, its line reaches the member in the game.
     [Fact]
     public void AWorldMessageComesBackFiltered()
     {
         World((me, other) => { });
+        const string family = "click Message(Clone)/Chat\nwait 1\ncheck Tab3 on\nwait 1\n";
 
-        string output = Play("click Message(Clone)/Chat\nwait 1\ntype Input Hello idiot\nclick SendBtn\nwait 1s\nshow");
+        string output = Play("click Message(Clone)/Chat\nwait 1\ntype Input Hello idiot\nclick SendBtn\nwait 1s\nshow\n" +
+            "check Tab3 on\nwait 1\ntype Input Anyone here\nclick SendBtn\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerName <dfLabel> \"Socialite\"", shown[1]);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Hello **\"", shown[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Tip(eMsgRequestType.chatUpdate, eMsgResponseType.noExist) + "\"", shown[2]);
         Stand.ChatLine line = Assert.Single(Saved().ChatLog);
         Assert.Equal(1, line.Channel);
         Assert.Equal("Hello idiot", line.Text);
+
+        Stand.Players players = Stand.Players.Load(state);
+        Stand.Clan clan = new Stand.Clan { Id = 1, Name = "Kin" };
+        foreach (Stand.Role r in new[] { players.Accounts["social"].Role, players.Accounts["other"].Role })
+        {
+            clan.Members.Add(new Stand.ClanMember { RoleId = r.Id });
+            r.ClanId = clan.Id;
+        }
+        players.Clans.Add(clan);
+        players.Save(state);
+        Stand.Server server = new Stand.Server(state);
+        server.Start(0);
+        string port = server.Port.ToString();
+        Tasks.Task<string> member = Tasks.Task.Run(() => GameRun.Run(GameRun.Login("other", "pw1234") + "wait 6s\n" + family + "wait 25s\nshow",
+            null, null, "--no-server", "--port", port));
+        for (int i = 0; i < 300 && !server.Sessions().Exists(x => x.InGame); i++) System.Threading.Thread.Sleep(100);
+        GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + family + "type Input Anyone here\nclick SendBtn\nwait 1s", data, null,
+            "--no-server", "--port", port);
+        output = member.Result;
+        server.Stop();
+
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerName <dfLabel> \"Socialite\"", output);
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Anyone here\"", output);
     }
 
     // Job 57: the search finds the other player, the card adds it as a friend; a signature over 60 characters is
