@@ -451,17 +451,25 @@ namespace GameServer
         {
             Role r = s.Account.Role;
             Dictionary<string, object> collected = new Dictionary<string, object>(), sets = new Dictionary<string, object>();
+            Dictionary<string, object> equips = new Dictionary<string, object>(), talismans = new Dictionary<string, object>();
             lock (s.Server.Players.Lock)
             {
                 foreach (int type in r.CollectedCorteges)
                     collected[type.ToString()] = 1;
+                // The equipment and talismans the role holds (in the bag or worn), by type (item_base mainType 2, 3).
+                foreach (BagItem item in r.Bag)
+                {
+                    int main = Config.Int(Config.Item(item.TypeId), "mainType");
+                    if (main == (int)ItemMainType.equip) equips[item.TypeId.ToString()] = 1;
+                    else if (main == (int)ItemMainType.tailisman) talismans[item.TypeId.ToString()] = 1;
+                }
                 for (int set = 1; set <= HeroConfig.Json("combine_prize").GetArrayLength(); set++)
                     sets[set.ToString()] = CombineStatus(r, set);
             }
             s.SendCommon(eMsgRequestType.eRT_Tujian_Enter, eMsgResponseType.success, new Dictionary<string, object>
             {
-                { "cortege_list", collected }, { "protect_id_list", new Dictionary<string, object>() }, { "equip_list", new Dictionary<string, object>() },
-                { "talisman_list", new Dictionary<string, object>() }, { "combine_status_list", sets },
+                { "cortege_list", collected }, { "protect_id_list", new Dictionary<string, object>() }, { "equip_list", equips },
+                { "talisman_list", talismans }, { "combine_status_list", sets },
             });
         }
 

@@ -190,19 +190,24 @@ public class HeroJobTests : PlayerRun
     }
 
     // Job 31: the collection book lists the heroes by era (the sanguo tab its own); a completed set's prize is taken once;
-    // the equipment tab pages the equipment.
+    // the equipment tab pages the equipment, the talisman tab the talismans, the ones held in colour.
     [Fact]
     public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
     {
-        Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); });
+        Player((p, r) => { Hero(p, r, Guan); Hero(p, r, Zhang, 8); Bag(p, r, Sword, 1); Bag(p, r, 3061001, 1); });
 
-        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nclick sanguo\nwait 1\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s\nshow\nclick EquipmentTab\nwait 1s");
+        string output = Run(state, "hero", "click CollectorBtn\nwait 1s\nclick sanguo\nwait 1\nshow\nclick CombineTab\nwait 1s\nclick TuJianShouJiBtn\nwait 1s\nshow\nclick EquipmentTab\nwait 1s\nshow\nclick fabao\nwait 1");
 
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013001") + "\"", output);
         Assert.Contains("TuJianCombinePicNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.DoesNotContain("TuJianShouJiBtn", output.Split("== shown:")[2]);
-        Assert.Contains("TuJianEquipment/BottomPanel/PageIndexLabel <dfLabel> \". 1/2 .\"", Last(output));
+        string[] shown = output.Split("== shown:");
+        Assert.Contains("TuJianEquipment/BottomPanel/PageIndexLabel <dfLabel> \". 1/2 .\"", shown[3]);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", shown[3]);
+        Assert.DoesNotContain("TuJianHeroDesSlotPic2 <dfSprite> [gray]", shown[3]);
+        Assert.Contains("TuJianHeroDesSlotPic3 <dfSprite> [gray]", shown[3]);
+        Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("ITEM_NAME_3061001") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(new[] { 1 }, role.TakenCombinePrizes);
         Assert.Equal(50000 + 5000, role[Prop.silverCoin]);
