@@ -66,9 +66,9 @@ public class CheckUIHandle : MonoBehaviour
         // days 8 to 14.
         int checkin_mouth_index = (checkin_count - 1) / 7;
         JArray pArr_Mouth = JSONConfigManager.GetArrayConfigData("checkin_prize");
-        // The result is true when the prize table has no more entries than the end of the current
-        // week block, e.g. 14 entries with index 1 gives 14 <= 14.
-        if (pArr_Mouth.Count <= ((checkin_mouth_index + 1) * 7))
+        // The result is true when the prize table ends before the end of the current week block,
+        // e.g. 14 entries with index 1 gives 14 < 14, false: the week's 7 rows are all there.
+        if (pArr_Mouth.Count < ((checkin_mouth_index + 1) * 7))
         {//自动签到保证该判断有效
             return true;
         }

@@ -120,6 +120,7 @@ public class ActivityJobTests : PlayerRun
     }
 
     // Job 78: a VIP2 role checks in on day 16, a VIP day of the third week: its silver, and the slot offers the VIP's second take.
+    // Its check-ins go on to day 28 (the VIP days' second takes left); on day 29 the fifth week opens and checks in.
     [Fact]
     public void CheckinOnAVipDayOffersTheVipTake()
     {
@@ -131,6 +132,23 @@ public class ActivityJobTests : PlayerRun
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(16, r.CheckinCount);
         Assert.Equal(50000 + 16000, r[Prop.silverCoin]);
+
+        Stand.Players w = World();
+        r = w.Accounts["player"].Role;
+        r.CheckinCount = 28;
+        r.CheckinTime = Stand.Players.Now() - 86400;
+        for (int day = 18; day <= 28; day += 2) r.CheckinPrize[day] = 1;
+        w.Save(state);
+        output = Play("click huodong\nwait 1s\nshow\nclick QianDaoSlotBtn\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("QianDaoSlotNumLabel <dfLabel> \"" + string.Format(Str("checkin_time_text"), 29) + "\"", shown[1]);
+        Assert.Contains("QianDaoSlotNumLabel <dfLabel> \"" + string.Format(Str("checkin_time_text"), 35) + "\"", shown[1]);
+        Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"29\"", shown[2]);
+        Assert.Contains("QianDaoChiZhiYiHengNumber <dfLabel> \"1\"", shown[2]);
+        r = World().Accounts["player"].Role;
+        Assert.Equal(29, r.CheckinCount);
+        Assert.Equal(50000 + 16000 + 29000, r[Prop.silverCoin]);
     }
 
     // Job 79: the level gifts' page opens the hall at level 20 (the level 6 gift taken); the level 10 gift is taken (its gold, the row
