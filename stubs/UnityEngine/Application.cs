@@ -107,9 +107,10 @@ namespace UnityEngine
                         else if (g.AddComponent(type) == null) Debug.LogError(file + ": no component " + type);
                 open.Add(new KeyValuePair<int, GameObject>(depth, g));
             }
-            // "field=Child": a component's field (a serialized reference) set to the component of the field's type on the named
-            // child, else on the named ancestor; "Width=600", "IsVisible=false", "TweenName=a": a component's number, flag or
-            // string property set to the value (a control saved hidden: IsVisible=false).
+            // "field=Child": a component's field or property (a serialized reference) set to the component of its type on the
+            // named child, else on the named ancestor or at a path under it ("TabPages=RootPanel/RightPanel"); "Width=600",
+            // "IsVisible=false", "TweenName=a": a component's number, flag or string property set to the value (a control saved
+            // hidden: IsVisible=false).
             foreach (KeyValuePair<GameObject, string> link in links)
             {
                 string[] parts = link.Value.Split('=');
@@ -118,8 +119,12 @@ namespace UnityEngine
                     System.Reflection.FieldInfo f = c.GetType().GetField(parts[0]);
                     System.Reflection.PropertyInfo p = c.GetType().GetProperty(parts[0]);
                     Transform child = link.Key.transform.Find(parts[1]);
-                    for (Transform up = link.Key.transform; child == null && up != null; up = up.parent) if (up.name == parts[1]) child = up;
+                    for (Transform up = link.Key.transform; child == null && up != null; up = up.parent)
+                        if (up.name == parts[1]) child = up;
+                        else if (parts[1].StartsWith(up.name + "/")) child = up.Find(parts[1].Substring(up.name.Length + 1));
                     if (f != null && child != null) f.SetValue(c, child.gameObject.GetComponent(f.FieldType));
+                    else if (p != null && child != null && typeof(Component).IsAssignableFrom(p.PropertyType))
+                        p.SetValue(c, child.gameObject.GetComponent(p.PropertyType));
                     else if (p != null && (p.PropertyType == typeof(float) || p.PropertyType == typeof(bool) || p.PropertyType == typeof(string)))
                         p.SetValue(c, Convert.ChangeType(parts[1], p.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
                 }

@@ -154,20 +154,25 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("SPRING202601", role.UsedCoupons);
     }
 
-    // Job 19: the profile opens the titles; the exam's title (round 2 passed) is activated and kept as the role's.
+    // Job 19: the profile opens the titles; the exam's title (round 2 passed) is activated and kept as the role's; then the
+    // Granary tab's page shows the family guard's title (the family's honour 150: title 101), which is activated in its place.
     [Fact]
     public void TheProfileActivatesTheExamsTitle()
     {
-        Player(25, r => r.ExamTitle = 2);
+        Player(25, r => { r.ExamTitle = 2; r.ClanId = 1; }, w => w.Clans.Add(new Stand.Clan { Id = 1, Name = "Wolves", GuardHonour = 150,
+            Members = { new Stand.ClanMember { RoleId = w.Accounts["citizen"].Role.Id, Rank = 4 } } }));
 
         string output = Play("click \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoTitleButton\nwait 1s\nshow\n" +
-            "click NameSysInfo(Clone)/Button 1\nwait 1s\nshow");
+            "click NameSysInfo(Clone)/Button 1\nwait 1s\nshow\nclick NameLeftItem(Clone) 2\nwait 1\nshow\nclick NameSysInfo(Clone)/Button 1\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.Contains("NameSysInfo(Clone)/DesLabel <dfLabel> \"" + Str("title_desc_2") + "\"", shown[1]);
         Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"" + Str("activate") + "\"", shown[1]);
         Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"" + Str("activated") + "\"", shown[2]);
-        Assert.Equal(2, Saved()[Prop.curTitleID]);
+        Assert.Contains("NameSysInfo(Clone)/DesLabel <dfLabel> \"" + Str("title_desc_101") + "\"", shown[3]);
+        Assert.DoesNotContain(Str("title_desc_2"), shown[3]);
+        Assert.Contains("NameSysInfo(Clone)/Button <dfButton> \"" + Str("activated") + "\"", shown[4]);
+        Assert.Equal(101, Saved()[Prop.curTitleID]);
     }
 
     // Job 19's rules: a code must have 12 characters, must be the role's and is taken once.
