@@ -214,14 +214,18 @@ public static class SourceUtil
 	}
 
 
-	public static void OnSwitchShop(int mainIndex, int subIndex, int level)
+	public static void OnSwitchShop(int mainIndex, int subIndex, int level, dfControl source)
 	{
 		if (GameData.PlayerLevel < level)
 		{
 			CommonUtil.DisplayHint(CommonUtil.Strcat(StrDict.GetStr("activity_less_level"), level));
 			return;
 		}
-		ShopUnionUIHandle.Create(MainUIHandle.Instance.gameObject);
+		// The hub opens on the screen the source row is on (its top control), which the player sees;
+		// the main city may be hidden under another view.
+		dfControl top = source;
+		while (top.Parent != null) top = top.Parent;
+		ShopUnionUIHandle.Create(top.gameObject);
 	}
 
 
@@ -242,7 +246,7 @@ public static class SourceUtil
 				OnSwitchActivity(targetData.MainIndex, targetData.SubIndex, targetData.Level);
 				break;
 			case eSourceType.eSourceType_Shop:
-				OnSwitchShop(targetData.MainIndex, targetData.SubIndex, targetData.Level);
+				OnSwitchShop(targetData.MainIndex, targetData.SubIndex, targetData.Level, control);
 				break;
 			default:
 				Print.Ef("错误的产出类型:[{0}]", targetData.OutputType);

@@ -260,7 +260,8 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("TollgateView/TollgatePanel(Clone)/RootPanel/Scroll/SubLevelContainer(Clone)", shown[2]);
     }
 
-    // Job 41: a source row naming a shop (110022074's, from the recommended team's hero) opens the shop hub.
+    // Job 41: a source row naming a shop (110022074's, from the recommended team's hero) opens the shop hub on the popup; from
+    // the hero list's shards tab (the main city hidden under it) the hub opens where the player sees it too.
     [Fact]
     public void AShopSourceRowOpensTheShopHub()
     {
@@ -269,7 +270,13 @@ public class ItemJobTests : PlayerRun
         string[] shown = Shown(Play("click TuiJian\nwait 1s\nclick HeroIcon3\nwait 2\nclick HeroSourcePanel/shop/0\nwait 2\nshow"));
 
         Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
-        Assert.Contains("RootPanel/ShopUnionPanel(Clone) <dfPanel>", shown[1]);
+        Assert.Contains("HeroSourceUIPanel(Clone)/ShopUnionPanel(Clone) <dfPanel>", shown[1]);
+
+        Stand.Players players = Stand.Players.Load(state);
+        players.Accounts[Account].Role.CortegeDebris[110022074] = 5;
+        players.Save(state);
+        shown = Shown(Play("click hero\nwait 1s\ncheck PiecePageCheckBox on\nwait 2\nclick HeroRightBtn\nwait 2\nclick HeroSourcePanel/shop/0\nwait 2\nshow"));
+        Assert.Contains("HeroSourceUIPanel(Clone)/ShopUnionPanel(Clone) <dfPanel>", shown[1]);
     }
 
     // The server refuses what the player can't pay for with the refusal's tip, and changes nothing.
