@@ -56,6 +56,8 @@ public class SocialJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("EmailInfoContentLabel <dfLabel> \"A gift for you\"", shown[1]);
+        Assert.Contains("EmailLeftSlotLabelOne <dfLabel> \"" + Str("system_with_attach") + "\"", shown[1]);
+        Assert.Contains("EmailLeftSlotLabelOne <dfLabel> \"" + Str("system") + "\"", shown[1]);
         Assert.Contains("AttachDesNumber <dfLabel> \"x500\"", shown[1]);
         Assert.Contains("PriceMoreThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
         Assert.Contains("PriceMoreThanFourPanel(Clone)/ListPanel/PriceItemPanel(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_1090002") + "\"", shown[2]);
@@ -84,6 +86,8 @@ public class SocialJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"It is on its way.\"", shown[1]);
+        Assert.Contains("QuestionSlot(Clone)/TitleLabel <dfLabel> \"" + Str("your_question") + "\"", shown[1]);
+        Assert.Contains("QuestionSlot(Clone)/TitleLabel <dfLabel> \"" + Str("gm_answer") + "\"", shown[1]);
         Assert.Contains("QuestionFeedbackPanel(Clone)/StarIcon4 <dfSprite>", shown[1]);
         Assert.DoesNotContain("QuestionFeedbackPanel(Clone)", shown[2]);
         Assert.Equal(4, Saved().Questions[0].Replies[0].UserPoint);
@@ -124,6 +128,8 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[1]);
         Assert.Contains("SHEJIAO_cardName <dfLabel> \"Friendly\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("add_friend_success") + "\"", shown[1]);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"" + Str("already_added") + "\" [disabled]", shown[1]);
+        Assert.Contains("SHEJIAO_infoSign <dfLabel> \"" + Str("nosignature") + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sign_too_long") + "\"", shown[2]);
         Assert.Contains("SHEJIAO_infoSign <dfLabel> \"Hi there\"", shown[3]);
         Stand.Role role = Saved();
@@ -155,10 +161,10 @@ public class SocialJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Buy gold here\"", shown[1]);
         Assert.Contains("SHEJIAO_menuPanel(Clone)/SHEJIAO_menuName <dfLabel> \"Friendly\"", shown[1]);
-        Assert.Contains("SHEJIAO_menuAddfriend <dfButton> \"removefriend\"", shown[1]);
+        Assert.Contains("SHEJIAO_menuAddfriend <dfButton> \"" + Str("removefriend") + "\"", shown[1]);
         Assert.Contains("ShowTextCommon <dfLabel> \"" + string.Format(Str("report_tip"), "Friendly") + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("report_sucess"), "Friendly") + "\"", shown[3]);
-        Assert.Contains("SHEJIAO_menuAddblacklist <dfButton> \"already_black\" [disabled]", shown[3]);
+        Assert.Contains("SHEJIAO_menuAddblacklist <dfButton> \"" + Str("already_black") + "\" [disabled]", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("already_black") + "\"", shown[4]);
         Stand.Role role = Saved();
         Assert.Equal(new[] { friendId }, role.Blacklist);
@@ -204,8 +210,8 @@ public class SocialJobTests : PlayerRun
         string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nshow\n" +
             "click SHEJIAO_cardAddfriend\nwait 1s\nshow\nclick SHEJIAO_cardAddblacklist\nwait 1s\nclick SHEJIAO_cardCloseButton\ncheck SHEJIAO_BlackCheckbox on\nwait 1\nshow");
         string[] shown = Shown(output);
-        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"removefriend\"", shown[1]);
-        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"already_removed\" [disabled]", shown[2]);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"" + Str("removefriend") + "\"", shown[1]);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"" + Str("already_removed") + "\" [disabled]", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("remove_success") + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("add_black_list_success") + "\"", shown[3]);
         Assert.Contains("SHEJIAO_blacklistContent/SHEJIAO_rowPanel(Clone)/SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[3]);
