@@ -56,6 +56,7 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("ContextPanel_1/ScrollPanel/OneFamilyInfoPanel(Clone)/NameLabel <dfLabel> \"Wolves(ID1)\"", shown[1]);
         Assert.Contains("OneFamilyInfoPanel(Clone)/CountLabel <dfLabel> \"" + Str("family_member_count") + ":1/30\"", shown[1]);
+        Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("apply") + "\"", shown[1]);
         Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("cancel") + "\"", shown[2]);
         Assert.Contains("OneFamilyInfoPanel(Clone)/Button <dfButton> \"" + Str("apply") + "\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("family_create_desc1") + "\"", shown[4]);
@@ -107,6 +108,11 @@ public class FamilyJobTests : PlayerRun
             "click Button_3\nshow\nclick oneApplymemberPanel(Clone)/Button1\nwait 1s\nclick Button_1\nshow", null, state));
 
         Assert.Contains("ContextPanel_3/ScrollPanel/oneApplymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[1]);
+        Assert.Contains("oneApplymemberPanel(Clone)/Button1 <dfButton> \"" + Str("family_apply_agree") + "\"", shown[1]);
+        Assert.Contains("oneApplymemberPanel(Clone)/Button2 <dfButton> \"" + Str("family_apply_refuse") + "\"", shown[1]);
+        Assert.Contains("MainPanel/Button_1 <dfButton> \"" + Str("family_member_count") + "\"", shown[1]);
+        Assert.Contains("MainPanel/Button_2 <dfButton> \"" + Str("family_hall_log") + "\"", shown[1]);
+        Assert.Contains("MainPanel/Button_3 <dfButton> \"" + Str("family_hall_apply") + "\"", shown[1]);
         Assert.Contains("ContextPanel_1/ScrollPanel/oneFamilymemberPanel(Clone)/name <dfLabel> \"Famer\"", shown[2]);
         Assert.DoesNotContain("oneApplymemberPanel(Clone)", shown[2]);
         Stand.Players saved = Saved();
@@ -140,7 +146,7 @@ public class FamilyJobTests : PlayerRun
             "click oneFamilymemberPanel(Clone)/ManageButton 2\nclick ManagePanel(Clone)/Button3\n" + confirm + "show\n" +
             "click oneFamilymemberPanel(Clone)/ManageButton 1\n" + confirm + "click oneFamilymemberPanel(Clone)/ManageButton 1\n" + confirm + "wait 2s\nshow");
 
-        Assert.Contains("oneFamilymemberPanel(Clone)/ManageButton <dfButton> \"resign\"", shown[1]);
+        Assert.Contains("oneFamilymemberPanel(Clone)/ManageButton <dfButton> \"" + Str("resign") + "\"", shown[1]);
         Assert.DoesNotContain("oneFamilymemberPanel(Clone)/name <dfLabel> \"bob\"", shown[2]);
         Assert.Contains("scene MainCity", shown[3]);
         Stand.Players saved = Saved();
@@ -291,6 +297,7 @@ public class FamilyJobTests : PlayerRun
 
         string[] shown = Play("wait 4s\nclick shangcheng\nwait 1\nshow\nclick ExchangeBtn1\nwait 1\nclick SureBtn\nwait 1s\nshow\nclick ExchangeBtn2\nwait 1\nshow");
 
+        Assert.Contains("FamilyShop(Clone)/TitlePanel/TitleSprite <dfLabel> \"" + Str("family_shop_title") + "\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"200\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 2\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"" + string.Format(Str("family_limited_shop_need_level"), 2) + "\"", shown[1]);
@@ -320,6 +327,7 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("FamilyPVPView(Clone)/RootPanel/enemyLife <dfLabel> \"20000/20000\"", shown[1]);
         Assert.Contains("FamilyPVPView(Clone)/RootPanel/RemainCount <dfLabel> \"3\"", shown[1]);
+        Assert.Contains("FamilyPVPView(Clone)/RootPanel/enemyName <dfLabel> \"" + Str("family_pvp_enemy_name1") + "\"", shown[1]);
         Stand.Players saved = Saved();
         Stand.Clan wolves = saved.Clans[0];
         long honour = 1 + (20000 - wolves.GuardHp) / 100;
@@ -330,6 +338,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("FamilyPVPView(Clone)/RootPanel/RemainCount <dfLabel> \"2\"", shown[2]);
         Assert.Matches("bossAttackResult/damage <dfRichTextLabel> \"In [0-9]+s you won " + honour + " honour.\"", shown[2]);
         Assert.Contains("FamilyPVPRank(Clone)/TabContextPanel/onePVPRank(Clone)/FamilyName <dfLabel> \"Wolves\"", shown[3]);
+        Assert.Contains("FamilyPVPRank(Clone)/FamilyTitle <dfLabel> \"" + Str(honour < 100 ? "notavailable" : "title_name_101") + "\"", shown[3]);
     }
 
     // Job 63: an honour prize reached is taken once (silver) and leaves the list; buying an attack past the VIP's limit
@@ -352,6 +361,7 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[1]);
         Assert.Contains("onePVPreward(Clone)/Progress <dfLabel> \"10/5000\"", shown[1]);
+        Assert.Contains("onePVPreward(Clone)/GetReward <dfButton> \"" + Str("lingqu") + "\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("family_pvp_reward_receive") + "\"", shown[2]);
         Assert.DoesNotContain("onePVPreward(Clone)/Progress <dfLabel> \"10/1\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sangumaolu_buy_limit_exceeded") + "\"", shown[3]);
@@ -380,7 +390,9 @@ public class FamilyJobTests : PlayerRun
 
         Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"" + Str("family_limited_shop_not_open_tip_2") + "\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"300\"", shown[1]);
-        Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"open\"", shown[2]);
+        Assert.Contains("FamilyShop(Clone)/TitlePanel/TitleSprite <dfLabel> \"" + Str("family_limited_shop_title") + "\"", shown[1]);
+        Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"" + Str("close") + "\"", shown[1]);
+        Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"" + Str("open") + "\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"" + Str("family_limited_shop_has_bought") + "\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 4\"", shown[2]);
         Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[3]);
