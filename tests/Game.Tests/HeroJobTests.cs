@@ -110,6 +110,7 @@ public class HeroJobTests : PlayerRun
 
         Assert.Contains("HERO_jinjieCardNumber <dfLabel> \"1/1\"", output);
         Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/success/after <dfLabel> \"+1\"", output);
+        Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/talent_name <dfLabel> \"" + Str("notavailable") + "\"", output);
         Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/num/num1/after <dfLabel> \"1985\"", output);
         Stand.Role role = Saved();
         Stand.Cortege hero = Assert.Single(role.Corteges, c => c.TypeId == Guan);
@@ -142,6 +143,7 @@ public class HeroJobTests : PlayerRun
 
         Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", output);
         Assert.Contains("FateInfoPanel/SlotList/slot1/HeroName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", Last(output));
+        Assert.Contains("FateInfoPanel/SlotList/slot2/property <dfLabel> \"" + Str("armor") + "\"", Last(output));
         Assert.DoesNotContain("AllCortegeList(Clone)", Last(output));
         Assert.DoesNotContain("WaitForServerBasicPanel", Last(output));
         Stand.Role role = Saved();
@@ -375,9 +377,11 @@ public class HeroJobTests : PlayerRun
         Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"5/30\"", shown[1]);
         Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"15/30\"", shown[2]);
         Assert.Contains("MINGJIANG_VisitCount <dfLabel> \"4\"", shown[2]);
+        Assert.Contains("MINGJIANG_CortegePageButton(Clone)/PageName <dfLabel> \"" + Str("sanguo") + "\"", shown[1]);
         Assert.Contains("MINGJIANG_Loyalty <dfLabel> \"Loyalty 2\"", shown[3]);
+        Assert.Contains("minjiang_hintfly2(Clone) <dfLabel> \"" + Str("loyalty_level_up") + "\"", shown[3]);
         Assert.Contains("MINGJIANG_ExpNumber <dfLabel> \"15/40\"", shown[3]);
-        Assert.Contains("minjiang_hintfly(Clone) <dfLabel> \"loyalty_exchange_success\"", shown[4]);
+        Assert.Contains("minjiang_hintfly(Clone) <dfLabel> \"" + Str("loyalty_exchange_success") + "\"", shown[4]);
         Stand.Role role = Saved();
         Assert.Equal(new[] { 2, 15 }, role.Loyalty[110013002]);
         Assert.Equal(new[] { 0, 0 }, role.Loyalty[110013001]);

@@ -128,6 +128,7 @@ public class ItemJobTests : PlayerRun
         Assert.Null(Item(r, 1090002));
         Assert.Empty(r.RefineRolls);
         int row = 0;
+        Assert.Contains("ChoosePanel/AttrPanel/attr0/name <dfLabel> \"" + Str("item_property_" + (int)ItemProp.refineMagicAttackPlus) + "\"", shown[2]);
         foreach (ItemProp p in new[] { ItemProp.refineMagicAttackPlus, ItemProp.refineFinalDamageSubtract, ItemProp.refineVeracityPlus })
             Assert.Contains("ChoosePanel/AttrPanel/attr" + row++ + "/CurValue <dfLabel> \"" + helmet[p] + "\"", shown[2]);
         Assert.Equal(300 + 49 * 30, helmet[ItemProp.maxHpPlus]);
@@ -165,13 +166,15 @@ public class ItemJobTests : PlayerRun
 
         string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick Talisman\nwait 5\nclick InfoPic 1\nwait 5\nclick TabList/UpgradeBtn\n" +
             "click EquipUpgradePanel/UpgradeBtn\nclick AutoUpgradeBtn\nwait 2\nshow\nclick EquipUpgradePanel/UpgradeBtn\nwait 4s\n" +
-            "click TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick CloseBtn\nwait 1s"));
+            "click TabList/RefineBtn\nclick EquipRefinePanel/RefineBtn\nwait 1s\nshow\nclick TabList/DetailBtn\nwait 1\nshow\nclick CloseBtn\nwait 1s"));
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("haimeifangrucailiao") + "\"", shown[1]);
         Assert.Contains("EquipUpgradePanel/ExpAdd <dfLabel> \"100\"", shown[1]);
         Assert.Contains("BasicInfo/name <dfLabel> \"" + Str("ITEM_NAME_3061001") + "\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"2/20\"", shown[2]);
         Assert.Contains("EquipRefinePanel/AttrPanel/value <dfLabel> \"" + Str("talisman_refine_level") + "1", shown[2]);
+        Assert.Contains("suit_attr/skill_1/name <dfLabel> \"" + Str("TALISMAN_TALENT_NAME_1") + "\"", shown[3]);
+        Assert.Contains("suit_attr/skill_1/attr <dfLabel> \"" + Str("talisman_talent_des_1") + "\"", shown[3]);
         Stand.Role r = Saved();
         Stand.BagItem horse = Item(r, 3061001);
         Assert.Equal(2, horse[ItemProp.level]);
@@ -362,6 +365,7 @@ public class ItemJobTests : PlayerRun
             "click HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow\nclick HeroRightBtn 2\nwait 2\nclick HeroSourceUIPanel(Clone)/CloseBtn\nwait 2\nshow"));
 
         Assert.Contains("HERO_yingxiongInfoName <dfLabel> \"" + Str("CORTEGE_NAME_110022074") + "\"", shown[1]);
+        Assert.Contains("HERO_yingxiongInfoCategory <dfLabel> \"" + Str("cortege_category_3") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/tollgate/0/Label <dfLabel> \"" + Str("TOLLGATE_NAME_1021") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/shop/0/Label <dfLabel> \"" + Str("source_name_shop_1") + "\"", shown[1]);
         Assert.Contains("HeroSourcePanel/activity/empty <dfLabel>", shown[1]);
