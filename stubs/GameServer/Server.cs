@@ -69,12 +69,13 @@ namespace GameServer
             Send(eMsgEventID.eMsgPlayerAttributeUpdate, new Dictionary<string, object> { { "id", c.Id }, { "unit_type", (int)ObjectType.cortege }, { "attr_list", attrs } });
         }
 
+        // A write to a connection the client closed (or the server shut) is dropped.
         public void SendRaw(byte[] packet)
         {
             lock (stream)
             {
                 try { stream.Write(packet, 0, packet.Length); }
-                catch (Exception e) when (e is IOException || e is ObjectDisposedException) { }
+                catch (Exception e) when (e is IOException || e is ObjectDisposedException || e is InvalidOperationException) { }
             }
         }
 
