@@ -164,8 +164,8 @@ public class PvpJobTests : PlayerRun
         Player(20, r => r.Activities.Remove(1));
         string[] shown = Play("wait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow");
 
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"challengeable\"", shown[1]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"top_three\"", shown[2]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("challengeable") + "\"", shown[1]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("top_three") + "\"", shown[2]);
         Assert.DoesNotContain("HeroVS(Clone)", shown[2]);
         Assert.Contains("HeroVS(Clone)/PaiMing <dfLabel> \"13\"", shown[3]);
     }

@@ -41,16 +41,16 @@ public class TutorialChainTests : PlayerRun
             "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
         shown = Shown(battle);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"set_off_and_battle\"", shown[1]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("set_off_and_battle") + "\"", shown[1]);
         Assert.Contains("TollgatePanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.Contains("ContentPanel/Content <dfLabel> \"A new hero answered your call. Put him in your lineup.\"", shown[3]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_18\"", shown[4]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_inline_tutorial\"", shown[5]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"add_lineup_tutorial\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("activity_name_18") + "\"", shown[4]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("first_cortege_inline_tutorial") + "\"", shown[5]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("add_lineup_tutorial") + "\"", shown[6]);
         Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"" + Str("CORTEGE_NAME_110013028") + "\"", shown[7]);
         Assert.Contains("HeroList/HeroCell2/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[8]);
         Assert.Contains("UI Root/FightPower(Clone) <dfPanel>", shown[8]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"second_battle_tutorial\"", shown[9]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("second_battle_tutorial") + "\"", shown[9]);
         role = Saved("fighter");
         Assert.Equal(4, role[Prop.mainGuideStep]);
         Assert.True(role.Tollgates[1011].IsPassed);
@@ -124,15 +124,15 @@ public class TutorialChainTests : PlayerRun
         Assert.Contains("hero_jinjie_fixed(Clone)/HeroDetailPanel/success/after <dfLabel> \"+1\"", shown[4]);
         Assert.DoesNotContain("Tutorial_Shade", shown[4]);
         Assert.Contains("Tutorial_NewSkillRoot(Clone)/Tutorial_NewSkill/Tutorial_NewSkillName <dfLabel> \"" + skill + "\"", shown[5]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"slide_tutorial\"", shown[6]);
-        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"drag_tutorial\"", shown[7]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("slide_tutorial") + "\"", shown[6]);
+        Assert.Contains("TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("drag_tutorial") + "\"", shown[7]);
         Assert.Contains("SkillConfigTreePanel(Clone)/Slot3/SlotLabel3 <dfLabel> \"" + skill + "\"", shown[8]);
         Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.1/10\"", shown[9]);
         Assert.Contains("HERO_shengjiRootPanel(Clone)/HERO_shengjiLv <dfLabel> \"Lv.2/10\"", shown[10]);
         Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[10]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[11]);
         Assert.Contains("scene changcheng", shown[12]);
-        Assert.Contains("FightUI(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"autofight_tutorial\"", shown[12]);
+        Assert.Contains("FightUI(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("autofight_tutorial") + "\"", shown[12]);
         Assert.Contains("dengji_box/exp_add <dfLabel> \"+900\"", shown[13]);
         Assert.Contains("Reward_odd(Clone)/reward_name1 <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\\nx1\"", shown[14]);
         Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[15]);
@@ -171,7 +171,7 @@ public class TutorialChainTests : PlayerRun
         Stand.BagItem sword = role.Bag.Find(i => i.TypeId == 2011001);
         long level = sword[Item.level];
         Assert.Contains("ContentPanel/Content <dfLabel> \"Good arms win battles. Strengthen your weapon.\"", shown[1]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"equipment_qianghua\"", shown[2]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("equipment_qianghua") + "\"", shown[2]);
         Assert.Contains("LineupView(Clone)/HeroInfoPanel/EquipList/Equip1/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_2011001") + "\"", shown[3]);
         // Each level costs a stone and 200 silver more than the last (equip_upgrade_base_cost rarity 3) and adds 10 attack.
         Assert.Contains("EquipUpgradePanel/AttrPanel/attr0/CurValue <dfLabel> \"" + (100 + 10 * (level - 1)) + "\"", shown[4]);
@@ -205,17 +205,17 @@ public class TutorialChainTests : PlayerRun
 
         shown = Shown(tavern);
         Assert.Contains("ContentPanel/Content <dfLabel> \"Heroes gather at the tavern. Seek one out.\"", shown[1]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"yingxiongzhaomu\"", shown[2]);
-        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_draw_tutorial\"", shown[3]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("yingxiongzhaomu") + "\"", shown[2]);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("first_cortege_draw_tutorial") + "\"", shown[3]);
         string hero = Regex.Match(shown[4], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
         int price = int.Parse(Regex.Match(shown[4], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
-        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"first_cortege_recruit_tutorial\"", shown[4]);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("first_cortege_recruit_tutorial") + "\"", shown[4]);
         Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"" + hero + "\"", shown[5]);
         Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (gold - price) + "\"", shown[6]);
         string second = Regex.Match(shown[7], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
-        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"tutorial_tip1\"", shown[7]);
-        Assert.Contains("MainCityPanel(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"second_cortege_inline_tutorial\"", shown[8]);
+        Assert.Contains("JiuGuanView(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("tutorial_tip1") + "\"", shown[7]);
+        Assert.Contains("MainCityPanel(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("second_cortege_inline_tutorial") + "\"", shown[8]);
         Assert.Contains("AllCortegeList(Clone)/MainPanel/TabContainer/all/CortegeSlot(Clone)/HeroNameLabel <dfLabel> \"" + hero + "\"", shown[9]);
         Assert.Contains("HeroList/HeroCell3/HeroIcon/levelbg/Label <dfLabel> \"1\"", shown[10]);
         Assert.Contains("HeroInfoPanel/BaseInfo/name <dfLabel> \"" + hero + "\"", shown[10]);
@@ -263,7 +263,7 @@ public class TutorialChainTests : PlayerRun
         Assert.DoesNotContain("StarExchangePanel/Bkg/Exchange3/Got", shown[4]);
         Assert.DoesNotContain("Tutorial_Shade", shown[4]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[5]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_17\"", shown[6]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("activity_name_17") + "\"", shown[6]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[7]);
         Stand.Role role = Stand.Players.Load(state).Accounts["fighter"].Role;
         Assert.Equal(20, role[Prop.mainGuideStep]);
@@ -297,7 +297,7 @@ public class TutorialChainTests : PlayerRun
         Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Army Camp\"", shown[2]);
         Assert.DoesNotContain("Tutorial_Shade", shown[2]);
         Assert.Contains("dengji_box/exp_add <dfLabel> \"+80\"", shown[3]);
-        Assert.Contains("MainCityPanel(Clone)/Tutorial_NewFunctionRoot(Clone)/Tutorial_NewGameplay/Tutorial_NewGameplayName <dfLabel> \"dengjilibao\"", shown[4]);
+        Assert.Contains("MainCityPanel(Clone)/Tutorial_NewFunctionRoot(Clone)/Tutorial_NewGameplay/Tutorial_NewGameplayName <dfLabel> \"" + Str("dengjilibao") + "\"", shown[4]);
         role = Stand.Players.Load(state).Accounts["fighter"].Role;
         Assert.Equal(22, role[Prop.mainGuideStep]);
         Assert.Equal(13, role[Prop.Level]);
@@ -323,11 +323,11 @@ public class TutorialChainTests : PlayerRun
             "show\nclick Tutorial_NewGameplayGoto\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
             "click Tutorial_Trigger\nwait 1s\nshow", null, state);
         string[] shown = Shown(output);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"dengjilibao\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("dengjilibao") + "\"", shown[1]);
         Assert.Contains("LIBAO_RowTitle <dfLabel> \"6" + Str("libao_row_title") + "\"", shown[2]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx1000\"", shown[3]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"daily_check_in\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("daily_check_in") + "\"", shown[4]);
         Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"0\"", shown[5]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
         Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"1\"", shown[6]);
@@ -343,12 +343,12 @@ public class TutorialChainTests : PlayerRun
             "wait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nclick Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 1s\nshow\n" +
             "click Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 6s\nclick Skip\nwait 3s\nshow", null, state);
         shown = Shown(snatch);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"duobaoqibing\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("duobaoqibing") + "\"", shown[1]);
         Assert.Contains("ActivityView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.Contains("SelectPanel/SelectNameLabel <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[3]);
         Assert.Contains("SelectPanel/HaveCountLabel <dfLabel> \"2/3\"", shown[3]);
-        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_item\"", shown[3]);
-        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"duobao_tutorial_select_opponent\"", shown[4]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("duobao_tutorial_select_item") + "\"", shown[3]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("duobao_tutorial_select_opponent") + "\"", shown[4]);
         Assert.Contains("enemy_info/lvnum <dfLabel> \"1\"", shown[5]);
         Assert.Contains("DuoBao_View(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
         Assert.Contains("Reward/Reward_1/Reward_name <dfLabel> \"" + string.Format(Str("getItemName"), Str("ITEM_DEBRIS_NAME_3073004")) + "\"", shown[6]);
@@ -368,13 +368,13 @@ public class TutorialChainTests : PlayerRun
         shown = Shown(last);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[1]);
         Assert.Contains("BeSelectedPanel2(Clone)/HaveCountLabel <dfLabel> \"3/3\"", shown[2]);
-        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"compose_tutorial\"", shown[2]);
+        Assert.Contains("DuoBao_View(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("compose_tutorial") + "\"", shown[2]);
         Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[3]);
-        Assert.Contains("Tutorial_NewGameplay/Title <dfLabel> \"get_new_equipment\"", shown[4]);
+        Assert.Contains("Tutorial_NewGameplay/Title <dfLabel> \"" + Str("get_new_equipment") + "\"", shown[4]);
         Assert.Contains("AllEquipList(Clone)/MainPanel/EquipList/EquipSlot(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[5]);
         Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
         Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[6]);
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[7]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("xinzhaoxianwei") + "\"", shown[7]);
         Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[8]);
         Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
         int price = int.Parse(Regex.Match(shown[8], "Bottom/RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);

@@ -81,7 +81,7 @@ public class TutorialJobTests : PlayerRun
             "click Tutorial_Trigger\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("FightEndFail(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_battle_lose_tip\"", shown[1]);
+        Assert.Contains("FightEndFail(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_battle_lose_tip") + "\"", shown[1]);
         Assert.Contains("FightEndFail(Clone)/Sliced Sprite 1/advice_tip_1 <dfLabel> \"Try again\"", shown[1]);
         Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.Contains("LineupView(Clone)/HeroListPanel/HeroList/HeroCell2/AddHero <dfSprite>", shown[2]);
@@ -126,13 +126,13 @@ public class TutorialJobTests : PlayerRun
             "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_1\"", shown[1]);
-        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_manyi_tip_2\"", shown[2]);
+        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_manyi_tip_1") + "\"", shown[1]);
+        Assert.Contains("Manyi(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_manyi_tip_2") + "\"", shown[2]);
         Assert.Contains("Manyi(Clone)/ManYiPanel/SkillConfigTreePanel(Clone) <dfPanel>", shown[2]);
         Assert.Contains("Manyi(Clone)/ManYiPanel <dfPanel>", shown[3]);
         Assert.DoesNotContain("Tutorial", shown[3]);
-        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"challengeable\"", shown[4]);
-        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"top_three\"", shown[5]);
+        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("challengeable") + "\"", shown[4]);
+        Assert.Contains("HeroRanking(Clone)/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("top_three") + "\"", shown[5]);
         Assert.Contains("HeroRanking(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[6]);
         Assert.Contains("HeroRanking(Clone)/RootPanel/HeroVS(Clone)/FightBtn <dfButton>", shown[6]);
         Assert.Contains("scene gongdian", shown[7]);
@@ -208,12 +208,12 @@ public class TutorialJobTests : PlayerRun
             "click Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nclick Tutorial_Trigger\nwait 1\nshow\nclick Tutorial_Trigger\nwait 1s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"activity_name_22\"", shown[1]);
-        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"GAMEPLAY_TIP_22\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("activity_name_22") + "\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayDesc <dfLabel> \"" + Str("GAMEPLAY_TIP_22") + "\"", shown[1]);
         Assert.Contains("MainManager/MainCityPanel(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.Contains("scene juntuan", shown[3]);
-        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip1\"", shown[3]);
-        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_family_tip5\"", shown[4]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_family_tip1") + "\"", shown[3]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_family_tip5") + "\"", shown[4]);
         Assert.DoesNotContain("Tutorial", shown[5]);
         Stand.Role role = Stand.Players.Load(state).Accounts["pupil"].Role;
         Assert.Equal(22, role[Prop.Level]);
@@ -260,10 +260,10 @@ public class TutorialJobTests : PlayerRun
             "click Tutorial_Trigger\nwait 5\nshow\nclick Tutorial_Trigger\nwait 5\nclick Tutorial_Trigger\nwait 5\nclick Tutorial_Trigger\nwait 5\nshow\nclick Tutorial_Trigger\nwait 1s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_equip_upgrade_tip_1\"", shown[1]);
-        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_equip_upgrade_tip_2\"", shown[2]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_equip_upgrade_tip_1") + "\"", shown[1]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_equip_upgrade_tip_2") + "\"", shown[2]);
         Assert.Contains("EquipRefinePanel", shown[2]);
-        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"extra_equip_upgrade_tip_5\"", shown[3]);
+        Assert.Contains("UI Root/TutorialDialog(Clone)/Dialog <dfLabel> \"" + Str("extra_equip_upgrade_tip_5") + "\"", shown[3]);
         Assert.DoesNotContain("Tutorial", shown[4]);
         Assert.Contains(12, Stand.Players.Load(state).Accounts["pupil"].Role.Activities);
     }
@@ -293,7 +293,7 @@ public class TutorialJobTests : PlayerRun
             "click continue_panel\nwait 3s\nclick ContinuePanel\nwait 3s\nshow\nclick Tutorial_NewGameplayGoto\nwait 2s\nshow\nclick Tutorial_Trigger\nwait 2s\nshow", null, state);
 
         string[] shown = output.Split("== shown:");
-        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"sangumaolu\"", shown[1]);
+        Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"" + Str("sangumaolu") + "\"", shown[1]);
         Assert.Contains("ActivityView(Clone)/RootPanel/BackBtn <dfButton>", shown[2]);
         Assert.Contains("ActivityView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[2]);
         Assert.Contains("SangumaoluView(Clone)/RootPanel/timePanel/timeLeft <dfLabel> \"1/1\"", shown[3]);
