@@ -108,7 +108,7 @@ public class ActivityJobTests : PlayerRun
 
         string output = Play("click huodong\nwait 1s\nshow\nclick QianDaoSlotBtn\nwait 1s\nshow\nclick QianDaoSlotBtn 2\nwait 1\nshow");
         string[] shown = Shown(output);
-        Assert.Contains("QianDaoSlotBtn <dfButton> \"checkin\"", shown[1]);
+        Assert.Contains("QianDaoSlotBtn <dfButton> \"" + Str("checkin") + "\"", shown[1]);
         Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"0\"", shown[1]);
         Assert.Contains("QianDaoYiQianDaoTotalNumberLabel <dfLabel> \"1\"", shown[2]);
         Assert.Contains("QianDaoChiZhiYiHengNumber <dfLabel> \"6\"", shown[2]);
@@ -127,7 +127,7 @@ public class ActivityJobTests : PlayerRun
 
         string output = Play("click huodong\nwait 1s\nclick QianDaoSlotBtn\nwait 1s\nshow");
 
-        Assert.Contains("QianDaoSlotBtn <dfButton> \"recheckin\"", output);
+        Assert.Contains("QianDaoSlotBtn <dfButton> \"" + Str("recheckin") + "\"", output);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(16, r.CheckinCount);
         Assert.Equal(50000 + 16000, r[Prop.silverCoin]);
@@ -281,13 +281,14 @@ public class ActivityJobTests : PlayerRun
             "click SureButton\nclick MEIRI_rewardImage1\nwait 1\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowQianwang <dfButton> \"" + Str("receive_quest_reward") + "\"", shown[1]);
         Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowProgress <dfLabel> \"1/3\"", shown[1]);
+        Assert.Contains("MEIRI_RowPanel(Clone)/MEIRI_RowQianwang <dfButton> \"" + Str("go_to") + "\"", shown[1]);
         Assert.DoesNotContain(Str("DAILY_TASK_NAME_3"), shown[1]);
         Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"100\"", shown[1]);
         Assert.DoesNotContain(Str("DAILY_TASK_NAME_1"), shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Silverx2000\"", shown[2]);
-        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"gift_available\"", shown[2]);
+        Assert.Contains("MEIRI_rewardPanel/MEIRI_rewardLabel1 <dfLabel> \"" + Str("gift_available") + "\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx50\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("gift_received") + "\"", shown[4]);
         Stand.Role r = Saved();
@@ -311,11 +312,11 @@ public class ActivityJobTests : PlayerRun
 
         string output = Play("click ZhuXian\nwait 1s\nshow\nclick MainCourse/MEIRI_RowQianwang\nwait 1s\nshow\nclick SureButton\nclick \"Maincourse_RowPanel(Clone)/MEIRI_RowQianwang\"\nwait 1\nshow");
         string[] shown = Shown(output);
-        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"receive_quest_reward\"", shown[1]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"" + Str("receive_quest_reward") + "\"", shown[1]);
         Assert.Contains("Maincourse_RowPanel(Clone)/MEIRI_RowTitle <dfLabel> \"" + Str("CZ_TASK_NAME_1_1") + "\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"Goldx20\"", shown[2]);
         Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowTitle <dfLabel> \"" + Str("CZ_TASK_NAME_0_2") + "\"", shown[2]);
-        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"go_to\"", shown[2]);
+        Assert.Contains("QuestPanel(Clone)/MainCourse/MEIRI_RowQianwang <dfButton> \"" + Str("go_to") + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("quest_gameplay_unavailable"), 18) + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(1020, r[Prop.goldCoin]);
@@ -357,12 +358,13 @@ public class ActivityJobTests : PlayerRun
         string output = Play("click richanghuodong\nwait 1s\nclick ItemImage 3\nwait 1s\nshow\nclick viewHistoryBtn\nclick startCoundDownBtn\nwait 4s\nshow\nclick answerBtn1\nwait 2s\nclick answerBtn1\nwait 2s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"exam_no_title\"", shown[1]);
+        Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"" + Str("exam_no_title") + "\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("exam_top_no_data") + "\"", shown[2]);
         Assert.Contains("ExamUIPanel(Clone)/examPanel/answer1/answerDes1 <dfLabel> \"Right\"", shown[2]);
         Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurScore <dfLabel> \"2 right: 20 points\"", shown[3]);
         Assert.Contains("ExamUIPanel(Clone)/resultPanel/examCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
         Assert.Contains("ExamUIPanel(Clone)/mainCurTitle <dfLabel> \"Metropolitan graduate\"", shown[3]);
+        Assert.Contains("ExamUIPanel(Clone)/resultPanel/takePrizeBtn <dfButton> \"" + Str("lingqu") + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(3, r.ExamTitle);
         Assert.Equal(20, r.ExamRounds[3][0]);
@@ -487,7 +489,8 @@ public class ActivityJobTests : PlayerRun
         string output = Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 1\nwait 1s\nshow\nclick Goto\nwait 2s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("MaLaChuanCai(Clone)/Content/DescContent <dfRichTextLabel> \"fanbei_desc_content_mlcc\"", shown[1]);
+        Assert.Contains("ItemButton(Clone)/Name <dfLabel> \"" + Str("huodong_page_malachuancai") + "\"", shown[1]);
+        Assert.Contains("MaLaChuanCai(Clone)/Content/DescContent <dfRichTextLabel> \"" + Str("fanbei_desc_content_mlcc") + "\"", shown[1]);
         Assert.Contains("jiuguan_view(Clone)/JiuGuanView(Clone)/RootPanel/UI/Bottom/RecruitBtn <dfButton>", shown[2]);
     }
 

@@ -199,6 +199,7 @@ public class CampaignJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("ProgressBarBack/TotalSilver <dfLabel> \"150", shown[1]);
         Assert.Contains("banner/change_guard/guard_name <dfLabel> \"" + Str("CORTEGE_NAME_110013020") + "\"", output);
+        Assert.Contains("banner/attack/Label <dfLabel> \"" + Str("lianbing") + "\"", output);
         Assert.Contains("officer_level/cur_level <dfLabel> \"Magistrate\"", shown[2]);
         Assert.Contains("panel/my_star/value <dfLabel> \"1\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Not enough stars.\"", shown[2]);

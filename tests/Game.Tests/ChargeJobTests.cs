@@ -166,7 +166,7 @@ public class ChargeJobTests : PlayerRun
         string output = Play("click firstcharge\nwait 1\nshow\nclick Content/Button\nwait 1\nshow\nclick Item2\nshow\nclick Content/Button\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("Content/Button <dfButton> \"huodong_button4\"", shown[1]);
+        Assert.Contains("Content/Button <dfButton> \"" + Str("huodong_button4") + "\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Pick a mount first.\"", shown[2]);
         Assert.Contains("ItemPanel/Item2/UIEffect_Jia(Clone) <dfSprite>", shown[3]);
         Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"70000\"", shown[4]);

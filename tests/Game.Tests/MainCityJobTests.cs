@@ -256,7 +256,8 @@ public class MainCityJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("EventPanel(Clone)/EventInformer <dfButton>", shown[1]);
-        Assert.Contains("EventInformerPanel(Clone)/List/Event(Clone)/Title <dfLabel> \"EventInformerTitle1\"", shown[2]);
+        Assert.Contains("EventInformerPanel(Clone)/List/Event(Clone)/Title <dfLabel> \"" + Str("EventInformerTitle1") + "\"", shown[2]);
+        Assert.Contains("EventInformerPanel(Clone)/List/Event(Clone)/Desc <dfLabel> \"" + Str("EventInformerDesc1") + "\"", shown[2]);
         Assert.DoesNotContain("EventInformerPanel(Clone)", shown[3]);
         Assert.DoesNotContain("FamilyJoinPanel", shown[3]);
     }

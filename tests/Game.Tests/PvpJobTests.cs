@@ -274,7 +274,7 @@ public class PvpJobTests : PlayerRun
             "click Goin 2\nwait 1\nclick SureBtn\nwait 1\nshow\nclick \"DianBingDetail/CloseBtn\"\nclick Goin\nwait 1\nclick SureBtn\n" +
             "wait 5s\nclick SpeedSprite\nclick SpeedSprite\nwait 18s\nclick continue_panel\nwait 2s\nshow\nclick continue_panel\nwait 3s\nshow");
         string[] shown = output.Split("== shown:");
-        Assert.Contains("DianBingDetail/Title/TitleText <dfLabel> \"wendebingchang\"", shown[1]);
+        Assert.Contains("DianBingDetail/Title/TitleText <dfLabel> \"" + Str("wendebingchang") + "\"", shown[1]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("no_fight_count") + "\"", shown[1]);
         Assert.Contains("Reward_odd(Clone)/reward_name1 <dfLabel> \"Silver\\nx2000\"", shown[2]);
         Assert.Contains("LeftTimeCount <dfLabel> \"Entries left: 1/2\"", shown[3]);
@@ -374,6 +374,7 @@ public class PvpJobTests : PlayerRun
         Assert.Contains("hecheng_result(Clone)/debris_name <dfLabel> \"" + Str("ITEM_NAME_3063005") + "\"", shown[4]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("no_enough_debris") + "\"", shown[5]);
         Assert.Contains("enemy_info/possibility <dfLabel> \"" + Str("high_rate") + "\"", shown[5]);
+        Assert.Contains("/rateLabel <dfLabel> \"" + Str("low_rate") + "\"", shown[5]);
         Assert.Contains("enemy_info/lvnum <dfLabel> \"4\"", shown[5]);
         Assert.Contains("Player_right/lv_value <dfLabel> \"4\"", shown[6]);
         Assert.Contains("Reward/Reward_2/Reward_value <dfLabel> \"+400\"", shown[6]);

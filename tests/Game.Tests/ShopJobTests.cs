@@ -61,9 +61,10 @@ public class ShopJobTests : ShopRun
 
         int price = int.Parse(Regex.Match(shown[1], "RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
         string hero = Regex.Match(shown[1], "Slot1/InfoRoot/Info/Icon/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
-        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[1]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"" + Str("jiuguan_zhaomu") + "\"", shown[1]);
         Assert.Contains("RecruitedPanel(Clone)/UI/HeroInfo/Info1/Name <dfLabel> \"" + hero + "\"", shown[2]);
-        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_qiuxian\"", shown[3]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"" + Str("jiuguan_qiuxian") + "\"", shown[3]);
+        Assert.Contains("Bottom/AutoRecruitBtn <dfButton> \"" + Str("jiuguan_yijianqiuxian") + "\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"" + (1000 - price) + "\"", shown[3]);
         Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"" + Str("zhaojiang_desc_title") + "\"", shown[4]);
         Assert.Contains("RecruitPreview(Clone)/TuJianBase/TuJianCortege(Clone)/BottomPanel/PageIndexLabel <dfLabel> \". 1/6 .\"", shown[5]);
@@ -112,6 +113,7 @@ public class ShopJobTests : ShopRun
 
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x1\"", shown[1]);
         Assert.Contains("TokenShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"150\"", shown[1]);
+        Assert.Contains("TokenShop(Clone)/TitlePanel/TitleSprite <dfLabel> \"" + Str("shengwang_shop") + "\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1100003") + "x1\"", shown[2]);
         Stand.Role r = Saved();

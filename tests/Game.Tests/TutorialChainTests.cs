@@ -375,7 +375,7 @@ public class TutorialChainTests : PlayerRun
         Assert.Contains("UI Root/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[5]);
         Assert.Contains("EquipList/Equip7/namebg/Name <dfLabel> \"" + Str("ITEM_NAME_3073004") + "\"", shown[6]);
         Assert.Contains("Tutorial_NewGameplayName <dfLabel> \"xinzhaoxianwei\"", shown[7]);
-        Assert.Contains("Bottom/RecruitBtn <dfButton> \"jiuguan_zhaomu\"", shown[8]);
+        Assert.Contains("Bottom/RecruitBtn <dfButton> \"" + Str("jiuguan_zhaomu") + "\"", shown[8]);
         Assert.Contains("JiuGuanView(Clone)/Tutorial_Shade(Clone)/Tutorial_Trigger <dfButton>", shown[8]);
         int price = int.Parse(Regex.Match(shown[8], "Bottom/RecruitBtn/CostBkg/Num <dfLabel> \"x(\\d+)\"").Groups[1].Value);
         string recruited = Regex.Match(shown[9], "RecruitedPanel\\(Clone\\)/UI/HeroInfo/Info1/Name <dfLabel> \"([^\"]+)\"").Groups[1].Value;
