@@ -218,7 +218,7 @@ public class dfTabstrip : dfControl
         get { return selectedIndex; }
         set
         {
-            // A plain-text prefab holds no TabPages reference: the tab container beside the strip is its pages.
+            // Without a TabPages reference (a prefab line may set one), the tab container beside the strip is its pages.
             var pages = TabPages;
             if (pages == null && Parent != null)
                 foreach (var c in Parent.Controls) if (c is dfTabContainer) pages = (dfTabContainer)c;
