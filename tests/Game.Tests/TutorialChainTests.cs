@@ -298,6 +298,7 @@ public class TutorialChainTests : PlayerRun
         Assert.DoesNotContain("Tutorial_Shade", shown[2]);
         Assert.Contains("dengji_box/exp_add <dfLabel> \"+80\"", shown[3]);
         Assert.Contains("MainCityPanel(Clone)/Tutorial_NewFunctionRoot(Clone)/Tutorial_NewGameplay/Tutorial_NewGameplayName <dfLabel> \"" + Str("dengjilibao") + "\"", shown[4]);
+        Assert.Contains("Tutorial_NewFunctionRoot(Clone)/Tutorial_NewGameplay/Title <dfLabel> \"" + Str("new_function_open") + "\"", shown[4]);
         role = Stand.Players.Load(state).Accounts["fighter"].Role;
         Assert.Equal(22, role[Prop.mainGuideStep]);
         Assert.Equal(13, role[Prop.Level]);
