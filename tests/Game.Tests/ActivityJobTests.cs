@@ -173,7 +173,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("MidAutumnPanel(Clone)/Back/coin_zhong <dfLabel> \"70\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090001") + "x2\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("mid_autumn_tip3") + "\"", shown[3]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[4]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"" + Str("purchase_success") + "\"", shown[4]);
         Stand.Role r = World().Accounts["player"].Role;
         Assert.Equal(70, r[Prop.qiCoin]);
         Assert.Equal(900, r[Prop.goldCoin]);

@@ -113,9 +113,9 @@ public class CampaignJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("Difficulty1/MultiFightLabel <dfLabel> \"00:59:5", shown[1]);
-        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"The sweep is cooling down. End the cooldown for gold?\"", shown[2]);
+        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"" + Str("pay_flush_sweep") + "\"", shown[2]);
         Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"10\"", shown[2]);
-        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"refresh_tollgate_chance\"", shown[3]);
+        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"" + Str("refresh_tollgate_chance") + "\"", shown[3]);
         Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"20\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"970\"", shown[4]);
         Assert.Contains("LabelPanel/Challenge/Count <dfLabel> \"10/10\"", shown[4]);

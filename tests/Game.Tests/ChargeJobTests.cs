@@ -127,7 +127,7 @@ public class ChargeJobTests : PlayerRun
 
         string output = Play("click vip\nwait 1\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
 
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", output);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("goto_charge_tip") + "\"", output);
         Stand.Role r = Saved();
         Assert.Equal(100, r[Prop.goldCoin]);
         Assert.Equal(0, r[Prop.vipBagFlag]);
@@ -243,7 +243,7 @@ public class ChargeJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("DailyChargeRow(Clone)/Title <dfLabel> \"Day 1: charge 30 yuan\"", shown[1]);
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"Charge 30 more yuan today for this prize.\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + string.Format(Str("dailycharge_not_qualified_tip_2"), 30) + "\"", shown[2]);
         Assert.Contains("DailyChargeRow(Clone)/Received <dfSprite>", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"480\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Charge again on another day for this prize.\"", shown[4]);

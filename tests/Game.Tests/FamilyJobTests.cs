@@ -294,7 +294,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("FamilyLimitedShopItem(Clone)/Price2 <dfLabel> \"200\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 2\"", shown[1]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Limit3 <dfLabel> \"" + string.Format(Str("family_limited_shop_need_level"), 2) + "\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"" + Str("purchase_success") + "\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 1\"", shown[2]);
         Assert.Contains("FamilyShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"50\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("notenoughcontribution") + "\"", shown[3]);
@@ -383,7 +383,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("FamilyShop(Clone)/LimitedShopOpen <dfLabel> \"open\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/Limit1 <dfLabel> \"" + Str("family_limited_shop_has_bought") + "\"", shown[2]);
         Assert.Contains("FamilyLimitedShopItem(Clone)/LeftCount1 <dfLabel> \"Left: 4\"", shown[2]);
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[3]);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("goto_charge_tip") + "\"", shown[3]);
         Stand.Players saved = Saved();
         Stand.Role me = saved.Accounts["fam"].Role;
         Assert.Equal(100, me[Prop.goldCoin]);

@@ -275,7 +275,7 @@ public class HeroJobTests : PlayerRun
 
         string output = Run(state, "hero", "click HeroRightBtn\nwait 2\nclick HERO_jinjieConfirm\nwait 1s");
 
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"go_to_buy_sliver\"", Last(output));
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("go_to_buy_sliver") + "\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(2, role.Corteges.FindAll(c => c.TypeId == Guan).Count);
         Assert.Equal(100, role[Prop.silverCoin]);
@@ -411,7 +411,7 @@ public class HeroJobTests : PlayerRun
         string[] shown = output.Split("== shown:");
         Assert.Contains("LIANHUN_SelectPanel(Clone)/LIANHUN_SelectCount <dfLabel> \"2/4\"", shown[1]);
         Assert.Contains("Rich Text Label <dfRichTextLabel> \"Resolve [" + Str("CORTEGE_NAME_110013001") + "] ? Good heroes go for good.\"", shown[2]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"ghostx200\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ghost") + "x200\"", shown[3]);
         Stand.Role role = Saved();
         Assert.Equal(200, role[Prop.spiritCoin]);
         Assert.DoesNotContain(role.Corteges, c => c.TypeId == 110013001 || c.TypeId == Guan);

@@ -127,7 +127,7 @@ public class LoginJobTests : PlayerRun
 
         Assert.Contains("== shown: scene MainCity", second);
         string[] shown = output.Split("== shown:");
-        Assert.Contains("ShowTextCommon <dfLabel> \"Your account logged in from another device (127.0.0.1).\"", shown[1]);
+        Assert.Contains("ShowTextCommon <dfLabel> \"" + string.Format(Str("force_quit_1"), "127.0.0.1") + "\"", shown[1]);
         Assert.Contains("scene Login", shown[2]);
         Assert.Contains("Login(Clone)/LoginButton <dfButton>", shown[2]);
     }

@@ -144,7 +144,7 @@ public class MainCityJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Equal(2, Count(shown[1], "MAIN_ShowTypeScrollItem(Clone)/IconSprite"));
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("change_show_type_success") + "\"", shown[2]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"use_coupon_success\"", shown[3]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"" + Str("use_coupon_success") + "\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/sliver_value <dfLabel> \"50500\"", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"1020\"", shown[3]);
         Stand.Role role = Saved();

@@ -112,7 +112,7 @@ public class ShopJobTests : ShopRun
 
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x1\"", shown[1]);
         Assert.Contains("TokenShop(Clone)/CurrentGhostPanel/CTCount <dfLabel> \"150\"", shown[1]);
-        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"purchase_success\"", shown[2]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/Title <dfLabel> \"" + Str("purchase_success") + "\"", shown[2]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1100003") + "x1\"", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(150, r[Prop.reputation]);
@@ -192,7 +192,7 @@ public class ShopRuleTests : ShopRun
         string[] shown = Play("click jiuguan/jiuguan\nwait 1s\nshow\nclick RecruitBtn\nwait 1s\nshow");
 
         Assert.Contains("RecruitBtn/CostBkg/Num <dfLabel> \"x192\"", shown[1]);
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("goto_charge_tip") + "\"", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(150, r[Prop.goldCoin]);
         Assert.Equal(110013001, r.RecruitSlots[0].CortegeTypeId);

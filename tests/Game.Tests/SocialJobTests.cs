@@ -57,7 +57,7 @@ public class SocialJobTests : PlayerRun
         string[] shown = Shown(output);
         Assert.Contains("EmailInfoContentLabel <dfLabel> \"A gift for you\"", shown[1]);
         Assert.Contains("AttachDesNumber <dfLabel> \"x500\"", shown[1]);
-        Assert.Contains("PriceMoreThanFourPanel(Clone)/Title <dfLabel> \"getprice\"", shown[2]);
+        Assert.Contains("PriceMoreThanFourPanel(Clone)/Title <dfLabel> \"" + Str("getprice") + "\"", shown[2]);
         Assert.Contains("PriceMoreThanFourPanel(Clone)/ListPanel/PriceItemPanel(Clone)/Name <dfLabel> \"" + Str("ITEM_NAME_1090002") + "\"", shown[2]);
         Assert.Contains("sliver_value <dfLabel> \"50500\"", shown[2]);
         Stand.Role role = Saved();
