@@ -200,6 +200,9 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("ChengZhangJiJin(Clone)/Content/Price <dfLabel> \"1200\"", shown[1]);
         Assert.Contains("ChengZhangJiJin(Clone)/Content/Gain <dfLabel> \"1400\"", shown[1]);
         Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"1200\"", shown[2]);
+        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"" + Str("chengzhangjijin_tip7") + "\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/ShowTipTitle <dfLabel> \"" + Str("tip_title") + "\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/ButtonCancel <dfButton> \"" + Str("cancel") + "\"", shown[2]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"300\"", shown[3]);
         Assert.Contains("Btns/Buy <dfButton> \"Take\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Growth fund bought: gold comes back as you level up.\"", shown[3]);
