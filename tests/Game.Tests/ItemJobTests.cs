@@ -318,6 +318,7 @@ public class ItemJobTests : PlayerRun
 
         Assert.Contains("buy_item(Clone)/cur_price <dfLabel> \"20\"", shown[1]);
         Assert.Contains("buy_item(Clone)/left_buy_count <dfLabel> \"2\"", shown[1]);
+        Assert.Contains("buy_item(Clone)/buy_button <dfButton> \"" + Str("huodong_button1") + "\"", shown[1]);
         Assert.Contains("player_wealth(Clone)/strength_value <dfLabel> \"80/", shown[2]);
         Assert.Contains("buy_item(Clone)/left_count <dfLabel> \"1\"", shown[2]);
         Assert.Contains("buy_item(Clone)/left_buy_count <dfLabel> \"0\"", shown[2]);
@@ -340,6 +341,7 @@ public class ItemJobTests : PlayerRun
 
         Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"" + Str("equip_is_max_count") + "\"", shown[1]);
         Assert.Contains("package_full_hint(Clone)/RightButton <dfButton> \"" + Str("jmp_equip") + "\"", shown[1]);
+        Assert.Contains("package_full_hint(Clone)/LeftButton <dfButton> \"" + Str("jmp_lianhun") + "\"", shown[1]);
         Assert.Contains("root_panel/BGNumber <dfLabel> \"150/150\"", shown[2]);
         Stand.Role r = Saved();
         Assert.Equal(1, Item(r, 4011002)[ItemProp.count]);
