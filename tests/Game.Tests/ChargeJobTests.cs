@@ -127,7 +127,7 @@ public class ChargeJobTests : PlayerRun
 
         string output = Play("click vip\nwait 1\nclick VIPPackagePurchase\nwait 1\nclick HintButton\nwait 1s\nshow");
 
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"goto_charge_tip\"", output);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + Str("goto_charge_tip") + "\"", output);
         Stand.Role r = Saved();
         Assert.Equal(100, r[Prop.goldCoin]);
         Assert.Equal(0, r[Prop.vipBagFlag]);
@@ -200,6 +200,9 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("ChengZhangJiJin(Clone)/Content/Price <dfLabel> \"1200\"", shown[1]);
         Assert.Contains("ChengZhangJiJin(Clone)/Content/Gain <dfLabel> \"1400\"", shown[1]);
         Assert.Contains("ConsumePanel/ShowGoldCount <dfLabel> \"1200\"", shown[2]);
+        Assert.Contains("ConsumePanel/ShowTextRight <dfLabel> \"" + Str("chengzhangjijin_tip7") + "\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/ShowTipTitle <dfLabel> \"" + Str("tip_title") + "\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/ButtonCancel <dfButton> \"" + Str("cancel") + "\"", shown[2]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"300\"", shown[3]);
         Assert.Contains("Btns/Buy <dfButton> \"Take\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Growth fund bought: gold comes back as you level up.\"", shown[3]);
@@ -243,7 +246,7 @@ public class ChargeJobTests : PlayerRun
 
         string[] shown = Shown(output);
         Assert.Contains("DailyChargeRow(Clone)/Title <dfLabel> \"Day 1: charge 30 yuan\"", shown[1]);
-        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"Charge 30 more yuan today for this prize.\"", shown[2]);
+        Assert.Contains("MessageBox(Clone)/CommonPanel/ShowTextCommon <dfLabel> \"" + string.Format(Str("dailycharge_not_qualified_tip_2"), 30) + "\"", shown[2]);
         Assert.Contains("DailyChargeRow(Clone)/Received <dfSprite>", shown[3]);
         Assert.Contains("player_wealth(Clone)/gold_value <dfLabel> \"480\"", shown[3]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Charge again on another day for this prize.\"", shown[4]);
