@@ -470,7 +470,7 @@ public class HeroJobTests : PlayerRun
         string output = Run(state, "richanghuodong", "click ItemImage 2\nwait 1s\nclick EquipTab\nclick AddButton\nwait 1\ncheck CheckBox on\n" +
             "click LIANHUN_SelectConfirmButton\nclick ResolveButton\nwait 1s");
 
-        Assert.Contains("ItemPanel1/Name1 <dfLabel> \"ghostx40\"", Last(output));
+        Assert.Contains("ItemPanel1/Name1 <dfLabel> \"" + Str("ghost") + "x40\"", Last(output));
         Stand.Role role = Saved();
         Assert.Equal(40, role[Prop.spiritCoin]);
         Assert.Equal(58000, role[Prop.silverCoin]);
