@@ -22,6 +22,8 @@ namespace Game.Tests
         // One data folder for the process: the game keeps its paths in statics (PathHelper) from the first run.
         static readonly string data = GameRun.TempPath("fight");
         readonly StringWriter log = new StringWriter();
+        // The game's and the server's threads write the log through it (it locks itself); the log is read under that lock.
+        readonly TextWriter writer;
         readonly TextWriter console = Console.Out, errors = Console.Error;
         List<GameObject> made;
 
@@ -46,7 +48,7 @@ namespace Game.Tests
             Server = new Stand.Server(state);
             Server.Start(0);
 
-            TextWriter writer = TextWriter.Synchronized(log);
+            writer = TextWriter.Synchronized(log);
             Console.SetOut(writer);
             Console.SetError(writer);
             Player.DataRoot = data;
@@ -104,7 +106,7 @@ namespace Game.Tests
 
         public string Log
         {
-            get { return log.ToString(); }
+            get { lock (writer) return log.ToString(); }
         }
 
         // Frames at the game's 30 per second until done (at most a minute of game time).
