@@ -245,17 +245,6 @@ namespace GameServer
                 Role victim = null;
                 foreach (Account a in s.Server.Players.Accounts.Values)
                     if (v != null && v.Type == RoleRival && a.Role != null && a.Role.Id == v.Id) victim = a.Role;
-                // The rival hears of the rob, won or repelled, and can replay it.
-                if (victim != null)
-                {
-                    victim.DuobaoReports.Insert(0, new DuobaoReport
-                    {
-                        DebrisTypeId = r.DuobaoDebrisType, IsWin = win, Level = (int)r[RolePropertyDef.Level], Name = r.Name,
-                        ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(), ReplayId = r.DuobaoFightId, AttackerId = r.Id,
-                        Seed = r.DuobaoFightSeed, FightType = FightKind(r.DuobaoDebrisType), Heroes = v.Heroes, RivalLevel = v.Level, Fight = r.DuobaoFight,
-                    });
-                    victim.DuobaoUnread++;
-                }
                 if (win)
                 {
                     int held = 0;
@@ -264,7 +253,6 @@ namespace GameServer
                     {
                         if (got && held > 1) victim.ItemDebris[r.DuobaoDebrisType] = held - 1;
                         else if (got) victim.ItemDebris.Remove(r.DuobaoDebrisType);
-                        victim.DuobaoReports[0].IsRob = got;
                     }
                     if (got)
                     {
@@ -276,6 +264,17 @@ namespace GameServer
                     RolePush.AddProperty(s, r, RolePropertyDef.silverCoin, 100 * v.Level + 50 * v.Level);
                     for (int i = 1; i <= 5; i++)
                         cards[i.ToString()] = new Dictionary<string, object> { { "object_type", (int)ObjectType.silverCoin }, { "attach_type", 0 }, { "attach_count", 50 * v.Level * i } };
+                }
+                // The rival hears of the rob, won or repelled, and can replay it.
+                if (victim != null)
+                {
+                    victim.DuobaoReports.Insert(0, new DuobaoReport
+                    {
+                        DebrisTypeId = r.DuobaoDebrisType, IsWin = win, IsRob = got, Level = (int)r[RolePropertyDef.Level], Name = r.Name,
+                        ShowType = (int)r[RolePropertyDef.showType], Time = Players.Now(), ReplayId = r.DuobaoFightId, AttackerId = r.Id,
+                        Seed = r.DuobaoFightSeed, FightType = FightKind(r.DuobaoDebrisType), Heroes = v.Heroes, RivalLevel = v.Level, Fight = r.DuobaoFight,
+                    });
+                    victim.DuobaoUnread++;
                 }
                 reply["is_win"] = win ? 1 : 0;
                 reply["is_get"] = got ? 1 : 0;

@@ -171,6 +171,13 @@ public abstract class PlayerRun : IDisposable
         }
         return key;
     }
+
+    // The hint the client shows for a refusal: tip_string's text for the request and response types.
+    protected static string Tip(eMsgRequestType request, eMsgResponseType response)
+    {
+        string file = Path.Combine(GameRun.Repo, "Resources", "Config", "json_config", "tip_string.json");
+        return (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))[((int)request).ToString()][((int)response).ToString()];
+    }
 }
 
 // A rule test class's game server stand-in, run in this process on 127.0.0.1, and the game's own network layer that joins

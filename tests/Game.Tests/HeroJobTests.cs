@@ -365,9 +365,7 @@ public class HeroJobTests : PlayerRun
 
         string output = Run(state, "zhengrong", "click HeroCell1\nwait 1\nclick AutoEnhanceButton\nwait 1s\nshow\nclick AutoEquipButton\nwait 1s");
 
-        string tip = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(GameRun.Repo, "Resources", "Config", "json_config", "tip_string.json")))
-            .RootElement.GetProperty(((int)eMsgRequestType.MsgAutoUpgradeEquipReq).ToString()).GetProperty(((int)eMsgResponseType.noPrecondition).ToString()).GetString();
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + tip + "\"", Shown(output)[1]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Tip(eMsgRequestType.MsgAutoUpgradeEquipReq, eMsgResponseType.noPrecondition) + "\"", Shown(output)[1]);
 
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"No equipment in the bag fits this hero.\"", Last(output));
     }

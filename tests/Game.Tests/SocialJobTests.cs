@@ -32,13 +32,6 @@ public class SocialJobTests : PlayerRun
         return players;
     }
 
-    // The hint the client shows for a refusal: tip_string's text for the request and response types.
-    static string Tip(eMsgRequestType request, eMsgResponseType response)
-    {
-        string file = Path.Combine(GameRun.Repo, "Resources", "Config", "json_config", "tip_string.json");
-        return (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))[((int)request).ToString()][((int)response).ToString()];
-    }
-
     static Stand.Mail Mail(long id, string body, string icon = "0", long srcId = 0)
     {
         return new Stand.Mail { Id = id, Body = body, ShowIcon = icon, SrcId = srcId, RecvTime = Stand.Players.Now() - 60 * id };
