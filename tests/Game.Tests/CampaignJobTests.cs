@@ -82,7 +82,7 @@ public class CampaignJobTests : PlayerRun
         Assert.Contains("SweepPanel/TollgateName <dfLabel> \"Village Gate\"", shown[4]);
         Assert.Contains("SweepResult(Clone)/Money <dfLabel> \"200\"", shown[4]);
         Assert.Contains("LabelPanel/Challenge/Count <dfLabel> \"0/10\"", shown[4]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"Your level is too low for this tollgate.\"", shown[5]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("not_enough_level") + "\"", shown[5]);
 
         Stand.Role role = Saved();
         Assert.True(role.Tollgates[1011].IsPassed);
@@ -286,7 +286,8 @@ public class CampaignJobTests : PlayerRun
         Assert.Contains("BossPanel(Clone)/LeftTime <dfLabel> \"Fights left: 3\"", shown[1]);
         Assert.Contains("BossPanel(Clone)/Panel1/Count <dfLabel> \"1000\"", shown[1]);
         Assert.Contains("ZhuluInviteItem(Clone)/Name <dfLabel> \"Ally\"", shown[2]);
-        Assert.Contains("ZhuluInvitePanel(Clone)/Count <dfLabel> \"Invited: 1/5\"", shown[2]);
+        Assert.Contains("ZhuluInvitePanel(Clone)/Count <dfLabel> \"" + Str("already_invited") + "1/5\"", shown[2]);
+        Assert.Contains("ZhuluInviteItem(Clone)/Invited <dfLabel> \"" + Str("already_invited") + "\"", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"1 friends invited.\"", shown[2]);
         Assert.Matches("bossAttackResult/damage <dfRichTextLabel> \"You dealt [1-9][0-9]* damage.\"", shown[3]);
 
