@@ -64,7 +64,8 @@ namespace Game.Tests
         }
 
         // Job 75: a win's rewards and level-up: exp, silver and level on the end screen, then the level-up screen, then back to
-        // the tollgates. A lost fight (map 2's boss, at triple speed) shows the loss screen's advice and gives nothing.
+        // the tollgates. A lost fight (map 2's boss, at triple speed) shows the loss screen's advice and its tap caption, and gives
+        // nothing.
         [Fact]
         public void AWinLevelsUpAndALossAdvises()
         {
@@ -88,6 +89,7 @@ namespace Game.Tests
             Assert.Contains("SubLevel(Clone)/Labels/TollgateName <dfLabel> \"Village Gate\"", shown[3]);
             Assert.Contains("FightEndFail(Clone)/Sliced Sprite 1/advice_tip_1 <dfLabel> \"Recruit\"", shown[4]);
             Assert.Contains("advice_content_1 <dfLabel> \"A stronger hero may join you.\"", shown[4]);
+            Assert.Contains("FightEndFail(Clone)/click_to_continue <dfLabel> \"" + Str("click_to_continue") + "\"", shown[4]);
             Assert.DoesNotContain("advice_tip_1", shown[5]);
             Stand.Role role = Saved();
             Assert.Equal(6, role[Prop.Level]);
@@ -179,7 +181,8 @@ namespace Game.Tests
         }
 
         // The server's fight for a tollgate: the role's hero first, with the specials in its slots and its values grown by
-        // level; the tollgate's waves, or its captain alone at the tollgate's level.
+        // level; the tollgate's waves, or its captain alone at the tollgate's level. The pause panel shows only from Pause to
+        // Continue.
         [Fact]
         public void TheServersFightHasTheRolesHeroAndTheTollgatesWaves()
         {
@@ -191,6 +194,11 @@ namespace Game.Tests
                 run.Attack(1, 1021);
                 run.Until(() => received.Count == 1);
                 run.Until(() => run.Fight != null && run.Fight.IsProcessOn);
+                Assert.False(run.Shows("PausePanel"));
+                run.Click("Pause");
+                Assert.True(run.Shows("PausePanel"));
+                run.Click("Continue", "PausePanel");
+                Assert.False(run.Shows("PausePanel"));
                 run.Click("Pause");
                 run.Click("Giveup");
                 run.Attack(2, 2012);
