@@ -80,8 +80,9 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(0, Item(r, 2011001)[ItemProp.equipOrder]);
     }
 
-    // Job 35: an upgrade takes silver and upgrade stones for a level; auto-upgrade goes on while they last; an
-    // item at its top level gets the code's own hint and no request.
+    // Job 35: an upgrade takes silver and upgrade stones for a level; auto-upgrade goes on while they last, its
+    // fly lines naming each stat (string.xml's names, not their keys) with its gain (item_delta_data: 10 attack, 20 HP
+    // a level); an item at its top level gets the code's own hint and no request.
     [Fact]
     public void UpgradeAndAutoUpgradeTakeSilverAndStones()
     {
@@ -89,13 +90,16 @@ public class ItemJobTests : PlayerRun
         SetLevel(2021001, 60);
 
         string[] shown = Shown(Play("click zhuangbei\nwait 5\nclick InfoPic\nwait 5\nclick EquipUpgradePanel/UpgradeBtn\nwait 1s\nshow\n" +
-            "click EquipUpgradePanel/AutoUpgradeBtn\nwait 1s\nshow\nclick CloseBtn\nclick Armet\nwait 5\nclick InfoPic\nwait 5\n" +
+            "click EquipUpgradePanel/AutoUpgradeBtn\nwait 4s\nshow\nclick CloseBtn\nclick Armet\nwait 5\nclick InfoPic\nwait 5\n" +
             "click EquipUpgradePanel/UpgradeBtn\nwait 5\nshow"));
 
         Assert.Contains("BasicInfo/level <dfLabel> \"2\"", shown[1]);
         Assert.Contains("consume/CurSilver <dfLabel> \"400/49800\"", shown[1]);
         Assert.Contains("AttrPanel/attr0/CurValue <dfLabel> \"110\"", shown[1]);
         Assert.Contains("BasicInfo/level <dfLabel> \"7\"", shown[2]);
+        Assert.Contains("attr_hintfly(Clone) <dfLabel> \"" + Str("item_property_" + (int)ItemProp.physicalAttackDelta) + " +50\"", shown[2]);
+        Assert.Contains("attr_hintfly(Clone) <dfLabel> \"" + Str("item_property_" + (int)ItemProp.maxHpDelta) + " +100\"", shown[2]);
+        Assert.DoesNotContain("attr_hintfly(Clone) <dfLabel> \"item_property_", shown[2]);
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("max_level_reached") + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.Equal(7, Item(r, 2011001)[ItemProp.level]);
