@@ -218,17 +218,20 @@ public class ShopRuleTests : ShopRun
         Assert.Equal(1000, r[Prop.goldCoin]);
     }
 
-    // The event's prize tier is taken once its score is reached; with no chances left a draw is refused on the screen.
+    // The event's prize tier is taken once its score is reached, the prize line then pointing to the next tier; with no
+    // chances left a draw is refused on the screen.
     [Fact]
     public void AnEventPrizeIsTakenOnceAndADrawNeedsAChance()
     {
         Player(r => { r.ZyzjScore = 50; r.ZyzjChanceDay = Now() / 86400; r[Prop.zyzjChance] = 0; });
 
-        string[] shown = Play("click huodong\nwait 1s\nclick Take\nwait 1s\nshow\nclick SureButton\nclick Free\nwait 1\nshow");
+        string[] shown = Play("click huodong\nwait 1s\nshow\nclick Take\nwait 1s\nshow\nclick SureButton\nclick Free\nwait 1\nshow");
 
-        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x2\"", shown[1]);
-        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Take <dfButton> [gray]", shown[1]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("zyzj_lack_chance") + "\"", shown[2]);
+        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Desc <dfLabel> \"" + Str("zyzj_prize_desc") + "\"", shown[1]);
+        Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x2\"", shown[2]);
+        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Take <dfButton> [gray]", shown[2]);
+        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Desc <dfLabel> \"" + Str("zyzj_prize_desc_2") + "\"", shown[2]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("zyzj_lack_chance") + "\"", shown[3]);
         Stand.Role r = Saved();
         Assert.True(r.ZyzjTakenPrizes[1]);
         Assert.Equal(2, r.CountOf(1090018));
