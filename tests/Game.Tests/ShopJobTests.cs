@@ -91,6 +91,7 @@ public class ShopJobTests : ShopRun
         Assert.Matches("TopLeft/LeftTimeDesc/Value <dfLabel> \"Left: \\d+d \\d\\d:\\d\\d:\\d\\d\"", shown[1]);
         Assert.Matches("Bottom/Left/FreeTime <dfLabel> \"Free after \\d\\d:\\d\\d:\\d\\d\"", shown[3]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Score <dfLabel> \"10\"", shown[3]);
+        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Desc <dfLabel> \"" + Str("zyzj_prize_desc_2") + "\"", shown[3]);
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Left/Recruit/Pay/Cost <dfLabel> \"30\"", shown[3]);
         Assert.Contains("DesPanel(Clone)/DesPanelBack/TitleLabel <dfLabel> \"" + Str("zyzj_desc_title") + "\"", shown[4]);
         Assert.Contains("TuJianHeroDesSlotLabel2 <dfLabel> \"" + Str("CORTEGE_NAME_110013001") + "\"", shown[5]);
@@ -218,23 +219,25 @@ public class ShopRuleTests : ShopRun
         Assert.Equal(1000, r[Prop.goldCoin]);
     }
 
-    // The event's prize tier is taken once its score is reached, the prize line then pointing to the next tier; with no
+    // The event's prize tiers are each taken once their score is reached, the prize line saying when all are taken; with no
     // chances left a draw is refused on the screen.
     [Fact]
     public void AnEventPrizeIsTakenOnceAndADrawNeedsAChance()
     {
-        Player(r => { r.ZyzjScore = 50; r.ZyzjChanceDay = Now() / 86400; r[Prop.zyzjChance] = 0; });
+        Player(r => { r.ZyzjScore = 300; r.ZyzjChanceDay = Now() / 86400; r[Prop.zyzjChance] = 0; });
 
-        string[] shown = Play("click huodong\nwait 1s\nshow\nclick Take\nwait 1s\nshow\nclick SureButton\nclick Free\nwait 1\nshow");
+        string take = "click Take\nwait 1s\nclick SureButton\n";
+        string[] shown = Play("click huodong\nwait 1s\nshow\nclick Take\nwait 1s\nshow\nclick SureButton\n" + take + take + "show\nclick Free\nwait 1\nshow");
 
         Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Desc <dfLabel> \"" + Str("zyzj_prize_desc") + "\"", shown[1]);
         Assert.Contains("PriceLessThanFourPanel(Clone)/ListPanel/ItemPanel1/Name1 <dfLabel> \"" + Str("ITEM_NAME_1090018") + "x2\"", shown[2]);
-        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Take <dfButton> [gray]", shown[2]);
-        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Desc <dfLabel> \"" + Str("zyzj_prize_desc_2") + "\"", shown[2]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("zyzj_lack_chance") + "\"", shown[3]);
+        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Take <dfButton> [gray]", shown[3]);
+        Assert.Contains("ZhenYingZhaoJiang(Clone)/Bottom/Right/Prize/Desc <dfLabel> \"" + Str("zyzj_prize_desc_3") + "\"", shown[3]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("zyzj_lack_chance") + "\"", shown[4]);
         Stand.Role r = Saved();
-        Assert.True(r.ZyzjTakenPrizes[1]);
+        Assert.True(r.ZyzjTakenPrizes[1] && r.ZyzjTakenPrizes[2] && r.ZyzjTakenPrizes[3]);
         Assert.Equal(2, r.CountOf(1090018));
+        Assert.Equal(2, r.CountOf(1090019));
         Assert.Single(r.Corteges);
     }
 
