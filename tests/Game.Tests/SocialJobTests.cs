@@ -146,8 +146,8 @@ public class SocialJobTests : PlayerRun
     }
 
     // Job 57: with no friends and nobody blacklisted, both tabs say they are empty, and so does a search that finds
-    // nobody; the search finds the other player, the card adds it as a friend; a signature over 60 characters is refused
-    // by the screen, a shorter one is kept by the server.
+    // nobody, but not the search tab before any search has answered; the search finds the other player, the card adds
+    // it as a friend; a signature over 60 characters is refused by the screen, a shorter one is kept by the server.
     [Fact]
     public void SearchAddAFriendAndSignTheProfile()
     {
@@ -155,7 +155,7 @@ public class SocialJobTests : PlayerRun
         World((me, other) => friendId = other.Id);
         string tooLong = new string('a', 61);
 
-        string output = Play("click Message(Clone)/SheJiao\nwait 1s\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nshow\ncheck SHEJIAO_BlackCheckbox on\nwait 1\nshow\n" +
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\nshow\nwait 1s\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nshow\ncheck SHEJIAO_BlackCheckbox on\nwait 1\nshow\n" +
             "check SHEJIAO_SearchCheckbox on\ntype SHEJIAO_searchTextbox Nobody\nclick SHEJIAO_searchButton\nwait 1s\nshow\n" +
             "type SHEJIAO_searchTextbox Friend\nclick SHEJIAO_searchButton\nwait 1s\n" +
             "click SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardAddfriend\nwait 1s\nshow\n" +
@@ -163,17 +163,18 @@ public class SocialJobTests : PlayerRun
             "type SHEJIAO_inputTextbox Hi there\nclick SHEJIAO_inputButton\nwait 1s\nshow");
 
         string[] shown = Shown(output);
-        Assert.Contains("SHEJIAO_friendContentLabel <dfLabel> \"" + Str("shejiao_friend_empty") + "\"", shown[1]);
-        Assert.Contains("SHEJIAO_blacklistContentLabel <dfLabel> \"" + Str("shejiao_blacklist_empty") + "\"", shown[2]);
-        Assert.Contains("SHEJIAO_searchContentLabel <dfLabel> \"" + Str("shejiao_search_empty") + "\"", shown[3]);
-        Assert.DoesNotContain("SHEJIAO_searchContentLabel", shown[4]);
-        Assert.Contains("SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[4]);
-        Assert.Contains("SHEJIAO_cardName <dfLabel> \"Friendly\"", shown[4]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("add_friend_success") + "\"", shown[4]);
-        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"" + Str("already_added") + "\" [disabled]", shown[4]);
-        Assert.Contains("SHEJIAO_infoSign <dfLabel> \"" + Str("nosignature") + "\"", shown[5]);
-        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sign_too_long") + "\"", shown[5]);
-        Assert.Contains("SHEJIAO_infoSign <dfLabel> \"Hi there\"", shown[6]);
+        Assert.DoesNotContain("SHEJIAO_searchContentLabel", shown[1]);
+        Assert.Contains("SHEJIAO_friendContentLabel <dfLabel> \"" + Str("shejiao_friend_empty") + "\"", shown[2]);
+        Assert.Contains("SHEJIAO_blacklistContentLabel <dfLabel> \"" + Str("shejiao_blacklist_empty") + "\"", shown[3]);
+        Assert.Contains("SHEJIAO_searchContentLabel <dfLabel> \"" + Str("shejiao_search_empty") + "\"", shown[4]);
+        Assert.DoesNotContain("SHEJIAO_searchContentLabel", shown[5]);
+        Assert.Contains("SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", shown[5]);
+        Assert.Contains("SHEJIAO_cardName <dfLabel> \"Friendly\"", shown[5]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("add_friend_success") + "\"", shown[5]);
+        Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"" + Str("already_added") + "\" [disabled]", shown[5]);
+        Assert.Contains("SHEJIAO_infoSign <dfLabel> \"" + Str("nosignature") + "\"", shown[6]);
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("sign_too_long") + "\"", shown[6]);
+        Assert.Contains("SHEJIAO_infoSign <dfLabel> \"Hi there\"", shown[7]);
         Stand.Role role = Saved();
         Assert.Equal(new[] { friendId }, role.Friends);
         Assert.Equal("Hi there", role.Signature);
