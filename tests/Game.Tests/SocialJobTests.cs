@@ -145,8 +145,9 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Anyone here\"", output);
     }
 
-    // Job 57: with no friends and nobody blacklisted, both tabs say they are empty, and so does a search that finds
-    // nobody, but not the search tab before any search has answered; the search finds the other player, the card adds
+    // Job 57: the screen opens on the search tab, its signature box shut and no "nobody found" before a search answers;
+    // with no friends and nobody blacklisted, both tabs say they are empty, and so does a search that finds nobody; the
+    // tabs are one group, so a tap on the search tab goes back to it; the search finds the other player, the card adds
     // it as a friend; a signature over 60 characters is refused by the screen, a shorter one is kept by the server.
     [Fact]
     public void SearchAddAFriendAndSignTheProfile()
@@ -155,15 +156,16 @@ public class SocialJobTests : PlayerRun
         World((me, other) => friendId = other.Id);
         string tooLong = new string('a', 61);
 
-        string output = Play("click Message(Clone)/SheJiao\nwait 1\nshow\nwait 1s\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nshow\ncheck SHEJIAO_BlackCheckbox on\nwait 1\nshow\n" +
-            "check SHEJIAO_SearchCheckbox on\ntype SHEJIAO_searchTextbox Nobody\nclick SHEJIAO_searchButton\nwait 1s\nshow\n" +
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\nshow\nwait 1s\nclick SHEJIAO_FriendCheckbox\nwait 1\nshow\nclick SHEJIAO_BlackCheckbox\nwait 1\nshow\n" +
+            "click SHEJIAO_SearchCheckbox\ntype SHEJIAO_searchTextbox Nobody\nclick SHEJIAO_searchButton\nwait 1s\nshow\n" +
             "type SHEJIAO_searchTextbox Friend\nclick SHEJIAO_searchButton\nwait 1s\n" +
             "click SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardAddfriend\nwait 1s\nshow\n" +
-            "check SHEJIAO_MeCheckbox on\nclick SHEJIAO_infoSignButton\ntype SHEJIAO_inputTextbox " + tooLong + "\nclick SHEJIAO_inputButton\nshow\n" +
+            "click SHEJIAO_MeCheckbox\nclick SHEJIAO_infoSignButton\ntype SHEJIAO_inputTextbox " + tooLong + "\nclick SHEJIAO_inputButton\nshow\n" +
             "type SHEJIAO_inputTextbox Hi there\nclick SHEJIAO_inputButton\nwait 1s\nshow");
 
         string[] shown = Shown(output);
         Assert.DoesNotContain("SHEJIAO_searchContentLabel", shown[1]);
+        Assert.DoesNotContain("SHEJIAO_inputPanel", shown[1]);
         Assert.Contains("SHEJIAO_friendContentLabel <dfLabel> \"" + Str("shejiao_friend_empty") + "\"", shown[2]);
         Assert.Contains("SHEJIAO_blacklistContentLabel <dfLabel> \"" + Str("shejiao_blacklist_empty") + "\"", shown[3]);
         Assert.Contains("SHEJIAO_searchContentLabel <dfLabel> \"" + Str("shejiao_search_empty") + "\"", shown[4]);
@@ -198,7 +200,7 @@ public class SocialJobTests : PlayerRun
             ",\"chatMsg\":\"Buy gold here\",\"showType\":" + Stand.Players.MainHeroType(1) + ",\"srcVip\":0,\"srcLevel\":22,\"desId\":" + me + ",\"desName\":\"\",\"srcId\":" +
             friendId + ",\"srcName\":\"Friendly\",\"friendType\":0,\"isRead\":false,\"union_name\":\"\",\"title\":0}]");
 
-        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardChat\nwait 1\n" +
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\nclick SHEJIAO_FriendCheckbox\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardChat\nwait 1\n" +
             "click ChatInfoSlotPic\nwait 1\nshow\nclick SHEJIAO_menuReport\nwait 1\nshow\nclick ButtonOk\nwait 1s\nshow\nclick SHEJIAO_menuChat\nshow");
 
         string[] shown = Shown(output);
@@ -226,7 +228,7 @@ public class SocialJobTests : PlayerRun
             other.Corteges[0][server::cortegePropertyDef.level] = 1;
         });
 
-        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1s\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardDuel\n" +
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\nclick SHEJIAO_FriendCheckbox\nwait 1s\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardDuel\n" +
             "wait 6s\nshow\nclick Skip\nwait 3s\nshow");
 
         string[] shown = Shown(output);
@@ -250,8 +252,8 @@ public class SocialJobTests : PlayerRun
             me.Friends.Add(other.Id);
         });
 
-        string output = Play("click Message(Clone)/SheJiao\nwait 1\ncheck SHEJIAO_FriendCheckbox on\nwait 1\nclick SHEJIAO_itemPanelLeft\nshow\n" +
-            "click SHEJIAO_cardAddfriend\nwait 1s\nshow\nclick SHEJIAO_cardAddblacklist\nwait 1s\nclick SHEJIAO_cardCloseButton\ncheck SHEJIAO_BlackCheckbox on\nwait 1\nshow");
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\nclick SHEJIAO_FriendCheckbox\nwait 1\nclick SHEJIAO_itemPanelLeft\nshow\n" +
+            "click SHEJIAO_cardAddfriend\nwait 1s\nshow\nclick SHEJIAO_cardAddblacklist\nwait 1s\nclick SHEJIAO_cardCloseButton\nclick SHEJIAO_BlackCheckbox\nwait 1\nshow");
         string[] shown = Shown(output);
         Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"" + Str("removefriend") + "\"", shown[1]);
         Assert.Contains("SHEJIAO_cardAddfriend <dfButton> \"" + Str("already_removed") + "\" [disabled]", shown[2]);
