@@ -117,10 +117,10 @@ public class HeroModel : MonoBehaviour
         Shader unlitTexture = Shader.Find("Unlit/Texture");
         if (unlitTexture != null)
         {
-            _faceRenderer.material.shader = unlitTexture;
-            _bodyRenderer.material.shader = unlitTexture;
-            _weaponRenderer.material.shader = unlitTexture;
-            _hairRenderer.material.shader = unlitTexture;
+            if (_faceRenderer != null) _faceRenderer.material.shader = unlitTexture;
+            if (_bodyRenderer != null) _bodyRenderer.material.shader = unlitTexture;
+            if (_weaponRenderer != null) _weaponRenderer.material.shader = unlitTexture;
+            if (_hairRenderer != null) _hairRenderer.material.shader = unlitTexture;
         }
         else
         {
@@ -424,7 +424,7 @@ public class HeroModel : MonoBehaviour
 
         // Child 0 is the model because it is added to the parent before the shadow.
         GameObject gobj = parentNode.GetChild(0);
-        heroModel = gobj.AddComponent<HeroModel>();
+        heroModel = gobj.GetComponent<HeroModel>();
 
         CortegeConfig heroInfo = CortegeProperty.GetCortegeConfig(typeID);
 
