@@ -45,6 +45,7 @@ namespace NordeRen.Scripts.FightHandler
         /// every other hero is held in place.
         /// </summary>
         private int useSpBit = 0;
+        private HashSet<HeroController> _spCasters = new HashSet<HeroController>();
         private bool _isPvP;
         private HeroController _mainHero;
 
@@ -323,6 +324,7 @@ namespace NordeRen.Scripts.FightHandler
         {
             _fightUID = 1;
             useSpBit = 0;
+            _spCasters.Clear();
             IsPvP = isPvP;
             BattleLenghtInGame = GetGameLength(FightConfig.battleLength);
             CurrentFightScene = fightScene;
@@ -548,6 +550,7 @@ namespace NordeRen.Scripts.FightHandler
             FightEnd = false;
             _currentFightResult = FightResult.Processing;
             _isWaitForEnd = false;
+            _startWait = 0;
             FightVector[] fightPositions = GetCurrentGourpDef(_myList.Count);
             // These fight types replace the size-based formation with manyiGroup. InitPosition
             // falls back to a size-based formation if manyiGroup is shorter than the team.
@@ -682,7 +685,7 @@ namespace NordeRen.Scripts.FightHandler
         {
             if (groupDef.Length < heroList.Count)
             {
-                FightLog.LogError("groupDef length is not equal to the heroList count");
+                LogError("groupDef length is not equal to the heroList count");
                 groupDef = GetCurrentGourpDef(heroList.Count);
             }
             float[] firstAttackDelay = GetFirstAttackDelay(heroList.Count);
@@ -787,9 +790,10 @@ namespace NordeRen.Scripts.FightHandler
 
         public void HeroUseSpEnd(HeroController character)
         {
-            // Removes this hero's UID bits from the casting mask. Once the mask reaches 0,
+            // Rebuilds the casting mask from the remaining casters. Once the mask reaches 0,
             // everyone is released and the countdown resumes.
-            useSpBit &= ~character.UID;
+            _spCasters.Remove(character);
+            RebuildSpBit();
             character.IsPlayerUsingSp = false;
             if (character.IsMainHero && CurrentFightScene != null)
             {
@@ -827,8 +831,9 @@ namespace NordeRen.Scripts.FightHandler
             if (_isPvP || character.IsDefender == false)
             {
                 character.IsPlayerUsingSp = true;
-                // Because the mask is built by OR-ing UIDs, two casters whose UIDs share bits can
-                // overlap. When one ends, it can clear bits the other still uses.
+                // The mask is built by OR-ing UIDs. Casters are also tracked so the mask can be
+                // rebuilt from those still casting when one ends.
+                _spCasters.Add(character);
                 useSpBit |= character.UID;
                 if (FightUI != null)
                 {
@@ -847,6 +852,15 @@ namespace NordeRen.Scripts.FightHandler
             }
         }
 
+
+        private void RebuildSpBit()
+        {
+            useSpBit = 0;
+            foreach (HeroController caster in _spCasters)
+            {
+                useSpBit |= caster.UID;
+            }
+        }
 
         public void SomeoneStartFight(HeroController character)
         {
@@ -942,6 +956,7 @@ namespace NordeRen.Scripts.FightHandler
 
             _currentFightEvent = FightEventType.None;
             useSpBit = 0; //重置SP
+            _spCasters.Clear();
             FightEnd = true;
             someoneIsFighting = false;
             if (CurrentFightScene != null)
@@ -991,8 +1006,8 @@ namespace NordeRen.Scripts.FightHandler
                         else
                         {
                             loopFightWave++;
-                            // _startWait and _isWaitForEnd are not reset here. Start only resets
-                            // _isWaitForEnd.
+                            // _startWait and _isWaitForEnd are not reset here. Start resets
+                            // both.
                             InitEnemyList(initEnemyData);
                             Start();
                         }
