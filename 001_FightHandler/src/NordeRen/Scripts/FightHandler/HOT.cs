@@ -97,7 +97,7 @@ namespace NordeRen.Scripts.FightHandler
 				// timer ends.
 				this._owner.MyHots.Add(this);
 				this._owner.PositiveEffect.Add(this);
-				this._timer = this._owner.CreateHeroTimer(caculateDuration, num2, delegate
+				this._timer = this._owner.CreateHeroTimer(System.Math.Max(caculateDuration, num2), num2, delegate
 				{
 					this.RemoveHot();
 				}, delegate
