@@ -198,6 +198,7 @@ namespace NordeRen.Scripts.FightHandler
                 // Use counting is attached only when the block sets applyCount above zero.
                 // Otherwise the buff lasts for its full duration. The depose handler unsubscribes
                 // in either case.
+                _owner.AttackEndEvent -= BuffUsed;
                 if (_buffBlock.applyCount > 0)
                     _owner.AttackEndEvent += BuffUsed;
 			});
@@ -218,6 +219,7 @@ namespace NordeRen.Scripts.FightHandler
 				_owner.AbsorbDamage += (int)value;
                 // The buff ends when the owner raises AbsorbEndEvent. The depose handler
                 // unsubscribes, so later absorb ends do not reach a removed buff.
+                _owner.AbsorbEndEvent -= BuffIsDone;
                 _owner.AbsorbEndEvent += BuffIsDone;
 			});
 			
@@ -294,6 +296,7 @@ namespace NordeRen.Scripts.FightHandler
 			{		
 				_owner.BuffStatus |= HeroBuffStates.PreventDeath;
                 // The buff ends when the owner raises PreventDeathEvent.
+                _owner.PreventDeathEvent -= BuffIsDone;
                 _owner.PreventDeathEvent += BuffIsDone; 
 			});
 			
@@ -360,6 +363,7 @@ namespace NordeRen.Scripts.FightHandler
 				_owner.HealPlus  += (int)value;
 
                 // Each heal this hero gives counts as one use.
+                _owner.AfterHealSomeone -= BuffUsed;
                 if (_buffBlock.applyCount > 0)
                     _owner.AfterHealSomeone += BuffUsed;
 			});
@@ -381,6 +385,7 @@ namespace NordeRen.Scripts.FightHandler
                 // Each normal attack this hero makes counts as one use.
                 if (_buffBlock.applyCount > 0)
                 {
+                    _owner.AfterNormalAttackEvent -= BuffUsed;
                     _owner.AfterNormalAttackEvent += BuffUsed;
                 }
             });
@@ -471,6 +476,7 @@ namespace NordeRen.Scripts.FightHandler
 				_owner.DodgeValue  += (int)value;
 
                 // Each normal attack this hero takes counts as one use.
+                _owner.TakeNormalAttackEndEvent -= BuffUsed;
                 if (_buffBlock.applyCount > 0)
                     _owner.TakeNormalAttackEndEvent += BuffUsed;
 
@@ -552,6 +558,7 @@ namespace NordeRen.Scripts.FightHandler
                 if (_buffBlock.applyCount > 0)
                 {
                     // Each reflect event counts as one use.
+                    _owner.RelfectPercentDamageEvent -= BuffUsed;
                     _owner.RelfectPercentDamageEvent += BuffUsed;
                 }
 			});
@@ -620,6 +627,7 @@ namespace NordeRen.Scripts.FightHandler
                 // Each heal this hero receives counts as one use.
                 if (_buffBlock.applyCount > 0)
                 {
+                    _owner.AfterTakeHeal -= BuffUsed;
                     _owner.AfterTakeHeal += BuffUsed;
                 }
 			});
