@@ -130,7 +130,7 @@ public static class PlayerPrefsUtil
 
     /// <summary>
     /// Returns a boxed value whose type comes from the stored prefix, not from the caller. A "dou_"
-    /// value comes back through ToFloat.
+    /// value comes back as a double.
     /// </summary>
     public static object GetValue(ePlayerPrefsKeys key, object defaultValue = null)
     {
@@ -157,7 +157,8 @@ public static class PlayerPrefsUtil
             case "uln_":
                 return value.Substring(4).ToULong();
             case "dou_":
-                return value.Substring(4).ToFloat();
+                double dou;
+                return double.TryParse(value.Substring(4), out dou) ? dou : 0d;
             case "str_":
                 return value.Substring(4);
             case "bol_":
