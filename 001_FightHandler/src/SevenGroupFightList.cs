@@ -252,11 +252,11 @@ public class SevenGroupFightList : MonoBehaviour
         {
             fightRound = 1;
         }
-        else if (fightEndCount >= 4 && fightEndCount <= 6)
+        else if (fightEndCount >= 4 && fightEndCount < 6)
         {
             fightRound = 2;
         }
-        else if (fightEndCount == 6)
+        else if (fightEndCount >= 6)
         {
             fightRound = 3;
         }
