@@ -379,24 +379,6 @@ public class SevenGroupFightReport : MonoBehaviour
         scroll.RemoveAllControl();
         int left = groupFightReportData[groupID].leftCount;
         int right = groupFightReportData[groupID].rightCount;
-        // A side with no fighters left means the other clan has won. If both are 0, the right clan
-        // is named.
-        if (left <= 0 || right <= 0)
-        {
-            if (left <= 0)
-            {
-                winTip.Text = rightFamily.name + StrDict.GetStr("group_fight_win");
-            }
-            else
-            {
-                winTip.Text = leftFamily.name + StrDict.GetStr("group_fight_win");
-            }
-            winTip.IsVisible = true;
-        }
-        else
-        {
-            winTip.IsVisible = false;
-        }
 
         leftNameLabel.Text = leftFamily.name;
         rightNameLabel.Text = rightFamily.name;
@@ -418,6 +400,24 @@ public class SevenGroupFightReport : MonoBehaviour
             {
                 --tmpLeft;
             }
+        }
+        // A side with no fighters left means the other clan has won. If both are 0, the right clan
+        // is named.
+        if (tmpLeft <= 0 || tmpRight <= 0)
+        {
+            if (tmpLeft <= 0)
+            {
+                winTip.Text = rightFamily.name + StrDict.GetStr("group_fight_win");
+            }
+            else
+            {
+                winTip.Text = leftFamily.name + StrDict.GetStr("group_fight_win");
+            }
+            winTip.IsVisible = true;
+        }
+        else
+        {
+            winTip.IsVisible = false;
         }
         // Each label shows fighters remaining over fighters at the start, floored at 0. For
         // example, 5 fighters minus 3 losses shows "2/5".
