@@ -25,9 +25,9 @@ class TouchedModel : MonoBehaviour
                 // 如果能成功获取到 mesh
                 if (mesh != null)
                 {
-                    // This reduces to -bounds.min. For example, min (-1,0,-2) and max (1,3,2) give
-                    // a center of (1,0,2).
-                    Vector3 center = ((mesh.mesh.bounds.max - mesh.mesh.bounds.min) / 2 - mesh.mesh.bounds.max) + ((mesh.mesh.bounds.max - mesh.mesh.bounds.min) / 2);
+                    // This is the center of the mesh bounds. For example, min (-1,0,-2) and max (1,3,2) give
+                    // a center of (0,1.5,0).
+                    Vector3 center = mesh.mesh.bounds.center;
                     Vector3 bounding = new Vector3(mesh.mesh.bounds.size.x, mesh.mesh.bounds.size.y, mesh.mesh.bounds.size.z);
                     c.center = center;
                     c.size = bounding;
