@@ -41,8 +41,8 @@ public class VipShopUIHandle : MonoBehaviour
     /// </summary>
     static bool _buyFlag = false;
     /// <summary>
-    /// The root object, the instance and the close callback are held weakly and reset in OnDestroy,
-    /// so a closed shop is seen as a null Instance.
+    /// The root object and the instance are held weakly, the close callback is also held strongly,
+    /// and all are reset in OnDestroy, so a closed shop is seen as a null Instance.
     /// </summary>
     static WeakReference _wrRootGo;
     private List<VipShopGoods> _goodsData = new List<VipShopGoods>();
@@ -55,6 +55,7 @@ public class VipShopUIHandle : MonoBehaviour
     private int _buyCount = 0;
     private VipShopGoods _buyingGoods;
     static WeakReference _wrCallback;
+    private static Action _callbackHolder;
 
     public static GameObject RootGo
     {
@@ -126,6 +127,7 @@ public class VipShopUIHandle : MonoBehaviour
         _wrRootGo = null;
         _wrInstance = null;
         _wrCallback = null;
+        _callbackHolder = null;
 
         foreach (var ctl in _clickCtls.Values)
         {
@@ -379,8 +381,8 @@ public class VipShopUIHandle : MonoBehaviour
             return;
         }
         _wrRootGo = new WeakReference(rootGo);
-        // The callback is held weakly, so a lambda with no other reference may be collected before
-        // Clear runs and then is skipped.
+        // The callback is kept alive by a strong reference until the shop is destroyed.
+        _callbackHolder = callback;
         _wrCallback = new WeakReference(callback);
         SendMsg(eRequestType.requestData);
     }
