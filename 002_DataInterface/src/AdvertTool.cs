@@ -448,9 +448,13 @@ public static class AdvertTool  {
         public static bool InitIdentify(eIdentifyTypes idType)
         {
             InitInstance();
+            if (null == _instance)
+            {
+                return false;
+            }
 
-            // True only when both a native function and a callback exist for the type. The value
-            // itself arrives later.
+            // True only when a callback target, a native function and a callback exist for the
+            // type. The value itself arrives later.
             if (_iosDllFuns.ContainsKey(idType)
                 && _iosCallbackFuns.ContainsKey(idType))
             {
