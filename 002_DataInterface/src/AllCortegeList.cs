@@ -355,6 +355,8 @@ public class AllCortegeList : MonoBehaviour {
 		// Must run after the handlers are set up and before the tutorial calls, which read
 		// TutorialControl.
 		InitCortegeList();
+		if (TutorialControl == null)
+			return;
 		
 		Tutorial.GetInstance().ProcessExtra(6, 5, 
 		                                    new Tutorial.CallbackFunc[]{(int _attr) => {Tutorial.GetInstance().SendActivityComplete(4);TutorialControl.gameObject.transform.Find("ChooseBtn").GetComponent<dfControl>().DoClick();}},
