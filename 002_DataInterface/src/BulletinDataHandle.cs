@@ -187,7 +187,10 @@ public class BulletinDataHandle
 
             if (charState == eCharState.eLineEnd)
             {
-                charState = eCharState.eLine;
+                if (currnetChar == '[')
+                {
+                    charState = eCharState.eFormat;
+                }
                 continue;
             }
 
