@@ -215,6 +215,11 @@ public class BuySilverUIHandle : MonoBehaviour
 			PlusButton.IsGray = true;
 			PlusButton.IsEnabled = false;
 		}
+		else
+		{
+			PlusButton.IsGray = false;
+			PlusButton.IsEnabled = true;
+		}
 		
 		SubtractButton.IsGray = true;
 		SubtractButton.IsEnabled = false;
