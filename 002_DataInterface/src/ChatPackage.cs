@@ -47,9 +47,9 @@ public class chatDataList
             s.Append(",");
             s.Append(string.Format("\"{0}\":{1}", "time", d.time));
             s.Append(",");
-            // Double quotes in the message are backslash-escaped so they don't end the JSON string
-            // early.
-            s.Append(string.Format("\"{0}\":\"{1}\"", "chatMsg", d.chatMsg.Replace("\"", "\\\"")));
+            // The message is written as an escaped JSON string so quotes, backslashes and line
+            // breaks don't break the JSON.
+            s.Append(string.Format("\"{0}\":{1}", "chatMsg", JsonConvert.ToString(d.chatMsg)));
             s.Append(",");
             s.Append(string.Format("\"{0}\":{1}", "showType", d.showType));
             s.Append(",");
@@ -59,11 +59,11 @@ public class chatDataList
             s.Append(",");
             s.Append(string.Format("\"{0}\":{1}", "desId", d.desId));
             s.Append(",");
-            s.Append(string.Format("\"{0}\":\"{1}\"", "desName", d.desName ));
+            s.Append(string.Format("\"{0}\":{1}", "desName", JsonConvert.ToString(d.desName)));
             s.Append(",");
             s.Append(string.Format("\"{0}\":{1}", "srcId", d.srcId));
             s.Append(",");
-            s.Append(string.Format("\"{0}\":\"{1}\"", "srcName", d.srcName ));
+            s.Append(string.Format("\"{0}\":{1}", "srcName", JsonConvert.ToString(d.srcName)));
             s.Append(",");
             s.Append(string.Format("\"{0}\":{1}", "friendType", d.friendType));
             s.Append(",");
@@ -71,7 +71,7 @@ public class chatDataList
             // ReadChatData converts back with Convert.ToBoolean.
             s.Append(string.Format("\"{0}\":{1}", "isRead", d.isRead.ToString().ToLower()));            
             s.Append(",");
-            s.Append(string.Format("\"{0}\":\"{1}\"", "union_name", d.union_name));
+            s.Append(string.Format("\"{0}\":{1}", "union_name", JsonConvert.ToString(d.union_name)));
             s.Append(",");
             s.Append(string.Format("\"{0}\":{1}", "title", d.title));
             s.Append(",");
