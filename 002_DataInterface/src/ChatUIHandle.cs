@@ -299,6 +299,7 @@ public class ChatUIHandle : MonoBehaviour
     public void ClickChatChangeSiLiaoBtn(dfControl control, dfMouseEventArgs args)
     {
         ChatLastSiliaoPanel.IsVisible = true;
+        ChatLastSiliaoMiddleScrollPanel.RemoveAllControl();
 
         InitSiLiaoIdList();
 
