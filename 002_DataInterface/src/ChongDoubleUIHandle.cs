@@ -295,7 +295,7 @@ public class ChongDoubleUIHandle : MonoBehaviour {
         // new one.
         if (RankPop != null)
         {
-            DestroyImmediate(RankPop);
+            DestroyImmediate(RankPop.gameObject);
             RankPop = null;
         }
     }
