@@ -277,7 +277,7 @@ public class ChongZRankUIHandle : MonoBehaviour {
         }
         if (this.RankPop != null)
         {
-            GameObject.DestroyImmediate(this.RankPop);
+            GameObject.DestroyImmediate(this.RankPop.gameObject);
             this.RankPop = null;
         }
     }
