@@ -40,6 +40,7 @@ public class ChuanCai : MonoBehaviour
     /// </summary>
     private int _currentClickOrder = 0;//0，1，2
     private long _freeLeftSecs = 0;
+    private Dictionary<int, long> _freeLeftSecsDict = new Dictionary<int, long>();//每个slot的剩余秒数
     private int _leftHours = 0;//九馆招募减半剩余时间，单位：小时
     private int _initLeftHours = 0;
     private int _perReduceHour = 0;//使用一个传才所减少的时间
@@ -123,9 +124,9 @@ public class ChuanCai : MonoBehaviour
                     int heroQuality = GetHeroQuality(typeID);
                     cai.BackgroundSprite = "cai" + heroQuality + "_1";
                     cai.PressedSprite = "cai" + heroQuality + "_2";
-                    // One shared value, overwritten by whichever visible slot was updated last;
-                    // the dialog reads it whatever slot is clicked.
-                    _freeLeftSecs = freeLeftSecs;
+                    // Kept per slot; the clicked slot's value is copied into _freeLeftSecs
+                    // before the dialog opens.
+                    _freeLeftSecsDict[index] = freeLeftSecs;
 
                     _caiEffectList2[index].IsVisible = true;//传才的特效
                     _caiEffectList3[index].IsVisible = true;//传才的背景
@@ -170,6 +171,7 @@ public class ChuanCai : MonoBehaviour
                 _currentCaiQuality = quality;
                 _perReduceHour = _caiTimeConfig[_currentCaiQuality];
                 _currentClickOrder = orderIndex;
+                _freeLeftSecsDict.TryGetValue(orderIndex, out _freeLeftSecs);
                 CreateCaiPanel();
             }
         }
@@ -298,10 +300,13 @@ public class ChuanCai : MonoBehaviour
     //接收处理消息
     void RecvGetDecreaseTime(Dictionary<string, object> msg)
     {
-        // Runs on every MC_REP_DECREASE_TIME reply and expects the dialog to still be open.
+        // Runs on every MC_REP_DECREASE_TIME reply; the dialog may already be closed.
         UnResisterControlEventHandler();
-        Destroy(_caiPanel.gameObject);
-        _caiPanel = null;
+        if (null != _caiPanel)
+        {
+            Destroy(_caiPanel.gameObject);
+            _caiPanel = null;
+        }
         WaitUIHandle.Stop(false);
         GetChuanCai.GetNewChuanCai(msg);
     }
