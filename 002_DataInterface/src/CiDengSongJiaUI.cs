@@ -49,8 +49,10 @@ public class CiDengSongJiaUI : MonoBehaviour
         if (freeCorteges == null)
         {
             CommonUtil.DisplayHint("huodong_UnOpen");
+            ViewController.DestroyView();
+            return;
         }
-        // This still runs when the hint above was shown, so a null freeCorteges fails here.
+        // Only reached when freeCorteges was found.
         List<string> cIds = new List<string>(freeCorteges.Keys);
         for (int i = 0; i < cIds.Count; i++)
         {
@@ -155,7 +157,7 @@ public class CiDengSongJiaUI : MonoBehaviour
                 }
             }
         }
-        if (Input.GetMouseButtonDown(0))
+        else if (Input.GetMouseButtonDown(0))
         {
             if (base.gameObject.transform.Find("CiDengSongJia(Clone)/MaskPanel(Clone)") != null)
             {
@@ -217,6 +219,7 @@ public class CiDengSongJiaUI : MonoBehaviour
             _cidengCountDownLabel.IsVisible = false;
             CancelInvoke("UpdateCountDown");
             _ensure.IsVisible = true;
+            _ensure.Click += SendCiDengSongJia;
         }
         else
         {
@@ -290,7 +293,8 @@ public class CiDengSongJiaUI : MonoBehaviour
     void OnDestroy()
     {
         MsgHandler.UnRegistRequestFun(eMsgRequestType.WC_Wand_ReturnLooks, RecvGetFreeCortege);
-        _ensure.Click -= SendCiDengSongJia;
+        if (_ensure != null)
+            _ensure.Click -= SendCiDengSongJia;
         // Runs on every destroy, whether a hero was claimed or not; the callback must have been
         // set through Create.
         callback();
