@@ -41,7 +41,7 @@ public class ClientActivate : MonoBehaviour
             _httpClient = gameObject.AddComponent<Http>();
         }
 
-        Activate();
+        CheckInitFlag();
     }
 
     public void CheckInitFlag()
