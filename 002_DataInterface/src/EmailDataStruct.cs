@@ -284,8 +284,8 @@ public class emailDataList
 
 	    
 	    Dictionary<long, int> tmpEmailDict = new Dictionary<long, int> ();
-		data = new emailDataList ();
-		data.myEmailDataList = new List<emailData> ();	
+		emailDataList result = new emailDataList ();
+		result.myEmailDataList = new List<emailData> ();	
 		
 		// OpenOrCreate makes an empty file on first use, which the empty check below turns into an
 		// empty, cached list.
@@ -295,6 +295,7 @@ public class emailDataList
 		fileLogStream.Close ();
 		//新文件接收
 		if (logJson.Length == 0) {
+			data = result;
 			return data;
 		}
 		JArray jsonDatas = JArray.Parse (logJson);
@@ -356,15 +357,16 @@ public class emailDataList
 			// Example: id 7 read at 100 and then at 90 leaves the 90 copy at the first index.
 			if (tmpEmailDict.ContainsKey (everyMailData.emailId)) {
 				int originEmailListIndex = tmpEmailDict [everyMailData.emailId];
-				if (data.myEmailDataList [originEmailListIndex].recTime > everyMailData.recTime) {
-					data.myEmailDataList [originEmailListIndex] = everyMailData;
+				if (result.myEmailDataList [originEmailListIndex].recTime > everyMailData.recTime) {
+					result.myEmailDataList [originEmailListIndex] = everyMailData;
 				}
 			} else {
-				data.myEmailDataList.Add (everyMailData);//从后面添加是为了最先收到的邮件在最里面
-				tmpEmailDict [everyMailData.emailId] = data.myEmailDataList.Count - 1;
+				result.myEmailDataList.Add (everyMailData);//从后面添加是为了最先收到的邮件在最里面
+				tmpEmailDict [everyMailData.emailId] = result.myEmailDataList.Count - 1;
 			}
 		}
 		
+		data = result;
 		return data;
 	}
 	
@@ -382,8 +384,8 @@ public class emailDataList
 			emailDataStr.Append ("{");
 			emailDataStr.Append (string.Format ("\"emailId\":{0}", everyMailData.emailId));
 			emailDataStr.Append (",");			
-			// Only double quotes are escaped in text fields.
-			emailDataStr.Append (string.Format ("\"mailBody\":\"{0}\"", (everyMailData.mailBody.Replace("\"", "\\\""))));
+			// Backslashes and double quotes are escaped in text fields.
+			emailDataStr.Append (string.Format ("\"mailBody\":\"{0}\"", (everyMailData.mailBody.Replace("\\", "\\\\").Replace("\"", "\\\""))));
 			emailDataStr.Append (",");
 			emailDataStr.Append (string.Format ("\"attachList\":["));
 			if (everyMailData.attachList != null) {
@@ -406,7 +408,7 @@ public class emailDataList
 			if (everyMailData.questionList != null) {
 				foreach (QuestionData everyQuestionData in everyMailData.questionList) {
 					emailDataStr.Append ("{");
-					emailDataStr.Append (string.Format ("\"Question\":\"{0}\"", everyQuestionData.Question.Replace("\"", "\\\"")));
+					emailDataStr.Append (string.Format ("\"Question\":\"{0}\"", everyQuestionData.Question.Replace("\\", "\\\\").Replace("\"", "\\\"")));
 					emailDataStr.Append (",");
 					emailDataStr.Append (string.Format ("\"ReplyList\":["));
 					if (everyQuestionData.ReplyList != null) {
@@ -416,7 +418,7 @@ public class emailDataList
 							emailDataStr.Append (",");
 							emailDataStr.Append (string.Format ("\"UserPoint\":{0}", everyReplyData.UserPoint));
 							emailDataStr.Append (",");
-							emailDataStr.Append (string.Format ("\"Content\":\"{0}\"", everyReplyData.Content.Replace("\"", "\\\"")));
+							emailDataStr.Append (string.Format ("\"Content\":\"{0}\"", everyReplyData.Content.Replace("\\", "\\\\").Replace("\"", "\\\"")));
 							emailDataStr.Append (",");
 							emailDataStr.Append ("},");	
 						}
