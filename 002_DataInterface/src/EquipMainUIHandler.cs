@@ -123,6 +123,10 @@ public partial class EquipMainUIHandler : MonoBehaviour
     /// </summary>
     public static GameObject Create(GameObject root, int typeID, eOpenType _type, Callback _cb = null, int equipCortegeType = 0)
     {
+        if (instance && instance.activeSelf && IP != null)
+        {
+            FightPower.popBlockOff();
+        }
         IP = null;
 
         TypeID = typeID;
