@@ -117,6 +117,9 @@ public class ErrorCollect : MonoBehaviour {
 			request.ContentLength = arr.Length;
 			request.Proxy = null; 
 			
+			System.Threading.ThreadPool.QueueUserWorkItem(delegate(object state) {
+			try
+			{
 			Stream outStream = request.GetRequestStream();  
 			outStream.Write(arr, 0, arr.Length);  
 			outStream.Close(); 
@@ -125,6 +128,11 @@ public class ErrorCollect : MonoBehaviour {
 			HttpWebResponse myResponse = (HttpWebResponse)request.GetResponse();  
 			StreamReader reader = new StreamReader(myResponse.GetResponseStream(), Encoding.Default);
 			string response = reader.ReadToEnd();
+			}
+			catch (Exception)
+			{
+			}
+			});
 
 		}
 	}
