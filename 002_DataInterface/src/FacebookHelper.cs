@@ -9,6 +9,10 @@ public class FacebookHelper : MonoBehaviour
 		{
 			// Signal an app activation App Event
 			FB.ActivateApp();
+			if (onInitComplete != null)
+			{
+				onInitComplete();
+			}
 		}
 		else
 		{
