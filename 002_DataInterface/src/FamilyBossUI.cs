@@ -304,6 +304,16 @@ internal partial class FamilyBossUI : MonoBehaviour {
 
 		// The list is rebuilt with 10 entries, one per difficulty level 1 to 10. Each entry gets
 		// the highest level passed so far.
+		if (DifficultDic != null)
+		{
+			for (int i = 0; i < DifficultDic.Count; i++)
+			{
+				if (DifficultDic[i] != null)
+				{
+					Destroy(DifficultDic[i].gameObject);
+				}
+			}
+		}
 		DifficultDic = new List<OneSelectUIHandle>();
 		for (int i = 0; i < 10; i++)
 		{
@@ -648,6 +658,7 @@ internal partial class FamilyBossUI : MonoBehaviour {
         else
         {
             RenderSettings.fog = true;
+            RenderSettings.ambientLight = currentAmbientColor;
             FamilyHomeUI.Instance.ShowFamilyInfo();
 
             ViewController.DestroyView();
