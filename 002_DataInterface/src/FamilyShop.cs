@@ -285,7 +285,7 @@ public class FamilyShop : MonoBehaviour
                     // third slot reads itemListData["3"].
                     UpdateItem(control,(Dictionary<string, object>)itemListData[_curItemCount.ToString()].ToMsg(),null);
                 }
-                else if (type == (int)shopType.normal && _curItemCount <= itemConfig.Count && itemConfig.Count > curListLevel)
+                else if (type == (int)shopType.normal && itemConfig.Count > curListLevel && _curItemCount <= levelItemConfig.Count)
                 {
                     control.Item.IsVisible = true;
                     // The tag carries a 1-based level and a 1-based index, so the lookups on it
