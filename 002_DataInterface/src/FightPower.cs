@@ -94,7 +94,8 @@ public class FightPower : MonoBehaviour {
     private void OnDestroy()
     {
         // A new popup is not clickable until its animation setup ends.
-        LastPanel = null;
+        if (LastPanel == gameObject)
+            LastPanel = null;
         blockClick = true;
     }
 
