@@ -365,9 +365,10 @@ public class FightSceneImpl : MonoBehaviour, IFightScene
 	{
 		if (Camera.main != null)
 		{
-			// Each call adds a further CameraTouch component to the main camera, and _cameraTouch
-			// keeps only the newest one.
-			_cameraTouch = Camera.main.gameObject.AddComponent<CameraTouch>();
+			// The first call adds a CameraTouch component to the main camera, and later calls
+			// re-enable that same component.
+			if (_cameraTouch == null)
+				_cameraTouch = Camera.main.gameObject.AddComponent<CameraTouch>();
 			_cameraTouch.enabled = true;
             
 		    if (_cameraAnimationCurve != null)
