@@ -434,8 +434,8 @@ public class GameData : MonoBehaviour
 		ownerFamilyInfo.Bulletin = msg["bulletin"].ToString();
 		ownerFamilyInfo.CurMaxExp = msg["need_exp"].ToInt();
 		ownerFamilyInfo.Exp = msg["cur_exp"].ToInt();
-		// Unlike InfoBase.LeadName above, this read has no ContainsKey guard.
-		ownerFamilyInfo.LeaderName = msg["leader_name"].ToString();
+		// Reuses InfoBase.LeadName above, which is empty when leader_name is missing.
+		ownerFamilyInfo.LeaderName = ownerFamilyInfo.InfoBase.LeadName;
 		ownerFamilyInfo.ConstructProgress = msg["construct_progress"].ToInt();
 		ownerFamilyInfo.ConstructCount = msg["construct_count"].ToInt();
 		ownerFamilyInfo.IsBossDead = msg["is_boss_dead"].ToBool();
@@ -1170,7 +1170,9 @@ public class GameData : MonoBehaviour
 		if (mapData.MapList.ContainsKey(mapId))
 		{
 			// Maps added by RecvMapList have TollgateList null until one of their stages arrives,
-			// so this line throws for such a map.
+			// so the list is created here for such a map.
+			if(mapData.MapList[mapId].TollgateList == null)
+				mapData.MapList[mapId].TollgateList = new Dictionary<int, TollgateProperty>();
 			Dictionary<int, TollgateProperty> tollgateList = mapData.MapList[mapId].TollgateList;
 			if (tollgateList.ContainsKey(tollgateId))
 			{
@@ -1932,6 +1934,10 @@ public class GameData : MonoBehaviour
 			if (attrType == (int)cortegePropertyDef.EquipOrder)
 			{
 				int equipOrder = MsgValueExtensions.ToInt(value);
+				int equipOrderOld = cortegeList[unitID].EquipOrder;
+				if(equipOrderOld > 0 && equipOrderOld != equipOrder && _equipCortegeList.ContainsKey(equipOrderOld) && _equipCortegeList[equipOrderOld] == cortegeList[unitID]){
+					_equipCortegeList.Remove(equipOrderOld);
+				}
 				if(equipOrder > 0){
 					_equipCortegeList[equipOrder] = cortegeList[unitID];
 				}
