@@ -797,6 +797,7 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 			}
 			PoolManager.Instance.RecyclePooledObject(_selfEffectList[i].gameObject);
 		}
+		_selfEffectList.Clear();
 	}
 
 	public void RemoveAllEffect()
@@ -893,7 +894,11 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 				force.SetForce(new Vector3(x,y,z));
 
 				FightLoot loot = loots [i];
-				ModelTouch touch = lootGo.AddComponent <ModelTouch>();
+				ModelTouch touch = lootGo.GetComponent <ModelTouch>();
+				if(null == touch)
+				{
+					touch = lootGo.AddComponent <ModelTouch>();
+				}
 
 				int index = i;
 				LootWrap wrap = new LootWrap(lootGo,loot);
@@ -1398,11 +1403,11 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 		if (!Controller.FaceRight)
 		{
 			go.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
-			go.transform.localPosition = transform.position - new Vector3(eBlock.offset.x, eBlock.offset.x, eBlock.offset.x);
+			go.transform.localPosition = transform.position - new Vector3(eBlock.offset.x, eBlock.offset.y, eBlock.offset.z);
 		}
 		else
 		{
-			go.transform.localPosition = transform.position + new Vector3(eBlock.offset.x, eBlock.offset.x, eBlock.offset.x);
+			go.transform.localPosition = transform.position + new Vector3(eBlock.offset.x, eBlock.offset.y, eBlock.offset.z);
 		}
 	}
 
@@ -1438,7 +1443,7 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 				case EffectBind.Model:
 					GameObject model = CreateSkillEffectGameObject(eBlock.name, skillID);
 					model.transform.parent = _model.transform;
-					model.transform.localPosition = new Vector3(eBlock.offset.x, eBlock.offset.x, eBlock.offset.x);
+					model.transform.localPosition = new Vector3(eBlock.offset.x, eBlock.offset.y, eBlock.offset.z);
 					model.transform.localRotation = Quaternion.identity;
 					model.transform.localScale = Vector3.one;
 					_selfEffectList.Add(model);
@@ -1446,7 +1451,7 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 				case EffectBind.Hero:
 					GameObject hero = CreateSkillEffectGameObject(eBlock.name, skillID);
 					hero.transform.parent = transform;
-					hero.transform.localPosition = new Vector3(eBlock.offset.x, eBlock.offset.x, eBlock.offset.x);
+					hero.transform.localPosition = new Vector3(eBlock.offset.x, eBlock.offset.y, eBlock.offset.z);
 					hero.transform.localRotation = Quaternion.identity;
 					hero.transform.localScale = Vector3.one;
 					_selfEffectList.Add(hero);
@@ -1469,11 +1474,11 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 					if (!Controller.FaceRight)
 					{
 						go.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
-						go.transform.localPosition = transform.position - new Vector3(eBlock.offset.x, eBlock.offset.x, eBlock.offset.x);
+						go.transform.localPosition = transform.position - new Vector3(eBlock.offset.x, eBlock.offset.y, eBlock.offset.z);
 					}
 					else
 					{
-						go.transform.localPosition = transform.position + new Vector3(eBlock.offset.x, eBlock.offset.x, eBlock.offset.x);
+						go.transform.localPosition = transform.position + new Vector3(eBlock.offset.x, eBlock.offset.y, eBlock.offset.z);
 					}
 					break;
 				case EffectBind.enemyList:
