@@ -22,6 +22,9 @@ public class HeroInfoSlot : MonoBehaviour {
 	public static readonly List<string> CateToIcon = new List<string>{string.Empty, "lineup_1", "lineup_2", "lineup_3", "lineup_4"};
 
 	private bool isRegistered = false;
+	private bool levelBaseSaved = false;
+	private Vector3 levelBaseLocal;
+	private Vector3 levelTitleBaseLocal;
     /// <summary>
     /// The branch follows the same HeroInfo test as RegisterEvent, so a hero slot removes the hero
     /// handlers and a piece slot removes the piece handlers.
@@ -118,6 +121,8 @@ public class HeroInfoSlot : MonoBehaviour {
         RegisterEvent(IsZhulu);
         // Add one star per advance level, 18 units apart, so level 3 puts stars at x = 0, 18 and
         // 36. Level 0 or below adds none.
+        foreach (Transform oldStar in HeroStarPanel.transform)
+            Destroy(oldStar.gameObject);
         for (int i = 1; i <= HeroInfo.AdvanceLevel; i++)
         {
             HeroStarPanel.AddPrefabWithPosition("UIPanel/HeroList/HeroStar", new Vector3((i - 1) * 18, 0, 0));
@@ -143,22 +148,30 @@ public class HeroInfoSlot : MonoBehaviour {
         switch (HeroInfo.Config.quality)
         {
             case 0:
-                HeroNameLabel.Color = new Color32(0xFF, 0xF3, 0xBE, 1);
+                HeroNameLabel.Color = new Color32(0xFF, 0xF3, 0xBE, 255);
                 break;
             case 1:
-                HeroNameLabel.Color = new Color32(0xFF, 0x35, 0x9E, 1);
+                HeroNameLabel.Color = new Color32(0xFF, 0x35, 0x9E, 255);
                 break;
             case 2:
-                HeroNameLabel.Color = new Color32(0xFF, 0xB0, 0x34, 1);
+                HeroNameLabel.Color = new Color32(0xFF, 0xB0, 0x34, 255);
                 break;
             case 3:
-                HeroNameLabel.Color = new Color32(0x6A, 0xCA, 0xFF, 1);
+                HeroNameLabel.Color = new Color32(0x6A, 0xCA, 0xFF, 255);
                 break;
             default:
                 break;
         }
         string Power = CommonUtil.Strcat("{0}：{1}", StrDict.GetStr("rarity"), HeroInfo.Config.rarity);
         HeroPowerLabel.Text = Power;
+        if (!levelBaseSaved)
+        {
+            levelBaseLocal = HeroLevelLabel.transform.localPosition;
+            levelTitleBaseLocal = HeroLevelTitleLabel.transform.localPosition;
+            levelBaseSaved = true;
+        }
+        HeroLevelLabel.transform.localPosition = levelBaseLocal;
+        HeroLevelTitleLabel.transform.localPosition = levelTitleBaseLocal;
         Vector3 levelPosition = HeroLevelLabel.transform.position;
         Vector3 levelTitlePosition = HeroLevelTitleLabel.transform.position;
         //计算名字的长度
@@ -251,16 +264,16 @@ public class HeroInfoSlot : MonoBehaviour {
         switch (PieceInfo.quality)
         {
             case 0:
-                HeroNameLabel.Color = new Color32(0xFF, 0xF3, 0xBE, 1);
+                HeroNameLabel.Color = new Color32(0xFF, 0xF3, 0xBE, 255);
                 break;
             case 1:
-                HeroNameLabel.Color = new Color32(0xFF, 0x35, 0x9E, 1);
+                HeroNameLabel.Color = new Color32(0xFF, 0x35, 0x9E, 255);
                 break;
             case 2:
-                HeroNameLabel.Color = new Color32(0xFF, 0xB0, 0x34, 1);
+                HeroNameLabel.Color = new Color32(0xFF, 0xB0, 0x34, 255);
                 break;
             case 3:
-                HeroNameLabel.Color = new Color32(0x6A, 0xCA, 0xFF, 1);
+                HeroNameLabel.Color = new Color32(0x6A, 0xCA, 0xFF, 255);
                 break;
             default:
                 break;
