@@ -349,7 +349,7 @@ public class HeroShengJiUIHandle:MonoBehaviour {
             return;
         }     
         if(control.name.Equals ("HERO_shengjiExit")){
-            if (callback != null) { callback(); }
+            if (callback != null) { callback(); callback = null; }
             Close();
         } 
         else if(control.name.Equals("HERO_shengjiButton")) {
@@ -395,7 +395,7 @@ public class HeroShengJiUIHandle:MonoBehaviour {
     {
         // At max level the confirm button acts as a close.
         if (reachedTopLevel) {
-            if (callback != null) { callback(); }
+            if (callback != null) { callback(); callback = null; }
             Close();
             return;
         }
@@ -421,7 +421,7 @@ public class HeroShengJiUIHandle:MonoBehaviour {
     }
 
     /// <summary>
-    /// The callback is invoked again here, so exit paths that call it before Close fire it twice.
+    /// The callback is invoked here unless an exit path already invoked and cleared it.
     /// </summary>
     void Close()
     {
