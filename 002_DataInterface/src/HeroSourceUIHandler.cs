@@ -118,8 +118,7 @@ public class HeroSourceUIHandler : MonoBehaviour
 
 		// 设置英雄品质
 		dfSprite qualitySprite = infoPanel.Find("QualitySprite") as dfSprite;
-		// Quality is 1-based: quality 1 maps to index 0. Values outside 1..4 throw here, and
-		// values outside 1..3 throw at the rarity color.
+		// Quality is 1-based: quality 1 maps to index 0. Values outside 1..4 throw here.
 		qualitySprite.SpriteName = categoryToSprite[config.quality - 1];
 
 
@@ -134,7 +133,7 @@ public class HeroSourceUIHandler : MonoBehaviour
 		// 设置稀有度
 		dfRichTextLabel rarityLabel = infoPanel.Find("HERO_yingxiongInfoRarity") as dfRichTextLabel;
         rarityLabel.Text = string.Format(" <span style=\"color: {0};\">{1}{2}</span><br>",
-            rgbToStr[config.quality - 1],
+            rgbToStr[Mathf.Min(config.quality - 1, rgbToStr.Length - 1)],
             StrDict.GetStr("rarity"),
             CortegeProperty.GetCortegeConfig(TypeID).rarity);
 		
