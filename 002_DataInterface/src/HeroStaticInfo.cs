@@ -20,8 +20,8 @@ public class HeroStaticInfo : MonoBehaviour {
     dfButton skillBtn;
 
     /// <summary>
-    /// Indexed by quality-1, like categoryToSprite, so quality has to be between 1 and the array
-    /// length. Rarity colours exist only for qualities 1 to 3.
+    /// Indexed by quality-1, like categoryToSprite, so quality has to be at least 1. Rarity colours
+    /// exist only for qualities 1 to 3; higher qualities use the last colour.
     /// </summary>
     private static readonly string[] rgbToStr = {"#EE00A6", "#A57D00", "#005DC7"};
 
@@ -88,7 +88,7 @@ public class HeroStaticInfo : MonoBehaviour {
         categorySprite.SpriteName = CommonUtil.Strcat("lineup_{0}", config.category.ToString()); // 武将种类
         // 品质
         dfRichTextLabel rarityLabel = content.Find("HERO_yingxiongInfoRarity") as dfRichTextLabel;
-        rarityLabel.Text = CommonUtil.Strcat(" <span style=\"color: {0};\">{1}{2}</span><br>",rgbToStr[config.quality - 1],StrDict.GetStr("rarity"),CortegeProperty.GetCortegeConfig(typeID).rarity);
+        rarityLabel.Text = CommonUtil.Strcat(" <span style=\"color: {0};\">{1}{2}</span><br>",rgbToStr[Math.Min((int)config.quality, rgbToStr.Length) - 1],StrDict.GetStr("rarity"),CortegeProperty.GetCortegeConfig(typeID).rarity);
         dfRichTextLabel statLeftLabel = content.Find("HERO_yingxiongInfoAttrLeft") as dfRichTextLabel;
         dfRichTextLabel statRightLabel = content.Find("HERO_yingxiongInfoAttrRight") as dfRichTextLabel;
         string tmpstr = CommonUtil.Strcat("{0}: <span style=\"color: #C8C8C8;\">{1}</span><br>",StrDict.GetPropertyName((int)eObjectType.CORTEGE, (int)ePropertyName.MAX_HP), config.baseMaxHp);
