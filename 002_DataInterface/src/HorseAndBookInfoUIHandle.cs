@@ -518,19 +518,19 @@ public class HorseAndBookInfoUIHandle : MonoBehaviour
 
     /// <summary>
     /// Silver cost is charged per exp point at each level's rate, walking level by level from the
-    /// item's stored level and exp. For example, needing 80 exp at rate 2 then 200 at rate 3 with
+    /// adjusted level and exp. For example, needing 80 exp at rate 2 then 200 at rate 3 with
     /// addExp 100 gives 80*2 + 20*3 = 220. Exp beyond TopLevel costs nothing.
     /// </summary>
     private int GetUpgradeCost(ItemProperty thisItemProperty, int addExp)
     {
         int totalCost = 0;
         int rarity = thisItemProperty.Config.rarity;
-        // This starts from thisItemProperty.Level and CurExp, not from the Adjust values, so after
-        // local upgrades in the same session the cost is computed from the item's stored state.
-        int level = thisItemProperty.Level;
+        // This starts from the Adjust values, so after local upgrades in the same session the cost
+        // is computed from the upgraded state.
+        int level = AdjustCurLevel;
 
         int tmpLevel = level;
-        int tmpExp = thisItemProperty.CurExp;
+        int tmpExp = AdjustCurExp;
         while (addExp > 0 && tmpLevel < _itemProperty.TopLevel)
         {
             int leftExp = DataInterface.JTalismanUpgradeCost.GetExp(_subType, rarity, tmpLevel) - tmpExp;
