@@ -41,8 +41,8 @@ public class Http : MonoBehaviour
     }
 
     /// <summary>
-    /// Keys and values are appended without URL escaping, so '&amp;', '=' or spaces in a value will
-    /// corrupt the query; urlEncode is never read.
+    /// Keys and values are URL escaped only when urlEncode is true; otherwise '&amp;', '=' or spaces
+    /// in a value will corrupt the query.
     /// </summary>
     private string MakeBodyString(Dictionary<string, string> dataList, bool urlEncode)
     {
@@ -54,17 +54,18 @@ public class Http : MonoBehaviour
         StringBuilder sb = new StringBuilder();
         foreach (var kv in dataList)
         {
-            string valueString = kv.Value;
+            string keyString = urlEncode ? Uri.EscapeDataString(kv.Key) : kv.Key;
+            string valueString = urlEncode ? Uri.EscapeDataString(kv.Value ?? string.Empty) : kv.Value;
 
             // The first pair starts the query with '?' and each later pair uses '&', e.g.
             // {a:1,b:2} gives "?a=1&b=2".
             if (sb.Length == 0)
             {
-                sb.AppendFormat("?{0}={1}", kv.Key, valueString);
+                sb.AppendFormat("?{0}={1}", keyString, valueString);
             }
             else
             {
-                sb.AppendFormat("&{0}={1}", kv.Key, valueString);
+                sb.AppendFormat("&{0}={1}", keyString, valueString);
             }
         }
 
@@ -87,8 +88,8 @@ public class Http : MonoBehaviour
         HttpResponse successHandle, HttpResponse failedHandle,
         Dictionary<string, string> dataList = null, bool urlEncode = false)
     {
-        // The handlers are stored per instance, so a second request started before the first
-        // finishes replaces them and both replies go to the newer pair.
+        // The handlers are stored per instance; DoHttpGet copies them when it starts, so each
+        // request replies to its own pair.
         _successHandle = successHandle;
         _failedHandle = failedHandle;
 
@@ -100,16 +101,18 @@ public class Http : MonoBehaviour
     }
     IEnumerator DoHttpGet(string httpString)
     {
+        HttpResponse successHandle = _successHandle;
+        HttpResponse failedHandle = _failedHandle;
         WWW www = new WWW(httpString);
         yield return www;
 
         if (www.error == null)
         {
-            _successHandle(www.text);
+            successHandle(www.text);
         }
         else
         {
-            _failedHandle(www.text);
+            failedHandle(www.text);
         }
     }
 
@@ -134,16 +137,18 @@ public class Http : MonoBehaviour
     }
     IEnumerator DoHttpPost(string httpString, WWWForm formData)
     {
+        HttpResponse successHandle = _successHandle;
+        HttpResponse failedHandle = _failedHandle;
         WWW www = new WWW(httpString, formData);
         yield return www;
 
         if (www.error == null)
         {
-            _successHandle(www.text);
+            successHandle(www.text);
         }
         else
         {
-            _failedHandle(www.text);
+            failedHandle(www.text);
         }
     }
 }
