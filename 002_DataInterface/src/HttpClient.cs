@@ -41,7 +41,7 @@ public class HttpClient : MonoBehaviour
                 argsStr += "&";
             }
 
-            argsStr += kv.Key + "=" + kv.Value;
+            argsStr += Uri.EscapeDataString(kv.Key) + "=" + Uri.EscapeDataString(kv.Value ?? string.Empty);
         }
 
         return argsStr;
@@ -92,7 +92,7 @@ public class HttpClient : MonoBehaviour
         if (args != null && args.Count > 0)
         {
             // MakeArgsStr does not add the '?', so it is prepended here, giving e.g.
-            // "url?a=1&b=2"; the values are not URL-escaped.
+            // "url?a=1&b=2"; MakeArgsStr URL-escapes the keys and values.
             argsStr = "?" + MakeArgsStr(args);
         }
 
