@@ -222,28 +222,28 @@ public class HuoDongListUI : MonoBehaviour
         }
 
         //翻倍活动
-        if (IsHuoDongOpen(HuoDongType.PK_REWARD))
+        if (IsHuoDongOpen(HuoDongType.PK_REWARD) && _huodongControlDict.ContainsKey(HuoDongType.PK_REWARD))
         {
             if (MaLaChuanCaiUI.GetHotDotState(HuoDongType.PK_REWARD))
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.PK_REWARD], new Vector2(0f, 0f), 1, false).SetVisible(true);
             else
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.PK_REWARD], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
-        if (IsHuoDongOpen(HuoDongType.TURNTABLE))
+        if (IsHuoDongOpen(HuoDongType.TURNTABLE) && _huodongControlDict.ContainsKey(HuoDongType.TURNTABLE))
         {
             if (MaLaChuanCaiUI.GetHotDotState(HuoDongType.TURNTABLE))
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.TURNTABLE], new Vector2(0f, 0f), 1, false).SetVisible(true);
             else
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.TURNTABLE], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
-        if (IsHuoDongOpen(HuoDongType.LANSHAN))
+        if (IsHuoDongOpen(HuoDongType.LANSHAN) && _huodongControlDict.ContainsKey(HuoDongType.LANSHAN))
         {
             if (MaLaChuanCaiUI.GetHotDotState(HuoDongType.LANSHAN))
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.LANSHAN], new Vector2(0f, 0f), 1, false).SetVisible(true);
             else
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.LANSHAN], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
-        if (IsHuoDongOpen(HuoDongType.ZILONGZIYUN))
+        if (IsHuoDongOpen(HuoDongType.ZILONGZIYUN) && _huodongControlDict.ContainsKey(HuoDongType.ZILONGZIYUN))
         {
             if (MaLaChuanCaiUI.GetHotDotState(HuoDongType.ZILONGZIYUN))
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.ZILONGZIYUN], new Vector2(0f, 0f), 1, false).SetVisible(true);
@@ -252,7 +252,7 @@ public class HuoDongListUI : MonoBehaviour
         }
 
         // The recruit red dot shows once the free left time reaches zero or below.
-        if (IsHuoDongOpen(HuoDongType.HUOGUO_ZHAOJIANG))
+        if (IsHuoDongOpen(HuoDongType.HUOGUO_ZHAOJIANG) && _huodongControlDict.ContainsKey(HuoDongType.HUOGUO_ZHAOJIANG))
         {
             if (ZhenYingZhaoJiangUIHandle.GetFreeLeftTime() <= 0)
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.HUOGUO_ZHAOJIANG], new Vector2(0f, 0f), 1, false).SetVisible(true);
@@ -276,7 +276,7 @@ public class HuoDongListUI : MonoBehaviour
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.SHENJI_LIBAO], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
         //充值累计
-        if(IsHuoDongOpen(HuoDongType.CHONGZHI_LEIJI))
+        if(IsHuoDongOpen(HuoDongType.CHONGZHI_LEIJI) && _huodongControlDict.ContainsKey(HuoDongType.CHONGZHI_LEIJI))
         {
             if (ChongZhiLeiJiUI.GetChongZLJState())
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.CHONGZHI_LEIJI], new Vector2(0f, 0f), 1, false).SetVisible(true);
@@ -285,7 +285,7 @@ public class HuoDongListUI : MonoBehaviour
         }
 
         //消费累计
-        if (IsHuoDongOpen(HuoDongType.XIAOFEI_LEIJI))
+        if (IsHuoDongOpen(HuoDongType.XIAOFEI_LEIJI) && _huodongControlDict.ContainsKey(HuoDongType.XIAOFEI_LEIJI))
         {
             if (XiaoFeiLJUI.GetXiaoFeiLJState())
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.XIAOFEI_LEIJI], new Vector2(0f, 0f), 1, false).SetVisible(true);
@@ -294,7 +294,7 @@ public class HuoDongListUI : MonoBehaviour
         }
 
         //兑换
-        if (IsHuoDongOpen(HuoDongType.DUIHUAN_LIBAO))
+        if (IsHuoDongOpen(HuoDongType.DUIHUAN_LIBAO) && _huodongControlDict.ContainsKey(HuoDongType.DUIHUAN_LIBAO))
         {
             if (ExchangeUIHandle.GetHotDotState())
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.DUIHUAN_LIBAO], new Vector2(0f, 0f), 1, false).SetVisible(true);
@@ -303,7 +303,7 @@ public class HuoDongListUI : MonoBehaviour
         }
 
         //幸运转盘
-        if (IsHuoDongOpen(HuoDongType.ROULETTE))
+        if (IsHuoDongOpen(HuoDongType.ROULETTE) && _huodongControlDict.ContainsKey(HuoDongType.ROULETTE))
         {
             if (Roulette.RouletteAvailable())
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.ROULETTE], new Vector2(0f, 0f), 1, false).SetVisible(true);
@@ -311,7 +311,7 @@ public class HuoDongListUI : MonoBehaviour
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.ROULETTE], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
 
-        if (IsHuoDongOpen(HuoDongType.FORTUNE_WHEEL))
+        if (IsHuoDongOpen(HuoDongType.FORTUNE_WHEEL) && _huodongControlDict.ContainsKey(HuoDongType.FORTUNE_WHEEL))
         {
 			// The fortune wheel dot shows only when the hot-dot value is exactly 2.
 			if(GameData.roleProperty.XylpHotDot == 2){
@@ -321,21 +321,21 @@ public class HuoDongListUI : MonoBehaviour
             }
         }
         //登录礼包
-        if (IsHuoDongOpen(HuoDongType.LOGIN_GIFT))
+        if (IsHuoDongOpen(HuoDongType.LOGIN_GIFT) && _huodongControlDict.ContainsKey(HuoDongType.LOGIN_GIFT))
         {
             if (LoginPrizeUI.GetHotDotState())
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.LOGIN_GIFT], new Vector2(0f, 0f), 1, false).SetVisible(true);
             else
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.LOGIN_GIFT], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
-        if (IsHuoDongOpen(HuoDongType.BUSSINESSMAN_GIFT))
+        if (IsHuoDongOpen(HuoDongType.BUSSINESSMAN_GIFT) && _huodongControlDict.ContainsKey(HuoDongType.BUSSINESSMAN_GIFT))
         {
             if (MysteriousBuisnessmanGoTO.OpenState())
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.BUSSINESSMAN_GIFT], new Vector2(0f, 0f), 1, false).SetVisible(true);
             else
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.BUSSINESSMAN_GIFT], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
-        if (IsHuoDongOpen(HuoDongType.MID_AUTUMN))
+        if (IsHuoDongOpen(HuoDongType.MID_AUTUMN) && _huodongControlDict.ContainsKey(HuoDongType.MID_AUTUMN))
         {
             // Unlike the flags below it, this dot shows when the flag is zero.
             if (GameData.roleProperty.QiXiFlag == 0)
@@ -343,7 +343,7 @@ public class HuoDongListUI : MonoBehaviour
             else
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.MID_AUTUMN], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
-        if (IsHuoDongOpen(HuoDongType.LOGIN_REWARD))
+        if (IsHuoDongOpen(HuoDongType.LOGIN_REWARD) && _huodongControlDict.ContainsKey(HuoDongType.LOGIN_REWARD))
         {
             if (GameData.roleProperty.QmxbFlag != 0)
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.LOGIN_REWARD], new Vector2(0f, 0f), 1, false).SetVisible(true);
@@ -351,7 +351,7 @@ public class HuoDongListUI : MonoBehaviour
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.LOGIN_REWARD], new Vector2(0f, 0f), 1, false).SetVisible(false);
         }
 
-        if (IsHuoDongOpen(HuoDongType.CHONGZHI_RANK))
+        if (IsHuoDongOpen(HuoDongType.CHONGZHI_RANK) && _huodongControlDict.ContainsKey(HuoDongType.CHONGZHI_RANK))
         {
             if (GameData.roleProperty.ChongZhiRankFlag != 0)
                 CommonUtil.HotDotTip(_huodongControlDict[HuoDongType.CHONGZHI_RANK], new Vector2(0f, 0f), 1, false).SetVisible(true);
