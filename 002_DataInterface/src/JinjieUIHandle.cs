@@ -38,6 +38,7 @@ public class JinjieUIHandle : MonoBehaviour {
     private bool jinjieUsable = true;
     private bool jinjieAvailable = true;
     private string notUsableTip = string.Empty;
+    private string otherTip = string.Empty;
     private dfControl successUI;
     private HeroModel model;
     private JObject advanceNeedOther;
@@ -370,6 +371,7 @@ public class JinjieUIHandle : MonoBehaviour {
 
             }
         };
+        otherTip = (jinjieUsable || notUsableTip.Equals(StrDict.GetStr("notenoughsilver"))) ? string.Empty : notUsableTip;
         // Silver is rechecked every half second. It can change while the screen is open, for
         // example after buying silver from the prompt.
         StartCoroutine(UpdateSilver());
@@ -535,7 +537,7 @@ public class JinjieUIHandle : MonoBehaviour {
     }
 
     /// <summary>
-    /// Runs until the object is destroyed. Enough silver sets jinjieUsable true even if another
+    /// Runs until the object is destroyed. Enough silver sets jinjieUsable true only if no other
     /// requirement failed earlier in Start.
     /// </summary>
     IEnumerator UpdateSilver()
@@ -552,7 +554,8 @@ public class JinjieUIHandle : MonoBehaviour {
             }
             else
             {
-                jinjieUsable = true;
+                jinjieUsable = string.IsNullOrEmpty(otherTip);
+                notUsableTip = otherTip;
                 yinliang.Color = new Color32(150, 123, 108, 255);
             }
             yield return new WaitForSeconds(0.5f);
