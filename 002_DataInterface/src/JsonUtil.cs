@@ -20,13 +20,17 @@ class JsonUtil
 
         foreach (KeyValuePair<string, JToken> data in jsonObject)
         {
-            // Arrays become dictionaries keyed by index, and all other values, including nested
-            // objects, are stored as raw JTokens.
+            // Arrays become dictionaries keyed by index, nested objects become dictionaries, and
+            // all other values are stored as raw JTokens.
             if (data.Value.Type == JTokenType.Array)
             {
                 Dictionary<string, object> arrayDictionary =
                         JArrayToDictionary(data.Value as JArray);
                 result.Add(data.Key, arrayDictionary);
+            }
+            else if (data.Value.Type == JTokenType.Object)
+            {
+                result.Add(data.Key, JObjectToDictionary(data.Value as JObject));
             }
             else
             {
@@ -118,7 +122,9 @@ class JsonUtil
             resString = CommonUtil.Strcat("{0}{1}{2}\n",
                 FormatTabString(topClass),
                 resString,
-                JsonObjectToString(jsonArray[i] as JContainer, topClass + 1));
+                jsonArray[i] is JContainer
+                    ? JsonObjectToString(jsonArray[i] as JContainer, topClass + 1)
+                    : CommonUtil.Strcat("{0}{1}", FormatTabString(topClass + 1), Convert.ToString(jsonArray[i])));
         }
         return resString;
     }
