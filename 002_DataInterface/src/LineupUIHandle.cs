@@ -941,7 +941,7 @@ public class LineupUIHandle : MonoBehaviour {
             {"order", CurOrder},
         });
         // The power popup is held back here and released in OnCloseUpgradeList, after the upgrade
-        // summary is closed.
+        // summary is closed, or when no summary is shown.
         FightPower.popBlockOn();
     }
 
@@ -1094,6 +1094,8 @@ public class LineupUIHandle : MonoBehaviour {
             RefreshPropertyInfo(CurOrder);
             RefreshEquipList(EquipItemList[CurOrder]);
             InitHeroList();
+        } else {
+            FightPower.popBlockOff();
         }
     }
 
@@ -1147,6 +1149,8 @@ public class LineupUIHandle : MonoBehaviour {
             consumeLbTemp.Text = consumeIcon2Count.ToString();
 
             UpgradeListPanel.IsVisible = true;
+        } else {
+            FightPower.popBlockOff();
         }
     }
 
