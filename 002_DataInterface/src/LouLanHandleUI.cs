@@ -670,6 +670,7 @@ public class LouLanUIHandle : MonoBehaviour {
                 else
                 {
                     //跳转至战报界面
+                    WaitUIHandle.Stop();
                     msg.Add("guest_name", _challengeEnemy.Name);
                     msg.Add("guest_level", _challengeEnemy.Level.ToString());
                     msg.Add("guest_total_fight", _challengeEnemy.Power.ToString());
