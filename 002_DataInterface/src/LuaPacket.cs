@@ -11,6 +11,7 @@ public class FieldValue
 		m_count = 1;
 		m_isunfixed = false;
 
+		desc += '\0';
 		int len = desc.Length;
 		bool is_id_format = false;
 		bool is_any_format = false;
