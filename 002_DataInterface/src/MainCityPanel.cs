@@ -96,10 +96,10 @@ public class MainCityPanel : MonoBehaviour
 				// default limits and bounceBack 5.
 				if (realRotate.z > this.minRotation.z - this.bounceBack && realRotate.z < this.maxRotation.z + this.bounceBack)
 				{
-					// Speed is the pixel delta per frame time and is also added directly to z as
-					// degrees, so fast drags jump far; SetRealRotate clamps the result.
+					// Speed is the pixel delta per frame time; the pixel delta itself is added to z
+					// as degrees, and SetRealRotate clamps the result.
 					float speed = args.MoveDelta.x / Time.deltaTime;
-					realRotate = new Vector3(realRotate.x, realRotate.y, realRotate.z + speed);
+					realRotate = new Vector3(realRotate.x, realRotate.y, realRotate.z + args.MoveDelta.x);
 					this.SetRealRotate(realRotate);
 					this.moveSpeed = speed;
 				}
