@@ -888,11 +888,13 @@ public class MainUIHandle : MonoBehaviour
         }
         else if (this.GetHuoDongSttae())
         {
+            this._fuli_dic["huodong"].is_visible = true;
             this._fuli_dic["huodong"].effect.SetActive(true);
             this._fuli_dic["huodong"].button.BackgroundSprite = string.Empty;
         }
         else
         {
+            this._fuli_dic["huodong"].is_visible = true;
             this._fuli_dic["huodong"].effect.SetActive(false);
             this._fuli_dic["huodong"].button.BackgroundSprite = "jingcaihuodong1";
         }
