@@ -651,6 +651,7 @@ public class ManyiUI : MonoBehaviour
             {
                 sec = CommonUtil.Strcat("0{0}", _sec);
             }
+            boss["next_generate_time"] = _nextGenTime - 1;
             bossComponent[(int)ManyizhiluanBoss.north].WArriveTime.Text = CommonUtil.Strcat("{0}:{1}:{2}", hour, min, sec);
         }
         else
