@@ -180,14 +180,12 @@ public class MessageBoxUIHandle : MonoBehaviour
 
         // The box and backdrop are gone before the action runs. Each action fires at most once,
         // and the other one is dropped without running.
-        if (ClickOK != null)
+        MessageClickHandler ok = ClickOK;
+        ClickOK = null;
+        ClickCancel = null;
+        if (ok != null)
         {
-            ClickOK();
-            ClickOK =null;
-        }
-        if (ClickCancel != null)
-        {
-            ClickCancel = null;
+            ok();
         }
     }
 
@@ -209,14 +207,12 @@ public class MessageBoxUIHandle : MonoBehaviour
         }
 
         // Cancel drops the OK action unrun, mirroring OnClickOK.
-        if (ClickOK != null)
+        MessageClickHandler cancelAction = ClickCancel;
+        ClickOK = null;
+        ClickCancel = null;
+        if (cancelAction != null)
         {
-            ClickOK = null;
-        }
-        if (ClickCancel != null)
-        {
-            ClickCancel();
-            ClickCancel = null;
+            cancelAction();
         }
     }
 
