@@ -495,9 +495,8 @@ public class MingjiangUIHandle : MonoBehaviour
 
         // 忠诚详细属性界面
         displayIndex = 0;
-        // Shows the first hero of the sorted list. ReceiveStartMessage guarantees at least one
-        // entry in the response, but entries filtered out in ReceiveResult could leave CortegeList
-        // empty.
+        // Shows the first hero of the sorted list. ReceiveStartMessage only builds the view when
+        // at least one entry passes the filter in ReceiveResult, so CortegeList is not empty.
         selectedCortege = CortegeList[displayIndex] as cortegeObject;
         string strBuilder = string.Empty;
         for (int i = 1; i <= 100; i++)
@@ -846,11 +845,11 @@ public class MingjiangUIHandle : MonoBehaviour
                     attrRightBeforeList[j] = 0;
                 }
             }                    
-            if (transitDest.level == 0)
+            if (tempSource == 0)
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    attrRightBeforeList[j] = 0;
+                    attrRightAfterList[j] = 0;
                 }
             }                    
         }
@@ -898,6 +897,20 @@ public class MingjiangUIHandle : MonoBehaviour
                     {
                         attrLeftAfterList[j] = attrAdd[j];
                     }
+                }
+            }
+            if (transitSource.level == 0)
+            {
+                for (int j = 0; j < 4; j++)
+                {
+                    attrLeftBeforeList[j] = 0;
+                }
+            }
+            if (tempDest == 0)
+            {
+                for (int j = 0; j < 4; j++)
+                {
+                    attrLeftAfterList[j] = 0;
                 }
             }
         }
@@ -1491,15 +1504,29 @@ public class MingjiangUIHandle : MonoBehaviour
         CortegeRefList.Sort();
     }
 	
+    private static bool HasShownCortege(Dictionary<string, object> list)
+    {
+        foreach (KeyValuePair<string, object> c in list)
+        {
+            int typeID = Convert.ToInt32(c.Key);
+            if (typeID != 110012001 && typeID != 110012000 && (c.Value as Dictionary<string, object>).Count != 0)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     public static void ReceiveStartMessage(Dictionary<string, object> msg)
     {
         // This is a one-shot handler. It unregisters itself first so that later responses of the
         // same type go to the ReceiveResult of the created instance, which Init registers, and not
         // to this static entry point.
         MsgHandler.UnRegistRequestFun(eMsgRequestType.KnightLoyaltyGetMyKnightsRespond, ReceiveStartMessage);
-        if((msg["cortege_list"] as Dictionary<string, object>).Count == 0)
+        if(!HasShownCortege(msg["cortege_list"] as Dictionary<string, object>))
         {
             CommonUtil.DisplayHint("no_available_loyalty_cortege");
+            WaitUIHandle.Stop(false);
             return;
         }
         GameObject mingjiangView = ViewController.CreateView("UIPanel/MingjiangUI/MingjiangView");
