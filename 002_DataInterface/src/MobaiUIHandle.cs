@@ -200,9 +200,9 @@ public class MobaiUIHandle : MonoBehaviour
                     {
                         Destroy(baoxiang.Find("BaoXiangFG(Clone)").gameObject);
                     }
-                    // maxPrizeCount ends as the highest chest index that was claimed or is
-                    // claimable, and 0 if none.
-                    maxPrizeCount = i;
+                    // maxPrizeCount ends as the level (index plus one) of the highest chest that
+                    // was claimed or is claimable, and 0 if none.
+                    maxPrizeCount = i + 1;
                 }
             }
             else if (FamilyInfoData.Instance.OwnerFamilyInfo.ConstructProgress >= changeDangWei(i + 1))
@@ -223,7 +223,7 @@ public class MobaiUIHandle : MonoBehaviour
                     fg.SetSize(baoxiangFG_WH);
                     fg.SetZOrder(0);
                 }
-                maxPrizeCount = i;
+                maxPrizeCount = i + 1;
             }
         }
 
@@ -242,7 +242,7 @@ public class MobaiUIHandle : MonoBehaviour
         #region 设置奖杯与宝箱的跳转动画
         // Each chest fills a quarter of the bar. With thresholds 100 and 200, progress 150 and
         // maxPrizeCount 1, the fill is (150-100)/(200-100)*0.25 + 1*0.25 = 0.375.
-        jinduTiao.FillAmount = (float)((FamilyInfoData.Instance.OwnerFamilyInfo.ConstructProgress.ToFloat() - changeDangWei(maxPrizeCount)) / (changeDangWei(maxPrizeCount + 1) - changeDangWei(maxPrizeCount)) * 0.25 + maxPrizeCount * 0.25);
+        jinduTiao.FillAmount = maxPrizeCount >= baoxiangCount ? 1f : (float)((FamilyInfoData.Instance.OwnerFamilyInfo.ConstructProgress.ToFloat() - changeDangWei(maxPrizeCount)) / (changeDangWei(maxPrizeCount + 1) - changeDangWei(maxPrizeCount)) * 0.25 + maxPrizeCount * 0.25);
         #endregion
     }
 
