@@ -30,7 +30,7 @@ internal class Module1 {
       // 前提是如果提示反射找不到对象的话，
       //  1：检查应用程序是否指定正确，
       //  2：检查AppDomain.CreateInstanceAndUnwrap的第一个参数是否正确
-       MarshalByRefType mt = (MarshalByRefType)ad2.CreateInstanceAndUnwrap("F:/item/sample-project/20150127/Library/ScriptAssemblies/Assembly-CSharp.dll",
+       MarshalByRefType mt = (MarshalByRefType)ad2.CreateInstanceAndUnwrap(typeof(MarshalByRefType).Assembly.FullName,
          typeof(MarshalByRefType).FullName);
 
         // mt is a proxy, so this call executes inside "AD #2", and that is the name SomeMethod
