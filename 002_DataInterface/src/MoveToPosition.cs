@@ -85,7 +85,7 @@ public class MoveToPosition : MonoBehaviour
 			else
 			{
 				base.transform.position = Vector3.MoveTowards(base.transform.position, this.targetPos, Time.deltaTime * this.speed);
-				this.speed = this.accelerate + this.speed;
+				this.speed = Mathf.Max(0f, this.accelerate + this.speed);
 				// Snaps onto the target within 0.001 squared distance, about 0.03 units, to avoid
 				// endless tiny steps.
 				if ((base.transform.position - this.targetPos).sqrMagnitude < 0.001f)
@@ -97,6 +97,12 @@ public class MoveToPosition : MonoBehaviour
 					{
 						this.finishedLuaCall = false;
 					}
+				}
+				else if (this.speed <= 0f)
+				{
+					this.startMove = false;
+					base.enabled = false;
+					this.finishedLuaCall = false;
 				}
 			}
 		}
