@@ -563,7 +563,7 @@ public class MsgFormat
 		}
 		else
 		{
-			result = MsgFormat.ParseMsgBody(MsgBody, 0, lastBrace);
+			result = MsgFormat.ParseMsgBody(MsgBody, 0, lastBrace + 1);
 			MsgFormat.ParseExtraContent(result, MsgBody.Substring(lastBrace + 1, MsgBody.Length - lastBrace - 1));
 		}
 		return result;
