@@ -55,6 +55,7 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 		if (GameData.roleProperty.MysticalTraderFlag != 1 && end <= 0)
 		{
 			CommonUtil.DisplayHint("businessman_end");
+			MsgHandler.UnRegistRequestFun(eMsgRequestType.TAG_REQUEST_MYSTERIOUS_BUSINESSMAN, ReceiveMsg);
 			return;
 		}
 		dfControl dfControl2 = rootPanel.AddPrefabWithPosition("UIPanel/HuoDong/MysteriousBusinessMan/BusinessmanUIPanel", new Vector3(0f, 0f, 0f));
