@@ -124,6 +124,8 @@ class NetConncect : MonoBehaviour
 		// The fourth result triggers the upload; earlier results only fill their slots.
 		case 4:
 			msg4 = msg;
+			try
+			{
 			string _myMsg = "pf_id=" + ThirdPartyAPI.platformFlag
 				+ "&mac=" + AdvertTool.ActivateArgs.Mac + "&model=" + AdvertTool.ActivateArgs.Model
 					+ "&net=" + AdvertTool.ActivateArgs.Net + "&ip=" + AdvertTool.ActivateArgs.Ip
@@ -150,6 +152,11 @@ class NetConncect : MonoBehaviour
 			string result = _resStream.ReadToEnd();
 			Debug.Log(_myMsg);
 			Debug.Log(result);
+			}
+			catch (System.Exception ex)
+			{
+				Debug.Log(ex.Message);
+			}
 			// Resetting the counter lets the next round of four probes start from the first slot
 			// again.
 			ConectID = 1;
