@@ -19,6 +19,7 @@ public class NetTCPClient
 	public int _revBufSize = 8192;
 	private List<NetBitStream> _msgList = new List<NetBitStream>();
 	private Queue<byte[]> _sendQueue = new Queue<byte[]> ();
+	private readonly object _sendLock = new object();
 	public NetTCPClient()
 	{
 		_netMgr = NetworkManager.Instance;
@@ -207,23 +208,26 @@ public class NetTCPClient
 	#region 发送
 	public bool Send()
 	{
-		if (!CheckSend()) 
+		lock (_sendLock)
 		{
-			return false;
-		}
-		try 
-		{
-			_sendingFlag = true;
-			byte[] buffer = _sendQueue.Dequeue();
-			var _asyncResult = _socket.BeginSend(buffer,0,buffer.Length,SocketFlags.None, new AsyncCallback (SendCallback), _socket);
-			return true;
-		} 
-		catch (System.Exception ex) 
-		{
-			UnityEngine.Debug.LogError("Send Exception:"+ex.Message);
-			PushPacket(2,string.Empty);  
-			Disconnect ();
-			return false;
+			if (!CheckSend()) 
+			{
+				return false;
+			}
+			try 
+			{
+				_sendingFlag = true;
+				byte[] buffer = _sendQueue.Dequeue();
+				var _asyncResult = _socket.BeginSend(buffer,0,buffer.Length,SocketFlags.None, new AsyncCallback (SendCallback), _socket);
+				return true;
+			} 
+			catch (System.Exception ex) 
+			{
+				UnityEngine.Debug.LogError("Send Exception:"+ex.Message);
+				PushPacket(2,string.Empty);  
+				Disconnect ();
+				return false;
+			}
 		}
 	}
 
@@ -234,7 +238,10 @@ public class NetTCPClient
 			Socket handler = (Socket)ar.AsyncState;
 			int nBytesSent = handler.EndSend (ar);
 
-			_sendingFlag = false;
+			lock (_sendLock)
+			{
+				_sendingFlag = false;
+			}
 			Send ();
 		}
 		catch (System.Exception ex)
@@ -318,12 +325,18 @@ public class NetTCPClient
 
 	public void AddToMsgList(byte[] msg_buffer)
 	{
-		_sendQueue.Enqueue (msg_buffer);
+		lock (_sendLock)
+		{
+			_sendQueue.Enqueue (msg_buffer);
+		}
 	}
 
 	public void ClearMsgList()
 	{
-		_sendQueue.Clear ();
+		lock (_sendLock)
+		{
+			_sendQueue.Clear ();
+		}
 	}
 
 	private bool CheckSend()
