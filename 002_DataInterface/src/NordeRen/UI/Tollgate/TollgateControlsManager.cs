@@ -246,6 +246,7 @@ namespace NordeRen.UI.Tollgate {
 
 			// Any open sub-levels are removed from both lists before anything else happens.
 			CheckFoldSubLevel (index, source);
+			index = (int)source.Tag;
 
 			//第一次点击同一个关卡或者这关还没有展开
 			if (index != _lastTouchIndex) {
@@ -416,7 +417,7 @@ namespace NordeRen.UI.Tollgate {
 				// 600.
 				subControl.RelativePosition = source.RelativePosition;
 				float finalPosition = subControl.RelativePosition.x + _subWidth * (i + 1);
-				float speed = finalPosition / _adjustControlDuration;
+				float speed = (finalPosition - subControl.RelativePosition.x) / _adjustControlDuration;
 				_needAdjustControls.Add (new AnimateControl (
 					subControl,
 					1,
