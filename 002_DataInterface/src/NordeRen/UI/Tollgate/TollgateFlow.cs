@@ -214,13 +214,13 @@ namespace NordeRen.UI.Tollgate {
 						_needBounce = true;
 						_bounceDir = -1;
 						_speed = 0;
-						_bounceDestination = 0;
+						_bounceDestination = _initPosition;
 					} 
 	  				else if ((_speed <= 0 && container.RelativePosition.x - _initPosition < -_deltaWidth) || container.RelativePosition.x - _initPosition < -(_deltaWidth + bounceThreshold)) {
 						_needBounce = true;
 						_bounceDir = 1;
 						_speed = 0;
-						_bounceDestination = -_deltaWidth;
+						_bounceDestination = _initPosition - _deltaWidth;
 					}
 				}
 
