@@ -398,11 +398,11 @@ public class PropListUIHandle : ItemListUIHandleBase
             {
                 RefreshSlotById(_dataID);
             }
-            // A material change rebuilds the prop tab, not the material tab.
+            // A material change rebuilds the material tab.
             if(subType == (int)ItemConfig.eSubType.ITEM_STUFF)
             {
-                _gNeedInit[(int)TabArray.prop] = true;
-                InitSlots((int)TabArray.prop);
+                _gNeedInit[(int)TabArray.material] = true;
+                InitSlots((int)TabArray.material);
             }
         }
     }
