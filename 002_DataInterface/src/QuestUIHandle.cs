@@ -418,6 +418,8 @@ public class QuestUIHandle : MonoBehaviour
 					GetMainPrizeContent(lineType, curStep, reward1, rewardIcon1, 0);
 					if (taskConfig[lineType.ToString()][curStep - 1]["prize_list"].Count() > 1)
 					{
+						reward2.IsVisible = true;
+						rewardIcon2.IsVisible = true;
 						GetMainPrizeContent(lineType, curStep, reward2, rewardIcon2, 1);
 					}
 					else
