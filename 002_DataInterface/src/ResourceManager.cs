@@ -147,9 +147,13 @@ public class ResourceManager : MonoBehaviour {
 		
 		foreach (KeyValuePair<string, Object> item in _UIPanelDic)
         {
-            Resources.UnloadAsset(item.Value);
+            if (!(item.Value is GameObject) && !(item.Value is Component))
+            {
+                Resources.UnloadAsset(item.Value);
+            }
         }
         _UIPanelDic.Clear();
+        Resources.UnloadUnusedAssets();
 
         foreach (KeyValuePair<string, AssetBundle> item in _atlasDic)
         {
@@ -451,6 +455,7 @@ public class ResourceManager : MonoBehaviour {
 					if(!File.Exists(altaspath))
 				{
 					Debug.Log(string.Format("{0}_not find",asset));
+					continue;
 				}
 					if(_atlasDic.ContainsKey(asset))
 					{
