@@ -42,7 +42,8 @@ public class RichangListUIHandle : ActivityListUIHandleBase
         };
 
         // The tutorial indexes slots by position in the sorted list, so it needs at least five
-        // opened activities, or the lookup throws.
+        // opened activities and is skipped otherwise.
+        if (ActivitySlotsList.Count < 5) return;
         dfControl[] focusCtl = new dfControl[]
         {
             ActivitySlotsList[2].ItemImage,//2是试练
