@@ -231,6 +231,12 @@ public class AudioController : MonoBehaviour
 
     private void Stop()
     {
+        ClearInvoking();
+        if (ReadyToPlayMusic.Length > 0)
+        {
+            PlayingMusic = ReadyToPlayMusic;
+            ReadyToPlayMusic = string.Empty;
+        }
         if (MusicSource.isPlaying)
         {
             MusicSource.Stop();
