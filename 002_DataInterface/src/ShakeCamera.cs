@@ -54,6 +54,7 @@ public class ShakeCamera : MonoBehaviour {
 			float timeStep = 1f/shakeCount;
 			
 			float elapsed = 0;
+			float startTime = Time.time;
 			float amount = shakeAmount;
 			
 			while(elapsed < shakeTime)
@@ -64,7 +65,7 @@ public class ShakeCamera : MonoBehaviour {
 				// direction.
 				_shakeSpeed = - _shakeSpeed;
 
-				elapsed += Time.deltaTime;
+				elapsed = Time.time - startTime;
 				_shakeRange = new Vector3(-_shakeRange.x,_shakeRange.y,_shakeRange.z);
 				if(amountCurve!=null)
 				{
