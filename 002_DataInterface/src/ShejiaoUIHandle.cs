@@ -460,6 +460,10 @@ public class ShejiaoUIHandle : MonoBehaviour
             }
 
             (panel as dfScrollPanel).ScrollPosition = new Vector2(0, 0);
+            if (checkedIndex == 0)
+            {
+                searchDisplayCount = 0;
+            }
         }
         
         if(playerLists[checkedIndex] == null || playerLists[checkedIndex].Count == 0)
