@@ -7,8 +7,14 @@ public class ShowBound : MonoBehaviour {
     void Start()
     {
         BoxCollider bc = gameObject.AddComponent<BoxCollider>();
-        bc.center = renderer.bounds.center;
-        bc.size= renderer.bounds.size;   
+        Bounds b = renderer.bounds;
+        Matrix4x4 m = transform.worldToLocalMatrix;
+        Vector3 e = b.extents;
+        bc.center = m.MultiplyPoint3x4(b.center);
+        bc.size= 2f * new Vector3(
+            Mathf.Abs(m.m00) * e.x + Mathf.Abs(m.m01) * e.y + Mathf.Abs(m.m02) * e.z,
+            Mathf.Abs(m.m10) * e.x + Mathf.Abs(m.m11) * e.y + Mathf.Abs(m.m12) * e.z,
+            Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z);   
     }
 
 	void OnDrawGizmosSelected() {

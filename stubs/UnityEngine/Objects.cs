@@ -320,6 +320,17 @@ namespace UnityEngine
         }
 
         public Vector3 TransformPoint(Vector3 p) { return position + Quaternion.Rotate(rotation, Vector3.Scale(LossyScale, p)); }
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                Quaternion inv = rotation.Inverse();
+                Vector3 s = LossyScale;
+                Vector3 x = Vector3.Unscale(Quaternion.Rotate(inv, new Vector3(1f, 0f, 0f)), s), y = Vector3.Unscale(Quaternion.Rotate(inv, Vector3.up), s);
+                Vector3 z = Vector3.Unscale(Quaternion.Rotate(inv, Vector3.forward), s), t = Vector3.Unscale(Quaternion.Rotate(inv, -position), s);
+                return new Matrix4x4 { m00 = x.x, m10 = x.y, m20 = x.z, m01 = y.x, m11 = y.y, m21 = y.z, m02 = z.x, m12 = z.y, m22 = z.z, m03 = t.x, m13 = t.y, m23 = t.z };
+            }
+        }
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 worldPosition)
         {
