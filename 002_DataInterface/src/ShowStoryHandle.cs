@@ -246,8 +246,8 @@ public class ShowStoryHandle : MonoBehaviour
                     storyConfig.inAction = System.Convert.ToInt32(contents[8]);
                     storyConfig.outAction = System.Convert.ToInt32(contents[9]);
                     storyConfig.content = contents[10];
-                    // Column 11 is optional; without it config stays null and CheckTrigger will
-                    // throw on that row.
+                    // Column 11 is optional; without it config stays null and CheckTrigger
+                    // fires nothing for that row.
                     if (contents.Length >= 12)
                     {
                         string[] storyConfigs = contents[11].Split(new char[] { '%' });
@@ -495,6 +495,10 @@ public class ShowStoryHandle : MonoBehaviour
     private void CheckTrigger(int index)
     {
         var storyConfig = _currentStoryConfig[index];
+        if (storyConfig.config == null)
+        {
+            return;
+        }
         // Each entry is "type-arg", e.g. "ap-1003" fills the power of the hero with resource 1003;
         // unknown types are ignored.
         for (var i = 0; i < storyConfig.config.Length; i++)
