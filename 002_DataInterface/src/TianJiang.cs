@@ -118,7 +118,7 @@ public class TianJiang : MonoBehaviour
             count += 1;
         }
         // InitSearch also does the button and glow setup that Start does afterwards, so this runs
-        // twice and the click handler is added twice; Start's later delay is the one that applies
+        // twice, though Start keeps a single click handler; Start's later delay is the one that applies
         // to the button.
         StartCoroutine(TianJiangDelay(0.2f));
         continueButton = base.gameObject.transform.Find("Close_Panel").gameObject.GetComponent<dfControl>();
@@ -231,6 +231,7 @@ public class TianJiang : MonoBehaviour
         StartCoroutine(TianJiangDelay(0.2f));
         continueButton = base.gameObject.transform.Find("Close_Panel").gameObject.GetComponent<dfControl>();
         continueButton.SetVisible(false);
+        continueButton.Click -= new MouseEventHandler(tianJiangClose);
         continueButton.Click += new MouseEventHandler(tianJiangClose);
         continueButton.BringToFront();
         // The button appears after the last name. With 4 rewards that is 1.5 + 0.35 × 4 = 2.9s,
