@@ -120,15 +120,18 @@ public class TimerManager
             Debug.LogError("cycleCount must be greater than or equal to 0.");
             return 0;
         }
-        if (timeInterval < 0)
+        if (timeInterval <= 0)
         {
-            Debug.LogError("timeInterval must be greater than or equal to 0.");
+            Debug.LogError("timeInterval must be greater than 0.");
             return 0;
         }
-        NewTimerIndex ++ ;
-        TimerUnit timeUnit = new TimerUnit(timeInterval, cycleCount, NewTimerIndex, timerData, toHandler,RemoveTimer);
-        TimerList.Add(NewTimerIndex, timeUnit);
-        return NewTimerIndex;
+        lock (TimerList)
+        {
+            NewTimerIndex ++ ;
+            TimerUnit timeUnit = new TimerUnit(timeInterval, cycleCount, NewTimerIndex, timerData, toHandler,RemoveTimer);
+            TimerList.Add(NewTimerIndex, timeUnit);
+            return NewTimerIndex;
+        }
     }
 
     public void RemoveTimer(int timerIndex)
@@ -139,12 +142,15 @@ public class TimerManager
             Debug.LogError("timerIndex must be greater than 0.");
             return;
         }
-        TimerUnit tUnit;
-        TimerList.TryGetValue(timerIndex, out tUnit);
-        if (tUnit != null)
+        lock (TimerList)
         {
-            tUnit.Stop();
-            TimerList.Remove(timerIndex);
+            TimerUnit tUnit;
+            TimerList.TryGetValue(timerIndex, out tUnit);
+            if (tUnit != null)
+            {
+                tUnit.Stop();
+                TimerList.Remove(timerIndex);
+            }
         }
         
     }
