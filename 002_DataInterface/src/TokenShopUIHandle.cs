@@ -49,8 +49,9 @@ public class TokenShopUIHandle : MonoBehaviour
         if ( num == 0 )
             return true;
 
-        // A nonzero cap assumes curTokenData has an entry for this limit key; without one the
-        // lookup throws.
+        // A nonzero cap with no entry for this limit key means nothing has been bought yet.
+        if ( !curTokenData.ContainsKey( key ) )
+            return true;
         Dictionary<string, object> dict = curTokenData[key] as Dictionary<string, object>;
         if ( !dict.ContainsKey( "item_list" ) )
             return true;
