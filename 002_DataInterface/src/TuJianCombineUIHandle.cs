@@ -137,7 +137,8 @@ class TuJianCombineUIHandle : MonoBehaviour
 			}
 			var dot=combineSlot.Find("CombineDot") as dfControl;
 			var status = combineSlot.Find("StateIcon") as dfSprite;
-			int s =System.Convert.ToInt32(combineData[(i+1).ToString()]);
+			object statusValue;
+			int s = combineData.TryGetValue((i+1).ToString(), out statusValue) ? System.Convert.ToInt32(statusValue) : 0;
 			switch(s)
 			{
 			case 0:
@@ -209,7 +210,8 @@ class TuJianCombineUIHandle : MonoBehaviour
 		int picCount = 0;
 		var cr = combineData;
 		// s is kept in combineStatus so ClickPrizeBtn only sends a claim for a set in status 2.
-		int s =System.Convert.ToInt32(cr[(index+1).ToString()]);
+		object statusValue;
+		int s = cr.TryGetValue((index+1).ToString(), out statusValue) ? System.Convert.ToInt32(statusValue) : 0;
 		combineStatus = s;
 		var types = combinePrize[index][0] as JObject;
 		// Pictures are rebuilt per selection; their click bindings stay in the lists until
@@ -227,9 +229,9 @@ class TuJianCombineUIHandle : MonoBehaviour
 
 				var position = new Vector3((picCount - 1) % 3 * 130 + 20, (picCount - 1) / 3 * 135 + 5, 0);
 				var uiRoot = CombineRightPicArea.AddPrefabWithPosition("UIPanel/TujianUI/TuJianCombineRightPicSlotPanel",position);
-				// Position is reset from i, which restarts for each object type, so pictures of a
-				// later type start again at the top left.
-				uiRoot.RelativePosition = new Vector3(10 + i % 3 * 135, 0 + i / 3 * 135);
+				// Position is reset from the running picture count, so pictures of a later type
+				// continue after those of earlier types.
+				uiRoot.RelativePosition = new Vector3(10 + (picCount - 1) % 3 * 135, 0 + (picCount - 1) / 3 * 135);
 				var pic = uiRoot.Find("TuJianCombineSlotPic") as dfSprite;
 				var label = uiRoot.Find("TuJianCombinePicNameLabel") as dfLabel;
 				// Status 0 hides names and icons: "?????" and a quality frame only.
