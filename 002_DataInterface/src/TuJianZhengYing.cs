@@ -203,6 +203,7 @@ class TuJianZhengYing : MonoBehaviour
         foreach (KeyValuePair<epochStatus, List<int>> kvp in epochDic)
         {
             pageIndex++;//每个时代起始一Page
+            PageEpoch.Add((int)kvp.Key - 1);
             dfControl coverflowSlot = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
             dfControl SlotPanel = coverflowSlot.Find("TuJianHeroDesSlot1");
             (SlotPanel.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = epochToSprite[(int)kvp.Key];
@@ -225,6 +226,7 @@ class TuJianZhengYing : MonoBehaviour
                     // Only continuation pages get a preLoad entry, always false here. A second
                     // entry for the same page index would throw.
                     preLoad.Add(pageIndex, result);
+                    PageEpoch.Add((int)kvp.Key - 1);
                     j = 1;
                 }                
                 dfControl slot = coverflowSlot.Find(string.Format("TuJianHeroDesSlot{0}", j));
