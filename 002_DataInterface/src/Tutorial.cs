@@ -454,14 +454,14 @@ public class Tutorial : MonoBehaviour
             }
 
             levelUpPlayId = newLevelList[level];
-            // Add throws if 777 is already pending, so two level-ups without a clear in between
-            // fail on the second call.
-            extraIndex.Add(777, 1);
+            // The indexer add-or-sets, so a level-up while 777 is still pending only replaces the
+            // play id.
+            extraIndex[777] = 1;
         }
 
         // At level 37, if extra 7 is pending and any quality-1 cortege has advance level 4 or
-        // higher, play 23 is queued. A level-37 entry in newLevelList would add 777 twice and
-        // throw.
+        // higher, play 23 is queued. A level-37 entry in newLevelList would be replaced by play
+        // 23.
         if (level == 37)
         {
             if (extraIndex.ContainsKey(7))
@@ -479,7 +479,7 @@ public class Tutorial : MonoBehaviour
                 if (foundMingjiang)
                 {
                     levelUpPlayId = 23;
-                    extraIndex.Add(777, 1);
+                    extraIndex[777] = 1;
                 }
             }
         }
