@@ -233,7 +233,7 @@ public class VersionController : MonoBehaviour
         File.Delete(curVersionControll);
         File.Move(indexBackFileName, curVersionControll);
 
-        if (File.Exists(atlasControlFile))
+        if (File.Exists(atlasControlFile) && File.Exists(atlasControlBackFileName))
         {
             File.Move(atlasControlFile, atlasControlBackFileName2);
             File.Delete(atlasControlFile);
@@ -433,6 +433,7 @@ public class VersionController : MonoBehaviour
         {
 
             Debug.Log(string.Format("InstallUpdate : Not Found PackageIndex!\r\nIndexFile:{0}", indexFilePath));
+            RenameAtlasName();
             return false;
         }
 
@@ -444,6 +445,7 @@ public class VersionController : MonoBehaviour
         catch (Exception ex)
         {
             Debug.Log(string.Format("InstallUpdate : Deserialize PackageInfo Error!\r\nex.Message:{0}", ex.Message));
+            RenameAtlasName();
             return false;
         }
 
