@@ -72,7 +72,7 @@ public class WaitUIHandle : MonoBehaviour {
     private void StartTimer(int waitSecond)
     {
         StopCoroutine("StopWaiting");
-        StartCoroutine(StopWaiting(waitSecond));
+        StartCoroutine("StopWaiting", (float)waitSecond);
     }
 
     static private dfControl CreateWaitPanel(string tipKey = "wait_server_tip_default")

@@ -163,10 +163,20 @@ namespace UnityEngine
             return m == null ? null : Run(mb, m);
         }
 
-        // An exception in a script is logged and the loop goes on, as in Unity.
-        static object Run(MonoBehaviour mb, MethodInfo m)
+        // A method of one parameter that takes the value, as StartCoroutine(name, value) calls it.
+        internal static object CallForResult(MonoBehaviour mb, string name, object value)
         {
-            try { return m.Invoke(mb, null); }
+            for (Type t = mb.GetType(); t != null; t = t.BaseType)
+                foreach (MethodInfo c in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (c.Name == name && c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType.IsInstanceOfType(value))
+                        return Run(mb, c, value);
+            return null;
+        }
+
+        // An exception in a script is logged and the loop goes on, as in Unity.
+        static object Run(MonoBehaviour mb, MethodInfo m, params object[] args)
+        {
+            try { return m.Invoke(mb, args.Length == 0 ? null : args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
         }
 

@@ -232,6 +232,12 @@ namespace UnityEngine
             if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             return Player.StartCoroutine(this, routine, methodName);
         }
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            IEnumerator routine = Player.CallForResult(this, methodName, value) as IEnumerator;
+            if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            return Player.StartCoroutine(this, routine, methodName);
+        }
         public void StopCoroutine(IEnumerator routine) { Player.StopCoroutines(this, routine, null); }
         public void StopCoroutine(string methodName) { Player.StopCoroutines(this, null, methodName); }
         public void StopAllCoroutines() { Player.StopCoroutines(this, null, null); }
