@@ -80,9 +80,17 @@ public static class WebTool {
 			yield break;
 		}
 
-		System.IO.File.WriteAllBytes(fullPath, www.bytes); 
+		bool isWriteOk = true;
+		try
+		{
+			System.IO.File.WriteAllBytes(fullPath, www.bytes); 
+		}
+		catch (Exception)
+		{
+			isWriteOk = false;
+		}
 		 
-		bool isWriteSuccess = System.IO.File.Exists( fullPath );
+		bool isWriteSuccess = isWriteOk && System.IO.File.Exists( fullPath );
 
 		wait.isDispose = true;
 		www.Dispose(); 
