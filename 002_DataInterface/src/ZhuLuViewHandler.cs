@@ -748,6 +748,10 @@ public class ZhuLuViewHandler : MonoBehaviour
 
         if( CityList[CityID].CanTaleSilver )
         {
+            if (CityList[CityID].effect != null)
+            {
+                Object.Destroy(CityList[CityID].effect);
+            }
             GameObject effect = ShowCanSilverEffect(CityList[CityID].prefab);
             CityList[CityID].effect = effect;
         }
