@@ -137,9 +137,8 @@ public class ZipTool
             if (Directory.Exists(file))
             {
                 string pPath = parentPath;
-                // Splits on "/" only; on platforms using another separator the whole path would be
-                // kept as the name.
-                pPath += file.Substring(file.LastIndexOf("/") + 1);
+                // Takes the last path component using the platform's separators.
+                pPath += Path.GetFileName(file);
                 pPath += "//";
                 ZipSetp(file, s, pPath, excludeExtension);
             }
@@ -161,7 +160,7 @@ public class ZipTool
                     // The whole file is buffered in memory before writing the entry.
                     byte[] buffer = new byte[fs.Length];
                     fs.Read(buffer, 0, buffer.Length);
-                    string fileName = parentPath + file.Substring(file.LastIndexOf("/") + 1);
+                    string fileName = parentPath + Path.GetFileName(file);
                     ZipEntry entry = new ZipEntry(fileName);
                     entry.DateTime = DateTime.Now;
                     entry.Size = fs.Length;
@@ -268,9 +267,8 @@ public class ZipTool
             if (fileName == string.Empty)
                 continue;
 
-            // Writes by bare file name, flattening folders, unlike UnZipFiles which keeps the
-            // entry's relative path.
-            FileStream streamWriter = File.Create(Path.Combine(dir, fileName));
+            // Writes by the entry's relative path, like UnZipFiles.
+            FileStream streamWriter = File.Create(Path.Combine(dir, theEntry.Name));
             curCount += 1;
             // Progress assumes 401 files; other counts give values below or above 1.
             process(curCount / 401f);
