@@ -108,7 +108,7 @@ namespace NordeRen.Scripts.FightHandler
 				// finds it in MyDots.
 				this._owner.MyDots.Add(this);
 				this._owner.NegativeEffect.Add(this);
-				this._timer = this._owner.CreateHeroTimer(caculateDuration, num2, delegate
+				this._timer = this._owner.CreateHeroTimer(Math.Max(caculateDuration, num2), num2, delegate
 				{
 					this.RemoveDot();
 				}, delegate
