@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 using NordeRen.Scripts.FightHandler;
 
@@ -145,22 +146,22 @@ public class FightConfigHelper : IFightConfig {
 				var skillConfig = new SkillConfig();
 				var skillID =  Convert.ToInt32(strs[0]);
 				skillConfig.skillID = skillID;
-				skillConfig.damageBase = (float)Convert.ToDouble(strs[3]);
-				skillConfig.damagePlus = (float)Convert.ToDouble(strs[4]);
-				skillConfig.healBase = (float)Convert.ToDouble(strs[5]);
-				skillConfig.healPlus = (float)Convert.ToDouble(strs[6]);
-				skillConfig.buffDurationBase = (float)Convert.ToDouble(strs[7]);
-				skillConfig.buffEffectBase = (float)Convert.ToDouble(strs[8]);
-				skillConfig.buffEffectPlus = (float)Convert.ToDouble(strs[9]);
-				skillConfig.buff2DurationBase = (float)Convert.ToDouble(strs[10]);
-				skillConfig.buff2EffectBase = (float)Convert.ToDouble(strs[11]);
-				skillConfig.buff2EffectPlus = (float)Convert.ToDouble(strs[12]);
-				skillConfig.debuffDurationBase = (float)Convert.ToDouble(strs[13]);
-				skillConfig.debuffEffectBase = (float)Convert.ToDouble(strs[14]);
-				skillConfig.debuffEffectPlus = (float)Convert.ToDouble(strs[15]);
-				skillConfig.cdTime = (float)Convert.ToDouble(strs[16]);
-				skillConfig.damage = (float)Convert.ToDouble(strs[17]);
-				skillConfig.healRate = (float)Convert.ToDouble(strs[18]);
+				skillConfig.damageBase = (float)Convert.ToDouble(strs[3], CultureInfo.InvariantCulture);
+				skillConfig.damagePlus = (float)Convert.ToDouble(strs[4], CultureInfo.InvariantCulture);
+				skillConfig.healBase = (float)Convert.ToDouble(strs[5], CultureInfo.InvariantCulture);
+				skillConfig.healPlus = (float)Convert.ToDouble(strs[6], CultureInfo.InvariantCulture);
+				skillConfig.buffDurationBase = (float)Convert.ToDouble(strs[7], CultureInfo.InvariantCulture);
+				skillConfig.buffEffectBase = (float)Convert.ToDouble(strs[8], CultureInfo.InvariantCulture);
+				skillConfig.buffEffectPlus = (float)Convert.ToDouble(strs[9], CultureInfo.InvariantCulture);
+				skillConfig.buff2DurationBase = (float)Convert.ToDouble(strs[10], CultureInfo.InvariantCulture);
+				skillConfig.buff2EffectBase = (float)Convert.ToDouble(strs[11], CultureInfo.InvariantCulture);
+				skillConfig.buff2EffectPlus = (float)Convert.ToDouble(strs[12], CultureInfo.InvariantCulture);
+				skillConfig.debuffDurationBase = (float)Convert.ToDouble(strs[13], CultureInfo.InvariantCulture);
+				skillConfig.debuffEffectBase = (float)Convert.ToDouble(strs[14], CultureInfo.InvariantCulture);
+				skillConfig.debuffEffectPlus = (float)Convert.ToDouble(strs[15], CultureInfo.InvariantCulture);
+				skillConfig.cdTime = (float)Convert.ToDouble(strs[16], CultureInfo.InvariantCulture);
+				skillConfig.damage = (float)Convert.ToDouble(strs[17], CultureInfo.InvariantCulture);
+				skillConfig.healRate = (float)Convert.ToDouble(strs[18], CultureInfo.InvariantCulture);
 				skillConfig.skillAIType = Convert.ToInt32(strs[19]);
 				// On a duplicate ID the first row wins and the later one is only logged.
 				if(_loadedSkillConfig.ContainsKey(skillID))
