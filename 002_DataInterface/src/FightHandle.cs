@@ -83,11 +83,11 @@ public class FightHandle : MonoBehaviour {
 	/// Convert gives 0 for a null string.
 	/// </summary>
 	public static int ConvertToInt(object value) {
-		return (int)System.Convert.ToDouble(value as string);
+		return (int)System.Convert.ToDouble(value as string, System.Globalization.CultureInfo.InvariantCulture);
 	}
 	
 	public static float ConvertToFloat(object value) {
-		return (float)System.Convert.ToDouble(value as string);
+		return (float)System.Convert.ToDouble(value as string, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>
