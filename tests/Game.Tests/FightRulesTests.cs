@@ -355,6 +355,21 @@ namespace Game.Tests
             Assert.Equal(1000 - 400, des.CurrentHP);
         }
 
+        // Renewed by adding to its value, a use-counted buff still counts each use once and gives back what it added once.
+        [Fact]
+        public void StackedUseCountedBuffCountsEachUseOnce()
+        {
+            HeroController src = Hero(false), des = Hero(true);
+            string buff = Buff(BuffType.IncreateAdditionalDamage, 50, 3, RenewType.StackValue, "<applyCount>2</applyCount>");
+            Cast(src, buff, src);
+            Cast(src, buff, src);
+            Cast(src, Hit(-100), des);
+            Cast(src, Hit(-100), des);
+            Cast(src, Hit(-100), des);
+            Assert.Equal(1000 - 200 - 200 - 100, des.CurrentHP);
+            Assert.Equal(0, src.AdditionalDamage);
+        }
+
         [Fact]
         public void TimerAppliesEveryIntervalAndFinishesOnce()
         {
@@ -425,6 +440,25 @@ namespace Game.Tests
             Tick(des, 1);
             Assert.Equal(100, des.PhysicalDamage);
             Assert.False(held());
+        }
+
+        // The next wave, started on the same controller, waits out the same end countdown after its last enemy falls.
+        [Fact]
+        public void EachWaveWaitsOutTheEndCountdown()
+        {
+            HeroController mine = Hero(false);
+            List<int> waits = new List<int>();
+            for (int wave = 0; wave < 2; wave++)
+            {
+                HeroController enemy = Hero(true);
+                fight.Start();
+                Cast(mine, Hit(-5000), enemy);
+                int ticks = 1;
+                while (fight.ProcessFight() == FightResult.Processing)
+                    ticks++;
+                waits.Add(ticks);
+            }
+            Assert.Equal(waits[0], waits[1]);
         }
 
         [Fact]
@@ -535,6 +569,19 @@ namespace Game.Tests
             Assert.Equal(0, hot ? des.MyHots.Count : des.MyDots.Count);
             Tick(des, 10);
             Assert.Equal(startHp + 3 * step, des.CurrentHP);
+        }
+
+        // 200 * 0.5 = 100 over 0.2 s, shorter than the 0.3 s step: one step of all of it.
+        [Theory]
+        [InlineData(false, -200, 1000, -100)]
+        [InlineData(true, 200, 500, 100)]
+        public void OverTimeEffectShorterThanItsStepLandsOneStep(bool hot, int value, int startHp, int step)
+        {
+            HeroController src = Hero(false), des = Hero(true, d => d.CurrentHP = startHp);
+            Cast(src, OverTime(hot, value, 0.2f, 0.5f), des);
+            Tick(des, 30);
+            Assert.Equal(startHp + step, des.CurrentHP);
+            Assert.Equal(0, hot ? des.MyHots.Count : des.MyDots.Count);
         }
 
         [Fact]
