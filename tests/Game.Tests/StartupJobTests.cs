@@ -221,4 +221,14 @@ public class StartupJobTests : PlayerRun
         Assert.Contains("pf_id=113", check.Body);
         Assert.Contains("ip_1=Suceess&ip_2=Suceess&ip_3=Suceess&ip_4=Suceess", check.Body);
     }
+
+    // With the check's host down as well, the check that cannot be posted leaves the game at the login screen.
+    [Fact]
+    public void ANetworkCheckThatCannotBePostedLeavesTheGameRunning()
+    {
+        string output = GameRun.Run(GameRun.Login("offline", "pw1234") + "wait 6s\nshow", data, null,
+            "--no-server", "--port", GameRun.FreePort().ToString(), "--http-port", GameRun.FreePort().ToString());
+
+        Assert.Contains("Login(Clone)/LoginButton <dfButton>", output);
+    }
 }
