@@ -217,6 +217,27 @@ public class SocialJobTests : PlayerRun
         Assert.Equal("Buy gold here", Assert.Single(role.Reports).Text);
     }
 
+    // Job 56: a private line with a backslash is kept in the player's data as said; the next login reads it back.
+    [Fact]
+    public void APrivateLineWithABackslashIsReadBack()
+    {
+        World((me, other) => me.Friends.Add(other.Id));
+        const string chat = "click Message(Clone)/SheJiao\nwait 1\nclick SHEJIAO_FriendCheckbox\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardChat\nwait 1\n";
+        Stand.Server server = new Stand.Server(state);
+        server.Start(0);
+        string port = server.Port.ToString();
+        Tasks.Task<string> friend = Tasks.Task.Run(() => GameRun.Run(GameRun.Login("other", "pw1234") + "wait 25s", null, null, "--no-server", "--port", port));
+        for (int i = 0; i < 300 && !server.Sessions().Exists(x => x.InGame); i++) System.Threading.Thread.Sleep(100);
+        GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + chat + "type Input See you \\o/\nclick SendBtn\nwait 1s", data, null,
+            "--no-server", "--port", port);
+        friend.Wait();
+        server.Stop();
+
+        string output = Play(chat + "show");
+
+        Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"See you \\o/\"", output);
+    }
+
     // Job 57's duel: the friend's card starts a duel against the friend's lineup, played in the client; its end is reported
     // and the friend gets a fight mail.
     [Fact]
