@@ -101,6 +101,23 @@ public class SocialJobTests : PlayerRun
         Assert.DoesNotContain(Tip(eMsgRequestType.receiptMailList, eMsgResponseType.noMail), shown[3]);
     }
 
+    // Job 55: a question asked with a backslash is kept in the mail box as typed; on the next start the box reads it and
+    // the mail beside it back.
+    [Fact]
+    public void AQuestionWithABackslashIsReadBackOnTheNextStart()
+    {
+        World((me, other) => me.Mails.Add(Mail(1, "Welcome")));
+
+        Play("click \"player_property(Clone)\"\nwait 2\nclick MAIN_playerInfoServiceButton\nwait 1\nclick MAIN_serviceQuestionButton\nwait 1\n" +
+            "type \"MAIN_serviceQuestionPanel(Clone)/QuestionInputText\" Items gone :\\ help\nclick QuestionSubmitBtn\nwait 1s\n" +
+            "click MAIN_serviceCloseButton\nclick MAIN_playerInfoCloseButton\nclick Message(Clone)/Email\nwait 1s");
+        string output = Play("click Message(Clone)/Email\nwait 1\nshow\ncheck EmailCheckBoxTwo on\nwait 1\nshow");
+
+        string[] shown = Shown(output);
+        Assert.Contains("QuestionSlot(Clone)/ContentLabel <dfLabel> \"Items gone :\\ help\"", shown[1]);
+        Assert.Contains("EmailInfoContentLabel <dfLabel> \"Welcome\"", shown[2]);
+    }
+
     // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
     // and the server keeps what was said. On the family page a role in no family gets the chat refusal of its own; in a
     // family, its line reaches the member in the game.
