@@ -103,6 +103,17 @@ public class MainCityJobTests : PlayerRun
         Assert.DoesNotContain("PublicNoticeMainPanel", shown[3]);
     }
 
+    // Job 18: a notice's lines may follow each other with nothing between them; each keeps its margins.
+    [Fact]
+    public void ANoticesLinesSideBySideKeepTheirMargins()
+    {
+        Player(10, null, w => w.Bulletins.Add(new Stand.Bulletin { Id = 1, Title = "New heroes", Content = "[{1,1,5,30}Two new heroes][{12,12,3,24}In the tavern]", SortId = 1 }));
+
+        string output = Play("show");
+
+        Assert.Contains("Two new heroes<p><p style=\"margin: 12px 12px;font_size:24;color:#AAAAAA\">In the tavern<p>", output);
+    }
+
     // Job 18: a system notice from the server scrolls through the marquee.
     [Fact]
     public void ASystemNoticeScrollsThroughTheMarquee()
