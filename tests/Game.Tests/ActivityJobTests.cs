@@ -537,6 +537,28 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(1, role[Prop.getFreeCortegeRecord]);
         Assert.Contains(role.Corteges, c => c.TypeId == 110014031);
     }
+
+    // The lantern gift opened 30 seconds before the midnight after the role's creation day counts down; at zero its Confirm
+    // gives the hero picked.
+    [Fact]
+    public void LanternGiftClaimsWhenItsCountdownEnds()
+    {
+        long midnight = new DateTimeOffset(DateTime.Today.AddDays(1)).ToUnixTimeSeconds();
+        Player(20, r => r.CreateTime = midnight - 86400, w =>
+        {
+            w.ClockOffset = midnight - 30 - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            w.Accounts["player"].Role.RefillTime += w.ClockOffset;
+            w.Activities[5] = new Stand.ActivityLimit { Close = midnight + 86400 };
+            w.FreeCorteges.AddRange(new[] { 110011003, 110014031 });
+        });
+
+        string output = Play("click cidengsongjia\nwait 1s\nshow\nwait 35s\nclick \"1002(Clone)\"\nwait 1\nclick Confirm\nwait 1s\nshow");
+
+        string[] shown = Shown(output);
+        Assert.DoesNotContain("CiDengSongJia(Clone)/RootPanel/UI/Confirm", shown[1]);
+        Assert.DoesNotContain("CiDengSongJia(Clone)", shown[2]);
+        Assert.Contains(Saved().Corteges, c => c.TypeId == 110014031);
+    }
 }
 
 // The lantern gift's rule, through the game's own network layer against the server stand-in run in this process: the hero is
