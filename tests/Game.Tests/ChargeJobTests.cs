@@ -353,6 +353,24 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("RankSlot(Clone)/YuanBao/Count <dfLabel> \"12\u4e07\"", shown[2]);
     }
 
+    // Job 52: the last period's standings close on their popup's close button.
+    [Fact]
+    public void TheLastChargeRankingPopupCloses()
+    {
+        Player(100);
+        Stand.Players world = Stand.Players.Load(state);
+        world.Activities[23] = new Stand.ActivityLimit();
+        world.Rank = new Stand.ChargeRank { Begin = Stand.Players.Now() - 3600, Close = Stand.Players.Now() + 24 * 3600, Limit = 100 };
+        for (int i = 0; i < 3; i++) world.Rank.Prizes.Add(new System.Collections.Generic.List<Stand.Prize> { new Stand.Prize { Type = 11, Count = 300 - 100 * i } });
+        world.Rank.Last.Add(new Stand.RankEntry { Name = "Champion", ShowType = Stand.Players.MainHeroType(0), Gold = 123456 });
+        world.Save(state);
+
+        string[] shown = Shown(Play("click huodong\nwait 1s\nclick \"ItemButton(Clone)\" 3\nwait 1s\nclick LastRankBtn\nwait 1\nshow\nclick RankPop(Clone)/Close\nwait 1\nshow"));
+
+        Assert.Contains("RankSlot(Clone)/Name <dfLabel> \"Champion\"", shown[1]);
+        Assert.DoesNotContain("RankPop(Clone)", shown[2]);
+    }
+
     // Job 52: the double charge page: an order paid during today's running slot puts the player on that slot's list.
     [Fact]
     public void APaidOrderJoinsTheRunningDoubleChargeSlot()
