@@ -266,6 +266,20 @@ public class ShopRuleTests : ShopRun
         Assert.DoesNotContain("ChangeRootPanel(Clone)/OneButton", shown[1]);
     }
 
+    // With two exchanges left, the multi dialog's plus reaches the cap and goes gray; opened again at one, plus takes clicks again.
+    [Fact]
+    public void SilverMultiExchangeOpensAgainWithPlusEnabled()
+    {
+        Player(r => { r[Prop.todayAlreadyChangeCount] = 3; r[Prop.lastChangeTime] = Now(); });
+
+        string[] shown = Play("click jiuguan/jiuguan\nwait 1s\nclick sliver_add\nwait 1\nclick TenButton\nclick PlusButton\nwait 1\nshow\n" +
+            "click CancelButton\nclick TenButton\nwait 1\nshow");
+
+        Assert.Contains("TenRootPanel/PlusButton <dfButton> [disabled] [gray]", shown[1]);
+        Assert.Contains("TenRootPanel/TenCountLabel <dfLabel> \"1\"", shown[2]);
+        Assert.Contains("TenRootPanel/PlusButton <dfButton>\n", shown[2]);
+    }
+
     // An exchange row whose costs are not in the bag is refused on the screen.
     [Fact]
     public void AnExchangeNeedsItsCostsInTheBag()
