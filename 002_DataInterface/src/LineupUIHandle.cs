@@ -462,21 +462,21 @@ public class LineupUIHandle : MonoBehaviour {
         dfLabel name = (dfLabel)LineupView.FindCtl("HeroInfoPanel/BaseInfo/name");
         if (order == 1) {
             name.Text = RoleProperty.Name;
-            name.Color = new Color32(255, 53, 158, 1);
+            name.Color = new Color32(255, 53, 158, 255);
         } else {
             name.Text = CommonUtil.GetObjectName(4, cp.Config.baseTypeID);
             switch (cp.Config.quality) {
                 case 0:
-                    name.Color = new Color32(255, 243, 190, 1);
+                    name.Color = new Color32(255, 243, 190, 255);
                     break;
                 case 1:
-                    name.Color = new Color32(255, 53, 158, 1);
+                    name.Color = new Color32(255, 53, 158, 255);
                     break;
                 case 2:
-                    name.Color = new Color32(255, 176, 52, 1);
+                    name.Color = new Color32(255, 176, 52, 255);
                     break;
                 case 3:
-                    name.Color = new Color32(106, 202, 255, 1);
+                    name.Color = new Color32(106, 202, 255, 255);
                     break;
                 default:
                     break;
