@@ -259,6 +259,32 @@ public class HeroJobTests : PlayerRun
         Assert.DoesNotContain("HERO_jinjieRootPanel_fixed", Last(output));
     }
 
+    // Job 24: the list's hero slot, redrawn when the detail screen closes, shows one star per advance level.
+    [Fact]
+    public void AHeroSlotKeepsOneStarPerAdvanceLevel()
+    {
+        Player((p, r) => { Stand.Cortege c = Hero(p, r, Guan); c[Def.advanceLevel] = 2; c.Refresh(); });
+
+        string output = Run(state, "hero", "click HeroIconSprit\nwait 2\nclick HERO_closeButton\nwait 2");
+
+        Assert.Equal(2, Last(output).Split("HeroStarPanel/HeroStar").Length - 1);
+    }
+
+    // Job 26: a hero below the level an advance needs gets the advance screen's hint, and nothing is sent, though the silver
+    // and the duplicate are there.
+    [Fact]
+    public void AdvancingBelowTheNeededLevelIsRefused()
+    {
+        Player((p, r) => { Hero(p, r, Guan, 3); Hero(p, r, Guan, 1); });
+
+        string output = Run(state, "hero", "click HeroRightBtn\nwait 1s\nclick HERO_jinjieConfirm\nwait 1s");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("not_enough_level_need"), 5) + "\"", Last(output));
+        Stand.Role role = Saved();
+        Assert.Equal(2, role.Corteges.FindAll(c => c.TypeId == Guan).Count);
+        Assert.Equal(50000, role[Prop.silverCoin]);
+    }
+
     // Job 25: without exp items the level-up screen says so, and closing it sends nothing.
     [Fact]
     public void LevellingUpWithoutExpItemsIsRefused()
