@@ -50,7 +50,9 @@ public class ShilianListUIHandle : ActivityListUIHandleBase {
             (_attr) => { DuobaoSelectUIHandle.Create(RootPanel); return; },
             (_attr) => { HeroRank.Create(); return; }
         };
-        // This reads slot keys 0 through 6, so typeList must have at least seven entries.
+        // This reads slot keys 0 through 6, so it needs at least seven opened activities and is
+        // skipped otherwise.
+        if (ActivitySlotsList.Count < 7) return;
         dfControl[] controls = new dfControl[] { ActivitySlotsList[0].ItemImage, ActivitySlotsList[1].ItemImage, ActivitySlotsList[3].ItemImage, ActivitySlotsList[4].ItemImage, ActivitySlotsList[6].ItemImage, LayoutPanel.transform.parent.GetComponent<dfControl>(), ActivitySlotsList[5].ItemImage };
         Tutorial.GetInstance().ProcessTutorial(27, callbacks, null, controls);
         Tutorial.GetInstance().ProcessExtra(777, 27, callbacks, null, controls);
