@@ -436,6 +436,19 @@ public class HeroJobTests : PlayerRun
         Assert.DoesNotContain("MingjiangView", output);
     }
 
+    // With only the role's own hero, which the screen leaves out, it gives its hint and takes the wait overlay down.
+    [Fact]
+    public void TheFamousGeneralsWithOnlyTheRolesOwnHeroGiveTheirHint()
+    {
+        Player((p, r) => { });
+
+        string output = Run(state, "richanghuodong", "click ItemImage 4\nwait 1s");
+
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + Str("no_available_loyalty_cortege") + "\"", Last(output));
+        Assert.DoesNotContain(Str("wait_server_tip_default"), Last(output));
+        Assert.DoesNotContain("MingjiangView", output);
+    }
+
     // Job 33: the altar from the daily list: idle heroes put on it are resolved, after the good hero's warning, into spirit coins
     // by their rarity (5: 160, Guan's 11: 40).
     [Fact]
