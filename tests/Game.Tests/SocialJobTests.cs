@@ -199,6 +199,18 @@ public class SocialJobTests : PlayerRun
         Assert.Equal("Hi there", role.Signature);
     }
 
+    // Back on the search tab from another tab, the first page's results are listed again.
+    [Fact]
+    public void SearchResultsStayListedAfterAnotherTab()
+    {
+        World((me, other) => { });
+
+        string output = Play("click Message(Clone)/SheJiao\nwait 1\ntype SHEJIAO_searchTextbox Friend\nclick SHEJIAO_searchButton\nwait 1s\n" +
+            "click SHEJIAO_FriendCheckbox\nwait 1\nclick SHEJIAO_SearchCheckbox\nwait 1\nshow");
+
+        Assert.Contains("SHEJIAO_searchContent/SHEJIAO_rowPanel(Clone)/SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", Shown(output)[1]);
+    }
+
     // Job 56's report: a private line Friendly sent (kept in the player's data) opens the player menu from its portrait;
     // the report puts Friendly on the blacklist, after which the menu refuses a private chat.
     [Fact]
