@@ -365,13 +365,13 @@ public class MingjiangUIHandle : MonoBehaviour
         if (deleteControl != null)
         {
             attributeContentPanel.RemoveControl(deleteControl);
-            GameObject.Destroy(deleteControl);
+            GameObject.Destroy(deleteControl.gameObject);
         }
         deleteControl = attributeContentPanel.Find("MINGJIANG_AttributeContentBottom(Clone)");
         if (deleteControl != null)
         {
             attributeContentPanel.RemoveControl(deleteControl);
-            GameObject.Destroy(deleteControl);
+            GameObject.Destroy(deleteControl.gameObject);
         }
 
         dfRichTextLabel attributeContentText = attributeContentPanel.AddPrefabWithPosition("UIPanel/MingjiangUI/MINGJIANG_AttributeContent", new Vector3(120f, 5f, 0f)) as dfRichTextLabel;
