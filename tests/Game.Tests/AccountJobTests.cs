@@ -6,7 +6,8 @@ using System.IO;
 using Xunit;
 using Stand = server::GameServer;
 
-// Jobs 9, 10 and 12 from the program's start, against the server stand-in the host starts.
+// Registering and binding an account, the SDK's sign-in and the exit dialog from the program's start, against the
+// server stand-in the host starts.
 public class AccountJobTests : PlayerRun
 {
     static string Register(string account, string password)
@@ -14,7 +15,7 @@ public class AccountJobTests : PlayerRun
         return GameRun.Login(account, password).Replace("click LoginButton", "click RegisterButton");
     }
 
-    // Job 9: the account and password typed at the login screen are registered at the login server, and the new
+    // The account and password typed at the login screen are registered at the login server, and the new
     // account goes on into the game.
     [Fact]
     public void AnAccountRegisteredAtTheLoginScreenEntersTheGame()
@@ -41,7 +42,7 @@ public class AccountJobTests : PlayerRun
         return output.Split("== shown:");
     }
 
-    // Job 10: a guest binds its role to a new account from the player center; the center then shows the account.
+    // A guest binds its role to a new account from the player center; the center then shows the account.
     [Fact]
     public void AGuestBindsItsRoleToAnAccount()
     {
@@ -58,7 +59,7 @@ public class AccountJobTests : PlayerRun
         Assert.Equal("Guest", a.Role.Name);
     }
 
-    // Job 9 in the game: quick register from the bind screen names the guest's account.
+    // In the game, quick register from the bind screen names the guest's account.
     [Fact]
     public void AGuestQuickRegistersAnAccount()
     {
@@ -72,7 +73,7 @@ public class AccountJobTests : PlayerRun
         Assert.False(Stand.Players.Load(state).Accounts["quick01"].Device);
     }
 
-    // Job 10: a phone number is bound from the player info screen, once its code is fetched and typed.
+    // A phone number is bound from the player info screen, once its code is fetched and typed.
     [Fact]
     public void APlayerBindsAPhone()
     {
@@ -85,7 +86,7 @@ public class AccountJobTests : PlayerRun
         Assert.Equal(912345678, role[server::RolePropertyDef.telephone]);
     }
 
-    // Job 12: the back key opens the exit dialog; Cancel closes it, OK quits the game.
+    // The back key opens the exit dialog; Cancel closes it, OK quits the game.
     [Fact]
     public void TheBackKeyAsksBeforeTheGameQuits()
     {
@@ -99,7 +100,7 @@ public class AccountJobTests : PlayerRun
         Assert.Contains("init callback", output);
     }
 
-    // Job 9's refusal: a name already registered is refused with the login result's tip; OK goes back to the login screen.
+    // A name already registered is refused with the login result's tip; OK goes back to the login screen.
     [Fact]
     public void RegisteringATakenNameShowsItsTip()
     {
@@ -113,7 +114,7 @@ public class AccountJobTests : PlayerRun
         Assert.Equal(CommonUtil.StringToMD5("first1"), Stand.Players.Load(state).Accounts["taken01"].Password);
     }
 
-    // Job 12's rule: the platform SDK signs nobody in on its own. On an SDK build the login screen hands over to the SDK,
+    // The platform SDK signs nobody in on its own. On an SDK build the login screen hands over to the SDK,
     // which reports the sign-in cancelled; nothing reaches the login server.
     [Fact]
     public void ThePlatformSdkSignsNobodyInOnItsOwn()
@@ -126,7 +127,7 @@ public class AccountJobTests : PlayerRun
         Assert.False(File.Exists(state) && Stand.Players.Load(state).Accounts.Count > 0);
     }
 
-    // Job 12: on an SDK build the user the SDK signs in (--sdk-user) logs in with its id and token through the platform's
+    // On an SDK build the user the SDK signs in (--sdk-user) logs in with its id and token through the platform's
     // own login event, into its main city; returning to login from the settings signs it out of the SDK, and the login
     // screen is shown again, whose login button signs the same user in again.
     [Fact]
