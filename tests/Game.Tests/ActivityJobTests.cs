@@ -6,7 +6,7 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 77 to 88 from the program's start: a returning player logs in to the main city and opens the activity hall
+// From the program's start: a returning player logs in to the main city and opens the activity hall
 // (or the event's own entry), against the server stand-in.
 public class ActivityJobTests : PlayerRun
 {
@@ -45,7 +45,7 @@ public class ActivityJobTests : PlayerRun
         }
     }
 
-    // Job 83: group buying's page in the hall (after the recruit's and the exchange's); buying the low tier takes its price and gives the bag, which reaches the
+    // Group buying's page in the hall (after the recruit's and the exchange's); buying the low tier takes its price and gives the bag, which reaches the
     // first target, whose prize is then taken; a second purchase past the VIP's count is refused by the screen.
     [Fact]
     public void GroupBuyingBuysTheGiftAndTakesTheFirstPrize()
@@ -70,7 +70,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains(1, r.GroupBuys[1].Taken);
     }
 
-    // Job 84: the treasure hunt's page in the hall; the first hunt is the VIP's free one, the next single one costs gold;
+    // The treasure hunt's page in the hall; the first hunt is the VIP's free one, the next single one costs gold;
     // five more would pass the paid hunts left: the grayed button gives the screen's own hint; the help button opens the rules.
     [Fact]
     public void TreasureHuntFreeThenPaidAndFiveRefusedPastTheLimit()
@@ -99,7 +99,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(1, r.HuntPaid);
     }
 
-    // Job 78: the check-in page in the hall; day 1's slot checks in (its silver, the count 1, the slot done); day 2's slot is not
+    // The check-in page in the hall; day 1's slot checks in (its silver, the count 1, the slot done); day 2's slot is not
     // yet open: the screen's own hint.
     [Fact]
     public void CheckinTakesTodaysPrizeAndRefusesTomorrow()
@@ -119,7 +119,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(50000 + 1000, r[Prop.silverCoin]);
     }
 
-    // Job 78: a VIP2 role checks in on day 16, a VIP day of the third week: its silver, and the slot offers the VIP's second take.
+    // A VIP2 role checks in on day 16, a VIP day of the third week: its silver, and the slot offers the VIP's second take.
     // Its check-ins go on to day 28 (the VIP days' second takes left); on day 29 the fifth week opens and checks in.
     [Fact]
     public void CheckinOnAVipDayOffersTheVipTake()
@@ -151,7 +151,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(50000 + 16000 + 29000, r[Prop.silverCoin]);
     }
 
-    // Job 79: the level gifts' page opens the hall at level 20 (the level 6 gift taken); the level 10 gift is taken (its gold, the row
+    // The level gifts' page opens the hall at level 20 (the level 6 gift taken); the level 10 gift is taken (its gold, the row
     // gone, the taken list pushed); the level 30 row is refused by the screen.
     [Fact]
     public void LevelGiftTakenAndTooHighRefused()
@@ -169,7 +169,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(new[] { 6, 10 }, r.LevelGifts.Keys);
     }
 
-    // Job 82: the mid-autumn page in the hall; the first goods row is bought for qi coins (the row's chances drop), the gift bag for
+    // The mid-autumn page in the hall; the first goods row is bought for qi coins (the row's chances drop), the gift bag for
     // gold from its own panel; the second row's xi coins are short: the screen's own hint.
     [Fact]
     public void MidAutumnBuysGoodsAndTheGiftBag()
@@ -200,7 +200,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(1, r.QixiBags);
     }
 
-    // Job 77: the daily activities' building lists its five activities, those above the role's level locked with their level;
+    // The daily activities' building lists its five activities, those above the role's level locked with their level;
     // the trials' building lists seven with their descriptions, and the locked Loulan gives the slot's own hint.
     [Fact]
     public void DailyAndTrialListsShowTheRolesActivities()
@@ -219,7 +219,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Opens at level 35\"", shown[3]);
     }
 
-    // Job 80: the login-day page in the hall (after the recruit's and the exchange's); day 1 is taken (its gold, the stamp, the
+    // The login-day page in the hall (after the recruit's and the exchange's); day 1 is taken (its gold, the stamp, the
     // record's bit 1); day 2 is not open until tomorrow: the screen's own hint.
     [Fact]
     public void LoginPrizeTakesDayOneAndRefusesDayTwo()
@@ -243,7 +243,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(2, r[Prop.loginPrizeRecord]);
     }
 
-    // Job 85: the three visits from the daily list (its fifth slot): the finished visit's prize is taken (shards, item, silver); with
+    // The three visits from the daily list (its fifth slot): the finished visit's prize is taken (shards, item, silver); with
     // no visit left the chosen hero's start gives the screen's own hint; one more bought for 50 gold starts a visit.
     [Fact]
     public void SangumaoluTakesTheVisitBuysOneMoreAndStartsIt()
@@ -283,7 +283,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(1, r.SgmlBought);
     }
 
-    // Job 81: the tasks button at level 21 lists the open daily tasks; the done one's prize is taken (its silver, its activeness
+    // The tasks button at level 21 lists the open daily tasks; the done one's prize is taken (its silver, its activeness
     // reaching the first weekly tier), then that tier's gold; taking the tier again gives the screen's own hint.
     [Fact]
     public void DailyTaskAndWeeklyPrizeTakenThenTakenAgainRefused()
@@ -317,7 +317,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(3, r.WeeklyPrizes[1]);
     }
 
-    // Job 81: the main quest line: the featured line's done step gives its gold and shows the next step to go to; another
+    // The main quest line: the featured line's done step gives its gold and shows the next step to go to; another
     // line's step leads to the central plains, not open below level 18: the screen's own hint.
     [Fact]
     public void MainQuestStepTakenAndLockedGoToRefused()
@@ -342,7 +342,7 @@ public class ActivityJobTests : PlayerRun
         Assert.False(r.TaskLines[0].IsDone);
     }
 
-    // Job 80's rule, as the hall's and the main bar's dot read it: day n is bit n of the record; the first day not taken is on
+    // The login-day prize's rule, as the hall's and the main bar's dot read it: day n is bit n of the record; the first day not taken is on
     // offer once a server day; none once every listed day is taken.
     [Fact]
     public void LoginPrizeOffersTheFirstDayNotTakenOnceADay()
@@ -360,7 +360,7 @@ public class ActivityJobTests : PlayerRun
         Assert.False(LoginPrizeUI.GetHotDotState());
     }
 
-    // Job 86: with the server's clock on a Wednesday 13:00, the daily list's exam opens with no top three yet (the screen's own
+    // With the server's clock on a Wednesday 13:00, the daily list's exam opens with no top three yet (the screen's own
     // hint), asks the bank's two subjects, both answered right: the round passed, its title, the silver.
     [Fact]
     public void ExamAnsweredInItsHoursPassesTheRound()
@@ -407,7 +407,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Empty(Saved().ExamAsked);
     }
 
-    // Job 87 (a spin takes up to 301 frames): on the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
+    // A spin takes up to 301 frames. On the new role's first day the roulette's page in the hall spins once: a sector's prize, its digit in the record;
     // a second spin the same day gives the screen's own hint.
     [Fact]
     public void RouletteSpinsOnceADay()
@@ -432,7 +432,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(51000, r[Prop.silverCoin]);
     }
 
-    // Job 87: with 10 yuan charged today the first fortune wheel spins once for one of its prizes and the one-day prize is taken;
+    // With 10 yuan charged today the first fortune wheel spins once for one of its prizes and the one-day prize is taken;
     // a second spin gives the screen's own hint.
     [Fact]
     public void FortuneWheelSpinsWhatTodaysChargeOpens()
@@ -467,7 +467,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal(3, r.CountOf(1090001));
     }
 
-    // Job 88: at 13:00 by the server's clock the daily list's meal opens at the table of three; five buns in the round give
+    // At 13:00 by the server's clock the daily list's meal opens at the table of three; five buns in the round give
     // 30 strength, the meal is marked taken and the role the day's champion; a second meal in the window gives the screen's hint.
     [Fact]
     public void EatingBunsGivesStrengthOnceAMeal()
@@ -498,7 +498,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Equal("Player", w.Champion);
     }
 
-    // Job 88: the spicy skewers' page in the hall tells of the event and its hours; its button goes on to the tavern's recruiting.
+    // The spicy skewers' page in the hall tells of the event and its hours; its button goes on to the tavern's recruiting.
     [Fact]
     public void SpicySkewersPageGoesToTheTavern()
     {
@@ -512,7 +512,7 @@ public class ActivityJobTests : PlayerRun
         Assert.Contains("jiuguan_view(Clone)/JiuGuanView(Clone)/RootPanel/UI/Bottom/RecruitBtn <dfButton>", shown[2]);
     }
 
-    // Job 88: the lantern gift's button on the main screen opens the free heroes to choose from, the day after the role's creation;
+    // The lantern gift's button on the main screen opens the free heroes to choose from, the day after the role's creation;
     // a tap on a hero's model picks it, and Confirm gives that hero once: the button leaves the main screen.
     [Fact]
     public void LanternGiftShowsTheFreeHeroes()
