@@ -6,7 +6,7 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 70 to 73 from the program's start: a returning player logs in to the main city and goes to the campaign, the
+// From the program's start: a returning player logs in to the main city and goes to the campaign, the
 // central plains or the world boss, against the server stand-in.
 public class CampaignJobTests : PlayerRun
 {
@@ -58,9 +58,9 @@ public class CampaignJobTests : PlayerRun
 
     const string Gate = "click chengmen/chengmen\nwait 1s\n";
 
-    // Job 70: from the city gate, the first tollgate is fought (skipped to its end) and won: a star, the next tollgate open;
+    // From the city gate, the first tollgate is fought (skipped to its end) and won: a star, the next tollgate open;
     // the map's one-star prize is taken; the tollgate is swept for the attempts left. A tollgate above the player's level
-    // (map 2's last) says so. The win does the main quest's tollgate step (job 81): its completion pops up.
+    // (map 2's last) says so. The win does the main quest's tollgate step: its completion pops up.
     [Fact]
     public void ATollgateIsWonItsStarPrizeTakenAndItIsSwept()
     {
@@ -184,7 +184,7 @@ public class CampaignJobTests : PlayerRun
 
     const string ToPlains = "click EventInformer\nwait 1\nclick Qianwang\nwait 2s\n";
 
-    // Job 71: from the main city's events to the central plains: Luoyang's silver taken, the rank raised for silver and a
+    // From the main city's events to the central plains: Luoyang's silver taken, the rank raised for silver and a
     // star, then refused for want of stars; an elite fight at Luoyang won (skipped to its end) pays its prize and brings the
     // city's boss.
     [Fact]
@@ -271,7 +271,7 @@ public class CampaignJobTests : PlayerRun
         r.Friends.Add(ally.Id);
     }
 
-    // Job 72: the boss on the plains' map: its panel, a friend invited to help, a fight (at triple speed) whose damage comes
+    // The boss on the plains' map: its panel, a friend invited to help, a fight (at triple speed) whose damage comes
     // off its health, shown when back on the plains.
     [Fact]
     public void AFriendIsInvitedToTheBossAndItsFightTakesItsHealth()
@@ -333,7 +333,7 @@ public class CampaignJobTests : PlayerRun
         }
     }
 
-    // Job 73: from the main city's events to the invasion: a boss's detail, inspiration bought, a fight (at triple speed) whose
+    // From the main city's events to the invasion: a boss's detail, inspiration bought, a fight (at triple speed) whose
     // damage (raised by the inspiration) comes off the boss, counts for the ranking and the week and pays reputation and silver.
     [Fact]
     public void AWorldBossIsInspiredAgainstAndFought()
