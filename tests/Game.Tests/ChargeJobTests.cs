@@ -6,7 +6,7 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 48 to 54 from the program's start: a returning player logs in to the main city and opens the charge screens.
+// From the program's start: a returning player logs in to the main city and opens the charge screens.
 public class ChargeJobTests : PlayerRun
 {
     public ChargeJobTests() : base("payer")
@@ -23,7 +23,7 @@ public class ChargeJobTests : PlayerRun
         return role;
     }
 
-    // Job 48: the store lists the pay items; an order the billing side reported paid credits its gold, bonus and VIP.
+    // The store lists the pay items; an order the billing side reported paid credits its gold, bonus and VIP.
     [Fact]
     public void ThePaidOrderCreditsItsGoldAndVip()
     {
@@ -74,7 +74,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(new[] { 1 }, Saved().PaidOrders);
     }
 
-    // Job 50: with a month card running, the small card takes today's 100 gold; a second tap the same day is refused by the screen.
+    // With a month card running, the small card takes today's 100 gold; a second tap the same day is refused by the screen.
     [Fact]
     public void TheMonthCardGivesItsGoldOnceADay()
     {
@@ -92,7 +92,7 @@ public class ChargeJobTests : PlayerRun
         Assert.NotEqual(0, r[Prop.monthCardRecord]);
     }
 
-    // Job 49: a VIP2 player opens the VIP screen on the level-2 bag, pages to the level-1 bag and back, and buys the
+    // A VIP2 player opens the VIP screen on the level-2 bag, pages to the level-1 bag and back, and buys the
     // level-2 bag for its gold: the bag's silver comes in.
     [Fact]
     public void TheVipBagIsBoughtForItsGold()
@@ -133,7 +133,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(0, r[Prop.vipBagFlag]);
     }
 
-    // Job 49: the VIP specials' page in the hall (after the recruit's) opens on the VIP2 player's own level; its bag is bought once for its sale price.
+    // The VIP specials' page in the hall (after the recruit's) opens on the VIP2 player's own level; its bag is bought once for its sale price.
     [Fact]
     public void TheVipSpecialBagIsBoughtOnce()
     {
@@ -156,7 +156,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(6, r.CountOf(1090001));
     }
 
-    // Job 51: after the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
+    // After the first paid order the gift is open: a tap without a mount gets the screen's hint; with the
     // second mount picked (and marked) the mount and the prizes come in and the gift is taken.
     [Fact]
     public void TheFirstChargeGiftGivesThePickedMount()
@@ -187,7 +187,7 @@ public class ChargeJobTests : PlayerRun
         world.Save(state);
     }
 
-    // Job 53: the growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog, then takes
+    // The growth fund's page in the activity hall; a VIP4 player buys it for 1200 gold after the cost dialog, then takes
     // the level-20 tier's 600 gold from its detail panel.
     [Fact]
     public void TheGrowthFundIsBoughtForItsGold()
@@ -228,7 +228,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(0, r[Prop.growupFoundationRecord]);
     }
 
-    // Job 54: the daily charge page in the hall (after the recruit's and the exchange's): day 1 still needs today's 30 yuan, whose tip's OK opens the store; the paid
+    // The daily charge page in the hall (after the recruit's and the exchange's): day 1 still needs today's 30 yuan, whose tip's OK opens the store; the paid
     // 300-gold order (30 yuan) reaches it, and day 1's prize is taken when the hall opens again. Day 2 waits for another day.
     [Fact]
     public void TheDailyChargeRewardFollowsTodaysPaidOrder()
@@ -263,7 +263,7 @@ public class ChargeJobTests : PlayerRun
         return e;
     }
 
-    // Job 52: the cumulative charge page in the hall: the paid 300-gold order (30 yuan) reaches the first tier, whose prize is taken once.
+    // The cumulative charge page in the hall: the paid 300-gold order (30 yuan) reaches the first tier, whose prize is taken once.
     [Fact]
     public void TheCumulativeChargeTierFollowsThePaidOrder()
     {
@@ -295,7 +295,7 @@ public class ChargeJobTests : PlayerRun
         world.Save(state);
     }
 
-    // Job 52: gold spent on the VIP bag counts toward the cumulative spend page, whose first tier's prize is then taken.
+    // Gold spent on the VIP bag counts toward the cumulative spend page, whose first tier's prize is then taken.
     [Fact]
     public void GoldSpentReachesTheCumulativeSpendTier()
     {
@@ -326,7 +326,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Equal(0, Saved()[Prop.xiaofei_time]);
     }
 
-    // Job 52: the charge ranking page: the paid 300-gold order ranks the player second behind a rival's 500; the last period's standings pop up.
+    // The charge ranking page: the paid 300-gold order ranks the player second behind a rival's 500; the last period's standings pop up.
     [Fact]
     public void ThePaidOrderEntersTheChargeRanking()
     {
@@ -353,7 +353,7 @@ public class ChargeJobTests : PlayerRun
         Assert.Contains("RankSlot(Clone)/YuanBao/Count <dfLabel> \"12\u4e07\"", shown[2]);
     }
 
-    // Job 52: the last period's standings close on their popup's close button.
+    // The last period's standings close on their popup's close button.
     [Fact]
     public void TheLastChargeRankingPopupCloses()
     {
@@ -371,7 +371,7 @@ public class ChargeJobTests : PlayerRun
         Assert.DoesNotContain("RankPop(Clone)", shown[2]);
     }
 
-    // Job 52: the double charge page: an order paid during today's running slot puts the player on that slot's list.
+    // The double charge page: an order paid during today's running slot puts the player on that slot's list.
     [Fact]
     public void APaidOrderJoinsTheRunningDoubleChargeSlot()
     {
