@@ -6,7 +6,7 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 58 to 64 from the program's start: a returning player logs in to the main city and taps the family building
+// From the program's start: a returning player logs in to the main city and taps the family building
 // (FamilySwitch.Open), against the server stand-in; other members are other accounts in the same state file.
 public class FamilyJobTests : PlayerRun
 {
@@ -34,7 +34,7 @@ public class FamilyJobTests : PlayerRun
         return Stand.Players.Load(state);
     }
 
-    // Job 58: with no family the join screen lists the server's families, whose row applies and cancels; the create
+    // With no family the join screen lists the server's families, whose row applies and cancels; the create
     // tab refuses an empty name, then
     // creates one for the gold: the role leads it and the family's hall shows it.
     [Fact]
@@ -90,7 +90,7 @@ public class FamilyJobTests : PlayerRun
         Assert.DoesNotContain("FamilyJoinPanel", shown[1]);
     }
 
-    // Job 58/59: a second account applies from the join screen; the leader's hall lists the application and accepts it:
+    // A second account applies from the join screen; the leader's hall lists the application and accepts it:
     // the applicant is a member.
     [Fact]
     public void TheLeaderAcceptsAnApplicationInTheHall()
@@ -120,7 +120,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(2, saved.Clans[0].Members.Count);
     }
 
-    // Job 59: the leader makes a member an elder and passes the leadership to it; as an elder kicks another member, resigns,
+    // The leader makes a member an elder and passes the leadership to it; as an elder kicks another member, resigns,
     // and leaves the family, back to the city.
     [Fact]
     public void TheLeaderPassesTheLeadershipKicksAndLeaves()
@@ -156,7 +156,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(0, saved.Accounts["bob"].Role.ClanId);
     }
 
-    // Job 61: the family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
+    // The family home's dungeon opens the boss screen from the server's round; buying an attack past the VIP's
     // limit (none at VIP 0) gives the code's own message; the prize preview lists clan_boss_prize_config's round.
     [Fact]
     public void AMemberOpensTheFamilyBoss()
@@ -176,7 +176,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("familypreview(Clone)/ScrollPanel/oneFamilystagePanel(Clone)/IconName <dfLabel> \"Gold\"", shown[3]);
     }
 
-    // Job 59: the hall building opens the hall from the server's data: the members, each a row; praising the other member
+    // The hall building opens the hall from the server's data: the members, each a row; praising the other member
     // is answered at once (no wait left), kept by the server and shown again when the hall reopens; praising back with no
     // one's praise gives the code's hint; the home's ranking lists the server's families, the higher level first.
     [Fact]
@@ -212,7 +212,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(saved.Accounts["fam"].Role.Id, Assert.Single(saved.Accounts["mate"].Role.ClanPraisedBy).RoleId);
     }
 
-    // Job 60: the worship hall opens the worship screen from the family's progress; a silver worship with too little silver
+    // The worship hall opens the worship screen from the family's progress; a silver worship with too little silver
     // gives the code's own hint; a gold worship takes the gold, adds to the family's progress and the member's
     // contribution, and the chest it reaches gives its silver once.
     [Fact]
@@ -244,7 +244,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(120, saved.Clans[0].ConstructProgress);
     }
 
-    // Job 61: a boss tapped shows its panel; its fight (the lineup against the boss's health left) is reported, the damage
+    // A boss tapped shows its panel; its fight (the lineup against the boss's health left) is reported, the damage
     // comes off the boss and is shown back on the boss screen, and the member heads the boss's rankings.
     [Fact]
     public void AMemberFightsTheFamilyBossAndLeadsItsRanking()
@@ -269,7 +269,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("ContextPanel_2/ScrollPanel/onefubenrPanel(Clone)/name/familyName <dfLabel> \"Wolves\"", shown[2]);
     }
 
-    // Job 61: with the round's bosses all down, the chest shows its cards; the member turns one and gets its prize, shown
+    // With the round's bosses all down, the chest shows its cards; the member turns one and gets its prize, shown
     // with the member's name; the server keeps who took it.
     [Fact]
     public void AMemberTakesACardFromTheBossChest()
@@ -292,7 +292,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(1020, saved.Accounts["fam"].Role[Prop.goldCoin]);
     }
 
-    // Job 62: a gold worship earns the contribution; the shop lists clan_shop_config's goods, a higher family level's
+    // A gold worship earns the contribution; the shop lists clan_shop_config's goods, a higher family level's
     // locked; one bought takes its contribution, comes into the bag and counts against its limit; goods dearer than the
     // contribution left give the code's hint.
     [Fact]
@@ -320,7 +320,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains(me.Bag, i => i.TypeId == 1090001);
     }
 
-    // Job 63: the guard battle's screen shows the family's guard boss; an attack confirmed is a fight whose damage comes
+    // The guard battle's screen shows the family's guard boss; an attack confirmed is a fight whose damage comes
     // off the boss and earns honour, shown when the screen comes back; the family then heads the honour ranking.
     [Fact]
     public void AMemberFightsTheGuardBossForHonour()
@@ -350,7 +350,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Contains("FamilyPVPRank(Clone)/FamilyTitle <dfLabel> \"" + Str(honour < 100 ? "notavailable" : "title_name_101") + "\"", shown[3]);
     }
 
-    // Job 63: an honour prize reached is taken once (silver) and leaves the list; buying an attack past the VIP's limit
+    // An honour prize reached is taken once (silver) and leaves the list; buying an attack past the VIP's limit
     // (none at VIP 0) gives the code's own hint; the report names who struck the first level's boss down;
     // the titles list title_base_index_data's.
     [Fact]
@@ -382,7 +382,7 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(51000, me[Prop.silverCoin]);
     }
 
-    // Job 62: the limited shop shows its goods closed; the leader opens it for the day, buys goods for gold (once, from the
+    // The limited shop shows its goods closed; the leader opens it for the day, buys goods for gold (once, from the
     // family's stock); goods dearer than the gold left give the code's charge tip.
     [Fact]
     public void TheLeaderOpensTheLimitedShopAndBuys()
