@@ -11,7 +11,7 @@ using Stand = server::GameServer;
 
 namespace Game.Tests
 {
-    // Jobs 74-76 from the program's start: boot, log in, the city gate, a tollgate, its fight from the server stand-in's
+    // From the program's start: boot, log in, the city gate, a tollgate, its fight from the server stand-in's
     // fight data played on the fight screen, its result screens and the offline check; the rules need the program in this
     // process (FightRun).
     [Collection("FightStatics")]
@@ -43,7 +43,7 @@ namespace Game.Tests
             return Shown(Play("click chengmen/chengmen\nwait 1s\n" + (otherMap ? "click \"MainLevel(Clone)\" 1\nwait 1\n" : "") + "click \"SubLevel(Clone)\" " + nth + "\nwait 2\nclick Fight\nwait 5s\n" + script));
         }
 
-        // Job 74: a tollgate fight played on the fight screen: auto on, triple speed, the first special tapped now and then (a tap
+        // A tollgate fight played on the fight screen: auto on, triple speed, the first special tapped now and then (a tap
         // without the power for it is dropped); auto goes on to the second wave without a tap, and at triple speed the fight is won
         // in the half minute given (it takes a minute and a half at double); its result reaches the server with the special's use.
         [Fact]
@@ -63,7 +63,7 @@ namespace Game.Tests
             Assert.Equal(0, role.FightId);
         }
 
-        // Job 75: a win's rewards and level-up: exp, silver and level on the end screen, then the level-up screen, then back to
+        // A win's rewards and level-up: exp, silver and level on the end screen, then the level-up screen, then back to
         // the tollgates. A lost fight (map 2's boss, at triple speed) shows the loss screen's advice and its tap caption, and gives
         // nothing.
         [Fact]
@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.Equal(0, role.Tollgates[2012].FightCount);
         }
 
-        // Job 76: skipping a tollgate not yet passed calculates the fight offline (FightProcess.QuickFight) to its end: the
+        // Skipping a tollgate not yet passed calculates the fight offline (FightProcess.QuickFight) to its end: the
         // result and damage the offline run gives are what the end screen and the server get.
         [Fact]
         public void SkipChecksTheFightOffline()
@@ -151,7 +151,7 @@ namespace Game.Tests
             Assert.Null(FightConfigHelper.Instance.GetSkillEffectConfig(1001));
         }
 
-        // jobs.md §7 item 19: the random scene of a fight with none of its own can be any of FightHandle.sceneDef, the last too.
+        // The random scene of a fight with none of its own can be any of FightHandle.sceneDef, the last too.
         [Fact]
         public void AFightWithoutItsOwnSceneCanGetEverySceneListed()
         {
