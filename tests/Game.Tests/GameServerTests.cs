@@ -9,7 +9,7 @@ using Stand = server::GameServer;
 
 namespace Game.Tests
 {
-    // Logging in and entering the game (jobs 8 and 11) through the game's own network layer, against the
+    // Logging in and entering the game through the game's own network layer, against the
     // game server stand-in (stubs/GameServer) run in this process on 127.0.0.1.
     [Collection("GameScriptProxy")]
     public class GameServerTests : ServerRun
