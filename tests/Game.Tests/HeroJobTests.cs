@@ -7,7 +7,7 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 using Def = server::cortegePropertyDef;
 
-// Jobs 23-33 (heroes) from the program's start: a returning player logs in, opens the screen from the main city and
+// The hero screens from the program's start: a returning player logs in, opens the screen from the main city and
 // uses it; the server stand-in answers from the player's state, which the test reads back after the run.
 public class HeroJobTests : PlayerRun
 {
@@ -49,7 +49,7 @@ public class HeroJobTests : PlayerRun
         return output.Substring(output.LastIndexOf("== shown:"));
     }
 
-    // Job 23: the shards tab (the hero tab unticked) lists the shards held; composing takes a hero's worth of shards and gives the hero.
+    // The shards tab (the hero tab unticked) lists the shards held; composing takes a hero's worth of shards and gives the hero.
     [Fact]
     public void ComposingAHeroFromShardsTakesItsShards()
     {
@@ -66,7 +66,7 @@ public class HeroJobTests : PlayerRun
         Assert.Single(role.Corteges, c => c.TypeId == Archer);
     }
 
-    // Job 24: a hero's detail shows its level against the player's, its stats, fates and skills.
+    // A hero's detail shows its level against the player's, its stats, fates and skills.
     [Fact]
     public void TheHeroDetailShowsTheHerosValues()
     {
@@ -81,7 +81,7 @@ public class HeroJobTests : PlayerRun
         Assert.Contains("HERO_jinengName1 <dfLabel> \"" + Str("SKILL_NAME_2012") + "\"", output);
     }
 
-    // Job 25: exp items fed to a hero level it up; closing sends them, the server takes the items and the silver.
+    // Exp items fed to a hero level it up; closing sends them, the server takes the items and the silver.
     [Fact]
     public void LevellingAHeroUpTakesTheExpItemsAndSilver()
     {
@@ -100,7 +100,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(3, role.CountOf(LowExpItem));
     }
 
-    // Job 26: advancing a hero takes a duplicate hero and the silver; the success panel shows before and after.
+    // Advancing a hero takes a duplicate hero and the silver; the success panel shows before and after.
     [Fact]
     public void AdvancingAHeroTakesADuplicateAndSilver()
     {
@@ -118,7 +118,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 2000, role[Prop.silverCoin]);
     }
 
-    // Job 27: enhancing a hero's talent skill raises its level for the silver of the cost table.
+    // Enhancing a hero's talent skill raises its level for the silver of the cost table.
     [Fact]
     public void EnhancingAHerosSkillRaisesItsLevel()
     {
@@ -132,7 +132,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 500, role[Prop.silverCoin]);
     }
 
-    // Job 28: a hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers, and the picker closes.
+    // A hero picked for an open lineup place joins the lineup; one picked for a cheer slot cheers, and the picker closes.
     [Fact]
     public void HeroesJoinTheLineupAndACheerSlot()
     {
@@ -151,7 +151,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(1, role.Corteges.Find(c => c.TypeId == Archer)[Def.cheerOrder]);
     }
 
-    // Job 28: auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1: crit rate 5,
+    // Auto-equip puts the bag's best free piece for each place on the hero shown (the role's own, order 1: crit rate 5,
     // crit damage 0); auto-enhance then levels them up, the lowest first, while the silver (1000) lasts.
     [Fact]
     public void AutoEquipDressesTheHeroShownAndAutoEnhanceLevelsItUp()
@@ -172,7 +172,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(200, role[Prop.silverCoin]);
     }
 
-    // Job 29: the role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
+    // The role's skill tree: a skill levelled up, one put in the attack slot and one in the PvP slot (by drag).
     [Fact]
     public void TheRolesSkillsAreLevelledAndPutInTheirSlots()
     {
@@ -191,7 +191,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 - 1000, role[Prop.silverCoin]);
     }
 
-    // Job 31: the collection book lists the heroes by era (the sanguo tab its own); a completed set's prize is taken once;
+    // The collection book lists the heroes by era (the sanguo tab its own); a completed set's prize is taken once;
     // the equipment tab pages the equipment, the talisman tab the talismans, the ones held in colour.
     [Fact]
     public void ACompletedSetsPrizeIsTakenFromTheCollectionBook()
@@ -215,7 +215,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000 + 5000, role[Prop.silverCoin]);
     }
 
-    // Job 32: the recommended teams show which heroes the player has; a team's bagua lists its fates, the ones its
+    // The recommended teams show which heroes the player has; a team's bagua lists its fates, the ones its
     // owned heroes make active.
     [Fact]
     public void RecommendedTeamsShowTheirFates()
@@ -232,7 +232,7 @@ public class HeroJobTests : PlayerRun
 
     // The rules and mistakes the hero screens check before anything is sent.
 
-    // Job 23: a hero's compose button stays off until its shards are all there; nothing is composed.
+    // A hero's compose button stays off until its shards are all there; nothing is composed.
     [Fact]
     public void TooFewShardsLeaveComposeOff()
     {
@@ -247,7 +247,7 @@ public class HeroJobTests : PlayerRun
         Assert.DoesNotContain(role.Corteges, c => c.TypeId == Zhang);
     }
 
-    // Job 24: a hero at its quality's last advance level gets the detail screen's hint instead of the advance screen.
+    // A hero at its quality's last advance level gets the detail screen's hint instead of the advance screen.
     [Fact]
     public void AHeroAtItsLastAdvanceLevelCannotAdvance()
     {
@@ -259,7 +259,7 @@ public class HeroJobTests : PlayerRun
         Assert.DoesNotContain("HERO_jinjieRootPanel_fixed", Last(output));
     }
 
-    // Job 24: the list's hero slot, redrawn when the detail screen closes, shows one star per advance level.
+    // The list's hero slot, redrawn when the detail screen closes, shows one star per advance level.
     [Fact]
     public void AHeroSlotKeepsOneStarPerAdvanceLevel()
     {
@@ -270,7 +270,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(2, Last(output).Split("HeroStarPanel/HeroStar").Length - 1);
     }
 
-    // Job 26: a hero below the level an advance needs gets the advance screen's hint, and nothing is sent, though the silver
+    // A hero below the level an advance needs gets the advance screen's hint, and nothing is sent, though the silver
     // and the duplicate are there.
     [Fact]
     public void AdvancingBelowTheNeededLevelIsRefused()
@@ -285,7 +285,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 25: without exp items the level-up screen says so, and closing it sends nothing.
+    // Without exp items the level-up screen says so, and closing it sends nothing.
     [Fact]
     public void LevellingUpWithoutExpItemsIsRefused()
     {
@@ -300,7 +300,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 26: without the silver the advance screen offers to buy silver and sends nothing.
+    // Without the silver the advance screen offers to buy silver and sends nothing.
     [Fact]
     public void AdvancingWithoutTheSilverOffersToBuySilver()
     {
@@ -314,7 +314,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(100, role[Prop.silverCoin]);
     }
 
-    // Job 27: a skill's next level needs the hero's advance level (HeroShengJiUIHandle.limitList); short of it, the hint.
+    // A skill's next level needs the hero's advance level (HeroShengJiUIHandle.limitList); short of it, the hint.
     [Fact]
     public void ASkillLevelBeyondTheAdvanceLevelIsRefused()
     {
@@ -329,7 +329,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 28: a lineup place or cheer slot the role's level (30) has not opened tells the level it opens at (role_level_config).
+    // A lineup place or cheer slot the role's level (30) has not opened tells the level it opens at (role_level_config).
     [Fact]
     public void ALockedLineupPlaceTellsItsLevel()
     {
@@ -341,7 +341,7 @@ public class HeroJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("open_less_level"), 50) + "\"", Last(output));
     }
 
-    // Job 29: a role skill's next level waits for the player level its limits name; short of it, the hint.
+    // A role skill's next level waits for the player level its limits name; short of it, the hint.
     [Fact]
     public void ARoleSkillBeyondThePlayerLevelIsRefused()
     {
@@ -355,7 +355,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 31: a set not yet complete offers no prize: its button stays grey and nothing is taken.
+    // A set not yet complete offers no prize: its button stays grey and nothing is taken.
     [Fact]
     public void AnIncompleteSetGivesNoPrize()
     {
@@ -369,7 +369,7 @@ public class HeroJobTests : PlayerRun
         Assert.Equal(50000, role[Prop.silverCoin]);
     }
 
-    // Job 32: the advanced and top teams open at levels 40 and 60; below them their tabs are not offered.
+    // The advanced and top teams open at levels 40 and 60; below them their tabs are not offered.
     [Fact]
     public void HigherTeamsWaitForTheirLevels()
     {
@@ -382,7 +382,7 @@ public class HeroJobTests : PlayerRun
         Assert.Contains("? advance can't be clicked", output);
     }
 
-    // Job 28: auto-enhance for a hero wearing nothing, and auto-equip with nothing in the bag that fits, get the server's
+    // Auto-enhance for a hero wearing nothing, and auto-equip with nothing in the bag that fits, get the server's
     // refusals, shown as their tips.
     [Fact]
     public void AutoEquipWithNothingToWearIsRefused()
@@ -396,7 +396,7 @@ public class HeroJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"No equipment in the bag fits this hero.\"", Last(output));
     }
 
-    // Job 30: the famous generals from the daily list: a visit and a gift raise a hero's loyalty (the gift to level 2), and
+    // The famous generals from the daily list: a visit and a gift raise a hero's loyalty (the gift to level 2), and
     // for 20 gold that loyalty is moved onto another hero.
     [Fact]
     public void VisitsAndGiftsRaiseLoyaltyThatMovesToAnotherHero()
@@ -449,7 +449,7 @@ public class HeroJobTests : PlayerRun
         Assert.DoesNotContain("MingjiangView", output);
     }
 
-    // Job 33: the altar from the daily list: idle heroes put on it are resolved, after the good hero's warning, into spirit coins
+    // The altar from the daily list: idle heroes put on it are resolved, after the good hero's warning, into spirit coins
     // by their rarity (5: 160, Guan's 11: 40).
     [Fact]
     public void TheAltarResolvesAnIdleHeroIntoSpiritCoins()
@@ -479,7 +479,7 @@ public class HeroJobTests : PlayerRun
         Assert.Contains("TipText(Clone)/Text <dfLabel> \"Put something on the altar first.\"", Last(output));
     }
 
-    // Job 33: reverting a level-5 hero on the altar: the preview's refund (an exp item, silver, the hero's card) comes in for the hero.
+    // Reverting a level-5 hero on the altar: the preview's refund (an exp item, silver, the hero's card) comes in for the hero.
     [Fact]
     public void RevertingAHeroReturnsItsRefundAndAFreshCard()
     {
