@@ -7,7 +7,7 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 using ItemProp = server::ItemPropertyDef;
 
-// Jobs 34-41 from the program's start: log in as a returning player whose bag the server state holds, open the
+// From the program's start: log in as a returning player whose bag the server state holds, open the
 // screens from the main UI, click as a player does; then what the server keeps.
 public class ItemJobTests : PlayerRun
 {
@@ -49,7 +49,7 @@ public class ItemJobTests : PlayerRun
         return r.Bag.Find(i => i.TypeId == typeId);
     }
 
-    // Job 34: the equipment list shows the bag's equipment by slot and opens an item's detail (whose refine tab is
+    // The equipment list shows the bag's equipment by slot and opens an item's detail (whose refine tab is
     // locked below level 50: the code's own hint); in the lineup the worn weapon is swapped for the one in the bag.
     [Fact]
     public void EquipmentListDetailAndSwap()
@@ -80,7 +80,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(0, Item(r, 2011001)[ItemProp.equipOrder]);
     }
 
-    // Job 35: an upgrade takes silver and upgrade stones for a level; auto-upgrade goes on while they last, its
+    // An upgrade takes silver and upgrade stones for a level; auto-upgrade goes on while they last, its
     // fly lines naming each stat (string.xml's names, not their keys) with its gain (item_delta_data: 10 attack, 20 HP
     // a level); an item at its top level gets the code's own hint and no request.
     [Fact]
@@ -108,7 +108,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(50000 - 200 * (1 + 2 + 3 + 4 + 5 + 6), r[Prop.silverCoin]);
     }
 
-    // Job 36: at item level 50 a refine takes a stone and rolls the three refine values, and saving makes the roll the
+    // At item level 50 a refine takes a stone and rolls the three refine values, and saving makes the roll the
     // item's; with no stone left the server refuses with its tip; the refine types tick one at a time.
     [Fact]
     public void ARefineRollIsKeptWhenSaved()
@@ -139,7 +139,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(helmet[ItemProp.refineVeracityPlus], helmet[ItemProp.veracityPlus]);
     }
 
-    // Job 37: a drawing, its materials and silver make the equipment; with the drawing gone the panel says materials
+    // A drawing, its materials and silver make the equipment; with the drawing gone the panel says materials
     // are short and the button is off.
     [Fact]
     public void ComposeTurnsADrawingIntoEquipment()
@@ -161,7 +161,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(45000, r[Prop.silverCoin]);
     }
 
-    // Job 38: the horse fed with its lesser copies gains their exp (sent when the panel closes), and a refine level
+    // The horse fed with its lesser copies gains their exp (sent when the panel closes), and a refine level
     // takes a horse refine item and silver; feeding nothing gets the code's own hint; reopened, the horse shows the
     // level-2 base stats the server pushed.
     [Fact]
@@ -192,7 +192,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(50000 - 100 * 2 - 1000, r[Prop.silverCoin]);
     }
 
-    // Job 38 for a book: fed with a lesser book it gains a level by the books' cost rows (sent when the panel closes), and a
+    // A book fed with a lesser book gains a level by the books' cost rows (sent when the panel closes), and a
     // refine level takes a book refine item.
     [Fact]
     public void ABookIsFedAndRefined()
@@ -210,7 +210,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(4, Item(r, 1090021)[ItemProp.count]);
     }
 
-    // Job 39: a jewellery level takes a hammer and silver; with no hammer left the code's own hint shows.
+    // A jewellery level takes a hammer and silver; with no hammer left the code's own hint shows.
     [Fact]
     public void JewelleryUpgradesWithHammers()
     {
@@ -229,7 +229,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(50000 - 300, r[Prop.silverCoin]);
     }
 
-    // Job 40: using food adds its stamina; the choose-one box asks for a pick first, then gives the picked entry.
+    // Using food adds its stamina; the choose-one box asks for a pick first, then gives the picked entry.
     [Fact]
     public void TheBagUsesFoodAndOpensAChooseOneBox()
     {
@@ -252,7 +252,7 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(10, Item(r, 1090002)[ItemProp.count]);
     }
 
-    // Job 41: the forged item's sources: a stage open at the player's level is jumped to (the campaign screen opens on
+    // The forged item's sources: a stage open at the player's level is jumped to (the campaign screen opens on
     // its map with the stage's list); an activity from level 30 gets the code's own hint.
     [Fact]
     public void WhereToGetItJumpsToItsSource()
@@ -270,7 +270,7 @@ public class ItemJobTests : PlayerRun
         Assert.Contains("TollgateView/TollgatePanel(Clone)/RootPanel/Scroll/SubLevelContainer(Clone)", shown[2]);
     }
 
-    // Job 41: a source row naming a shop (110022074's, from the recommended team's hero) opens the shop hub on the popup; from
+    // A source row naming a shop (110022074's, from the recommended team's hero) opens the shop hub on the popup; from
     // the hero list's shards tab (the main city hidden under it) the hub opens where the player sees it too.
     [Fact]
     public void AShopSourceRowOpensTheShopHub()
