@@ -8,10 +8,11 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 6, 7, 8 and 11 from the program's start, against the server stand-in the host starts.
+// The agreement, the server list, logging in and being forced out, from the program's start, against the server
+// stand-in the host starts.
 public class LoginJobTests : PlayerRun
 {
-    // Job 6: the agreement stays until its box is ticked, and is not asked again on the next start.
+    // The agreement stays until its box is ticked, and is not asked again on the next start.
     [Fact]
     public void TheUserAgreementIsAcceptedOnce()
     {
@@ -27,7 +28,7 @@ public class LoginJobTests : PlayerRun
         Assert.DoesNotContain("UserAgreement(Clone)", output);
     }
 
-    // Job 7: the server picked from the list is logged in to, and is the chosen one and first in the list next time.
+    // The server picked from the list is logged in to, and is the chosen one and first in the list next time.
     [Fact]
     public void APickedServerIsKeptForTheNextStart()
     {
@@ -46,7 +47,7 @@ public class LoginJobTests : PlayerRun
         Assert.True(output.IndexOf("ServerItem(Clone)/Name <dfLabel> \"North\"") < output.IndexOf("ServerItem(Clone)/Name <dfLabel> \"South\""));
     }
 
-    // Job 7: the list the stand-in's HTTP side serves refreshes the local entry of its server (whose port here has no
+    // The list the stand-in's HTTP side serves refreshes the local entry of its server (whose port here has no
     // server) and is logged in to; nothing is missing on the way. The next run's server, on another port, keeps its name:
     // the recent server's row shows it as the list does.
     [Fact]
@@ -87,7 +88,7 @@ public class LoginJobTests : PlayerRun
             "\"Notice\":{\"Title\":\"\",\"Content\":\"" + name + " notice\",\"Team\":\"\",\"Date\":\"\"}}";
     }
 
-    // Job 8: a new account gets a role at guide step 0 and the first scene; a returning one its main city (on the iOS
+    // A new account gets a role at guide step 0 and the first scene; a returning one its main city (on the iOS
     // build, whose entry reads the server's order table by product id).
     [Fact]
     public void ANewAccountStartsInTheFirstSceneAndAReturningOneInTheMainCity()
@@ -105,7 +106,7 @@ public class LoginJobTests : PlayerRun
         Assert.DoesNotContain("ArgumentException", output);
     }
 
-    // Job 8's refusal: a wrong password gets the login result's tip in a message box; OK goes back to the login screen.
+    // A wrong password gets the login result's tip in a message box; OK goes back to the login screen.
     [Fact]
     public void AWrongPasswordShowsItsTipAndReturnsToTheLoginScreen()
     {
@@ -121,7 +122,7 @@ public class LoginJobTests : PlayerRun
         Assert.DoesNotContain("in game", output);
     }
 
-    // Job 11: the same account logging in from another device forces this one out, with a message box; OK returns to login.
+    // The same account logging in from another device forces this one out, with a message box; OK returns to login.
     [Fact]
     public void ALoginElsewhereForcesThePlayerBackToTheLoginScreen()
     {
@@ -146,7 +147,7 @@ public class LoginJobTests : PlayerRun
         catch (IOException) { return false; }
     }
 
-    // Job 11: the server going down for maintenance kicks the player with its tip; OK returns to the login screen.
+    // The server going down for maintenance kicks the player with its tip; OK returns to the login screen.
     [Fact]
     public void AKickShowsItsTipAndReturnsToTheLoginScreen()
     {
