@@ -6,7 +6,7 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 16 to 22 from the program's start: a returning player logs in to the main city, against the server stand-in.
+// From the program's start: a returning player logs in to the main city, against the server stand-in.
 public class MainCityJobTests : PlayerRun
 {
     public MainCityJobTests() : base("citizen", 6)
@@ -24,7 +24,7 @@ public class MainCityJobTests : PlayerRun
         return role;
     }
 
-    // Job 16: a tap on a building runs its entry, and only its: the hero statue wants level 13 and says so (the barracks'
+    // A tap on a building runs its entry, and only its: the hero statue wants level 13 and says so (the barracks'
     // family request, which says level 22, does not follow).
     [Fact]
     public void TheHeroStatueBelowLevel13SaysTheLevelItWants()
@@ -41,7 +41,7 @@ public class MainCityJobTests : PlayerRun
         Assert.DoesNotContain("Reach level 22", shown[2]);
     }
 
-    // Job 17: the header shows the role's state; a finished task line and a finished daily task put dots on their buttons;
+    // The header shows the role's state; a finished task line and a finished daily task put dots on their buttons;
     // the header opens the player's profile.
     [Fact]
     public void TheMainBarShowsTheRoleAndDotsTheFinishedTasks()
@@ -65,7 +65,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("MAIN_playerInfoPanel(Clone)/MAIN_playerInfoPlayerName <dfLabel> \"Citizen\"", shown[2]);
     }
 
-    // Job 17's rules: below level 21 daily tasks put no dot, and an unfinished line none either.
+    // Below level 21 daily tasks put no dot, and an unfinished line none either.
     [Fact]
     public void DailyTasksDotOnlyFromLevel21AndOpenLinesNever()
     {
@@ -82,7 +82,7 @@ public class MainCityJobTests : PlayerRun
         Assert.DoesNotContain("ZhuXian/HotDotTip(Clone)", output);
     }
 
-    // Job 18: the server's bulletins open on entering, highest sort first; a title shows its notice; close.
+    // The server's bulletins open on entering, highest sort first; a title shows its notice; close.
     [Fact]
     public void TheBulletinsOpenOnEnteringAndShowTheNoticePicked()
     {
@@ -103,7 +103,7 @@ public class MainCityJobTests : PlayerRun
         Assert.DoesNotContain("PublicNoticeMainPanel", shown[3]);
     }
 
-    // Job 18: a notice's lines may follow each other with nothing between them; each keeps its margins.
+    // A notice's lines may follow each other with nothing between them; each keeps its margins.
     [Fact]
     public void ANoticesLinesSideBySideKeepTheirMargins()
     {
@@ -114,7 +114,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("Two new heroes<p><p style=\"margin: 12px 12px;font_size:24;color:#AAAAAA\">In the tavern<p>", output);
     }
 
-    // Job 18: a system notice from the server scrolls through the marquee.
+    // A system notice from the server scrolls through the marquee.
     [Fact]
     public void ASystemNoticeScrollsThroughTheMarquee()
     {
@@ -125,7 +125,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("Zoumadeng(Clone)/Text <dfLabel> \"Double silver tonight\"", output);
     }
 
-    // Job 18's rule: below level 6 the bulletins stay closed.
+    // Below level 6 the bulletins stay closed.
     [Fact]
     public void BelowLevel6TheBulletinsStayClosed()
     {
@@ -137,7 +137,7 @@ public class MainCityJobTests : PlayerRun
         Assert.DoesNotContain("PublicNoticeMainPanel", output);
     }
 
-    // Job 19: the profile changes the avatar to one the role owns, and a code handed to the role gives its silver and gold once.
+    // The profile changes the avatar to one the role owns, and a code handed to the role gives its silver and gold once.
     [Fact]
     public void TheProfileChangesTheAvatarAndTakesACoupon()
     {
@@ -165,7 +165,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("SPRING202601", role.UsedCoupons);
     }
 
-    // Job 19: the profile opens the titles; the exam's title (round 2 passed) is activated and kept as the role's; then the
+    // The profile opens the titles; the exam's title (round 2 passed) is activated and kept as the role's; then the
     // Granary tab's page shows the family guard's title (the family's honour 150: title 101), which is activated in its place.
     [Fact]
     public void TheProfileActivatesTheExamsTitle()
@@ -186,7 +186,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Equal(101, Saved()[Prop.curTitleID]);
     }
 
-    // Job 19's rules: a code must have 12 characters, must be the role's and is taken once.
+    // A code must have 12 characters, must be the role's and is taken once.
     [Fact]
     public void ACouponOfTheWrongLengthUnknownOrUsedGivesNothing()
     {
@@ -208,7 +208,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Equal(50000, Saved()[Prop.silverCoin]);
     }
 
-    // Job 20: the settings turn the music off for good, show the device panel (hidden at first) after the four hidden taps in order,
+    // The settings turn the music off for good, show the device panel (hidden at first) after the four hidden taps in order,
     // and return to the login screen.
     [Fact]
     public void SettingsTurnTheMusicOffAndReturnToLogin()
@@ -233,7 +233,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Contains("ConfigPanel/SoundPanel/CheckBox <dfCheckbox> [x]", output);
     }
 
-    // Job 21: customer service shows the player's id, sends a question (not an empty one) and binds an old player id once.
+    // Customer service shows the player's id, sends a question (not an empty one) and binds an old player id once.
     [Fact]
     public void CustomerServiceSendsAQuestionAndBindsAPlayerId()
     {
@@ -261,7 +261,7 @@ public class MainCityJobTests : PlayerRun
         Assert.Equal(778899, role[Prop.ccbRoleId]);
     }
 
-    // Job 22: what's on now lights when the server has central-plains silver waiting; its list names it; close. The tap
+    // What's on now lights when the server has central-plains silver waiting; its list names it; close. The tap
     // brings no family request: a level-25 role in no family sees no family join screen.
     [Fact]
     public void TheEventInformerListsWhatIsOn()
@@ -278,7 +278,7 @@ public class MainCityJobTests : PlayerRun
         Assert.DoesNotContain("FamilyJoinPanel", shown[3]);
     }
 
-    // Job 22's rule: below level 18 central-plains silver lights nothing. The server's clock is set to 10:00 (UTC+8), outside
+    // Below level 18 central-plains silver lights nothing. The server's clock is set to 10:00 (UTC+8), outside
     // the informer's timed windows (the meals, 21:30 to 22:00 from level 13).
     [Fact]
     public void BelowLevel18SilverWaitingLightsNothing()
