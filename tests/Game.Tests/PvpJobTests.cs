@@ -7,7 +7,7 @@ using Xunit;
 using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 
-// Jobs 65 to 69 from the program's start: a returning player in the main city taps the hero statue or the trial hall, against the server stand-in.
+// From the program's start: a returning player in the main city taps the hero statue or the trial hall, against the server stand-in.
 public class PvpJobTests : PlayerRun
 {
     public PvpJobTests() : base("fighter")
@@ -42,7 +42,7 @@ public class PvpJobTests : PlayerRun
         return Shown(base.Play("click zhuchengdiaoxiang\nwait 1s\n" + script));
     }
 
-    // Job 65: the statue opens the arena; a first visit enters the role after the last order held, with that order's prize;
+    // The statue opens the arena; a first visit enters the role after the last order held, with that order's prize;
     // the top-20 list shows the holders (a role among the robots), the news list the role's fights.
     [Fact]
     public void TheArenaRanksTheRoleAndListsTheTop20AndItsFights()
@@ -67,7 +67,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(21, Saved().TopOrder);
     }
 
-    // Job 67: the trial hall (pijingzhanji) lists the trial activities; the training ground's slot (the fourth) opens the muster,
+    // The trial hall (pijingzhanji) lists the trial activities; the training ground's slot (the fourth) opens the muster,
     // with today's entries. A side with entries left refuses a purchase; the other, with none, buys one for the gold asked.
     [Fact]
     public void TheMusterBuysAnEntryOnceNoneAreLeft()
@@ -93,7 +93,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(980, role[Prop.goldCoin]);
     }
 
-    // Job 65, the challenge: a tap on a rival's figure opens the challenge, the fight (of the role's one hero, its id going on
+    // The arena's challenge: a tap on a rival's figure opens the challenge, the fight (of the role's one hero, its id going on
     // from the server's state) is played and won in the client, and the role takes the rival's order (the rival the role's), for
     // the stamina a fight takes, with reputation and silver.
     [Fact]
@@ -128,7 +128,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(40, role.TopNews[0].VideoId);
     }
 
-    // Job 65: a fight in the news replays (the fight scene, then the arena again); the honour shop opens from the arena; a challenge
+    // A fight in the news replays (the fight scene, then the arena again); the honour shop opens from the arena; a challenge
     // with less stamina than a fight takes offers the stamina purchase and sends nothing.
     [Fact]
     public void TheNewsReplaysAFightAndTooLittleStaminaOffersThePurchase()
@@ -156,7 +156,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(21, role.TopOrder);
     }
 
-    // Job 65's tutorial on a first visit: its pointer goes through the arena (who may be challenged, the top three) to a rival's
+    // The arena's tutorial on a first visit: its pointer goes through the arena (who may be challenged, the top three) to a rival's
     // figure, whose challenge opens.
     [Fact]
     public void TheFirstVisitsTutorialPointsToARivalsChallenge()
@@ -183,7 +183,7 @@ public class PvpJobTests : PlayerRun
 
     const string Ggzj = "click pijingzhanji/pijingzhanji\nwait 1s\nclick ItemImage 6\nwait 2s\n";
 
-    // Job 69: a round ahead of the current one is refused with the code's tip; the current round's fight is played and won in the
+    // A round ahead of the current one is refused with the code's tip; the current round's fight is played and won in the
     // client for its coins; the passed round's box gives silver; the buff shop sells a buff for coins, put on the hero chosen.
     [Fact]
     public void PassAndSlayWinsARoundOpensItsBoxAndBuysABuff()
@@ -210,7 +210,7 @@ public class PvpJobTests : PlayerRun
         Assert.True(role.GgzjShop[2].Sold);
     }
 
-    // Job 69's reset: refused while a passed round's box is closed (the code's tip); once it is opened, the coins become exploit
+    // Pass-and-slay's reset: refused while a passed round's box is closed (the code's tip); once it is opened, the coins become exploit
     // (a hundredth, rounded up) and as much silver, and the run starts again; a second reset the same day is refused.
     [Fact]
     public void PassAndSlayResetsOnceADayWithEveryBoxOpened()
@@ -236,7 +236,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(50000 + 2000 + 150, role[Prop.silverCoin]);
     }
 
-    // Job 44, the exploit shop (opened from pass-and-slay): goods bought for exploit once each; one dearer than the exploit left
+    // The exploit shop (opened from pass-and-slay): goods bought for exploit once each; one dearer than the exploit left
     // gives the code's tip and sends nothing.
     [Fact]
     public void TheExploitShopSellsForExploit()
@@ -258,7 +258,7 @@ public class PvpJobTests : PlayerRun
         Assert.Contains(role.Bag, i => i.TypeId == 1100003);
     }
 
-    // Job 67: the muster's fight: a side with no entries left is refused by the screen; the other is fought at the difficulty
+    // The muster's fight: a side with no entries left is refused by the screen; the other is fought at the difficulty
     // the role's level allows (at triple speed) and won, taking an entry and paying that difficulty's prize.
     [Fact]
     public void TheMusterFightTakesAnEntryAndPaysItsPrize()
@@ -284,7 +284,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(0, role.ShachangFightId);
     }
 
-    // Job 68: the trial hall's Loulan slot opens the expedition; the march shows three rivals (a refresh, with none left today,
+    // The trial hall's Loulan slot opens the expedition; the march shows three rivals (a refresh, with none left today,
     // is refused by the screen); the weakest is challenged, the fight reckoned by the client is played (skipped to its end)
     // and won: a chance used, its score and silver, a streak begun and the role first in the top list.
     [Fact]
@@ -330,7 +330,7 @@ public class PvpJobTests : PlayerRun
         Assert.Equal(0, saved.LoulanFightId);
     }
 
-    // Job 66: the trial hall's treasure slot opens the snatch; horses: a weaker role's rob of a shard, repelled, in a report, its
+    // The trial hall's treasure slot opens the snatch; horses: a weaker role's rob of a shard, repelled, in a report, its
     // fight replayed (skipped to its end) and the report read; five shards composed into their treasure, too few of the next refused by the screen, a rob of the weakest rival (rate 100) played (skipped to
     // its end) and won: its shard (its icon drawn), silver and a card (no shard mark on the silver cards); then two hours of protection bought for gold.
     [Fact]
@@ -451,7 +451,7 @@ public class PvpJobTests : PlayerRun
     }
 }
 
-// Job 76's replays, through the game's own network layer against the server stand-in run in this process.
+// Arena fight replays, through the game's own network layer against the server stand-in run in this process.
 [Collection("GameScriptProxy")]
 public class PvpRuleTests : ServerRun
 {
