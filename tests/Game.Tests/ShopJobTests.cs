@@ -46,10 +46,10 @@ public abstract class ShopRun : PlayerRun
     }
 }
 
-// Jobs 42-47 from the program's start: main city -> tavern, shop, activity hall -> the screen, against the server stand-in.
+// From the program's start: main city -> tavern, shop, activity hall -> the screen, against the server stand-in.
 public class ShopJobTests : ShopRun
 {
-    // Job 42: a free seek puts a hero in the first slot; recruiting him costs his price in gold and adds him to the heroes;
+    // A free seek puts a hero in the first slot; recruiting him costs his price in gold and adds him to the heroes;
     // the rules and the preview open.
     [Fact]
     public void TheTavernSeeksAHeroAndRecruitsHimForGold()
@@ -75,7 +75,7 @@ public class ShopJobTests : ShopRun
         Assert.Equal(1, r.RecruitPickCount);
     }
 
-    // Job 43: the event's free draw gives a hero, score and takes a chance; the next draw is paid; the rules and the
+    // The event's free draw gives a hero, score and takes a chance; the next draw is paid; the rules and the
     // preview open.
     [Fact]
     public void TheFactionRecruitEventsFreeDrawGivesAHero()
@@ -103,7 +103,7 @@ public class ShopJobTests : ShopRun
         Assert.Equal(1000, r[Prop.goldCoin]);
     }
 
-    // Job 44: the shop hub's token shop sells for reputation, its mystical panel's VIP shop for gold.
+    // The shop hub's token shop sells for reputation, its mystical panel's VIP shop for gold.
     [Fact]
     public void TheShopHubsTokenAndVipShopsSellForTheirCoins()
     {
@@ -124,7 +124,7 @@ public class ShopJobTests : ShopRun
         Assert.Equal(1, r.CountOf(1100003));
     }
 
-    // Job 45: from the header, one exchange of gold for silver (at level 20: 1000 + 20 x 50) and a strength bun for gold.
+    // From the header, one exchange of gold for silver (at level 20: 1000 + 20 x 50) and a strength bun for gold.
     [Fact]
     public void TheHeaderBuysSilverAndAStrengthItemForGold()
     {
@@ -144,7 +144,7 @@ public class ShopJobTests : ShopRun
         Assert.Equal(1, r.CountOf(1100003));
     }
 
-    // Job 46: an exchange row takes two of its source, one of each cost and 10 gold, and gives its dest item.
+    // An exchange row takes two of its source, one of each cost and 10 gold, and gives its dest item.
     [Fact]
     public void TheItemExchangeGivesTheRowsItemForItsCosts()
     {
@@ -163,7 +163,7 @@ public class ShopJobTests : ShopRun
         Assert.Equal(1, r.CountOf(row.Dest));
     }
 
-    // Job 47: the merchant who came sells his first goods (a purple token) for 100 spirit, once.
+    // The merchant who came sells his first goods (a purple token) for 100 spirit, once.
     [Fact]
     public void TheMysteriousMerchantSellsForSpirit()
     {
