@@ -9,7 +9,7 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 using ObjType = server::ObjectType;
 
-// Jobs 55 to 57 from the program's start: a returning player logs in to the main city and opens mail, chat and social
+// From the program's start: a returning player logs in to the main city and opens mail, chat and social
 // from the main UI, against the server stand-in; other players are other accounts in the same state file.
 public class SocialJobTests : PlayerRun
 {
@@ -37,7 +37,7 @@ public class SocialJobTests : PlayerRun
         return new Stand.Mail { Id = id, Body = body, ShowIcon = icon, SrcId = srcId, RecvTime = Stand.Players.Now() - 60 * id };
     }
 
-    // Job 55: the mail list comes in on entering; the first unread mail opens with its four attachments; taking them adds
+    // The mail list comes in on entering; the first unread mail opens with its four attachments; taking them adds
     // the silver and the items to the role and the mail is done.
     [Fact]
     public void AMailsAttachmentsAreTakenOnce()
@@ -69,7 +69,7 @@ public class SocialJobTests : PlayerRun
         Assert.Equal(2, role.CountOf(1090001));
     }
 
-    // Job 55: a service agent's reply to the player's question comes with it among the mails; its rating is kept and the
+    // A service agent's reply to the player's question comes with it among the mails; its rating is kept and the
     // stars go. The box opens its first row, the question, and reading it is no missing mail (no hint); so too with a
     // question asked from the service screen, in the box from its next opening.
     [Fact]
@@ -101,7 +101,7 @@ public class SocialJobTests : PlayerRun
         Assert.DoesNotContain(Tip(eMsgRequestType.receiptMailList, eMsgResponseType.noMail), shown[3]);
     }
 
-    // Job 55: a question asked with a backslash is kept in the mail box as typed; on the next start the box reads it and
+    // A question asked with a backslash is kept in the mail box as typed; on the next start the box reads it and
     // the mail beside it back.
     [Fact]
     public void AQuestionWithABackslashIsReadBackOnTheNextStart()
@@ -118,7 +118,7 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("EmailInfoContentLabel <dfLabel> \"Welcome\"", shown[2]);
     }
 
-    // Job 56: a world message goes to the server, comes back as the player's own line with the listed words hidden,
+    // A world message goes to the server, comes back as the player's own line with the listed words hidden,
     // and the server keeps what was said. On the family page a role in no family gets the chat refusal of its own; in a
     // family, its line reaches the member in the game.
     [Fact]
@@ -162,7 +162,7 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Anyone here\"", output);
     }
 
-    // Job 57: the screen opens on the search tab, its signature box shut and no "nobody found" before a search answers;
+    // The social screen opens on the search tab, its signature box shut and no "nobody found" before a search answers;
     // with no friends and nobody blacklisted, both tabs say they are empty, and so does a search that finds nobody; the
     // tabs are one group, so a tap on the search tab goes back to it; the search finds the other player, the card adds
     // it as a friend; a signature over 60 characters is refused by the screen, a shorter one is kept by the server.
@@ -211,7 +211,7 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("SHEJIAO_searchContent/SHEJIAO_rowPanel(Clone)/SHEJIAO_itemPanelLeft/SHEJIAO_itemName <dfLabel> \"Friendly\"", Shown(output)[1]);
     }
 
-    // Job 56's report: a private line Friendly sent (kept in the player's data) opens the player menu from its portrait;
+    // Reporting a chat line: a private line Friendly sent (kept in the player's data) opens the player menu from its portrait;
     // the report puts Friendly on the blacklist, after which the menu refuses a private chat.
     [Fact]
     public void ThePlayerMenuReportsALine()
@@ -246,7 +246,7 @@ public class SocialJobTests : PlayerRun
         Assert.Equal("Buy gold here", Assert.Single(role.Reports).Text);
     }
 
-    // Job 56: a private line with a backslash is kept in the player's data as said; the next login reads it back.
+    // A private line with a backslash is kept in the player's data as said; the next login reads it back.
     [Fact]
     public void APrivateLineWithABackslashIsReadBack()
     {
@@ -267,7 +267,7 @@ public class SocialJobTests : PlayerRun
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"See you \\o/\"", output);
     }
 
-    // Job 57's duel: the friend's card starts a duel against the friend's lineup, played in the client; its end is reported
+    // A duel with a friend: the friend's card starts a duel against the friend's lineup, played in the client; its end is reported
     // and the friend gets a fight mail.
     [Fact]
     public void DuelAFriend()
@@ -291,7 +291,7 @@ public class SocialJobTests : PlayerRun
         Assert.Equal("Socialite won a duel with you.", mail.Body);
     }
 
-    // Job 57: the friend's card removes the friend, then blacklists the role, which the blacklist tab then lists.
+    // The friend's card removes the friend, then blacklists the role, which the blacklist tab then lists.
     [Fact]
     public void RemoveAFriendAndBlacklistIt()
     {
@@ -315,7 +315,7 @@ public class SocialJobTests : PlayerRun
         Assert.Equal(new[] { friendId }, role.Blacklist);
     }
 
-    // Job 55's boss-assist invite: Friendly's mail asks for help against its city boss; going fights that boss (its damage
+    // A boss-assist invite: Friendly's mail asks for help against its city boss; going fights that boss (its damage
     // comes off Friendly's boss) and answers the invite.
     [Fact]
     public void ABossAssistMailLeadsToTheFight()
