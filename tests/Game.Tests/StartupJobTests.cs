@@ -6,7 +6,7 @@ using System.Xml;
 using Xunit;
 using Stand = server::GameServer;
 
-// Jobs 1-5 from the program's start: unpacking at boot, hot update and rollback, the loading screen, the opening
+// From the program's start: unpacking at boot, hot update and rollback, the loading screen, the opening
 // movie, install activation and the network check; the web hosts are the server stand-in's HTTP side.
 public class StartupJobTests : PlayerRun
 {
@@ -43,7 +43,7 @@ public class StartupJobTests : PlayerRun
         return s;
     }
 
-    // Job 1: a fresh install unpacks ScriptRoot.7z and indexes it at the build's version, then shows the login screen.
+    // A fresh install unpacks ScriptRoot.7z and indexes it at the build's version, then shows the login screen.
     [Fact]
     public void BootUnpacksTheBundledResourcesThenShowsLogin()
     {
@@ -73,7 +73,7 @@ public class StartupJobTests : PlayerRun
         Assert.Contains("Login(Clone)/LoginButton <dfButton>", output);
     }
 
-    // Job 2: the listed package is downloaded, checked and installed at the login screen; the loading screen after
+    // The listed package is downloaded, checked and installed at the login screen; the loading screen after
     // login reads the updated tips.
     [Fact]
     public void AHotUpdateIsInstalledAndItsResourcesAreUsed()
@@ -121,7 +121,7 @@ public class StartupJobTests : PlayerRun
         Assert.True(File.Exists(Persistent("MainAsset/VersionControll.xml.101")));
     }
 
-    // Job 3: between login and the first scene the loading screen shows its bar and a tip from load-tips.
+    // Between login and the first scene the loading screen shows its bar and a tip from load-tips.
     [Fact]
     public void TheLoadingScreenShowsATip()
     {
@@ -133,7 +133,7 @@ public class StartupJobTests : PlayerRun
         Assert.Contains(tips, t => output.Contains("LoadUI(Clone)/Panel/tip_lable <dfLabel> \"" + t + "\""));
     }
 
-    // Job 4: the opening movie plays over the first login screen: a tap gives the next line, the end of the opening
+    // The opening movie plays over the first login screen: a tap gives the next line, the end of the opening
     // shows the logo, a tap on it the story; Skip closes it, and it is not played again.
     [Fact]
     public void TheOpeningMoviePlaysOncePerInstall()
@@ -154,7 +154,7 @@ public class StartupJobTests : PlayerRun
         Assert.DoesNotContain("MovieUIPanel", output);
     }
 
-    // Job 5: the first start activates the install at the activation host with the device's ids; a later start
+    // The first start activates the install at the activation host with the device's ids; a later start
     // finds it activated and asks nothing.
     [Fact]
     public void AnInstallIsActivatedOnce()
