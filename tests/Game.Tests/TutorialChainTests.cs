@@ -7,11 +7,11 @@ using Prop = server::RolePropertyDef;
 using Hero = server::cortegePropertyDef;
 using Item = server::ItemPropertyDef;
 
-// Jobs 14 and 15 from a fresh account to the guide's end: a class of its own, so that its long chain of runs goes on beside
+// The intro and the tutorial from a fresh account to the guide's end: a class of its own, so that its long chain of runs goes on beside
 // the other tutorial tests.
 public class TutorialChainTests : PlayerRun
 {
-    // Jobs 14 and 15 for a fresh account, each run from the state the last left: the intro's last line leads into the scripted
+    // The intro and the tutorial for a fresh account, each run from the state the last left: the intro's last line leads into the scripted
     // first fight; its timed line pauses the fight until read, and the won fight ends the intro step and goes to the main city,
     // the new role at full stamina and energy. At the next login the guide dims the city, tells its story and points at the city
     // gate; its shades lead to the first tollgate and its Fight, whose skill tip pauses it; the won fight ends the battle step
@@ -238,7 +238,7 @@ public class TutorialChainTests : PlayerRun
         Assert.Equal(3, role[Prop.subGuidPoint]);
     }
 
-    // Job 15 from step 18 (map 1's first six stages won): the pointers lead from the city gate to map 1's last stage, won at
+    // The tutorial from step 18 (map 1's first six stages won): the pointers lead from the city gate to map 1's last stage, won at
     // 1x (level 13); back at the tollgates the star chest's popup flies to the star box, whose shades open the chest and claim
     // its first two prizes, the player the third (step 19); the quest popup's Goto leads to the main city's quest shade (step
     // 20), which opens the main quest (its line started); closing it, the pointers lead to map 2's first stage (703), whose
