@@ -7,10 +7,10 @@ using Stand = server::GameServer;
 using Prop = server::RolePropertyDef;
 using Hero = server::cortegePropertyDef;
 
-// Jobs 13-15 from the program's start: a new account creates its role in the first scene, then the intro and the tutorial.
+// From the program's start: a new account creates its role in the first scene, then the intro and the tutorial.
 public class TutorialJobTests : PlayerRun
 {
-    // Job 13: pick the gender, roll a name, enter; an empty name or another role's name is refused and the screen stays.
+    // Pick the gender, roll a name, enter; an empty name or another role's name is refused and the screen stays.
     [Fact]
     public void ANewPlayerNamesAFemaleRole()
     {
@@ -33,7 +33,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Equal(41101, role.Corteges[0][Hero.bigAttackSkillId]);
     }
 
-    // Job 14: after naming, the intro's story speaks with the role's name and goes on by clicks; Skip goes to the main city.
+    // After naming, the intro's story speaks with the role's name and goes on by clicks; Skip goes to the main city.
     [Fact]
     public void TheIntroStoryPlaysAndSkipGoesToTheMainCity()
     {
@@ -48,7 +48,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains("scene MainCity", shown[3]);
     }
 
-    // Job 15, extra 10, for a returning role (past the main tutorial) at level 5, VIP 2, a second hero in the lineup and its
+    // Tutorial extra 10, for a returning role (past the main tutorial) at level 5, VIP 2, a second hero in the lineup and its
     // duplicate: the first lost fight (map 2's boss, at triple speed) points at the loss screen's advice; the shades lead to
     // the lineup, the second hero, its details and its advance screen, whose confirm advances the hero and records the extra.
     [Fact]
@@ -96,7 +96,7 @@ public class TutorialJobTests : PlayerRun
         Assert.False(role.Tollgates[2012].IsPassed);
     }
 
-    // Job 15, extras 9 and 1, for a returning role (past the main tutorial, level 30, the invasion's bosses up, three heroes
+    // Tutorial extras 9 and 1, for a returning role (past the main tutorial, level 30, the invasion's bosses up, three heroes
     // in the lineup): the invasion's first visit points at its skill button and then the skill setup, and its second visit
     // shows no guide; the hero rank's first visit shows its three tips and taps a rival, whose panel points at Fight. Each
     // extra's end is recorded.
@@ -141,7 +141,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains(1, role.Activities);
     }
 
-    // Job 15, extras 6 and 13, for a returning role (level 20, three of map 1's stars unspent, Luoyang taken): the central
+    // Tutorial extras 6 and 13, for a returning role (level 20, three of map 1's stars unspent, Luoyang taken): the central
     // plains' first visit points at the official rank and twice at its upgrade; the second upgrade opens Xuchang (10002),
     // which ends extra 6 and starts 13; the new city's first tap ends 13. The next login's visit closes extra 6 without a
     // shade and records it.
@@ -184,7 +184,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains(6, role.Activities);
     }
 
-    // Job 15, the level-up popup (extra 777) and extra 8, for a returning role at level 21 in a family, a tollgate's exp short
+    // The tutorial's level-up popup (extra 777) and extra 8, for a returning role at level 21 in a family, a tollgate's exp short
     // of level 22 (VIP 2 to skip the fight): the won fight's level-up brings the family's new-function popup to the tollgate
     // screen; Goto leads to the main city, whose pointer leads to the family home; its first visit walks through its five tips
     // and records the extra.
@@ -220,7 +220,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains(8, role.Activities);
     }
 
-    // Job 15, the level-up popup (extra 777) at level 11, for a returning role a tollgate's exp short of it (VIP 2 to skip
+    // The tutorial's level-up popup (extra 777) at level 11, for a returning role a tollgate's exp short of it (VIP 2 to skip
     // the fight): the won fight's level-up shows the three new skills on the tollgate screen; a tap closes them.
     [Fact]
     public void TheLevelElevenPopupShowsTheThreeNewSkills()
@@ -242,7 +242,7 @@ public class TutorialJobTests : PlayerRun
         Assert.DoesNotContain("Tutorial_NewSkillGroup", shown[2]);
     }
 
-    // Job 15, extra 12, for a returning role at level 38 holding a helmet at level 50: the helmet's detail points at the
+    // Tutorial extra 12, for a returning role at level 38 holding a helmet at level 50: the helmet's detail points at the
     // refine tab, and the refine screen's four tips follow; the last records the extra.
     [Fact]
     public void ALevelFiftyItemsDetailGuidesToItsRefine()
@@ -268,7 +268,7 @@ public class TutorialJobTests : PlayerRun
         Assert.Contains(12, Stand.Players.Load(state).Accounts["pupil"].Role.Activities);
     }
 
-    // Job 15, the level-up popup (extra 777) at level 37 and extra 7, for a returning role at level 36 with a famed hero (quality
+    // The tutorial's level-up popup (extra 777) at level 37 and extra 7, for a returning role at level 36 with a famed hero (quality
     // 1) advanced four times, a tollgate's exp short of level 37 (VIP 2 to skip the fight): the level-up brings the sangumaolu
     // popup; Goto opens the daily list, whose pointer opens the sangumaolu visit and records the extra.
     [Fact]
