@@ -75,8 +75,8 @@ public class MiadAutumnGiftUIHandle : MonoBehaviour
 
         dfControl root = parent;
         dfControl uiPanel = GameScriptProxy.Instance.commonProxy.GetDfControl("UIPanel/HuoDong/MidAutumn/mid_autumn_gift_buy");
-        MiadAutumnGiftUIHandle component = uiPanel.gameObject.AddComponent<MiadAutumnGiftUIHandle>();
-        component.msgData= msg;
+        MiadAutumnGiftUIHandle giftHandle = uiPanel.gameObject.AddComponent<MiadAutumnGiftUIHandle>();
+        giftHandle.msgData= msg;
         IsCreated = true;
     }
 
