@@ -70,16 +70,16 @@ namespace NordeRen.Scripts.FightHandler
 					}
 					return;
 				}
-				int num = (int)CalculateController.GetCaculateValue(this._skillData, hotBlock.calValue, hotBlock.fixedValue, this._caster, this._owner);
+				int totalHeal = (int)CalculateController.GetCaculateValue(this._skillData, hotBlock.calValue, hotBlock.fixedValue, this._caster, this._owner);
 				// Unlike the damage effect, the sign is kept, so a negative value stays negative
 				// here.
-				num = (int)((float)num * hotBlock.percent);
-				int num2 = System.Math.Max(1, FightController.GetGameTime(hotBlock.applyTime));
+				totalHeal = (int)((float)totalHeal * hotBlock.percent);
+				int applyInterval = System.Math.Max(1, FightController.GetGameTime(hotBlock.applyTime));
 				// At least one heal so the division below never divides by zero. Example: duration
 				// 90, interval 30 gives 3 heals.
-				int num3 = System.Math.Max(1, caculateDuration / num2);
+				int healCount = System.Math.Max(1, caculateDuration / applyInterval);
 				// Integer division drops the remainder: 100 over 3 heals gives 33 each.
-				int applyValue = num / num3;
+				int applyValue = totalHeal / healCount;
 				// A total smaller than the heal count rounds to zero, so the effect is dropped.
 				if (applyValue == 0)
 				{
@@ -97,7 +97,7 @@ namespace NordeRen.Scripts.FightHandler
 				// timer ends.
 				this._owner.MyHots.Add(this);
 				this._owner.PositiveEffect.Add(this);
-				this._timer = this._owner.CreateHeroTimer(System.Math.Max(caculateDuration, num2), num2, delegate
+				this._timer = this._owner.CreateHeroTimer(System.Math.Max(caculateDuration, applyInterval), applyInterval, delegate
 				{
 					this.RemoveHot();
 				}, delegate
