@@ -39,19 +39,19 @@ namespace DataInterface
                 return null;
             }
 
-            var obj = _data[segment] as JObject;
+            var segmentConfig = _data[segment] as JObject;
 
             // Fields are copied into a new object on every call, so callers may change the result
             // without affecting the config.
             var prize = new LouLanPrize();
-            prize.Order = (int)obj["order"];
-            prize.BeginRank = (int)obj["begin_rank"];
-            prize.EndRank = (int)obj["end_rank"];
+            prize.Order = (int)segmentConfig["order"];
+            prize.BeginRank = (int)segmentConfig["begin_rank"];
+            prize.EndRank = (int)segmentConfig["end_rank"];
 
-            var arr = obj["prize_list"] as JArray;
-            for (var i = 0; i < arr.Count; i++)
+            var prizeList = segmentConfig["prize_list"] as JArray;
+            for (var i = 0; i < prizeList.Count; i++)
             {
-                var element = arr[i] as JObject;
+                var element = prizeList[i] as JObject;
 
                 var objectType = (int)element["object_type"];
                 var attachType = (int)element["attach_type"];
