@@ -85,13 +85,13 @@ public class EventInformer : MonoBehaviour {
 		{
 			long st = TimeUtil.GetServerTime();
 			// Seconds since midnight of the server day; 77400 to 79200 is 21:30 to 22:00.
-			long st2 = st % (24 * 3600);
-			if (st2 >= 77400 && st2 < 79200 && GameData.PlayerLevel >= 13)
+			long secondsOfDay = st % (24 * 3600);
+			if (secondsOfDay >= 77400 && secondsOfDay < 79200 && GameData.PlayerLevel >= 13)
 			{
 				EventOnList[6] = true;
 				// Deadline moves to 22:00 so the slot clears right when the window ends, e.g. at
-				// 21:50 (st2 78600) it is 600 seconds ahead.
-				overdueTime = overTime + 79200 - st2;
+				// 21:50 (secondsOfDay 78600) it is 600 seconds ahead.
+				overdueTime = overTime + 79200 - secondsOfDay;
 			}
 			else 
 			{
@@ -121,14 +121,14 @@ public class EventInformer : MonoBehaviour {
 	public void ReceiveFeastMsg(Dictionary<string, object> Msg)
 	{
 		MsgHandler.UnRegistRequestFun (eMsgRequestType.eActivityEvent_FeedMsgRequest, ReceiveFeastMsg);
-		Dictionary<string, object> sub1, sub1_1;
-		sub1 = Msg ["result_data"] as Dictionary<string, object>;
-		sub1_1 = sub1 ["feed_data"] as Dictionary<string, object>;
-		Dictionary<string, object> sub4 = sub1_1 ["feed_list"] as Dictionary<string, object>;
+		Dictionary<string, object> resultData, feedData;
+		resultData = Msg ["result_data"] as Dictionary<string, object>;
+		feedData = resultData ["feed_data"] as Dictionary<string, object>;
+		Dictionary<string, object> feedList = feedData ["feed_list"] as Dictionary<string, object>;
 		// Counted before any parsing so this reply always counts toward the pair.
 		requestCount++;
 		long st = TimeUtil.GetServerTime();
-		long st2 = st % (24 * 3600);
+		long secondsOfDay = st % (24 * 3600);
 		EventOnList[0] = false;
 		EventOnList[7] = false;
 		EventOnList[8] = false;
@@ -136,19 +136,19 @@ public class EventInformer : MonoBehaviour {
 		
 		// Meal slot opens 12:00 to 14:00 and 18:00 to 20:00, only if that meal's key ("1" or "2")
 		// is not in feed_list.
-		if (st2 >= (12 * 3600) && st2 <= (14 * 3600) && !sub4.ContainsKey ("1")) {
+		if (secondsOfDay >= (12 * 3600) && secondsOfDay <= (14 * 3600) && !feedList.ContainsKey ("1")) {
 			EventOnList[0] = true;
 		} 
-		if (st2 >= (11 * 3600 + 55 *60) && st2 < (12 * 3600)) {
+		if (secondsOfDay >= (11 * 3600 + 55 *60) && secondsOfDay < (12 * 3600)) {
 			// Within the five minutes before a meal window this sets the deadline to the current
 			// time, so the next call queries again.
-			overdueTime = st + 11 * 3600 + 55 *60 - st2;
+			overdueTime = st + 11 * 3600 + 55 *60 - secondsOfDay;
 		}
-		if (st2 >= (18 * 3600) && st2 <= (20 * 3600) && !sub4.ContainsKey ("2")) {
+		if (secondsOfDay >= (18 * 3600) && secondsOfDay <= (20 * 3600) && !feedList.ContainsKey ("2")) {
 			EventOnList[0] = true;
 		}
-		if (st2 >= (17 * 3600 + 55 *60) && st2 < (18 * 3600)) {
-			overdueTime = st + 17 * 3600 + 55 *60 - st2;
+		if (secondsOfDay >= (17 * 3600 + 55 *60) && secondsOfDay < (18 * 3600)) {
+			overdueTime = st + 17 * 3600 + 55 *60 - secondsOfDay;
 		}
 		
 		// Seconds into the week counted from the epoch, not from a local weekday.
