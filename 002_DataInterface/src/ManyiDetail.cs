@@ -179,12 +179,12 @@ public class ManyiDetail : MonoBehaviour
     {
         JArray tdJson = JSONConfigManager.GetArrayConfigData("manyizhiluan_weekly_prize");
         Reward_info.IsVisible = true;
-        // temp is the 1-based tier to display, the next unclaimed one. When all tiers are claimed
+        // shownTier is the 1-based tier to display, the next unclaimed one. When all tiers are claimed
         // it is clamped to the last tier so the index stays in range.
-        int temp = prizeGotOrder + 1;
-        if (temp > tdJson.Count)
+        int shownTier = prizeGotOrder + 1;
+        if (shownTier > tdJson.Count)
         {
-            temp = tdJson.Count;
+            shownTier = tdJson.Count;
         }
         // Claiming is allowed only while there are reached tiers left unclaimed and claimed tiers
         // have not run past the table.
@@ -199,9 +199,9 @@ public class ManyiDetail : MonoBehaviour
             RewardSure.IsGray = false;
         }
 
-        RewardDamage.Text = tdJson[temp - 1]["damage"].ToString();
-        Count1.Text = tdJson[temp - 1]["reputation"].ToString();
-        Count2.Text = CommonUtil.TrasformSliverCount(tdJson[temp - 1]["silver"].ToString());
+        RewardDamage.Text = tdJson[shownTier - 1]["damage"].ToString();
+        Count1.Text = tdJson[shownTier - 1]["reputation"].ToString();
+        Count2.Text = CommonUtil.TrasformSliverCount(tdJson[shownTier - 1]["silver"].ToString());
     }
 
     /// <summary>
@@ -292,13 +292,13 @@ public class ManyiDetail : MonoBehaviour
                 break;
         }
         JArray tdJson = JSONConfigManager.GetArrayConfigData("manyizhiluan_weekly_prize");
-        int temp = msg["weekly_damage_stat"].ToInt();
+        int weeklyDamage = msg["weekly_damage_stat"].ToInt();
         // prizeOrder ends up as the number of leading tiers whose damage threshold the weekly
         // damage meets. The loop stops at the first unmet threshold, so tiers are expected in
         // ascending order of damage.
         for (int i = 0; i < tdJson.Count; i++)
         {
-            if (temp < Convert.ToInt32(tdJson[i]["damage"]))
+            if (weeklyDamage < Convert.ToInt32(tdJson[i]["damage"]))
                 break;
             else
                 prizeOrder = i + 1;
@@ -311,13 +311,13 @@ public class ManyiDetail : MonoBehaviour
 
             // top_ten_data is keyed by the rank as a string starting at "1". The prefab needs a
             // matching Rank{n} row for each entry.
-            Dictionary<string, object> temp2 = data[(i + 1).ToString()] as Dictionary<string, object>;
+            Dictionary<string, object> rankEntry = data[(i + 1).ToString()] as Dictionary<string, object>;
             string rankText = CommonUtil.Strcat("Rank{0}/Name", (i + 1));
             string damageText = CommonUtil.Strcat("Rank{0}/Damage", (i + 1));
-            dfLabel tempLabel = DamageShow.gameObject.FindCtl(rankText).GetComponent<dfLabel>();
-            tempLabel.Text = temp2["name"].ToString();
-            dfLabel tempLabel2 = DamageShow.gameObject.FindCtl(damageText).GetComponent<dfLabel>();
-            tempLabel2.Text = temp2["damage"].ToString();
+            dfLabel nameLabel = DamageShow.gameObject.FindCtl(rankText).GetComponent<dfLabel>();
+            nameLabel.Text = rankEntry["name"].ToString();
+            dfLabel damageLabel = DamageShow.gameObject.FindCtl(damageText).GetComponent<dfLabel>();
+            damageLabel.Text = rankEntry["damage"].ToString();
         }
 
         RankMe.Text = msg["my_order"].ToInt().ToString();
