@@ -145,8 +145,8 @@ public class MainView : MonoBehaviour
 	{
         ViewController.pushStack(gameObject, TutorialFunc);
         City = gameObject.transform.Find("City").gameObject;
-    	UnityEngine.Object maincity01 = ResourceManager.Instance.LoadResource("UIPanel/MainUI/MainCityPanel");
-		MainCity = UnityEngine.Object.Instantiate(maincity01) as GameObject;
+    	UnityEngine.Object mainCityPrefab = ResourceManager.Instance.LoadResource("UIPanel/MainUI/MainCityPanel");
+		MainCity = UnityEngine.Object.Instantiate(mainCityPrefab) as GameObject;
 		MainCity.transform.parent = gameObject.transform;
         root_panel = MainCity.transform.Find("RootPanel").gameObject;
         MainUIHandle.Instance = root_panel.AddComponent<MainUIHandle>();
