@@ -184,23 +184,23 @@ public class MainUIHandle : MonoBehaviour
     /// </summary>
     public void HotDotRefresh()
     {
-        int num = ChatUI.GetUnreadMessage(0L) + ChatUI.GetUnreadFamilyMsg();
-        if (num > 0)
+        int dotCount = ChatUI.GetUnreadMessage(0L) + ChatUI.GetUnreadFamilyMsg();
+        if (dotCount > 0)
         {
-            CommonUtil.HotDotTip(this._control_dic["Chat"], new Vector2(60f, 5f), num, true).SetVisible(true);
+            CommonUtil.HotDotTip(this._control_dic["Chat"], new Vector2(60f, 5f), dotCount, true).SetVisible(true);
         }
         else
         {
-            CommonUtil.HotDotTip(this._control_dic["Chat"], new Vector2(60f, 5f), num, true).SetVisible(false);
+            CommonUtil.HotDotTip(this._control_dic["Chat"], new Vector2(60f, 5f), dotCount, true).SetVisible(false);
         }
-        num = YouJianUIHandle.GetUnreadEmailCount();
+        dotCount = YouJianUIHandle.GetUnreadEmailCount();
         if (YouJianUIHandle.GetUnreadEmailCount() > 0)
         {
-            CommonUtil.HotDotTip(this._control_dic["Email"], new Vector2(60f, 5f), num, true).SetVisible(true);
+            CommonUtil.HotDotTip(this._control_dic["Email"], new Vector2(60f, 5f), dotCount, true).SetVisible(true);
         }
         else
         {
-            CommonUtil.HotDotTip(this._control_dic["Email"], new Vector2(60f, 5f), num, true).SetVisible(false);
+            CommonUtil.HotDotTip(this._control_dic["Email"], new Vector2(60f, 5f), dotCount, true).SetVisible(false);
         }
         if (GameData.IsNeedCortegeCube())
         {
@@ -218,47 +218,47 @@ public class MainUIHandle : MonoBehaviour
         {
             CommonUtil.HotDotTip(this._control_dic["skill"], new Vector2(70f, 10f), 1, false).SetVisible(false);
         }
-        num = 0;
+        dotCount = 0;
         // New items in categories 1 to 8 are counted on the zhuangbei button.
         if (GameData.itemListNew.ContainsKey(1))
         {
-            num += GameData.itemListNew[1].Count;
+            dotCount += GameData.itemListNew[1].Count;
         }
         if (GameData.itemListNew.ContainsKey(2))
         {
-            num += GameData.itemListNew[2].Count;
+            dotCount += GameData.itemListNew[2].Count;
         }
         if (GameData.itemListNew.ContainsKey(3))
         {
-            num += GameData.itemListNew[3].Count;
+            dotCount += GameData.itemListNew[3].Count;
         }
         if (GameData.itemListNew.ContainsKey(4))
         {
-            num += GameData.itemListNew[4].Count;
+            dotCount += GameData.itemListNew[4].Count;
         }
         if (GameData.itemListNew.ContainsKey(5))
         {
-            num += GameData.itemListNew[5].Count;
+            dotCount += GameData.itemListNew[5].Count;
         }
         if (GameData.itemListNew.ContainsKey(6))
         {
-            num += GameData.itemListNew[6].Count;
+            dotCount += GameData.itemListNew[6].Count;
         }
         if (GameData.itemListNew.ContainsKey(7))
         {
-            num += GameData.itemListNew[7].Count;
+            dotCount += GameData.itemListNew[7].Count;
         }
         if (GameData.itemListNew.ContainsKey(8))
         {
-            num += GameData.itemListNew[8].Count;
+            dotCount += GameData.itemListNew[8].Count;
         }
-        if (num > 0)
+        if (dotCount > 0)
         {
-            CommonUtil.HotDotTip(this._control_dic["zhuangbei"], new Vector2(60f, 5f), num, true).SetVisible(true);
+            CommonUtil.HotDotTip(this._control_dic["zhuangbei"], new Vector2(60f, 5f), dotCount, true).SetVisible(true);
         }
         else
         {
-            CommonUtil.HotDotTip(this._control_dic["zhuangbei"], new Vector2(60f, 5f), num, true).SetVisible(false);
+            CommonUtil.HotDotTip(this._control_dic["zhuangbei"], new Vector2(60f, 5f), dotCount, true).SetVisible(false);
         }
         // A better-equipment hint takes precedence on daoju. Otherwise it shows the count of new
         // items in categories 9 to 13 and hides the hint-style dot.
@@ -268,34 +268,34 @@ public class MainUIHandle : MonoBehaviour
         }
         else
         {
-            int num2 = 0;
+            int newItemCount = 0;
             if (GameData.itemListNew.ContainsKey(9))
             {
-                num2 += GameData.itemListNew[9].Count;
+                newItemCount += GameData.itemListNew[9].Count;
             }
             if (GameData.itemListNew.ContainsKey(10))
             {
-                num2 += GameData.itemListNew[10].Count;
+                newItemCount += GameData.itemListNew[10].Count;
             }
             if (GameData.itemListNew.ContainsKey(11))
             {
-                num2 += GameData.itemListNew[11].Count;
+                newItemCount += GameData.itemListNew[11].Count;
             }
             if (GameData.itemListNew.ContainsKey(12))
             {
-                num2 += GameData.itemListNew[12].Count;
+                newItemCount += GameData.itemListNew[12].Count;
             }
             if (GameData.itemListNew.ContainsKey(13))
             {
-                num2 += GameData.itemListNew[13].Count;
+                newItemCount += GameData.itemListNew[13].Count;
             }
-            if (num2 > 0)
+            if (newItemCount > 0)
             {
-                CommonUtil.HotDotTip(this._control_dic["daoju"], new Vector2(60f, 5f), num2, true).SetVisible(true);
+                CommonUtil.HotDotTip(this._control_dic["daoju"], new Vector2(60f, 5f), newItemCount, true).SetVisible(true);
             }
             else
             {
-                CommonUtil.HotDotTip(this._control_dic["daoju"], new Vector2(60f, 5f), num2, true).SetVisible(false);
+                CommonUtil.HotDotTip(this._control_dic["daoju"], new Vector2(60f, 5f), newItemCount, true).SetVisible(false);
             }
             CommonUtil.HotDotTip(this._control_dic["daoju"], new Vector2(70f, 10f), 1, false).SetVisible(false);
         }
@@ -325,7 +325,7 @@ public class MainUIHandle : MonoBehaviour
     public void MeriHotDotReceive(Dictionary<string, object> msg)
     {
         MsgHandler.UnRegistRequestFun(eMsgRequestType.MeriHotDot, new MsgHandler.MsgEventHandler(this.MeriHotDotReceive));
-        bool flag = false;
+        bool showDot = false;
         JObject taskConfig = JSONConfigManager.GetConfigData("task_system_config_data");
         Dictionary<string, object> taskData = msg["task_system_data"].ToMsg();
         Dictionary<string, object> weekly = msg["weekly"] as Dictionary<string, object>;
@@ -352,12 +352,12 @@ public class MainUIHandle : MonoBehaviour
                 }
                 if (isDone)
                 {
-                    flag = true;
+                    showDot = true;
                     break;
                 }
             }
         }
-        if (flag)
+        if (showDot)
         {
             CommonUtil.HotDotTip(this._control_dic["ZhuXian"], new Vector2(60f, 0f), 1, false).SetVisible(true);
         }
@@ -365,7 +365,7 @@ public class MainUIHandle : MonoBehaviour
         {
             CommonUtil.HotDotTip(this._control_dic["ZhuXian"], new Vector2(60f, 0f), 1, false).SetVisible(false);
         }
-        flag = false;
+        showDot = false;
         // Daily and weekly tasks only show a dot from level 21. Status 2 is the state that shows
         // the dot.
         if (GameData.PlayerLevel >= 21)
@@ -375,18 +375,18 @@ public class MainUIHandle : MonoBehaviour
                 Dictionary<string, object> dailyTask = pair.Value as Dictionary<string, object>;
                 if (dailyTask["status"].ToInt() == 2)
                 {
-                    flag = true;
+                    showDot = true;
                     break;
                 }
             }
         }
-        if (!flag && (GameData.PlayerLevel >= 21))
+        if (!showDot && (GameData.PlayerLevel >= 21))
         {
             foreach (KeyValuePair<string, object> pair in weekly)
             {
                 if (pair.Value.ToInt() == 2)
                 {
-                    flag = true;
+                    showDot = true;
                     break;
                 }
             }
@@ -395,7 +395,7 @@ public class MainUIHandle : MonoBehaviour
         {
             return;
         }
-        if (flag)
+        if (showDot)
         {
             CommonUtil.HotDotTip(this._control_dic["renwu"], new Vector2(70f, 10f), 1, false).SetVisible(true);
         }
@@ -437,8 +437,8 @@ public class MainUIHandle : MonoBehaviour
             }));
             // The tween group is restarted on every refresh, so each new message replays the
             // animation.
-            dfTweenGroup component = this._control_dic["RecentMsg"].GetComponent<dfTweenGroup>();
-            component.Start();
+            dfTweenGroup msgTween = this._control_dic["RecentMsg"].GetComponent<dfTweenGroup>();
+            msgTween.Start();
         }
     }
 
@@ -454,60 +454,60 @@ public class MainUIHandle : MonoBehaviour
         float x = (this._control_dic["RecentMsg"] as dfRichTextLabel).Size.x;
         string content = string.Format("{0}:{1}", thisMsgName, thisMsgContent);
         int length = content.Length;
-        List<int> list = new List<int>();
-        int item = 0;
+        List<int> breakIndexes = new List<int>();
+        int textWidth = 0;
         for (int i = 0; i < length; i++)
         {
             int key = content[i];
-            int num6 = 0;
+            int charWidth = 0;
             if (FontAscllSize.myFontAscllSizeDic.ContainsKey(key))
             {
-                num6 = FontAscllSize.myFontAscllSizeDic[key];
+                charWidth = FontAscllSize.myFontAscllSizeDic[key];
             }
             else
             {
-                num6 = 0x18;
+                charWidth = 0x18;
             }
             // Only characters found in the width table are recorded as line crossings.
-            if (((item < x) && ((item + num6) >= x)) && FontAscllSize.myFontAscllSizeDic.ContainsKey(key))
+            if (((textWidth < x) && ((textWidth + charWidth) >= x)) && FontAscllSize.myFontAscllSizeDic.ContainsKey(key))
             {
-                list.Add(i);
+                breakIndexes.Add(i);
             }
-            if ((item < (x * 2f)) && ((item + num6) >= (x * 2f)))
+            if ((textWidth < (x * 2f)) && ((textWidth + charWidth) >= (x * 2f)))
             {
                 content = string.Format("{0}...", content.Substring(0, i));
                 break;
             }
-            item += num6;
+            textWidth += charWidth;
         }
         // With num 1, a space is inserted at each recorded crossing. Any other num keeps only the
         // text before the crossing, so the older message stays on one line.
         if (num == 1)
         {
-            using (List<int>.Enumerator enumerator = list.GetEnumerator())
+            using (List<int>.Enumerator enumerator = breakIndexes.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    int current = enumerator.Current;
-                    content = content.Insert(current, " ");
+                    int breakIndex = enumerator.Current;
+                    content = content.Insert(breakIndex, " ");
                 }
             }
         }
         else
         {
-            using (List<int>.Enumerator enumerator2 = list.GetEnumerator())
+            using (List<int>.Enumerator enumerator2 = breakIndexes.GetEnumerator())
             {
                 while (enumerator2.MoveNext())
                 {
-                    int num8 = enumerator2.Current;
-                    content = string.Format("{0}", content.Substring(0, num8));
+                    int cutIndex = enumerator2.Current;
+                    content = string.Format("{0}", content.Substring(0, cutIndex));
                 }
             }
         }
-        // item is the width summed up to the cut, not the full text width. The "name:" prefix is
+        // textWidth is the width summed up to the cut, not the full text width. The "name:" prefix is
         // stripped before the callback, which assumes the name contains no characters that shift
         // the split.
-        callback(item, content.Substring(thisMsgName.Length + 1));
+        callback(textWidth, content.Substring(thisMsgName.Length + 1));
     }
 
     public void Refresh()
@@ -585,42 +585,42 @@ public class MainUIHandle : MonoBehaviour
     public void InitFuli()
     {
         this._fuli_dic = new Dictionary<string, Fuli>();
-        List<string> list = new List<string> { "vip", "firstcharge", "yueka", "huodong", "TuiJian", "cidengsongjia" };
-        for (int i = 0; i < list.Count; i++)
+        List<string> fuliKeys = new List<string> { "vip", "firstcharge", "yueka", "huodong", "TuiJian", "cidengsongjia" };
+        for (int i = 0; i < fuliKeys.Count; i++)
         {
-            dfButton button = this.accout_fuli_control.Find(list[i]) as dfButton;
-            this._fuli_dic.Add(list[i], new Fuli(true, button, null));
+            dfButton button = this.accout_fuli_control.Find(fuliKeys[i]) as dfButton;
+            this._fuli_dic.Add(fuliKeys[i], new Fuli(true, button, null));
         }
         // Each offer gets its own copy of the gift effect, with its own textures, so they can be
         // shown and hidden independently.
-        GameObject obj2 = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
-        obj2.transform.parent = this.accout_fuli_control.gameObject.transform;
-        obj2.SetActive(false);
-        this._fuli_dic["firstcharge"].effect = obj2;
-        obj2.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/firstcharge_1") as Texture;
-        obj2.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/shouchong_title") as Texture;
-        GameObject obj3 = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
-        obj3.transform.parent = this.accout_fuli_control.gameObject.transform;
-        obj3.SetActive(false);
-        obj3.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/VIP_new") as Texture;
-        obj3.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/VIP_title") as Texture;
-        this._fuli_dic["vip"].effect = obj3;
-        GameObject obj4 = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
-        obj4.transform.parent = this.accout_fuli_control.gameObject.transform;
-        obj4.SetActive(false);
-        obj4.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/yueka_new") as Texture;
-        obj4.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/yueka_title") as Texture;
-        this._fuli_dic["yueka"].effect = obj4;
-        GameObject obj5 = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
-        obj5.transform.parent = this.accout_fuli_control.gameObject.transform;
-        obj5.SetActive(false);
-        obj5.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/jingcaihuodong_new") as Texture;
-        obj5.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/jingcaihuodong_title") as Texture;
-        this._fuli_dic["huodong"].effect = obj5;
-        GameObject obj6 = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_SongKX")) as GameObject;
-        this._fuli_dic["cidengsongjia"].effect = obj6;
-        obj6.transform.parent = this.accout_fuli_control.gameObject.transform;
-        obj6.SetActive(false);
+        GameObject firstChargeEffect = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
+        firstChargeEffect.transform.parent = this.accout_fuli_control.gameObject.transform;
+        firstChargeEffect.SetActive(false);
+        this._fuli_dic["firstcharge"].effect = firstChargeEffect;
+        firstChargeEffect.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/firstcharge_1") as Texture;
+        firstChargeEffect.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/shouchong_title") as Texture;
+        GameObject vipEffect = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
+        vipEffect.transform.parent = this.accout_fuli_control.gameObject.transform;
+        vipEffect.SetActive(false);
+        vipEffect.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/VIP_new") as Texture;
+        vipEffect.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/VIP_title") as Texture;
+        this._fuli_dic["vip"].effect = vipEffect;
+        GameObject yuekaEffect = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
+        yuekaEffect.transform.parent = this.accout_fuli_control.gameObject.transform;
+        yuekaEffect.SetActive(false);
+        yuekaEffect.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/yueka_new") as Texture;
+        yuekaEffect.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/yueka_title") as Texture;
+        this._fuli_dic["yueka"].effect = yuekaEffect;
+        GameObject huodongEffect = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_Gift_X")) as GameObject;
+        huodongEffect.transform.parent = this.accout_fuli_control.gameObject.transform;
+        huodongEffect.SetActive(false);
+        huodongEffect.transform.Find("gift_1").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/jingcaihuodong_new") as Texture;
+        huodongEffect.transform.Find("gift_2").gameObject.GetComponent<Renderer>().material.mainTexture = ResourceManager.Instance.LoadResource("Effect/Fuli/jingcaihuodong_title") as Texture;
+        this._fuli_dic["huodong"].effect = huodongEffect;
+        GameObject cidengEffect = Instantiate(ResourceManager.Instance.LoadResource("Effect/Fuli/UI_SongKX")) as GameObject;
+        this._fuli_dic["cidengsongjia"].effect = cidengEffect;
+        cidengEffect.transform.parent = this.accout_fuli_control.gameObject.transform;
+        cidengEffect.SetActive(false);
         this.RefreshFuli();
         // The static hooks are set only after the first RefreshFuli, so outside callers cannot
         // reach a half-built offer dictionary.
@@ -672,24 +672,24 @@ public class MainUIHandle : MonoBehaviour
     /// </summary>
     public static bool GetQianDaoState()
     {
-        bool flag = false;
-        Dictionary<string, object> dictionary = GameData.ServiceData[4] as Dictionary<string, object>;
-        int num = Convert.ToInt32(dictionary["checkin_time"]);
-        int num2 = Convert.ToInt32(dictionary["checkin_count"]);
-        Dictionary<string, object> dictionary2 = dictionary["checkin_prize"] as Dictionary<string, object>;
-        int roleProperty = GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.Level));
+        bool showDot = false;
+        Dictionary<string, object> checkinData = GameData.ServiceData[4] as Dictionary<string, object>;
+        int checkinTime = Convert.ToInt32(checkinData["checkin_time"]);
+        int checkinCount = Convert.ToInt32(checkinData["checkin_count"]);
+        Dictionary<string, object> checkinPrize = checkinData["checkin_prize"] as Dictionary<string, object>;
+        int roleLevel = GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.Level));
         // TimeUtil.LocalTimeZone is added to the stored check-in time before dividing, so both
         // sides are counted as whole days on the same basis.
-        if (((num + TimeUtil.LocalTimeZone) / 0x15180L) < (TimeUtil.GetServerTime() / 0x15180L))
+        if (((checkinTime + TimeUtil.LocalTimeZone) / 0x15180L) < (TimeUtil.GetServerTime() / 0x15180L))
         {
-            flag = true;
+            showDot = true;
         }
-        Dictionary<string, object> dictionary3 = dictionary["checkin_bonus"] as Dictionary<string, object>;
-        if (dictionary3.Count > 0)
+        Dictionary<string, object> checkinBonus = checkinData["checkin_bonus"] as Dictionary<string, object>;
+        if (checkinBonus.Count > 0)
         {
-            flag = true;
+            showDot = true;
         }
-        return flag;
+        return showDot;
     }
 
     /// <summary>
@@ -698,7 +698,7 @@ public class MainUIHandle : MonoBehaviour
     /// </summary>
     public bool GetHuoDongSttae()
     {
-        bool flag = false;
+        bool showDot = false;
         if (jijinConfig == null)
         {
             jijinConfig = this.GetJiJinConfig();
@@ -717,72 +717,72 @@ public class MainUIHandle : MonoBehaviour
                 }
                 if (GameData.PlayerLevel >= jijinConfig[i].level)
                 {
-                    flag = true;
+                    showDot = true;
                     break;
                 }
             }
         }
-        if (!flag && (ZhenYingZhaoJiangUIHandle.GetFreeLeftTime() <= 0L) && HuoDongListUI.IsHuoDongOpen(HuoDongType.ZhenYingZhaoJiang, -1L))
+        if (!showDot && (ZhenYingZhaoJiangUIHandle.GetFreeLeftTime() <= 0L) && HuoDongListUI.IsHuoDongOpen(HuoDongType.ZhenYingZhaoJiang, -1L))
         {
-            flag = true;
+            showDot = true;
         }
-        if (!flag && (GameData.PlayerLevel >= 7))
+        if (!showDot && (GameData.PlayerLevel >= 7))
         {
-            flag = GetQianDaoState();
+            showDot = GetQianDaoState();
         }
-        if (!flag && (GameData.PlayerLevel >= 6))
+        if (!showDot && (GameData.PlayerLevel >= 6))
         {
-            flag = GetDengJiLiBaoState();
+            showDot = GetDengJiLiBaoState();
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.ChongZhiLeiJi, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.ChongZhiLeiJi, -1L))
         {
-            flag = ChongZhiLeiJiUI.GetChongZLJState();
+            showDot = ChongZhiLeiJiUI.GetChongZLJState();
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.XiaoFeiLeiJi, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.XiaoFeiLeiJi, -1L))
         {
-            flag = XiaoFeiLJUI.GetXiaoFeiLJState();
+            showDot = XiaoFeiLJUI.GetXiaoFeiLJState();
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.Roulette, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.Roulette, -1L))
         {
-            flag = Roulette.RouletteAvailable();
+            showDot = Roulette.RouletteAvailable();
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.XingYunLunPan, -1L) && (GameData.roleProperty.XylpHotDot == 2))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.XingYunLunPan, -1L) && (GameData.roleProperty.XylpHotDot == 2))
         {
-            flag = true;
+            showDot = true;
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.MaLaChuanCai, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.MaLaChuanCai, -1L))
         {
-            flag = MaLaChuanCaiUI.GetHotDotState(HuoDongType.MaLaChuanCai);
+            showDot = MaLaChuanCaiUI.GetHotDotState(HuoDongType.MaLaChuanCai);
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.TeamBuySale, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.TeamBuySale, -1L))
         {
-            flag = MaLaChuanCaiUI.GetHotDotState(HuoDongType.TeamBuySale);
+            showDot = MaLaChuanCaiUI.GetHotDotState(HuoDongType.TeamBuySale);
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.SingleBuySale, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.SingleBuySale, -1L))
         {
-            flag = MaLaChuanCaiUI.GetHotDotState(HuoDongType.SingleBuySale);
+            showDot = MaLaChuanCaiUI.GetHotDotState(HuoDongType.SingleBuySale);
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.LimitedTimeBuySale, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.LimitedTimeBuySale, -1L))
         {
-            flag = MaLaChuanCaiUI.GetHotDotState(HuoDongType.LimitedTimeBuySale);
+            showDot = MaLaChuanCaiUI.GetHotDotState(HuoDongType.LimitedTimeBuySale);
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.LoginPrize, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.LoginPrize, -1L))
         {
-            flag = LoginPrizeUI.GetHotDotState();
+            showDot = LoginPrizeUI.GetHotDotState();
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.MysteriousBusinessman, -1L))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.MysteriousBusinessman, -1L))
         {
-            flag = MysteriousBuisnessmanGoTO.OpenState();
+            showDot = MysteriousBuisnessmanGoTO.OpenState();
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.QuanMinXunBao, -1L) && (GameData.roleProperty.QmxbFlag != 0))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.QuanMinXunBao, -1L) && (GameData.roleProperty.QmxbFlag != 0))
         {
-            flag = true;
+            showDot = true;
         }
-        if (!flag && HuoDongListUI.IsHuoDongOpen(HuoDongType.RechargeRank, -1L) && (GameData.roleProperty.ChongZhiRankFlag != 0))
+        if (!showDot && HuoDongListUI.IsHuoDongOpen(HuoDongType.RechargeRank, -1L) && (GameData.roleProperty.ChongZhiRankFlag != 0))
         {
-            flag = true;
+            showDot = true;
         }
-        return flag;
+        return showDot;
     }
 
     /// <summary>
@@ -805,18 +805,18 @@ public class MainUIHandle : MonoBehaviour
     /// </summary>
     public static bool GetDengJiLiBaoState()
     {
-        bool flag = false;
+        bool hasClaimableGift = false;
         JObject jsonObj = JSONConfigManager.GetConfigData("upgrade_gift_bag");
         foreach (KeyValuePair<string, JToken> pair in jsonObj)
         {
-            int num = Convert.ToInt32(pair.Key);
-            if ((GameData.PlayerLevel >= num) && !GameData.GiftData.ContainsKey(num))
+            int giftLevel = Convert.ToInt32(pair.Key);
+            if ((GameData.PlayerLevel >= giftLevel) && !GameData.GiftData.ContainsKey(giftLevel))
             {
-                flag = true;
+                hasClaimableGift = true;
                 break;
             }
         }
-        return flag;
+        return hasClaimableGift;
     }
 
     public void RefreshDengJiLibao()
@@ -1006,43 +1006,43 @@ public class MainUIHandle : MonoBehaviour
         this.RefreshYueKa();
         Vector2 relativePosition = this._fuli_dic["vip"].button.RelativePosition;
         Vector2 size = this._fuli_dic["vip"].button.Size;
-        int num = 0;
+        int visibleCount = 0;
         using (Dictionary<string, Fuli>.Enumerator enumerator = this._fuli_dic.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                KeyValuePair<string, Fuli> current = enumerator.Current;
-                if (current.Value.is_visible)
+                KeyValuePair<string, Fuli> entry = enumerator.Current;
+                if (entry.Value.is_visible)
                 {
-                    current.Value.button.IsVisible = true;
-                    current.Value.button.RelativePosition = new Vector2(relativePosition.x - (size.x * num), 0f);
-                    num++;
-                    switch (current.Key)
+                    entry.Value.button.IsVisible = true;
+                    entry.Value.button.RelativePosition = new Vector2(relativePosition.x - (size.x * visibleCount), 0f);
+                    visibleCount++;
+                    switch (entry.Key)
                     {
                         case "cidengsongjia":
-                            this._fuli_dic["cidengsongjia"].effect.transform.position = current.Value.button.gameObject.transform.position;
+                            this._fuli_dic["cidengsongjia"].effect.transform.position = entry.Value.button.gameObject.transform.position;
                             break;
 
                         case "firstcharge":
-                            this._fuli_dic["firstcharge"].effect.transform.position = current.Value.button.gameObject.transform.position;
+                            this._fuli_dic["firstcharge"].effect.transform.position = entry.Value.button.gameObject.transform.position;
                             break;
 
                         case "vip":
-                            this._fuli_dic["vip"].effect.transform.position = current.Value.button.gameObject.transform.position;
+                            this._fuli_dic["vip"].effect.transform.position = entry.Value.button.gameObject.transform.position;
                             break;
 
                         case "huodong":
-                            this._fuli_dic["huodong"].effect.transform.position = current.Value.button.gameObject.transform.position;
+                            this._fuli_dic["huodong"].effect.transform.position = entry.Value.button.gameObject.transform.position;
                             break;
 
                         case "yueka":
-                            this._fuli_dic["yueka"].effect.transform.position = current.Value.button.gameObject.transform.position;
+                            this._fuli_dic["yueka"].effect.transform.position = entry.Value.button.gameObject.transform.position;
                             break;
                     }
                 }
                 else
                 {
-                    current.Value.button.IsVisible = false;
+                    entry.Value.button.IsVisible = false;
                 }
             }
         }
@@ -1158,8 +1158,8 @@ public class MainUIHandle : MonoBehaviour
         Print.Pf("\x6536\x5230\x88ab\x8e22\x4e0b\x7ebf\x6d88\x606f:[reason={0}]", new object[] { Convert.ToInt32(msg["reason"]) });
         Network.Disconnect();
         eMsgRequestType unknownRequestType = eMsgRequestType.UnknownRequestType;
-        eMsgResponseType type2 = (eMsgResponseType) msg["reason"].ToInt();
-        string tipString = CommonUtil.GetTipString((int) unknownRequestType, (int) type2);
+        eMsgResponseType kickReason = (eMsgResponseType) msg["reason"].ToInt();
+        string tipString = CommonUtil.GetTipString((int) unknownRequestType, (int) kickReason);
         if (tipString.Length > 0)
         {
             MessageBoxUIHandle.ShowMessageBox(tipString, "tip_title", string.Empty, string.Empty, 1, 1, 0, string.Empty, 0);
@@ -1171,15 +1171,15 @@ public class MainUIHandle : MonoBehaviour
     {
         WaitUIHandle.Stop(false);
         Network.Disconnect();
-        int num = Convert.ToInt32(msg["quit_reason"]);
-        string str = Convert.ToString(msg["client_ip"]);
-        string str2 = StrDict.GetStr("force_quit_" + num);
+        int quitReason = Convert.ToInt32(msg["quit_reason"]);
+        string clientIp = Convert.ToString(msg["client_ip"]);
+        string quitText = StrDict.GetStr("force_quit_" + quitReason);
         // A "{0}" placeholder in the quit text is filled with the client IP from the message.
-        if (str2.IndexOf("{0}") >= 0)
+        if (quitText.IndexOf("{0}") >= 0)
         {
-            str2 = CommonUtil.Strcat(str2, str);
+            quitText = CommonUtil.Strcat(quitText, clientIp);
         }
-        string content = str2;
+        string content = quitText;
         MessageBoxUIHandle.ShowMessageBox(content, "tip_title", string.Empty, string.Empty, 1, 1, 0, string.Empty, 0);
         MessageBoxUIHandle.ClickOK = new MessageClickHandler(MainUIHandle.ReturnToLoginUI);
     }
@@ -1192,10 +1192,10 @@ public class MainUIHandle : MonoBehaviour
     {
         Network.ResetLoginStatus();
         Network.Disconnect();
-        GameObject obj2 = GameObject.Find("GameSetting");
-        UnityEngine.Object.Destroy(obj2);
-        GameObject obj3 = GameObject.Find("GameController");
-        UnityEngine.Object.Destroy(obj3);
+        GameObject gameSetting = GameObject.Find("GameSetting");
+        UnityEngine.Object.Destroy(gameSetting);
+        GameObject gameController = GameObject.Find("GameController");
+        UnityEngine.Object.Destroy(gameController);
         MessageBoxUIHandle.ClickOK = null;
         GameData.ClearData();
         UnityEngine.Object.Destroy(GameObject.Find("ThirdParty"));
@@ -1217,10 +1217,10 @@ public class MainUIHandle : MonoBehaviour
         this.rootPanel = base.gameObject;
         if (this.rootPanel.transform.parent != null)
         {
-            Transform transform = this.rootPanel.transform.parent.Find("StoryPanel");
-            if (transform != null)
+            Transform storyTransform = this.rootPanel.transform.parent.Find("StoryPanel");
+            if (storyTransform != null)
             {
-                this.storyPanel = transform.gameObject;
+                this.storyPanel = storyTransform.gameObject;
             }
         }
         this.root_control = this.rootPanel.GetComponent<dfControl>();
@@ -1239,21 +1239,21 @@ public class MainUIHandle : MonoBehaviour
         {
             // Throws if a path from _buttonlist is missing under the root panel, because Find
             // returns null and gameObject is then read from it.
-            dfControl control2 = this.rootPanel.transform.Find(this._buttonlist[i].name).gameObject.GetComponent<dfControl>();
-            control2.Click += this._buttonlist[i].handleProcess;
-            control2.LuaTag = this._buttonlist[i].tag;
+            dfControl buttonControl = this.rootPanel.transform.Find(this._buttonlist[i].name).gameObject.GetComponent<dfControl>();
+            buttonControl.Click += this._buttonlist[i].handleProcess;
+            buttonControl.LuaTag = this._buttonlist[i].tag;
             // A separate handler is stored per control so OnDestroy can detach it. Delegates to
             // the same method on the same instance compare equal, so the removal matches the
             // handler added by Click +=.
-            this._eventDic.Add(control2, new MouseEventHandler(this.button_handle));
+            this._eventDic.Add(buttonControl, new MouseEventHandler(this.button_handle));
         }
         this._control_dic = new Dictionary<string, dfControl>();
         for (int j = 0; j < this._control_name.Length; j++)
         {
             // Find may return null for a name that is not in the prefabs. The key is still added,
             // so later lookups get null instead of throwing.
-            dfControl control3 = this.root_control.Find(this._control_name[j]);
-            this._control_dic.Add(this._control_name[j], control3);
+            dfControl namedControl = this.root_control.Find(this._control_name[j]);
+            this._control_dic.Add(this._control_name[j], namedControl);
         }
         _MainButtonDic = this._control_dic;
         this.HotDotRefresh();
@@ -1319,8 +1319,8 @@ public class MainUIHandle : MonoBehaviour
         {
             while (enumerator.MoveNext())
             {
-                KeyValuePair<dfControl, MouseEventHandler> current = enumerator.Current;
-                current.Key.Click -= current.Value;
+                KeyValuePair<dfControl, MouseEventHandler> entry = enumerator.Current;
+                entry.Key.Click -= entry.Value;
             }
         }
         this._eventDic.Clear();
