@@ -277,25 +277,25 @@ public class MysteriousShop : MonoBehaviour
         goodsList.Clear();
         for (int i = 1; i <= goodsDic.Count; i++)
         {
-            ShopGoods item = new ShopGoods();
+            ShopGoods shopGoods = new ShopGoods();
             Dictionary<string, object> goodsInfo = goodsDic[i.ToString()] as Dictionary<string, object>;
-            item.typeID = Convert.ToInt32(goodsInfo["type_id"]);
-            item.order = Convert.ToInt32(goodsInfo["order"]);
-            item.soldOut = Convert.ToBoolean(goodsInfo["sold_out"]);
-            item.shopType = string.Empty;
+            shopGoods.typeID = Convert.ToInt32(goodsInfo["type_id"]);
+            shopGoods.order = Convert.ToInt32(goodsInfo["order"]);
+            shopGoods.soldOut = Convert.ToBoolean(goodsInfo["sold_out"]);
+            shopGoods.shopType = string.Empty;
             // Limit fields are reset here and may be set by the FillLimitData or FillCommonData
             // calls.
-            item.limit = 0;
-            item.limitDes = string.Empty;
-            if (item.order == 1)
+            shopGoods.limit = 0;
+            shopGoods.limitDes = string.Empty;
+            if (shopGoods.order == 1)
             {
-                item = DataInterface.JShopMystical.FillLimitData(item);
-                timeLimitGoods = item;
+                shopGoods = DataInterface.JShopMystical.FillLimitData(shopGoods);
+                timeLimitGoods = shopGoods;
             }
             else
             {
-                item = DataInterface.JShopMystical.FillCommonData(item);
-                goodsList.Add(item);
+                shopGoods = DataInterface.JShopMystical.FillCommonData(shopGoods);
+                goodsList.Add(shopGoods);
             }
          }
     }
@@ -456,22 +456,22 @@ public class MysteriousShop : MonoBehaviour
         if (Convert.ToInt32(msg["response_type"]) == (int)RESPONE_TYPE.SUCCEED)
         {
             List<PrizeTable> prize = new List<PrizeTable>();
-            PrizeTable item = new PrizeTable();
+            PrizeTable boughtPrize = new PrizeTable();
             // The reward is read from the limited or common table depending on which list the
             // bought goods came from.
             if (exchangeGoodsOrder == 1)
             {
-                item.attachCount = DataInterface.JShopMystical.GetLimitData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachCount);
-                item.objectType = DataInterface.JShopMystical.GetLimitData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.ObjectType);
-                item.attachType = DataInterface.JShopMystical.GetLimitData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachType);
+                boughtPrize.attachCount = DataInterface.JShopMystical.GetLimitData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachCount);
+                boughtPrize.objectType = DataInterface.JShopMystical.GetLimitData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.ObjectType);
+                boughtPrize.attachType = DataInterface.JShopMystical.GetLimitData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachType);
             }
             else
             {
-                item.attachCount = DataInterface.JShopMystical.GetCommonData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachCount);
-                item.objectType = DataInterface.JShopMystical.GetCommonData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.ObjectType);
-                item.attachType = DataInterface.JShopMystical.GetCommonData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachType);
+                boughtPrize.attachCount = DataInterface.JShopMystical.GetCommonData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachCount);
+                boughtPrize.objectType = DataInterface.JShopMystical.GetCommonData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.ObjectType);
+                boughtPrize.attachType = DataInterface.JShopMystical.GetCommonData(exchangeGoodsTypeID, DataInterface.eShopGoodsProperties.AttachType);
             }
-            prize.Add(item);
+            prize.Add(boughtPrize);
             CommonUtil.DisplayPrize(shopUI, prize, string.Empty);
         }
         WaitUIHandle.Stop(false);
