@@ -260,8 +260,8 @@ public class ZhuluBoss : MonoBehaviour
         dfControl bossPanel = manger.AddPrefab(prefab);
         // Each boss panel gets its own component, so the instance fields belong to that panel
         // alone.
-        ZhuluBoss component = bossPanel.gameObject.AddComponent<ZhuluBoss>();
-        component.InitBossPanel(bossData[data["boss_id"].ToString()] as Dictionary<string, object>);
+        ZhuluBoss bossHandle = bossPanel.gameObject.AddComponent<ZhuluBoss>();
+        bossHandle.InitBossPanel(bossData[data["boss_id"].ToString()] as Dictionary<string, object>);
     }
 
     void InitBossPanel(Dictionary<string, object> data)
@@ -480,8 +480,8 @@ public class ZhuluBoss : MonoBehaviour
             long totalDamage = 0;
             if (damageList.ContainsKey(kvp.Key))
                 totalDamage = damageList[kvp.Key].ToLong();
-            friendItem item = new friendItem(friendSingleData, power, kvp.Key, aCount, totalDamage);
-            friends.Add(item);
+            friendItem friendEntry = new friendItem(friendSingleData, power, kvp.Key, aCount, totalDamage);
+            friends.Add(friendEntry);
         }
         // Sort orders by fightPower ascending, so Reverse puts the strongest friends first. The
         // order among equal powers is not fixed.
@@ -493,10 +493,10 @@ public class ZhuluBoss : MonoBehaviour
         int len = Math.Min(friends.Count, 20);
         for (int i = 0;i < len;++i)
         {
-            friendItem item = friends[i];
+            friendItem friendEntry = friends[i];
             // The slot index is the position in friends and becomes the checkbox Tag, so friends
             // must not be reordered while the panel is open.
-            AddSingleFriendSlot(scrollPanel, item.friendData, i, !todayList.ContainsKey(item.ID), item.selected,item.damage);
+            AddSingleFriendSlot(scrollPanel, friendEntry.friendData, i, !todayList.ContainsKey(friendEntry.ID), friendEntry.selected,friendEntry.damage);
             displayFriendCount++;
         }
 
@@ -512,8 +512,8 @@ public class ZhuluBoss : MonoBehaviour
         int len = Math.Min(friends.Count, displayFriendCount + 6);
         for(int i = displayFriendCount;i < len;++i)
         {
-            friendItem item = friends[i];
-            AddSingleFriendSlot(scrollPanel, item.friendData, i, !todayList.ContainsKey(item.ID), item.selected, item.damage);
+            friendItem friendEntry = friends[i];
+            AddSingleFriendSlot(scrollPanel, friendEntry.friendData, i, !todayList.ContainsKey(friendEntry.ID), friendEntry.selected, friendEntry.damage);
             displayFriendCount++;
         }
     }
@@ -601,10 +601,10 @@ public class ZhuluBoss : MonoBehaviour
             return;
         // Kept static because the static fight-end callback reports against this boss.
         ZhuluBoss.currentFightBossID = bossPanelData["boss_id"].ToLong();
-        Dictionary<string, object> args1 = new Dictionary<string, object>();
-        args1["boss_id"] = bossPanelData["boss_id"];
-        args1["mail_id"] = 0;
-        GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossAttackRequest, args1);
+        Dictionary<string, object> attackArgs = new Dictionary<string, object>();
+        attackArgs["boss_id"] = bossPanelData["boss_id"];
+        attackArgs["mail_id"] = 0;
+        GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossAttackRequest, attackArgs);
         // Unregistering before registering keeps repeated clicks from stacking handlers.
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eliteBossAttackRequest, new MsgHandler.MsgEventHandler(this.RecvAttackResult));
         MsgHandler.RegistRequestFun(eMsgRequestType.eliteBossAttackRequest, new MsgHandler.MsgEventHandler(this.RecvAttackResult));
@@ -631,18 +631,18 @@ public class ZhuluBoss : MonoBehaviour
         bool isEtc = false;
         for (int i = 0;i < friends.Count;++i)
         {
-            friendItem item = friends[i];
-            if(item.selected)
+            friendItem friendEntry = friends[i];
+            if(friendEntry.selected)
             {
                 if(toInvite.Length > 0)
                 {
                     toInvite += ",";
                 }
-                toInvite += item.ID;
+                toInvite += friendEntry.ID;
                 // Friends who have already reached max_friend_prize assist prizes are listed in a
                 // warning. Names stop being added once the text passes 25 characters, and "etc" is
                 // appended instead.
-                if (item.assistCount >= maxAssistPrizeNum)
+                if (friendEntry.assistCount >= maxAssistPrizeNum)
                 {
                     if(hintStr.Length > 25)
                     {
@@ -654,7 +654,7 @@ public class ZhuluBoss : MonoBehaviour
                         {
                             hintStr += ",";
                         }
-                        hintStr += item.friendData["name"].ToString();
+                        hintStr += friendEntry.friendData["name"].ToString();
                     }
                     
                 }
@@ -678,10 +678,10 @@ public class ZhuluBoss : MonoBehaviour
         }
         else
         {
-            Dictionary<string, object> args1 = new Dictionary<string, object>();
-            args1["boss_id"] = bossPanelData["boss_id"];
-            args1["friend_list"] = toInvite;
-            GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossIvite, args1);
+            Dictionary<string, object> inviteArgs = new Dictionary<string, object>();
+            inviteArgs["boss_id"] = bossPanelData["boss_id"];
+            inviteArgs["friend_list"] = toInvite;
+            GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossIvite, inviteArgs);
             MsgHandler.UnRegistRequestFun(eMsgRequestType.eliteBossIvite, new MsgHandler.MsgEventHandler(this.RecvInviteResult));
             MsgHandler.RegistRequestFun(eMsgRequestType.eliteBossIvite, new MsgHandler.MsgEventHandler(this.RecvInviteResult));
             GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
@@ -689,10 +689,10 @@ public class ZhuluBoss : MonoBehaviour
     }
     void confirmInvite()
     {
-        Dictionary<string, object> args1 = new Dictionary<string, object>();
-        args1["boss_id"] = bossPanelData["boss_id"];
-        args1["friend_list"] = toInvite;
-        GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossIvite, args1);
+        Dictionary<string, object> inviteArgs = new Dictionary<string, object>();
+        inviteArgs["boss_id"] = bossPanelData["boss_id"];
+        inviteArgs["friend_list"] = toInvite;
+        GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossIvite, inviteArgs);
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eliteBossIvite, new MsgHandler.MsgEventHandler(this.RecvInviteResult));
         MsgHandler.RegistRequestFun(eMsgRequestType.eliteBossIvite, new MsgHandler.MsgEventHandler(this.RecvInviteResult));
         GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
@@ -766,9 +766,9 @@ public class ZhuluBoss : MonoBehaviour
         // The same cast cooldown guard as when the panel opens.
         if (now < lastCast + castCD)
             return;
-        Dictionary<string, object> args1 = new Dictionary<string, object>();
-        args1["boss_id"] = bossPanelData["boss_id"];
-        GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossBroadcast, args1);
+        Dictionary<string, object> broadcastArgs = new Dictionary<string, object>();
+        broadcastArgs["boss_id"] = bossPanelData["boss_id"];
+        GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsEliteBossBroadcast, broadcastArgs);
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eliteBossBroadcast, new MsgHandler.MsgEventHandler(this.RecvBroadcastResult));
         MsgHandler.RegistRequestFun(eMsgRequestType.eliteBossBroadcast, new MsgHandler.MsgEventHandler(this.RecvBroadcastResult));
         GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
