@@ -147,30 +147,30 @@ public class PropListUIHandle : ItemListUIHandleBase
         }
 
         //prop item button
-        int totalCount1 = 0;
+        int propTotalCount = 0;
         if (GameData.itemListNew.ContainsKey((int)ItemConfig.eSubType.ITEM_PROP))
         {
-            totalCount1 += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP].Count;
+            propTotalCount += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP].Count;
         }
         if (GameData.itemListNew.ContainsKey((int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_ERSHUANGDAN))
         {
-            totalCount1 += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_ERSHUANGDAN].Count;
+            propTotalCount += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_ERSHUANGDAN].Count;
         }
         if (GameData.itemListNew.ContainsKey((int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_XUANYUANDAN))
         {
-            totalCount1 += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_XUANYUANDAN].Count;
+            propTotalCount += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_XUANYUANDAN].Count;
         }
         if (GameData.itemListNew.ContainsKey((int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_XINGDUDAN))
         {
-            totalCount1 += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_XINGDUDAN].Count;
+            propTotalCount += GameData.itemListNew[(int)ItemConfig.eSubType.ITEM_PROP_CONSUMABLE_XINGDUDAN].Count;
         }
-        if (totalCount1 > 0)
+        if (propTotalCount > 0)
         {
-            CommonUtil.HotDotTip(PropButton, new Vector2(-8f, -8f), totalCount1).SetVisible(true);
+            CommonUtil.HotDotTip(PropButton, new Vector2(-8f, -8f), propTotalCount).SetVisible(true);
         }
         else
         {
-            CommonUtil.HotDotTip(PropButton, new Vector2(-8f, -8f), totalCount1).SetVisible(false);
+            CommonUtil.HotDotTip(PropButton, new Vector2(-8f, -8f), propTotalCount).SetVisible(false);
         }
     }
 
@@ -332,9 +332,9 @@ public class PropListUIHandle : ItemListUIHandleBase
     private void Start() 
     {
         //hot dot init, get not read list
-        foreach (KeyValuePair<int, List<long>> item in GameData.itemListNew)
+        foreach (KeyValuePair<int, List<long>> newItems in GameData.itemListNew)
         {
-            itemListCache.AddRange(item.Value);
+            itemListCache.AddRange(newItems.Value);
         }
 
         base.Start();
@@ -359,9 +359,9 @@ public class PropListUIHandle : ItemListUIHandleBase
     private void OnDestroy()
     {
         //hot dot, clear the cache
-        foreach (KeyValuePair<int, List<int>> item in HotDic)
+        foreach (KeyValuePair<int, List<int>> hotEntry in HotDic)
         {
-            foreach (int subType in item.Value)
+            foreach (int subType in hotEntry.Value)
             {
                 if (GameData.itemListNew.ContainsKey(subType))
                 {
@@ -451,22 +451,22 @@ public class PropListUIHandle : ItemListUIHandleBase
         // else goes to one prize popup. Both use keys "1", "2", …
         Dictionary<string, object> plusData = msg["plus_data"] as Dictionary<string, object>;
         Dictionary<string, object> propertyList = new Dictionary<string, object>();
-        Dictionary<string, object> propertyList2 = new Dictionary<string, object>();
+        Dictionary<string, object> itemPrizeList = new Dictionary<string, object>();
         int i = 1, j = 1;
-        foreach (var item in plusData)
+        foreach (var plusEntry in plusData)
         {
-            Dictionary<string, object> plusDataItem = item.Value as Dictionary<string, object>;
+            Dictionary<string, object> plusDataItem = plusEntry.Value as Dictionary<string, object>;
             if (plusDataItem["object_type"].ToInt() == (int)eATTACH_OBJECT.EATTACH_OBJECT_ITEM) //显示的弹出信息
             {
-                propertyList2.Add((j++).ToString(), item.Value);
+                itemPrizeList.Add((j++).ToString(), plusEntry.Value);
             }
             else
             {
-                propertyList.Add((i++).ToString(), item.Value);
+                propertyList.Add((i++).ToString(), plusEntry.Value);
             }
         }
         CommonUtil.DisplayPrizeWithWebData(gameObject, propertyList, string.Empty);
-        StartCoroutine(DisplayeDelay(propertyList2));
+        StartCoroutine(DisplayeDelay(itemPrizeList));
 
         InitPropData();
         CountNum.Text = CommonUtil.Strcat("{0}/{1}", _currentPropCount, _maxOtherPropCount);
@@ -477,10 +477,10 @@ public class PropListUIHandle : ItemListUIHandleBase
 
     public IEnumerator DisplayeDelay(Dictionary<string,object> propertyList)
     {
-        foreach (KeyValuePair<string, object> item in propertyList)
+        foreach (KeyValuePair<string, object> prizeEntry in propertyList)
         {
             yield return new WaitForSeconds(0.5f);
-            DisPlayProrperty(item.Value as Dictionary<string, object>);
+            DisPlayProrperty(prizeEntry.Value as Dictionary<string, object>);
         }
     }
 
