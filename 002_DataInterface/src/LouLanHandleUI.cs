@@ -133,15 +133,15 @@ public class LouLanUIHandle : MonoBehaviour {
             { eCtlTags.ChangePrize, "ChangePrize/RewardIcon" }
         };
         GameObject me = gameObject;
-        foreach (var item in ctlTagDict)
+        foreach (var tagPath in ctlTagDict)
         {
-            Debug.Log(item.Value);
+            Debug.Log(tagPath.Value);
             // Every path must exist in the prefab, since the returned control is used without a
             // null check. Add throws if a tag is listed twice.
-            var ctl = me.FindCtl(item.Value);
-            ctl.Tag = (object)item.Key;
+            var ctl = me.FindCtl(tagPath.Value);
+            ctl.Tag = (object)tagPath.Key;
             ctl.Click += CtlClickHandler;
-            _clickCtls.Add(item.Key, ctl);
+            _clickCtls.Add(tagPath.Key, ctl);
         }
         _btnRefresh = _clickCtls[eCtlTags.Refresh] as dfButton;
         _btnTopList = _clickCtls[eCtlTags.TopList];
@@ -402,9 +402,9 @@ public class LouLanUIHandle : MonoBehaviour {
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eMRtLouLanRefresh, RequestReceiver);
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eMRtLouLanEnemy, RequestReceiver);
 
-        foreach (var item in _clickCtls.Values)
+        foreach (var clickCtl in _clickCtls.Values)
         {
-            item.Click -= CtlClickHandler;
+            clickCtl.Click -= CtlClickHandler;
         }
     }
 
@@ -664,8 +664,8 @@ public class LouLanUIHandle : MonoBehaviour {
                     // received fight data. The server then replies with the awards.
                     var result = FightHandle.CalculateFightResult(forFightEndMsgTempDic, string.Empty);//计算胜负；
                     var isWin = result == FightResult.Win;
-                    var flag = isWin ? 1 : 2;
-                    SendMsg(eMsgEventID.eMIPhpLouLanInfo, preChallenge: flag);
+                    var challengeResult = isWin ? 1 : 2;
+                    SendMsg(eMsgEventID.eMIPhpLouLanInfo, preChallenge: challengeResult);
                 }
                 else
                 {
