@@ -1396,15 +1396,15 @@ public class HeroUIHandle : UnityEngine.MonoBehaviour {
             // limitList is indexed by the skill's current level, and only levels below its length
             // can upgrade. A type 1 limit needs that advance level and a type 2 limit needs that
             // hero level. A value of 0 means there is no requirement.
-            HeroShengJiUIHandle.UpgradeLimit upgradeLimit = limits[this.cortegeProperty.AwakeSkillLevel];
-            if (upgradeLimit.type == 1)
+            HeroShengJiUIHandle.UpgradeLimit awakeLimit = limits[this.cortegeProperty.AwakeSkillLevel];
+            if (awakeLimit.type == 1)
             {
-                if (upgradeLimit.value == 0 || this.cortegeProperty.AdvanceLevel >= upgradeLimit.value)
+                if (awakeLimit.value == 0 || this.cortegeProperty.AdvanceLevel >= awakeLimit.value)
                 {
                     canUpgrade = true;
                 }
             }
-            else if (upgradeLimit.type == 2 && (upgradeLimit.value == 0 || this.cortegeProperty.Level >= upgradeLimit.value))
+            else if (awakeLimit.type == 2 && (awakeLimit.value == 0 || this.cortegeProperty.Level >= awakeLimit.value))
             {
                 canUpgrade = true;
             }
@@ -1413,15 +1413,15 @@ public class HeroUIHandle : UnityEngine.MonoBehaviour {
         canUpgrade = false;
         if (this.cortegeProperty.TalentSkillID != 0 && this.cortegeProperty.TalentSkillLevel < limits.Length)
         {
-            HeroShengJiUIHandle.UpgradeLimit upgradeLimit2 = limits[this.cortegeProperty.TalentSkillLevel];
-            if (upgradeLimit2.type == 1)
+            HeroShengJiUIHandle.UpgradeLimit talentLimit = limits[this.cortegeProperty.TalentSkillLevel];
+            if (talentLimit.type == 1)
             {
-                if (upgradeLimit2.value == 0 || this.cortegeProperty.AdvanceLevel >= upgradeLimit2.value)
+                if (talentLimit.value == 0 || this.cortegeProperty.AdvanceLevel >= talentLimit.value)
                 {
                     canUpgrade = true;
                 }
             }
-            else if (upgradeLimit2.type == 2 && (upgradeLimit2.value == 0 || this.cortegeProperty.Level >= upgradeLimit2.value))
+            else if (talentLimit.type == 2 && (talentLimit.value == 0 || this.cortegeProperty.Level >= talentLimit.value))
             {
                 canUpgrade = true;
             }
