@@ -105,9 +105,9 @@ public class Shachangdianbing : MonoBehaviour
 
         bool contain = false;
         // Only the keys are compared; the values under open_day are never read.
-        foreach (KeyValuePair<string, JToken> item in wenOpen)
+        foreach (KeyValuePair<string, JToken> openDay in wenOpen)
         {
-            if (item.Key.Equals(currWeek.ToString()))
+            if (openDay.Key.Equals(currWeek.ToString()))
             {
                 contain = true;
                 break;
@@ -147,9 +147,9 @@ public class Shachangdianbing : MonoBehaviour
         }
 
         contain = false;
-        foreach (KeyValuePair<string, JToken> item in wuOpen)
+        foreach (KeyValuePair<string, JToken> openDay in wuOpen)
         {
-            if (item.Key.Equals(currWeek.ToString()))
+            if (openDay.Key.Equals(currWeek.ToString()))
             {
                 contain = true;
                 break;
@@ -189,12 +189,12 @@ public class Shachangdianbing : MonoBehaviour
 
 
     /// <summary>
-    /// flag records whether the screen was opened from the fight scene, which decides how Close
+    /// fromFightScene records whether the screen was opened from the fight scene, which decides how Close
     /// leaves.
     /// </summary>
-    private void Init(bool flag)
+    private void Init(bool fromFightScene)
     {
-        inFightScene = flag;
+        inFightScene = fromFightScene;
 
         //贴图
         (this.gameObject.transform.Find("DianBing/WenBk").GetComponent<dfControl>() as dfTextureSprite).Texture = ResourceManager.Instance.LoadResource("Bkg/Texture/bk1") as Texture;
@@ -806,8 +806,8 @@ public class Shachangdianbing : MonoBehaviour
     /// </summary>
     public static void CreateShachangdianbing(bool flag = false)
     {
-        GameObject obj = ViewController.CreateView("UIPanel/DianBing/DianBing", null);
-        Shachangdianbing shachang = obj.AddComponent<Shachangdianbing>();
+        GameObject dianBingView = ViewController.CreateView("UIPanel/DianBing/DianBing", null);
+        Shachangdianbing shachang = dianBingView.AddComponent<Shachangdianbing>();
 
         shachang.Init(flag);
     }
