@@ -46,8 +46,8 @@ public class FightNumPool : MonoBehaviour {
 				_instance = FindObjectOfType(typeof (FightNumPool)) as FightNumPool;
 				
 				if (!_instance) {
-					GameObject obj = new GameObject("FightNumPool");
-					_instance = obj.AddComponent<FightNumPool>();
+					GameObject poolObject = new GameObject("FightNumPool");
+					_instance = poolObject.AddComponent<FightNumPool>();
 				}
 			}
 			return _instance;
@@ -96,8 +96,8 @@ public class FightNumPool : MonoBehaviour {
 		mNum.transform.localPosition = position;
 		mNum.transform.localScale = Vector3.one;
 		mNum.transform.localRotation = Quaternion.Euler(0, 180, 0);
-		FightNum num = mNum.GetComponent<FightNum>();
-		num.CurrentSpriteRenderer.sprite = GetSprite(numIndex);
+		FightNum fightNum = mNum.GetComponent<FightNum>();
+		fightNum.CurrentSpriteRenderer.sprite = GetSprite(numIndex);
 		currentGroup.NumList.Add(mNum);
 	}
 
@@ -147,9 +147,9 @@ public class FightNumPool : MonoBehaviour {
 	public void ShowNum(int n, Vector3 position, FightNumType showType, float scale = 1) {
 		FightNumGroup group = null;
 		float width = 0;
-		string num = n.ToString();
+		string digits = n.ToString();
 		float width_fightNums = GetSprite(1).bounds.size.x;
-		width = width_fightNums * (num.Length + 1);
+		width = width_fightNums * (digits.Length + 1);
 		
 		float nextX = width / 2;		
 		switch (showType) {
@@ -183,10 +183,10 @@ public class FightNumPool : MonoBehaviour {
 				break;
 		}
 		
-		for (int i = 0; i < num.Length; ++i) {
+		for (int i = 0; i < digits.Length; ++i) {
 			// Maps a digit character to its sprite. For damage1, '7' gives 7+1 = 8. For heal (type
 			// 2), '7' gives 8+22 = 30.
-			int numIndex = (int)(num[i]) - (int)('0') + 1 + (int)showType * 11;
+			int numIndex = (int)(digits[i]) - (int)('0') + 1 + (int)showType * 11;
 			
 			CreateFightNum(group, numIndex, new Vector3(nextX, 0.0f, 0.0f));
 			nextX = nextX - width_fightNums - numSpace;
