@@ -415,8 +415,8 @@ internal partial class FamilyBossUI : MonoBehaviour {
                 allBossHpBar.Add(bar);
 
                 allBossModel.Add(m);
-                var bar2 = bar.FindGo("Bar").GetComponent<Renderer>();
-                allBossHpBarRenderer.Add(bar2);
+                var hpBarRenderer = bar.FindGo("Bar").GetComponent<Renderer>();
+                allBossHpBarRenderer.Add(hpBarRenderer);
         }
         
     }
