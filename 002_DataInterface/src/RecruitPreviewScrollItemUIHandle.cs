@@ -26,7 +26,7 @@ public class RecruitPreviewScrollItemUIHandle : MonoBehaviour
 	{
 		// Each tag maps to a child path; the tag is stored on the control so the shared click
 		// handler can tell them apart.
-		Dictionary<RecruitPreviewScrollItemUIHandle.eCtlTags, string> dictionary = new Dictionary<RecruitPreviewScrollItemUIHandle.eCtlTags, string>
+		Dictionary<RecruitPreviewScrollItemUIHandle.eCtlTags, string> ctlPaths = new Dictionary<RecruitPreviewScrollItemUIHandle.eCtlTags, string>
 		{
 
 			{
@@ -34,14 +34,14 @@ public class RecruitPreviewScrollItemUIHandle : MonoBehaviour
 				"Icon"
 			}
 		};
-		GameObject gameObject = base.gameObject;
-		foreach (KeyValuePair<RecruitPreviewScrollItemUIHandle.eCtlTags, string> current in dictionary)
+		GameObject itemGo = base.gameObject;
+		foreach (KeyValuePair<RecruitPreviewScrollItemUIHandle.eCtlTags, string> ctlPath in ctlPaths)
 		{
-			RecruitPreviewScrollItemUIHandle.eCtlTags key = current.Key;
-			dfControl dfControl = gameObject.FindCtl(current.Value);
-			dfControl.Tag = key;
-			dfControl.Click += new MouseEventHandler(this.CtlClickHandler);
-			this._clickCtls.Add(key, dfControl);
+			RecruitPreviewScrollItemUIHandle.eCtlTags key = ctlPath.Key;
+			dfControl tagCtl = itemGo.FindCtl(ctlPath.Value);
+			tagCtl.Tag = key;
+			tagCtl.Click += new MouseEventHandler(this.CtlClickHandler);
+			this._clickCtls.Add(key, tagCtl);
 		}
 		// The icon sprite comes from the click table, so Awake must run before Init uses it.
 		this._sprIcon = (this._clickCtls[RecruitPreviewScrollItemUIHandle.eCtlTags.Icon] as dfSprite);
@@ -53,10 +53,10 @@ public class RecruitPreviewScrollItemUIHandle : MonoBehaviour
 	private void Init(DataInterface.RecruitPreviewInfo info)
 	{
 		this._info = info;
-		GameObject gameObject = base.gameObject;
-		this._sprCategory = (gameObject.FindCtl("Icon/Piece") as dfSprite);
-		this._sprQulity = (gameObject.FindCtl("Name/Quality") as dfSprite);
-		this._lblName = (gameObject.FindCtl("Name") as dfLabel);
+		GameObject itemGo = base.gameObject;
+		this._sprCategory = (itemGo.FindCtl("Icon/Piece") as dfSprite);
+		this._sprQulity = (itemGo.FindCtl("Name/Quality") as dfSprite);
+		this._lblName = (itemGo.FindCtl("Name") as dfLabel);
 		CommonUtil.SetIcon(this._sprIcon, 4, this._info.TypeId, false);
 		// Category and Quality must be keys of the HeroInfoSlot tables or the lookup throws.
 		this._sprCategory.SetSpriteName(HeroInfoSlot.CateToIcon[this._info.Category]);
@@ -66,13 +66,13 @@ public class RecruitPreviewScrollItemUIHandle : MonoBehaviour
 
 	private void CtlClickHandler(dfControl ctl, dfMouseEventArgs mouseEvent)
 	{
-		RecruitPreviewScrollItemUIHandle.eCtlTags eCtlTags = (RecruitPreviewScrollItemUIHandle.eCtlTags)((int)ctl.Tag);
+		RecruitPreviewScrollItemUIHandle.eCtlTags clickedTag = (RecruitPreviewScrollItemUIHandle.eCtlTags)((int)ctl.Tag);
 		Print.P(new object[]
 		{
 			"CtlClickHandler",
-			eCtlTags
+			clickedTag
 		});
-		switch (eCtlTags)
+		switch (clickedTag)
 		{
 		case RecruitPreviewScrollItemUIHandle.eCtlTags.Icon:
 			CommonUtil.ShowInfo(4, this._info.TypeId);
@@ -85,16 +85,16 @@ public class RecruitPreviewScrollItemUIHandle : MonoBehaviour
 	/// </summary>
 	private void OnDestroy()
 	{
-		foreach (dfControl current in this._clickCtls.Values)
+		foreach (dfControl clickCtl in this._clickCtls.Values)
 		{
-			current.Click -= new MouseEventHandler(this.CtlClickHandler);
+			clickCtl.Click -= new MouseEventHandler(this.CtlClickHandler);
 		}
 	}
 
 	public static void Create(dfScrollPanel fatherScp, DataInterface.RecruitPreviewInfo info)
 	{
-		dfControl dfControl = fatherScp.AddPrefab("UIPanel/JiuGuan/PreviewScrollItem");
-		RecruitPreviewScrollItemUIHandle recruitPreviewScrollItemUIHandle = dfControl.AddComponent<RecruitPreviewScrollItemUIHandle>();
-		recruitPreviewScrollItemUIHandle.Init(info);
+		dfControl itemCtl = fatherScp.AddPrefab("UIPanel/JiuGuan/PreviewScrollItem");
+		RecruitPreviewScrollItemUIHandle itemHandle = itemCtl.AddComponent<RecruitPreviewScrollItemUIHandle>();
+		itemHandle.Init(info);
 	}
 }
