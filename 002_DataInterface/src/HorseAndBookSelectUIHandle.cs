@@ -51,7 +51,7 @@ public class HorseAndBookSelectUIHandle : MonoBehaviour
 
 	private void Awake()
 	{
-		Dictionary<HorseAndBookSelectUIHandle.eCtlTags, string> dictionary = new Dictionary<HorseAndBookSelectUIHandle.eCtlTags, string>
+		Dictionary<HorseAndBookSelectUIHandle.eCtlTags, string> ctlPaths = new Dictionary<HorseAndBookSelectUIHandle.eCtlTags, string>
 		{
 			{
 				HorseAndBookSelectUIHandle.eCtlTags.Close,
@@ -62,18 +62,18 @@ public class HorseAndBookSelectUIHandle : MonoBehaviour
 				"TFQueDingBtn"
 			}
 		};
-		GameObject gameObject = base.gameObject;
-		foreach (KeyValuePair<HorseAndBookSelectUIHandle.eCtlTags, string> current in dictionary)
+		GameObject selectGo = base.gameObject;
+		foreach (KeyValuePair<HorseAndBookSelectUIHandle.eCtlTags, string> ctlPath in ctlPaths)
 		{
-			dfControl dfControl = gameObject.FindCtl(current.Value);
-			dfControl.Click += new MouseEventHandler(this.CtlClickHandler);
-			HorseAndBookSelectUIHandle.eCtlTags key = current.Key;
-			dfControl.Tag = key;
-			this._clickCtls.Add(key, dfControl);
+			dfControl tagCtl = selectGo.FindCtl(ctlPath.Value);
+			tagCtl.Click += new MouseEventHandler(this.CtlClickHandler);
+			HorseAndBookSelectUIHandle.eCtlTags key = ctlPath.Key;
+			tagCtl.Tag = key;
+			this._clickCtls.Add(key, tagCtl);
 		}
-		this._scpSelect = (gameObject.FindCtl("TFBasicMiddlePanel") as dfScrollPanel);
-		this._lblSelectedCount = (gameObject.FindCtl("TFNumberLabel") as dfLabel);
-		this._lblAddExp = (gameObject.FindCtl("TFCurrentExpValue") as dfLabel);
+		this._scpSelect = (selectGo.FindCtl("TFBasicMiddlePanel") as dfScrollPanel);
+		this._lblSelectedCount = (selectGo.FindCtl("TFNumberLabel") as dfLabel);
+		this._lblAddExp = (selectGo.FindCtl("TFCurrentExpValue") as dfLabel);
 	}
 
 	private void Init(GameObject bkgGo, List<ItemProperty> itemList, int selectedCount, int addExp)
@@ -86,13 +86,13 @@ public class HorseAndBookSelectUIHandle : MonoBehaviour
 
 	private void CtlClickHandler(dfControl ctl, dfMouseEventArgs mouseEvent)
 	{
-		HorseAndBookSelectUIHandle.eCtlTags eCtlTags = (HorseAndBookSelectUIHandle.eCtlTags)ctl.Tag;
+		HorseAndBookSelectUIHandle.eCtlTags clickedTag = (HorseAndBookSelectUIHandle.eCtlTags)ctl.Tag;
 		Print.P(new object[]
 		{
 			"CtlClickHandler",
-			eCtlTags
+			clickedTag
 		});
-		switch (eCtlTags)
+		switch (clickedTag)
 		{
 		case HorseAndBookSelectUIHandle.eCtlTags.Close:
 		// Close and Confirm both just close; selections are already applied by the info screen as
@@ -106,9 +106,9 @@ public class HorseAndBookSelectUIHandle : MonoBehaviour
 	private void OnDestroy()
 	{
 		HorseAndBookSelectUIHandle._wrInstance = null;
-		foreach (dfControl current in this._clickCtls.Values)
+		foreach (dfControl clickCtl in this._clickCtls.Values)
 		{
-			current.Click -= new MouseEventHandler(this.CtlClickHandler);
+			clickCtl.Click -= new MouseEventHandler(this.CtlClickHandler);
 		}
 	}
 
@@ -176,10 +176,10 @@ public class HorseAndBookSelectUIHandle : MonoBehaviour
 	/// </summary>
 	public static void Create(GameObject rootGo, List<ItemProperty> itemList, int selectedCount, int addExp)
 	{
-		dfControl dfControl = rootGo.GetdfControl();
-		dfControl dfControl2 = dfControl.AddPrefabConcentric("UIPanel/GreyBackGound");
-		dfControl dfControl3 = dfControl.AddPrefabConcentric("UIPanel/PackagePrefab/TalismanFangRuPanel");
-		HorseAndBookSelectUIHandle._wrInstance = new WeakReference(dfControl3.AddComponent<HorseAndBookSelectUIHandle>());
-		HorseAndBookSelectUIHandle.Instance.Init(dfControl2.gameObject, itemList, selectedCount, addExp);
+		dfControl rootCtl = rootGo.GetdfControl();
+		dfControl bkgCtl = rootCtl.AddPrefabConcentric("UIPanel/GreyBackGound");
+		dfControl panelCtl = rootCtl.AddPrefabConcentric("UIPanel/PackagePrefab/TalismanFangRuPanel");
+		HorseAndBookSelectUIHandle._wrInstance = new WeakReference(panelCtl.AddComponent<HorseAndBookSelectUIHandle>());
+		HorseAndBookSelectUIHandle.Instance.Init(bkgCtl.gameObject, itemList, selectedCount, addExp);
 	}
 }
