@@ -164,11 +164,11 @@ public class SevenGroupFightListData {
 			data = lastData;
 		}
 
-		GameObject obj = GameScriptProxy.Instance.commonProxy.CreateView("UIPanel/Family/QiXiong/QiXiongZhengBa");
+		GameObject fightView = GameScriptProxy.Instance.commonProxy.CreateView("UIPanel/Family/QiXiong/QiXiongZhengBa");
 
-		SevenGroupFight component = obj.AddComponent<SevenGroupFight>();
+		SevenGroupFight fightHandle = fightView.AddComponent<SevenGroupFight>();
 
-		component.data = data;
+		fightHandle.data = data;
 		lastData = data;
 		isInFightScene = fightScene;
 	}
