@@ -99,18 +99,18 @@ public class SevenGroupFightList : MonoBehaviour
 
         for (int i = 1; i <= 7; ++i)
         {
-            GroupControls controll = new GroupControls();
-            controll.dice = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Dice", i)).GetComponent<dfButton>();
-            controll.fighting = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fighting", i)).GetComponent<dfSprite>();
-            controll.firstWin = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Win1", i)).GetComponent<dfSprite>();
-            controll.group1 = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight1", i)).GetComponent<dfSprite>();
-            controll.group2 = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight2", i)).GetComponent<dfSprite>();
-            controll.groupName2 = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight2/Name", i)).GetComponent<dfLabel>();
-            controll.groupNamel = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight1/Name", i)).GetComponent<dfLabel>();
-            controll.secondWin = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Win2", i)).GetComponent<dfSprite>();
-            controll.winner = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Winner", i)).GetComponent<dfSprite>();
-            controll.winnerName = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Winner/Name", i)).GetComponent<dfLabel>();
-            fightGroupControls[i] = controll;
+            GroupControls rowControls = new GroupControls();
+            rowControls.dice = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Dice", i)).GetComponent<dfButton>();
+            rowControls.fighting = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fighting", i)).GetComponent<dfSprite>();
+            rowControls.firstWin = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Win1", i)).GetComponent<dfSprite>();
+            rowControls.group1 = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight1", i)).GetComponent<dfSprite>();
+            rowControls.group2 = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight2", i)).GetComponent<dfSprite>();
+            rowControls.groupName2 = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight2/Name", i)).GetComponent<dfLabel>();
+            rowControls.groupNamel = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Fight1/Name", i)).GetComponent<dfLabel>();
+            rowControls.secondWin = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Win2", i)).GetComponent<dfSprite>();
+            rowControls.winner = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Winner", i)).GetComponent<dfSprite>();
+            rowControls.winnerName = transform.Find(Util.Strcat("RootPanel/FightGroup{0}/Winner/Name", i)).GetComponent<dfLabel>();
+            fightGroupControls[i] = rowControls;
         }
 
         groupFightTip = transform.Find("RootPanel/Tip").GetComponent<dfLabel>();
@@ -278,10 +278,10 @@ public class SevenGroupFightList : MonoBehaviour
     {
         for (int i = 1; i <= 7; ++i)
         {
-            GroupControls contorl = fightGroupControls[i];
+            GroupControls rowControls = fightGroupControls[i];
             // Each slot is fully hidden first, so only the parts that apply to its current result
             // get switched back on.
-            HideAllGroupControl(contorl);
+            HideAllGroupControl(rowControls);
             if (!allFightResults.ContainsKey(i))
             {
                 continue;
@@ -290,7 +290,7 @@ public class SevenGroupFightList : MonoBehaviour
             
             if (result.fightTimeStatus == FightTimeStatus.Fighting)
             {
-                contorl.fighting.IsVisible = true;
+                rowControls.fighting.IsVisible = true;
             }
             
             if (i != 1)
@@ -298,21 +298,21 @@ public class SevenGroupFightList : MonoBehaviour
                 var first = result.first;
                 if (first != null)
                 {
-                    contorl.group1.IsVisible = true;
-                    contorl.groupNamel.IsVisible = true;
+                    rowControls.group1.IsVisible = true;
+                    rowControls.groupNamel.IsVisible = true;
                     // Sprite names are one more than the flag value. For example, flag 0 maps to
                     // family_icon_1.
-                    contorl.group1.SpriteName = "family_icon_" + (first.flag + 1);
-                    contorl.groupNamel.Text = first.name;
+                    rowControls.group1.SpriteName = "family_icon_" + (first.flag + 1);
+                    rowControls.groupNamel.Text = first.name;
                 }
 
                 var second = result.second;
                 if (second != null)
                 {
-                    contorl.group2.IsVisible = true;
-                    contorl.groupName2.IsVisible = true;
-                    contorl.group2.SpriteName = "family_icon_" + (second.flag + 1);
-                    contorl.groupName2.Text = second.name;
+                    rowControls.group2.IsVisible = true;
+                    rowControls.groupName2.IsVisible = true;
+                    rowControls.group2.SpriteName = "family_icon_" + (second.flag + 1);
+                    rowControls.groupName2.Text = second.name;
                 }
 
                 // The per-side win marks use the same None-or-FightEnd rule as the winner banner
@@ -321,11 +321,11 @@ public class SevenGroupFightList : MonoBehaviour
                 {
                     if (result.result == FightResult.First)
                     {
-                        contorl.firstWin.IsVisible = true;
+                        rowControls.firstWin.IsVisible = true;
                     }
                     else if (result.result == FightResult.Second)
                     {
-                        contorl.secondWin.IsVisible = true;
+                        rowControls.secondWin.IsVisible = true;
                     }
                 }
             }
@@ -335,10 +335,10 @@ public class SevenGroupFightList : MonoBehaviour
                 var winner = result.winner;
                 if (result.winner != null)
                 {
-                    contorl.winner.IsVisible = true;
-                    contorl.winnerName.IsVisible = true;
-                    contorl.winner.SpriteName = "family_icon_" + (winner.flag + 1);
-                    contorl.winnerName.Text = winner.name;
+                    rowControls.winner.IsVisible = true;
+                    rowControls.winnerName.IsVisible = true;
+                    rowControls.winner.SpriteName = "family_icon_" + (winner.flag + 1);
+                    rowControls.winnerName.Text = winner.name;
                 }
             }
         }
