@@ -153,10 +153,10 @@ public class JewelleryInfoUIHandle : MonoBehaviour
 		};
 		GameObject gameObject = base.gameObject;
 		_mainCtl = gameObject.GetdfControl();
-		foreach (KeyValuePair<eCtlTags, string> item in ctlNames)
+		foreach (KeyValuePair<eCtlTags, string> ctlPath in ctlNames)
 		{
-			eCtlTags key = item.Key;
-			dfControl ctl = gameObject.FindCtl(item.Value);
+			eCtlTags key = ctlPath.Key;
+			dfControl ctl = gameObject.FindCtl(ctlPath.Value);
 			ctl.Tag = key;
 			ctl.Click += CtlClickHandler;
 			_clickCtls.Add(key, ctl);
