@@ -545,10 +545,10 @@ public class FightSceneImpl : MonoBehaviour, IFightScene
 		StringBuilder sb = new StringBuilder();
 		string resPath = sb.AppendFormat("Characters/{0}/{1}", charID, charID).ToString();;
 
-		GameObject obj = ResourceLoader.Instance.GetResourceInRuntime(resPath) as GameObject;
+		GameObject characterPrefab = ResourceLoader.Instance.GetResourceInRuntime(resPath) as GameObject;
 		// Characters come from the pool, so the object may have been used before. Replacing the
 		// behaviour below resets that state.
-		GameObject newCharacter = PoolManager.Instance.GetPooledObject(obj);
+		GameObject newCharacter = PoolManager.Instance.GetPooledObject(characterPrefab);
 		AddToFightScene(newCharacter);
 
 		HeroBehavior _Behavior = newCharacter.GetComponent<HeroBehavior>();
