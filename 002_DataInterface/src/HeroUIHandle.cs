@@ -1323,14 +1323,14 @@ public class HeroUIHandle : UnityEngine.MonoBehaviour {
             CommonUtil.DisplayHint(hint);
             return;
         }
-        UnityEngine.GameObject gameObject = ViewController.CreateView("UIPanel/HeroUI/HeroUIPanel", null);
-        gameObject.transform.position = new UnityEngine.Vector3(0f, 0f, 0f);
-        UnityEngine.Transform[] componentsInChildren = gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        UnityEngine.GameObject heroView = ViewController.CreateView("UIPanel/HeroUI/HeroUIPanel", null);
+        heroView.transform.position = new UnityEngine.Vector3(0f, 0f, 0f);
+        UnityEngine.Transform[] childTransforms = heroView.GetComponentsInChildren<UnityEngine.Transform>(true);
+        for (int i = 0; i < childTransforms.Length; i++)
         {
-            if (componentsInChildren[i].name == "RootPanel")
+            if (childTransforms[i].name == "RootPanel")
             {
-                HeroUIHandle heroUIHandle = componentsInChildren[i].gameObject.AddComponent<HeroUIHandle>();
+                HeroUIHandle heroUIHandle = childTransforms[i].gameObject.AddComponent<HeroUIHandle>();
                 heroUIHandle.callback = cb;
                 heroUIHandle.id = id;
                 heroUIHandle.hideAllBtn = false;
@@ -1352,14 +1352,14 @@ public class HeroUIHandle : UnityEngine.MonoBehaviour {
             CommonUtil.DisplayHint(hint);
             return;
         }
-        UnityEngine.GameObject gameObject = ViewController.CreateView("UIPanel/HeroUI/HeroUIPanel", null);
-        gameObject.transform.position = new UnityEngine.Vector3(0f, 0f, 0f);
-        UnityEngine.Transform[] componentsInChildren = gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        UnityEngine.GameObject heroView = ViewController.CreateView("UIPanel/HeroUI/HeroUIPanel", null);
+        heroView.transform.position = new UnityEngine.Vector3(0f, 0f, 0f);
+        UnityEngine.Transform[] childTransforms = heroView.GetComponentsInChildren<UnityEngine.Transform>(true);
+        for (int i = 0; i < childTransforms.Length; i++)
         {
-            if (componentsInChildren[i].name == "RootPanel")
+            if (childTransforms[i].name == "RootPanel")
             {
-                HeroUIHandle heroUIHandle = componentsInChildren[i].gameObject.AddComponent<HeroUIHandle>();
+                HeroUIHandle heroUIHandle = childTransforms[i].gameObject.AddComponent<HeroUIHandle>();
                 heroUIHandle.callback = cb;
                 heroUIHandle.id = cp.ID;
                 heroUIHandle.cortegeProperty = cp;
