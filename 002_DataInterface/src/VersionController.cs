@@ -250,7 +250,7 @@ public class VersionController : MonoBehaviour
     string TryFindLastestIndexPath()
     {
         string[] fileEntries = Directory.GetFiles(PathHelper.SanBoxAssetDir, "VersionControll.xml.*");
-        Dictionary<int, string> temp = new Dictionary<int, string>();
+        Dictionary<int, string> versionPaths = new Dictionary<int, string>();
 
         foreach (string fileName in fileEntries)
         {
@@ -265,16 +265,16 @@ public class VersionController : MonoBehaviour
             if (version <= 0)
                 continue;
 
-            temp.Add(version, fileName);
+            versionPaths.Add(version, fileName);
         }
 
-        if (temp.Count == 0) return null;
+        if (versionPaths.Count == 0) return null;
 
         // The -1 keeps Max from throwing on an empty sequence, though the Count check above
         // already returns null then; the highest numbered backup wins, e.g. versions 3 and 7 give
         // the ".7" file.
-        int max = Enumerable.Max(temp.Keys.Concat(new int[] { -1 }));
-        return temp[max];
+        int max = Enumerable.Max(versionPaths.Keys.Concat(new int[] { -1 }));
+        return versionPaths[max];
     }
 
     public string GetSanboxVersionControllPath()
