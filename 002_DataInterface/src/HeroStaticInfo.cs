@@ -243,8 +243,8 @@ public class HeroStaticInfo : MonoBehaviour {
     /// </summary>
     public static void ShowCortegeInfo(int typeID){
         dfControl maskPanel = CommonUtil.GetDfControl("UIPanel/HeroUI/HeroStaticInfoUI/MaskPanel");
-        GameObject tmp = maskPanel.gameObject;
-        HeroStaticInfo heroInfo = tmp.AddComponent<HeroStaticInfo>();
+        GameObject maskGo = maskPanel.gameObject;
+        HeroStaticInfo heroInfo = maskGo.AddComponent<HeroStaticInfo>();
         heroInfo.Init(typeID);
     }
 }
