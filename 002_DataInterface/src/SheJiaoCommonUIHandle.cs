@@ -262,21 +262,21 @@ class SheJiaoCommonUIHandle : MonoBehaviour
         long userId = menuPlayerID;
         if (GameData.relationList.ContainsKey(userId.ToString()) && Convert.ToInt32(GameData.relationList[userId.ToString()] as string) == 40)
         {
-            Dictionary<string, object> contestMsg = new Dictionary<string, object>()
+            Dictionary<string, object> removeMsg = new Dictionary<string, object>()
             {
                 {"request_type", (int)eMsgRequestType.eRequestRemoveFriend},
                 {"des_id", userId},
             };
-            Network.SendCommonMsg(eMsgEventID.eAskEditRelation, contestMsg);
+            Network.SendCommonMsg(eMsgEventID.eAskEditRelation, removeMsg);
             return;
         }
 
-        Dictionary<string, object> contestMsg1 = new Dictionary<string, object>()
+        Dictionary<string, object> addMsg = new Dictionary<string, object>()
         {
             {"request_type", (int)eMsgRequestType.eRequestAddFriend},
             {"des_id", userId},
         };
-        Network.SendCommonMsg(eMsgEventID.eAskEditRelation, contestMsg1);
+        Network.SendCommonMsg(eMsgEventID.eAskEditRelation, addMsg);
 
     }
 
@@ -288,21 +288,21 @@ class SheJiaoCommonUIHandle : MonoBehaviour
         long userId = menuPlayerID;
         if (GameData.relationList.ContainsKey(userId.ToString()) && Convert.ToInt32(GameData.relationList[userId.ToString()] as string) == 42)
         {
-            Dictionary<string, object> contestMsg = new Dictionary<string, object>()
+            Dictionary<string, object> removeMsg = new Dictionary<string, object>()
             {
                 {"request_type", (int)eMsgRequestType.eRequestRemoveBlack},
                 {"des_id", userId},
             };
-            Network.SendCommonMsg(eMsgEventID.eAskEditRelation, contestMsg);
+            Network.SendCommonMsg(eMsgEventID.eAskEditRelation, removeMsg);
             return;
         }
 
-        Dictionary<string, object> contestMsg1 = new Dictionary<string, object>()
+        Dictionary<string, object> addMsg = new Dictionary<string, object>()
         {
             {"request_type", (int)eMsgRequestType.eRequestAddBlack},
             {"des_id", userId},
         };
-        Network.SendCommonMsg(eMsgEventID.eAskEditRelation, contestMsg1);
+        Network.SendCommonMsg(eMsgEventID.eAskEditRelation, addMsg);
 
     }
 
