@@ -200,8 +200,8 @@ namespace DataInterface
                 int fieldIndex = System.Convert.ToInt32(items_content[0]);
                 if (!_dataList.ContainsKey(fieldIndex))
                 {
-                    Dictionary<int, object> tempData2 = new Dictionary<int, object>();
-                    _dataList.Add(fieldIndex, tempData2);
+                    Dictionary<int, object> newMainData = new Dictionary<int, object>();
+                    _dataList.Add(fieldIndex, newMainData);
                 }
 
                 Dictionary<int, object> data = new Dictionary<int, object>();
