@@ -115,8 +115,8 @@ public class SelectHero : MonoBehaviour
 
     public void ShowInfo(dfControl control, dfMouseEventArgs mouseEvent)
     {
-        heroSlot item = (heroSlot)control.Tag;
-        CommonUtil.ShowInfo(item.objectType, item.typeID);
+        heroSlot clickedSlot = (heroSlot)control.Tag;
+        CommonUtil.ShowInfo(clickedSlot.objectType, clickedSlot.typeID);
     }
 
     public void Select(dfControl control, dfMouseEventArgs mouseEvent)
