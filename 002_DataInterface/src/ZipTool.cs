@@ -65,13 +65,13 @@ public class ZipTool
         // Streams here are not in using blocks, so an exception leaves them open.
         FileStream inStream = new FileStream(file, FileMode.Open);
         FileStream outStream = new FileStream(Path.Combine(dir, "update"), FileMode.Create);
-        byte[] properties2 = new byte[5];
+        byte[] decoderProperties = new byte[5];
         // Reads exactly 5 property bytes and then 8 length bytes, mirroring the writer's header.
-        inStream.Read(properties2, 0, 5); //字节型属性信息
-        byte[] fileLengtha = new byte[8]; //Int64型的文件长度信息
-        inStream.Read(fileLengtha, 0, 8);
-        long fileLength = BitConverter.ToInt64(fileLengtha, 0);
-        coder.SetDecoderProperties(properties2);
+        inStream.Read(decoderProperties, 0, 5); //字节型属性信息
+        byte[] fileLengthBytes = new byte[8]; //Int64型的文件长度信息
+        inStream.Read(fileLengthBytes, 0, 8);
+        long fileLength = BitConverter.ToInt64(fileLengthBytes, 0);
+        coder.SetDecoderProperties(decoderProperties);
         // The stored length bounds the output, so trailing input beyond it is not decoded.
         coder.Code(inStream, outStream, inStream.Length, fileLength, null);
         outStream.Flush();
