@@ -161,10 +161,10 @@ public class FamilyPVP : MonoBehaviour
 		this.honorPrize = JSONConfigManager.GetArrayConfigData("safeguard_personal_honour_prize");
 		this.titleData = (JSONConfigManager.GetArrayConfigData("title_base_index_data")[1] as JArray);
 		this.familyTitle = JSONConfigManager.GetArrayConfigData("clan_honour_prize_data");
-		Dictionary<string, object> dictionary = GameScriptProxy.Instance.commonProxy.GetServiceData()[1] as Dictionary<string, object>;
+		Dictionary<string, object> vipServiceTable = GameScriptProxy.Instance.commonProxy.GetServiceData()[1] as Dictionary<string, object>;
 		// The daily buy limit comes from the service table for the player's VIP level, using entry
 		// 36.
-		this.maxBuyCount = ((dictionary[GameScriptProxy.Instance.commonProxy.GetRoleProperty().VipLevel.ToString()] as Dictionary<string, object>)[36.ToString()]).ToInt();
+		this.maxBuyCount = ((vipServiceTable[GameScriptProxy.Instance.commonProxy.GetRoleProperty().VipLevel.ToString()] as Dictionary<string, object>)[36.ToString()]).ToInt();
 		this.rootpanel = base.gameObject.GetComponent<dfControl>();
 		this.closeBtn = this.rootpanel.Find("CloseBtn");
 		this.closeBtn.Click += new MouseEventHandler(this.ClickClose);
@@ -196,14 +196,14 @@ public class FamilyPVP : MonoBehaviour
 		this.skifamilyHonor = (this.rootpanel.Find("SkifamilyHonor") as dfLabel);
 		this.recoverTime = (this.rootpanel.Find("RecoverTime") as dfLabel);
 		this.headIcon = (this.rootpanel.Find("HeadIcon") as dfSprite);
-		dfTextureSprite dfTextureSprite = this.rootpanel.Find("Texture") as dfTextureSprite;
-		dfTextureSprite.Texture = (GameScriptProxy.Instance.resourceProxy.LoadResource("Bkg/Texture/familyPVP") as Texture);
+		dfTextureSprite backgroundTexture = this.rootpanel.Find("Texture") as dfTextureSprite;
+		backgroundTexture.Texture = (GameScriptProxy.Instance.resourceProxy.LoadResource("Bkg/Texture/familyPVP") as Texture);
 		dfGUIManager manager = this.rootpanel.GetManager();
 		Vector2 screenSize = manager.GetScreenSize();
 		// Width is fixed at 1280 and height follows the screen aspect. Example: a 1920x1080 screen
 		// gives 1280x720.
-		dfTextureSprite.Size = new Vector2(1280f, 1280f * (screenSize.y / screenSize.x));
-		dfTextureSprite.gameObject.SetLocalPosition(new Vector3(0f, 0f, 10f));
+		backgroundTexture.Size = new Vector2(1280f, 1280f * (screenSize.y / screenSize.x));
+		backgroundTexture.gameObject.SetLocalPosition(new Vector3(0f, 0f, 10f));
 		this.myHonor = msg["cur_my_honour"].ToInt();
 		this.familyRank = (msg["clan_honour_top"] as Dictionary<string, object>);
 		this.rewardStatus = (msg["prize_token_list"] as Dictionary<string, object>);
@@ -224,29 +224,29 @@ public class FamilyPVP : MonoBehaviour
 			(this.rootpanel.Find("SkipHonor") as dfLabel).Text = FamilyPVP.skipHonour.ToString();
 		}
 		this.bossType = msg["boss_type"].ToInt();
-		long num = msg["boss_cur_hp"].ToLong();
-		GameObject gameObject;
-		HeroModel heroModel;
+		long bossCurHp = msg["boss_cur_hp"].ToLong();
+		GameObject bossObject;
+		HeroModel bossModel;
 		if (this.bossType == 2)
 		{
 			this.enemyName.Text = "family_pvp_enemy_name1";
-			heroModel = HeroModel.CreateByResourceID(6008);
-			gameObject = heroModel.gameObject;
-			this.rootpanel.Find("Model").gameObject.AddChild(gameObject);
+			bossModel = HeroModel.CreateByResourceID(6008);
+			bossObject = bossModel.gameObject;
+			this.rootpanel.Find("Model").gameObject.AddChild(bossObject);
 		}
 		else
 		{
 			this.enemyName.Text = "family_pvp_enemy_name1";
-			heroModel = HeroModel.CreateByResourceID(6007);
-			gameObject = heroModel.gameObject;
-			this.rootpanel.Find("Model").gameObject.AddChild(gameObject);
+			bossModel = HeroModel.CreateByResourceID(6007);
+			bossObject = bossModel.gameObject;
+			this.rootpanel.Find("Model").gameObject.AddChild(bossObject);
 		}
 		// A boss at zero HP plays its death animation and gets no click effect, so clickEffect
 		// stays null for the rest of this screen.
-		if (num == 0L)
+		if (bossCurHp == 0L)
 		{
 			this.bossDead = true;
-			heroModel.SetAnimatorTrigger(HashIDs.Instance.deadTrigger);
+			bossModel.SetAnimatorTrigger(HashIDs.Instance.deadTrigger);
 		}
 		else
 		{
@@ -255,31 +255,31 @@ public class FamilyPVP : MonoBehaviour
 			this.clickEffect.transform.localPosition = new Vector3(0f, 0f, 0f);
 			this.clickEffect.SetLayerRecursively("GUI");
 		}
-		gameObject.SetLayerRecursively("GUI");
-		gameObject.transform.localPosition = new Vector3(0f, -0.55f, 5f);
-		gameObject.transform.localRotation = Quaternion.Euler(new Vector3(10f, 175f, 0f));
-		gameObject.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
-		this.heroShadow = gameObject.FindGo("Shadow(Clone)");
+		bossObject.SetLayerRecursively("GUI");
+		bossObject.transform.localPosition = new Vector3(0f, -0.55f, 5f);
+		bossObject.transform.localRotation = Quaternion.Euler(new Vector3(10f, 175f, 0f));
+		bossObject.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
+		this.heroShadow = bossObject.FindGo("Shadow(Clone)");
 		this.enemyLevel.Text = msg["boss_level"].ToString();
 		this.enemyLife.Text = msg["boss_cur_hp"].ToString() + "/" + msg["boss_total_hp"].ToString();
 		// The fill is current HP divided by total HP; a total of 0 produces a non-finite fill.
 		this.enemyLifeBar.FillAmount = (float)msg["boss_cur_hp"].ToLong() / (float)msg["boss_total_hp"].ToLong();
 		this.titleID = -1;
-		int i = -1;
+		int nextTitleID = -1;
 		// familyTitle is walked in order, assuming ascending honour thresholds. titleID becomes
-		// the last threshold reached, and i becomes the first one not yet reached. Example:
+		// the last threshold reached, and nextTitleID becomes the first one not yet reached. Example:
 		// thresholds 100/300/600 and honour 350 give the second title as current and the third as
 		// next.
 		for (int j = 0; j < this.familyTitle.Count; j++)
 		{
-			JObject jObject = this.familyTitle[j] as JObject;
-			int num2 = Convert.ToInt32(jObject["honour"]);
-			if (this.familyHonor < num2)
+			JObject titleEntry = this.familyTitle[j] as JObject;
+			int titleHonour = Convert.ToInt32(titleEntry["honour"]);
+			if (this.familyHonor < titleHonour)
 			{
-				i = Convert.ToInt32(jObject["title_id"]);
+				nextTitleID = Convert.ToInt32(titleEntry["title_id"]);
 				break;
 			}
-			this.titleID = Convert.ToInt32(jObject["title_id"]);
+			this.titleID = Convert.ToInt32(titleEntry["title_id"]);
 		}
 		if (this.titleID == -1)
 		{
@@ -290,32 +290,32 @@ public class FamilyPVP : MonoBehaviour
 		{
 			for (int k = 0; k < this.titleData.Count; k++)
 			{
-				JObject jObject2 = this.titleData[k] as JObject;
-				int num3 = Convert.ToInt32(jObject2["title_id"]);
-				if (this.titleID == num3)
+				JObject titleRow = this.titleData[k] as JObject;
+				int rowTitleID = Convert.ToInt32(titleRow["title_id"]);
+				if (this.titleID == rowTitleID)
 				{
 					// icon_id % 10 - 1 indexes the eight-entry sprite table. Example: icon_id 13
 					// gives index 2. A last digit of 0 or 9 falls outside the table.
-					this.emblem.SpriteName = this.iconIDToSprite[Convert.ToInt32(jObject2["icon_id"]) % 10 - 1];
+					this.emblem.SpriteName = this.iconIDToSprite[Convert.ToInt32(titleRow["icon_id"]) % 10 - 1];
 					break;
 				}
 			}
 		}
-		if (i == -1)
+		if (nextTitleID == -1)
 		{
 			this.nextTitle.Text = "notavailable";
 			this.needHonor.Text = "notavailable";
 		}
 		else
 		{
-			this.nextTitle.Text = StrDict.GetStr("title_name_" + i);
+			this.nextTitle.Text = StrDict.GetStr("title_name_" + nextTitleID);
 			for (int l = 0; l < this.familyTitle.Count; l++)
 			{
-				JObject jObject3 = this.familyTitle[l] as JObject;
-				int num4 = Convert.ToInt32(jObject3["title_id"]);
-				if (i == num4)
+				JObject nextTitleEntry = this.familyTitle[l] as JObject;
+				int entryTitleID = Convert.ToInt32(nextTitleEntry["title_id"]);
+				if (nextTitleID == entryTitleID)
 				{
-					this.needHonor.Text = jObject3["honour"].ToString();
+					this.needHonor.Text = nextTitleEntry["honour"].ToString();
 					break;
 				}
 			}
@@ -324,8 +324,8 @@ public class FamilyPVP : MonoBehaviour
 		// family is not in the list, rankLabel keeps its prefab text.
 		for (int m = 0; m < this.familyRank.Count; m++)
 		{
-			Dictionary<string, object> dictionary2 = this.familyRank[(m + 1).ToString()] as Dictionary<string, object>;
-			if (FamilyPVP.myFamilyID == dictionary2["id"].ToLong())
+			Dictionary<string, object> rankFamily = this.familyRank[(m + 1).ToString()] as Dictionary<string, object>;
+			if (FamilyPVP.myFamilyID == rankFamily["id"].ToLong())
 			{
 				this.rankLabel.Text = StrDict.GetStr("family_pvp_rank_at") + (m + 1);
 			}
@@ -334,43 +334,43 @@ public class FamilyPVP : MonoBehaviour
 		// Seconds left until the next attack refill, on a 7200 s cycle. Example: server time 1000
 		// and last recovery 400 give 7200 - 600 = 6600 s. A result of zero or less restarts the
 		// full cycle.
-		long num7 = 7200L - (msg["cur_server_time"].ToLong() - msg["last_recovery_time"].ToLong());
-		if (num7 <= 0L)
+		long secondsToRefill = 7200L - (msg["cur_server_time"].ToLong() - msg["last_recovery_time"].ToLong());
+		if (secondsToRefill <= 0L)
 		{
-			num7 = 7200L;
+			secondsToRefill = 7200L;
 		}
-		base.StartCoroutine(this.chanceCountdown(num7));
+		base.StartCoroutine(this.chanceCountdown(secondsToRefill));
 		// A non-zero honour means a fight result is still waiting to be shown from the last visit.
 		// The statics are reset right after use so the popup appears only once.
 		if (FamilyPVP.lastFightHonour != 0)
 		{
-			dfControl dfControl = this.rootpanel.Find("bossAttackResult");
-			dfRichTextLabel dfRichTextLabel = dfControl.Find("damage") as dfRichTextLabel;
-			dfControl dfControl2 = dfControl.Find("sure");
+			dfControl attackResultPanel = this.rootpanel.Find("bossAttackResult");
+			dfRichTextLabel damageLabel = attackResultPanel.Find("damage") as dfRichTextLabel;
+			dfControl sureButton = attackResultPanel.Find("sure");
 			if (!FamilyPVP.isSkip)
 			{
-				dfRichTextLabel.Text = string.Format(StrDict.GetStr("family_pvp_honour_tip_with_time"), FamilyPVP.lastFightTime, FamilyPVP.lastFightHonour);
+				damageLabel.Text = string.Format(StrDict.GetStr("family_pvp_honour_tip_with_time"), FamilyPVP.lastFightTime, FamilyPVP.lastFightHonour);
 			}
 			else
 			{
-				dfRichTextLabel.Text = string.Format(StrDict.GetStr("family_pvp_honour_tip"), FamilyPVP.lastFightHonour);
+				damageLabel.Text = string.Format(StrDict.GetStr("family_pvp_honour_tip"), FamilyPVP.lastFightHonour);
 			}
-			dfControl2.Click += new MouseEventHandler(this.CloseDamagePanel);
-			dfRichTextLabel dfRichTextLabel2 = dfControl.Find("lucky") as dfRichTextLabel;
+			sureButton.Click += new MouseEventHandler(this.CloseDamagePanel);
+			dfRichTextLabel luckyLabel = attackResultPanel.Find("lucky") as dfRichTextLabel;
 			if (FamilyPVP.isLucky)
 			{
-				dfRichTextLabel2.Text = StrDict.GetStr("family_pvp_lukcy_tip");
-				dfRichTextLabel2.IsVisible = true;
+				luckyLabel.Text = StrDict.GetStr("family_pvp_lukcy_tip");
+				luckyLabel.IsVisible = true;
 			}
 			else
 			{
-				dfRichTextLabel2.IsVisible = false;
+				luckyLabel.IsVisible = false;
 			}
 			FamilyPVP.lastFightHonour = 0;
 			FamilyPVP.lastFightTime = 0;
 			FamilyPVP.isLucky = false;
 			FamilyPVP.isSkip = false;
-			dfControl.IsVisible = true;
+			attackResultPanel.IsVisible = true;
 			this.hideEffect();
 		}
 		// Unregister-then-register stops handlers piling up across rebuilds; OnDestroy removes
@@ -473,41 +473,41 @@ public class FamilyPVP : MonoBehaviour
 		{
 			this.hideEffect();
 			this.reportPanel = this.rootpanel.AddPrefab("UIPanel/Family/FamilyPVPreport");
-			dfControl dfControl = this.reportPanel.Find("TabContextPanel");
+			dfControl reportList = this.reportPanel.Find("TabContextPanel");
 			// Only report keys "0" to "119" are read; other keys are ignored. Entries with neither
 			// a lucky name nor a death time add no row.
 			for (int i = 0; i < 120; i++)
 			{
 				if (this.reportData.ContainsKey(i.ToString()))
 				{
-					Dictionary<string, object> dictionary = this.reportData[i.ToString()] as Dictionary<string, object>;
-					string text = string.Empty;
-					if (dictionary.ContainsKey("lucky_boy_name"))
+					Dictionary<string, object> reportEntry = this.reportData[i.ToString()] as Dictionary<string, object>;
+					string reportText = string.Empty;
+					if (reportEntry.ContainsKey("lucky_boy_name"))
 					{
-						text = text + "     " + dictionary["lucky_boy_name"].ToString() + StrDict.GetStr("family_pvp_lukcy_strike") + "<br>";
+						reportText = reportText + "     " + reportEntry["lucky_boy_name"].ToString() + StrDict.GetStr("family_pvp_lukcy_strike") + "<br>";
 					}
-					if (dictionary.ContainsKey("died_time"))
+					if (reportEntry.ContainsKey("died_time"))
 					{
-						DateTime dateTime = GameScriptProxy.Instance.commonProxy.timeStampToDateTime(dictionary["died_time"].ToString());
-						text = string.Concat(new string[]
+						DateTime diedTime = GameScriptProxy.Instance.commonProxy.timeStampToDateTime(reportEntry["died_time"].ToString());
+						reportText = string.Concat(new string[]
 						{
-							text,
+							reportText,
 							"     ",
-							dateTime.Hour.ToString(),
+							diedTime.Hour.ToString(),
 							":",
-							dateTime.Minute.ToString(),
+							diedTime.Minute.ToString(),
 							"   ",
 							StrDict.GetStr("family_pvp_boss_die"),
 							"<br>"
 						});
 					}
-					if (text.Length > 0)
+					if (reportText.Length > 0)
 					{
-						string text2 = "<p color=\"#ffcb7f\" style=\" margin: 25px;font-size:35\">" + StrDict.GetStr("family_pvp_log_enemy_name" + this.bossType.ToString()).Replace("{0}", i.ToString()) + "</p>";
-						text = text2 + text;
-						dfRichTextLabel dfRichTextLabel = dfControl.AddPrefab("UIPanel/Family/LogRichTextLabel") as dfRichTextLabel;
-						dfRichTextLabel.Size += new Vector2(-104f, 0f);
-						dfRichTextLabel.Text = text;
+						string headerText = "<p color=\"#ffcb7f\" style=\" margin: 25px;font-size:35\">" + StrDict.GetStr("family_pvp_log_enemy_name" + this.bossType.ToString()).Replace("{0}", i.ToString()) + "</p>";
+						reportText = headerText + reportText;
+						dfRichTextLabel reportLabel = reportList.AddPrefab("UIPanel/Family/LogRichTextLabel") as dfRichTextLabel;
+						reportLabel.Size += new Vector2(-104f, 0f);
+						reportLabel.Text = reportText;
 					}
 				}
 			}
@@ -530,12 +530,12 @@ public class FamilyPVP : MonoBehaviour
 		// not show the effects again, because the rank panel is still open on top.
 		this.fromRank = ((int)control.Tag == 1);
 		this.titlePanel = this.rootpanel.AddPrefab("UIPanel/Family/FamilyPVPshengwang");
-		dfLabel dfLabel = this.titlePanel.Find("title") as dfLabel;
-		dfLabel.Text = StrDict.GetStr("family_pvp_title_desc");
-		dfControl dfControl = this.titlePanel.Find("TabContextPanel");
+		dfLabel titleLabel = this.titlePanel.Find("title") as dfLabel;
+		titleLabel.Text = StrDict.GetStr("family_pvp_title_desc");
+		dfControl titleList = this.titlePanel.Find("TabContextPanel");
 		for (int i = 0; i < this.titleData.Count; i++)
 		{
-			this.AddTitleItem(dfControl, this.titleData[i] as JObject);
+			this.AddTitleItem(titleList, this.titleData[i] as JObject);
 		}
 		this.titleClose = this.titlePanel.Find("CloseButton");
 		this.titleClose.Click += new MouseEventHandler(this.ClickTitleClose);
@@ -543,17 +543,17 @@ public class FamilyPVP : MonoBehaviour
 
 	private void AddTitleItem(dfControl scrollPanel, JObject title)
 	{
-		dfControl dfControl = scrollPanel.AddPrefab("UIPanel/Family/onePVPshengwang");
-		dfLabel dfLabel = dfControl.Find("desc") as dfLabel;
-		dfSprite dfSprite = dfControl.Find("icon") as dfSprite;
-		dfSprite dfSprite2 = dfControl.Find("owned") as dfSprite;
+		dfControl titleItem = scrollPanel.AddPrefab("UIPanel/Family/onePVPshengwang");
+		dfLabel descLabel = titleItem.Find("desc") as dfLabel;
+		dfSprite iconSprite = titleItem.Find("icon") as dfSprite;
+		dfSprite ownedSprite = titleItem.Find("owned") as dfSprite;
 		// Uses the same icon_id mapping as the emblem in Init.
-		dfSprite.SpriteName = this.iconIDToSprite[Convert.ToInt32(title["icon_id"]) % 10 - 1];
+		iconSprite.SpriteName = this.iconIDToSprite[Convert.ToInt32(title["icon_id"]) % 10 - 1];
 		// The title's 1-based "index" selects the matching familyTitle row, which holds its honour
 		// threshold.
 		int index = Convert.ToInt32(title["index"]) - 1;
-		dfSprite2.IsVisible = (this.familyHonor >= Convert.ToInt32((this.familyTitle[index] as JObject)["honour"]));
-		dfLabel.Text = StrDict.GetStr("title_desc_" + title["title_id"]);
+		ownedSprite.IsVisible = (this.familyHonor >= Convert.ToInt32((this.familyTitle[index] as JObject)["honour"]));
+		descLabel.Text = StrDict.GetStr("title_desc_" + title["title_id"]);
 	}
 
 	public void ClickTitleClose(dfControl control, dfMouseEventArgs args)
@@ -570,10 +570,10 @@ public class FamilyPVP : MonoBehaviour
 	{
 		this.hideEffect();
 		this.rewardPanel = this.rootpanel.AddPrefab("UIPanel/Family/FamilyPVPreward");
-		dfControl dfControl = this.rewardPanel.Find("TabContextPanel");
+		dfControl rewardList = this.rewardPanel.Find("TabContextPanel");
 		for (int i = 0; i < this.honorPrize.Count; i++)
 		{
-			this.AddRewardItem(dfControl, this.honorPrize[i] as JObject, i + 1);
+			this.AddRewardItem(rewardList, this.honorPrize[i] as JObject, i + 1);
 		}
 		this.rewardClose = this.rewardPanel.Find("CloseButton");
 		this.rewardClose.Click += new MouseEventHandler(this.ClickRewardClose);
@@ -589,31 +589,31 @@ public class FamilyPVP : MonoBehaviour
 		{
 			return;
 		}
-		dfControl dfControl = scrollPanel.AddPrefab("UIPanel/Family/onePVPreward");
-		dfLabel dfLabel = dfControl.Find("Desc") as dfLabel;
-		dfLabel dfLabel2 = dfControl.Find("Progress") as dfLabel;
-		dfLabel dfLabel3 = dfControl.Find("IconNumber") as dfLabel;
-		dfSprite dfSprite = dfControl.Find("Icon") as dfSprite;
-		dfButton dfButton = dfControl.Find("GetReward") as dfButton;
-		int num = Convert.ToInt32(rewardData["honour"]);
-		JObject jObject = (rewardData["prize_list"] as JArray)[0] as JObject;
-		dfLabel.Text = StrDict.GetStr("family_pvp_honorprize_desc").Replace("{0}", num.ToString());
-		dfLabel2.Text = this.myHonor.ToString() + "/" + num.ToString();
-		dfLabel3.Text = jObject["attach_count"].ToString();
-		GameScriptProxy.Instance.commonProxy.SetIcon(dfSprite, Convert.ToInt32(jObject["object_type"]), Convert.ToInt32(jObject["attach_type"]), false);
-		if (this.myHonor >= num)
+		dfControl rewardItem = scrollPanel.AddPrefab("UIPanel/Family/onePVPreward");
+		dfLabel descLabel = rewardItem.Find("Desc") as dfLabel;
+		dfLabel progressLabel = rewardItem.Find("Progress") as dfLabel;
+		dfLabel iconNumberLabel = rewardItem.Find("IconNumber") as dfLabel;
+		dfSprite iconSprite = rewardItem.Find("Icon") as dfSprite;
+		dfButton getRewardButton = rewardItem.Find("GetReward") as dfButton;
+		int neededHonour = Convert.ToInt32(rewardData["honour"]);
+		JObject firstPrize = (rewardData["prize_list"] as JArray)[0] as JObject;
+		descLabel.Text = StrDict.GetStr("family_pvp_honorprize_desc").Replace("{0}", neededHonour.ToString());
+		progressLabel.Text = this.myHonor.ToString() + "/" + neededHonour.ToString();
+		iconNumberLabel.Text = firstPrize["attach_count"].ToString();
+		GameScriptProxy.Instance.commonProxy.SetIcon(iconSprite, Convert.ToInt32(firstPrize["object_type"]), Convert.ToInt32(firstPrize["attach_type"]), false);
+		if (this.myHonor >= neededHonour)
 		{
-			dfButton.Click += new MouseEventHandler(this.GetReward);
-			dfButton.Tag = dfControl;
-			dfControl.Tag = index;
-			dfButton.BackgroundSprite = "button1_3char";
-			dfButton.PressedSprite = "button1_3char_pressed";
-			dfButton.Text = "lingqu";
-			(dfControl as dfPanel).BackgroundSprite = "wupingkuangte";
+			getRewardButton.Click += new MouseEventHandler(this.GetReward);
+			getRewardButton.Tag = rewardItem;
+			rewardItem.Tag = index;
+			getRewardButton.BackgroundSprite = "button1_3char";
+			getRewardButton.PressedSprite = "button1_3char_pressed";
+			getRewardButton.Text = "lingqu";
+			(rewardItem as dfPanel).BackgroundSprite = "wupingkuangte";
 		}
 		else
 		{
-			dfButton.Click += new MouseEventHandler(this.ClickRewardClose);
+			getRewardButton.Click += new MouseEventHandler(this.ClickRewardClose);
 		}
 	}
 
@@ -622,16 +622,16 @@ public class FamilyPVP : MonoBehaviour
 		// The row is kept so it can be removed once the server confirms. A second claim sent
 		// before the reply would overwrite it.
 		this.requestRewardItem = (control.Tag as dfControl);
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["index"] = (int)(control.Tag as dfControl).Tag;
-		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardPrize, dictionary);
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["index"] = (int)(control.Tag as dfControl).Tag;
+		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardPrize, request);
 		GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
 	}
 
 	public void RecvRewardResult(Dictionary<string, object> msg)
 	{
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			GameScriptProxy.Instance.commonProxy.DisplayHint(StrDict.GetStr("family_pvp_reward_receive"), 255, 255, 255);
 			// Recording the claim in rewardStatus stops the row from being added again the next
@@ -659,23 +659,23 @@ public class FamilyPVP : MonoBehaviour
 		else
 		{
 			this.rankPanel = this.rootpanel.AddPrefab("UIPanel/Family/FamilyPVPRank");
-			dfLabel dfLabel = this.rankPanel.Find("FamilyTitle") as dfLabel;
+			dfLabel familyTitleLabel = this.rankPanel.Find("FamilyTitle") as dfLabel;
 			if (this.titleID == -1)
 			{
-				dfLabel.Text = "notavailable";
+				familyTitleLabel.Text = "notavailable";
 			}
 			else
 			{
-				dfLabel.Text = StrDict.GetStr("title_name_" + this.titleID);
+				familyTitleLabel.Text = StrDict.GetStr("title_name_" + this.titleID);
 			}
-			dfControl dfControl = this.rankPanel.Find("TitleDetail");
-			dfControl.Tag = 1;
-			dfControl.Click += new MouseEventHandler(this.ClickTitle);
-			dfControl dfControl2 = this.rankPanel.Find("TabContextPanel");
+			dfControl titleDetail = this.rankPanel.Find("TitleDetail");
+			titleDetail.Tag = 1;
+			titleDetail.Click += new MouseEventHandler(this.ClickTitle);
+			dfControl rankList = this.rankPanel.Find("TabContextPanel");
 			for (int i = 0; i < this.familyRank.Count; i++)
 			{
-				Dictionary<string, object> dictionary = this.familyRank[(i + 1).ToString()] as Dictionary<string, object>;
-				this.AddRankItem(dfControl2, dictionary, i + 1);
+				Dictionary<string, object> rankFamily = this.familyRank[(i + 1).ToString()] as Dictionary<string, object>;
+				this.AddRankItem(rankList, rankFamily, i + 1);
 			}
 			this.rankClose = this.rankPanel.Find("CloseButton");
 			this.rankClose.Click += new MouseEventHandler(this.ClickRankClose);
@@ -684,43 +684,43 @@ public class FamilyPVP : MonoBehaviour
 
 	private void AddRankItem(dfControl scrollPanel, Dictionary<string, object> familyData, int rank)
 	{
-		dfControl dfControl = scrollPanel.AddPrefab("UIPanel/Family/onePVPRank");
-		dfLabel dfLabel = dfControl.Find("FamilyName") as dfLabel;
-		dfLabel dfLabel2 = dfControl.Find("PresentHonor") as dfLabel;
-		dfLabel dfLabel3 = dfControl.Find("NeedHonor") as dfLabel;
-		dfSprite dfSprite = dfControl.Find("RankIcon") as dfSprite;
-		dfSprite dfSprite2 = dfControl.Find("FamilyIcon") as dfSprite;
-		dfLabel dfLabel4 = dfControl.Find("RankLabel") as dfLabel;
-		dfLabel.Text = familyData["name"].ToString();
-		dfLabel2.Text = familyData["honour"].ToString();
+		dfControl rankItem = scrollPanel.AddPrefab("UIPanel/Family/onePVPRank");
+		dfLabel familyNameLabel = rankItem.Find("FamilyName") as dfLabel;
+		dfLabel presentHonorLabel = rankItem.Find("PresentHonor") as dfLabel;
+		dfLabel needHonorLabel = rankItem.Find("NeedHonor") as dfLabel;
+		dfSprite rankIcon = rankItem.Find("RankIcon") as dfSprite;
+		dfSprite familyIcon = rankItem.Find("FamilyIcon") as dfSprite;
+		dfLabel rankNumberLabel = rankItem.Find("RankLabel") as dfLabel;
+		familyNameLabel.Text = familyData["name"].ToString();
+		presentHonorLabel.Text = familyData["honour"].ToString();
 		// Server icon values start at 0, while sprite names start at 1.
-		dfSprite2.SpriteName = "family_icon_" + (Convert.ToInt32(familyData["icon"]) + 1);
+		familyIcon.SpriteName = "family_icon_" + (Convert.ToInt32(familyData["icon"]) + 1);
 		// The top three use medal sprites and backgrounds; lower ranks show a numbered label
 		// instead.
 		if (rank <= 3)
 		{
-			dfSprite.SpriteName = "z-" + rank;
-			dfLabel4.IsVisible = false;
-			(dfControl as dfPanel).BackgroundSprite = "rank_back_" + rank;
+			rankIcon.SpriteName = "z-" + rank;
+			rankNumberLabel.IsVisible = false;
+			(rankItem as dfPanel).BackgroundSprite = "rank_back_" + rank;
 		}
 		else
 		{
-			dfSprite.SpriteName = string.Empty;
-			dfLabel4.Text = StrDict.GetStr("loulan_enemy_rank").Replace("{0}", rank.ToString());
-			dfLabel4.IsVisible = true;
-			(dfControl as dfPanel).BackgroundSprite = "rank_back_normal";
+			rankIcon.SpriteName = string.Empty;
+			rankNumberLabel.Text = StrDict.GetStr("loulan_enemy_rank").Replace("{0}", rank.ToString());
+			rankNumberLabel.IsVisible = true;
+			(rankItem as dfPanel).BackgroundSprite = "rank_back_normal";
 		}
-		dfLabel3.Text = StrDict.GetStr("notavailable");
-		int num = familyData["honour"].ToInt();
+		needHonorLabel.Text = StrDict.GetStr("notavailable");
+		int familyHonour = familyData["honour"].ToInt();
 		// Shows the honour still needed to reach the first threshold above the family's current
 		// honour. If every threshold is already reached, it stays "notavailable".
 		for (int i = 0; i < this.familyTitle.Count; i++)
 		{
-			JObject jObject = this.familyTitle[i] as JObject;
-			int num2 = Convert.ToInt32(jObject["honour"]);
-			if (num < num2)
+			JObject titleEntry = this.familyTitle[i] as JObject;
+			int titleHonour = Convert.ToInt32(titleEntry["honour"]);
+			if (familyHonour < titleHonour)
 			{
-				dfLabel3.Text = (num2 - num).ToString();
+				needHonorLabel.Text = (titleHonour - familyHonour).ToString();
 				break;
 			}
 		}
@@ -758,9 +758,9 @@ public class FamilyPVP : MonoBehaviour
 
 	private void confirmBuy()
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["flag"] = 1;
-		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardBuyCount, dictionary);
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["flag"] = 1;
+		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardBuyCount, request);
 		GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
 	}
 
@@ -768,8 +768,8 @@ public class FamilyPVP : MonoBehaviour
 	{
 		// Counts are raised locally only on success. The effects are shown again either way,
 		// because the confirm step hid them.
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			GameScriptProxy.Instance.commonProxy.DisplayHint(StrDict.GetStr("sangumaolu_buy_success_tip"), 255, 255, 255);
 			this.attackCount++;
@@ -804,9 +804,9 @@ public class FamilyPVP : MonoBehaviour
 	/// </summary>
 	private void confirmAttack()
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["flag"] = 1;
-		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardAttack, dictionary);
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["flag"] = 1;
+		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardAttack, request);
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.familyGuardAttack, new MsgHandler.MsgEventHandler(this.RecvAttackResult));
 		MsgHandler.RegistRequestFun(eMsgRequestType.familyGuardAttack, new MsgHandler.MsgEventHandler(this.RecvAttackResult));
 		GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
@@ -820,8 +820,8 @@ public class FamilyPVP : MonoBehaviour
 	{
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.familyGuardAttack, new MsgHandler.MsgEventHandler(this.RecvAttackResult));
 		GameScriptProxy.Instance.commonProxy.WaitStop(false);
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			GameScriptProxy.Instance.fightCallBackProxy.SetFightEndCallBackEx(new FightEndCallBackEx(this.AttackFightEndCallBackEx));
 			GameScriptProxy.Instance.fightCallBackProxy.SetFightEndCallBack(new FightEndCallBack(this.AttackFightEndCallBack));
@@ -869,8 +869,8 @@ public class FamilyPVP : MonoBehaviour
 	private static void ConfirmFightResult(Dictionary<string, object> msg)
 	{
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.familyGuardAttackResult, new MsgHandler.MsgEventHandler(FamilyPVP.ConfirmFightResult));
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			FamilyPVP.lastFightHonour = msg["honour"].ToInt();
 			FamilyPVP.isLucky = msg["is_lucky"].ToBool();
@@ -884,13 +884,13 @@ public class FamilyPVP : MonoBehaviour
 	public static void RecvInitResult(Dictionary<string, object> msg)
 	{
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.familyGuardInfo, new MsgHandler.MsgEventHandler(FamilyPVP.RecvInitResult));
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			FamilyPVP.viewGo = GameScriptProxy.Instance.commonProxy.CreateView("UIPanel/Family/FamilyPVPView");
 			FamilyPVP.viewGo.SetLocalPosition(new Vector3(0f, 0f, 0f));
-			GameObject gameObject = FamilyPVP.viewGo.FindGo("RootPanel");
-			FamilyPVP familyPVP = gameObject.AddComponent<FamilyPVP>();
+			GameObject rootPanelObject = FamilyPVP.viewGo.FindGo("RootPanel");
+			FamilyPVP familyPVP = rootPanelObject.AddComponent<FamilyPVP>();
 			familyPVP.Init(msg);
 		}
 		GameScriptProxy.Instance.commonProxy.WaitStop(false);
@@ -899,9 +899,9 @@ public class FamilyPVP : MonoBehaviour
 	public static void Create(bool fightEnd = false)
 	{
 		FamilyPVP.fromFightEnd = fightEnd;
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["flag"] = 1;
-		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardInfo, dictionary);
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["flag"] = 1;
+		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsFamilyGuardInfo, request);
 		// Unregistering before registering keeps a single handler even if Create is called again
 		// before the first reply arrives.
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.familyGuardInfo, new MsgHandler.MsgEventHandler(FamilyPVP.RecvInitResult));
