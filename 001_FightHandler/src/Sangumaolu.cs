@@ -151,17 +151,17 @@ public class Sangumaolu : MonoBehaviour
 
 	private void Init(Dictionary<string, object> msg)
 	{
-		Dictionary<string, object> dictionary = GameScriptProxy.Instance.gameDataProxy.ServiceData()[1] as Dictionary<string, object>;
+		Dictionary<string, object> serviceData = GameScriptProxy.Instance.gameDataProxy.ServiceData()[1] as Dictionary<string, object>;
 		// The loop runs from the highest entry down, so when several levels share the same value
 		// in field 32, the lowest level wins. Only values 1..3 are kept, one for each purchase
 		// index.
-		for (int num = dictionary.Count - 1; num >= 0; num--)
+		for (int vipLevel = serviceData.Count - 1; vipLevel >= 0; vipLevel--)
 		{
-			Dictionary<string, object> dictionary2 = dictionary[num.ToString()] as Dictionary<string, object>;
-			int num2 = Convert.ToInt32(dictionary2[32.ToString()]);
-			if (num2 <= vipLevelList.Length && num2 > 0)
+			Dictionary<string, object> levelService = serviceData[vipLevel.ToString()] as Dictionary<string, object>;
+			int buyCountAllowed = Convert.ToInt32(levelService[32.ToString()]);
+			if (buyCountAllowed <= vipLevelList.Length && buyCountAllowed > 0)
 			{
-				vipLevelList[num2 - 1] = num;
+				vipLevelList[buyCountAllowed - 1] = vipLevel;
 			}
 		}
 		todayBuyTime = msg["today_already_buy_count"].ToInt();
@@ -199,16 +199,16 @@ public class Sangumaolu : MonoBehaviour
 		heroBubble = rootpanel.Find("heroBubble");
 		heroBubbleText = (rootpanel.Find("heroBubbleText") as dfLabel);
 		countdown = (rootpanel.Find("countdown") as dfLabel);
-		dfControl dfControl = rootpanel.Find("bubble");
-		GameObject gameObject = HeroModel.CreateByResourceID(4004).gameObject;
-		dfControl.gameObject.AddChild(gameObject);
-		Vector2 screenSize = dfControl.GetManager().GetScreenSize();
+		dfControl bubble = rootpanel.Find("bubble");
+		GameObject narratorObject = HeroModel.CreateByResourceID(4004).gameObject;
+		bubble.gameObject.AddChild(narratorObject);
+		Vector2 screenSize = bubble.GetManager().GetScreenSize();
 		// Moves the narrator left on screens narrower than 16:9. 0.44444442 is 16/9 − 4/3, so a
 		// 4:3 screen shifts by the full 0.4 units.
-		gameObject.transform.localPosition = NarratorPostion - new Vector3((16f / 9f - screenSize.x / screenSize.y) / 0.44444442f * 0.4f, 0f, 0f);
-		gameObject.transform.localRotation = Quaternion.Euler(NarratorRotation);
-		gameObject.transform.localScale = NarratorScale;
-		(dfControl.Find("bubbleText") as dfLabel).Text = StrDict.GetStr("sangumaolu_narrator_tip");
+		narratorObject.transform.localPosition = NarratorPostion - new Vector3((16f / 9f - screenSize.x / screenSize.y) / 0.44444442f * 0.4f, 0f, 0f);
+		narratorObject.transform.localRotation = Quaternion.Euler(NarratorRotation);
+		narratorObject.transform.localScale = NarratorScale;
+		(bubble.Find("bubbleText") as dfLabel).Text = StrDict.GetStr("sangumaolu_narrator_tip");
 		(rootpanel.Find("timeLeftTitle") as dfLabel).Text = StrDict.GetStr("left_fight_times");
 		(rootpanel.Find("countdownTitle") as dfLabel).Text = StrDict.GetStr("sangumaolu_countdown");
 		// These handlers are removed in OnDestroy; they must stay paired so that a closed view
@@ -336,7 +336,7 @@ public class Sangumaolu : MonoBehaviour
 			RenderSettings.fogStartDistance = 0f;
 			RenderSettings.fogEndDistance = 1000f;
 		}
-		int roleProperty = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(27);
+		int soulCount = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(27);
 		soulNeed = 0;
 		if (status == Sangumaolu.visitStatus.heroSelected)
 		{
@@ -353,7 +353,7 @@ public class Sangumaolu : MonoBehaviour
 			}
 		}
 		soulLeft.Text = soulNeed.ToString();
-		if (roleProperty < soulNeed)
+		if (soulCount < soulNeed)
 		{
 			soulLeft.Color = new Color32(byte.MaxValue, 55, 21, byte.MaxValue);
 		}
@@ -387,8 +387,8 @@ public class Sangumaolu : MonoBehaviour
 				GameScriptProxy.Instance.commonProxy.DisplayHint(StrDict.GetStr("sangumaolu_no_available_time"), byte.MaxValue, byte.MaxValue, byte.MaxValue);
 				break;
 			}
-			int roleProperty = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(27);
-			if (roleProperty < soulNeed)
+			int soulCount = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(27);
+			if (soulCount < soulNeed)
 			{
 				GameScriptProxy.Instance.commonProxy.DisplayHint(StrDict.GetStr("notenoughjianghun"), byte.MaxValue, byte.MaxValue, byte.MaxValue);
 			}
@@ -401,12 +401,12 @@ public class Sangumaolu : MonoBehaviour
 		}
 		case Sangumaolu.visitStatus.finished:
 		{
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			Dictionary<string, object> request = new Dictionary<string, object>();
 			// Type 2 claims the reward and type 1 (confirmStart) starts the visit; RecvVisitResult
 			// branches on the same field.
-			dictionary["type"] = 2;
-			dictionary["type_id"] = selectedHero;
-			GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluVisit, dictionary);
+			request["type"] = 2;
+			request["type_id"] = selectedHero;
+			GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluVisit, request);
 			GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
 			break;
 		}
@@ -415,10 +415,10 @@ public class Sangumaolu : MonoBehaviour
 
 	private void confirmStart()
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["type"] = 1;
-		dictionary["type_id"] = selectedHero;
-		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluVisit, dictionary);
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["type"] = 1;
+		request["type_id"] = selectedHero;
+		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluVisit, request);
 		GameScriptProxy.Instance.commonProxy.WaitStart(20, "wait_server_tip_default");
 	}
 
@@ -436,24 +436,24 @@ public class Sangumaolu : MonoBehaviour
 		}
 		else
 		{
-			int roleProperty = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(10);
-			int num = vipLevelList[todayBuyTime];
-			int num2 = goldCostList[todayBuyTime];
-			if (roleProperty < num)
+			int vipLevel = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(10);
+			int requiredVipLevel = vipLevelList[todayBuyTime];
+			int goldCost = goldCostList[todayBuyTime];
+			if (vipLevel < requiredVipLevel)
 			{
-				GameScriptProxy.Instance.commonProxy.DisplayHint(GameScriptProxy.Instance.commonProxy.Strcat(StrDict.GetStr("sangumaolu_buy_limit_vip"), num.ToString()), byte.MaxValue, byte.MaxValue, byte.MaxValue);
+				GameScriptProxy.Instance.commonProxy.DisplayHint(GameScriptProxy.Instance.commonProxy.Strcat(StrDict.GetStr("sangumaolu_buy_limit_vip"), requiredVipLevel.ToString()), byte.MaxValue, byte.MaxValue, byte.MaxValue);
 			}
 			else
 			{
-				int roleProperty2 = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(8);
-				if (roleProperty2 < num2)
+				int gold = GameScriptProxy.Instance.gameDataProxy.GetRoleProperty(8);
+				if (gold < goldCost)
 				{
 					GameScriptProxy.Instance.commonProxy.ShowChargeTip();
 				}
 				else
 				{
 					GameScriptProxy.Instance.commonProxy.SetClickOK(confirmBuy);
-					GameScriptProxy.Instance.commonProxy.ShowMessageBox("sangumaolu_buy_limit_confirm_tip", "tip_title", string.Empty, string.Empty, 2, 2, num2);
+					GameScriptProxy.Instance.commonProxy.ShowMessageBox("sangumaolu_buy_limit_confirm_tip", "tip_title", string.Empty, string.Empty, 2, 2, goldCost);
 				}
 			}
 		}
@@ -461,15 +461,15 @@ public class Sangumaolu : MonoBehaviour
 
 	private void confirmBuy()
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["flag"] = 1;
-		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluBuy, dictionary);
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["flag"] = 1;
+		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluBuy, request);
 	}
 
 	public void RecvBuyResult(Dictionary<string, object> msg)
 	{
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			availableTime = msg["can_count"].ToInt();
 			todayBuyTime = msg["today_already_buy_count"].ToInt();
@@ -483,11 +483,11 @@ public class Sangumaolu : MonoBehaviour
 		// The wait is stopped before the response code is checked, so a failure also clears the
 		// spinner.
 		GameScriptProxy.Instance.commonProxy.WaitStop(false);
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
-			int num2 = msg["type"].ToInt();
-			if (num2 == 1)
+			int visitType = msg["type"].ToInt();
+			if (visitType == 1)
 			{
 				UpdateData(msg);
 				status = Sangumaolu.visitStatus.onGoing;
@@ -495,27 +495,27 @@ public class Sangumaolu : MonoBehaviour
 			else
 			{
 				status = Sangumaolu.visitStatus.empty;
-				List<PrizeTable> list = new List<PrizeTable>();
-				PrizeTable prizeTable = new PrizeTable();
-				prizeTable.objectType = 10;
-				prizeTable.attachType = selectedHero;
-				prizeTable.attachCount = msg["debris_count"].ToInt();
-				list.Add(prizeTable);
-				PrizeTable prizeTable2 = new PrizeTable();
-				prizeTable2.objectType = 5;
-				prizeTable2.attachType = msg["item_type_id"].ToInt();
-				prizeTable2.attachCount = msg["item_count"].ToInt();
-				list.Add(prizeTable2);
-				PrizeTable prizeTable3 = new PrizeTable();
-				prizeTable3.objectType = 12;
-				prizeTable3.attachCount = msg["silver_count"].ToInt();
-				list.Add(prizeTable3);
-				GameScriptProxy.Instance.commonProxy.DisplayPrize(rootpanel.gameObject, list, StrDict.GetStr("sangumaolu_reward_title"));
+				List<PrizeTable> prizes = new List<PrizeTable>();
+				PrizeTable debrisPrize = new PrizeTable();
+				debrisPrize.objectType = 10;
+				debrisPrize.attachType = selectedHero;
+				debrisPrize.attachCount = msg["debris_count"].ToInt();
+				prizes.Add(debrisPrize);
+				PrizeTable itemPrize = new PrizeTable();
+				itemPrize.objectType = 5;
+				itemPrize.attachType = msg["item_type_id"].ToInt();
+				itemPrize.attachCount = msg["item_count"].ToInt();
+				prizes.Add(itemPrize);
+				PrizeTable silverPrize = new PrizeTable();
+				silverPrize.objectType = 12;
+				silverPrize.attachCount = msg["silver_count"].ToInt();
+				prizes.Add(silverPrize);
+				GameScriptProxy.Instance.commonProxy.DisplayPrize(rootpanel.gameObject, prizes, StrDict.GetStr("sangumaolu_reward_title"));
 			}
 			Refresh();
 			// The trigger is set after Refresh because Refresh rebuilds heroModel through
 			// displayHeroModel.
-			if (num2 == 1)
+			if (visitType == 1)
 			{
 				heroModel.CurrentAnimator.SetTrigger(HashIDs.Instance.attackTrigger);
 			}
@@ -586,11 +586,11 @@ public class Sangumaolu : MonoBehaviour
 			heroName.Text = StrDict.GetObjectName(4, selectedHero);
 			if (status != Sangumaolu.visitStatus.heroSelected)
 			{
-				GameObject gameObject = GameObjectExtensions.Create("Effect/choujiang/Scene_Cj_1_3");
-				heroObject.AddChild(gameObject);
-				gameObject.transform.localPosition = FootEffectPosition;
-				gameObject.transform.localRotation = Quaternion.Euler(FootEffectRotation);
-				gameObject.transform.localScale = FootEffectScale;
+				GameObject footEffect = GameObjectExtensions.Create("Effect/choujiang/Scene_Cj_1_3");
+				heroObject.AddChild(footEffect);
+				footEffect.transform.localPosition = FootEffectPosition;
+				footEffect.transform.localRotation = Quaternion.Euler(FootEffectRotation);
+				footEffect.transform.localScale = FootEffectScale;
 			}
 		}
 	}
@@ -601,8 +601,8 @@ public class Sangumaolu : MonoBehaviour
 		selectPanel = (rootpanel.AddPrefabWithPosition("UIPanel/MainUI/MAIN_ShowTypeRootPanel", new Vector3(0f, 0f, 0f)) as dfControl);
 		(selectPanel.Find("TitleFrgSprite") as dfLabel).Text = StrDict.GetStr("select_cortege");
 		(selectPanel.Find("TipLabel") as dfLabel).Text = StrDict.GetStr("sangumaolu_select_hero_tip");
-		dfControl dfControl = selectPanel.Find("CloseButton");
-		dfControl.Click += ClickCloseSelect;
+		dfControl closeButton = selectPanel.Find("CloseButton");
+		closeButton.Click += ClickCloseSelect;
 		scrollPanel = rootpanel.Find("ShowTypeScrollPanel");
 		List<CortegeProperty> cortegeListOrder = GameScriptProxy.Instance.gameDataProxy.CortegeListOrder;
 		for (int i = 0; i < cortegeListOrder.Count; i++)
@@ -612,15 +612,15 @@ public class Sangumaolu : MonoBehaviour
 			// role's own cortege, and each typeID appears once.
 			if (cortegeProperty.AdvanceLevel >= 4 && cortegeProperty.Config.quality == 1 && cortegeProperty.ID != GameScriptProxy.Instance.gameDataProxy.RoleCortegeId && !availableHeroList.Contains(cortegeProperty.typeID))
 			{
-				dfControl dfControl2 = scrollPanel.AddPrefab("UIPanel/MainUI/MAIN_ShowTypeScrollItem");
-				dfSprite iconSprite = dfControl2.Find("IconSprite") as dfSprite;
+				dfControl heroItem = scrollPanel.AddPrefab("UIPanel/MainUI/MAIN_ShowTypeScrollItem");
+				dfSprite iconSprite = heroItem.Find("IconSprite") as dfSprite;
 				GameScriptProxy.Instance.commonProxy.SetIcon(iconSprite, 4, cortegeProperty.typeID, false);
-				dfControl2.Click += ClickItem;
-				dfControl2.Tag = cortegeProperty.typeID;
+				heroItem.Click += ClickItem;
+				heroItem.Tag = cortegeProperty.typeID;
 				availableHeroList.Add(cortegeProperty.typeID);
 				if (status == Sangumaolu.visitStatus.empty || cortegeProperty.typeID != selectedHero)
 				{
-					dfControl2.Find("SplashSprite").IsVisible = false;
+					heroItem.Find("SplashSprite").IsVisible = false;
 				}
 			}
 		}
@@ -630,8 +630,8 @@ public class Sangumaolu : MonoBehaviour
 	{
 		// Unregisters itself at once, so the init reply is handled one time for each Create call.
 		MsgHandler.UnRegistRequestFun(eMsgRequestType.sangumaoluData, RecvInitResult);
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			// viewGo is static and is reassigned each time the view opens; displayHeroModel
 			// parents heroes to it.
@@ -643,11 +643,11 @@ public class Sangumaolu : MonoBehaviour
 
 	public static void Create()
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["flag"] = 1;
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["flag"] = 1;
 		// The request is sent before the handler is registered, so this relies on the reply being
 		// dispatched later.
-		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluData, dictionary);
+		GameScriptProxy.Instance.netProxy.SendCommonMsg(eMsgEventID.gsSangumaoluData, request);
 		MsgHandler.RegistRequestFun(eMsgRequestType.sangumaoluData, RecvInitResult);
 	}
 }
