@@ -96,9 +96,9 @@ internal class TuJianEquipmentUIHandle : MonoBehaviour
         TabstripCortege.SelectedIndexChanged -= CortegeChanged;
         RightBtn.MouseUp -= TujianArrow;
         LeftBtn.MouseUp -= TujianArrow;
-        foreach (dfControl value in bindingControlItem)
+        foreach (dfControl boundControl in bindingControlItem)
         {
-            value.Click -= ShowInfo;
+            boundControl.Click -= ShowInfo;
         }
     }
 
@@ -227,48 +227,48 @@ internal class TuJianEquipmentUIHandle : MonoBehaviour
         {
             JArray jAry = arrayConfigData[i] as JArray;
             pageIndex++;
-            dfControl dfControl = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
-            dfControl dfControl2 = dfControl.Find("TuJianHeroDesSlot1");
+            dfControl pagePanel = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
+            dfControl firstSlot = pagePanel.Find("TuJianHeroDesSlot1");
             // The tab index is i - 1.
             PageEquipment.Add(i - 1);
             EquipmentPage.Add(pageIndex);
             if (i == 1)
             {
-                (dfControl2.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "zhuangbei";
+                (firstSlot.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "zhuangbei";
             }
             else
             {
-                (dfControl2.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "fabao";
+                (firstSlot.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "fabao";
             }
-            dfControl2.SetVisible(true);
-            dfControl2.Find("Sliced Sprite").IsVisible = false;
+            firstSlot.SetVisible(true);
+            firstSlot.Find("Sliced Sprite").IsVisible = false;
             // Slot 1 of this page is already taken by the category picture.
-            int num = 1;
-            PageControls.Add(dfControl);
+            int slotNumber = 1;
+            PageControls.Add(pagePanel);
             preLoad.Add(pageIndex, false);
             for (int j = 0; j < jAry.Count; j++)
             {
-                num++;
+                slotNumber++;
                 // The 18th, 36th, ... item starts a new page. 19 % 18 = 1, so that item takes slot
                 // 1 and later pages hold 18 items. The category gets Count / 18 + 1 pages; for
                 // example, 40 items give 3 pages.
-                if (num > 18)
+                if (slotNumber > 18)
                 {
                     pageIndex++;
-                    dfControl = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
-                    dfControl2 = dfControl.Find("TuJianHeroDesSlot1");
+                    pagePanel = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
+                    firstSlot = pagePanel.Find("TuJianHeroDesSlot1");
                     if (i == 1)
                     {
-                        (dfControl2.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "zhuangbei";
+                        (firstSlot.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "zhuangbei";
                     }
                     else
                     {
-                        (dfControl2.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "fabao";
+                        (firstSlot.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = "fabao";
                     }
-                    dfControl2.SetVisible(true);
-                    num %= 18;
+                    firstSlot.SetVisible(true);
+                    slotNumber %= 18;
                     PageEquipment.Add(i - 1);
-                    PageControls.Add(dfControl);
+                    PageControls.Add(pagePanel);
                     preLoad.Add(pageIndex, false);
                 }
             }
@@ -283,23 +283,23 @@ internal class TuJianEquipmentUIHandle : MonoBehaviour
         {
             return;
         }
-        int num = 0;
+        int entryBase = 0;
         // Pages 0 to Count / 18 belong to equipment, as InitSlot builds them, and later pages
-        // belong to talismans. num is 18 times the page's offset within its category. For example,
-        // with 40 equipment items, page 3 is the first talisman page and its num is 0.
+        // belong to talismans. entryBase is 18 times the page's offset within its category. For example,
+        // with 40 equipment items, page 3 is the first talisman page and its entryBase is 0.
         if (page < euipmentList.Count / 18 + 1)
         {
-            num = 18 * page;
+            entryBase = 18 * page;
         }
         else
         {
-            num = 18 * (page - euipmentList.Count / 18 - 1);
+            entryBase = 18 * (page - euipmentList.Count / 18 - 1);
         }
         preLoad[page] = true;
         for (int i = 1; i <= 18; i++)
         {
-            int num2 = 0;
-            // Slot i shows list entry num + i - 2. On a category's first page, slot 1 holds the
+            int itemID = 0;
+            // Slot i shows list entry entryBase + i - 2. On a category's first page, slot 1 holds the
             // picture and is skipped, so slots 2..18 show entries 0..16. A later page at offset k
             // shows entries 18k - 1 to 18k + 16.
             if ((page == 0 || page == euipmentList.Count / 18 + 1) && i == 1)
@@ -309,52 +309,52 @@ internal class TuJianEquipmentUIHandle : MonoBehaviour
             if (page < euipmentList.Count / 18 + 1)
             {
                 // Once the list runs out, the remaining slots are left as the prefab has them.
-                if (euipmentList.Count <= num + i - 2)
+                if (euipmentList.Count <= entryBase + i - 2)
                 {
                     break;
                 }
-                num2 = Convert.ToInt32(euipmentList[num + i - 2]);
+                itemID = Convert.ToInt32(euipmentList[entryBase + i - 2]);
             }
             else
             {
-                if (tailsmanList.Count <= num + i - 2)
+                if (tailsmanList.Count <= entryBase + i - 2)
                 {
                     break;
                 }
-                num2 = Convert.ToInt32(tailsmanList[num + i - 2]);
+                itemID = Convert.ToInt32(tailsmanList[entryBase + i - 2]);
             }
-            dfControl dfControl = PageControls[page].Find(string.Format("TuJianHeroDesSlot{0}", i));
-            dfControl.SetVisible(true);
-            dfSprite dfSprite = dfControl.Find(string.Format("TuJianHeroDesSlotPic{0}", i)) as dfSprite;
-            dfLabel dfLabel = dfControl.Find(string.Format("TuJianHeroDesSlotLabel{0}", i)) as dfLabel;
+            dfControl slot = PageControls[page].Find(string.Format("TuJianHeroDesSlot{0}", i));
+            slot.SetVisible(true);
+            dfSprite slotPic = slot.Find(string.Format("TuJianHeroDesSlotPic{0}", i)) as dfSprite;
+            dfLabel slotLabel = slot.Find(string.Format("TuJianHeroDesSlotLabel{0}", i)) as dfLabel;
             // An id listed in protect_id_list with a false value is hidden. It shows only a
             // quality placeholder and gets no click handler and no greying.
-            if (protectData.ContainsKey(num2.ToString()) && !protectData[num2.ToString()].ToBool())
+            if (protectData.ContainsKey(itemID.ToString()) && !protectData[itemID.ToString()].ToBool())
             {
-                int quality = ItemProperty.GetItemConfig(num2).quality;
-                dfSprite.SpriteName = qualityToSprite[quality];
+                int quality = ItemProperty.GetItemConfig(itemID).quality;
+                slotPic.SpriteName = qualityToSprite[quality];
             }
             else
             {
                 // Tag carries the item id for ShowInfo. bindingControlItem records every control
                 // that subscribed.
-                dfControl.Tag = num2;
-                dfControl.Click += ShowInfo;
-                bindingControlItem.Add(dfControl);
+                slot.Tag = itemID;
+                slot.Click += ShowInfo;
+                bindingControlItem.Add(slot);
                 // An item counts as owned if it is in either dictionary, whichever page it appears
                 // on.
-                if (!euipmentData.ContainsKey(num2.ToString()) && !talismanData.ContainsKey(num2.ToString()))
+                if (!euipmentData.ContainsKey(itemID.ToString()) && !talismanData.ContainsKey(itemID.ToString()))
                 {
-                    dfSprite.IsGray = true;
+                    slotPic.IsGray = true;
                 }
                 else
                 {
-                    dfSprite.IsGray = false;
+                    slotPic.IsGray = false;
                 }
-                CommonUtil.SetIcon(dfSprite, 5, num2);
+                CommonUtil.SetIcon(slotPic, 5, itemID);
             }
             // The name label is set for hidden items too.
-            dfLabel.Text = CommonUtil.GetObjectName(5, num2);
+            slotLabel.Text = CommonUtil.GetObjectName(5, itemID);
         }
     }
 
