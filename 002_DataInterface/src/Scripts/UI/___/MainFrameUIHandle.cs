@@ -47,11 +47,11 @@ using UnityEngine;
 
 		public void InitPlayerProperty2()
 		{
-			dfControl component = base.gameObject.GetComponent<dfControl>();
-			dfControl dfControl = component.AddPrefab("UIPanel/MainUI/player_property2");
-			dfControl dfControl2 = component.AddPrefab("UIPanel/MainUI/player_wealth");
-			dfControl.RelativePosition = new Vector2(5f, 2f);
-			dfControl2.RelativePosition = new Vector2(373f, -5f);
+			dfControl rootControl = base.gameObject.GetComponent<dfControl>();
+			dfControl propertyPanel = rootControl.AddPrefab("UIPanel/MainUI/player_property2");
+			dfControl wealthPanel = rootControl.AddPrefab("UIPanel/MainUI/player_wealth");
+			propertyPanel.RelativePosition = new Vector2(5f, 2f);
+			wealthPanel.RelativePosition = new Vector2(373f, -5f);
 			// Keys are the names used by this class; values are child control names searched under
 			// this object. Find may return null for a name, and the later casts and property sets
 			// would then throw.
@@ -115,10 +115,10 @@ using UnityEngine;
 				}
 			};
 			this.dfControlDic = new Dictionary<string, dfControl>();
-			foreach (KeyValuePair<string, string> keyValuePair in this.dfNameDic)
+			foreach (KeyValuePair<string, string> nameEntry in this.dfNameDic)
 			{
-				dfControl value = component.Find(keyValuePair.Value);
-				this.dfControlDic.Add(keyValuePair.Key, value);
+				dfControl childControl = rootControl.Find(nameEntry.Value);
+				this.dfControlDic.Add(nameEntry.Key, childControl);
 			}
 			this.Refresh_2();
 			this.BlindClick2();
@@ -138,21 +138,21 @@ using UnityEngine;
 			(this.dfControlDic["energy_value"] as dfLabel).Text = string.Format("{0}/{1}", GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前精力)), 30);
 			(this.dfControlDic["strength_value"] as dfLabel).Text = string.Format("{0}/{1}", GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前体力)), 150);
 			(this.dfControlDic["level"] as dfLabel).Text = GameData.PlayerLevel.ToString();
-			dfSprite dfSprite = this.dfControlDic["vip_1"] as dfSprite;
-			dfSprite dfSprite2 = this.dfControlDic["vip_2"] as dfSprite;
-			dfSprite dfSprite3 = this.dfControlDic["vip"] as dfSprite;
-			int roleProperty = GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前VIP等级));
+			dfSprite vipDigit1 = this.dfControlDic["vip_1"] as dfSprite;
+			dfSprite vipDigit2 = this.dfControlDic["vip_2"] as dfSprite;
+			dfSprite vipIcon = this.dfControlDic["vip"] as dfSprite;
+			int vipLevel = GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前VIP等级));
 			// The VIP rank is drawn as digit sprites. Example: 7 gives "7" and an empty second
 			// sprite; 12 gives "1" and "2".
-			if (roleProperty / 10 == 0)
+			if (vipLevel / 10 == 0)
 			{
-				dfSprite.SpriteName = (roleProperty % 10).ToString();
-				dfSprite2.SpriteName = string.Empty;
+				vipDigit1.SpriteName = (vipLevel % 10).ToString();
+				vipDigit2.SpriteName = string.Empty;
 			}
 			else
 			{
-				dfSprite.SpriteName = (roleProperty / 10).ToString();
-				dfSprite2.SpriteName = (roleProperty % 10).ToString();
+				vipDigit1.SpriteName = (vipLevel / 10).ToString();
+				vipDigit2.SpriteName = (vipLevel % 10).ToString();
 			}
 			(this.dfControlDic["exp"] as dfSprite).FillAmount = GameData.ExpRation;
 			(this.dfControlDic["exp_value"] as dfLabel).Text = string.Format("{0}%", (int)(100f * GameData.ExpRation));
@@ -176,11 +176,11 @@ using UnityEngine;
 
 		public void InitPlayerProperty1()
 		{
-			dfControl component = base.gameObject.GetComponent<dfControl>();
-			dfControl dfControl = component.AddPrefab("UIPanel/MainUI/player_property");
-			dfControl dfControl2 = component.AddPrefab("UIPanel/MainUI/player_wealth");
-			dfControl.RelativePosition = new Vector2(0f, -5f);
-			dfControl2.RelativePosition = new Vector2(373f, -5f);
+			dfControl rootControl = base.gameObject.GetComponent<dfControl>();
+			dfControl propertyPanel = rootControl.AddPrefab("UIPanel/MainUI/player_property");
+			dfControl wealthPanel = rootControl.AddPrefab("UIPanel/MainUI/player_wealth");
+			propertyPanel.RelativePosition = new Vector2(0f, -5f);
+			wealthPanel.RelativePosition = new Vector2(373f, -5f);
 			// In this layout the "vip" and "exp" keys map to differently named children.
 			// "player_property" is the instantiated prefab root, found by its "(Clone)" name.
 			this.dfNameDic = new Dictionary<string, string>
@@ -276,10 +276,10 @@ using UnityEngine;
 			};
 			// Add throws if two keys repeat, so each key appears once in the table above.
 			this.dfControlDic = new Dictionary<string, dfControl>();
-			foreach (KeyValuePair<string, string> keyValuePair in this.dfNameDic)
+			foreach (KeyValuePair<string, string> nameEntry in this.dfNameDic)
 			{
-				dfControl value = component.Find(keyValuePair.Value);
-				this.dfControlDic.Add(keyValuePair.Key, value);
+				dfControl childControl = rootControl.Find(nameEntry.Value);
+				this.dfControlDic.Add(nameEntry.Key, childControl);
 			}
 			this.Refresh_1();
 			this.BlindClick1();
@@ -295,25 +295,25 @@ using UnityEngine;
 			(this.dfControlDic["energy_value"] as dfLabel).Text = string.Format("{0}/{1}", GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前精力)), 30);
 			(this.dfControlDic["strength_value"] as dfLabel).Text = string.Format("{0}/{1}", GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前体力)), 150);
 			(this.dfControlDic["fight_cap_value"] as dfLabel).Text = GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.战斗力)).ToString();
-			dfSprite dfSprite = this.dfControlDic["lv_1"] as dfSprite;
-			dfSprite dfSprite2 = this.dfControlDic["lv_2"] as dfSprite;
-			dfSprite dfSprite3 = this.dfControlDic["lv"] as dfSprite;
-			dfSprite dfSprite4 = this.dfControlDic["vip_1"] as dfSprite;
-			dfSprite dfSprite5 = this.dfControlDic["vip_2"] as dfSprite;
-			dfSprite dfSprite6 = this.dfControlDic["vip"] as dfSprite;
-			dfSprite obj = this.dfControlDic["player_icon"] as dfSprite;
-			CommonUtil.SetIcon(obj, Convert.ToInt32(ObjectType.英雄), GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.头像)), false);
+			dfSprite lvDigit1 = this.dfControlDic["lv_1"] as dfSprite;
+			dfSprite lvDigit2 = this.dfControlDic["lv_2"] as dfSprite;
+			dfSprite lvIcon = this.dfControlDic["lv"] as dfSprite;
+			dfSprite vipDigit1 = this.dfControlDic["vip_1"] as dfSprite;
+			dfSprite vipDigit2 = this.dfControlDic["vip_2"] as dfSprite;
+			dfSprite vipIcon = this.dfControlDic["vip"] as dfSprite;
+			dfSprite playerIcon = this.dfControlDic["player_icon"] as dfSprite;
+			CommonUtil.SetIcon(playerIcon, Convert.ToInt32(ObjectType.英雄), GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.头像)), false);
 			(this.dfControlDic["Player_Name"] as dfLabel).Text = GameData.roleProperty.Name;
-			int roleProperty = GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前VIP等级));
-			if (roleProperty / 10 == 0)
+			int vipLevel = GameData.GetRoleProperty(Convert.ToInt32(RolePropertyDef.当前VIP等级));
+			if (vipLevel / 10 == 0)
 			{
-				dfSprite4.SpriteName = (roleProperty % 10).ToString();
-				dfSprite5.SpriteName = string.Empty;
+				vipDigit1.SpriteName = (vipLevel % 10).ToString();
+				vipDigit2.SpriteName = string.Empty;
 			}
 			else
 			{
-				dfSprite4.SpriteName = (roleProperty / 10).ToString();
-				dfSprite5.SpriteName = (roleProperty % 10).ToString();
+				vipDigit1.SpriteName = (vipLevel / 10).ToString();
+				vipDigit2.SpriteName = (vipLevel % 10).ToString();
 			}
 			(this.dfControlDic["level"] as dfLabel).Text = GameData.PlayerLevel.ToString();
 			(this.dfControlDic["exp"] as dfSprite).FillAmount = GameData.ExpRation;
