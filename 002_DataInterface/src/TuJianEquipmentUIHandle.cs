@@ -136,9 +136,9 @@ internal class TuJianEquipmentUIHandle : MonoBehaviour
     public void InitData()
     {
         // Config entry 1 is the equipment id list and entry 2 is the talisman id list.
-        JArray arrayConfigData = JSONConfigManager.GetArrayConfigData("collector_id_list");
-        euipmentList = arrayConfigData[1] as JArray;
-        tailsmanList = arrayConfigData[2] as JArray;
+        JArray collectorIdList = JSONConfigManager.GetArrayConfigData("collector_id_list");
+        euipmentList = collectorIdList[1] as JArray;
+        tailsmanList = collectorIdList[2] as JArray;
         // A missing key becomes an empty dictionary. InitIcon then treats every item as not owned,
         // or as not hidden.
         if (MsgData.ContainsKey("talisman_list"))
@@ -221,11 +221,11 @@ internal class TuJianEquipmentUIHandle : MonoBehaviour
 
     public void InitSlot()
     {
-        JArray arrayConfigData = JSONConfigManager.GetArrayConfigData("collector_id_list");
+        JArray collectorIdList = JSONConfigManager.GetArrayConfigData("collector_id_list");
         pageIndex = -1;
         for (int i = 1; i <= 2; i++)
         {
-            JArray jAry = arrayConfigData[i] as JArray;
+            JArray categoryIds = collectorIdList[i] as JArray;
             pageIndex++;
             dfControl pagePanel = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
             dfControl firstSlot = pagePanel.Find("TuJianHeroDesSlot1");
@@ -246,7 +246,7 @@ internal class TuJianEquipmentUIHandle : MonoBehaviour
             int slotNumber = 1;
             PageControls.Add(pagePanel);
             preLoad.Add(pageIndex, false);
-            for (int j = 0; j < jAry.Count; j++)
+            for (int j = 0; j < categoryIds.Count; j++)
             {
                 slotNumber++;
                 // The 18th, 36th, ... item starts a new page. 19 % 18 = 1, so that item takes slot
