@@ -59,13 +59,13 @@ public class HeroRank : MonoBehaviour {
 		if(!showFlag){
 			GameObject baseGo = ViewController.CreateView("UIPanel/HeroRanking/HeroRanking");
 			UnityEngine.Object effect = ResourceManager.Instance.LoadResource("UIPanel/HeroRanking/Effect_HeroRanking");
-			GameObject obj = Instantiate(effect) as GameObject;
-			baseGo.AddChild (obj);
+			GameObject rankingScene = Instantiate(effect) as GameObject;
+			baseGo.AddChild (rankingScene);
 			// The component must be attached, and HeroRankingScene set, before Init runs, because
 			// Init reads HeroRankUI and UpdateUI parents figures under HeroRankingScene.
 			baseGo.AddComponent<HeroRank>();
 			HeroRankUI = baseGo;
-			baseGo.GetComponent<HeroRank>().HeroRankingScene = obj;
+			baseGo.GetComponent<HeroRank>().HeroRankingScene = rankingScene;
 
 			showFlag = true;
 			// Fog end is shortened while this scene is open, and OnDestroy sets it back to 2000.
@@ -157,9 +157,9 @@ public class HeroRank : MonoBehaviour {
 		RaycastHit hit;
 		if(Physics.Raycast(ray, out hit)){
 			GameObject go = hit.transform.gameObject;
-			HeroModel mm = go.GetComponent<HeroModel>();
-			if(mm!=null){
-				mm.TouchedModel();
+			HeroModel touchedModel = go.GetComponent<HeroModel>();
+			if(touchedModel!=null){
+				touchedModel.TouchedModel();
 			}
 		}
 	}
@@ -284,10 +284,10 @@ public class HeroRank : MonoBehaviour {
 	/// </summary>
 	private JArray GetPrizeData(int order)
 	{
-		JArray list = JSONConfigManager.GetArrayConfigData("hero_top_order_prize");
-		for (int i = 0; i < list.Count; i++) {
-			if(Convert.ToInt32(list[i]["begin_order"])<=order && Convert.ToInt32(list[i]["end_order"])>=order){
-				JArray childList = list[i]["prize_list"] as JArray;
+		JArray prizeConfig = JSONConfigManager.GetArrayConfigData("hero_top_order_prize");
+		for (int i = 0; i < prizeConfig.Count; i++) {
+			if(Convert.ToInt32(prizeConfig[i]["begin_order"])<=order && Convert.ToInt32(prizeConfig[i]["end_order"])>=order){
+				JArray childList = prizeConfig[i]["prize_list"] as JArray;
 				return childList;
 			}
 		}
