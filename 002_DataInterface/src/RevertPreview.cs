@@ -17,11 +17,11 @@ public class RevertPreview : MonoBehaviour
         dfGUIManager guiManager = dfGUIManager.ActiveManagers.LastOrDefault();
         GameObject previewPanel = ResourceManager.Instance.LoadResource("UIPanel/LianhunUI/RevertPreview") as GameObject;
         dfControl control = guiManager.AddPrefab(previewPanel);
-        var component = control.gameObject.AddComponent<RevertPreview>();
+        var preview = control.gameObject.AddComponent<RevertPreview>();
         // Merging before Init leaves one row per kind, so refunds from several sources show as one
         // total.
         itemList = CombineItemList(itemList);
-        component.Init(itemList, cb);
+        preview.Init(itemList, cb);
     }
 
     /// <summary>
@@ -342,14 +342,14 @@ public class RevertPreview : MonoBehaviour
             int expItemLv3Rate = 4500;
             // Integer division drops the remainder. Example: 10000 exp gives 2 items, and 1000 exp
             // is not returned.
-            int num5 = upgradeExp  /  expItemLv3Rate;
-            if (num5 > 0)
+            int expItemCount = upgradeExp  /  expItemLv3Rate;
+            if (expItemCount > 0)
             {
-                DisplayItem item5 = new DisplayItem();
-                item5.objectType = (int)ObjectType.ITEM;
-                item5.attachType = 1090005;
-                item5.attachCount = num5;
-                itemList.Add(item5);
+                DisplayItem expItem = new DisplayItem();
+                expItem.objectType = (int)ObjectType.ITEM;
+                expItem.attachType = 1090005;
+                expItem.attachCount = expItemCount;
+                itemList.Add(expItem);
             }
         }
         //计算技能第一形态返回
@@ -390,15 +390,15 @@ public class RevertPreview : MonoBehaviour
                 // The per-type table holds one element per advance step. The text "0" means that
                 // step needs no extra item; any other value is a JObject returned at full count,
                 // with no rate.
-                var obj = AdvanceTableJObj1[cp.typeID.ToString()][j];
-                if (!obj.ToString().Equals("0"))
+                var advanceNeed = AdvanceTableJObj1[cp.typeID.ToString()][j];
+                if (!advanceNeed.ToString().Equals("0"))
                 {
-                    var item = obj as JObject;
+                    var needItem = advanceNeed as JObject;
                     //等阶道具
                     var t_item = new DisplayItem();
-                    t_item.objectType = (int)item["object_type"];
-                    t_item.attachType = (int)item["attach_type"];
-                    t_item.attachCount = (int)item["attach_count"];
+                    t_item.objectType = (int)needItem["object_type"];
+                    t_item.attachType = (int)needItem["attach_type"];
+                    t_item.attachCount = (int)needItem["attach_count"];
                     itemList.Add(t_item);
                 }
             }
