@@ -860,9 +860,9 @@ public class ThirdPartyAPI : MonoBehaviour
                 default:
                     // A successful login shows the login UI again on the Login(Clone) object,
                     // which LoginUIHandle hid for the SDK.
-                    GameObject obj = GameObject.Find("Login(Clone)");
+                    GameObject loginObject = GameObject.Find("Login(Clone)");
 
-                    LoginUIHandle loginUIHandle = obj.GetComponent<LoginUIHandle>();
+                    LoginUIHandle loginUIHandle = loginObject.GetComponent<LoginUIHandle>();
                     loginUIHandle.ShowLoginUI();
                     break;
             }
@@ -893,10 +893,10 @@ public class ThirdPartyAPI : MonoBehaviour
             // screen again, whose login button asks the SDK again.
             userInfo.online = false;
             WaitUIHandle.Stop(false);
-            GameObject obj = GameObject.Find("Login(Clone)");
-            if (obj != null)
+            GameObject loginObject = GameObject.Find("Login(Clone)");
+            if (loginObject != null)
             {
-                obj.GetComponent<LoginUIHandle>().ShowLoginUI();
+                loginObject.GetComponent<LoginUIHandle>().ShowLoginUI();
             }
         }
     }
@@ -911,10 +911,10 @@ public class ThirdPartyAPI : MonoBehaviour
             {
                 case (int)PlatformType.yyb:
                 case (int)PlatformType.yyb_android:
-                    GameObject obj = GameObject.Find("Login(Clone)");
-                    if (obj != null)
+                    GameObject loginObject = GameObject.Find("Login(Clone)");
+                    if (loginObject != null)
                     {
-                        LoginUIHandle loginUIHandle = obj.GetComponent<LoginUIHandle>();
+                        LoginUIHandle loginUIHandle = loginObject.GetComponent<LoginUIHandle>();
                         if (loginUIHandle != null)
                         {
                             loginUIHandle.ShowLoginUI();
