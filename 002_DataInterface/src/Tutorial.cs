@@ -351,12 +351,12 @@ public class Tutorial : MonoBehaviour
     public void ChangeGuideStep(Dictionary<string, object> msg)
     {
         int newStep = System.Convert.ToInt32(msg["main_guide_step"]);
-        int newStep2 = System.Convert.ToInt32(msg["extra_guide_step"]);
-        Debug.Log("changeStep main" + newStep + " extra" + newStep2);
+        int newExtraStep = System.Convert.ToInt32(msg["extra_guide_step"]);
+        Debug.Log("changeStep main" + newStep + " extra" + newExtraStep);
         // The main step is applied before the extra step; each one goes through the hold-back rule
         // in its own ChangeState method.
         ChangeState(newStep);
-        ChangeState2(newStep2);
+        ChangeState2(newExtraStep);
     }
 
     /// <summary>
@@ -630,8 +630,8 @@ public class Tutorial : MonoBehaviour
             // The expression 720*16/9 is integer arithmetic and gives exactly 1280 before the
             // float division.
             float newWidth = 720 * 16 / 9 / windowaspect;
-            float value = newWidth - 720;
-            offset = (value / 2);
+            float extraWidth = newWidth - 720;
+            offset = (extraWidth / 2);
             offsetInit = true;
         }
         return offset;
@@ -4297,8 +4297,8 @@ public class Tutorial : MonoBehaviour
                 // fourth entry reloads the city on the second route.
                 if(enterTime >= 1 && enterTime <= 4)
                 {
-                    int flag = (int)((enterTime - 1) % 4);
-                    switch(flag)
+                    int entryStep = (int)((enterTime - 1) % 4);
+                    switch(entryStep)
                     {
                         case 0:
                             AddShade(0, -500, -500, 2280, 1720, callback[0], 2, new zone(819, 114, 300, 300), null, null, null, true, false);
@@ -4333,11 +4333,11 @@ public class Tutorial : MonoBehaviour
                 break;
             case 85:
                 long formationID = attr[0];
-                // Formation ids 1 to 4 map the same way, to flags 0 to 3.
+                // Formation ids 1 to 4 map the same way, to formationStep 0 to 3.
                 if(formationID >= 1 && formationID <= 4)
                 {
-                    int flag = (int)((formationID - 1) % 4);
-                    switch (flag)
+                    int formationStep = (int)((formationID - 1) % 4);
+                    switch (formationStep)
                     {
                         case 0:
                             AddShade(0, -500, -500, 2280, 1720, callback[0], 2, null, null, null, null, false, false);
