@@ -79,10 +79,10 @@ public class LineupUIHandle : MonoBehaviour {
         Dictionary<int, Dictionary<int, ItemProperty>> EquipItemList,
         bool IsSelf = true, CallBackVoid FightBack = null) {
 
-        GameObject obj = ViewController.CreateView("UIPanel/LineupView/LineupView", null);
-        LineupUIHandle handle = obj.AddComponent<LineupUIHandle>();
+        GameObject viewObject = ViewController.CreateView("UIPanel/LineupView/LineupView", null);
+        LineupUIHandle handle = viewObject.AddComponent<LineupUIHandle>();
 
-        handle.LineupView = obj;
+        handle.LineupView = viewObject;
         handle.RoleProperty = RoleProperty;
         handle.EquipCortegeList = EquipCortegeList;
         handle.CheerCortegeList = CheerCortegeList;
@@ -697,9 +697,9 @@ public class LineupUIHandle : MonoBehaviour {
                 dfLabel hloevl = (dfLabel)heroCell.FindCtl("HeroIcon/levelbg/Label");
                 hloevl.Text = cpArray[i].Level.ToString();
 
-                var v = (dfSprite)heroCell.FindCtl("HeroIcon/type");
-                v.IsVisible = true;
-                v.SpriteName = LineupConfig.TypeToSprite[cpArray[i].Config.category];
+                var typeSprite = (dfSprite)heroCell.FindCtl("HeroIcon/type");
+                typeSprite.IsVisible = true;
+                typeSprite.SpriteName = LineupConfig.TypeToSprite[cpArray[i].Config.category];
 
                 int typeId = CortegeProperty.GetCortegeConfig(cpArray[i].typeID).baseTypeID;
                 CommonUtil.SetIcon(heroIcon, 4, typeId);
@@ -714,10 +714,10 @@ public class LineupUIHandle : MonoBehaviour {
                 // 1–5, or an empty slot with a fitting bag item) stops the loop, and the later
                 // checks skip once showhotdot is set.
                 for (int j = 0; j < LineupConfig.EquipCount; j++) {
-                    Dictionary<int, ItemProperty> list = EquipItemList[cpArray[i].EquipOrder];
-                    if (list.ContainsKey(j + 1)) {
-                        int itemTypeId = list[j + 1].Config.typeID;
-                        if (IsSelf && j <= 4 && list[j + 1].Level < list[j + 1].TopLevel) {
+                    Dictionary<int, ItemProperty> heroEquips = EquipItemList[cpArray[i].EquipOrder];
+                    if (heroEquips.ContainsKey(j + 1)) {
+                        int itemTypeId = heroEquips[j + 1].Config.typeID;
+                        if (IsSelf && j <= 4 && heroEquips[j + 1].Level < heroEquips[j + 1].TopLevel) {
                             CommonUtil.HotDotTip(heroCell, new Vector2(88f, -10f)).SetVisible(true);
                             showhotdot = true;
                             break;
