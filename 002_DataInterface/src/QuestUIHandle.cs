@@ -510,15 +510,15 @@ public class QuestUIHandle : MonoBehaviour
 		}
 		for (int j = 0; j < questArray.Count; j++)
 		{
-			dfControl item2 = questArray[j] as dfControl;
-			int lineType2 = (int)item2.Tag;
-			if (lineType2 == 0)
+			dfControl pendingItem = questArray[j] as dfControl;
+			int pendingLineType = (int)pendingItem.Tag;
+			if (pendingLineType == 0)
 			{
 				continue;
 			}
-			if (!MsgValueExtensions.ToBool(MsgValueExtensions.ToMsg(questStatus[lineType2.ToString()])["is_done"]))
+			if (!MsgValueExtensions.ToBool(MsgValueExtensions.ToMsg(questStatus[pendingLineType.ToString()])["is_done"]))
 			{
-				item2.ZOrder = order;
+				pendingItem.ZOrder = order;
 				order++;
 			}
 		}
