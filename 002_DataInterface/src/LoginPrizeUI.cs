@@ -156,14 +156,14 @@ public class LoginPrizeUI: MonoBehaviour {
 
                 var type = ItemPrize["object_type"].ToInt();
                 var id = ItemPrize["attach_type"].ToInt();
-                var num = ItemPrize["attach_count"].ToInt();
+                var count = ItemPrize["attach_count"].ToInt();
                 var lv = ItemPrize["attach_level"].ToInt();
 
                 var desc = iconAsset.Find("Des") as dfLabel;
                 var desBKG = iconAsset.Find("DesBKG") as dfSprite;
                 var spr = iconAsset.Find("Icon") as dfSprite;
 
-                desc.Text = "" + num;
+                desc.Text = "" + count;
                 desBKG.IsVisible = true;
                 CommonUtil.SetIcon(spr, type, id);
 
@@ -250,7 +250,7 @@ public class LoginPrizeUI: MonoBehaviour {
 
         int type = data["object_type"].ToInt();
         int id = data["attach_type"].ToInt();
-        int num = data["attach_count"].ToInt();
+        int count = data["attach_count"].ToInt();
         int lv = data["attach_level"].ToInt();
         CommonUtil.ShowInfo(type, id);
     }
