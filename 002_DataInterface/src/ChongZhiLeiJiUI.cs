@@ -104,11 +104,11 @@ public class ChongZhiLeiJiUI :MonoBehaviour{
             getBtnCtl.IsEnabled = false;
             getBtnCtl.IsGray = true;
             if (!this.getPresButtons.ContainsKey("" + i)){ this.getPresButtons.Add("" + i, getPresCtl); }else { this.getPresButtons["" + i] = getPresCtl; }
-            dfScrollPanel itemList = cell.Find("ItemPanel") as dfScrollPanel;
+            dfScrollPanel itemPanel = cell.Find("ItemPanel") as dfScrollPanel;
             Dictionary<string, object> prizeDict = (Dictionary<string, object>)dailyConf["prize_list"];
             List<dfControl> itemList2 = new List<dfControl>();
             for (int j = 1; j <= prizeDict.Count; j++){
-                dfControl item = itemList.AddPrefab("UIPanel/HuoDong/ChongZLJ/ChongZLJItem");
+                dfControl item = itemPanel.AddPrefab("UIPanel/HuoDong/ChongZLJ/ChongZLJItem");
                 Dictionary<string, object> tmpPrize = (Dictionary<string, object>)prizeDict["" + j];
                 int type = tmpPrize["object_type"].ToInt();
                 int attachType = tmpPrize["attach_type"].ToInt();
