@@ -103,12 +103,12 @@ public class XiaoFeiLJUI : MonoBehaviour {
     public void InitDraw() {
         scrollList = xiaoFeiLJPanel.Find("ItemList");
         for (int i = 1; i <= XFLJInfo.Count; i++) {
-            Dictionary<string, object> obj = (Dictionary<string, object>)XFLJInfo[string.Empty + i];
+            Dictionary<string, object> tierConfig = (Dictionary<string, object>)XFLJInfo[string.Empty + i];
             dfControl controlH = scrollList.AddPrefab("UIPanel/HuoDong/XiaoFeiLJ/ItemHorizontal");
 
             //"领取按钮文字说明"
             dfControl ctrLabelController = controlH.Find("Des");
-            ctrLabelController.GetComponent<dfLabel>().SetText(string.Format(StrDict.GetStr("XFLJ_chongman"), obj["need_money"]));
+            ctrLabelController.GetComponent<dfLabel>().SetText(string.Format(StrDict.GetStr("XFLJ_chongman"), tierConfig["need_money"]));
             //"领取按钮"
             dfControl ctrTicketButtonController = controlH.Find("GetPresent");
             dfControl presButton = ctrTicketButtonController.Find("button");
@@ -134,7 +134,7 @@ public class XiaoFeiLJUI : MonoBehaviour {
             }
 
             dfScrollPanel scrollPanel = controlH.Find("ItemPanel") as dfScrollPanel;
-            Dictionary<string, object> prizeInfo = (Dictionary<string, object>)obj["prize_list"];
+            Dictionary<string, object> prizeInfo = (Dictionary<string, object>)tierConfig["prize_list"];
             for (int j = 1; j <= prizeInfo.Count; j++) {
                 dfControl controlA = scrollPanel.AddPrefab("UIPanel/HuoDong/XiaoFeiLJ/XiaoFeiLJItem");
                 Dictionary<string, object> prizeConfig = (Dictionary<string, object>)prizeInfo["" + j];
@@ -171,10 +171,10 @@ public class XiaoFeiLJUI : MonoBehaviour {
         // before that leaves the defaults in place.
         if (xiaoFeiLJMsg != null) {
             for (int i = 1; i <= XFLJInfo.Count; i++) {
-                Dictionary<string, object> obj = (Dictionary<string, object>)XFLJInfo[string.Empty + i];
+                Dictionary<string, object> tierConfig = (Dictionary<string, object>)XFLJInfo[string.Empty + i];
                 dfControl controlA = getPresButtons[string.Empty + i];
                 //已充值
-                if (XFShuJu_Count >= obj["need_money"].ToInt()) {
+                if (XFShuJu_Count >= tierConfig["need_money"].ToInt()) {
                     //领取过
                     if (bool.Parse(presBtnStatus[string.Empty + i].ToString())) {
                         controlA.Find("button").IsVisible = false;
@@ -268,8 +268,8 @@ public class XiaoFeiLJUI : MonoBehaviour {
         Dictionary<string, object> XFLJInfo = GameData.ServiceData[9] as Dictionary<string, object>;
         bool ret = false;
         for (int i = 1; i <= XFLJInfo.Count; i++) {
-            Dictionary<string, object> obj = (Dictionary<string, object>)XFLJInfo[string.Empty + i];
-            if (GameData.XFLJ_ChargeMoney >= obj["need_money"].ToInt()) {
+            Dictionary<string, object> tierConfig = (Dictionary<string, object>)XFLJInfo[string.Empty + i];
+            if (GameData.XFLJ_ChargeMoney >= tierConfig["need_money"].ToInt()) {
                 if (GameData.XFLJ_ChargeStatusList.ContainsKey(i.ToString()) && Convert.ToBoolean(GameData.XFLJ_ChargeStatusList[i.ToString()])) {
                     ret = false;
                 } else {
