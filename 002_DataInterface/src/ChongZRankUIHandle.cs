@@ -94,14 +94,14 @@ public class ChongZRankUIHandle : MonoBehaviour {
         // Each key is the rank as a string and each value holds id, name, gold_count and a nested
         // prize_list. Slots appear in the dictionary's enumeration order, not sorted by rank.
         foreach (KeyValuePair<string, object> kv in this.rankMsg) {
-            dfControl l = this.rankPanel.AddPrefab("UIPanel/HuoDong/ChongZRank/ChongZSLot");
+            dfControl rankRow = this.rankPanel.AddPrefab("UIPanel/HuoDong/ChongZRank/ChongZSLot");
             Dictionary<string, object> info = kv.Value as Dictionary<string, object>;
-            dfLabel nameLb = l.transform.Find("RankNum/Name").GetComponent<dfLabel>();
-            dfLabel rankLb = l.transform.Find("RankNum/Num").GetComponent<dfLabel>();
-            dfLabel countLb = l.transform.Find("YuanBao/Count").GetComponent<dfLabel>();
-            dfSprite icon1 = l.transform.Find("Prizes/Prize1").GetComponent<dfSprite>();
-            dfSprite icon2 = l.transform.Find("Prizes/Prize2").GetComponent<dfSprite>();
-            dfSprite icon3 = l.transform.Find("Prizes/Prize3").GetComponent<dfSprite>();
+            dfLabel nameLb = rankRow.transform.Find("RankNum/Name").GetComponent<dfLabel>();
+            dfLabel rankLb = rankRow.transform.Find("RankNum/Num").GetComponent<dfLabel>();
+            dfLabel countLb = rankRow.transform.Find("YuanBao/Count").GetComponent<dfLabel>();
+            dfSprite icon1 = rankRow.transform.Find("Prizes/Prize1").GetComponent<dfSprite>();
+            dfSprite icon2 = rankRow.transform.Find("Prizes/Prize2").GetComponent<dfSprite>();
+            dfSprite icon3 = rankRow.transform.Find("Prizes/Prize3").GetComponent<dfSprite>();
             // The player's own rank is found only if their ID is among the listed entries;
             // otherwise rank stays null and the unranked text is used.
             if (id == info["id"].ToLong()) {
@@ -111,18 +111,18 @@ public class ChongZRankUIHandle : MonoBehaviour {
             nameLb.Text = info["name"].ToString();
             // gold_count is cast directly to string, so the server must send it as a string here,
             // unlike owner_gold, which goes through ToString.
-            var gold1 = (string)info["gold_count"];
-            countLb.Text = gold1.Length > 5 ? gold1.Substring(0, gold1.Length - 4) + "万" : gold1;
+            var goldCount = (string)info["gold_count"];
+            countLb.Text = goldCount.Length > 5 ? goldCount.Substring(0, goldCount.Length - 4) + "万" : goldCount;
 
             Dictionary<string, object> prizelist = (Dictionary<string, object>)info["prize_list"];
             // The prize data is nested one level deeper under a second "prize_list" key.
             prizelist=(Dictionary<string,object>)prizelist["prize_list"];
-            foreach (KeyValuePair<string, object> tmp in prizelist) {
-                Dictionary<string, object> tmpPrize = (Dictionary<string, object>)tmp.Value;
+            foreach (KeyValuePair<string, object> prizeEntry in prizelist) {
+                Dictionary<string, object> tmpPrize = (Dictionary<string, object>)prizeEntry.Value;
                 dfSprite iconShow = null;
                 // Only prize keys "1" to "3" map to the three icon slots; any other key is
                 // ignored.
-                switch (tmp.Key) {
+                switch (prizeEntry.Key) {
                     case "1":{
                             iconShow = icon1;
                             break;
