@@ -848,12 +848,12 @@ public class RecruitHeroUIHandle : MonoBehaviour
         if (_heroGos[index] == null){
             CreateHero(index);
         }
-        var heroEffect1 = GameObjectExtensions.Create("Effect/choujiang/Scene_Cj_1");
-        _heroGos[index].AddChild(heroEffect1);
-        heroEffect1.SetLocalPosition(RecruitShowUIHandle.LightEffectPosition);
-        heroEffect1.SetLocalRotation(_heroModelRotation);
-        heroEffect1.SetLocalScale(RecruitShowUIHandle.LightEffectScale * 0.5f / _DelayLight);
-        heroEffect1.SetLayerRecursively(_LayerModelShow);
+        var lightEffect = GameObjectExtensions.Create("Effect/choujiang/Scene_Cj_1");
+        _heroGos[index].AddChild(lightEffect);
+        lightEffect.SetLocalPosition(RecruitShowUIHandle.LightEffectPosition);
+        lightEffect.SetLocalRotation(_heroModelRotation);
+        lightEffect.SetLocalScale(RecruitShowUIHandle.LightEffectScale * 0.5f / _DelayLight);
+        lightEffect.SetLayerRecursively(_LayerModelShow);
     }
 
     IEnumerator PlayEffectRecruiting(Dictionary<int, KeyValuePair<int, long>> pickList, bool isChuanCai = false)
