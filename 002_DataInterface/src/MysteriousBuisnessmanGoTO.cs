@@ -32,10 +32,10 @@ public class MysteriousBuisnessmanGoTO : MonoBehaviour {
         WaitUIHandle.Stop(false);
 		Print.P(msg);
         // rootPanel is static and set in Create, which must run before this reply is handled.
-        dfControl b = rootPanel.AddPrefabWithPosition("UIPanel/HuoDong/MysteriousBusinessMan/BusinessmanGoTo", new UnityEngine.Vector3(0, 0, 0));
-        MysteriousBuisnessmanGoTO go = b.AddComponent<MysteriousBuisnessmanGoTO>();
+        dfControl panel = rootPanel.AddPrefabWithPosition("UIPanel/HuoDong/MysteriousBusinessMan/BusinessmanGoTo", new UnityEngine.Vector3(0, 0, 0));
+        MysteriousBuisnessmanGoTO handle = panel.AddComponent<MysteriousBuisnessmanGoTO>();
         // Set before Start runs, because Start reads msgData.
-        go.msgData = msg;
+        handle.msgData = msg;
         MsgHandler.UnRegistRequestFun(eMsgRequestType.RequestType_MysteryBoxInfo, ReceiveMsg);
     }
 
@@ -46,7 +46,7 @@ public class MysteriousBuisnessmanGoTO : MonoBehaviour {
 		CloseBtn.Click += CloseBtn_Click;
 		GoToBtn.Click += GoToBtn_Click;
         Dictionary<string,object> data = msgData["plus_data"] as Dictionary<string,object>;
-        Dictionary<string,object> item = data["goods_list"] as Dictionary<string,object>;
+        Dictionary<string,object> goodsList = data["goods_list"] as Dictionary<string,object>;
         // Fills at most three icon slots, HeroIcon1..3, from goods keys "1".."6". Types 4 and 10
         // go first, then a second pass fills the free slots with types 5 and 17.
         int index = 1;
@@ -56,17 +56,17 @@ public class MysteriousBuisnessmanGoTO : MonoBehaviour {
             {
                 break;
             }
-            Dictionary<string,object> dataTmp = item[i.ToString()] as Dictionary<string,object>;
+            Dictionary<string,object> dataTmp = goodsList[i.ToString()] as Dictionary<string,object>;
 
             Dictionary<string, object> eatchData = dataTmp["base"] as Dictionary<string, object>;
             // Each of keys "1".."6" must exist in goods_list, or the lookup throws; the loop only
             // stops early once three slots are filled.
             if (eatchData["object_type"].ToInt() == 4 || eatchData ["object_type"].ToInt() == 10) {
-                dfSprite dfSprite = gameObject.FindCtl (string.Format ("MainPanel/HeroIcon{0}", index)) as dfSprite;
-				CommonUtil.SetIcon (dfSprite, eatchData ["object_type"].ToInt(), eatchData ["attach_type"].ToInt());
-                dfSprite.Click += HeroIcon_Click;
-                dfSprite.Tag = eatchData;
-                dfSprite segment = dfSprite.Find("fragment") as dfSprite;
+                dfSprite heroIcon = gameObject.FindCtl (string.Format ("MainPanel/HeroIcon{0}", index)) as dfSprite;
+				CommonUtil.SetIcon (heroIcon, eatchData ["object_type"].ToInt(), eatchData ["attach_type"].ToInt());
+                heroIcon.Click += HeroIcon_Click;
+                heroIcon.Tag = eatchData;
+                dfSprite segment = heroIcon.Find("fragment") as dfSprite;
                 // Types 10 and 17 show the fragment mark; in this first pass only 10 can reach
                 // here.
                 if (eatchData ["object_type"].ToInt() == 10 || eatchData["object_type"].ToInt() == 17)
@@ -86,15 +86,15 @@ public class MysteriousBuisnessmanGoTO : MonoBehaviour {
                 if (index > 3) {
                     break;
                 }
-                Dictionary<string,object> dataTmp = item [i.ToString ()] as Dictionary<string,object>;
+                Dictionary<string,object> dataTmp = goodsList [i.ToString ()] as Dictionary<string,object>;
 
                 Dictionary<string, object> eatchData = dataTmp ["base"] as Dictionary<string, object>;
                 if (eatchData ["object_type"].ToInt() == 5 || eatchData ["object_type"].ToInt() == 17) {
-                    dfSprite dfSprite = gameObject.FindCtl (string.Format ("MainPanel/HeroIcon{0}", index)) as dfSprite;
-                    CommonUtil.SetIcon (dfSprite, eatchData ["object_type"].ToInt(), eatchData ["attach_type"].ToInt());
-                    dfSprite.Click += HeroIcon_Click;
-                    dfSprite.Tag = eatchData;
-                    dfSprite segment = dfSprite.Find ("fragment") as dfSprite;
+                    dfSprite heroIcon = gameObject.FindCtl (string.Format ("MainPanel/HeroIcon{0}", index)) as dfSprite;
+                    CommonUtil.SetIcon (heroIcon, eatchData ["object_type"].ToInt(), eatchData ["attach_type"].ToInt());
+                    heroIcon.Click += HeroIcon_Click;
+                    heroIcon.Tag = eatchData;
+                    dfSprite segment = heroIcon.Find ("fragment") as dfSprite;
                     if (eatchData ["object_type"].ToInt() == 10 || eatchData ["object_type"].ToInt() == 17) {
                         segment.SetVisible (true);
                     } else {
