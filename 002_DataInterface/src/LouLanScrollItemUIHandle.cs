@@ -192,19 +192,19 @@ public class LouLanScrollItemUIHandle : MonoBehaviour
     // 公共构建方法
     public static void Create(dfScrollPanel fatherScp, object info, bool isTopList)
     {
-        dfControl go;
+        dfControl itemControl;
         if (isTopList)
         { 
-            go = fatherScp.AddPrefab("UIPanel/LouLan/TopItem");
+            itemControl = fatherScp.AddPrefab("UIPanel/LouLan/TopItem");
         }
         else
         {
-            go = fatherScp.AddPrefab("UIPanel/LouLan/PrizeItem");
+            itemControl = fatherScp.AddPrefab("UIPanel/LouLan/PrizeItem");
         }
 
         // The component is added at runtime and Init is called right away, so Init runs before any
         // Update.
-        LouLanScrollItemUIHandle newItem = go.AddComponent<LouLanScrollItemUIHandle>();
+        LouLanScrollItemUIHandle newItem = itemControl.AddComponent<LouLanScrollItemUIHandle>();
         newItem.Init(info, isTopList);
     }
 }
