@@ -157,19 +157,19 @@ public class FirstChargeUI : MonoBehaviour {
        if (response_type == 0)
        {
            List<PrizeTable> prizeList = new List<PrizeTable>();
-           PrizeTable table = new PrizeTable();
-           table.attachCount = 1;
+           PrizeTable mountPrize = new PrizeTable();
+           mountPrize.attachCount = 1;
            // Uses the selectID that was current when the reply arrived, not the value sent,
            // because the selection can still change while waiting.
-           table.attachType = (int)cortegeList[selectID-1];
-           table.objectType = (int)eDaoJuType.zuoqi;
-           prizeList.Add(table);
+           mountPrize.attachType = (int)cortegeList[selectID-1];
+           mountPrize.objectType = (int)eDaoJuType.zuoqi;
+           prizeList.Add(mountPrize);
            for (int i = 0; i < prizeConfig.Count; i++) {
-               PrizeTable table1 = new PrizeTable();
-               table1.attachCount = (int)prizeConfig[i]["attach_count"];
-               table1.attachType = (int)prizeConfig[i]["attach_type"];
-               table1.objectType = (int)prizeConfig[i]["object_type"];
-               prizeList.Add(table1);
+               PrizeTable configPrize = new PrizeTable();
+               configPrize.attachCount = (int)prizeConfig[i]["attach_count"];
+               configPrize.attachType = (int)prizeConfig[i]["attach_type"];
+               configPrize.objectType = (int)prizeConfig[i]["object_type"];
+               prizeList.Add(configPrize);
            }
            CommonUtil.DisplayPrize(RootPanel.gameObject, prizeList, string.Empty);
 
