@@ -16,9 +16,9 @@ public partial class CommonUtil : MonoBehaviour
 
     public static void DisplayHint(string content, int r, int g, int b)
     {
-        UnityEngine.Object obj = ResourceManager.Instance.LoadResource("UIPanel/CommonPanel/TipText");
-        GameObject hintText = Instantiate(obj) as GameObject;
-        obj = null;
+        UnityEngine.Object tipResource = ResourceManager.Instance.LoadResource("UIPanel/CommonPanel/TipText");
+        GameObject hintText = Instantiate(tipResource) as GameObject;
+        tipResource = null;
 
         dfLabel label = hintText.transform.Find("Text").GetComponent<dfLabel>();
         label.Text = content;
@@ -142,13 +142,13 @@ public partial class CommonUtil : MonoBehaviour
         {//building/list 在building页面自己处理
             return;
         }
-        string str = CommonUtil.GetTipString(requestType, responseType);
-        if (str.Length > 0)
+        string tip = CommonUtil.GetTipString(requestType, responseType);
+        if (tip.Length > 0)
         {
             // Role list replies return a tip string but show no hint.
             if (responseType != (int)eMsgRetID.ROLE_LIST)
             {
-                DisplayHint(str);
+                DisplayHint(tip);
             }
         }
     }
@@ -188,18 +188,18 @@ public partial class CommonUtil : MonoBehaviour
     //字符串转成md5的形式
     public static string StringToMD5(string inputString)
     {
-        byte[] t = Encoding.GetEncoding("UTF-8").GetBytes(inputString);
+        byte[] inputBytes = Encoding.GetEncoding("UTF-8").GetBytes(inputString);
         MD5 md5 = new MD5CryptoServiceProvider();
-        byte[] md5hash = md5.ComputeHash(t);
-        string str = string.Empty;
+        byte[] md5hash = md5.ComputeHash(inputBytes);
+        string hexString = string.Empty;
         for (int i = 0; i < md5hash.Length; i++)
         {
             // "x2" already emits lowercase hex, so the result is always 32 lowercase characters;
             // ToLower below does not change it.
-            str += md5hash[i].ToString("x2");
+            hexString += md5hash[i].ToString("x2");
         }
 
-        return str.ToLower();
+        return hexString.ToLower();
     }
 
     public static uint GetStringHash(string inputString)//统一把"\"替换成"/"再计算hash
@@ -214,8 +214,8 @@ public partial class CommonUtil : MonoBehaviour
         {
             // Each char is encoded on its own, so a surrogate pair is counted as two chars rather
             // than one code point.
-            byte[] t = System.Text.UTF8Encoding.Default.GetBytes(tempString.Substring(i, 1));
-            if (t.Length > 1)
+            byte[] charBytes = System.Text.UTF8Encoding.Default.GetBytes(tempString.Substring(i, 1));
+            if (charBytes.Length > 1)
             {
                 Hash += 2;
             }
@@ -888,20 +888,20 @@ public partial class CommonUtil : MonoBehaviour
 
         //看看阵容有没有最低品质武将
         int tempMax = (int)QualityConst.Bai;
-        foreach (CortegeProperty s in GameData.EquipCortegeList.Values)
+        foreach (CortegeProperty cortege in GameData.EquipCortegeList.Values)
         {
-            int quality = CortegeProperty.GetCortegeConfig(s.typeID).quality;
+            int quality = CortegeProperty.GetCortegeConfig(cortege.typeID).quality;
             if (tempMax < quality)
             {
                 tempMax = quality;
             }
         }
-        foreach (CortegeProperty s in GameData.cortegeList.Values)
+        foreach (CortegeProperty cortege in GameData.cortegeList.Values)
         {
             // EquipOrder 0 marks a hero not in the lineup.
-            if (s.EquipOrder == 0)
+            if (cortege.EquipOrder == 0)
             {
-                int quality = CortegeProperty.GetCortegeConfig(s.typeID).quality;
+                int quality = CortegeProperty.GetCortegeConfig(cortege.typeID).quality;
                 if (quality < tempMax)
                     return true;
             }
@@ -1054,25 +1054,25 @@ public partial class CommonUtil : MonoBehaviour
                 }
             }
         }
-        foreach (var value in GameData.itemList.Values)
+        foreach (var spareItem in GameData.itemList.Values)
         {
-            int subTp = ItemProperty.GetItemConfig(value.typeID).subType;
+            int subTp = ItemProperty.GetItemConfig(spareItem.typeID).subType;
             // A spare item is a candidate when fewer heroes wear that slot than are in the lineup,
             // when the slot is empty, or when the spare's value is lower than the slot's worst.
-            if (subTp <= (int)ItemProperty.SubType.Jewellery && value.EquipOrder == 0 && tempCountList[subTp] != GameData.EquipCortegeList.Count)
+            if (subTp <= (int)ItemProperty.SubType.Jewellery && spareItem.EquipOrder == 0 && tempCountList[subTp] != GameData.EquipCortegeList.Count)
             {
                 return true;
             }
 
-            if (subTp <= (int)ItemProperty.SubType.Jewellery && value.EquipOrder == 0)
+            if (subTp <= (int)ItemProperty.SubType.Jewellery && spareItem.EquipOrder == 0)
             {
                 if (tempmaxlist[subTp] == 999 || tempmaxlist[subTp] == 0)
                 {   return true;
                 }
             }
 
-            if (subTp <= (int)ItemProperty.SubType.Jewellery && value.EquipOrder == 0
-             && tempmaxlist[subTp] > ItemProperty.GetItemConfig(value.typeID).quality)
+            if (subTp <= (int)ItemProperty.SubType.Jewellery && spareItem.EquipOrder == 0
+             && tempmaxlist[subTp] > ItemProperty.GetItemConfig(spareItem.typeID).quality)
             {
                 return true;
             }
@@ -1084,10 +1084,10 @@ public partial class CommonUtil : MonoBehaviour
     //是否有武将可以升级
     public static bool HasCortegeLevelCanUp()
     {
-        foreach (CortegeProperty s in GameData.EquipCortegeList.Values)
+        foreach (CortegeProperty cortege in GameData.EquipCortegeList.Values)
         {
             // A hero more than two levels below the player counts as upgradeable.
-            if (s.Level + 2 < GameData.PlayerLevel)
+            if (cortege.Level + 2 < GameData.PlayerLevel)
             {
                 return true;
             }
@@ -1167,13 +1167,13 @@ public partial class CommonUtil : MonoBehaviour
         JArray levelforlv = (JArray)jsonSkillDetail[9];
 
 
-        foreach (KeyValuePair<int, CortegeProperty> temp in GameData.EquipCortegeList)
+        foreach (KeyValuePair<int, CortegeProperty> lineupEntry in GameData.EquipCortegeList)
         {
             // Key 1 is the lord, which is skipped here.
-            if (temp.Key != 1)
+            if (lineupEntry.Key != 1)
             {
                 int res = 0;
-                if (temp.Value.Level >= Convert.ToInt32(levelforlv[levelforlv.Count - 1]))
+                if (lineupEntry.Value.Level >= Convert.ToInt32(levelforlv[levelforlv.Count - 1]))
                 {
                     res = levelforlv.Count;
                 }
@@ -1181,7 +1181,7 @@ public partial class CommonUtil : MonoBehaviour
                 {
                     for (int i = 0; i < levelforlv.Count - 1; i++)
                     {
-                        if (temp.Value.Level >= Convert.ToInt32(levelforlv[i]) && temp.Value.Level < Convert.ToInt32(levelforlv[i + 1]))
+                        if (lineupEntry.Value.Level >= Convert.ToInt32(levelforlv[i]) && lineupEntry.Value.Level < Convert.ToInt32(levelforlv[i + 1]))
                         {
                             res = i + 1;
                             break;
@@ -1189,7 +1189,7 @@ public partial class CommonUtil : MonoBehaviour
                     }
                 }
                 // Hero skills are flagged when more than two levels behind.
-                if (temp.Value.AwakeSkillLevel + 2 < res || temp.Value.TalentSkillLevel + 2 < res)
+                if (lineupEntry.Value.AwakeSkillLevel + 2 < res || lineupEntry.Value.TalentSkillLevel + 2 < res)
                 {
                     return true;
                 }
@@ -1203,16 +1203,16 @@ public partial class CommonUtil : MonoBehaviour
         int heroCanJinJie = 0;
         JArray jsonAdvancedCortege = JSONConfigManager.GetArrayConfigData("cortege_advance_need");
         JArray jsonAdvancedCortegeRole = JSONConfigManager.GetArrayConfigData("cortege_for_role_advance_need");
-        foreach (CortegeProperty s in GameData.EquipCortegeList.Values)
+        foreach (CortegeProperty cortege in GameData.EquipCortegeList.Values)
         {
             int needs = 99999999;
             // The lord (order 1) reads the role advance table; other heroes read the hero table.
             // The largest token cost among all heroes must be covered.
-            if (s.EquipOrder == 1)
+            if (cortege.EquipOrder == 1)
             {
-                if (jsonAdvancedCortegeRole[s.AdvanceLevel] != null)
+                if (jsonAdvancedCortegeRole[cortege.AdvanceLevel] != null)
                 {
-                    needs = Convert.ToInt32(jsonAdvancedCortegeRole[s.AdvanceLevel]["tokens"]);
+                    needs = Convert.ToInt32(jsonAdvancedCortegeRole[cortege.AdvanceLevel]["tokens"]);
                 }
                 else
                 {
@@ -1221,9 +1221,9 @@ public partial class CommonUtil : MonoBehaviour
             }
             else
             {
-                if (jsonAdvancedCortege[s.AdvanceLevel] != null)
+                if (jsonAdvancedCortege[cortege.AdvanceLevel] != null)
                 {
-                    needs = Convert.ToInt32(jsonAdvancedCortege[s.AdvanceLevel]["tokens"]);
+                    needs = Convert.ToInt32(jsonAdvancedCortege[cortege.AdvanceLevel]["tokens"]);
                 }
                 else
                 {
@@ -1280,11 +1280,11 @@ public partial class CommonUtil : MonoBehaviour
         //先看阵容主站人数是否没满
         if (Convert.ToInt32(LevelUpCsv["cheer_cortege_count"]) > GameData.CheerCortegeList.Count)
         {
-            foreach (CortegeProperty s in GameData.cortegeList.Values)
+            foreach (CortegeProperty cortege in GameData.cortegeList.Values)
             {
                 // A hero is free for support only when not in the lineup, not in a support slot,
                 // and not holding a post.
-                if (s.EquipOrder == 0 && s.CheerOrder == 0 && s.TaishouOrder == 0)//武将在未出征的
+                if (cortege.EquipOrder == 0 && cortege.CheerOrder == 0 && cortege.TaishouOrder == 0)//武将在未出征的
                 {
                     return true;
                 }
@@ -1324,8 +1324,8 @@ public partial class CommonUtil : MonoBehaviour
                     int currentNum0 = GameData.GetItemCountByType(GameData.itemList[order].typeID);			//同样类型的二级装备数量
                     int currentNum1 = GameData.GetItemCountByType((int)currentformula["material_item"]);	//材料1数量		
                     bool conditioin1 = (currentNum0 >= 1) ? true : false;			//terms1:  at least one equip of this type;			拥有该装备
-                    bool conditioin2 = (currentNum1 >= (int)costItem1) ? true : false;						//terms2:  material must no less than costItem
-                    bool conditioin3 = (silver >= (int)costSilver) ? true : false;					//terms3:  silver must no less than costSilver
+                    bool conditioin2 = (currentNum1 >= costItem1) ? true : false;						//terms2:  material must no less than costItem
+                    bool conditioin3 = (silver >= costSilver) ? true : false;					//terms3:  silver must no less than costSilver
                     if (conditioin1 && conditioin2 && conditioin3)
                     {
                         return true;
@@ -1455,9 +1455,9 @@ public partial class CommonUtil : MonoBehaviour
 			"UIEffect_Yi(Clone)",
 			"UIEffect_Bing(Clone)"
 		};
-        foreach (string key in effectList)
+        foreach (string effectName in effectList)
         {
-            dfControl effectbeDet = _tc.Find(key);
+            dfControl effectbeDet = _tc.Find(effectName);
             if (effectbeDet)
             {
                 Destroy(effectbeDet.gameObject);
