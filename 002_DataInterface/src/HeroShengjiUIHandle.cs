@@ -169,13 +169,13 @@ public class HeroShengJiUIHandle:MonoBehaviour {
         skillName.Text = StrDict.GetSkillName(skillId);
         CommonUtil.SetSkillIcon(skillIcon, skillId);
 
-        JArray data = (JArray)skillBase[skillId.ToString()];
-        int cost_type = Convert.ToInt32(data[1]);
+        JArray skillConfig = (JArray)skillBase[skillId.ToString()];
+        int cost_type = Convert.ToInt32(skillConfig[1]);
         // Each entry gives var1 as the description id, var2 as the growth per level and var3 as
         // the base value. Only two arrows exist, so more than two entries would go past the end of
         // Arrow.
-        JArray effect_list = (JArray)data[10];// 2017-10-11修改用于兼容加多条属性
-        levelLimit = (JArray)data[9];
+        JArray effect_list = (JArray)skillConfig[10];// 2017-10-11修改用于兼容加多条属性
+        levelLimit = (JArray)skillConfig[9];
         string desc = string.Empty;
         string desc2 = string.Empty;
         string desc3 = string.Empty;
@@ -186,10 +186,10 @@ public class HeroShengJiUIHandle:MonoBehaviour {
         // 40000以上为特殊技能
         if (skillId > 40000)
         {
-            string str = CommonUtil.Strcat("skillicon{0}", Convert.ToInt32(data[5]));
-            skillCategory.SpriteName = str;
+            string categorySprite = CommonUtil.Strcat("skillicon{0}", Convert.ToInt32(skillConfig[5]));
+            skillCategory.SpriteName = categorySprite;
         }
-        skillLevel.Text = CommonUtil.Strcat("Lv.{0}/{1}", skillLv, Convert.ToInt32(data[4]));
+        skillLevel.Text = CommonUtil.Strcat("Lv.{0}/{1}", skillLv, Convert.ToInt32(skillConfig[4]));
         // A single effect gets a leading blank line so it sits in the middle of the two-row
         // layout.
         if(effect_list.Count == 1)
@@ -216,7 +216,7 @@ public class HeroShengJiUIHandle:MonoBehaviour {
         // The skill is at its cap when either the requirement table has run out or the level
         // reached the max level in data[4]. This same test must match the one in the cost block
         // below.
-        if (skillLv >= levelLimit.Count || skillLv >= Convert.ToInt32(data[4]))
+        if (skillLv >= levelLimit.Count || skillLv >= Convert.ToInt32(skillConfig[4]))
         {
             availableFlag = false;
             reachedTopLevel = true;
@@ -297,7 +297,7 @@ public class HeroShengJiUIHandle:MonoBehaviour {
         }
 
         // 更新消耗
-        if (skillLv >= levelLimit.Count || skillLv >= Convert.ToInt32(data[4]))
+        if (skillLv >= levelLimit.Count || skillLv >= Convert.ToInt32(skillConfig[4]))
         {
             expenseYinliang.IsVisible = false;
             expenseYinliangTitle.IsVisible = false;
