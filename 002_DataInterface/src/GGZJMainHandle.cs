@@ -587,8 +587,8 @@ public class GGZJMainHandle : MonoBehaviour
                     }
                 }
 
-				dfLabel value = FightPanel.FindCtl(CommonUtil.Strcat("MyLineupPanel/Panel/cortege{0}/{1}", i, attr)) as dfLabel;
-				value.Text = CommonUtil.Strcat("+{0}%", plus);
+				dfLabel plusLabel = FightPanel.FindCtl(CommonUtil.Strcat("MyLineupPanel/Panel/cortege{0}/{1}", i, attr)) as dfLabel;
+				plusLabel.Text = CommonUtil.Strcat("+{0}%", plus);
 			}
 		}
 
@@ -652,8 +652,8 @@ public class GGZJMainHandle : MonoBehaviour
 			//小于等级限制 提示
 			if (GameData.roleCortege.Level < GGZJConfig.LevelLimit[tag])
 			{
-                var str = string.Format(StrDict.GetStr("guoguan_level_limit_tip"), GGZJConfig.LevelLimit[tag]);
-				CommonUtil.DisplayHint(str);
+                var hint = string.Format(StrDict.GetStr("guoguan_level_limit_tip"), GGZJConfig.LevelLimit[tag]);
+				CommonUtil.DisplayHint(hint);
 				return;
 			}
 		}
