@@ -1281,11 +1281,11 @@ public class YouJianUIHandle : MonoBehaviour
             for (int i = 1; i <= attachList.Count; i++)
             {
                 PrizeTable pt = new PrizeTable();
-                string ii = i.ToString();
-                Dictionary<string, object> temp = attachList[ii] as Dictionary<string, object>;
-                pt.objectType = Convert.ToInt32(temp["object_type"]);
-                pt.attachType = Convert.ToInt32(temp["attach_type"]);
-                pt.attachCount = Convert.ToInt32(temp["attach_count"]);
+                string attachKey = i.ToString();
+                Dictionary<string, object> attachment = attachList[attachKey] as Dictionary<string, object>;
+                pt.objectType = Convert.ToInt32(attachment["object_type"]);
+                pt.attachType = Convert.ToInt32(attachment["attach_type"]);
+                pt.attachCount = Convert.ToInt32(attachment["attach_count"]);
                 myList.Add(pt);
             }
             
@@ -1319,7 +1319,7 @@ public class YouJianUIHandle : MonoBehaviour
     /// <returns></returns>
      public static int GetUnreadEmailCount()
      {
-         int n = 0;
+         int unreadMailCount = 0;
          // This can run before the mailbox UI exists, so it loads, sorts and filters the cache
          // itself, in the same order as ReadMailFromCache.
          if (AllMailList == null)
@@ -1333,9 +1333,9 @@ public class YouJianUIHandle : MonoBehaviour
          {
              if (!d.isRead)
              {
-                 n++;
+                 unreadMailCount++;
              }
          }
-         return n;
+         return unreadMailCount;
      }
 }
