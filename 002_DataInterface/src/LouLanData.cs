@@ -93,44 +93,44 @@ public class LouLanData
 		{
 			msg
 		});
-		Dictionary<string, object> alist = msg["plus_data"].ToMsg();
-		this.ShowTop = alist["show_top"].ToBool();
-		this.IsOpen = alist["is_open"].ToBool();
-		this.StreakScore = alist["streak_score"].ToInt();
-		this.Background = alist["background"].ToInt();
-		this.Rank = alist["rank"].ToInt();
-		this.Score = alist["score"].ToInt();
-		this.BoughtCount = alist["bought_count"].ToInt();
-		this.FightChance = alist["fight_chance"].ToInt();
-		this.Streak = alist["streak"].ToInt();
-		this.RefreshChance = alist["refresh_chance"].ToInt();
-		this.MaxFightChance = alist["max_fight_chance"].ToInt();
-		this.MaxRefreshChance = alist["max_refresh_chance"].ToInt();
-		this.PrizeIndex = alist["prize_index"].ToInt();
-		this.MinLevel = alist["change_min_level"].ToInt();
-		this.MinWeeks = alist["change_min_times"].ToInt();
-		this.CurWeeks = alist["change_cur_times"].ToInt();
+		Dictionary<string, object> plusData = msg["plus_data"].ToMsg();
+		this.ShowTop = plusData["show_top"].ToBool();
+		this.IsOpen = plusData["is_open"].ToBool();
+		this.StreakScore = plusData["streak_score"].ToInt();
+		this.Background = plusData["background"].ToInt();
+		this.Rank = plusData["rank"].ToInt();
+		this.Score = plusData["score"].ToInt();
+		this.BoughtCount = plusData["bought_count"].ToInt();
+		this.FightChance = plusData["fight_chance"].ToInt();
+		this.Streak = plusData["streak"].ToInt();
+		this.RefreshChance = plusData["refresh_chance"].ToInt();
+		this.MaxFightChance = plusData["max_fight_chance"].ToInt();
+		this.MaxRefreshChance = plusData["max_refresh_chance"].ToInt();
+		this.PrizeIndex = plusData["prize_index"].ToInt();
+		this.MinLevel = plusData["change_min_level"].ToInt();
+		this.MinWeeks = plusData["change_min_times"].ToInt();
+		this.CurWeeks = plusData["change_cur_times"].ToInt();
 		// Cleared first, because Add throws on a key that is already present. A repeated key after
 		// ToInt, such as "1" and "01", would still throw.
 		this.PrizeCortegeDict.Clear();
-		Dictionary<string, object> alist2 = alist["cortege_prize_list"].ToMsg();
-		foreach (KeyValuePair<string, object> item in alist2)
+		Dictionary<string, object> cortegePrizes = plusData["cortege_prize_list"].ToMsg();
+		foreach (KeyValuePair<string, object> cortegePrize in cortegePrizes)
 		{
-			this.PrizeCortegeDict.Add(item.Key.ToInt(), item.Value.ToInt());
+			this.PrizeCortegeDict.Add(cortegePrize.Key.ToInt(), cortegePrize.Value.ToInt());
 		}
 		this.TopList.Clear();
-		Dictionary<string, object> alist3 = alist["top_list"].ToMsg();
+		Dictionary<string, object> topEntries = plusData["top_list"].ToMsg();
 		// Top and enemy lists use the same "1".."Count" keying, so entries keep server order and
 		// must be numbered without gaps.
-		for (int i = 1; i <= alist3.Count; i++)
+		for (int i = 1; i <= topEntries.Count; i++)
 		{
-			this.TopList.Add(new LouLanTopInfo(alist3[i.ToString()].ToMsg()));
+			this.TopList.Add(new LouLanTopInfo(topEntries[i.ToString()].ToMsg()));
 		}
 		this.EnemyList.Clear();
-		Dictionary<string, object> alist4 = alist["enemy_list"].ToMsg();
-		for (int j = 1; j <= alist4.Count; j++)
+		Dictionary<string, object> enemyEntries = plusData["enemy_list"].ToMsg();
+		for (int j = 1; j <= enemyEntries.Count; j++)
 		{
-			this.EnemyList.Add(new LouLanEnemyInfo(alist4[j.ToString()].ToMsg()));
+			this.EnemyList.Add(new LouLanEnemyInfo(enemyEntries[j.ToString()].ToMsg()));
 		}
 	}
 
