@@ -126,10 +126,10 @@ public class ZiZhongChe : MonoBehaviour, IEventHandler
         string[] prizeStr = fightEventConfig.eventValue.Split('/');
         for (int i = 0; i < prizeStr.Length; i++)
         {
-            string[] s = prizeStr[i].Split('|');
-            int objectType = System.Convert.ToInt32(s[0]);
-            int attachType = System.Convert.ToInt32(s[1]);
-            int attachCount = System.Convert.ToInt32(s[2]);
+            string[] prizeFields = prizeStr[i].Split('|');
+            int objectType = System.Convert.ToInt32(prizeFields[0]);
+            int attachType = System.Convert.ToInt32(prizeFields[1]);
+            int attachCount = System.Convert.ToInt32(prizeFields[2]);
             prizeList.Add(new FightLoot(objectType, attachType, attachCount, (int)FightCampTypes.MY));
         }
 
