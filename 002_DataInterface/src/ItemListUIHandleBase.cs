@@ -92,8 +92,8 @@ public class ItemListUIHandleBase : MonoBehaviour
         itemListBySubType = new Dictionary<int, List<ItemProperty>>();
         for (int i = 1; i <= 14; i++)
         {
-            List<ItemProperty> temp = new List<ItemProperty>();
-            itemListBySubType.Add(i, temp);
+            List<ItemProperty> subTypeItems = new List<ItemProperty>();
+            itemListBySubType.Add(i, subTypeItems);
         }
     }
 
@@ -119,10 +119,10 @@ public class ItemListUIHandleBase : MonoBehaviour
         }
     }
 
-    private static int sortProp(ItemProperty arg0, ItemProperty arg1)
+    private static int sortProp(ItemProperty itemA, ItemProperty itemB)
     {
-        long baseSortA = arg0.Config.order;
-        long baseSortB = arg1.Config.order;
+        long baseSortA = itemA.Config.order;
+        long baseSortB = itemB.Config.order;
         if (baseSortA < baseSortB)
         {
             return -1;
