@@ -34,63 +34,63 @@ public class FateInfo
     /// </summary>
     public static bool InitAllFateConfig()
     {
-        long cal1 = System.DateTime.Now.Ticks;
+        long startTicks = System.DateTime.Now.Ticks;
         if (AllFateConfig.Count > 0)
             return false;
 
-        JObject jo = JSONConfigManager.GetConfigData("fate_list");
+        JObject fateListConfig = JSONConfigManager.GetConfigData("fate_list");
         //quality
-        foreach (KeyValuePair<string, JToken> jokv0 in jo)
+        foreach (KeyValuePair<string, JToken> qualityEntry in fateListConfig)
         {
             // Config keys are strings, and Convert.ToInt32 throws if one is not numeric.
-            int quality = System.Convert.ToInt32(jokv0.Key);
-            List<FateInfo> lv0 = new List<FateInfo>();
+            int quality = System.Convert.ToInt32(qualityEntry.Key);
+            List<FateInfo> qualityFates = new List<FateInfo>();
 
             //fate
-            JObject jo0 = (JObject)jokv0.Value;
-            foreach (KeyValuePair<string, JToken> jokv1 in jo0)
+            JObject qualityTypes = (JObject)qualityEntry.Value;
+            foreach (KeyValuePair<string, JToken> typeEntry in qualityTypes)
             {
                 // fate part
-                JObject jo1 = (JObject)jokv1.Value;
-                foreach (KeyValuePair<string, JToken> jokv2 in jo1)
+                JObject typeFates = (JObject)typeEntry.Value;
+                foreach (KeyValuePair<string, JToken> fateEntry in typeFates)
                 {
-                    FateInfo fi = new FateInfo();
+                    FateInfo fate = new FateInfo();
                     // The middle JSON level gives the object type and the inner level gives the
                     // fate index, so one quality can hold several types.
-                    fi.ObjectType = System.Convert.ToInt32(jokv1.Key);
-                    fi.FateIndex = System.Convert.ToInt32(jokv2.Key);
-                    fi.ObjectList = new List<int>();
-                    fi.EffectList = new List<KeyValuePair<int, int>>();
-                    JObject jo2 = (JObject)jokv2.Value;
+                    fate.ObjectType = System.Convert.ToInt32(typeEntry.Key);
+                    fate.FateIndex = System.Convert.ToInt32(fateEntry.Key);
+                    fate.ObjectList = new List<int>();
+                    fate.EffectList = new List<KeyValuePair<int, int>>();
+                    JObject fateConfig = (JObject)fateEntry.Value;
 
                     //一个命格的条件和属性
-                    JArray objectList = (JArray)jo2["object_list"];
-                    JArray effectList = (JArray)jo2["effect_list"];
+                    JArray objectList = (JArray)fateConfig["object_list"];
+                    JArray effectList = (JArray)fateConfig["effect_list"];
                     for (int i = 0; i < objectList.Count; i++)
                     {
                         int id = Convert.ToInt32(objectList[i]);
-                        fi.ObjectList.Add(id);
+                        fate.ObjectList.Add(id);
                     }
 
                     for (int i = 0; i < effectList.Count; i++)
                     {
                         JObject tempJO = (JObject)effectList[i];
-                        fi.EffectList.Add(new KeyValuePair<int, int>(Convert.ToInt32(tempJO["effect_field"]), Convert.ToInt32(tempJO["effect_value"])));
+                        fate.EffectList.Add(new KeyValuePair<int, int>(Convert.ToInt32(tempJO["effect_field"]), Convert.ToInt32(tempJO["effect_value"])));
                     }
 
-                    lv0.Add(fi);
+                    qualityFates.Add(fate);
                 }
             }
             // Sorting by FateIndex gives a fixed display order no matter what order the JSON keys
             // come in.
-            lv0.InsertSort(FateCompare);
+            qualityFates.InsertSort(FateCompare);
             // Dictionary.Add throws if a quality key repeats. The early return above keeps a
             // reload from doing that.
-            AllFateConfig.Add(quality, lv0);
+            AllFateConfig.Add(quality, qualityFates);
         }
-        long cal2 = System.DateTime.Now.Ticks;
+        long endTicks = System.DateTime.Now.Ticks;
         // Only the load time in ticks is recorded here.
-        LineupUIHandle.initAllFateConfigData = cal2 - cal1;
+        LineupUIHandle.initAllFateConfigData = endTicks - startTicks;
         return true;
     }
 
@@ -113,11 +113,11 @@ public class FateInfo
         EquipItemList = GameData.EquipItemList;
     }
 
-    private static int FateCompare(FateInfo arg0, FateInfo arg1)
+    private static int FateCompare(FateInfo fateA, FateInfo fateB)
     {
-        if (arg0.FateIndex < arg1.FateIndex)
+        if (fateA.FateIndex < fateB.FateIndex)
             return -1;
-        if (arg0.FateIndex > arg1.FateIndex)
+        if (fateA.FateIndex > fateB.FateIndex)
             return 1;
         else return 0;
     }
@@ -282,8 +282,8 @@ public class FateInfo
         {
             UnityEngine.Object resource = ResourceManager.Instance.LoadResource("UIPanel/FateActive/UI_HeroFate");
             GameObject fightPowerPanel = UnityEngine.Object.Instantiate(resource) as GameObject;
-            Transform t1 = fightPowerPanel.transform.FindChild("Content");
-            t1.GetComponent<dfLabel>().Text = fateDescBuilder.ToString();
+            Transform contentTransform = fightPowerPanel.transform.FindChild("Content");
+            contentTransform.GetComponent<dfLabel>().Text = fateDescBuilder.ToString();
             rootPanel.AddChild(fightPowerPanel);
         }
         clearNewActive();
@@ -292,8 +292,8 @@ public class FateInfo
     public static IEnumerator delateShow(GameObject fightPowerPanel, string content)
     {
         yield return new WaitForSeconds(1f);
-        Transform t1 = fightPowerPanel.transform.FindChild("Content");
-        t1.GetComponent<dfLabel>().Text = content;
+        Transform contentTransform = fightPowerPanel.transform.FindChild("Content");
+        contentTransform.GetComponent<dfLabel>().Text = content;
     }
 
     public static void clearNewActive()
