@@ -85,15 +85,15 @@ public class ExchangeUIHandle : MonoBehaviour
 			Dictionary<string,object> _dest = ((Dictionary<string,object>)_row["cur_target"].ToMsg())[1.ToString()].ToMsg();
 			row.type = _dest["object_type"].ToInt();
 			row.destID = _dest["attach_type"].ToInt();
-			Dictionary<string,object> _item1 = ((Dictionary<string,object>)_row["cur_source"].ToMsg())[1.ToString()].ToMsg();
-			Dictionary<string,object> _item2 = ((Dictionary<string,object>)_row["cur_source"].ToMsg())[2.ToString()].ToMsg();
-			Dictionary<string,object> _item3 = ((Dictionary<string,object>)_row["cur_source"].ToMsg())[3.ToString()].ToMsg();
-			row.sourceID = _item1["attach_type"].ToInt();
-			row.cost1ID = _item2["attach_type"].ToInt();
-			row.cost2ID = _item3["attach_type"].ToInt();
-			row.sourceCount = _item1["attach_count"].ToInt();
-			row.cost1Count = _item2["attach_count"].ToInt();
-			row.cost2Count = _item3["attach_count"].ToInt();
+			Dictionary<string,object> sourceItem = ((Dictionary<string,object>)_row["cur_source"].ToMsg())[1.ToString()].ToMsg();
+			Dictionary<string,object> cost1Item = ((Dictionary<string,object>)_row["cur_source"].ToMsg())[2.ToString()].ToMsg();
+			Dictionary<string,object> cost2Item = ((Dictionary<string,object>)_row["cur_source"].ToMsg())[3.ToString()].ToMsg();
+			row.sourceID = sourceItem["attach_type"].ToInt();
+			row.cost1ID = cost1Item["attach_type"].ToInt();
+			row.cost2ID = cost2Item["attach_type"].ToInt();
+			row.sourceCount = sourceItem["attach_count"].ToInt();
+			row.cost1Count = cost1Item["attach_count"].ToInt();
+			row.cost2Count = cost2Item["attach_count"].ToInt();
 			row.goldCount = ((Dictionary<string,object>)((Dictionary<string,object>)_row["cur_source"].ToMsg())[4.ToString()].ToMsg())["attach_count"].ToInt();
 			// A value of 1 means the next reroll on that side is free. Any other value means it
 			// costs refreshCostGold.
