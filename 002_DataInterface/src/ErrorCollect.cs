@@ -107,21 +107,21 @@ public class ErrorCollect : MonoBehaviour {
 			sendBug = true;
 			Encoding encode = System.Text.Encoding.GetEncoding("utf-8");
 			string content = butMsg;
-			byte[] arr = encode.GetBytes(content);
+			byte[] bodyBytes = encode.GetBytes(content);
 			
 			//url  
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(HOST);  
 			//内容类型   
 			request.Method = "POST";  
 			request.ContentType = "application/x-www-form-urlencoded";  
-			request.ContentLength = arr.Length;
+			request.ContentLength = bodyBytes.Length;
 			request.Proxy = null; 
 			
 			System.Threading.ThreadPool.QueueUserWorkItem(delegate(object state) {
 			try
 			{
 			Stream outStream = request.GetRequestStream();  
-			outStream.Write(arr, 0, arr.Length);  
+			outStream.Write(bodyBytes, 0, bodyBytes.Length);  
 			outStream.Close(); 
 			
 			//web api提交结果  
