@@ -12,18 +12,18 @@ public class DuobaoSelectUIHandle : MonoBehaviour
 	
 	public static DuobaoSelectUIHandle Create(dfControl rootPanel)
 	{
-		dfControl dfControl;
+		dfControl selectPanel;
 		if (rootPanel != null)
 		{
-			dfControl = rootPanel.AddPrefabWithPosition("UIPanel/DuoBaoUI/DuobaoSelectPanel", new Vector3(0f, 0f, 0f));
+			selectPanel = rootPanel.AddPrefabWithPosition("UIPanel/DuoBaoUI/DuobaoSelectPanel", new Vector3(0f, 0f, 0f));
 		}
 		else
 		{
-			dfControl = CommonUtil.GetDfControl("UIPanel/DuoBaoUI/DuobaoSelectPanel");
+			selectPanel = CommonUtil.GetDfControl("UIPanel/DuoBaoUI/DuobaoSelectPanel");
 		}
 		// Start runs later, before the first frame update, so RootPanel set below is already
 		// available when FindControls uses it.
-		DuobaoSelectUIHandle.duobaoSelectUI = dfControl.gameObject.AddComponent<DuobaoSelectUIHandle>();
+		DuobaoSelectUIHandle.duobaoSelectUI = selectPanel.gameObject.AddComponent<DuobaoSelectUIHandle>();
 		if (rootPanel != null)
 		{
 			DuobaoSelectUIHandle.duobaoSelectUI.BackGroundPanel = rootPanel.AddPrefab("UIPanel/GreyBackGound");
@@ -34,8 +34,8 @@ public class DuobaoSelectUIHandle : MonoBehaviour
 			DuobaoSelectUIHandle.duobaoSelectUI.BackGroundPanel = CommonUtil.GetDfControl("UIPanel/GreyBackGound");
 			DuobaoSelectUIHandle.duobaoSelectUI.BackGroundPanel.Opacity = 1f;
 		}
-		dfControl.BringToFront();
-		DuobaoSelectUIHandle.duobaoSelectUI.RootPanel = dfControl;
+		selectPanel.BringToFront();
+		DuobaoSelectUIHandle.duobaoSelectUI.RootPanel = selectPanel;
 		return DuobaoSelectUIHandle.duobaoSelectUI;
 	}
 	
