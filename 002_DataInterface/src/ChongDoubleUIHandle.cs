@@ -35,10 +35,10 @@ public class ChongDoubleUIHandle : MonoBehaviour {
 
     public static void Create(dfPanel contentPanel, dfControl rootPanel)
     {
-        dfControl obj = contentPanel.AddPrefabConcentric("UIPanel/HuoDong/ChongDouble/ChongDouble");
-        ChongDoubleUIHandle ui = obj.gameObject.AddComponent<ChongDoubleUIHandle>();
+        dfControl panel = contentPanel.AddPrefabConcentric("UIPanel/HuoDong/ChongDouble/ChongDouble");
+        ChongDoubleUIHandle ui = panel.gameObject.AddComponent<ChongDoubleUIHandle>();
         ui.RootPanel = rootPanel;
-        ui.selfControl = obj;
+        ui.selfControl = panel;
     }
 
 	/// <summary>
@@ -218,11 +218,11 @@ public class ChongDoubleUIHandle : MonoBehaviour {
 
         // Each key is the rank as a string, and each value holds name, show_type, gold_count and
         // settime.
-        foreach (KeyValuePair<string, object> item in msg)
+        foreach (KeyValuePair<string, object> rankEntry in msg)
         {
             dfPanel slot = ((dfPanel)scrollPanel.AddPrefab("UIPanel/HuoDong/ChongZRank/RankSlot")).gameObject.GetComponent<dfPanel>();
 
-            Dictionary<string, object> topData = item.Value as Dictionary<string, object>;
+            Dictionary<string, object> topData = rankEntry.Value as Dictionary<string, object>;
 
             //设置名称
            dfLabel nameLabel = (slot.transform.Find("Name")).GetComponent<dfLabel>(); 
@@ -238,9 +238,9 @@ public class ChongDoubleUIHandle : MonoBehaviour {
 
            // Ranks 1 to 3 use a medal picture and special backgrounds; all others show the number
            // through the "ranknum" format.
-           if (MsgValueExtensions.ToInt(item.Key) <= 3)
+           if (MsgValueExtensions.ToInt(rankEntry.Key) <= 3)
            {
-               switch (item.Key)
+               switch (rankEntry.Key)
                {
                    case "1":
                        slot.BackgroundSprite = "first_place_panel";
@@ -256,13 +256,13 @@ public class ChongDoubleUIHandle : MonoBehaviour {
                        break;
                }
                numLabel.IsVisible = false;
-               picSprite.SpriteName = "z-" + item.Key;
+               picSprite.SpriteName = "z-" + rankEntry.Key;
            }
            else
            {
                slot.BackgroundSprite = "normal_panel";
                picSprite.IsVisible = false;
-               numLabel.Text = String.Format(StrDict.GetStr("ranknum"), item.Key);
+               numLabel.Text = String.Format(StrDict.GetStr("ranknum"), rankEntry.Key);
            }
 
             //设置名字
