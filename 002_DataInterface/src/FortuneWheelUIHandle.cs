@@ -279,15 +279,15 @@ internal class FortuneWheelUIHandle : MonoBehaviour
         ChargeDay= gameObject.FindCtl("PrizePanel/ChargeDay") as dfLabel;
         // run_day counts recharge days; the label shows progress inside each cycle of 3. For
         // example, 4 shows "1/3", and a multiple of 3 hides the label.
-        var AA=MsgValueExtensions.ToInt(TakenTypeData["run_day"]);
-        if(AA%3==0)
+        var runDay=MsgValueExtensions.ToInt(TakenTypeData["run_day"]);
+        if(runDay%3==0)
         {
             ChargeDay.SetVisible(false);
         }
         else
         {
             ChargeDay.SetVisible(true);
-            ChargeDay.Text = string.Format("{0}/3", AA % 3);
+            ChargeDay.Text = string.Format("{0}/3", runDay % 3);
         }
 
         // Starts on the first wheel. This also sets wheelRun, the available flag and the hot dots.
@@ -365,9 +365,9 @@ internal class FortuneWheelUIHandle : MonoBehaviour
     {
         if(BlindList.Count>0)
         {
-            foreach(var a in BlindList)
+            foreach(var boundIcon in BlindList)
             {
-                a.Click -= ShowDetail;
+                boundIcon.Click -= ShowDetail;
             }
         }
         BlindList = new List<dfControl>();
@@ -380,9 +380,9 @@ internal class FortuneWheelUIHandle : MonoBehaviour
     private void RefreshFortune(WheelType Tag)
     {
 
-        var d = WheelPrize[((int)Tag) + ""] as Dictionary<string, object>;
+        var chosenWheel = WheelPrize[((int)Tag) + ""] as Dictionary<string, object>;
 
-         var PrizeList=d["prize_list"]as Dictionary<string, object>;
+         var PrizeList=chosenWheel["prize_list"]as Dictionary<string, object>;
         UnBlindEvent();
         for (int i = 0; i <PrizeList.Count; i++)
         {
@@ -469,14 +469,14 @@ internal class FortuneWheelUIHandle : MonoBehaviour
         {
             PrizePara = PrizeData["3"] as Dictionary<string, object>;
         }
-        foreach(var a in PrizePara)
+        foreach(var prizeEntry in PrizePara)
         {
-            var d = a.Value as Dictionary<string, object>;
-            PrizeTable p = new PrizeTable();
-            p.objectType = MsgValueExtensions.ToInt(d["object_type"]);
-            p.attachType = MsgValueExtensions.ToInt(d["attach_type"]);
-            p.attachCount = MsgValueExtensions.ToInt(d["attach_count"]);
-            prize.Add(p);
+            var prizeInfo = prizeEntry.Value as Dictionary<string, object>;
+            PrizeTable prizeRow = new PrizeTable();
+            prizeRow.objectType = MsgValueExtensions.ToInt(prizeInfo["object_type"]);
+            prizeRow.attachType = MsgValueExtensions.ToInt(prizeInfo["attach_type"]);
+            prizeRow.attachCount = MsgValueExtensions.ToInt(prizeInfo["attach_count"]);
+            prize.Add(prizeRow);
         }
         CommonUtil.DisplayPrize(gameObject, prize, PrizeSring);
     }
