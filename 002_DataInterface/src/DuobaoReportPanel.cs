@@ -9,11 +9,11 @@ public class DuobaoReportPanel : MonoBehaviour
 
     public static void Create(dfControl MainPanel, List<DuobaoReportProperty> dataList)
     {
-        dfControl reportPanel = MainPanel.AddPrefabWithPosition("UIPanel/DuoBaoUI/New/ReportPanel", new Vector3(0, 0, 0));
-        DuobaoReportPanel panel = reportPanel.gameObject.AddComponent<DuobaoReportPanel>();
-        panel.ReportPanel = reportPanel;
-        panel.Init();
-        panel.InitList(dataList);
+        dfControl reportControl = MainPanel.AddPrefabWithPosition("UIPanel/DuoBaoUI/New/ReportPanel", new Vector3(0, 0, 0));
+        DuobaoReportPanel handle = reportControl.gameObject.AddComponent<DuobaoReportPanel>();
+        handle.ReportPanel = reportControl;
+        handle.Init();
+        handle.InitList(dataList);
 
     }
 
