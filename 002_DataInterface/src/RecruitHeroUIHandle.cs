@@ -597,29 +597,29 @@ public class RecruitHeroUIHandle : MonoBehaviour
     int GetJiaHeroRemainCount()
     {
         var main_loop = DataInterface.JCortegeRecruitConfig.GetMainLoop();
-        var r = main_loop - GetTotalRecruitCount() % main_loop;
-        return r - 1;
+        var remaining = main_loop - GetTotalRecruitCount() % main_loop;
+        return remaining - 1;
     }
 
     int GetTotalPrice()
     {
-        var rt = 0;
+        var totalPrice = 0;
         foreach (var slotInfo in _slotInfos)
         {
             if (slotInfo.HasHero)
             {
                 if (slotInfo.CurPrice <= 0)
                 {
-                    rt = 0;
+                    totalPrice = 0;
                     break;
                 }
                 else
                 {
-                    rt += slotInfo.CurPrice;
+                    totalPrice += slotInfo.CurPrice;
                 }
             }
         }
-        return rt;
+        return totalPrice;
     }
 
     int GetTotalRecruitCount()
@@ -1052,9 +1052,9 @@ public class RecruitHeroUIHandle : MonoBehaviour
         var pickList = new Dictionary<int, KeyValuePair<int, long>>();
         foreach (var order in _recruitOrders)
         {
-            var d = data[order.ToString()].ToMsg();
-            var typeId = d["cortege_type_id"].ToInt();
-            var pickTime = d["pick_time"].ToLong();
+            var pickInfo = data[order.ToString()].ToMsg();
+            var typeId = pickInfo["cortege_type_id"].ToInt();
+            var pickTime = pickInfo["pick_time"].ToLong();
             pickList.Add(order, new KeyValuePair<int, long>(typeId, pickTime));
             var slot = _slotInfos[order - 1];
             slot.CortegeTypeId = typeId;
