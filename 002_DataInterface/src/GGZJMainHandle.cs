@@ -377,16 +377,16 @@ public class GGZJMainHandle : MonoBehaviour
 
 		//发送组合状态
 		Dictionary<String, object> lineupSataus = new Dictionary<String, object>();
-		foreach(HeroController hc in controller.AllMyList)
+		foreach(HeroController hero in controller.AllMyList)
 		{
             // HP is sent as a percentage of base max HP, with the long multiply done before the
             // divide; for example 4500 of 6000 gives 75. The same 0..100 scale is read back in
             // ShowFightPanel and written as 100 on reset.
-            int currentHp = (int)(hc.CurrentHP * 100L / hc.Data.BaseMaxHP);
+            int currentHp = (int)(hero.CurrentHP * 100L / hero.Data.BaseMaxHP);
 			Dictionary<String, object> status = new Dictionary<String, object>(){
 				{"cur_hp", currentHp},
-				{"cur_energy", hc.CurrentPower},
-                {"order", hc.Data.EquipOrder.ToString()}                
+				{"cur_energy", hero.CurrentPower},
+                {"order", hero.Data.EquipOrder.ToString()}                
 				};
 			// Lineup entries are keyed "1", "2", ... in the order AllMyList yields them, matching
 			// the string keys ShowFightPanel looks up per slot.
@@ -491,11 +491,11 @@ public class GGZJMainHandle : MonoBehaviour
 		for(int i =1; i<=TotalPrize.Count; i++)
 		{
 			Dictionary<String, object> prize = TotalPrize[i.ToString()] as Dictionary<String, object> ;
-			PrizeTable p = new PrizeTable();
-			p.objectType = prize["object_type"].ToInt();
-			p.attachType = prize["attach_type"].ToInt();
-			p.attachCount = prize["attach_count"].ToInt();
-			prizes.Add(p);
+			PrizeTable prizeRow = new PrizeTable();
+			prizeRow.objectType = prize["object_type"].ToInt();
+			prizeRow.attachType = prize["attach_type"].ToInt();
+			prizeRow.attachCount = prize["attach_count"].ToInt();
+			prizes.Add(prizeRow);
 		}
 
         PriceMoreThanFour.Create(RootPanel, prizes, "jinrizhanhuo", "UIPanel/GGZJ/PrizeList");
@@ -751,17 +751,17 @@ public class GGZJMainHandle : MonoBehaviour
         if (tag != CurRound)
             return;
 
-        Renderer r = GetRenderer(tag);
+        Renderer modelRenderer = GetRenderer(tag);
         if (tag == 1)
         {
-            ColorValue = r.material.GetColor("_Color");
+            ColorValue = modelRenderer.material.GetColor("_Color");
 
-            r.material.SetColor("_Color", new Color(150/255f, 1f, 150/255f));
+            modelRenderer.material.SetColor("_Color", new Color(150/255f, 1f, 150/255f));
         }
         else
         {
-            RimPowerValue = r.material.GetFloat("_RimPower");
-            r.material.SetFloat("_RimPower", 0f);
+            RimPowerValue = modelRenderer.material.GetFloat("_RimPower");
+            modelRenderer.material.SetFloat("_RimPower", 0f);
         }
         
     }
