@@ -1280,13 +1280,13 @@ public class YouJianUIHandle : MonoBehaviour
             // breaks the lookup.
             for (int i = 1; i <= attachList.Count; i++)
             {
-                PrizeTable pt = new PrizeTable();
+                PrizeTable attachPrize = new PrizeTable();
                 string attachKey = i.ToString();
                 Dictionary<string, object> attachment = attachList[attachKey] as Dictionary<string, object>;
-                pt.objectType = Convert.ToInt32(attachment["object_type"]);
-                pt.attachType = Convert.ToInt32(attachment["attach_type"]);
-                pt.attachCount = Convert.ToInt32(attachment["attach_count"]);
-                myList.Add(pt);
+                attachPrize.objectType = Convert.ToInt32(attachment["object_type"]);
+                attachPrize.attachType = Convert.ToInt32(attachment["attach_type"]);
+                attachPrize.attachCount = Convert.ToInt32(attachment["attach_count"]);
+                myList.Add(attachPrize);
             }
             
             //主要显示领取附件UI
@@ -1329,9 +1329,9 @@ public class YouJianUIHandle : MonoBehaviour
              FilterAllMailList();
          }
   
-         foreach (emailData d in AllMailList)
+         foreach (emailData mail in AllMailList)
          {
-             if (!d.isRead)
+             if (!mail.isRead)
              {
                  unreadMailCount++;
              }
