@@ -1504,12 +1504,12 @@ public class MingjiangUIHandle : MonoBehaviour
         CortegeRefList.Sort();
     }
 	
-    private static bool HasShownCortege(Dictionary<string, object> list)
+    private static bool HasShownCortege(Dictionary<string, object> shownCorteges)
     {
-        foreach (KeyValuePair<string, object> c in list)
+        foreach (KeyValuePair<string, object> cortegeEntry in shownCorteges)
         {
-            int typeID = Convert.ToInt32(c.Key);
-            if (typeID != 110012001 && typeID != 110012000 && (c.Value as Dictionary<string, object>).Count != 0)
+            int typeID = Convert.ToInt32(cortegeEntry.Key);
+            if (typeID != 110012001 && typeID != 110012000 && (cortegeEntry.Value as Dictionary<string, object>).Count != 0)
             {
                 return true;
             }
@@ -1563,9 +1563,9 @@ public class MingjiangUIHandle : MonoBehaviour
         if (requestType == (int)eMsgRequestType.KnightLoyaltyGetMyKnightsRespond && responseType == 0)
         {
             // 装备忠诚
-            foreach (CortegeProperty c in GameData.EquipCortegeList.Values)
+            foreach (CortegeProperty equippedCortege in GameData.EquipCortegeList.Values)
             {
-                equipTypeList[c.typeID] = c.EquipOrder;
+                equipTypeList[equippedCortege.typeID] = equippedCortege.EquipOrder;
             }
 
             Dictionary<string, object> msgCortegeList = msg["cortege_list"] as Dictionary<string, object>;
