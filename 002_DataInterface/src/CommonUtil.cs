@@ -404,16 +404,14 @@ public partial class CommonUtil : MonoBehaviour
         //atlas加载
         int quality = CortegeProperty.GetCortegeConfig(typeID).quality;
         string altasPath = Strcat("IconAtlas/CortegeIcon_{0}", quality.ToString());
-        dfAtlas a = GetAtlas(altasPath);
-        return a;
+        return GetAtlas(altasPath);
     }
 
     //玛瑙atlas
     private static dfAtlas GetAgateAtlas()
     {
         string altasPath = "IconAtlas/MaNaoIcon";
-        dfAtlas a = GetAtlas(altasPath);
-        return a;
+        return GetAtlas(altasPath);
     }
 
     //设置图标
@@ -451,8 +449,7 @@ public partial class CommonUtil : MonoBehaviour
     private static dfAtlas GetSpecialAtlas()
     {
         string altasPath = "IconAtlas/SpecialIcon";
-        dfAtlas a = GetAtlas(altasPath);
-        return a;
+        return GetAtlas(altasPath);
     }
 
     //获取装备atlas
@@ -499,8 +496,7 @@ public partial class CommonUtil : MonoBehaviour
                     break;
             }
         }
-        dfAtlas a = GetAtlas(altasPath);
-        return a;
+        return GetAtlas(altasPath);
     }
 
     //获取atlas
@@ -513,13 +509,13 @@ public partial class CommonUtil : MonoBehaviour
             return null;
         }
 
-        dfAtlas a = altasObj.GetComponent<dfAtlas>();
-        if (a == null)
+        dfAtlas loadedAtlas = altasObj.GetComponent<dfAtlas>();
+        if (loadedAtlas == null)
         {
             Debug.LogError("can't get atlas in GetAltas");
             return null;
         }
-        return a;
+        return loadedAtlas;
     }
 
     //获取gameobject
@@ -536,10 +532,10 @@ public partial class CommonUtil : MonoBehaviour
     public static void SetLayer(GameObject ob, string layerName)
     {
         int desLayerNumber = LayerMask.NameToLayer(layerName);
-        Transform[] aa = ob.GetComponentsInChildren<Transform>(true);
-        for (int i = 0; i < aa.Length; i++)
+        Transform[] children = ob.GetComponentsInChildren<Transform>(true);
+        for (int i = 0; i < children.Length; i++)
         {
-            aa[i].gameObject.layer = desLayerNumber;
+            children[i].gameObject.layer = desLayerNumber;
         }
     }
 
@@ -589,12 +585,12 @@ public partial class CommonUtil : MonoBehaviour
         // every other child as the collection shrinks.
         while (control.Controls.Count > 0)
         {
-            dfControl control1 = control.Controls[0];
-            control.RemoveControl(control1);
+            dfControl firstChild = control.Controls[0];
+            control.RemoveControl(firstChild);
             // DestroyImmediate frees the object at once, so no reference to it may be used after
             // this call.
-            GameObject.DestroyImmediate(control1.gameObject);
-            control1 = null;
+            GameObject.DestroyImmediate(firstChild.gameObject);
+            firstChild = null;
         }
     }
 
