@@ -36,10 +36,10 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 	{
 		WaitUIHandle.Start(20);
 		rootPanel = root;
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("request", 0);
-		dictionary.Add("order", 0);
-		Dictionary<string, object> msg = dictionary;
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request.Add("request", 0);
+		request.Add("order", 0);
+		Dictionary<string, object> msg = request;
 		MsgHandler.RegistRequestFun(eMsgRequestType.TAG_REQUEST_MYSTERIOUS_BUSINESSMAN, ReceiveMsg);
 		Network.SendCommonMsg(eMsgEventID.EMSG_GET_MYSTERIOUS_BUSINESSMAN, msg);
 	}
@@ -48,8 +48,8 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 	{
 		WaitUIHandle.Stop();
 		Print.P(msg);
-		Dictionary<string, object> dictionary = msg["plus_data"] as Dictionary<string, object>;
-		long end = dictionary["left_time"].ToLong();
+		Dictionary<string, object> plusData = msg["plus_data"] as Dictionary<string, object>;
+		long end = plusData["left_time"].ToLong();
 		// A positive MysticalTraderFlag value of 1 keeps the shop open even when left_time is zero
 		// or negative. Without it, no panel is built and only a hint is shown.
 		if (GameData.roleProperty.MysticalTraderFlag != 1 && end <= 0)
@@ -58,8 +58,8 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 			MsgHandler.UnRegistRequestFun(eMsgRequestType.TAG_REQUEST_MYSTERIOUS_BUSINESSMAN, ReceiveMsg);
 			return;
 		}
-		dfControl dfControl2 = rootPanel.AddPrefabWithPosition("UIPanel/HuoDong/MysteriousBusinessMan/BusinessmanUIPanel", new Vector3(0f, 0f, 0f));
-		instance = dfControl2.AddComponent<MysteriousBusinessmanUIHandle>();
+		dfControl panel = rootPanel.AddPrefabWithPosition("UIPanel/HuoDong/MysteriousBusinessMan/BusinessmanUIPanel", new Vector3(0f, 0f, 0f));
+		instance = panel.AddComponent<MysteriousBusinessmanUIHandle>();
 		instance.msgData = msg;
 		// This unregisters before Start runs, so InintPanel can register RefreshMsg for the same
 		// tag without two handlers firing on one reply.
@@ -76,12 +76,12 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 		TotalReputaiton = base.gameObject.FindCtl("Back/TotalReputaiton") as dfLabel;
 		countDown = base.gameObject.FindCtl("Back/contdown") as dfLabel;
 		RefreshBtn.Click += RefreshBtn_Click;
-		Dictionary<string, object> dictionary = msgData["plus_data"] as Dictionary<string, object>;
-		long num = dictionary["left_time"].ToLong();
+		Dictionary<string, object> plusData = msgData["plus_data"] as Dictionary<string, object>;
+		long leftTime = plusData["left_time"].ToLong();
 		if (GameData.roleProperty.MysticalTraderFlag != 1)
 		{
-			countDown.Text = string.Format(StrDict.GetStr("businessman_countdown"), TimeUtil.CovertSecondsToCountdownStr(num));
-			CountDownTime = num;
+			countDown.Text = string.Format(StrDict.GetStr("businessman_countdown"), TimeUtil.CovertSecondsToCountdownStr(leftTime));
+			CountDownTime = leftTime;
 			// The countdown ticks once a second from the server's left_time. It is counted down on
 			// the client and never resynced.
 			InvokeRepeating("CountTime", 1f, 1f);
@@ -119,77 +119,77 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 	/// </summary>
 	public void RefreshPanel()
 	{
-		Dictionary<string, object> dictionary = msgData["plus_data"] as Dictionary<string, object>;
-		Dictionary<string, object> dictionary2 = dictionary["refresh_cost"] as Dictionary<string, object>;
+		Dictionary<string, object> plusData = msgData["plus_data"] as Dictionary<string, object>;
+		Dictionary<string, object> refreshCosts = plusData["refresh_cost"] as Dictionary<string, object>;
 		UnBlindEvent();
-		int num = dictionary["refresh_count"].ToInt();
+		int refreshCount = plusData["refresh_count"].ToInt();
 		// refresh_cost is keyed "1".."N" by refresh number. With refresh_count 2 and three
 		// entries, the button shows cost "3". Once all entries are used, the button is hidden.
-		if (num >= dictionary2.Count)
+		if (refreshCount >= refreshCosts.Count)
 		{
 			RefreshBtn.SetVisible(false);
 		}
 		else
 		{
 			RefreshBtn.SetVisible(true);
-			RefreshBtn.Text = string.Format(StrDict.GetStr("businessman_refresh"), dictionary2[(num + 1).ToString()]);
+			RefreshBtn.Text = string.Format(StrDict.GetStr("businessman_refresh"), refreshCosts[(refreshCount + 1).ToString()]);
 		}
 		TotalReputaiton.Text = GameData.roleProperty.SpiritCoin.ToString();
-		Dictionary<string, object> dictionary3 = dictionary["goods_list"] as Dictionary<string, object>;
+		Dictionary<string, object> goodsList = plusData["goods_list"] as Dictionary<string, object>;
 		// The panel always has exactly six slots, so goods_list must contain keys "1" to "6".
 		for (int i = 1; i <= 6; i++)
 		{
-			Dictionary<string, object> dictionary4 = dictionary3[i.ToString()] as Dictionary<string, object>;
-			Dictionary<string, object> dictionary5 = dictionary4["base"] as Dictionary<string, object>;
-			dfControl dfControl2 = base.gameObject.FindCtl("ContainPanel/ChartePanel_" + i);
-			dfLabel dfLabel2 = dfControl2.Find("Name") as dfLabel;
-			dfLabel2.Text = string.Format(StrDict.GetStr("businessman_name"), CommonUtil.GetObjectName(dictionary5["object_type"].ToInt(), dictionary5["attach_type"].ToInt()), dictionary4["buy_chance"].ToInt());
-			dfSprite dfSprite2 = dfControl2.Find("HeroIcon") as dfSprite;
-			CommonUtil.SetIcon(dfSprite2, dictionary5["object_type"].ToInt(), dictionary5["attach_type"].ToInt());
-			dfSprite2.Click += HeroIcon_Click;
+			Dictionary<string, object> goods = goodsList[i.ToString()] as Dictionary<string, object>;
+			Dictionary<string, object> goodsBase = goods["base"] as Dictionary<string, object>;
+			dfControl slot = base.gameObject.FindCtl("ContainPanel/ChartePanel_" + i);
+			dfLabel nameLabel = slot.Find("Name") as dfLabel;
+			nameLabel.Text = string.Format(StrDict.GetStr("businessman_name"), CommonUtil.GetObjectName(goodsBase["object_type"].ToInt(), goodsBase["attach_type"].ToInt()), goods["buy_chance"].ToInt());
+			dfSprite heroIcon = slot.Find("HeroIcon") as dfSprite;
+			CommonUtil.SetIcon(heroIcon, goodsBase["object_type"].ToInt(), goodsBase["attach_type"].ToInt());
+			heroIcon.Click += HeroIcon_Click;
 			// The icon carries the item's base data and the buy button carries the whole goods
 			// entry. This is because purchase needs the goods entry's "order".
-			dfSprite2.Tag = dictionary5;
-			BlindInfo.Add(dfSprite2);
-			dfSprite dfSprite3 = dfSprite2.Find("fragment") as dfSprite;
+			heroIcon.Tag = goodsBase;
+			BlindInfo.Add(heroIcon);
+			dfSprite fragmentSprite = heroIcon.Find("fragment") as dfSprite;
 			// Object types 10 and 17 get the fragment overlay.
-			if (dictionary5["object_type"].ToInt() == 10 || dictionary5["object_type"].ToInt() == 17)
+			if (goodsBase["object_type"].ToInt() == 10 || goodsBase["object_type"].ToInt() == 17)
 			{
-				dfSprite3.SetVisible(true);
+				fragmentSprite.SetVisible(true);
 			}
 			else
 			{
-				dfSprite3.SetVisible(false);
+				fragmentSprite.SetVisible(false);
 			}
-			dfLabel dfLabel3 = dfSprite2.Find("num") as dfLabel;
-			dfLabel3.Text = dictionary5["attach_count"].ToString();
-			dfButton dfButton2 = dfControl2.Find("ChargeBtn") as dfButton;
-			dfButton2.Click += ChargeBtn_Click;
-			dfButton2.Tag = dictionary4;
+			dfLabel countLabel = heroIcon.Find("num") as dfLabel;
+			countLabel.Text = goodsBase["attach_count"].ToString();
+			dfButton chargeBtn = slot.Find("ChargeBtn") as dfButton;
+			chargeBtn.Click += ChargeBtn_Click;
+			chargeBtn.Tag = goods;
 			// A gray button still receives clicks. ChargeBtn_Click checks IsGray and shows a hint
 			// instead of buying.
-			if (dictionary4["buy_chance"].ToInt() <= 0)
+			if (goods["buy_chance"].ToInt() <= 0)
 			{
-				dfButton2.SetGray(true);
+				chargeBtn.SetGray(true);
 			}
 			else
 			{
-				dfButton2.SetGray(false);
+				chargeBtn.SetGray(false);
 			}
-			dfLabel dfLabel4 = dfControl2.Find("free") as dfLabel;
-			dfLabel4.Text = dictionary5["price"].ToString();
-			BlindCharge.Add(dfButton2);
-			dfSprite dfSprite4 = dfControl2.Find("reputation") as dfSprite;
-			int num2 = dictionary5["coin_type"].ToInt();
+			dfLabel priceLabel = slot.Find("free") as dfLabel;
+			priceLabel.Text = goodsBase["price"].ToString();
+			BlindCharge.Add(chargeBtn);
+			dfSprite coinSprite = slot.Find("reputation") as dfSprite;
+			int coinType = goodsBase["coin_type"].ToInt();
 			// Coin type 3 is paid in SpiritCoin and coin type 2 in GoldCoin, matching the checks
 			// in ChargeBtn_Click. Any other type leaves the sprite unchanged.
-			if (num2 == 3)
+			if (coinType == 3)
 			{
-				dfSprite4.SpriteName = "soul";
+				coinSprite.SpriteName = "soul";
 			}
-			else if (num2 == 2)
+			else if (coinType == 2)
 			{
-				dfSprite4.SpriteName = "gold";
+				coinSprite.SpriteName = "gold";
 			}
 		}
 	}
@@ -232,8 +232,8 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 	{
 		WaitUIHandle.Stop();
 		Print.P(msg);
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			msgData = msg;
 			RefreshPanel();
@@ -241,15 +241,15 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 			// data from the reply.
 			if (Convert.ToInt32(msg["request"]) == 2)
 			{
-				List<PrizeTable> list = new List<PrizeTable>();
+				List<PrizeTable> prizes = new List<PrizeTable>();
 				if (ChargeItem != null)
 				{
 					PrizeTable prizeTable = new PrizeTable();
 					prizeTable.objectType = ChargeItem["object_type"].ToInt();
 					prizeTable.attachType = ChargeItem["attach_type"].ToInt();
 					prizeTable.attachCount = ChargeItem["attach_count"].ToInt();
-					list.Add(prizeTable);
-					CommonUtil.DisplayPrize(base.gameObject, list, "exchange_success");
+					prizes.Add(prizeTable);
+					CommonUtil.DisplayPrize(base.gameObject, prizes, "exchange_success");
 				}
 			}
 		}
@@ -257,8 +257,8 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 
 	private void HeroIcon_Click(dfControl control, dfMouseEventArgs mouseEvent)
 	{
-		Dictionary<string, object> dictionary = control.Tag as Dictionary<string, object>;
-		CommonUtil.ShowInfo(dictionary["object_type"].ToInt(), dictionary["attach_type"].ToInt());
+		Dictionary<string, object> itemBase = control.Tag as Dictionary<string, object>;
+		CommonUtil.ShowInfo(itemBase["object_type"].ToInt(), itemBase["attach_type"].ToInt());
 	}
 
 	private void ChargeBtn_Click(dfControl control, dfMouseEventArgs mouseEvent)
@@ -268,33 +268,33 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 			CommonUtil.DisplayHint("businessman_tip2");
 			return;
 		}
-		Dictionary<string, object> dictionary = control.Tag as Dictionary<string, object>;
-		Dictionary<string, object> dictionary2 = dictionary["base"] as Dictionary<string, object>;
-		int num = dictionary2["coin_type"].ToInt();
+		Dictionary<string, object> goods = control.Tag as Dictionary<string, object>;
+		Dictionary<string, object> goodsBase = goods["base"] as Dictionary<string, object>;
+		int coinType = goodsBase["coin_type"].ToInt();
 		// These are client-side balance checks for the two known coin types only. Other coin types
 		// go straight to the confirm dialog.
-		if (num == 3 && dictionary2["price"].ToInt() > GameData.roleProperty.SpiritCoin)
+		if (coinType == 3 && goodsBase["price"].ToInt() > GameData.roleProperty.SpiritCoin)
 		{
 			CommonUtil.DisplayHint("notenoughjianghun");
 			return;
 		}
-		if (num == 2 && dictionary2["price"].ToInt() > GameData.roleProperty.GoldCoin)
+		if (coinType == 2 && goodsBase["price"].ToInt() > GameData.roleProperty.GoldCoin)
 		{
 			CommonUtil.DisplayHint("notenoughgoldcoin");
 			return;
 		}
 		ShopGoods shopGoods = new ShopGoods();
-		shopGoods.attachCount = dictionary2["attach_count"].ToInt();
+		shopGoods.attachCount = goodsBase["attach_count"].ToInt();
 		shopGoods.shopType = "mysterious_businessman";
-		shopGoods.buyCount = dictionary2["attach_count"].ToInt();
-		shopGoods.priceType = dictionary2["coin_type"].ToInt();
-		shopGoods.objectType = dictionary2["object_type"].ToInt();
-		shopGoods.attachCount = dictionary2["attach_count"].ToInt();
-		shopGoods.order = dictionary["order"].ToInt();
-		shopGoods.attachType = dictionary2["attach_type"].ToInt();
-		shopGoods.price = dictionary2["price"].ToInt();
+		shopGoods.buyCount = goodsBase["attach_count"].ToInt();
+		shopGoods.priceType = goodsBase["coin_type"].ToInt();
+		shopGoods.objectType = goodsBase["object_type"].ToInt();
+		shopGoods.attachCount = goodsBase["attach_count"].ToInt();
+		shopGoods.order = goods["order"].ToInt();
+		shopGoods.attachType = goodsBase["attach_type"].ToInt();
+		shopGoods.price = goodsBase["price"].ToInt();
 		ExchangeTipsPanel.Create(base.gameObject, shopGoods, ExchangeGoods);
-		ChargeItem = dictionary2;
+		ChargeItem = goodsBase;
 	}
 
 	/// <summary>
@@ -303,19 +303,19 @@ public class MysteriousBusinessmanUIHandle : MonoBehaviour
 	private void ExchangeGoods(int order, int buyCount)
 	{
 		WaitUIHandle.Start(20);
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("request", 2);
-		dictionary.Add("order", order);
-		Dictionary<string, object> msg = dictionary;
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request.Add("request", 2);
+		request.Add("order", order);
+		Dictionary<string, object> msg = request;
 		Network.SendCommonMsg(eMsgEventID.EMSG_GET_MYSTERIOUS_BUSINESSMAN, msg);
 	}
 
 	private void RefreshBtn_Click(dfControl control, dfMouseEventArgs mouseEvent)
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary.Add("request", 1);
-		dictionary.Add("order", 0);
-		Dictionary<string, object> msg = dictionary;
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request.Add("request", 1);
+		request.Add("order", 0);
+		Dictionary<string, object> msg = request;
 		WaitUIHandle.Start(20);
 		Network.SendCommonMsg(eMsgEventID.EMSG_GET_MYSTERIOUS_BUSINESSMAN, msg);
 	}
