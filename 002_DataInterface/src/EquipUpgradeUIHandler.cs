@@ -22,20 +22,20 @@ public class EquipUpgradeUIHandler : MonoBehaviour
     /// </summary>
     static EquipUpgradeUIHandler()
     {
-        Dictionary<ItemSubType, List<int>> dictionary = new Dictionary<ItemSubType, List<int>>();
-        dictionary.Add(ItemSubType.ARMOR_HEAD, new List<int> { 0xbf, 0xc3 });
-        dictionary.Add(ItemSubType.ARMOR_ARM, new List<int> { 0xc3, 0xc2 });
-        dictionary.Add(ItemSubType.ARMOR_CLOTH, new List<int> { 0xc3, 0xc1 });
-        dictionary.Add(ItemSubType.ARMOR_SHOE, new List<int> { 0xc3, 0xc5 });
-        dictionary.Add(ItemSubType.ARMOR_BELT, new List<int> { 0xc3, 0xc4 });
-        CurAttrMap = dictionary;
-        dictionary = new Dictionary<ItemSubType, List<int>>();
-        dictionary.Add(ItemSubType.ARMOR_HEAD, new List<int> { 0x47, 0x4b });
-        dictionary.Add(ItemSubType.ARMOR_ARM, new List<int> { 0x4b, 0x4a });
-        dictionary.Add(ItemSubType.ARMOR_CLOTH, new List<int> { 0x4b, 0x49 });
-        dictionary.Add(ItemSubType.ARMOR_SHOE, new List<int> { 0x4b, 0x4d });
-        dictionary.Add(ItemSubType.ARMOR_BELT, new List<int> { 0x4b, 0x4c });
-        AddAttrMap = dictionary;
+        Dictionary<ItemSubType, List<int>> attrMap = new Dictionary<ItemSubType, List<int>>();
+        attrMap.Add(ItemSubType.ARMOR_HEAD, new List<int> { 0xbf, 0xc3 });
+        attrMap.Add(ItemSubType.ARMOR_ARM, new List<int> { 0xc3, 0xc2 });
+        attrMap.Add(ItemSubType.ARMOR_CLOTH, new List<int> { 0xc3, 0xc1 });
+        attrMap.Add(ItemSubType.ARMOR_SHOE, new List<int> { 0xc3, 0xc5 });
+        attrMap.Add(ItemSubType.ARMOR_BELT, new List<int> { 0xc3, 0xc4 });
+        CurAttrMap = attrMap;
+        attrMap = new Dictionary<ItemSubType, List<int>>();
+        attrMap.Add(ItemSubType.ARMOR_HEAD, new List<int> { 0x47, 0x4b });
+        attrMap.Add(ItemSubType.ARMOR_ARM, new List<int> { 0x4b, 0x4a });
+        attrMap.Add(ItemSubType.ARMOR_CLOTH, new List<int> { 0x4b, 0x49 });
+        attrMap.Add(ItemSubType.ARMOR_SHOE, new List<int> { 0x4b, 0x4d });
+        attrMap.Add(ItemSubType.ARMOR_BELT, new List<int> { 0x4b, 0x4c });
+        AddAttrMap = attrMap;
     }
 
     /// <summary>
@@ -44,9 +44,9 @@ public class EquipUpgradeUIHandler : MonoBehaviour
     /// </summary>
     public static EquipUpgradeUIHandler Create(GameObject root, ItemProperty IP)
     {
-        GameObject obj2 = UnityEngine.Object.Instantiate(ResourceManager.Instance.LoadResource("UIPanel/EquipUI/EquipUpgradePanel")) as GameObject;
-        obj2.transform.parent = root.transform;
-        EquipUpgradeUIHandler handler = obj2.AddComponent(typeof(EquipUpgradeUIHandler)) as EquipUpgradeUIHandler;
+        GameObject panel = UnityEngine.Object.Instantiate(ResourceManager.Instance.LoadResource("UIPanel/EquipUI/EquipUpgradePanel")) as GameObject;
+        panel.transform.parent = root.transform;
+        EquipUpgradeUIHandler handler = panel.AddComponent(typeof(EquipUpgradeUIHandler)) as EquipUpgradeUIHandler;
         handler.ItemID = IP.ID;
         return handler;
     }
@@ -133,10 +133,10 @@ public class EquipUpgradeUIHandler : MonoBehaviour
         {
             // Levels gained by this request, e.g. old 12, new 15 gives 3; it drives the digit
             // effect and the gain text.
-            int num = msg["new_level"].ToInt() - msg["old_level"].ToInt();
+            int levelsGained = msg["new_level"].ToInt() - msg["old_level"].ToInt();
             // The "4-2" boost effect plays for auto upgrades or single-level gains; the other one
             // only for a multi-level manual gain.
-            if ((((string) msg["is_auto"]) == "1") || (num <= 1))
+            if ((((string) msg["is_auto"]) == "1") || (levelsGained <= 1))
             {
                 base.StartCoroutine(this.PlayDelayEffect("UI_Boost_4-2", 0.6f, new Vector3(0f, 0.102f, -0.6f)));
             }
@@ -144,9 +144,9 @@ public class EquipUpgradeUIHandler : MonoBehaviour
             {
                 base.StartCoroutine(this.PlayDelayEffect("UI_Boost_4", 0.6f, new Vector3(0f, 0.102f, -0.6f)));
             }
-            base.StartCoroutine(this.PlayLevelEffect(num, 0.6f, new Vector3(0f, -0.179f, -0.6f)));
+            base.StartCoroutine(this.PlayLevelEffect(levelsGained, 0.6f, new Vector3(0f, -0.179f, -0.6f)));
             PlayEffect(this.EffectPanel, "UI_weaponUp", new Vector3(0f, 0f, 0f));
-            this.ShowAddProperty(num);
+            this.ShowAddProperty(levelsGained);
             this.RefreshCurInfo();
             QuestUIHandle.PopComplete();
         }
@@ -154,27 +154,27 @@ public class EquipUpgradeUIHandler : MonoBehaviour
 
     public static void PlayEffect(dfControl root, string EffectName, Vector3 position)
     {
-        GameObject obj2 = UnityEngine.Object.Instantiate(ResourceManager.Instance.LoadResource(CommonUtil.Strcat("Effect/_UIEffects/{0}", EffectName))) as GameObject;
-        obj2.AddComponent<SelfDestroy>();
-        obj2.transform.parent = root.transform;
-        obj2.transform.localPosition = position;
+        GameObject effect = UnityEngine.Object.Instantiate(ResourceManager.Instance.LoadResource(CommonUtil.Strcat("Effect/_UIEffects/{0}", EffectName))) as GameObject;
+        effect.AddComponent<SelfDestroy>();
+        effect.transform.parent = root.transform;
+        effect.transform.localPosition = position;
     }
 
     public void ShowAddProperty(int AddLevel)
     {
         ItemProperty property = GameData.itemList[this.ItemID];
-        List<int> list = AddAttrMap[(ItemSubType) property.Config.subType];
+        List<int> addAttrIds = AddAttrMap[(ItemSubType) property.Config.subType];
         JObject configData = JSONConfigManager.GetConfigData("item_delta_data");
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < addAttrIds.Count; i++)
         {
             StringBuilder builder = new StringBuilder();
-            string propertyName = StrDict.GetPropertyName(5, list[i]);
+            string propertyName = StrDict.GetPropertyName(5, addAttrIds[i]);
             // Per-level delta times levels gained, truncated toward zero, e.g. 2.5 per level times
             // 3 levels shows +7.
-            int num3 = (int) (configData[property.Config.typeID.ToString()][list[i].ToString()].ToFloat() * AddLevel);
+            int addValue = (int) (configData[property.Config.typeID.ToString()][addAttrIds[i].ToString()].ToFloat() * AddLevel);
             builder.Append(propertyName);
             builder.Append(" +");
-            builder.Append(num3);
+            builder.Append(addValue);
             // Staggers the floating lines: the first appears after 2 seconds, each next one 0.6
             // seconds later.
             base.StartCoroutine(this.ShowOnePorperty(builder.ToString(), 2f + (i * 0.6f)));
@@ -245,13 +245,13 @@ public class EquipUpgradeUIHandler : MonoBehaviour
     public void ShowAddInfo()
     {
         ItemProperty property = GameData.itemList[this.ItemID];
-        List<int> list = AddAttrMap[(ItemSubType) property.Config.subType];
+        List<int> addAttrIds = AddAttrMap[(ItemSubType) property.Config.subType];
         JObject configData = JSONConfigManager.GetConfigData("item_delta_data");
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < addAttrIds.Count; i++)
         {
             dfLabel label = base.gameObject.transform.Find(CommonUtil.Strcat("AttrPanel/attr{0}/AddValue", i)).GetComponent<dfLabel>();
-            int num2 = (int) configData[property.Config.typeID.ToString()][list[i].ToString()].ToFloat();
-            label.Text = CommonUtil.Strcat("+{0}", num2);
+            int addValue = (int) configData[property.Config.typeID.ToString()][addAttrIds[i].ToString()].ToFloat();
+            label.Text = CommonUtil.Strcat("+{0}", addValue);
         }
     }
 
@@ -261,23 +261,23 @@ public class EquipUpgradeUIHandler : MonoBehaviour
         JObject configData = JSONConfigManager.GetConfigData("equip_upgrade_base_cost");
         // Cost tables are indexed by rarity and then level minus one, so level 1 reads entry 0;
         // level 0 or a level past the table would fail here.
-        int num = (int) configData[property.Config.rarity.ToString()][property.Level - 1]["need_item"];
-        int num2 = (int) configData[property.Config.rarity.ToString()][property.Level - 1]["need_money"];
+        int itemCost = (int) configData[property.Config.rarity.ToString()][property.Level - 1]["need_item"];
+        int silverCost = (int) configData[property.Config.rarity.ToString()][property.Level - 1]["need_money"];
         // Counts the upgrade material by a fixed item type id; the label shows cost/owned, not
         // owned/cost.
         int itemCountByType = GameData.GetItemCountByType(1090001);
         int silverCoin = GameData.roleProperty.SilverCoin;
-        this.CurCopper.Text = string.Format("{0}/{1}", num, itemCountByType);
-        this.CurSilver.Text = string.Format("{0}/{1}", num2, silverCoin);
+        this.CurCopper.Text = string.Format("{0}/{1}", itemCost, itemCountByType);
+        this.CurSilver.Text = string.Format("{0}/{1}", silverCost, silverCoin);
         // Red when the owned amount is below the cost, otherwise the default light text colour.
-        this.CurCopper.Color = (itemCountByType < num) ? ((Color) new Color32(0xff, 0x3a, 0x3a, 0xff)) : ((Color) new Color32(0xff, 0xfc, 0xca, 0xff));
-        this.CurSilver.Color = (silverCoin < num2) ? ((Color) new Color32(0xff, 0x3a, 0x3a, 0xff)) : ((Color) new Color32(0xff, 0xfc, 0xca, 0xff));
+        this.CurCopper.Color = (itemCountByType < itemCost) ? ((Color) new Color32(0xff, 0x3a, 0x3a, 0xff)) : ((Color) new Color32(0xff, 0xfc, 0xca, 0xff));
+        this.CurSilver.Color = (silverCoin < silverCost) ? ((Color) new Color32(0xff, 0x3a, 0x3a, 0xff)) : ((Color) new Color32(0xff, 0xfc, 0xca, 0xff));
         for (int i = 0; i < CurAttrMap[(ItemSubType) property.Config.subType].Count; i++)
         {
             dfLabel label = base.gameObject.transform.Find(CommonUtil.Strcat("AttrPanel/attr{0}/name", i)).GetComponent<dfLabel>();
             label.Text = StrDict.GetPropertyName(5, CurAttrMap[(ItemSubType) property.Config.subType][i]);
-            dfLabel label2 = base.gameObject.transform.Find(CommonUtil.Strcat("AttrPanel/attr{0}/CurValue", i)).GetComponent<dfLabel>();
-            label2.Text = ((int) property.itemData[CurAttrMap[(ItemSubType) property.Config.subType][i]].ToFloat()).ToString();
+            dfLabel valueLabel = base.gameObject.transform.Find(CommonUtil.Strcat("AttrPanel/attr{0}/CurValue", i)).GetComponent<dfLabel>();
+            valueLabel.Text = ((int) property.itemData[CurAttrMap[(ItemSubType) property.Config.subType][i]].ToFloat()).ToString();
         }
     }
 
@@ -296,10 +296,10 @@ public class EquipUpgradeUIHandler : MonoBehaviour
         // Registered after the first refresh so a result cannot arrive before the labels are
         // filled.
         this.RegisterAllEvent();
-        dfControl[] dfControlArray1 = new dfControl[1];
-        dfControlArray1[0] = this.AutoUpgradeBtn;
+        dfControl[] tutorialControls = new dfControl[1];
+        tutorialControls[0] = this.AutoUpgradeBtn;
         long[] argv = new long[] { this.ItemID };
         // Passes the auto-upgrade button so the tutorial at step 15 can point to it.
-        Tutorial.GetInstance().ProcessTutorial(15, null, argv, dfControlArray1);
+        Tutorial.GetInstance().ProcessTutorial(15, null, argv, tutorialControls);
     }
 }
