@@ -127,8 +127,8 @@ internal class TuJianHeroUIHandle : MonoBehaviour
     /// </summary>
     public static void CreatePreview(dfControl root, Dictionary<epochStatus, List<DataInterface.RecruitPreviewInfo>> previewData, int type)
     {
-        dfControl dfControl = root.AddPrefabWithPosition("UIPanel/TujianUI/TuJianCortege", new Vector3(160f, 84f, 0f));
-        instance = dfControl.gameObject.AddComponent<TuJianHeroUIHandle>();
+        dfControl panel = root.AddPrefabWithPosition("UIPanel/TujianUI/TuJianCortege", new Vector3(160f, 84f, 0f));
+        instance = panel.gameObject.AddComponent<TuJianHeroUIHandle>();
         instance.previewData = previewData;
         instance.type = type;
     }
@@ -167,9 +167,9 @@ internal class TuJianHeroUIHandle : MonoBehaviour
         TabstripCortege.SelectedIndexChanged -= CortegeChanged;
         RightBtn.MouseUp -= TujianArrow;
         LeftBtn.MouseUp -= TujianArrow;
-        foreach (dfControl value in bindingControl)
+        foreach (dfControl boundControl in bindingControl)
         {
-            value.Click -= ShowInfo;
+            boundControl.Click -= ShowInfo;
         }
     }
 
@@ -192,19 +192,19 @@ internal class TuJianHeroUIHandle : MonoBehaviour
 
     public void InitPreview()
     {
-        foreach (KeyValuePair<epochStatus, List<DataInterface.RecruitPreviewInfo>> item in previewData)
+        foreach (KeyValuePair<epochStatus, List<DataInterface.RecruitPreviewInfo>> epoch in previewData)
         {
-            foreach (DataInterface.RecruitPreviewInfo item2 in item.Value)
+            foreach (DataInterface.RecruitPreviewInfo previewInfo in epoch.Value)
             {
-                if (epochDic.ContainsKey(item.Key))
+                if (epochDic.ContainsKey(epoch.Key))
                 {
-                    epochDic[item.Key].Add(item2.TypeId);
+                    epochDic[epoch.Key].Add(previewInfo.TypeId);
                 }
                 else
                 {
-                    epochDic.Add(item.Key, new List<int>
+                    epochDic.Add(epoch.Key, new List<int>
                     {
-                        item2.TypeId
+                        previewInfo.TypeId
                     });
                 }
             }
@@ -238,17 +238,17 @@ internal class TuJianHeroUIHandle : MonoBehaviour
         cortegeList = (arrayConfigData[0] as JArray);
         for (int i = 0; i < cortegeList.Count; i++)
         {
-            int num = Convert.ToInt32(cortegeList[i]);
-            int epoch = CortegeProperty.GetCortegeConfig(num).epoch;
+            int heroId = Convert.ToInt32(cortegeList[i]);
+            int epoch = CortegeProperty.GetCortegeConfig(heroId).epoch;
             if (epochDic.ContainsKey((epochStatus)epoch))
             {
-                epochDic[(epochStatus)epoch].Add(num);
+                epochDic[(epochStatus)epoch].Add(heroId);
             }
             else
             {
                 epochDic.Add((epochStatus)epoch, new List<int>
                 {
-                    num
+                    heroId
                 });
             }
         }
@@ -312,30 +312,30 @@ internal class TuJianHeroUIHandle : MonoBehaviour
             EpochPage.Add(pageIndex);
             // The tab index is the epoch value minus 1.
             PageEpoch.Add((int)(epoch.Key - 1));
-            dfControl dfControl = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
-            dfControl dfControl2 = dfControl.Find("TuJianHeroDesSlot1");
-            (dfControl2.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = epochToSprite[(int)epoch.Key];
-            dfControl2.Find("Sliced Sprite").IsVisible = false;
+            dfControl pagePanel = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
+            dfControl firstSlot = pagePanel.Find("TuJianHeroDesSlot1");
+            (firstSlot.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = epochToSprite[(int)epoch.Key];
+            firstSlot.Find("Sliced Sprite").IsVisible = false;
             // Slot 1 of an era's first page holds the era picture.
-            int num = 1;
-            PageControls.Add(dfControl);
+            int slotIndex = 1;
+            PageControls.Add(pagePanel);
             preLoad.Add(pageIndex, false);
-            dfControl2.SetVisible(true);
-            foreach (int item in epoch.Value)
+            firstSlot.SetVisible(true);
+            foreach (int heroId in epoch.Value)
             {
-                num++;
+                slotIndex++;
                 // Every 18th hero starts a new page, and 19 % 18 = 1 puts that hero in slot 1. For
                 // example, an era with 40 heroes gets pages of 17, 18 and 5.
-                if (num > 18)
+                if (slotIndex > 18)
                 {
                     pageIndex++;
-                    dfControl = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
-                    dfControl2 = dfControl.Find("TuJianHeroDesSlot1");
-                    (dfControl2.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = epochToSprite[(int)epoch.Key];
-                    num %= 18;
+                    pagePanel = CoverFlowPanel.AddPrefab("UIPanel/TujianUI/TuJianHeroCoverFlowSlotPanel");
+                    firstSlot = pagePanel.Find("TuJianHeroDesSlot1");
+                    (firstSlot.Find("TuJianHeroDesSlotPic1") as dfSprite).SpriteName = epochToSprite[(int)epoch.Key];
+                    slotIndex %= 18;
                     PageEpoch.Add((int)(epoch.Key - 1));
-                    dfControl2.SetVisible(true);
-                    PageControls.Add(dfControl);
+                    firstSlot.SetVisible(true);
+                    PageControls.Add(pagePanel);
                     preLoad.Add(pageIndex, false);
                 }
             }
@@ -350,76 +350,76 @@ internal class TuJianHeroUIHandle : MonoBehaviour
         {
             return;
         }
-        int num = 0;
-        // EpochPage[PageEpoch[page]] is the era's first page, so num is 18 times this page's
+        int pageStart = 0;
+        // EpochPage[PageEpoch[page]] is the era's first page, so pageStart is 18 times this page's
         // offset within the era.
-        num = (page - EpochPage[PageEpoch[page]]) * 18;
-        int num2 = 18;
+        pageStart = (page - EpochPage[PageEpoch[page]]) * 18;
+        int heroesOnPage = 18;
         if ((page - EpochPage[PageEpoch[page]] + 1) * 18 > epochDic[(epochStatus)(PageEpoch[page] + 1)].Count)
         {
-            num2 = epochDic[(epochStatus)(PageEpoch[page] + 1)].Count - (page - EpochPage[PageEpoch[page]]) * 18;
+            heroesOnPage = epochDic[(epochStatus)(PageEpoch[page] + 1)].Count - (page - EpochPage[PageEpoch[page]]) * 18;
         }
         preLoad[page] = true;
         for (int i = 1; i <= 18; i++)
         {
-            // Slot i shows list entry num + i - 2. On an era's first page, slot 1 is the picture
+            // Slot i shows list entry pageStart + i - 2. On an era's first page, slot 1 is the picture
             // and slots 2..18 show entries 0..16. A page at offset k shows entries 18k - 1 to 18k
             // + 16, stopping at the end of the list.
             if (page == EpochPage[PageEpoch[page]] && i == 1)
             {
                 continue;
             }
-            List<int> list = epochDic[(epochStatus)(PageEpoch[page] + 1)];
-            int num3 = 0;
+            List<int> eraHeroes = epochDic[(epochStatus)(PageEpoch[page] + 1)];
+            int heroId = 0;
             if (page - EpochPage[PageEpoch[page]] == 0)
             {
-                if (list.Count <= num + i - 2)
+                if (eraHeroes.Count <= pageStart + i - 2)
                 {
                     break;
                 }
-                num3 = Convert.ToInt32(list[num + i - 2]);
+                heroId = Convert.ToInt32(eraHeroes[pageStart + i - 2]);
             }
             else
             {
-                if (list.Count <= num + i - 2)
+                if (eraHeroes.Count <= pageStart + i - 2)
                 {
                     break;
                 }
-                num3 = Convert.ToInt32(list[num + i - 2]);
+                heroId = Convert.ToInt32(eraHeroes[pageStart + i - 2]);
             }
-            dfControl dfControl = PageControls[page].Find(string.Format("TuJianHeroDesSlot{0}", i));
-            dfControl.SetVisible(true);
-            dfSprite dfSprite = dfControl.Find(string.Format("TuJianHeroDesSlotPic{0}", i)) as dfSprite;
-            dfLabel dfLabel = dfControl.Find(string.Format("TuJianHeroDesSlotLabel{0}", i)) as dfLabel;
+            dfControl slot = PageControls[page].Find(string.Format("TuJianHeroDesSlot{0}", i));
+            slot.SetVisible(true);
+            dfSprite heroIcon = slot.Find(string.Format("TuJianHeroDesSlotPic{0}", i)) as dfSprite;
+            dfLabel nameLabel = slot.Find(string.Format("TuJianHeroDesSlotLabel{0}", i)) as dfLabel;
             // An id listed in protect_id_list with a false value is hidden. It shows only a
             // quality placeholder and gets no click handler.
-            if (protectData.ContainsKey(num3.ToString()) && !protectData[num3.ToString()].ToBool())
+            if (protectData.ContainsKey(heroId.ToString()) && !protectData[heroId.ToString()].ToBool())
             {
-                int quality = CortegeProperty.GetCortegeConfig(num3).quality;
-                dfSprite.SpriteName = qualityToSprite[quality];
+                int quality = CortegeProperty.GetCortegeConfig(heroId).quality;
+                heroIcon.SpriteName = qualityToSprite[quality];
             }
             else
             {
-                dfControl.Tag = num3;
-                dfControl.Click += ShowInfo;
-                bindingControl.Add(dfControl);
+                slot.Tag = heroId;
+                slot.Click += ShowInfo;
+                bindingControl.Add(slot);
                 // Heroes are greyed only in owned-data mode. In preview mode, IsGray is left as it
                 // is.
                 if (type == 0)
                 {
-                    if (!cortegeData.ContainsKey(num3.ToString()))
+                    if (!cortegeData.ContainsKey(heroId.ToString()))
                     {
-                        dfSprite.IsGray = true;
+                        heroIcon.IsGray = true;
                     }
                     else
                     {
-                        dfSprite.IsGray = false;
+                        heroIcon.IsGray = false;
                     }
                 }
-                CommonUtil.SetIcon(dfSprite, 4, num3);
+                CommonUtil.SetIcon(heroIcon, 4, heroId);
             }
             // The name label is set for hidden heroes too.
-            dfLabel.Text = CommonUtil.GetObjectName(4, num3);
+            nameLabel.Text = CommonUtil.GetObjectName(4, heroId);
         }
     }
 
