@@ -20,7 +20,7 @@ public class UserAgreementUIHandle : MonoBehaviour
 
 	private void Awake()
 	{
-		Dictionary<eCtlTags, string> dictionary = new Dictionary<eCtlTags, string>
+		Dictionary<eCtlTags, string> ctlPaths = new Dictionary<eCtlTags, string>
 		{
 			{
 				eCtlTags.Confirm,
@@ -31,72 +31,72 @@ public class UserAgreementUIHandle : MonoBehaviour
 				"Panel/Check/CheckBox"
 			}
 		};
-		GameObject gameObject = base.gameObject;
-		foreach (KeyValuePair<eCtlTags, string> item in dictionary)
+		GameObject panelGo = base.gameObject;
+		foreach (KeyValuePair<eCtlTags, string> ctlPath in ctlPaths)
 		{
-			eCtlTags key = item.Key;
-			dfControl dfControl = gameObject.FindCtl(item.Value);
-			dfControl.Tag = key;
+			eCtlTags key = ctlPath.Key;
+			dfControl ctl = panelGo.FindCtl(ctlPath.Value);
+			ctl.Tag = key;
 			// The exact-type test means a subclass of dfCheckbox would be wired as a clickable
 			// control instead of a checkbox.
-			if (typeof(dfCheckbox) == dfControl.GetType())
+			if (typeof(dfCheckbox) == ctl.GetType())
 			{
-				dfCheckbox dfCheckbox = dfControl as dfCheckbox;
+				dfCheckbox checkbox = ctl as dfCheckbox;
 				// Audio is muted while the stored consent is applied, so restoring the saved state
 				// does not play the check sound.
-				dfCheckbox.AudioEnable = false;
-				dfCheckbox.IsChecked = (bool)PlayerPrefsUtil.GetValue(ePlayerPrefsKeys.UserAgreement, false);
+				checkbox.AudioEnable = false;
+				checkbox.IsChecked = (bool)PlayerPrefsUtil.GetValue(ePlayerPrefsKeys.UserAgreement, false);
 				// The handler is attached after IsChecked is set, so loading the saved value never
 				// writes it back.
-				dfCheckbox.CheckChanged += PropertyChangedHandler;
-				dfCheckbox.AudioEnable = true;
+				checkbox.CheckChanged += PropertyChangedHandler;
+				checkbox.AudioEnable = true;
 			}
 			else
 			{
-				dfControl.Click += CtlClickHandler;
+				ctl.Click += CtlClickHandler;
 			}
-			_clickCtls.Add(key, dfControl);
+			_clickCtls.Add(key, ctl);
 		}
-		string str = StrDict.GetStr("taiwan_user_agreement_subtitle_fmt");
-		string str2 = StrDict.GetStr("taiwan_user_agreement_text_fmt");
-		string str3 = StrDict.GetStr("taiwan_user_agreement_content");
-		StringBuilder stringBuilder = new StringBuilder();
+		string subtitleFormat = StrDict.GetStr("taiwan_user_agreement_subtitle_fmt");
+		string lineFormat = StrDict.GetStr("taiwan_user_agreement_text_fmt");
+		string content = StrDict.GetStr("taiwan_user_agreement_content");
+		StringBuilder contentBuilder = new StringBuilder();
 		// The agreement text is split on "\n" and each line is wrapped in a format string; a
 		// trailing newline adds no empty line at the end.
-		int num = 0;
-		while (num < str3.Length)
+		int lineStart = 0;
+		while (lineStart < content.Length)
 		{
-			int num2 = str3.IndexOf("\n", num);
-			if (num2 < 0)
+			int lineEnd = content.IndexOf("\n", lineStart);
+			if (lineEnd < 0)
 			{
-				num2 = str3.Length;
+				lineEnd = content.Length;
 			}
-			string text = str3.Substring(num, num2 - num);
-			num = num2 + 1;
-			string text2 = str2;
-			if (text.Length > 0)
+			string line = content.Substring(lineStart, lineEnd - lineStart);
+			lineStart = lineEnd + 1;
+			string format = lineFormat;
+			if (line.Length > 0)
 			{
 				// A line starting with "第" whose "条"/"條" sits at index 2 or later is treated as an
 				// article heading and gets the subtitle format.
-				if (text.IndexOf("第") == 0 && (text.IndexOf("条") >= 2 || text.IndexOf("條") >= 2))
+				if (line.IndexOf("第") == 0 && (line.IndexOf("条") >= 2 || line.IndexOf("條") >= 2))
 				{
-					text2 = str;
+					format = subtitleFormat;
 				}
 			}
 			else
 			{
 				// An empty line gets a full-width space so the format still has visible content to
 				// lay out.
-				text = "　" + text;
+				line = "　" + line;
 			}
-			stringBuilder.AppendFormat(text2, text);
+			contentBuilder.AppendFormat(format, line);
 		}
-		_rtlContent = gameObject.FindCtl("Panel/Scroll Panel/Content") as dfRichTextLabel;
-		_rtlContent.SetText(stringBuilder.ToString());
-		dfTextureSprite control = gameObject.FindCtl("Panel/Title2") as dfTextureSprite;
-		dfTextureSprite control2 = gameObject.FindCtl("Panel/Scroll Panel2/Content") as dfTextureSprite;
-		control.SetTexture("Bkg/Login/user_agreement_title");
-		control2.SetTexture("Bkg/Login/user_agreement_content");
+		_rtlContent = panelGo.FindCtl("Panel/Scroll Panel/Content") as dfRichTextLabel;
+		_rtlContent.SetText(contentBuilder.ToString());
+		dfTextureSprite titleSprite = panelGo.FindCtl("Panel/Title2") as dfTextureSprite;
+		dfTextureSprite contentSprite = panelGo.FindCtl("Panel/Scroll Panel2/Content") as dfTextureSprite;
+		titleSprite.SetTexture("Bkg/Login/user_agreement_title");
+		contentSprite.SetTexture("Bkg/Login/user_agreement_content");
 	}
 
 	private void Start()
@@ -108,16 +108,16 @@ public class UserAgreementUIHandle : MonoBehaviour
 
 	private void CtlClickHandler(dfControl ctl, dfMouseEventArgs mouseEvent)
 	{
-		eCtlTags eCtlTags = (eCtlTags)(int)ctl.Tag;
-		Print.P("CtlClickHandler", eCtlTags);
-		switch (eCtlTags)
+		eCtlTags ctlTag = (eCtlTags)(int)ctl.Tag;
+		Print.P("CtlClickHandler", ctlTag);
+		switch (ctlTag)
 		{
 		case eCtlTags.Confirm:
 		{
 			// Confirm checks the stored preference rather than the checkbox, because
 			// PropertyChangedHandler writes every toggle straight through.
-			bool value3 = (bool)PlayerPrefsUtil.GetValue(ePlayerPrefsKeys.UserAgreement, false);
-			if (value3)
+			bool hasAgreed = (bool)PlayerPrefsUtil.GetValue(ePlayerPrefsKeys.UserAgreement, false);
+			if (hasAgreed)
 			{
 				Clear();
 			}
@@ -130,24 +130,24 @@ public class UserAgreementUIHandle : MonoBehaviour
 		}
 	}
 
-	private void PropertyChangedHandler(dfControl ctl, bool value)
+	private void PropertyChangedHandler(dfControl ctl, bool isChecked)
 	{
-		eCtlTags eCtlTags = (eCtlTags)(int)ctl.Tag;
-		Print.P("PropertyChangedHandler", eCtlTags);
-		if (eCtlTags == eCtlTags.Agree)
+		eCtlTags ctlTag = (eCtlTags)(int)ctl.Tag;
+		Print.P("PropertyChangedHandler", ctlTag);
+		if (ctlTag == eCtlTags.Agree)
 		{
-			PlayerPrefsUtil.SetValue(ePlayerPrefsKeys.UserAgreement, value);
+			PlayerPrefsUtil.SetValue(ePlayerPrefsKeys.UserAgreement, isChecked);
 		}
 	}
 
 	private void OnDestroy()
 	{
-		foreach (dfControl value in _clickCtls.Values)
+		foreach (dfControl ctl in _clickCtls.Values)
 		{
-			value.Click -= CtlClickHandler;
-			if (typeof(dfCheckbox) == value.GetType())
+			ctl.Click -= CtlClickHandler;
+			if (typeof(dfCheckbox) == ctl.GetType())
 			{
-				(value as dfCheckbox).CheckChanged -= PropertyChangedHandler;
+				(ctl as dfCheckbox).CheckChanged -= PropertyChangedHandler;
 			}
 		}
 	}
@@ -162,22 +162,22 @@ public class UserAgreementUIHandle : MonoBehaviour
 		// PlayerPrefsUtil is initialised before the first read; a player who has already agreed
 		// never gets the panel.
 		PlayerPrefsUtil.Init();
-		bool value = (bool)PlayerPrefsUtil.GetValue(ePlayerPrefsKeys.UserAgreement, false);
-		if (value)
+		bool hasAgreed = (bool)PlayerPrefsUtil.GetValue(ePlayerPrefsKeys.UserAgreement, false);
+		if (hasAgreed)
 		{
 			return;
 		}
-		dfGUIManager component = rootGo.GetComponent<dfGUIManager>();
-		dfControl dfControl;
-		if (null != component)
+		dfGUIManager guiManager = rootGo.GetComponent<dfGUIManager>();
+		dfControl panel;
+		if (null != guiManager)
 		{
-			dfControl = component.AddPrefabConcentric("UIPanel/LoginUI/UserAgreement");
+			panel = guiManager.AddPrefabConcentric("UIPanel/LoginUI/UserAgreement");
 		}
 		else
 		{
-			dfControl dfControl2 = rootGo.GetdfControl();
-			dfControl = dfControl2.AddPrefabConcentric("UIPanel/LoginUI/UserAgreement");
+			dfControl rootControl = rootGo.GetdfControl();
+			panel = rootControl.AddPrefabConcentric("UIPanel/LoginUI/UserAgreement");
 		}
-		dfControl.AddComponent<UserAgreementUIHandle>();
+		panel.AddComponent<UserAgreementUIHandle>();
 	}
 }
