@@ -40,13 +40,13 @@ public class MsgFormat
 			return;
 		}
 		JArray arrayConfigData = JSONConfigManager.GetArrayConfigData("msg_format");
-		foreach (JObject jObject in arrayConfigData)
+		foreach (JObject eventDef in arrayConfigData)
 		{
 			// Each definition is an ordered list of [name, type, optional sub-event id]; that
 			// order decides serialized and parsed field order.
-			int key = (int)jObject["id"];
-			JArray value = (JArray)jObject["def"];
-			MsgFormat.EventDefList.Add(key, value);
+			int eventId = (int)eventDef["id"];
+			JArray fieldDefs = (JArray)eventDef["def"];
+			MsgFormat.EventDefList.Add(eventId, fieldDefs);
 		}
 	}
 
@@ -140,15 +140,15 @@ public class MsgFormat
 		}
 		byte[] bytes = Encoding.UTF8.GetBytes(src);
 		src = Convert.ToBase64String(bytes);
-		StringBuilder stringBuilder = new StringBuilder();
+		StringBuilder confused = new StringBuilder();
 		int shift = src.Length % 10 + 3;
 		for (int i = 0; i < src.Length; i++)
 		{
 			int code = (int)src[i];
-			char value = (char)(code - shift);
-			stringBuilder.Append(value);
+			char shifted = (char)(code - shift);
+			confused.Append(shifted);
 		}
-		return stringBuilder.ToString();
+		return confused.ToString();
 	}
 
 	/// <summary>
@@ -207,8 +207,8 @@ public class MsgFormat
 	/// </summary>
 	public static string SerializeMsg(eMsgEventID EventID, Dictionary<string, object> Msg)
 	{
-		StringBuilder stringBuilder = new StringBuilder("{[\"event_id\"]=");
-		stringBuilder.Append((int)EventID);
+		StringBuilder serialized = new StringBuilder("{[\"event_id\"]=");
+		serialized.Append((int)EventID);
 		// Throws if the event id has no definition, so InitEventDef must run first.
 		JArray fieldDefs = MsgFormat.EventDefList[(int)EventID];
 		for (int i = 0; i < fieldDefs.Count; i++)
@@ -225,46 +225,46 @@ public class MsgFormat
 			}
 			else
 			{
-				stringBuilder.Append(",");
-				stringBuilder.Append(key);
-				stringBuilder.Append("=");
+				serialized.Append(",");
+				serialized.Append(key);
+				serialized.Append("=");
 				switch (type)
 				{
 				case "T":
-					stringBuilder.Append(MsgFormat.SerializeObject(Msg[key] as Dictionary<string, object>));
+					serialized.Append(MsgFormat.SerializeObject(Msg[key] as Dictionary<string, object>));
 					break;
 				case "MT":
-					stringBuilder.Append(MsgFormat.SerializeArray(Msg[key] as Dictionary<string, object>));
+					serialized.Append(MsgFormat.SerializeArray(Msg[key] as Dictionary<string, object>));
 					break;
 				case "B":
 					// Booleans are sent as 1 or 0; ReplaceMsgKeys maps them back to
 					// "true"/"false".
-					stringBuilder.Append(((bool)Msg[key]) ? 1 : 0);
+					serialized.Append(((bool)Msg[key]) ? 1 : 0);
 					break;
 				default:
 					// All other types are sent as escaped quoted strings.
-					stringBuilder.Append(CommonUtil.Strcat("\"{0}\"", CommonUtil.EscapeString(Msg[key].ToString())));
+					serialized.Append(CommonUtil.Strcat("\"{0}\"", CommonUtil.EscapeString(Msg[key].ToString())));
 					break;
 				}
 			}
 		}
-		stringBuilder.Append("}");
-		return stringBuilder.ToString();
+		serialized.Append("}");
+		return serialized.ToString();
 	}
 
 	public static string SerializeObject(Dictionary<string, object> Msg)
 	{
-		StringBuilder stringBuilder = new StringBuilder("{");
+		StringBuilder serialized = new StringBuilder("{");
 		// Leaves a trailing comma before the closing brace, e.g. {a="1",}; the parser accepts it.
 		foreach (string key in Msg.Keys)
 		{
-			stringBuilder.Append(key);
-			stringBuilder.Append("=\"");
-			stringBuilder.Append(CommonUtil.EscapeString(Msg[key].ToString()));
-			stringBuilder.Append("\",");
+			serialized.Append(key);
+			serialized.Append("=\"");
+			serialized.Append(CommonUtil.EscapeString(Msg[key].ToString()));
+			serialized.Append("\",");
 		}
-		stringBuilder.Append("}");
-		return stringBuilder.ToString();
+		serialized.Append("}");
+		return serialized.ToString();
 	}
 
 	/// <summary>
@@ -272,24 +272,24 @@ public class MsgFormat
 	/// </summary>
 	public static string SerializeArray(Dictionary<string, object> Msg)
 	{
-		StringBuilder stringBuilder = new StringBuilder("{");
+		StringBuilder serialized = new StringBuilder("{");
 		foreach (string key in Msg.Keys)
 		{
-			stringBuilder.Append("[");
-			stringBuilder.Append(key);
-			stringBuilder.Append("]={");
-			Dictionary<string, object> item = Msg[key] as Dictionary<string, object>;
-			foreach (string itemKey in item.Keys)
+			serialized.Append("[");
+			serialized.Append(key);
+			serialized.Append("]={");
+			Dictionary<string, object> row = Msg[key] as Dictionary<string, object>;
+			foreach (string itemKey in row.Keys)
 			{
-				stringBuilder.Append(itemKey);
-				stringBuilder.Append("=");
-				stringBuilder.Append(CommonUtil.EscapeString(item[itemKey].ToString()));
-				stringBuilder.Append(",");
+				serialized.Append(itemKey);
+				serialized.Append("=");
+				serialized.Append(CommonUtil.EscapeString(row[itemKey].ToString()));
+				serialized.Append(",");
 			}
-			stringBuilder.Append("},");
+			serialized.Append("},");
 		}
-		stringBuilder.Append("}");
-		return stringBuilder.ToString();
+		serialized.Append("}");
+		return serialized.ToString();
 	}
 
 	/// <summary>
@@ -299,7 +299,7 @@ public class MsgFormat
 	/// </summary>
 	public static Dictionary<string, object> ParseMsgBody(string MsgBody, int MsgStartIndex, int MsgEndIndex)
 	{
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		Dictionary<string, object> parsed = new Dictionary<string, object>();
 		int keyStart = -1;
 		int keyEnd = -1;
 		int valueStart = -1;
@@ -391,7 +391,7 @@ public class MsgFormat
 							value = MsgFormat.GetMsgValue(MsgBody, valueStart, valueEnd, escapeList);
 						}
 						// A duplicate key makes Dictionary.Add throw.
-						dictionary.Add(key, value);
+						parsed.Add(key, value);
 						inKey = false;
 						keyStart = -1;
 						keyEnd = -1;
@@ -423,7 +423,7 @@ public class MsgFormat
 					{
 						Dictionary<string, object> table = MsgFormat.ParseMsgBody(MsgBody, tableStart, tableEnd + 1);
 						key = MsgBody.Substring(keyStart, keyEnd - keyStart + 1);
-						dictionary.Add(key, table);
+						parsed.Add(key, table);
 						inTable = false;
 						inKey = false;
 						keyStart = -1;
@@ -467,9 +467,9 @@ public class MsgFormat
 			{
 				value = MsgFormat.GetMsgValue(MsgBody, valueStart, valueEnd, escapeList);
 			}
-			dictionary.Add(key, value);
+			parsed.Add(key, value);
 		}
-		return dictionary;
+		return parsed;
 	}
 
 	/// <summary>
@@ -503,7 +503,7 @@ public class MsgFormat
 			return msg;
 		}
 		JArray fieldDefs = MsgFormat.EventDefList[event_id];
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		Dictionary<string, object> named = new Dictionary<string, object>();
 		for (int i = 0; i < fieldDefs.Count; i++)
 		{
 			string key = fieldDefs[i][0].ToString();
@@ -512,7 +512,7 @@ public class MsgFormat
 			object value = msg[(i + 1).ToString()];
 			if (type == "T")
 			{
-				dictionary.Add(key, MsgFormat.ReplaceMsgKeys(Convert.ToInt32(fieldDefs[i][2]), value as Dictionary<string, object>));
+				named.Add(key, MsgFormat.ReplaceMsgKeys(Convert.ToInt32(fieldDefs[i][2]), value as Dictionary<string, object>));
 			}
 			else if (type == "MT")
 			{
@@ -522,31 +522,31 @@ public class MsgFormat
 				{
 					replacedItems.Add(itemKey, MsgFormat.ReplaceMsgKeys(Convert.ToInt32(fieldDefs[i][2]), items[itemKey] as Dictionary<string, object>));
 				}
-				dictionary.Add(key, replacedItems);
+				named.Add(key, replacedItems);
 			}
 			else if (type == "B")
 			{
 				if (Convert.ToInt32(value) == 1)
 				{
-					dictionary.Add(key, "true");
+					named.Add(key, "true");
 				}
 				else
 				{
-					dictionary.Add(key, "false");
+					named.Add(key, "false");
 				}
 			}
 			else
 			{
-				dictionary.Add(key, value);
+				named.Add(key, value);
 			}
 		}
 		// Only top-level event ids 1001 and above get an event_id entry; sub-table definitions are
 		// expected below that.
 		if (event_id >= 1001)
 		{
-			dictionary.Add("event_id", event_id);
+			named.Add("event_id", event_id);
 		}
-		return dictionary;
+		return named;
 	}
 
 	/// <summary>
