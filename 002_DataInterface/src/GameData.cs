@@ -446,7 +446,7 @@ public class GameData : MonoBehaviour
 	public static void RecvClanList(Dictionary<string,object> msg){
 		Dictionary<string,object> clanList = msg["clan_list"] as Dictionary<string, object>;
 		FamilyInfoData.Instance.FamilyList = new List<FamilyInfoBase> ();
-		foreach (KeyValuePair<string, object> result in clanList) {
+		foreach (KeyValuePair<string, object> clan in clanList) {
 			// The list is already new from the line above, so each pass of this loop replaces it
 			// with another empty list.
 			FamilyInfoData.Instance.FamilyList = new List<FamilyInfoBase> ();
@@ -1081,8 +1081,8 @@ public class GameData : MonoBehaviour
 	public static void RecvUpLevelGiftList(Dictionary<string, object> msg)
 	{
 		GiftData.Clear ();
-		Dictionary<string, object> result = msg ["receive_info_list"] as Dictionary<string, object>;
-		foreach (KeyValuePair<string, object> kpValue in result) {
+		Dictionary<string, object> receiveInfos = msg ["receive_info_list"] as Dictionary<string, object>;
+		foreach (KeyValuePair<string, object> kpValue in receiveInfos) {
 			Dictionary<string, object> kpData = kpValue.Value as Dictionary<string, object>;
 			int level = System.Convert.ToInt32 (kpData ["level"]);
 			int day = System.Convert.ToInt32 (kpData ["time"]);
