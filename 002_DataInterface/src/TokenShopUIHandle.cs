@@ -44,9 +44,9 @@ public class TokenShopUIHandle : MonoBehaviour
     {
         JArray condition = jItemObject["condition"] as JArray;
         string key = Convert.ToString( condition[0] );
-        int num = Convert.ToInt32( condition[1] );
+        int buyCap = Convert.ToInt32( condition[1] );
 
-        if ( num == 0 )
+        if ( buyCap == 0 )
             return true;
 
         // A nonzero cap with no entry for this limit key means nothing has been bought yet.
@@ -60,7 +60,7 @@ public class TokenShopUIHandle : MonoBehaviour
         if ( !item_list.ContainsKey( orderIndex.ToString() ) )
             return true;
         
-        if ( Convert.ToInt32( item_list[orderIndex.ToString()] ) < num )
+        if ( Convert.ToInt32( item_list[orderIndex.ToString()] ) < buyCap )
             return true;
 
         return false;
