@@ -169,10 +169,10 @@ public class TollgateUIHandle : MonoBehaviour {
 		// attempt purchases.
 		var d=GameData.ServiceData[1]as Dictionary<string,object>;
 		var dvip=d[vip.ToString()]as Dictionary<string,object>;
-		object result = dvip[29.ToString()];
+		object sweepCdFree = dvip[29.ToString()];
 		// Must run before GetSweepCD below so the remaining cooldown is computed from the
 		// VIP-adjusted length.
-		if(Convert.ToInt32(result)==1)
+		if(Convert.ToInt32(sweepCdFree)==1)
 		{
 			_sweepCD=0;
 		}
@@ -594,12 +594,12 @@ public class TollgateUIHandle : MonoBehaviour {
 			var mapConfig = MapProperty.GetMapConfig (mainLevel);
 			for(var i = 0; i < mapConfig.tollgateList.Count; ++i)
 			{
-				var array = new int[mapConfig.tollgateList[i].list.Length];
-				for(var j = 0; j < array.Length; ++j)
+				var subLevels = new int[mapConfig.tollgateList[i].list.Length];
+				for(var j = 0; j < subLevels.Length; ++j)
 				{
-					array [j] = mapConfig.tollgateList [i].list [j];
+					subLevels [j] = mapConfig.tollgateList [i].list [j];
 				}
-				subLevelList.Add(array);
+				subLevelList.Add(subLevels);
 			}
 
 			_subLevelDict.Add(mainLevel, subLevelList);
@@ -679,9 +679,9 @@ public class TollgateUIHandle : MonoBehaviour {
 				{
 					var preVipLevel = GameData.roleProperty.VipLevel;
 					var consumableCount = GameData.ServiceData[1] as Dictionary<string, object>;
-					var value = consumableCount[preVipLevel.ToString()] as Dictionary<string, object>;
+					var vipService = consumableCount[preVipLevel.ToString()] as Dictionary<string, object>;
 					
-					var vipAddCount=value[40.ToString()].ToInt();
+					var vipAddCount=vipService[40.ToString()].ToInt();
 					var todayRefreshCount=GameData.mapData.TollgateBuyCount;
 					if(vipAddCount>todayRefreshCount)
 					{
