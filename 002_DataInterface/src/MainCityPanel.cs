@@ -51,10 +51,10 @@ public class MainCityPanel : MonoBehaviour
 	private void Start()
 	{
 		this.rotateObject = GameObject.FindWithTag("MainCitySphere");
-		GameObject gameObject = GameObject.FindWithTag("MainCityCamera");
-		if (gameObject != null)
+		GameObject cameraObject = GameObject.FindWithTag("MainCityCamera");
+		if (cameraObject != null)
 		{
-			this.mainCityCamera = gameObject.GetComponent<Camera>();
+			this.mainCityCamera = cameraObject.GetComponent<Camera>();
 		}
 	}
 
@@ -120,10 +120,10 @@ public class MainCityPanel : MonoBehaviour
 			if (Physics.Raycast(ray, out raycastHit))
 			{
 				this.objectMouseDown = raycastHit.transform.gameObject;
-				TouchHandler component = this.objectMouseDown.GetComponent<TouchHandler>();
-				if (component != null)
+				TouchHandler touchHandler = this.objectMouseDown.GetComponent<TouchHandler>();
+				if (touchHandler != null)
 				{
-					component.MouseDown();
+					touchHandler.MouseDown();
 				}
 			}
 		}
@@ -193,10 +193,10 @@ public class MainCityPanel : MonoBehaviour
 			if (this.needBounce)
 			{
 				float step = this.bounceSpeed * Time.deltaTime * (float)this.bounceDir;
-				Vector3 realRotate2 = this.GetRealRotate();
+				Vector3 realRotate = this.GetRealRotate();
 				// The bounce step is added to the x angle, not z, while the destination compares
 				// against z.
-				float targetZ = realRotate2.x + step;
+				float targetZ = realRotate.x + step;
 				// Snaps to the destination and ends the bounce once the step reaches or passes it
 				// in the bounce direction.
 				if (this.bounceDir > 0 && targetZ - this.bounceDestination.z >= 0f)
@@ -209,17 +209,17 @@ public class MainCityPanel : MonoBehaviour
 					targetZ = this.bounceDestination.z;
 					this.needBounce = false;
 				}
-				this.SetRealRotate(new Vector3(realRotate2.x, realRotate2.y, targetZ));
+				this.SetRealRotate(new Vector3(realRotate.x, realRotate.y, targetZ));
 			}
 			else
 			{
-				Vector3 realRotate3 = this.GetRealRotate();
+				Vector3 realRotate = this.GetRealRotate();
 				float offset = this.moveSpeed * Time.deltaTime;
 				// Caps only positive per-frame offsets at 300; negative offsets are not limited
 				// here.
 				offset = Mathf.Min(300f, offset);
-				realRotate3 = new Vector3(realRotate3.x, realRotate3.y, realRotate3.z + offset);
-				this.SetRealRotate(realRotate3);
+				realRotate = new Vector3(realRotate.x, realRotate.y, realRotate.z + offset);
+				this.SetRealRotate(realRotate);
 				if (this.moveSpeed > 0f)
 				{
 					this.moveSpeed -= this.friction * Time.deltaTime;
@@ -257,11 +257,11 @@ public class MainCityPanel : MonoBehaviour
 				RaycastHit raycastHit;
 				if (Physics.Raycast(ray, out raycastHit))
 				{
-					GameObject gameObject = raycastHit.transform.gameObject;
-					TouchHandler component = gameObject.GetComponent<TouchHandler>();
-					if (component != null)
+					GameObject hitObject = raycastHit.transform.gameObject;
+					TouchHandler touchHandler = hitObject.GetComponent<TouchHandler>();
+					if (touchHandler != null)
 					{
-						component.Touched();
+						touchHandler.Touched();
 					}
 				}
 			}
@@ -270,10 +270,10 @@ public class MainCityPanel : MonoBehaviour
 		// a drag.
 		if (this.objectMouseDown != null)
 		{
-			TouchHandler component2 = this.objectMouseDown.GetComponent<TouchHandler>();
-			if (component2 != null)
+			TouchHandler touchHandler = this.objectMouseDown.GetComponent<TouchHandler>();
+			if (touchHandler != null)
 			{
-				component2.MouseUp();
+				touchHandler.MouseUp();
 			}
 			this.objectMouseDown = null;
 		}
