@@ -57,16 +57,16 @@ public class MobaiUIHandle : MonoBehaviour
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eRequestFamilyConstruct, ReponseConstructMsg);
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eRequestFamilyconstruct_prize, ReponseGetConstructPrizeMsg);
         closeButton.Click -= OnCloseClick;
-        foreach (var item in MobaiBtns)
+        foreach (var mobaiBtn in MobaiBtns)
         {
-            item.Click -= OnClickMobaiBtn;
+            mobaiBtn.Click -= OnClickMobaiBtn;
         }
         // A chest can hold either handler, depending on its state, so both are removed.
-        foreach (var item in PrizeBtns)
+        foreach (var prizeBtn in PrizeBtns)
         {
             //领取按钮的处理
-            item.Click -= OnPrizeClick;
-            item.Click -= OnGetPrizeClick;
+            prizeBtn.Click -= OnPrizeClick;
+            prizeBtn.Click -= OnGetPrizeClick;
         }
 
         FamilyHomeUI.Instance.SetCameraAnimation(true);
@@ -188,8 +188,8 @@ public class MobaiUIHandle : MonoBehaviour
             {
                 if (FamilyInfoData.Instance.RoleFamilyDataObject.ConstructPirzeDic[i + 1])
                 {
-                    Regex reg1 = new Regex(@".*_received$");
-                    if (!reg1.IsMatch(baoxiang.SpriteName))
+                    Regex receivedPattern = new Regex(@".*_received$");
+                    if (!receivedPattern.IsMatch(baoxiang.SpriteName))
                     {
                         baoxiang.SetSpriteName(baoxiang.SpriteName + "_received");
                     }
@@ -268,11 +268,11 @@ public class MobaiUIHandle : MonoBehaviour
         return false;
     }
 
-    private float changeDangWei(int num)
+    private float changeDangWei(int level)
     {
        // Level 0 maps to progress 0, and level n to chest n-1's threshold, so the bar's first
        // segment starts at zero.
-       return num > 0 ? (float)construct_prize[num - 1]["construct_progress"] : 0;
+       return level > 0 ? (float)construct_prize[level - 1]["construct_progress"] : 0;
     }
 
     void OnCloseClick(dfControl control, dfMouseEventArgs mouseEvent)
