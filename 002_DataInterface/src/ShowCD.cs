@@ -46,9 +46,9 @@ public class ShowCD : MonoBehaviour
 	{
 		if(startUpdate)
 		{
-			float value = remainCD - Time.deltaTime;
-			float percent = value/cd;
-			remainCD = value;
+			float remaining = remainCD - Time.deltaTime;
+			float percent = remaining/cd;
+			remainCD = remaining;
 			cdTip.FillAmount = percent;
 
 			// One second after each shown digit, the count steps down; at 0 the ring hides. num
