@@ -23,11 +23,11 @@ public class DuobaoReportSlot : MonoBehaviour
     public static void Create(dfControl scrollPanel, DuobaoReportProperty drp,bool UnRead = false)
     {
         dfControl go = scrollPanel.AddPrefab("UIPanel/DuoBaoUI/New/report");
-        DuobaoReportSlot component = go.gameObject.AddComponent<DuobaoReportSlot>() as DuobaoReportSlot;
-        component.Report = go;
-        component.ReportData = drp;
-        component.UnRead = UnRead;
-        component.Init();
+        DuobaoReportSlot slot = go.gameObject.AddComponent<DuobaoReportSlot>();
+        slot.Report = go;
+        slot.ReportData = drp;
+        slot.UnRead = UnRead;
+        slot.Init();
     }
 
     private void Init()
