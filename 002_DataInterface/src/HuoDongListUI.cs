@@ -139,11 +139,11 @@ public class HuoDongListUI : MonoBehaviour
             if (_firstShow == HuoDongType.Empty)
                 _firstShow = HuoDongTypeList[i];
 
-            var item = _itemScrollPanel.AddPrefab("UIPanel/HuoDong/ItemButton");
+            var itemButton = _itemScrollPanel.AddPrefab("UIPanel/HuoDong/ItemButton");
             // Dictionary.Add throws on a duplicate key, so each type may appear only once in
             // HuoDongTypeList.
-            _huodongControlDict.Add(HuoDongTypeList[i], item); 
-            var button = item as dfButton;
+            _huodongControlDict.Add(HuoDongTypeList[i], itemButton); 
+            var button = itemButton as dfButton;
             button.Tag = HuoDongTypeList[i];
             button.Click += clickEventHandler;
             _huodongButton.Add(button);
@@ -364,11 +364,11 @@ public class HuoDongListUI : MonoBehaviour
 
     private bool CheckIsGet(int index)
     {
-        int flag = GameData.roleProperty.GrowupFoundationRecord;
+        int takenRecord = GameData.roleProperty.GrowupFoundationRecord;
         // Bit 0 of the record is tested by index 0; a tier at config position i is tested on bit i
         // + 1. Example: a record of 5 has bits 0 and 2 set, so index 0 and tier 1 count as taken.
         // Indexes of 31 and up shift past the int and do not map to higher bits.
-        return (flag & (1 << index)) != 0;
+        return (takenRecord & (1 << index)) != 0;
     }
 
     /// <summary>
@@ -682,8 +682,8 @@ public class HuoDongListUI : MonoBehaviour
     /// <param name="root"></param>
     public static void Create(dfControl root, HuoDongType firstShow = HuoDongType.Empty)
     {
-        var item = root.AddPrefabConcentric("UIPanel/HuoDong/HuoDong");
-        var ui = item.gameObject.AddComponent<HuoDongListUI>();
+        var panel = root.AddPrefabConcentric("UIPanel/HuoDong/HuoDong");
+        var ui = panel.gameObject.AddComponent<HuoDongListUI>();
         ui.RootPanel = root;
         ui._firstShow = firstShow;
     }
