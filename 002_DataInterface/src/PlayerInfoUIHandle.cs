@@ -82,11 +82,11 @@ public class PlayerInfoUIHandle : GallaVanScriptBase
 			{eCtlTags.BlindPhone, "MAIN_playerInfoBindPhoneButton"},
 			{eCtlTags.Title, "MAIN_playerInfoTitleButton"},
 		};
-		GameObject gameObject = this.gameObject;
+		GameObject panelObject = this.gameObject;
 		
 		foreach (var tagPair in tagsDict) {
 			var tag = tagPair.Key;
-			var ctl = gameObject.FindCtl(tagPair.Value);
+			var ctl = panelObject.FindCtl(tagPair.Value);
 			ctl.Tag = tag;
 			ctl.Click += CtlClickHandler;
 			
@@ -111,27 +111,27 @@ public class PlayerInfoUIHandle : GallaVanScriptBase
 
 		if(couponData.ContainsKey("coupon_flag")){
 			bool couponFlag = couponData["coupon_flag"].ToBool();
-			gameObject.FindCtl(tagsDict[eCtlTags.Coupon]).IsVisible = couponFlag;
-			gameObject.FindCtl(tagsDict[eCtlTags.Service]).IsVisible = couponFlag;
+			panelObject.FindCtl(tagsDict[eCtlTags.Coupon]).IsVisible = couponFlag;
+			panelObject.FindCtl(tagsDict[eCtlTags.Service]).IsVisible = couponFlag;
 			if(showUserCenter)
 			{
 				// The coupon flag can only hide the community button, never turn it on.
 				showUserCenter = couponFlag ;
 			}
-			gameObject.FindCtl(tagsDict[eCtlTags.BlindPhone]).IsVisible = couponFlag;
+			panelObject.FindCtl(tagsDict[eCtlTags.BlindPhone]).IsVisible = couponFlag;
 		}
-		gameObject.FindCtl(tagsDict[eCtlTags.Community]).IsVisible = showUserCenter;
+		panelObject.FindCtl(tagsDict[eCtlTags.Community]).IsVisible = showUserCenter;
 		
-		this.lblRoleName = gameObject.FindCtl ("MAIN_playerInfoPlayerName") as dfLabel;
-		this.lblRolePower = gameObject.FindCtl ("MAIN_playerInfoZhandouliNumber") as dfLabel;
-		this.lblNextStrengthTime = gameObject.FindCtl ("MAIN_playerInfoContent1") as dfLabel;
-		this.lblAllStrengthTime = gameObject.FindCtl ("MAIN_playerInfoContent2") as dfLabel;
-		this.lblNextEnergyTime = gameObject.FindCtl ("MAIN_playerInfoContent3") as dfLabel;
-		this.lblAllEnergyTime = gameObject.FindCtl ("MAIN_playerInfoContent4") as dfLabel;
+		this.lblRoleName = panelObject.FindCtl ("MAIN_playerInfoPlayerName") as dfLabel;
+		this.lblRolePower = panelObject.FindCtl ("MAIN_playerInfoZhandouliNumber") as dfLabel;
+		this.lblNextStrengthTime = panelObject.FindCtl ("MAIN_playerInfoContent1") as dfLabel;
+		this.lblAllStrengthTime = panelObject.FindCtl ("MAIN_playerInfoContent2") as dfLabel;
+		this.lblNextEnergyTime = panelObject.FindCtl ("MAIN_playerInfoContent3") as dfLabel;
+		this.lblAllEnergyTime = panelObject.FindCtl ("MAIN_playerInfoContent4") as dfLabel;
 		
-		this.sprShowType = gameObject.FindCtl ("MAIN_playerInfoPortrait") as dfSprite;
-		this.sprVip1 = gameObject.FindCtl ("MAIN_playerInfovipIcon") as dfSprite;
-		this.sprVip2 = gameObject.FindCtl ("MAIN_playerInfovipIcon2") as dfSprite;
+		this.sprShowType = panelObject.FindCtl ("MAIN_playerInfoPortrait") as dfSprite;
+		this.sprVip1 = panelObject.FindCtl ("MAIN_playerInfovipIcon") as dfSprite;
+		this.sprVip2 = panelObject.FindCtl ("MAIN_playerInfovipIcon2") as dfSprite;
 	}
 	
 	private void Start() {
