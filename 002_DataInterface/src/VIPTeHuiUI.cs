@@ -92,13 +92,13 @@ public class VIPTeHuiUI : MonoBehaviour {
             // The level number is drawn with one digit sprite per character, so only one- and
             // two-digit levels are laid out. For example, level 12 uses sprites "1" and "2" at
             // x=60 and x=77, while level 5 uses a single sprite centred at x=63.
-            string text = i.ToString();
+            string levelText = i.ToString();
             dfButton number1 = control.Find("Level1") as dfButton;
-            number1.BackgroundSprite = text[0].ToString();
+            number1.BackgroundSprite = levelText[0].ToString();
             dfButton number2 = control.Find("Level2") as dfButton;
-            if (text.Length > 1) {
+            if (levelText.Length > 1) {
                 number2.IsVisible = true;
-                number2.BackgroundSprite = text[1].ToString();
+                number2.BackgroundSprite = levelText[1].ToString();
                 number1.RelativePosition = new Vector3(60f, 42f, 0f);
                 number2.RelativePosition = new Vector3(77f, 42f, 0f);
             } else {
