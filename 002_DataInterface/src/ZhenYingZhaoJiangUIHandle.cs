@@ -450,12 +450,12 @@ public class ZhenYingZhaoJiangUIHandle : MonoBehaviour
         //可以领取的最小档次奖励
         _topCanTakeOrder = _maxOrder + 1;
         var isAllTake = true;
-        foreach (var j in _prizeList.Keys)
+        foreach (var order in _prizeList.Keys)
         {
-            if (!_prizeStatusList.ContainsKey(j) || !_prizeStatusList[j]) isAllTake = false;
-            if (_prizeStatusList.ContainsKey(j) && !_prizeStatusList[j] && _topCanTakeOrder > j)
+            if (!_prizeStatusList.ContainsKey(order) || !_prizeStatusList[order]) isAllTake = false;
+            if (_prizeStatusList.ContainsKey(order) && !_prizeStatusList[order] && _topCanTakeOrder > order)
             {
-                _topCanTakeOrder = j;
+                _topCanTakeOrder = order;
             }
         }
         _canTake = _topCanTakeOrder <= _maxOrder;
