@@ -108,8 +108,8 @@ public class ChengZhangJiJinUI : MonoBehaviour
 
     bool CheckIsGet(int index)
     {
-        int flag = GameData.roleProperty.GrowupFoundationRecord;
-        return ((flag & (1 << (index))) != 0);
+        int takenRecord = GameData.roleProperty.GrowupFoundationRecord;
+        return ((takenRecord & (1 << (index))) != 0);
     }    
 
     void clickBuyEventHandler(dfControl control, dfMouseEventArgs mouseEvent)
@@ -192,8 +192,8 @@ public class ChengZhangJiJinUI : MonoBehaviour
 
     public static void Create(dfPanel contentPanel, dfControl rootPanel)
     {
-        dfControl obj = contentPanel.AddPrefabConcentric("UIPanel/HuoDong/ChengZhangJiJin/ChengZhangJiJin");
-        ChengZhangJiJinUI ui = obj.AddComponent<ChengZhangJiJinUI>();
+        dfControl panel = contentPanel.AddPrefabConcentric("UIPanel/HuoDong/ChengZhangJiJin/ChengZhangJiJin");
+        ChengZhangJiJinUI ui = panel.AddComponent<ChengZhangJiJinUI>();
         ui.RootPanel = rootPanel;
     }
 
