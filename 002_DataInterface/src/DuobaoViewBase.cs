@@ -560,10 +560,10 @@ public class DuobaoViewBase : MonoBehaviour {
 			SlotsDic[SelectedDebris.typeId].Refresh();
 		}
 		WaitUIHandle.Start(20,"wait_server_tip_default");
-		Dictionary<string,object> list=new Dictionary<string, object>();
-		list.Add("event_id",(int)eMsgEventID.eMsg_DuobaoDebrisList);
-		list.Add("debris_type_id",SelectedDebris.typeId);
-		Network.SendCommonMsg(eMsgEventID.eMsg_DuobaoDebrisList, list);
+		Dictionary<string,object> request=new Dictionary<string, object>();
+		request.Add("event_id",(int)eMsgEventID.eMsg_DuobaoDebrisList);
+		request.Add("debris_type_id",SelectedDebris.typeId);
+		Network.SendCommonMsg(eMsgEventID.eMsg_DuobaoDebrisList, request);
 	}
 
 	protected void ShowSelectedInfo () {
