@@ -312,13 +312,13 @@ public class JinjieUIHandle : MonoBehaviour {
         
         // Slot positions are captured before any panel moves. The visible cost panels are then
         // shifted into the earlier slots so no gap is left.
-        Vector2 pos2 = cardPanel.RelativePosition;
-        Vector2 pos3 = otherPanel.RelativePosition;
+        Vector2 cardSlot = cardPanel.RelativePosition;
+        Vector2 otherSlot = otherPanel.RelativePosition;
         if (!cardPanel.IsVisible)
         {
             if (!otherPanel.IsVisible)
             {
-                tokenPanel.RelativePosition = pos2; ;
+                tokenPanel.RelativePosition = cardSlot; ;
             }
             
         }
@@ -326,7 +326,7 @@ public class JinjieUIHandle : MonoBehaviour {
         {
             if (!otherPanel.IsVisible)
             {
-                cardPanel.RelativePosition = pos3; 
+                cardPanel.RelativePosition = otherSlot; 
             }
              
         }
@@ -358,7 +358,7 @@ public class JinjieUIHandle : MonoBehaviour {
             {
                 if (!otherPanel.IsVisible)
                 {
-                    tokenPanel.RelativePosition = pos2; ;
+                    tokenPanel.RelativePosition = cardSlot; ;
                 }
 
             }
@@ -366,7 +366,7 @@ public class JinjieUIHandle : MonoBehaviour {
             {
                 if (!otherPanel.IsVisible)
                 {
-                    cardPanel.RelativePosition = pos3;
+                    cardPanel.RelativePosition = otherSlot;
                 }
 
             }
