@@ -106,8 +106,8 @@ class PrizeListUIHandle : MonoBehaviour
         }
         else if (msg.ContainsKey("prize_list"))
         {
-            Dictionary<string,object> list = msg["prize_list"] as Dictionary<string,object>;
-            FamilyBossUI.Instance.PrasePrizeList(list);
+            Dictionary<string,object> prizes = msg["prize_list"] as Dictionary<string,object>;
+            FamilyBossUI.Instance.PrasePrizeList(prizes);
             Refresh();
         }
         UpdateFlash();
