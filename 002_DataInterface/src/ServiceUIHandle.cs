@@ -100,15 +100,15 @@ public class ServiceUIHandle: MonoBehaviour
         // Config list 7 must exist; indexing throws if the server did not send it.
         var dataList = GameData.ServiceData[7] as Dictionary<string, object>;	
 
-        bool flag = false;
+        bool showSubmitId = false;
         // The submit-ID button shows only for roles with no CcbRoleId that the config flags as
         // eligible; it is hidden by default.
         if (GameData.roleProperty.CcbRoleId == 0  && dataList.ContainsKey("inherit_flag"))
         {
-            flag = dataList["inherit_flag"].ToBool();
+            showSubmitId = dataList["inherit_flag"].ToBool();
         }
 
-        SubmitPlayerId.SetVisible(flag);
+        SubmitPlayerId.SetVisible(showSubmitId);
         
         SetThirdQrCode();
         // Each time the panel opens, the server question list is fetched to refresh cached support
