@@ -68,9 +68,9 @@ namespace DataInterface
         /// </summary>
         public static int GetDrawingToDebris(int quality)
         {
-            JArray jArray = null;
-            jArray = _data["drawing_quality_to_item_count"] as JArray;
-            return (int)jArray[quality-1];
+            JArray itemCounts = null;
+            itemCounts = _data["drawing_quality_to_item_count"] as JArray;
+            return (int)itemCounts[quality-1];
         }
 
         /// <summary>
@@ -78,16 +78,16 @@ namespace DataInterface
         /// </summary>
         public static int GetJewelleryToDebris(ItemSubType subType, int quality)
         {
-            JArray jArray = null;
+            JArray itemCounts = null;
             if (subType == ItemSubType.Jewellery)
             {
-                jArray = _data["jewellery_quality_to_item_count"] as JArray;
+                itemCounts = _data["jewellery_quality_to_item_count"] as JArray;
             }
             else
             {
-                jArray = _data["talisman_quality_to_item_count"] as JArray;
+                itemCounts = _data["talisman_quality_to_item_count"] as JArray;
             }
-            return (int)jArray[quality - 1];
+            return (int)itemCounts[quality - 1];
         }
 
 
