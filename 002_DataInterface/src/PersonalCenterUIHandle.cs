@@ -101,8 +101,8 @@ public class PersonalCenterUIHandle : MonoBehaviour
 		string username = GameData.GetStringProperty("pf_username");
 		lblAccount.SetText(username);
 		
-		var num = GameData.GetStringProperty("id_card_num");
-		if (num != string.Empty)
+		var idCardNum = GameData.GetStringProperty("id_card_num");
+		if (idCardNum != string.Empty)
 		{
 			AdjustBtnPos();
 		}
