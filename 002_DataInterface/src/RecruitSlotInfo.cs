@@ -125,8 +125,8 @@ public class RecruitSlotInfo
 		{
 			// Whole hours only, so the price steps down once per full hour passed rather than
 			// continuously.
-			double num = Math.Floor((double)this.PastSecs / 3600.0);
-			return this._waitHours - num;
+			double pastHours = Math.Floor((double)this.PastSecs / 3600.0);
+			return this._waitHours - pastHours;
 		}
 	}
 
