@@ -283,18 +283,18 @@ public class ShowStoryHandle : MonoBehaviour
                         // display order within a story.
                         if (_tutorialStoryConfigDict.ContainsKey(sceneIDTemp))
                         {
-                            List<ShowStoryConfig> value = _tutorialStoryConfigDict[sceneIDTemp];
-                            if (value == null)
+                            List<ShowStoryConfig> stories = _tutorialStoryConfigDict[sceneIDTemp];
+                            if (stories == null)
                             {
-                                value = new List<ShowStoryConfig>();
+                                stories = new List<ShowStoryConfig>();
                             }
-                            value.Add(storyConfig);
+                            stories.Add(storyConfig);
                         }
                         else
                         {
-                            List<ShowStoryConfig> value = new List<ShowStoryConfig>();
-                            value.Add(storyConfig);
-                            _tutorialStoryConfigDict.Add(sceneIDTemp, value);
+                            List<ShowStoryConfig> stories = new List<ShowStoryConfig>();
+                            stories.Add(storyConfig);
+                            _tutorialStoryConfigDict.Add(sceneIDTemp, stories);
                         }
                     }
                     else if (mapOrder >= 0)
@@ -307,18 +307,18 @@ public class ShowStoryHandle : MonoBehaviour
 
                         if (_storyConfigDict.ContainsKey(sceneID))
                         {
-                            List<ShowStoryConfig> value = _storyConfigDict[sceneID];
-                            if (value == null)
+                            List<ShowStoryConfig> stories = _storyConfigDict[sceneID];
+                            if (stories == null)
                             {
-                                value = new List<ShowStoryConfig>();
+                                stories = new List<ShowStoryConfig>();
                             }
-                            value.Add(storyConfig);
+                            stories.Add(storyConfig);
                         }
                         else
                         {
-                            List<ShowStoryConfig> value = new List<ShowStoryConfig>();
-                            value.Add(storyConfig);
-                            _storyConfigDict.Add(sceneID, value);
+                            List<ShowStoryConfig> stories = new List<ShowStoryConfig>();
+                            stories.Add(storyConfig);
+                            _storyConfigDict.Add(sceneID, stories);
                         }
                     }
                     else
@@ -326,12 +326,12 @@ public class ShowStoryHandle : MonoBehaviour
                         //战斗之间
                         if (_mapStoryConfigDict.ContainsKey(mapID))
                         {
-                            var value = _mapStoryConfigDict[mapID];
-                            if (value == null)
+                            var stories = _mapStoryConfigDict[mapID];
+                            if (stories == null)
                             {
-                                value = new List<ShowStoryConfig>();
+                                stories = new List<ShowStoryConfig>();
                             }
-                            value.Add(storyConfig);
+                            stories.Add(storyConfig);
                         }
                         else
                         {
