@@ -351,8 +351,8 @@ public static class FightCalculate
     {
         // Adds half a hundredth, then truncates, so 2.346 becomes 2.35. Negative inputs truncate
         // toward zero.
-        int num = (int)((value + 0.005f) * 100);
-        return num / 100.0f;
+        int hundredths = (int)((value + 0.005f) * 100);
+        return hundredths / 100.0f;
     }
 
     private static bool first = true;
