@@ -1102,12 +1102,12 @@ public class FightControllerHelper
             }
             if (needAdd)
             {
-                var list = SelectSkillTarget.GetSelectTarget(selectTarget, caster, skillID, target);
-                if (list != null)
+                var selectedTargets = SelectSkillTarget.GetSelectTarget(selectTarget, caster, skillID, target);
+                if (selectedTargets != null)
                 {
-                    for (int i = 0; i < list.Count; i++)
+                    for (int i = 0; i < selectedTargets.Count; i++)
                     {
-                        targetSet.Add(list[i]);
+                        targetSet.Add(selectedTargets[i]);
                     }
                 }
             }
