@@ -54,8 +54,8 @@ internal class ItemBaseUIHandle : MonoBehaviour
         InitControl();
 
         CommonUtil.SetIcon(ItemBasicPaopaoPic as dfSprite, objectType, typeId, false);
-        string str = CommonUtil.GetObjectName(objectType, typeId);
-        (ItemBasicPaopaoDesOneLabel as dfLabel).Text = str;
+        string nameStr = CommonUtil.GetObjectName(objectType, typeId);
+        (ItemBasicPaopaoDesOneLabel as dfLabel).Text = nameStr;
         (ItemBasicPaopaoDesOneLabel as dfLabel).SetQualityColor(ItemProperty.GetItemConfig(typeId).quality);
         string desStr = StrDict.GetObjectDesc(objectType, typeId);
         (ItemBasicPaopaoDesTwoLabel as dfLabel).Text = desStr;
