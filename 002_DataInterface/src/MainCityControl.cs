@@ -368,26 +368,26 @@ public class MainCityControl : dfGestureBase {
 		}
 	}
 	
-	Vector2 getCenter(List<Touch> list)
+	Vector2 getCenter(List<Touch> touches)
 	{
 		Vector2 v = Vector2.zero;
-		for (int i = 0; i < list.Count; i++) 
+		for (int i = 0; i < touches.Count; i++) 
 		{
-			v += list[i].position;
+			v += touches[i].position;
 		}
-		return v / list.Count;
+		return v / touches.Count;
 	}
 	
-	bool isResizeMovement(List<Touch> list)
+	bool isResizeMovement(List<Touch> touches)
 	{
-		if (list.Count < 2)
+		if (touches.Count < 2)
 			return false;
 		
-		Touch t1 = list[0];
+		Touch t1 = touches[0];
 		// Scales the touch delta to this frame's time before normalizing it; this divides by zero
 		// if t1.deltaTime is 0.
 		Vector2 d1 = (t1.deltaPosition * (Time.deltaTime / t1.deltaTime)).normalized;
-		Touch t2 = list[1];
+		Touch t2 = touches[1];
 		Vector2 d2 = (t2.deltaPosition * (Time.deltaTime / t2.deltaTime)).normalized;
 		float r1 = Vector2.Dot(d1, (t1.position - t2.position).normalized);
 		float r2 = Vector2.Dot(d2, (t2.position - t1.position).normalized);
