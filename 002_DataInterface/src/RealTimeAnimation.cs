@@ -49,13 +49,13 @@ public class RealTimeAnimation : MonoBehaviour
                 foreach (JToken row in JSONConfigManager.GetArrayConfigData("real_time_animation"))
                 {
                     int id = Convert.ToInt32(row["id"]);
-                    List<RTNode> list;
-                    if (!dict.TryGetValue(id, out list))
+                    List<RTNode> nodes;
+                    if (!dict.TryGetValue(id, out nodes))
                     {
-                        list = new List<RTNode>();
-                        dict.Add(id, list);
+                        nodes = new List<RTNode>();
+                        dict.Add(id, nodes);
                     }
-                    list.Add(new RTNode { resource = row["resource"].ToString(), time = Convert.ToSingle(row["time"]) });
+                    nodes.Add(new RTNode { resource = row["resource"].ToString(), time = Convert.ToSingle(row["time"]) });
                 }
                 rtNodeDict = dict;
             }
