@@ -24,9 +24,9 @@ public class ZhuLuOfficerHandler : MonoBehaviour
     };
     public static void Create(dfControl root, int OfficialLevel, int StarCount, Callback cb)
     {
-        GameObject obj = GameObject.Instantiate(ResourceManager.Instance.LoadResource("UIPanel/ZhuLuUI/officer")) as GameObject;
-        obj.transform.parent = root.transform;
-        ZhuLuOfficerHandler handle = obj.AddComponent<ZhuLuOfficerHandler>();
+        GameObject panel = GameObject.Instantiate(ResourceManager.Instance.LoadResource("UIPanel/ZhuLuUI/officer")) as GameObject;
+        panel.transform.parent = root.transform;
+        ZhuLuOfficerHandler handle = panel.AddComponent<ZhuLuOfficerHandler>();
         handle.OfficialLevel = OfficialLevel;
         handle.StarCount = StarCount;
         handle.cb = cb;
