@@ -100,8 +100,8 @@ public class ExploitShopUIHandle : MonoBehaviour
                     // Row 23 of the VIP entry for the current level gives how many paid refreshes
                     // are allowed today; e.g. 5 allowed and 2 bought leaves 3.
                     var vipMsg = GameData.ServiceData[1].ToMsg();
-                    var msgInfo0 = vipMsg[GameData.roleProperty.VipLevel.ToString()].ToMsg();
-                    int iVipTime = msgInfo0["23"].ToInt();
+                    var vipInfo = vipMsg[GameData.roleProperty.VipLevel.ToString()].ToMsg();
+                    int iVipTime = vipInfo["23"].ToInt();
                     var hasFreeTime = iVipTime - _boughtTokenCount;
                     var tipItem = new BuyTipsItem();
                     tipItem.todayHasBuy = _boughtTokenCount;
