@@ -203,63 +203,63 @@ public class RecruitShowUIHandle : MonoBehaviour
 	/// </summary>
 	public RecruitShowUIHandle()
 	{
-		Dictionary<int, float[]> dictionary = new Dictionary<int, float[]>();
-		dictionary.Add(1, new float[]
+		Dictionary<int, float[]> posXsByCount = new Dictionary<int, float[]>();
+		posXsByCount.Add(1, new float[]
 		{
 			536f
 		});
-		dictionary.Add(2, new float[]
+		posXsByCount.Add(2, new float[]
 		{
 			306f,
 			766f
 		});
-		dictionary.Add(3, new float[]
+		posXsByCount.Add(3, new float[]
 		{
 			146f,
 			536f,
 			925f
 		});
-		this._infoPosXs = dictionary;
-		dictionary = new Dictionary<int, float[]>();
-		dictionary.Add(1, new float[]
+		this._infoPosXs = posXsByCount;
+		posXsByCount = new Dictionary<int, float[]>();
+		posXsByCount.Add(1, new float[]
 		{
 			-0.4f
 		});
-		dictionary.Add(2, new float[]
+		posXsByCount.Add(2, new float[]
 		{
 			-1.04f,
 			0.245f
 		});
-		dictionary.Add(3, new float[]
+		posXsByCount.Add(3, new float[]
 		{
 			-1.48f,
 			-0.4f,
 			0.68f
 		});
-		this._heroPosXs = dictionary;
-		Dictionary<int, Vector3[]> dictionary2 = new Dictionary<int, Vector3[]>();
-		dictionary2.Add(1, new Vector3[]
+		this._heroPosXs = posXsByCount;
+		Dictionary<int, Vector3[]> rotationsByCount = new Dictionary<int, Vector3[]>();
+		rotationsByCount.Add(1, new Vector3[]
 		{
 			new Vector3(0f, 90f, 0f)
 		});
-		dictionary2.Add(2, new Vector3[]
+		rotationsByCount.Add(2, new Vector3[]
 		{
 			new Vector3(0f, 80f, 0f),
 			new Vector3(0f, 100f, 0f)
 		});
-		dictionary2.Add(3, new Vector3[]
+		rotationsByCount.Add(3, new Vector3[]
 		{
 			new Vector3(0f, 70f, 0f),
 			new Vector3(0f, 90f, 0f),
 			new Vector3(0f, 105f, 0f)
 		});
-		this._heroRotations = dictionary2;
+		this._heroRotations = rotationsByCount;
 		this._clickCtls = new Dictionary<RecruitShowUIHandle.eCtlTags, dfControl>();
 	}
 
 	private void Awake()
 	{
-		Dictionary<RecruitShowUIHandle.eCtlTags, string> dictionary = new Dictionary<RecruitShowUIHandle.eCtlTags, string>
+		Dictionary<RecruitShowUIHandle.eCtlTags, string> ctlPaths = new Dictionary<RecruitShowUIHandle.eCtlTags, string>
 		{
 
 			{
@@ -272,13 +272,13 @@ public class RecruitShowUIHandle : MonoBehaviour
 				"Screen"
 			}
 		};
-		GameObject gameObject = base.gameObject;
-		foreach (KeyValuePair<RecruitShowUIHandle.eCtlTags, string> current in dictionary)
+		GameObject panelGo = base.gameObject;
+		foreach (KeyValuePair<RecruitShowUIHandle.eCtlTags, string> ctlPath in ctlPaths)
 		{
-			dfControl dfControl = gameObject.FindCtl(current.Value);
-			dfControl.Tag = current.Key;
-			dfControl.Click += new MouseEventHandler(this.CtlClickHandler);
-			this._clickCtls.Add(current.Key, dfControl);
+			dfControl clickCtl = panelGo.FindCtl(ctlPath.Value);
+			clickCtl.Tag = ctlPath.Key;
+			clickCtl.Click += new MouseEventHandler(this.CtlClickHandler);
+			this._clickCtls.Add(ctlPath.Key, clickCtl);
 		}
 		this._btnConfirm = this._clickCtls[RecruitShowUIHandle.eCtlTags.Confirm];
 		this._btnScreen = this._clickCtls[RecruitShowUIHandle.eCtlTags.Screen];
@@ -290,63 +290,63 @@ public class RecruitShowUIHandle : MonoBehaviour
 	{
 		this._heroList = heroList;
 		this._fromOther = fromOther;
-		GameObject gameObject = GameObjectExtensions.Create(this._gratulateEffectPath);
-		GameObject gameObject2 = base.gameObject.FindGo("UI/Gratulate");
-		gameObject2.AddChild(gameObject);
-		gameObject.SetLocalPosition(Vector3.zero);
-		gameObject.SetLocalRotation(this._gratulateEffectRotation);
-		gameObject.SetLocalScale(this._gratulateEffectScale);
-		gameObject.SetLayerRecursively("FightUI");
-		GameObject gameObject3 = base.gameObject;
+		GameObject gratulateEffectGo = GameObjectExtensions.Create(this._gratulateEffectPath);
+		GameObject gratulateGo = base.gameObject.FindGo("UI/Gratulate");
+		gratulateGo.AddChild(gratulateEffectGo);
+		gratulateEffectGo.SetLocalPosition(Vector3.zero);
+		gratulateEffectGo.SetLocalRotation(this._gratulateEffectRotation);
+		gratulateEffectGo.SetLocalScale(this._gratulateEffectScale);
+		gratulateEffectGo.SetLayerRecursively("FightUI");
+		GameObject panelRootGo = base.gameObject;
 		// All three plates are found and hidden even when fewer heroes show, so unused ones stay
 		// hidden.
 		for (int i = 0; i < 3; i++)
 		{
-			this._sprNameBkg[i] = (gameObject3.FindCtl(string.Format("UI/HeroInfo/Info{0}", i + 1)) as dfSprite);
+			this._sprNameBkg[i] = (panelRootGo.FindCtl(string.Format("UI/HeroInfo/Info{0}", i + 1)) as dfSprite);
 			this._sprNameBkg[i].SetVisible(false);
-			GameObject gameObject4 = this._sprNameBkg[i].gameObject;
-			this._sprQuality[i] = (gameObject4.FindCtl("Quality") as dfSprite);
-			this._lblName[i] = (gameObject4.FindCtl("Name") as dfLabel);
+			GameObject nameBkgGo = this._sprNameBkg[i].gameObject;
+			this._sprQuality[i] = (nameBkgGo.FindCtl("Quality") as dfSprite);
+			this._lblName[i] = (nameBkgGo.FindCtl("Name") as dfLabel);
 		}
 		this._heroCount = Math.Min(heroList.Count, 3);
 		for (int j = 0; j < this._heroCount; j++)
 		{
 			// Each list item must be a boxed int hero type id.
-			int num = (int)heroList[j];
-			CortegeConfig cortegeConfig = CortegeProperty.GetCortegeConfig(num);
+			int heroTypeId = (int)heroList[j];
+			CortegeConfig cortegeConfig = CortegeProperty.GetCortegeConfig(heroTypeId);
 			// Quality must be 1 to 4 or these table lookups throw.
 			this._sprQuality[j].SetSpriteName(RecruitShowUIHandle.QualitySpriteNames[cortegeConfig.quality]);
-			this._lblName[j].SetText(CommonUtil.GetObjectName(4, num));
+			this._lblName[j].SetText(CommonUtil.GetObjectName(4, heroTypeId));
 			this._sprNameBkg[j].SetSpriteName(RecruitShowUIHandle.NameBkgSpriteNames[cortegeConfig.quality]);
 			this._sprNameBkg[j].SetRelativePositionX(this._infoPosXs[this._heroCount][j]);
-			this._heroGos[j] = HeroModel.CreateCharByTypeID(num, out this._heroModels[j]);
+			this._heroGos[j] = HeroModel.CreateCharByTypeID(heroTypeId, out this._heroModels[j]);
 			viewGo.AddChild(this._heroGos[j]);
 			this._heroGos[j].SetLocalPosition(this._heroPosXs[this._heroCount][j], -0.56f, -4f);
 			this._heroGos[j].SetLocalRotation(this._heroRotations[this._heroCount][j]);
 			this._heroGos[j].SetLocalScale(0.65f, 0.65f, 0.65f);
-			GameObject gameObject5 = GameObjectExtensions.Create(RecruitShowUIHandle.FootEffectPaths[cortegeConfig.quality]);
-			this._heroGos[j].AddChild(gameObject5);
-			gameObject5.SetLocalPosition(RecruitShowUIHandle.FootEffectPosition);
-			gameObject5.SetLocalRotation(RecruitShowUIHandle.FootEffectRotation);
-			gameObject5.SetLocalScale(RecruitShowUIHandle.FootEffectScale);
-			this._footEffectGos[j] = gameObject5;
+			GameObject footEffectGo = GameObjectExtensions.Create(RecruitShowUIHandle.FootEffectPaths[cortegeConfig.quality]);
+			this._heroGos[j].AddChild(footEffectGo);
+			footEffectGo.SetLocalPosition(RecruitShowUIHandle.FootEffectPosition);
+			footEffectGo.SetLocalRotation(RecruitShowUIHandle.FootEffectRotation);
+			footEffectGo.SetLocalScale(RecruitShowUIHandle.FootEffectScale);
+			this._footEffectGos[j] = footEffectGo;
 			// One PlayAttack starts per hero, but the _heroShown flags make sure each hero's
 			// sequence starts only once.
-			IEnumerator enumerator = this.PlayAttack();
-			this._coroutines.Add(enumerator);
-			base.StartCoroutine(enumerator);
+			IEnumerator attackCoroutine = this.PlayAttack();
+			this._coroutines.Add(attackCoroutine);
+			base.StartCoroutine(attackCoroutine);
 		}
 	}
 
 	private void AddLightEffect(int i)
 	{
-		GameObject gameObject = GameObjectExtensions.Create("Effect/choujiang/Scene_Cj_1");
-		this._heroGos[i].AddChild(gameObject);
-		gameObject.SetLocalPosition(RecruitShowUIHandle.LightEffectPosition);
-		gameObject.SetLocalRotation(this._heroRotations[this._heroCount][i]);
-		gameObject.SetLocalScale(RecruitShowUIHandle.LightEffectScale);
-		gameObject.SetLayerRecursively("UI");
-		this._lightEffectGos[i] = gameObject;
+		GameObject lightEffectGo = GameObjectExtensions.Create("Effect/choujiang/Scene_Cj_1");
+		this._heroGos[i].AddChild(lightEffectGo);
+		lightEffectGo.SetLocalPosition(RecruitShowUIHandle.LightEffectPosition);
+		lightEffectGo.SetLocalRotation(this._heroRotations[this._heroCount][i]);
+		lightEffectGo.SetLocalScale(RecruitShowUIHandle.LightEffectScale);
+		lightEffectGo.SetLayerRecursively("UI");
+		this._lightEffectGos[i] = lightEffectGo;
 	}
 
 	/// <summary>
@@ -457,13 +457,13 @@ public class RecruitShowUIHandle : MonoBehaviour
 
 	private void CtlClickHandler(dfControl ctl, dfMouseEventArgs mouseEvent)
 	{
-		RecruitShowUIHandle.eCtlTags eCtlTags = (RecruitShowUIHandle.eCtlTags)((int)ctl.Tag);
+		RecruitShowUIHandle.eCtlTags ctlTag = (RecruitShowUIHandle.eCtlTags)((int)ctl.Tag);
 		Print.P(new object[]
 		{
 			"CtlClickHandler",
-			eCtlTags
+			ctlTag
 		});
-		switch (eCtlTags)
+		switch (ctlTag)
 		{
 		case RecruitShowUIHandle.eCtlTags.Confirm:
 			this.Clear();
@@ -480,22 +480,22 @@ public class RecruitShowUIHandle : MonoBehaviour
 	/// </summary>
 	private void OnDestroy()
 	{
-		foreach (dfControl current in this._clickCtls.Values)
+		foreach (dfControl clickCtl in this._clickCtls.Values)
 		{
-			current.Click -= new MouseEventHandler(this.CtlClickHandler);
+			clickCtl.Click -= new MouseEventHandler(this.CtlClickHandler);
 		}
-		GameObject[] array = this._heroGos;
-		for (int i = 0; i < array.Length; i++)
+		GameObject[] heroGos = this._heroGos;
+		for (int i = 0; i < heroGos.Length; i++)
 		{
-			GameObject gameObject = array[i];
-			if (gameObject != null)
+			GameObject heroGo = heroGos[i];
+			if (heroGo != null)
 			{
-				UnityEngine.Object.Destroy(gameObject);
+				UnityEngine.Object.Destroy(heroGo);
 			}
 		}
-		foreach (GameObject current2 in this._effectGos)
+		foreach (GameObject effectGo in this._effectGos)
 		{
-			UnityEngine.Object.Destroy(current2);
+			UnityEngine.Object.Destroy(effectGo);
 		}
 		if (RecruitHeroUIHandle.Instance != null)
 		{
@@ -544,8 +544,8 @@ public class RecruitShowUIHandle : MonoBehaviour
 	{
 		RecruitHeroUIHandle.Instance.HideHeros();
 		RecruitHeroUIHandle.Instance.HideUI();
-		dfControl dfControl = rootGo.GetdfControl().AddPrefabWithPosition("UIPanel/JiuGuan/RecruitedPanel", new Vector3(0f, 0f, 0f));
-		RecruitShowUIHandle recruitShowUIHandle = dfControl.AddComponent<RecruitShowUIHandle>();
+		dfControl panelCtl = rootGo.GetdfControl().AddPrefabWithPosition("UIPanel/JiuGuan/RecruitedPanel", new Vector3(0f, 0f, 0f));
+		RecruitShowUIHandle recruitShowUIHandle = panelCtl.AddComponent<RecruitShowUIHandle>();
 		recruitShowUIHandle.Init(viewGo, heroList, false);
 	}
 
@@ -556,28 +556,28 @@ public class RecruitShowUIHandle : MonoBehaviour
 	public static void CreateFromOther(List<int> heroList)
 	{
 		RecruitShowUIHandle.mainCityMap = LightmapSettings.lightmaps;
-		LightmapData[] array = new LightmapData[1];
-		for (int i = 0; i < array.Length; i++)
+		LightmapData[] jiuguanLightmaps = new LightmapData[1];
+		for (int i = 0; i < jiuguanLightmaps.Length; i++)
 		{
-			array[i] = new LightmapData();
+			jiuguanLightmaps[i] = new LightmapData();
 			Texture2D lightmapFar = ResourceManager.Instance.LoadResource("Bkg/Texture/JiuGuan/LightmapFar-0") as Texture2D;
-			array[i].lightmapFar = lightmapFar;
+			jiuguanLightmaps[i].lightmapFar = lightmapFar;
 		}
-		LightmapSettings.lightmaps = array;
-		GameObject gameObject = ViewController.CreateView("UIPanel/JiuGuan/jiuguan_view", null);
-		GameObject gameObject2 = GameObjectExtensions.FindGo(gameObject, "Model Camera");
+		LightmapSettings.lightmaps = jiuguanLightmaps;
+		GameObject jiuguanViewGo = ViewController.CreateView("UIPanel/JiuGuan/jiuguan_view", null);
+		GameObject modelCameraGo = GameObjectExtensions.FindGo(jiuguanViewGo, "Model Camera");
 		// Adds the camera setting only if the view prefab lacks it, avoiding a duplicate
 		// component.
-		if (null == gameObject2.GetComponent<ModelCameraSetting>())
+		if (null == modelCameraGo.GetComponent<ModelCameraSetting>())
 		{
-			gameObject2.AddComponent<ModelCameraSetting>();
+			modelCameraGo.AddComponent<ModelCameraSetting>();
 		}
-		GameObject gameObject3 = GameObjectExtensions.Create("UIPanel/JiuGuan/JiuGuanBkg");
-		gameObject.AddChild(gameObject3);
-		GameObject rootGo = GameObjectExtensions.FindGo(gameObject3, "RootPanel");
+		GameObject bkgGo = GameObjectExtensions.Create("UIPanel/JiuGuan/JiuGuanBkg");
+		jiuguanViewGo.AddChild(bkgGo);
+		GameObject rootGo = GameObjectExtensions.FindGo(bkgGo, "RootPanel");
 		GameObjectExtensions.FindCtl(rootGo, "Shine/Info").SetVisible(false);
-		dfControl dfControl = rootGo.GetdfControl().AddPrefabWithPosition("UIPanel/JiuGuan/RecruitedPanel", new Vector3(0f, 0f, 0f));
-		RecruitShowUIHandle recruitShowUIHandle = dfControl.AddComponent<RecruitShowUIHandle>();
-		recruitShowUIHandle.Init(gameObject, heroList, true);
+		dfControl panelCtl = rootGo.GetdfControl().AddPrefabWithPosition("UIPanel/JiuGuan/RecruitedPanel", new Vector3(0f, 0f, 0f));
+		RecruitShowUIHandle recruitShowUIHandle = panelCtl.AddComponent<RecruitShowUIHandle>();
+		recruitShowUIHandle.Init(jiuguanViewGo, heroList, true);
 	}
 }
