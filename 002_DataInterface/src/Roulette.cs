@@ -85,23 +85,23 @@ public class Roulette : MonoBehaviour
 		(roulettePanel.Find("TitleLabel") as dfLabel).Text = StrDict.GetStr("start_roulette");
 		(roulettePanel.Find("LeftTimeTitle") as dfLabel).Text = StrDict.GetStr("roulette_left_time");
 		// Service table 11 must hold entries "1" to "9", one per reward sprite.
-		Dictionary<string, object> dictionary = GameData.ServiceData[11] as Dictionary<string, object>;
-		int num = GameData.roleProperty.roleData[47];
-		long localTime = TimeUtil.GetLocalTime(GameData.roleProperty.roleData[48]);
-		long localTime2 = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
+		Dictionary<string, object> prizeTable = GameData.ServiceData[11] as Dictionary<string, object>;
+		int recordDigits = GameData.roleProperty.roleData[47];
+		long lastRewardTime = TimeUtil.GetLocalTime(GameData.roleProperty.roleData[48]);
+		long nowTime = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
 		// roleData[47] packs seven decimal digits, least significant first. Each digit is the
 		// reward index (1–9) won on that day, and 0 means none. For example, 0000352 becomes
 		// record {2,5,3,0,0,0,0}.
 		record = new int[7];
 		for (int i = 0; i < 7; i++)
 		{
-			record[i] = num % 10;
-			num /= 10;
+			record[i] = recordDigits % 10;
+			recordDigits /= 10;
 		}
-		lastRewardWeekDay = TimeUtil.GetWeekDays(localTime);
+		lastRewardWeekDay = TimeUtil.GetWeekDays(lastRewardTime);
 		// A spin is blocked if the last reward time falls on today's weekday, or if all seven
 		// digits are used. A local time of 28800 is treated as "never rewarded".
-		if ((localTime != 28800 && lastRewardWeekDay == TimeUtil.GetWeekDays(localTime2)) || record[6] != 0)
+		if ((lastRewardTime != 28800 && lastRewardWeekDay == TimeUtil.GetWeekDays(nowTime)) || record[6] != 0)
 		{
 			available = false;
 			spinner.Find("spinnerBtn").IsGray = true;
@@ -112,32 +112,32 @@ public class Roulette : MonoBehaviour
 		}
 		for (int j = 1; j <= 9; j++)
 		{
-			Dictionary<string, object> dictionary2 = dictionary[j.ToString()] as Dictionary<string, object>;
-			Dictionary<string, object> dictionary3 = dictionary2["prize_info"] as Dictionary<string, object>;
-			dfSprite dfSprite2 = roulettePanel.Find("reward" + j) as dfSprite;
-			int num2 = dictionary3["object_type"].ToInt();
-			int num3 = dictionary3["attach_type"].ToInt();
-			int num4 = dictionary3["attach_count"].ToInt();
-			CommonUtil.SetIcon(dfSprite2, num2, num3);
-			(dfSprite2.Find("rewardCount") as dfLabel).Text = num4.ToString();
-			if (num4 >= 10000)
+			Dictionary<string, object> prizeEntry = prizeTable[j.ToString()] as Dictionary<string, object>;
+			Dictionary<string, object> prizeInfo = prizeEntry["prize_info"] as Dictionary<string, object>;
+			dfSprite rewardSprite = roulettePanel.Find("reward" + j) as dfSprite;
+			int prizeObjectType = prizeInfo["object_type"].ToInt();
+			int prizeAttachType = prizeInfo["attach_type"].ToInt();
+			int prizeCount = prizeInfo["attach_count"].ToInt();
+			CommonUtil.SetIcon(rewardSprite, prizeObjectType, prizeAttachType);
+			(rewardSprite.Find("rewardCount") as dfLabel).Text = prizeCount.ToString();
+			if (prizeCount >= 10000)
 			{
-				(dfSprite2.Find("rewardCount") as dfLabel).Text = string.Format(StrDict.GetStr("sliver_wan"), (num4 / 10000).ToString());
+				(rewardSprite.Find("rewardCount") as dfLabel).Text = string.Format(StrDict.GetStr("sliver_wan"), (prizeCount / 10000).ToString());
 			}
-			(dfSprite2.Find("banner") as dfSprite).SpriteName = "0";
+			(rewardSprite.Find("banner") as dfSprite).SpriteName = "0";
 			// Already won rewards are grayed out, and their banner shows the day number (k+1).
 			for (int k = 0; k < record.Length; k++)
 			{
 				if (record[k] == j)
 				{
-					dfSprite2.IsGray = true;
-					(dfSprite2.Find("banner") as dfSprite).SpriteName = (k + 1).ToString();
+					rewardSprite.IsGray = true;
+					(rewardSprite.Find("banner") as dfSprite).SpriteName = (k + 1).ToString();
 					break;
 				}
 			}
-			dfSprite2.Tag = new ItemTag(num2, num3);
-			dfSprite2.Click += ShowDetail;
-			bindControls.Add(dfSprite2);
+			rewardSprite.Tag = new ItemTag(prizeObjectType, prizeAttachType);
+			rewardSprite.Click += ShowDetail;
+			bindControls.Add(rewardSprite);
 		}
 		spinnerBtn = roulettePanel.Find("spinnerBtn");
 		spinnerBtn.Click += Play;
@@ -183,17 +183,17 @@ public class Roulette : MonoBehaviour
 				return;
 			}
 			WaitUIHandle.Start(20);
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary["flag"] = 1;
-			Network.SendCommonMsg(eMsgEventID.EMSG_ROULETTE, dictionary);
+			Dictionary<string, object> request = new Dictionary<string, object>();
+			request["flag"] = 1;
+			Network.SendCommonMsg(eMsgEventID.EMSG_ROULETTE, request);
 		}
 	}
 
 	private void GetReward()
 	{
 		CommonUtil.DisplayPrizeWithWebData(root.gameObject, resultMsg["prize_list"].ToMsg(), "getprice");
-		dfSprite dfSprite2 = roulettePanel.Find("reward" + resultIndex) as dfSprite;
-		dfSprite2.IsGray = true;
+		dfSprite rewardSprite = roulettePanel.Find("reward" + resultIndex) as dfSprite;
+		rewardSprite.IsGray = true;
 		available = false;
 		spinner.Find("spinnerBtn").IsGray = true;
 		int i;
@@ -204,25 +204,25 @@ public class Roulette : MonoBehaviour
 		}
 		if (i >= 0)
 		{
-			long localTime = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
-			int num = TimeUtil.GetWeekDays(localTime).ToInt() - lastRewardWeekDay;
-			if (num < 0)
+			long nowTime = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
+			int daysSinceLastReward = TimeUtil.GetWeekDays(nowTime).ToInt() - lastRewardWeekDay;
+			if (daysSinceLastReward < 0)
 			{
-				num += 7;
+				daysSinceLastReward += 7;
 			}
-			(dfSprite2.Find("banner") as dfSprite).SpriteName = (i + 1 + num).ToString();
+			(rewardSprite.Find("banner") as dfSprite).SpriteName = (i + 1 + daysSinceLastReward).ToString();
 		}
 		else
 		{
 			// For the first ever win, the day number is counted from the role's creation weekday.
-			long localTime2 = TimeUtil.GetLocalTime(GameData.roleProperty.CreateTime);
-			long localTime3 = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
-			int num2 = TimeUtil.GetWeekDays(localTime3).ToInt() - TimeUtil.GetWeekDays(localTime2);
-			if (num2 < 0)
+			long creationTime = TimeUtil.GetLocalTime(GameData.roleProperty.CreateTime);
+			long nowTime = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
+			int daysSinceCreation = TimeUtil.GetWeekDays(nowTime).ToInt() - TimeUtil.GetWeekDays(creationTime);
+			if (daysSinceCreation < 0)
 			{
-				num2 += 7;
+				daysSinceCreation += 7;
 			}
-			(dfSprite2.Find("banner") as dfSprite).SpriteName = (1 + num2).ToString();
+			(rewardSprite.Find("banner") as dfSprite).SpriteName = (1 + daysSinceCreation).ToString();
 		}
 	}
 
@@ -261,22 +261,22 @@ public class Roulette : MonoBehaviour
 		}
 		spinner.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, 0f - rotationZ));
 		// Picks which 40° sector the highlight zone sits on. For example, 1900° becomes 100° after
-		// mod 360, 100 / 40 = 2, so num = 3 and the zone rotates -120°.
-		int num = Mathf.RoundToInt(rotationZ) % 360 / 40 + 1;
-		zone.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -40 * num));
+		// mod 360, 100 / 40 = 2, so sectorIndex = 3 and the zone rotates -120°.
+		int sectorIndex = Mathf.RoundToInt(rotationZ) % 360 / 40 + 1;
+		zone.gameObject.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -40 * sectorIndex));
 		// The creation time is truncated to its day start, and the event lasts 604800 s (7 days).
 		// This value is recomputed every frame.
-		long num2 = (int)(TimeUtil.GetLocalTime(GameData.roleProperty.CreateTime) / 86400) * 86400;
-		long num3 = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
-		string text = TimeUtil.CovertSecondsToCountdownStr(604800 - (num3 - num2));
-		timeLabel.Text = text;
+		long creationDayStart = (int)(TimeUtil.GetLocalTime(GameData.roleProperty.CreateTime) / 86400) * 86400;
+		long nowTime = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
+		string countdownText = TimeUtil.CovertSecondsToCountdownStr(604800 - (nowTime - creationDayStart));
+		timeLabel.Text = countdownText;
 	}
 
 	public void PlayResult(Dictionary<string, object> msg)
 	{
 		WaitUIHandle.Stop();
-		int num = Convert.ToInt32(msg["response_type"]);
-		if (num == 0)
+		int responseType = Convert.ToInt32(msg["response_type"]);
+		if (responseType == 0)
 		{
 			resultIndex = msg["random_index"].ToInt();
 			resultMsg = msg;
@@ -299,8 +299,8 @@ public class Roulette : MonoBehaviour
 	public static void Create(dfControl r)
 	{
 		root = r;
-		dfControl dfControl2 = root.AddPrefabWithPosition("UIPanel/HuoDong/Roulette/RouletteRootPanel", new Vector3(0f, 0f, 0f));
-		Roulette roulette = dfControl2.gameObject.AddComponent<Roulette>();
+		dfControl panelCtl = root.AddPrefabWithPosition("UIPanel/HuoDong/Roulette/RouletteRootPanel", new Vector3(0f, 0f, 0f));
+		Roulette roulette = panelCtl.gameObject.AddComponent<Roulette>();
 		roulette.Init();
 	}
 
@@ -310,12 +310,12 @@ public class Roulette : MonoBehaviour
 	/// </summary>
 	public static bool RouletteAvailable()
 	{
-		int num = GameData.roleProperty.roleData[47];
-		long localTime = TimeUtil.GetLocalTime(GameData.roleProperty.roleData[48]);
-		long localTime2 = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
-		int weekDays = TimeUtil.GetWeekDays(localTime);
-		num /= 1000000;
-		if ((localTime != 0 && weekDays == TimeUtil.GetWeekDays(localTime2)) || num != 0)
+		int recordDigits = GameData.roleProperty.roleData[47];
+		long lastRewardTime = TimeUtil.GetLocalTime(GameData.roleProperty.roleData[48]);
+		long nowTime = TimeUtil.GetLocalTime(TimeUtil.GetServerStandardTimeStamp());
+		int weekDays = TimeUtil.GetWeekDays(lastRewardTime);
+		recordDigits /= 1000000;
+		if ((lastRewardTime != 0 && weekDays == TimeUtil.GetWeekDays(nowTime)) || recordDigits != 0)
 		{
 			return false;
 		}
