@@ -263,8 +263,8 @@ public class MeiriUIHandle : MonoBehaviour
     public void ReceiveResult(Dictionary<string, object> msg)
     {
 		int type = msg["request_type"].ToInt();
-		int type2 = msg["response_type"].ToInt();
-		if (type == 57 && type2 == 0)
+		int responseType = msg["response_type"].ToInt();
+		if (type == 57 && responseType == 0)
         {
             // Activeness is added locally so that Refresh can unlock weekly tiers at once.
             this.dailyList[this.requestDaily].status = 3;
@@ -298,7 +298,7 @@ public class MeiriUIHandle : MonoBehaviour
             }
             CommonUtil.DisplayPrize(this.meiriUI.gameObject, prizeList, "getprice");
         }
-		if (type == 58 && type2 == 0)
+		if (type == 58 && responseType == 0)
 		{
             // The weekly tier index was stored when the request was sent in RewardButton.
             CommonUtil.DisplayPrize(this.meiriUI.gameObject, this.weeklyPrizeList[this.requestWeekly], "getprice");
@@ -319,7 +319,7 @@ public class MeiriUIHandle : MonoBehaviour
     {
         bool hasHotDot = false;
         int type = msg["request_type"].ToInt();
-        int type2 = msg["response_type"].ToInt();
+        int responseType = msg["response_type"].ToInt();
         switch (type)
         {
         case 56:
@@ -329,17 +329,17 @@ public class MeiriUIHandle : MonoBehaviour
 			break;
         case 57:
         {
-            string type3 = msg["t_type"].ToString();
-            Dictionary<string, object> dictionary = this.MeriMsg[eMsgRequestType.enMsgType_MeiriRQ][type3].ToMsg();
+            string taskKey = msg["t_type"].ToString();
+            Dictionary<string, object> dailyEntry = this.MeriMsg[eMsgRequestType.enMsgType_MeiriRQ][taskKey].ToMsg();
             // A claimed daily task is marked 3 so it no longer counts toward the dot.
-            dictionary["status"] = 3;
-            this.MeriMsg[eMsgRequestType.enMsgType_MeiriRQ][type3] = dictionary;
+            dailyEntry["status"] = 3;
+            this.MeriMsg[eMsgRequestType.enMsgType_MeiriRQ][taskKey] = dailyEntry;
 			break;
         }
         case 58:
         {
-            string type4 = msg["t_type"].ToString();
-            this.MeriMsg[eMsgRequestType.enMsgType_MeiriRQ_Weekiy][type4] = 3;
+            string tierKey = msg["t_type"].ToString();
+            this.MeriMsg[eMsgRequestType.enMsgType_MeiriRQ_Weekiy][tierKey] = 3;
 			break;
         }
         case 140:
@@ -432,22 +432,22 @@ public class MeiriUIHandle : MonoBehaviour
     {
         meiriUI.RelativePosition = new UnityEngine.Vector3(0, 0);
         this.activeness = msg["activeness"].ToInt();
-        Dictionary<string, object> dictionary = msg["daily"].ToMsg();
+        Dictionary<string, object> dailyMsg = msg["daily"].ToMsg();
         // Daily entries are read from consecutive keys "1", "2", ... until one is missing. The row
         // loop below reads all MAXDAILYCOUNT slots.
-        for (int i = 1; dictionary.ContainsKey(i.ToString()); i++)
+        for (int i = 1; dailyMsg.ContainsKey(i.ToString()); i++)
         {
-            Dictionary<string, object> dictionary2 = dictionary[i.ToString()].ToMsg();
+            Dictionary<string, object> dailyEntry = dailyMsg[i.ToString()].ToMsg();
             MeiriUIHandle.dailyStatus dailyStatus = new MeiriUIHandle.dailyStatus();
-            dailyStatus.status = dictionary2["status"].ToInt();
-            dailyStatus.curStep = dictionary2["cur_step"].ToInt();
+            dailyStatus.status = dailyEntry["status"].ToInt();
+            dailyStatus.curStep = dailyEntry["cur_step"].ToInt();
             this.dailyList[i - 1] = dailyStatus;
         }
-        Dictionary<string, object> dictionary3 = msg["weekly"].ToMsg();
+        Dictionary<string, object> weeklyMsg = msg["weekly"].ToMsg();
         for (int i = 0; i < 4; i++)
         {
             // Weekly keys "1".."4" map to tiers 0..3.
-            weeklyStatus[i] = dictionary3[(i + 1).ToString()].ToInt();
+            weeklyStatus[i] = weeklyMsg[(i + 1).ToString()].ToInt();
         }
 
         meiriUI.RelativePosition = new UnityEngine.Vector3(0, 0);
@@ -594,14 +594,14 @@ public class MeiriUIHandle : MonoBehaviour
 	/// </summary>
 	public void Lingqu(dfControl control, dfMouseEventArgs mouseEvent)
 	{
-		int num = (int)control.Tag;
-		if (this.dailyList[num].status == 2)
+		int taskIndex = (int)control.Tag;
+		if (this.dailyList[taskIndex].status == 2)
 		{
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary["type"] = num + 1;
-			Network.SendCommonMsg(eMsgEventID.enMsgType_MeiriEQ_Get_Prize, dictionary);
+			Dictionary<string, object> request = new Dictionary<string, object>();
+			request["type"] = taskIndex + 1;
+			Network.SendCommonMsg(eMsgEventID.enMsgType_MeiriEQ_Get_Prize, request);
 			WaitUIHandle.Start();
-			this.requestDaily = num;
+			this.requestDaily = taskIndex;
 		}
 	}
 
@@ -655,19 +655,19 @@ public class MeiriUIHandle : MonoBehaviour
 	/// </summary>
 	public void RewardButton(dfControl control, dfMouseEventArgs mouseEvent)
 	{
-		int num = (int)control.Tag;
-		switch (this.weeklyStatus[num])
+		int tierIndex = (int)control.Tag;
+		switch (this.weeklyStatus[tierIndex])
 		{
 		case 1:
-            CommonUtil.DisplayPrize(this.meiriUI.gameObject, this.weeklyPrizeList[num], "check_reward");
+            CommonUtil.DisplayPrize(this.meiriUI.gameObject, this.weeklyPrizeList[tierIndex], "check_reward");
 			break;
 		case 2:
 		{
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary["type"] = num + 1;
-			Network.SendCommonMsg(eMsgEventID.enMsgType_MeiriRQ_Get_Weekiy, dictionary);
+			Dictionary<string, object> request = new Dictionary<string, object>();
+			request["type"] = tierIndex + 1;
+			Network.SendCommonMsg(eMsgEventID.enMsgType_MeiriRQ_Get_Weekiy, request);
 			WaitUIHandle.Start();
-			this.requestWeekly = num;
+			this.requestWeekly = tierIndex;
 			break;
 		}
 		case 3:
@@ -684,14 +684,14 @@ public class MeiriUIHandle : MonoBehaviour
 	{
         if (GameData.PlayerLevel < 21)
         {
-            string r1 = string.Format(StrDict.GetStr("activity_less_level"), 21);
-            CommonUtil.DisplayHint(r1);
+            string levelHint = string.Format(StrDict.GetStr("activity_less_level"), 21);
+            CommonUtil.DisplayHint(levelHint);
             return;
         }
         MeiriUIHandle.root = r;
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
-		dictionary["flag"] = 0;
-        Network.SendCommonMsg(eMsgEventID.enMsgType_MeiriRQ_Frash, dictionary);
+		Dictionary<string, object> request = new Dictionary<string, object>();
+		request["flag"] = 0;
+        Network.SendCommonMsg(eMsgEventID.enMsgType_MeiriRQ_Frash, request);
         MsgHandler.RegistRequestFun(eMsgRequestType.enMsgType_MeiriRQ_Frash, new MsgHandler.MsgEventHandler(MeiriUIHandle.ReceiveStartMessage));
 		WaitUIHandle.Start();
 	}
