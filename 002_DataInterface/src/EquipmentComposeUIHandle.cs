@@ -40,17 +40,17 @@ public class EquipmentComposeUIHandle : MonoBehaviour
     public static bool CheckCanCompose(int typeId)
     {
         JObject configData = JSONConfigManager.GetConfigData("equip_compose_formula");
-        JObject obj3 = configData[typeId.ToString()] as JObject;
-        int num = (int) obj3["material_item"];
-        int num2 = (int) obj3["cost_material"];
-        int num3 = (int) obj3["cost_silver"];
+        JObject formula = configData[typeId.ToString()] as JObject;
+        int materialTypeId = (int) formula["material_item"];
+        int materialNeeded = (int) formula["cost_material"];
+        int silverNeeded = (int) formula["cost_silver"];
         int itemCountByType = GameData.GetItemCountByType(typeId);
-        int num5 = GameData.GetItemCountByType(num);
+        int materialCount = GameData.GetItemCountByType(materialTypeId);
         int silverCoin = GameData.roleProperty.SilverCoin;
-        bool flag = (itemCountByType >= 1) == true;
-        bool flag2 = (num5 >= num2) == true;
-        bool flag3 = (silverCoin >= num3) == true;
-        return (flag && flag2 && flag3);
+        bool hasBlueprint = (itemCountByType >= 1) == true;
+        bool hasMaterial = (materialCount >= materialNeeded) == true;
+        bool hasSilver = (silverCoin >= silverNeeded) == true;
+        return (hasBlueprint && hasMaterial && hasSilver);
     }
 
     /// <summary>
@@ -69,11 +69,11 @@ public class EquipmentComposeUIHandle : MonoBehaviour
     private void Show()
     {
         JObject configData = JSONConfigManager.GetConfigData("equip_compose_formula");
-        JObject obj3 = configData[this.DrawingItemTypeId.ToString()] as JObject;
-        this.MaterialItemTypeId = (int) obj3["material_item"];
-        this.OutputItemTypeId = (int) obj3["output_item"];
-        this.CostSilver = (int) obj3["cost_silver"];
-        this.CostMaterial = (int) obj3["cost_material"];
+        JObject formula = configData[this.DrawingItemTypeId.ToString()] as JObject;
+        this.MaterialItemTypeId = (int) formula["material_item"];
+        this.OutputItemTypeId = (int) formula["output_item"];
+        this.CostSilver = (int) formula["cost_silver"];
+        this.CostMaterial = (int) formula["cost_material"];
         this.ShowItemIcon(this.DrawingIcon, this.DrawingItemTypeId);
         this.ShowItemIcon(this.MaterialIcon, this.MaterialItemTypeId);
         this.ShowItemIcon(this.OutputIcon, this.OutputItemTypeId);
@@ -97,21 +97,21 @@ public class EquipmentComposeUIHandle : MonoBehaviour
     private void UpdateUI()
     {
         int itemCountByType = GameData.GetItemCountByType(this.DrawingItemTypeId);
-        int num2 = GameData.GetItemCountByType(this.MaterialItemTypeId);
+        int materialCount = GameData.GetItemCountByType(this.MaterialItemTypeId);
         int silverCoin = GameData.roleProperty.SilverCoin;
-        bool flag = (itemCountByType >= 1) == true;
-        bool flag2 = (num2 >= this.CostMaterial) == true;
-        bool flag3 = (silverCoin >= this.CostSilver) == true;
-        string text = CommonUtil.Strcat("{0}/{1}", itemCountByType, 1);
-        string text2 = CommonUtil.Strcat("{0}/{1}", num2, this.CostMaterial);
-        string str3 = this.CostSilver.ToString();
-        this.CountText1.Text = text;
-        this.CountText.Text = text2;
-        this.SilverText.Text = CommonUtil.Strcat("{0}/{1}", str3, GameData.roleProperty.SilverCoin);
-        this.GOrR(flag, this.CountText1);
-        this.GOrR(flag2, this.CountText);
+        bool hasBlueprint = (itemCountByType >= 1) == true;
+        bool hasMaterial = (materialCount >= this.CostMaterial) == true;
+        bool hasSilver = (silverCoin >= this.CostSilver) == true;
+        string blueprintCountText = CommonUtil.Strcat("{0}/{1}", itemCountByType, 1);
+        string materialCountText = CommonUtil.Strcat("{0}/{1}", materialCount, this.CostMaterial);
+        string costSilverText = this.CostSilver.ToString();
+        this.CountText1.Text = blueprintCountText;
+        this.CountText.Text = materialCountText;
+        this.SilverText.Text = CommonUtil.Strcat("{0}/{1}", costSilverText, GameData.roleProperty.SilverCoin);
+        this.GOrR(hasBlueprint, this.CountText1);
+        this.GOrR(hasMaterial, this.CountText);
         // Silver text only ever turns red, never green, unlike the two count labels.
-        if (!flag3)
+        if (!hasSilver)
         {
             this.SilverText.SetColorRed();
         }
@@ -120,12 +120,12 @@ public class EquipmentComposeUIHandle : MonoBehaviour
         this.ComposeButton.IsEnabled = false;
         this.TipText.SetColorRed();
         // Missing items take precedence over missing silver in the tip text.
-        if (!flag || !flag2)
+        if (!hasBlueprint || !hasMaterial)
         {
             this.ComposeTipLabel.BackgroundSprite = "equiped";
             this.TipText.Text = StrDict.GetStr("compose_less_material");
         }
-        else if (!flag3)
+        else if (!hasSilver)
         {
             this.ComposeTipLabel.BackgroundSprite = "equiped";
             this.TipText.Text = StrDict.GetStr("compose_less_silver");
@@ -193,12 +193,12 @@ public class EquipmentComposeUIHandle : MonoBehaviour
         this.available = true;
         this.ComposePanel.Click -= new MouseEventHandler(this.OnClickEventHandle);
         List<PrizeTable> prizes = new List<PrizeTable>();
-        PrizeTable item = new PrizeTable {
+        PrizeTable prize = new PrizeTable {
             attachType = OutputItemTypeId,
             attachCount = 1,
             objectType = 5
         };
-        prizes.Add(item);
+        prizes.Add(prize);
         CommonUtil.DisplayPrize(this.ComposePanel.gameObject, prizes, "get_equip");
         // Removes the forge effect whether the prize came from the timer or from a click.
         UnityEngine.Object.Destroy(this.UIEquipment4);
