@@ -1058,14 +1058,14 @@ public class FightEndUIHandle : MonoBehaviour
         var rewardTitleBack = sc.Find("RewardTitleBack");
         rewardTitleBack.BringToFront();
 
-        int num = 1;
+        int slotNumber = 1;
         foreach (var item in rewardData)
         {
             var itemMSG = item.Value as Dictionary<string, object>;
             // Slots are numbered from 1 and follow the order of the rewardData entries. The prefab
             // must hold at least as many slots as there are rewards.
-            var typeIcon = reward.Find(string.Format("reward_type{0}", num)) as dfSprite;
-            var typeName = reward.Find(string.Format("reward_name{0}", num)) as dfLabel;
+            var typeIcon = reward.Find(string.Format("reward_type{0}", slotNumber)) as dfSprite;
+            var typeName = reward.Find(string.Format("reward_name{0}", slotNumber)) as dfLabel;
             string name = CommonUtil.GetObjectName(Convert.ToInt32(itemMSG["object_type"]), Convert.ToInt32(itemMSG["attach_type"]));
             // Names longer than five characters put the count on a new line.
             if (name.Length <= 5)
@@ -1089,14 +1089,14 @@ public class FightEndUIHandle : MonoBehaviour
             CommonUtil.SetRewardNameColor(typeName, Convert.ToInt32(itemMSG["object_type"]), Convert.ToInt32(itemMSG["attach_type"]));
             typeName.SetVisible(false);
             // Reward names appear one by one, 0.2 seconds apart, starting at 1.2 seconds.
-            StartCoroutine(RewardNameVisble(typeName, 1f + 0.2f * num));
-            num++;
+            StartCoroutine(RewardNameVisble(typeName, 1f + 0.2f * slotNumber));
+            slotNumber++;
         }
 
         continueButton.SetVisible(false);
-        // num is one past the last reward here, so continue appears 0.8+0.2*num seconds in.
-        // Example: 3 rewards give num 4 and 1.6 seconds, the same moment as the last name.
-        StartCoroutine(RewardNameVisble(continueButton, 0.8f + 0.2f * num));
+        // slotNumber is one past the last reward here, so continue appears 0.8+0.2*slotNumber seconds in.
+        // Example: 3 rewards give slotNumber 4 and 1.6 seconds, the same moment as the last name.
+        StartCoroutine(RewardNameVisble(continueButton, 0.8f + 0.2f * slotNumber));
         continueButton.Click += new MouseEventHandler(ClickContinue_2);
     }
     
