@@ -27,38 +27,38 @@ public class ZhuLuAttackHandler : MonoBehaviour
 
     private void InitCityInfo()
     {
-        string text = string.Format(StrDict.GetStr("jingying"), StrDict.GetCityName(CityID));
-        gameObject.transform.Find("panel/title/city_name").GetComponent<dfLabel>().Text = text;
+        string titleText = string.Format(StrDict.GetStr("jingying"), StrDict.GetCityName(CityID));
+        gameObject.transform.Find("panel/title/city_name").GetComponent<dfLabel>().Text = titleText;
 
         // npc_list_str must hold at least four '|'-separated ids, since exactly four enemy slots
         // are filled.
-        string[] array = ((string)CityConfig["npc_list_str"]).Split('|');
+        string[] npcIds = ((string)CityConfig["npc_list_str"]).Split('|');
         for (int i = 0; i < 4; i++)
         {
-            int num = array[i].ToInt();
-            dfSprite component = gameObject.transform.Find(CommonUtil.Strcat("panel/enemy_panel/enemy_{0}", i + 1)).GetComponent<dfSprite>();
-            CommonUtil.SetIcon(component, 4, num);
-            dfLabel component2 = gameObject.transform.Find(CommonUtil.Strcat("panel/enemy_panel/enemy_{0}/Label", i + 1)).GetComponent<dfLabel>();
-            component2.Text = CommonUtil.GetObjectName(4, num);
-            int quality = CommonUtil.GetQuality(4, num);
-            component2.SetQualityColor(quality);
+            int npcTypeId = npcIds[i].ToInt();
+            dfSprite enemyIcon = gameObject.transform.Find(CommonUtil.Strcat("panel/enemy_panel/enemy_{0}", i + 1)).GetComponent<dfSprite>();
+            CommonUtil.SetIcon(enemyIcon, 4, npcTypeId);
+            dfLabel enemyNameLabel = gameObject.transform.Find(CommonUtil.Strcat("panel/enemy_panel/enemy_{0}/Label", i + 1)).GetComponent<dfLabel>();
+            enemyNameLabel.Text = CommonUtil.GetObjectName(4, npcTypeId);
+            int quality = CommonUtil.GetQuality(4, npcTypeId);
+            enemyNameLabel.SetQualityColor(quality);
         }
 
 
-        JArray item = (CityConfig["fight_prize_list"] as JArray);
+        JArray prizeList = (CityConfig["fight_prize_list"] as JArray);
         // Eight reward slots always exist; slots past the prize list are hidden, and extra prizes
         // past eight are not shown.
         for (int j = 0; j < 8; j++)
         {
             dfSprite s = gameObject.transform.Find(CommonUtil.Strcat("panel/reward_panel/item{0}", j + 1)).GetComponent<dfSprite>();
             dfLabel nameLabel = gameObject.transform.Find(CommonUtil.Strcat("panel/reward_panel/item{0}/item_name", j + 1)).GetComponent<dfLabel>();
-            if (j >= item.Count)
+            if (j >= prizeList.Count)
             {
                 s.IsVisible = false;
             }
             else
             {
-                JObject prize = (item[j] as JObject);
+                JObject prize = (prizeList[j] as JObject);
                 CommonUtil.SetIcon(s, (int)prize["object_type"], (int)prize["attach_type"]);
                 nameLabel.Text = CommonUtil.GetObjectName((int)prize["object_type"], (int)prize["attach_type"]);
                 int quality2 = CommonUtil.GetQuality((int)prize["object_type"], (int)prize["attach_type"]);
