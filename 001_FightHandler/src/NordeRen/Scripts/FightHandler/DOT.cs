@@ -75,21 +75,21 @@ namespace NordeRen.Scripts.FightHandler
 					}
 					return;
 				}
-				int num = (int)CalculateController.GetCaculateValue(this._skillData, this._dotBlock.calValue, this._dotBlock.fixedValue, this._caster, this._owner);
+				int totalDamage = (int)CalculateController.GetCaculateValue(this._skillData, this._dotBlock.calValue, this._dotBlock.fixedValue, this._caster, this._owner);
 				// The computed value may come back negative; damage is always applied as a
 				// positive amount.
-				if (num < 0)
+				if (totalDamage < 0)
 				{
-					num = -num;
+					totalDamage = -totalDamage;
 				}
-				num = (int)((float)num * dotBlock.percent);
-				int num2 = Math.Max(1, FightController.GetGameTime(dotBlock.applyTime));
+				totalDamage = (int)((float)totalDamage * dotBlock.percent);
+				int tickInterval = Math.Max(1, FightController.GetGameTime(dotBlock.applyTime));
 				// Number of hits; at least one so the division below never divides by zero.
 				// Example: duration 100, interval 30 gives 3 hits.
-				int num3 = Math.Max(1, caculateDuration / num2);
+				int hitCount = Math.Max(1, caculateDuration / tickInterval);
 				// Integer division drops the remainder, so a total of 100 over 3 hits deals 33
 				// each, 99 in all.
-				int applyValue = num / num3;
+				int applyValue = totalDamage / hitCount;
 				// A total smaller than the hit count rounds each hit to zero, so the effect is
 				// skipped rather than ticking for nothing.
 				if (applyValue == 0)
@@ -108,7 +108,7 @@ namespace NordeRen.Scripts.FightHandler
 				// finds it in MyDots.
 				this._owner.MyDots.Add(this);
 				this._owner.NegativeEffect.Add(this);
-				this._timer = this._owner.CreateHeroTimer(Math.Max(caculateDuration, num2), num2, delegate
+				this._timer = this._owner.CreateHeroTimer(Math.Max(caculateDuration, tickInterval), tickInterval, delegate
 				{
 					this.RemoveDot();
 				}, delegate
