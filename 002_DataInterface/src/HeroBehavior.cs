@@ -704,10 +704,10 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 		// one is remembered.
 		if(skill.hideBeforeCast != null && skill.hideBeforeCast.Length > 0)
 		{
-			Transform obj = transform.Find(skill.hideBeforeCast);
-			if (obj != null)
+			Transform hideBeforeCastTransform = transform.Find(skill.hideBeforeCast);
+			if (hideBeforeCastTransform != null)
 			{
-				_hideBeforeCastObject = obj.gameObject;
+				_hideBeforeCastObject = hideBeforeCastTransform.gameObject;
 				_hideBeforeCastObject.SetActive(false);
 			}
 		}
@@ -837,9 +837,9 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
             _fightProcess.UIHandle.CloseForHerosDead();
 		}
 
-		List<HeroController> list = _fightProcess.Controller.AllList;
-		for(int i = 0; i < list.Count; i++){
-			HeroBehavior behavior = list[i].Behavior as HeroBehavior;
+		List<HeroController> allHeroes = _fightProcess.Controller.AllList;
+		for(int i = 0; i < allHeroes.Count; i++){
+			HeroBehavior behavior = allHeroes[i].Behavior as HeroBehavior;
 			if(behavior != null)
 			{
 				behavior.CurrentMovement.SolveDead(CurrentMovement);
@@ -1037,10 +1037,10 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 
 		if(skill.hideWhileCast != null && skill.hideWhileCast.Length > 0)
 		{
-			Transform obj = transform.Find(skill.hideWhileCast);
-			if (obj != null)
+			Transform hideWhileCastTransform = transform.Find(skill.hideWhileCast);
+			if (hideWhileCastTransform != null)
 			{
-				_hideWhileCastObject = obj.gameObject;
+				_hideWhileCastObject = hideWhileCastTransform.gameObject;
 				_hideWhileCastObject.SetActive(false);
 			}
 		}
@@ -1110,23 +1110,23 @@ public class HeroBehavior : MonoBehaviour, IHeroBehavior
 				numType = FightNumType.damage2;
 			}
 			
-			int num = damageTextPair.Damage;
+			int hitDamage = damageTextPair.Damage;
 
 			if(damageTextPair.NeedEnhance)
 			{
 				// Enhanced and critical hits use double the per-type scale. With a MagicGirls
 				// hero's _numScale of 3, that is 6.
-				FightNumPool.Instance.ShowNum(num, transform.position + Vector3.up * BodyHeight,numType ,_numScale * 2);
+				FightNumPool.Instance.ShowNum(hitDamage, transform.position + Vector3.up * BodyHeight,numType ,_numScale * 2);
 			}
 			else
 			{
 				if(damageTextPair.IsCritical)
 				{
-					FightNumPool.Instance.ShowNum(num, transform.position + Vector3.up * BodyHeight,numType ,_numScale * 2);
+					FightNumPool.Instance.ShowNum(hitDamage, transform.position + Vector3.up * BodyHeight,numType ,_numScale * 2);
 				}
 				else
 				{
-					FightNumPool.Instance.ShowNum(num, transform.position + Vector3.up * BodyHeight,numType ,_numScale);
+					FightNumPool.Instance.ShowNum(hitDamage, transform.position + Vector3.up * BodyHeight,numType ,_numScale);
 				}
 			}
 		}
