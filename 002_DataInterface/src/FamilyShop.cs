@@ -92,11 +92,11 @@ public class FamilyShop : MonoBehaviour
             bool hasBuy                         =  false;
             if (hasBought != null)
             {
-                foreach (var obj in hasBought)
+                foreach (var boughtOrder in hasBought)
                 {
                     // The goods_record entries are compared as strings with the icon's tag, which
                     // holds the slot's 1-based order.
-                    if (obj.Equals(((dfControl)itemControl.Icon).Tag.ToString()))
+                    if (boughtOrder.Equals(((dfControl)itemControl.Icon).Tag.ToString()))
                     {
                         hasBuy = true;
                         break;
@@ -327,12 +327,12 @@ public class FamilyShop : MonoBehaviour
         // Splits the comma-separated list of previously bought goods into an array.
         if (type == (int)shopType.timeLimited && shopMsg.ContainsKey("goods_record"))  //由以前已得物品字符串制成数组
         {
-            string str                  =                 shopMsg["goods_record"].ToString();
+            string goodsRecord                  =                 shopMsg["goods_record"].ToString();
             // An empty record leaves hasBought as it was, so it is not replaced by a one-element
             // array holding an empty string.
-            if(!str.Equals(string.Empty))
+            if(!goodsRecord.Equals(string.Empty))
             {
-                hasBought               =                  str.Split(',');
+                hasBought               =                  goodsRecord.Split(',');
             }
         }
         (ScrollPanel  as dfScrollPanel).RegisterScrollEndHandler(OnScrollEnd);
@@ -662,13 +662,13 @@ public class FamilyShop : MonoBehaviour
     public static void InitResult(Dictionary<string, object> msg)
     {
         MsgHandler.UnRegistRequestFun(eMsgRequestType.eEMShopLimitedGoodsMsg, InitResult);
-        dfControl comp                                        =       root.GetComponent<dfControl>();
-        dfControl obj                                         =       comp.AddPrefabConcentric("UIPanel/Family/Shop/FamilyShop");
-        _wrInstance                                           =       new WeakReference(obj.gameObject.AddComponent<FamilyShop>());
+        dfControl rootCtl                                        =       root.GetComponent<dfControl>();
+        dfControl shopPanel                                         =       rootCtl.AddPrefabConcentric("UIPanel/Family/Shop/FamilyShop");
+        _wrInstance                                           =       new WeakReference(shopPanel.gameObject.AddComponent<FamilyShop>());
         // shopMsg is set before the first frame's Start runs, because Start reads
         // shopMsg["is_open"] for the time-limited shop.
         instance.shopMsg                                      =       msg;
-        obj.RelativePosition                                 +=       new Vector3(10,20,0);
+        shopPanel.RelativePosition                                 +=       new Vector3(10,20,0);
     }
     
 
@@ -691,10 +691,10 @@ public class FamilyShop : MonoBehaviour
         }
         else
         {
-            dfControl comp                                =       root.GetComponent<dfControl>();
-            dfControl obj                                 =       comp.AddPrefabConcentric("UIPanel/Family/Shop/FamilyShop");
-            _wrInstance                                   =       new WeakReference(obj.gameObject.AddComponent<FamilyShop>());
-            obj.RelativePosition                         +=       new Vector3(10,20,0);
+            dfControl rootCtl                                =       root.GetComponent<dfControl>();
+            dfControl shopPanel                                 =       rootCtl.AddPrefabConcentric("UIPanel/Family/Shop/FamilyShop");
+            _wrInstance                                   =       new WeakReference(shopPanel.gameObject.AddComponent<FamilyShop>());
+            shopPanel.RelativePosition                         +=       new Vector3(10,20,0);
         }
 
        
