@@ -23,12 +23,12 @@ public class DuobaoLianZhanPanel : MonoBehaviour
     public static void Create(dfControl MainPanel, List<DuobaoLianzhanProperty> dataList,Dictionary<string, object> PrizeList)
     {
         dfControl go = MainPanel.AddPrefabWithPosition("UIPanel/DuoBaoUI/New/sequal_battle_result",new Vector3(320,180,0));
-        DuobaoLianZhanPanel component = go.gameObject.AddComponent<DuobaoLianZhanPanel>() as DuobaoLianZhanPanel;
-        component.SequalBattleResult = go;
-        component.PrizeList = PrizeList;
-        component.MainPanel = MainPanel;
-        component.DebrisTypeId = dataList[0].DebrisTypeId;
-        component.Init(dataList);
+        DuobaoLianZhanPanel resultPanel = go.gameObject.AddComponent<DuobaoLianZhanPanel>();
+        resultPanel.SequalBattleResult = go;
+        resultPanel.PrizeList = PrizeList;
+        resultPanel.MainPanel = MainPanel;
+        resultPanel.DebrisTypeId = dataList[0].DebrisTypeId;
+        resultPanel.Init(dataList);
     }
 
     /// <summary>

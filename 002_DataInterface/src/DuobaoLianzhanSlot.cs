@@ -16,9 +16,9 @@ public class DuobaoLianzhanSlot : MonoBehaviour
     public static void Create(dfControl ScrollPanel, DuobaoLianzhanProperty dlp)
     {
         dfControl go = ScrollPanel.AddPrefab("UIPanel/DuoBaoUI/New/sequal_Slot");
-        DuobaoLianzhanSlot component = go.gameObject.AddComponent<DuobaoLianzhanSlot>() as DuobaoLianzhanSlot;
-        component.SequalSlot = go;
-        component.Init(dlp);
+        DuobaoLianzhanSlot slot = go.gameObject.AddComponent<DuobaoLianzhanSlot>();
+        slot.SequalSlot = go;
+        slot.Init(dlp);
     }
 
     private void Init(DuobaoLianzhanProperty dlp)
