@@ -72,11 +72,11 @@ public class HorseAndBookRefineHandle : MonoBehaviour
 		this.enableRefine = enable;
 		this.itemProperty = ip;
 		this.refineRoot = base.gameObject.GetComponent<dfControl>();
-		dfControl dfControl = this.refineRoot.Find("AttrPanel");
-		this.beforeAttr = (dfControl.Find("value") as dfLabel);
-		dfControl dfControl2 = this.refineRoot.Find("RefineResult");
-		this.afterAttr = (dfControl2.Find("value") as dfLabel);
-		this.attrChange = (dfControl2.Find("change") as dfLabel);
+		dfControl attrPanel = this.refineRoot.Find("AttrPanel");
+		this.beforeAttr = (attrPanel.Find("value") as dfLabel);
+		dfControl refineResultPanel = this.refineRoot.Find("RefineResult");
+		this.afterAttr = (refineResultPanel.Find("value") as dfLabel);
+		this.attrChange = (refineResultPanel.Find("change") as dfLabel);
 		this.refineBtn = this.refineRoot.Find("RefineBtn");
 		this.costLabel = (this.refineRoot.Find("ItemCount") as dfLabel);
 		this.icon = (this.refineRoot.Find("icon") as dfSprite);
@@ -226,12 +226,12 @@ public class HorseAndBookRefineHandle : MonoBehaviour
 			CommonUtil.DisplayHint("less_silver_tip_title");
 			return;
 		}
-		Dictionary<string, object> dictionary = new Dictionary<string, object>();
+		Dictionary<string, object> request = new Dictionary<string, object>();
 		// Reads from GameData.itemList, so this is only reachable when the button is visible, i.e.
 		// enableRefine is true.
-		dictionary["order"] = GameData.itemList[this.itemID].EquipOrder;
-		dictionary["id"] = this.itemID;
-		Network.SendCommonMsg(eMsgEventID.TALISMAN_INTENSIFY, dictionary);
+		request["order"] = GameData.itemList[this.itemID].EquipOrder;
+		request["id"] = this.itemID;
+		Network.SendCommonMsg(eMsgEventID.TALISMAN_INTENSIFY, request);
 		// Blocks input until ReceiveResult stops it or the 20 passed here runs out.
 		WaitUIHandle.Start(20, "wait_server_tip_default");
 	}
