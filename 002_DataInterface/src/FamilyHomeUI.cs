@@ -124,11 +124,11 @@ class FamilyHomeUI : MonoBehaviour
 
             for(int i = 0; i < buildingList.Count; i++)
             {
-                GameObject obj = modelObject.transform.Find(buildingList[i]).gameObject;
-                ModelTouch buildingTouch = obj.GetComponent<ModelTouch>();
+                GameObject buildingGo = modelObject.transform.Find(buildingList[i]).gameObject;
+                ModelTouch buildingTouch = buildingGo.GetComponent<ModelTouch>();
                 if (buildingTouch == null)
                 {
-                    buildingTouch = obj.AddComponent<ModelTouch>();
+                    buildingTouch = buildingGo.AddComponent<ModelTouch>();
                 }
                 buildingTouch.ModelTag = (int)buildingTagList[i];
             }
@@ -348,8 +348,8 @@ class FamilyHomeUI : MonoBehaviour
             RaycastHit rayHit;
             if (Physics.Raycast(ray, out rayHit))
             {
-                GameObject obj = rayHit.transform.gameObject;
-                Renderer rend = obj.GetComponent<Renderer>();
+                GameObject hitGo = rayHit.transform.gameObject;
+                Renderer rend = hitGo.GetComponent<Renderer>();
                 if (rend != null)
                 {
                     // Lowers rim power as press feedback; OnMouseUpRootPanel sets it back to 3.0.
@@ -377,8 +377,8 @@ class FamilyHomeUI : MonoBehaviour
             RaycastHit rayHit;
             if (Physics.Raycast(ray, out rayHit))
             {
-                GameObject obj = rayHit.transform.gameObject;
-                ModelTouch modelTouch = obj.GetComponent<ModelTouch>();
+                GameObject hitGo = rayHit.transform.gameObject;
+                ModelTouch modelTouch = hitGo.GetComponent<ModelTouch>();
                 if (modelTouch != null)
                 {
                     TouchBuilding(modelTouch.ModelTag);
