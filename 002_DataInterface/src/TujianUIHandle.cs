@@ -233,7 +233,7 @@ public class TujianUIHandle : MonoBehaviour {
         // Entry 0 of collector_id_list is the hero list; entries 1 and 2 are read by
         // InitEquipSlot. The hero list is expected to be grouped by era, because a new chapter
         // page starts whenever the era differs from the previous entry's.
-        JArray list = collectorIDList[0] as JArray;
+        JArray heroIdList = collectorIDList[0] as JArray;
         //已经画过封面的列数
         int rendedPages = -1;
         //正在绘画的列数
@@ -243,9 +243,9 @@ public class TujianUIHandle : MonoBehaviour {
 
         int endPointOfLastChapter = -1;
 
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < heroIdList.Count; i++)
         {
-            int cortegeId = Convert.ToInt32(list[i]);
+            int cortegeId = Convert.ToInt32(heroIdList[i]);
 
             //读取这个武将位的数据
             int currentChapterNum = CortegeProperty.GetCortegeConfig(cortegeId).epoch;
@@ -759,10 +759,10 @@ public class TujianUIHandle : MonoBehaviour {
 
         // Each combine_prize entry is [members by object type, attribute bonuses, rewards], used
         // as [0], [1] and [2] below.
-        JObject list = combinePrize[prizeIndex][0] as JObject;
+        JObject membersByType = combinePrize[prizeIndex][0] as JObject;
 
         Vector2 position = new Vector2(15f, 10f);
-        foreach (KeyValuePair<string, JToken> iter in list)
+        foreach (KeyValuePair<string, JToken> iter in membersByType)
         {
             int objectType = Convert.ToInt32(iter.Key);
             switch (objectType)
@@ -897,26 +897,26 @@ public class TujianUIHandle : MonoBehaviour {
 
             JObject prizeDetail = (JObject)getTwos[i];
 
-            string str = "";
+            string prizeName = "";
 
             int objectType = Convert.ToInt32(prizeDetail["object_type"]);
             switch (objectType)
             {
                 case (int)eObjectType.OT_ITEM:
-                    str = CommonUtil.GetObjectName((int)eObjectType.OT_ITEM, Convert.ToInt32(prizeDetail["attach_type"]));
+                    prizeName = CommonUtil.GetObjectName((int)eObjectType.OT_ITEM, Convert.ToInt32(prizeDetail["attach_type"]));
                     break;
 
                 case (int)eObjectType.OT_MONEY:
-                    str = StrDict.GetStr("money");
+                    prizeName = StrDict.GetStr("money");
                     break;
 
                 case (int)eObjectType.OT_GOLD:
-                    str = StrDict.GetStr("gold");
+                    prizeName = StrDict.GetStr("gold");
                     break;
             }
 
             // The reward name is followed directly by its count, with no separator.
-            prizePanel1.Text = str + Convert.ToInt32(prizeDetail["attach_count"]);
+            prizePanel1.Text = prizeName + Convert.ToInt32(prizeDetail["attach_count"]);
 
             prizePanel1.RelativePosition = prizePanelPosition;
             prizePanelPosition.y = prizePanelPosition.y + 35;
@@ -1169,10 +1169,10 @@ public class TujianUIHandle : MonoBehaviour {
 
             for (int i = 0; i < combinePrizes.Count; i++)
             {
-                JObject item = combinePrizes[i] as JObject;
+                JObject prize = combinePrizes[i] as JObject;
 
-                PrizeTable prizeTable = new PrizeTable(Convert.ToInt32(item["object_type"]), Convert.ToInt32(item["attach_type"]),
-                                                         Convert.ToInt32(item["attach_count"]), Convert.ToInt32(item["attach_level"]));
+                PrizeTable prizeTable = new PrizeTable(Convert.ToInt32(prize["object_type"]), Convert.ToInt32(prize["attach_type"]),
+                                                         Convert.ToInt32(prize["attach_count"]), Convert.ToInt32(prize["attach_level"]));
 
                 table.Add(prizeTable);
             }
