@@ -13,10 +13,10 @@ public class MidAutunmnCoinUIHandle : MonoBehaviour
 
 	public void Start()
 	{
-		dfTweenGroup component = base.gameObject.GetComponent<dfTweenGroup>();
+		dfTweenGroup tweenGroup = base.gameObject.GetComponent<dfTweenGroup>();
 		base.gameObject.GetdfControl().BringToFront();
-		component.Play();
-		component.TweenCompleted += new TweenNotification(this.Completed);
+		tweenGroup.Play();
+		tweenGroup.TweenCompleted += new TweenNotification(this.Completed);
 	}
 
 	private void Completed(dfTweenPlayableBase tween)

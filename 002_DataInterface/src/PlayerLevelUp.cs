@@ -64,8 +64,8 @@ public class PlayerLevelUp : MonoBehaviour
 		// and throws here.
 		foreach(var kv in dfNameDic)
 		{
-			var obj = PlayerLelvelUpControl.transform.Find(kv.Value).gameObject.GetComponent<dfControl>();	
-			dfControlDic.Add(kv.Key,obj);
+			var ctl = PlayerLelvelUpControl.transform.Find(kv.Value).gameObject.GetComponent<dfControl>();	
+			dfControlDic.Add(kv.Key,ctl);
 		}
 		(dfControlDic["bkg"] as dfTextureSprite).Texture = ResourceManager.Instance.LoadResource("Bkg/View/jinjie_bkg") as Texture;//进阶界面背景
 		
@@ -106,10 +106,10 @@ public class PlayerLevelUp : MonoBehaviour
 	//显示升级奖励
 	private void ShowLevelupPrize()
 	{
-		JArray array = JSONConfigManager.GetArrayConfigData("role_level_config");
+		JArray levelConfigs = JSONConfigManager.GetArrayConfigData("role_level_config");
 		// Indexed by the current level, so the config array needs at least PlayerLevel + 1
 		// entries; index 0 is never used for a level above 0.
-		JObject content = array[GameData.PlayerLevel] as JObject;
+		JObject content = levelConfigs[GameData.PlayerLevel] as JObject;
 		JArray itemArray = content["level_up_prize"] as JArray;
 		if(itemArray==null || itemArray.Count==0)
 		{
@@ -128,11 +128,11 @@ public class PlayerLevelUp : MonoBehaviour
 		for(int i=0;i<2;i++)
 		{
 			dfSprite rewardIcon = dfControlDic[string.Format("PrizeIcon{0}",i+1)] as dfSprite;
-			JObject item = i < itemArray.Count ? itemArray[i] as JObject : null;
-			if(item!=null)
+			JObject prize = i < itemArray.Count ? itemArray[i] as JObject : null;
+			if(prize!=null)
 			{
-				int object_type = (int)item["object_type"];
-				int attach_type = (int)item["attach_type"];
+				int object_type = (int)prize["object_type"];
+				int attach_type = (int)prize["attach_type"];
 				CommonUtil.SetIcon(rewardIcon,object_type,attach_type,false);
 				rewardIcon.IsVisible = true;
 			}
