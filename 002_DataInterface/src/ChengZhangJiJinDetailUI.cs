@@ -153,9 +153,9 @@ public class ChengZhangJiJinDetailUI : MonoBehaviour
             // Uses the tier saved at click time, since the reply carries no tier.
             JiJin jijin = _jijinConfig[_currentGetIndex];
 
-            List<PrizeTable> list = new List<PrizeTable>();
-            list.Add(new PrizeTable(11, 1, jijin.gold, 1));
-            CommonUtil.DisplayPrize(this.gameObject,list);
+            List<PrizeTable> prizes = new List<PrizeTable>();
+            prizes.Add(new PrizeTable(11, 1, jijin.gold, 1));
+            CommonUtil.DisplayPrize(this.gameObject,prizes);
             // Assumes the role record has already been updated with the new claim bit when this
             // reply arrives; otherwise no row changes.
             RefreshButtonStatus();
@@ -251,8 +251,8 @@ public class ChengZhangJiJinDetailUI : MonoBehaviour
     /// </summary>
     public static void Create(dfControl rootPanel)
     {
-        dfControl obj = rootPanel.AddPrefabConcentric("UIPanel/HuoDong/ChengZhangJiJin/JiJinDetailPanel");
-        ChengZhangJiJinDetailUI ui = obj.AddComponent<ChengZhangJiJinDetailUI>();
+        dfControl detailPanel = rootPanel.AddPrefabConcentric("UIPanel/HuoDong/ChengZhangJiJin/JiJinDetailPanel");
+        ChengZhangJiJinDetailUI ui = detailPanel.AddComponent<ChengZhangJiJinDetailUI>();
         ui.RootPanel = rootPanel;
     }
 }

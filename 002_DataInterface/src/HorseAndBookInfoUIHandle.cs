@@ -1660,14 +1660,14 @@ public class HorseAndBookInfoUIHandle : MonoBehaviour
 
         // The fate config maps an owner type id to entries whose object_list holds item type ids.
         // It is inverted here into item type id to owner list, leaving out the two role ids.
-        foreach (var item in jo)
+        foreach (var ownerEntry in jo)
         {
-            int myJewlleryTypeId = System.Convert.ToInt32(item.Key);
+            int myJewlleryTypeId = System.Convert.ToInt32(ownerEntry.Key);
             JObject myCfgInfo = jo[myJewlleryTypeId.ToString()] as JObject;
             JObject myCfgVC = myCfgInfo["5"] as JObject;
-            foreach (var item2 in myCfgVC)
+            foreach (var fateEntry in myCfgVC)
             {
-                JObject myCfgObject = myCfgVC[item2.Key] as JObject;
+                JObject myCfgObject = myCfgVC[fateEntry.Key] as JObject;
                 JArray myCfgAraay = myCfgObject["object_list"] as JArray;
                 int myCngAraayCoount = myCfgAraay.Count;
                 for (int i = 0; i < myCngAraayCoount; i++)
