@@ -54,9 +54,9 @@ public class QuestionDataQuery  {
 			localReplyCount += dataList[i].ReplyList.Count;
 		}
 		
-		foreach(KeyValuePair<string, object> key in questionDetail)
+		foreach(KeyValuePair<string, object> detailEntry in questionDetail)
 		{
-			Dictionary<string, object> data = key.Value as Dictionary<string, object>;
+			Dictionary<string, object> data = detailEntry.Value as Dictionary<string, object>;
 			Dictionary<string, object> replies = data["replies"] as Dictionary<string, object>;
 			serverReplyCount += replies.Count;
 		}
@@ -70,12 +70,12 @@ public class QuestionDataQuery  {
 	/// </summary>
 	static bool CheckNewQuestion(emailDataList dataList,long questionID, Dictionary<string, object> questionDetail)
 	{
-		List<emailData> list = dataList.myEmailDataList;
-		for (int i = 0 ; i < list.Count; i ++)
+		List<emailData> mails = dataList.myEmailDataList;
+		for (int i = 0 ; i < mails.Count; i ++)
 		{
-			if ( list[i].emailId == questionID)
+			if ( mails[i].emailId == questionID)
 			{
-				return CheckNewReply (list[i].questionList, questionDetail);
+				return CheckNewReply (mails[i].questionList, questionDetail);
 			}
 		}
 		return true;
@@ -101,30 +101,30 @@ public class QuestionDataQuery  {
 	/// </summary>
 	static emailData CreateMailData(long questionID,long createTime,Dictionary<string, object> questionDetail)
 	{
-		List<QuestionData> emailData = new List<QuestionData>();
-		foreach(KeyValuePair<string, object> key in questionDetail)
+		List<QuestionData> questionList = new List<QuestionData>();
+		foreach(KeyValuePair<string, object> detailEntry in questionDetail)
 		{
-			Dictionary<string, object> data = key.Value as Dictionary<string, object>;
+			Dictionary<string, object> data = detailEntry.Value as Dictionary<string, object>;
 			string ask  = data["ask"].ToString();
 			Dictionary<string, object> replies = data["replies"] as Dictionary<string, object>;
 			QuestionData newData = new QuestionData(ask,new List<ReplyData>());
-			emailData.Add(newData);
-			int index = emailData.Count - 1;
-			foreach(KeyValuePair<string, object> key2 in replies)
+			questionList.Add(newData);
+			int index = questionList.Count - 1;
+			foreach(KeyValuePair<string, object> replyEntry in replies)
 			{
-				Dictionary<string, object> data2 = key2.Value as Dictionary<string, object>;
+				Dictionary<string, object> reply = replyEntry.Value as Dictionary<string, object>;
 				// The id and user_point values go through Convert, so numeric strings and boxed
 				// numbers are both accepted.
-				int replyID = System.Convert.ToInt32 (data2["id"]);
-				int replyType = System.Convert.ToInt32 (data2["user_point"]);
-				string  replyString = data2["content"].ToString();
-				emailData [index].ReplyList.Add(new ReplyData (replyID,replyType,replyString));
+				int replyID = System.Convert.ToInt32 (reply["id"]);
+				int replyType = System.Convert.ToInt32 (reply["user_point"]);
+				string  replyString = reply["content"].ToString();
+				questionList [index].ReplyList.Add(new ReplyData (replyID,replyType,replyString));
 			}
 		}
 		
 		// Mail type "2" marks a support-question mail; sender and attachment fields are left
 		// empty.
-		global::emailData newEmailData = new global::emailData(questionID, string.Empty, null,emailData,"2", createTime, 0 , 0, false);
+		global::emailData newEmailData = new global::emailData(questionID, string.Empty, null,questionList,"2", createTime, 0 , 0, false);
 		return newEmailData;
 	}
 	
@@ -139,10 +139,10 @@ public class QuestionDataQuery  {
 			// false.
 			emailDataList head = emailDataList.ReadEmail(true);
 			
-			Dictionary<string, object> list = msg["problem_list"] as Dictionary<string, object>;
-			foreach(KeyValuePair<string, object> key in list)
+			Dictionary<string, object> problemList = msg["problem_list"] as Dictionary<string, object>;
+			foreach(KeyValuePair<string, object> problemEntry in problemList)
 			{
-				Dictionary<string, object>  question = key.Value as Dictionary<string, object>;
+				Dictionary<string, object>  question = problemEntry.Value as Dictionary<string, object>;
 				Dictionary<string, object> meta = question["problem"] as Dictionary<string, object>;
 				Dictionary<string, object> detail = question["detail"] as Dictionary<string, object>;
 				long questionID = System.Convert.ToInt64(meta["id"]);
