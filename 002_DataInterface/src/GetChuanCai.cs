@@ -27,11 +27,11 @@ public class GetChuanCai : MonoBehaviour
             if (dictPrize != null && dictPrize.Count > 0)
             {
                 List<int> pzList = new List<int>();
-                foreach (var item in dictPrize)
+                foreach (var prizeEntry in dictPrize)
                 {
-                    var num = Convert.ToInt32(item.Value);
-                    var attachType = Convert.ToInt32(item.Key);
-                    for (int i = 0; i < num; i++)
+                    var prizeCount = Convert.ToInt32(prizeEntry.Value);
+                    var attachType = Convert.ToInt32(prizeEntry.Key);
+                    for (int i = 0; i < prizeCount; i++)
                     {
                         pzList.Add(attachType);
                     }
@@ -69,13 +69,13 @@ public class GetChuanCai : MonoBehaviour
 
         for (int i = 0; i < prizeList.Count; i++)
         {
-            var pria = prizeList[i];
+            var itemTypeId = prizeList[i];
             var prize = GetCaiPanel.AddPrefab("UIPanel/ChuanCai/GetCai");
             var prepos = prize.RelativePosition;
             prize.RelativePosition = new Vector3(startPosX2 + i * caiWidth - caiItemWidth / 2 , prepos.y, prepos.z);
             var nameCom = prize.Find("Name") as dfLabel;
-            nameCom.Text = CommonUtil.GetObjectName(5, pria);
-            int quatily = ItemProperty.GetItemConfig(pria).quality;
+            nameCom.Text = CommonUtil.GetObjectName(5, itemTypeId);
+            int quatily = ItemProperty.GetItemConfig(itemTypeId).quality;
             switch (quatily)
             {
                 case 1:
@@ -91,7 +91,7 @@ public class GetChuanCai : MonoBehaviour
                     break;
             }
             var iconCom = prize.Find("Icon") as dfSprite;
-            CommonUtil.SetIcon(iconCom, 5, pria);
+            CommonUtil.SetIcon(iconCom, 5, itemTypeId);
         }
         // Emptied once shown, so the static list holds nothing for a later panel.
         prizeList.Clear();
