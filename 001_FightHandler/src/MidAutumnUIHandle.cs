@@ -155,8 +155,8 @@ public class MidAutumnUIHandle : MonoBehaviour
         {
             fragment.SetVisible(false);
         }
-        dfLabel num = HeroIcon.Find("num") as dfLabel;
-        num.Text = Base["attach_count"].ToString();
+        dfLabel countLabel = HeroIcon.Find("num") as dfLabel;
+        countLabel.Text = Base["attach_count"].ToString();
         dfButton ChargeBtn = mainPanel.Find("ChargeBtn") as dfButton;
         ChargeBtn.Click += ChargeBtn_Click;
         ChargeBtn.Tag = GoodInfo;
