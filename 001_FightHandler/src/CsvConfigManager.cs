@@ -226,7 +226,7 @@ public static class CsvConfigManager
                 // shift down.
                 for (int i = 0; i < 3; i++)
                 {
-                    List<PrizeConfig> list = new List<PrizeConfig>();
+                    List<PrizeConfig> tierPrizes = new List<PrizeConfig>();
                     if ((i + 1) < props.Length)
                     {
                         string prizeStr = props[i + 1];
@@ -247,12 +247,12 @@ public static class CsvConfigManager
                                     prizeCfg.objectType = Convert.ToInt32(m_prop[0]);
                                     prizeCfg.attachType = attachType;
                                     prizeCfg.attachCount = attachCount;
-                                    list.Add(prizeCfg);
+                                    tierPrizes.Add(prizeCfg);
                                     theDict.Add(attachType, prizeCfg);
                                 }
                             }
 
-                            prop.allPrizeList.Add(list);
+                            prop.allPrizeList.Add(tierPrizes);
                         }
                     }
                 }
@@ -675,9 +675,9 @@ public static class CsvConfigManager
                 // An empty prize column splits into one empty string, so Convert fails on
                 // m_prop[1]. Every map row needs at least one prize in each of columns 4, 5 and 6.
                 string[] aprops = props[4].Split('/');
-                foreach (string str in aprops)
+                foreach (string prizeEntry in aprops)
                 {
-                    string[] m_prop = str.Split('|');
+                    string[] m_prop = prizeEntry.Split('|');
                     PrizeConfig prizeCfg = new PrizeConfig();
                     prizeCfg.objectType = Convert.ToInt32(m_prop[0]);
                     prizeCfg.attachType = Convert.ToInt32(m_prop[1]);
@@ -686,9 +686,9 @@ public static class CsvConfigManager
                 }
 
                 aprops = props[5].Split('/');
-                foreach (string str in aprops)
+                foreach (string prizeEntry in aprops)
                 {
-                    string[] m_prop = str.Split('|');
+                    string[] m_prop = prizeEntry.Split('|');
                     PrizeConfig prizeCfg = new PrizeConfig();
                     prizeCfg.objectType = Convert.ToInt32(m_prop[0]);
                     prizeCfg.attachType = Convert.ToInt32(m_prop[1]);
@@ -697,9 +697,9 @@ public static class CsvConfigManager
                 }
 
                 aprops = props[6].Split('/');
-                foreach (string str in aprops)
+                foreach (string prizeEntry in aprops)
                 {
-                    string[] m_prop = str.Split('|');
+                    string[] m_prop = prizeEntry.Split('|');
                     PrizeConfig prizeCfg = new PrizeConfig();
                     prizeCfg.objectType = Convert.ToInt32(m_prop[0]);
                     prizeCfg.attachType = Convert.ToInt32(m_prop[1]);
