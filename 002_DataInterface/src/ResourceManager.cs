@@ -304,12 +304,12 @@ public class ResourceManager : MonoBehaviour {
 		}
 		else
 		{
-			TextAsset text = Resources.Load(resName) as TextAsset;
-			if(text == null)
+			TextAsset textAsset = Resources.Load(resName) as TextAsset;
+			if(textAsset == null)
 			{
 				return null;
 			}
-			byte[] byteCSV = text.bytes;
+			byte[] byteCSV = textAsset.bytes;
 			MemoryStream stream = new MemoryStream(byteCSV);
 			return stream;
 		}
@@ -351,12 +351,12 @@ public class ResourceManager : MonoBehaviour {
 		}
 		else
 		{
-			TextAsset text = Resources.Load(resName) as TextAsset;
-			if(text == null)
+			TextAsset textAsset = Resources.Load(resName) as TextAsset;
+			if(textAsset == null)
 			{
 				return null;
 			}
-			string byteJson = text.text;
+			string byteJson = textAsset.text;
 			// Addresses in configs name their port by setting (%GAMESERVER_HTTP_PORT%).
 			return Environment.ExpandEnvironmentVariables(byteJson);
 		}
@@ -380,8 +380,8 @@ public class ResourceManager : MonoBehaviour {
         else
         {
             string resPath = Path.Combine(PathHelper.ScriptRootDir, fileMD5 + ".assetbundle");
-             AssetBundle item = AssetBundle.CreateFromFile(resPath);
-             Object[] _tempobj = item.LoadAll();
+             AssetBundle spriteBundle = AssetBundle.CreateFromFile(resPath);
+             Object[] _tempobj = spriteBundle.LoadAll();
              _res = new Sprite[_tempobj.Length - 1];
              if(_tempobj != null)
             {
@@ -390,7 +390,7 @@ public class ResourceManager : MonoBehaviour {
                          _res[i] = _tempobj[i+1] as Sprite;
                      }
             }
-             item.Unload(false);
+             spriteBundle.Unload(false);
             
         }
         return _res;
@@ -444,7 +444,7 @@ public class ResourceManager : MonoBehaviour {
 				{
 						
 						string fontsPath = Path.Combine(PathHelper.ScriptRootDir, "DFHuaZongW5-B5 (Dynamic).assetbundle");
-						AssetBundle item2 = AssetBundle.CreateFromFile(fontsPath);
+						AssetBundle fontBundle = AssetBundle.CreateFromFile(fontsPath);
 						is_Fonts_load = true;
 				}
 				
@@ -461,9 +461,9 @@ public class ResourceManager : MonoBehaviour {
 					{
 						continue;
 					}
-					AssetBundle item = AssetBundle.CreateFromFile(altaspath);
-					_atlasDic.Add(asset, item);
-					item =null;
+					AssetBundle atlasBundle = AssetBundle.CreateFromFile(altaspath);
+					_atlasDic.Add(asset, atlasBundle);
+					atlasBundle =null;
 				}
 			}
 			string resPath = Path.Combine(PathHelper.ScriptRootDir, string.Format("{0}.assetbundle",fileMD5));
