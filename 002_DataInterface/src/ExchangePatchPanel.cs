@@ -33,11 +33,11 @@ public class ExchangePatchPanel : MonoBehaviour {
 			return ;
 		}
 		dfControl mParent = parent.GetComponent<dfControl>();
-		dfControl obj = mParent.AddPrefabConcentric("UIPanel/Shop/ExchangePatchPanel");
-		ExchangePatchPanel handle = obj.gameObject.AddComponent<ExchangePatchPanel>();
+		dfControl patchPanel = mParent.AddPrefabConcentric("UIPanel/Shop/ExchangePatchPanel");
+		ExchangePatchPanel handle = patchPanel.gameObject.AddComponent<ExchangePatchPanel>();
 		handle.goods = goods;
 		handle.sureCallback = callback;
-		handle.root = obj.gameObject;
+		handle.root = patchPanel.gameObject;
 		showFlag = true;
 	}
 	

@@ -98,13 +98,13 @@ public class LouLanHeroUIHandle : MonoBehaviour {
         lvGo.SetLayerRecursively("GUI");
 		// Labels stack above the height: name at +0.88, level at +1.16, rank at +1.43.
 		lvGo.SetLocalPosition(0, height + 1.16f, 0);
-		TextMesh text = lvGo.GetTextMesh();
-		text.SetText(string.Format("Lv{0}", enemyInfo.Level));
+		TextMesh levelTextMesh = lvGo.GetTextMesh();
+		levelTextMesh.SetText(string.Format("Lv{0}", enemyInfo.Level));
 		// The later SetColor overrides this white; the values above 1 are passed as they stand.
-		text.SetColor(1f, 1f, 1f);
-		text.SetCharacterSize(0.02f);
-		text.SetFontSize(40);
-        text.SetColor(1.02222222222222f, 0.951111111111111f, 0.893333333333333f);
+		levelTextMesh.SetColor(1f, 1f, 1f);
+		levelTextMesh.SetCharacterSize(0.02f);
+		levelTextMesh.SetFontSize(40);
+        levelTextMesh.SetColor(1.02222222222222f, 0.951111111111111f, 0.893333333333333f);
 
 		GameObject nameGo = GameObjectExtensions.Create("3DText");
 
