@@ -74,8 +74,8 @@ namespace DataInterface
         /// </summary>
         private static JObject GetSellConfig(int quality)
         {
-            JArray jArray = (JArray) _data["cortege_config"];
-            return (JObject) jArray[quality - 1];
+            JArray sellConfigs = (JArray) _data["cortege_config"];
+            return (JObject) sellConfigs[quality - 1];
         }
 
         /**
@@ -83,8 +83,8 @@ namespace DataInterface
          */
         public static int GetWaitHours(int quality)
         {
-            JObject obj = GetSellConfig(quality);
-            return (int) obj["wait_hours"];
+            JObject sellConfig = GetSellConfig(quality);
+            return (int) sellConfig["wait_hours"];
         }
 
         /**
@@ -92,8 +92,8 @@ namespace DataInterface
          */
         public static int GetPrice(int quality)
         {
-            JObject obj = GetSellConfig(quality);
-            return (int) obj["price"];
+            JObject sellConfig = GetSellConfig(quality);
+            return (int) sellConfig["price"];
         }
 
         /**
@@ -101,8 +101,8 @@ namespace DataInterface
          */
         public static int GetMinPrice(int quality)
         {
-            JObject obj = GetSellConfig(quality);
-            return (int) obj["min_price"];
+            JObject sellConfig = GetSellConfig(quality);
+            return (int) sellConfig["min_price"];
         }
 
         #endregion
