@@ -1629,8 +1629,8 @@ namespace NordeRen.Scripts.FightHandler
                 {
                     for (int i = 0; i < doBlock.skillObjectBlocks.Count; i++)
                     {
-                        SkillObject obj = SkillObject.GetSkillObject();
-                        obj.CreateObject(processSkill, doBlock.skillObjectBlocks[i], this, target);
+                        SkillObject skillObject = SkillObject.GetSkillObject();
+                        skillObject.CreateObject(processSkill, doBlock.skillObjectBlocks[i], this, target);
                     }
                 }
             }
