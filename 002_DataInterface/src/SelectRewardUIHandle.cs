@@ -54,7 +54,7 @@ public class SelectRewardUIHandle : MonoBehaviour
         Tutorial.GetInstance().ProcessTutorial(TutorialType.KILL_ENEMY_AND_GET_BOX);
     }
 
-    IEnumerator CardInit(GameObject card,float delay,int num)
+    IEnumerator CardInit(GameObject card,float delay,int cardNumber)
     {
 
         yield return new WaitForSeconds(delay);
@@ -62,7 +62,7 @@ public class SelectRewardUIHandle : MonoBehaviour
         card.SetActive(true);
         // Only card 5 finishes the deal. The continue-button visibility check stops the click
         // wiring from running twice when accelerate and the timed deal both reach card 5.
-        if (num == 5 && continueButton.IsVisible)
+        if (cardNumber == 5 && continueButton.IsVisible)
         {
             for (int i = 1; i < 6; i++)
             {
