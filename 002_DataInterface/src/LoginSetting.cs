@@ -97,8 +97,8 @@ public class LoginSetting : MonoBehaviour
             PlayerNameDic.Add(_longin_data.LoginServer.ID, string.Empty);
         }
         StreamWriter sw = new StreamWriter(Path.Combine(Application.persistentDataPath, "server_list.txt"));
-        string jason = ServerInfoToJason(serverInfo);
-        sw.Write(jason);
+        string json = ServerInfoToJson(serverInfo);
+        sw.Write(json);
         sw.Close();
     }
 
@@ -132,7 +132,7 @@ public class LoginSetting : MonoBehaviour
         sr.Close();                    //关闭数据流  
         fs.Close();                  //关闭文件  
         JArray ase = JArray.Parse(data);
-        serverInfo = JasonToServerInfo(ase);
+        serverInfo = JsonToServerInfo(ase);
     }
 
     public static bool IsSyAdvert(PlatformType pfType)
@@ -235,7 +235,7 @@ public class LoginSetting : MonoBehaviour
         StreamReader reader = new StreamReader(myResponse.GetResponseStream(), Encoding.Default);
         string response = reader.ReadToEnd();
     }
-    public static List<ServerInfo> JasonToServerInfo(JArray serverlist)
+    public static List<ServerInfo> JsonToServerInfo(JArray serverlist)
     {
         List<ServerInfo> sl = new List<ServerInfo>();
         foreach (JObject item in serverlist)
@@ -273,7 +273,7 @@ public class LoginSetting : MonoBehaviour
         return sl;
     }
 
-    public static string ServerInfoToJason(List<ServerInfo> serverList)
+    public static string ServerInfoToJson(List<ServerInfo> serverList)
     {
         StringBuilder sb = new StringBuilder("[");
         foreach (ServerInfo item in serverList)

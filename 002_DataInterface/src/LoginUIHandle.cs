@@ -134,7 +134,7 @@ public class LoginUIHandle : MonoBehaviour
             List<ServerInfo> list;
             try
             {
-                list = LoginSetting.JasonToServerInfo(JArray.Parse(www.text));
+                list = LoginSetting.JsonToServerInfo(JArray.Parse(www.text));
             }
             catch (Exception e)
             {

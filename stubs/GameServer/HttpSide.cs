@@ -121,7 +121,7 @@ namespace GameServer
             c.Response.OutputStream.Write(reply, 0, reply.Length);
         }
 
-        // The remote server list (any platform's), as LoginSetting.JasonToServerInfo reads it: the one server the stand-in
+        // The remote server list (any platform's), as LoginSetting.JsonToServerInfo reads it: the one server the stand-in
         // knows, itself (id 1 and the name the host's local list gives it: the same every run, whatever the port).
         string ServerList()
         {
