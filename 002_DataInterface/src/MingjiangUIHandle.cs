@@ -1504,12 +1504,17 @@ public class MingjiangUIHandle : MonoBehaviour
         CortegeRefList.Sort();
     }
 	
+    // The role's own hero (either sex) and empty entries are never listed.
+    private static bool IsListedCortege(int typeID, Dictionary<string, object> attCortege)
+    {
+        return typeID != 110012001 && typeID != 110012000 && attCortege.Count != 0;
+    }
+
     private static bool HasShownCortege(Dictionary<string, object> shownCorteges)
     {
         foreach (KeyValuePair<string, object> cortegeEntry in shownCorteges)
         {
-            int typeID = Convert.ToInt32(cortegeEntry.Key);
-            if (typeID != 110012001 && typeID != 110012000 && (cortegeEntry.Value as Dictionary<string, object>).Count != 0)
+            if (IsListedCortege(Convert.ToInt32(cortegeEntry.Key), cortegeEntry.Value as Dictionary<string, object>))
             {
                 return true;
             }
@@ -1577,11 +1582,9 @@ public class MingjiangUIHandle : MonoBehaviour
                 Dictionary<string, object> attCortege = currentCortege.Value as Dictionary<string, object>;
                 int typeID = Convert.ToInt32(currentCortege.Key);
 
-                // These two type IDs and empty entries are never added to CortegeList,
+                // Entries IsListedCortege leaves out are never added to CortegeList,
                 // CortegeRefList or cortegeIDList, and they do not count toward singleFlag.
-                if (typeID == 110012001 ||
-                    typeID == 110012000 ||
-                    attCortege.Count == 0)
+                if (!IsListedCortege(typeID, attCortege))
                 {
                     continue;
                 }
