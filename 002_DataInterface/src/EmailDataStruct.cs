@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Text;
 using System;
@@ -384,8 +385,8 @@ public class emailDataList
 			emailDataStr.Append ("{");
 			emailDataStr.Append (string.Format ("\"emailId\":{0}", everyMailData.emailId));
 			emailDataStr.Append (",");			
-			// Backslashes and double quotes are escaped in text fields.
-			emailDataStr.Append (string.Format ("\"mailBody\":\"{0}\"", (everyMailData.mailBody.Replace("\\", "\\\\").Replace("\"", "\\\""))));
+			// Text fields are written as escaped JSON strings, as chatDataList writes its messages.
+			emailDataStr.Append (string.Format ("\"mailBody\":{0}", JsonConvert.ToString(everyMailData.mailBody)));
 			emailDataStr.Append (",");
 			emailDataStr.Append (string.Format ("\"attachList\":["));
 			if (everyMailData.attachList != null) {
@@ -408,7 +409,7 @@ public class emailDataList
 			if (everyMailData.questionList != null) {
 				foreach (QuestionData everyQuestionData in everyMailData.questionList) {
 					emailDataStr.Append ("{");
-					emailDataStr.Append (string.Format ("\"Question\":\"{0}\"", everyQuestionData.Question.Replace("\\", "\\\\").Replace("\"", "\\\"")));
+					emailDataStr.Append (string.Format ("\"Question\":{0}", JsonConvert.ToString(everyQuestionData.Question)));
 					emailDataStr.Append (",");
 					emailDataStr.Append (string.Format ("\"ReplyList\":["));
 					if (everyQuestionData.ReplyList != null) {
@@ -418,7 +419,7 @@ public class emailDataList
 							emailDataStr.Append (",");
 							emailDataStr.Append (string.Format ("\"UserPoint\":{0}", everyReplyData.UserPoint));
 							emailDataStr.Append (",");
-							emailDataStr.Append (string.Format ("\"Content\":\"{0}\"", everyReplyData.Content.Replace("\\", "\\\\").Replace("\"", "\\\"")));
+							emailDataStr.Append (string.Format ("\"Content\":{0}", JsonConvert.ToString(everyReplyData.Content)));
 							emailDataStr.Append (",");
 							emailDataStr.Append ("},");	
 						}
