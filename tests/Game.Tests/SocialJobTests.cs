@@ -32,6 +32,21 @@ public class SocialJobTests : PlayerRun
         return players;
     }
 
+    // The other player logs in and runs otherInput while the player logs in and runs myInput, both on one server;
+    // what the other's game printed.
+    string WithTheOtherInGame(string otherInput, string myInput)
+    {
+        Stand.Server server = new Stand.Server(state);
+        server.Start(0);
+        string port = server.Port.ToString();
+        Tasks.Task<string> other = Tasks.Task.Run(() => GameRun.Run(GameRun.Login("other", "pw1234") + otherInput, null, null, "--no-server", "--port", port));
+        for (int i = 0; i < 300 && !server.Sessions().Exists(x => x.InGame); i++) System.Threading.Thread.Sleep(100);
+        GameRun.Run(GameRun.Login("social", "pw1234") + myInput, data, null, "--no-server", "--port", port);
+        string output = other.Result;
+        server.Stop();
+        return output;
+    }
+
     static Stand.Mail Mail(long id, string body, string icon = "0", long srcId = 0)
     {
         return new Stand.Mail { Id = id, Body = body, ShowIcon = icon, SrcId = srcId, RecvTime = Stand.Players.Now() - 60 * id };
@@ -147,16 +162,7 @@ public class SocialJobTests : PlayerRun
         }
         players.Clans.Add(clan);
         players.Save(state);
-        Stand.Server server = new Stand.Server(state);
-        server.Start(0);
-        string port = server.Port.ToString();
-        Tasks.Task<string> member = Tasks.Task.Run(() => GameRun.Run(GameRun.Login("other", "pw1234") + "wait 6s\n" + family + "wait 25s\nshow",
-            null, null, "--no-server", "--port", port));
-        for (int i = 0; i < 300 && !server.Sessions().Exists(x => x.InGame); i++) System.Threading.Thread.Sleep(100);
-        GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + family + "type Input Anyone here\nclick SendBtn\nwait 1s", data, null,
-            "--no-server", "--port", port);
-        output = member.Result;
-        server.Stop();
+        output = WithTheOtherInGame("wait 6s\n" + family + "wait 25s\nshow", "wait 6s\n" + family + "type Input Anyone here\nclick SendBtn\nwait 1s");
 
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerName <dfLabel> \"Socialite\"", output);
         Assert.Contains("ChatInfoSlot(Clone)/ChatSlotPlayerContent <dfLabel> \"Anyone here\"", output);
@@ -252,15 +258,7 @@ public class SocialJobTests : PlayerRun
     {
         World((me, other) => me.Friends.Add(other.Id));
         const string chat = "click Message(Clone)/SheJiao\nwait 1\nclick SHEJIAO_FriendCheckbox\nwait 1\nclick SHEJIAO_itemPanelLeft\nclick SHEJIAO_cardChat\nwait 1\n";
-        Stand.Server server = new Stand.Server(state);
-        server.Start(0);
-        string port = server.Port.ToString();
-        Tasks.Task<string> friend = Tasks.Task.Run(() => GameRun.Run(GameRun.Login("other", "pw1234") + "wait 25s", null, null, "--no-server", "--port", port));
-        for (int i = 0; i < 300 && !server.Sessions().Exists(x => x.InGame); i++) System.Threading.Thread.Sleep(100);
-        GameRun.Run(GameRun.Login("social", "pw1234") + "wait 6s\n" + chat + "type Input See you \\o/\nclick SendBtn\nwait 1s", data, null,
-            "--no-server", "--port", port);
-        friend.Wait();
-        server.Stop();
+        WithTheOtherInGame("wait 25s", "wait 6s\n" + chat + "type Input See you \\o/\nclick SendBtn\nwait 1s");
 
         string output = Play(chat + "show");
 
