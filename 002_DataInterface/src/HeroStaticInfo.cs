@@ -88,7 +88,7 @@ public class HeroStaticInfo : MonoBehaviour {
         categorySprite.SpriteName = CommonUtil.Strcat("lineup_{0}", config.category.ToString()); // 武将种类
         // 品质
         dfRichTextLabel rarityLabel = content.Find("HERO_yingxiongInfoRarity") as dfRichTextLabel;
-        rarityLabel.Text = CommonUtil.Strcat(" <span style=\"color: {0};\">{1}{2}</span><br>",rgbToStr[Math.Min((int)config.quality, rgbToStr.Length) - 1],StrDict.GetStr("rarity"),CortegeProperty.GetCortegeConfig(typeID).rarity);
+        rarityLabel.Text = CommonUtil.Strcat(" <span style=\"color: {0};\">{1}{2}</span><br>",rgbToStr[Mathf.Min(config.quality - 1, rgbToStr.Length - 1)],StrDict.GetStr("rarity"),CortegeProperty.GetCortegeConfig(typeID).rarity);
         dfRichTextLabel statLeftLabel = content.Find("HERO_yingxiongInfoAttrLeft") as dfRichTextLabel;
         dfRichTextLabel statRightLabel = content.Find("HERO_yingxiongInfoAttrRight") as dfRichTextLabel;
         string tmpstr = CommonUtil.Strcat("{0}: <span style=\"color: #C8C8C8;\">{1}</span><br>",StrDict.GetPropertyName((int)eObjectType.CORTEGE, (int)ePropertyName.MAX_HP), config.baseMaxHp);
