@@ -226,15 +226,11 @@ namespace UnityEngine
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName)
+        public Coroutine StartCoroutine(string methodName) { return StartNamed(methodName, Player.CallForResult(this, methodName)); }
+        public Coroutine StartCoroutine(string methodName, object value) { return StartNamed(methodName, Player.CallForResult(this, methodName, value)); }
+        Coroutine StartNamed(string methodName, object result)
         {
-            IEnumerator routine = Player.CallForResult(this, methodName) as IEnumerator;
-            if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            return Player.StartCoroutine(this, routine, methodName);
-        }
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            IEnumerator routine = Player.CallForResult(this, methodName, value) as IEnumerator;
+            IEnumerator routine = result as IEnumerator;
             if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
             return Player.StartCoroutine(this, routine, methodName);
         }
