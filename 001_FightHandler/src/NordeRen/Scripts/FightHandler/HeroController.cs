@@ -593,7 +593,7 @@ namespace NordeRen.Scripts.FightHandler
 
             ResistCriticalChance = data.BaseResistCriticalChance;
             CriticalChance = data.BaseCriticalChance;
-            ResistCriticalValue = data.BaseCriticalValue;
+            ResistCriticalValue = data.BaseResistCriticalValue;
             CriticalValue = data.BaseCriticalValue;
 
             CriticalDamage = data.BaseCriticalDamage;
