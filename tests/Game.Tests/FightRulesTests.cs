@@ -284,7 +284,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void IncomingDamageIsCutFlatThenByPercentAndSkillCutReplacesBoth()
+        public void IncomingDamageIsCutFlatThenByPercentAndSkillCutComesOnTop()
         {
             int attack = Register(Hit(-100));
             HeroController src = Hero(false, d => d.NormalSkillID = attack);
@@ -296,10 +296,10 @@ namespace Game.Tests
             Cast(src, src.SkillList[0], des);
             Assert.Equal(1000 - 35, des.CurrentHP);   // (100 - 30) * 0.5
             Cast(src, Skill(Hit(-100)), des);
-            Assert.Equal(1000 - 35 - 90, des.CurrentHP);
+            Assert.Equal(1000 - 35 - 25, des.CurrentHP);   // 35 - 10
             des.ReduceDamageTaken = 1000;
             Cast(src, src.SkillList[0], des);
-            Assert.Equal(1000 - 35 - 90 - 1, des.CurrentHP);   // never below 1
+            Assert.Equal(1000 - 35 - 25 - 1, des.CurrentHP);   // never below 1
         }
 
         [Fact]

@@ -2387,9 +2387,9 @@ namespace NordeRen.Scripts.FightHandler
 
             if (ReduceSkillDamageTaken > 0 && log.Skill != null && log.Skill.IsNormalAttack == false)
             {
-                // This starts again from the raw value rather than from the reduced finalValue, so
-                // for a non-normal skill hit it replaces both earlier reductions.
-                finalValue = Math.Max(1, value - ReduceSkillDamageTaken);
+                // For a non-normal skill hit this cut comes on top of both earlier reductions,
+                // again never below 1.
+                finalValue = Math.Max(1, finalValue - ReduceSkillDamageTaken);
             }
 
             int absorbValue = 0;
