@@ -303,6 +303,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void KillersKillTargetPassiveFires()
+        {
+            int heal = ++lastSkillId;
+            config.Skills[heal] = "<SkillDef><ID>" + heal + "</ID><skillType>Passive</skillType><passiveTrigger>KillTarget</passiveTrigger>" +
+                                  "<triggerBlock><mustDo>" + Hit(50) + "</mustDo></triggerBlock></SkillDef>";
+            HeroController src = Hero(false, d => { d.CurrentHP = 500; d.HeroTalentList = heal.ToString(); });
+            HeroController des = Hero(true);
+            Cast(src, Hit(-5000), des);
+            Assert.Equal(550, src.CurrentHP);
+        }
+
+        [Fact]
         public void ReflectReturnsDamageOnceAndInvincibleTakesNone()
         {
             HeroController src = Hero(false), des = Hero(true);

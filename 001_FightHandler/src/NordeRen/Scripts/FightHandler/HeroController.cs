@@ -2490,12 +2490,11 @@ namespace NordeRen.Scripts.FightHandler
                     }
 
                     // HeroDead runs before KillTarget is looked up. Both the lookup and the
-                    // trigger use this (dying) hero's own table, with the killer passed as the
-                    // target.
+                    // trigger use the killer's table, with the killer passed as the target.
                     HeroDead();
-                    if (passiveTriggerDict.ContainsKey(PassiveTrigger.KillTarget))
+                    if (log.Source.passiveTriggerDict.ContainsKey(PassiveTrigger.KillTarget))
                     {
-                        TriggerPassive(PassiveTrigger.KillTarget, log.Source);
+                        log.Source.TriggerPassive(PassiveTrigger.KillTarget, log.Source);
                     }
                 }
             }
