@@ -154,8 +154,8 @@ public class EquipmentComposeUIHandle : MonoBehaviour
 
     private void OnClickCompose()
     {
-        // Cleared when a response arrives and set again only in ShowPrize, so no new request is
-        // sent while the result animation plays.
+        // Cleared when a success arrives and set again in ShowPrize, so no new request is sent
+        // while the result animation plays.
         if (this.available)
         {
             WaitUIHandle.Start(20, "wait_server_tip_default");
@@ -209,12 +209,11 @@ public class EquipmentComposeUIHandle : MonoBehaviour
     private void RecvCompose(Dictionary<string, object> msg)
     {
         WaitUIHandle.Stop(false);
-        // Blocks new requests on any response; after a failed response nothing sets it back to
-        // true, so the button stays unusable.
-        this.available = false;
         Debug.Log("recv_compose_result");
         if (int.Parse(msg["response_type"] as string) == 0)
         {
+            // Blocks new requests only after a success; a failed response leaves the button usable.
+            this.available = false;
             this.isBreakEffect = false;
             // Makes a click on the whole panel skip the animation and show the reward at once.
             this.ComposePanel.Tag = CanClickArray.BrakEffect;

@@ -367,6 +367,19 @@ public class ItemJobTests : PlayerRun
         Assert.Equal(50000, r[Prop.silverCoin]);
     }
 
+    // A refused compose leaves the button usable: closed, the full-bag hint comes back with a second click.
+    [Fact]
+    public void ARefusedComposeCanBeTriedAgain()
+    {
+        Player(20, 2011001, 150, 4011002, 1, 1090001, 5);
+
+        string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeButtonOK\nwait 1s\n" +
+            "click package_full_hint(Clone)/shadow\nwait 2\nshow\nclick ComposeButtonOK\nwait 1s\nshow"));
+
+        Assert.DoesNotContain("package_full_hint(Clone)", shown[1]);
+        Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"" + Str("equip_is_max_count") + "\"", shown[2]);
+    }
+
     // A hero's shards show where they come from (the hero source popup: the stage and the shop), and it closes; so does a
     // second hero's (110021071, once of a quality the popup had no colour for).
     [Fact]
