@@ -477,6 +477,12 @@ public partial class EquipMainUIHandler : MonoBehaviour
                     case 195:
                         Value = (int)IC.base_max_hp_plus;
                         break;
+                    case 196:
+                        Value = (int)IC.base_duck_plus;
+                        break;
+                    case 197:
+                        Value = (int)IC.base_veracity_plus;
+                        break;
                     case 187:
                         Value = (int)IC.base_final_damage_plus_rate;
                         break;
