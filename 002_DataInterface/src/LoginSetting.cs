@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Text;
 using System.Collections.Generic;
@@ -282,19 +283,19 @@ public class LoginSetting : MonoBehaviour
             sb.Append(string.Format("\"ID\":{0},", item.ID));
             if (PlayerNameDic.ContainsKey(item.ID))
             {
-                sb.Append(string.Format("\"PlayerName\":\"{0}\",", PlayerNameDic[item.ID]));
+                sb.Append(string.Format("\"PlayerName\":{0},", JsonConvert.ToString(PlayerNameDic[item.ID])));
             }
-            sb.Append(string.Format("\"IP\":\"{0}\",", item.IP));
+            sb.Append(string.Format("\"IP\":{0},", JsonConvert.ToString(item.IP)));
             sb.Append(string.Format("\"Port\":{0},", item.Port));
-            sb.Append(string.Format("\"Name\":\"{0}\",", item.Name));
-            sb.Append(string.Format("\"Status_Name\":\"{0}\",", item.Status_Name));
+            sb.Append(string.Format("\"Name\":{0},", JsonConvert.ToString(item.Name)));
+            sb.Append(string.Format("\"Status_Name\":{0},", JsonConvert.ToString(item.Status_Name)));
             sb.Append(string.Format("\"Status\":{0},", item.Status));
             sb.Append(string.Format("\"Pri\":{0},", item.Pri));
             sb.Append("\"Notice\":{");
-            sb.Append(string.Format("\"Title\":\"{0}\",", item.Notice.Title));
-            sb.Append(string.Format("\"Content\":\"{0}\",", item.Notice.Content));
-            sb.Append(string.Format("\"Team\":\"{0}\",", item.Notice.Team));
-            sb.Append(string.Format("\"Date\":\"{0}\",", item.Notice.Date));
+            sb.Append(string.Format("\"Title\":{0},", JsonConvert.ToString(item.Notice.Title)));
+            sb.Append(string.Format("\"Content\":{0},", JsonConvert.ToString(item.Notice.Content)));
+            sb.Append(string.Format("\"Team\":{0},", JsonConvert.ToString(item.Notice.Team)));
+            sb.Append(string.Format("\"Date\":{0},", JsonConvert.ToString(item.Notice.Date)));
             sb.Append("},");
             sb.Append(string.Format("\"Version\":{0},", item.Version));
           

@@ -47,6 +47,21 @@ public class LoginJobTests : PlayerRun
         Assert.True(output.IndexOf("ServerItem(Clone)/Name <dfLabel> \"North\"") < output.IndexOf("ServerItem(Clone)/Name <dfLabel> \"South\""));
     }
 
+    // A server name with a quote and a backslash is written to the list at login and read back on the next start.
+    [Fact]
+    public void AServerNameWithAQuoteIsReadBackOnTheNextStart()
+    {
+        Directory.CreateDirectory(Path.Combine(data, "Persistent"));
+        File.WriteAllText(Path.Combine(data, "Persistent", "server_list.txt"), "[" + Server(11, "The \\\"North\\\" \\\\ 1") + "]");
+        GameRun.ReturningPlayer(state, "quoter", "pw1234");
+
+        string output = GameRun.Run(GameRun.Login("quoter", "pw1234") + "wait 4s\nshow", data, state);
+
+        Assert.Contains("== shown: scene MainCity", output);
+        output = GameRun.Run("wait 3s\nshow", data);
+        Assert.Contains("CurAreaPanel/Name <dfLabel> \"The \"North\" \\ 1\"", output);
+    }
+
     // The list the stand-in's HTTP side serves refreshes the local entry of its server (whose port here has no
     // server) and is logged in to; nothing is missing on the way. The next run's server, on another port, keeps its name:
     // the recent server's row shows it as the list does.
