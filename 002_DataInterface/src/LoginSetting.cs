@@ -308,7 +308,7 @@ public class LoginSetting : MonoBehaviour
     {
         PlayerPrefs.SetInt("AutoLogin", 1);
         PlayerPrefs.SetString("UserNameCache", data.UserName);
-        PlayerPrefs.SetString("PassWordCache", data.PassWord);
+        PlayerPrefs.SetString("PassWordCache", string.Empty);
         PlayerPrefs.SetString("PassWordMD5Cache", data.PassWordMD5);
         PlayerPrefs.SetInt("ServerIDCache", data.LoginServer.ID);
         PlayerPrefs.SetString("ServerIPCache", data.LoginServer.IP);
