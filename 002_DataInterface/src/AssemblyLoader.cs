@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Runtime.Loader;
@@ -28,7 +29,7 @@ class AssemblyLoader
 
         //创建应用程序域
         // A load context takes no AppDomainSetup (base folder, private bin path, binding and
-        // download rules): nothing is loaded into it, LoadAssembly loads into the current one.
+        // download rules); LoadAssembly loads into it.
         appDomain = new AssemblyLoadContext("AD #2", true);
        
     }
@@ -47,7 +48,7 @@ class AssemblyLoader
     public Assembly LoadAssembly(byte[] bytes)
     {//加载程序集
         // The returned assembly is also kept in the field, and each call replaces it.
-        assembly = Assembly.Load(bytes);
+        assembly = appDomain.LoadFromStream(new MemoryStream(bytes));
         return assembly;
     }
 
