@@ -177,10 +177,10 @@ internal class FamilyReplyZanUIHandle : MonoBehaviour
         if (msg["response_type"].ToInt() == 0)
         {
             // real_count comes from the server and may differ from the local count of unreturned
-            // praises.
+            // praises (the server returns no more than the quota left), so only that many are marked.
             CommonUtil.DisplayHint(string.Format(StrDict.GetStr("hui_zan_sucess"), msg["real_count"].ToInt()));
 
-            InitAllHuiZa();
+            InitAllHuiZa(msg["real_count"].ToInt());
         }
         else
         {
@@ -194,18 +194,22 @@ internal class FamilyReplyZanUIHandle : MonoBehaviour
 
 
     /// <summary>
-    /// 把赞都设为完成状态
+    /// 把服务器回赞的realCount个赞设为完成状态
     /// </summary>
-    private void InitAllHuiZa()
+    private void InitAllHuiZa(int realCount)
       {
 
-          // Only rows already created are updated through their item component; entries not yet
-          // loaded are marked below.
+          // The first realCount unreturned praises are marked, in list order: rows already created
+          // (AddDic, filled in index order) through their item component, then entries not yet loaded below.
           foreach (KeyValuePair<int, dfControl> item in AddDic)
             {
                 var go = item.Value;
 
-                go.GetComponent<FamilyReplayZanItem>().HuiZaBack();
+                if (realCount > 0 && !FamilyInfoData.Instance.RoleFamilyDataObject.PraisedList[item.Key].IsPraised)
+                {
+                    realCount--;
+                    go.GetComponent<FamilyReplayZanItem>().HuiZaBack();
+                }
 
             }
 
@@ -214,9 +218,14 @@ internal class FamilyReplyZanUIHandle : MonoBehaviour
         // later show as returned.
         if (AddItemNo < FamilyInfoData.Instance.RoleFamilyDataObject.PraisedList.Count)
         {
-            for (int i = AddItemNo; i < FamilyInfoData.Instance.RoleFamilyDataObject.PraisedList.Count; i++)
+            for (int i = AddItemNo; i < FamilyInfoData.Instance.RoleFamilyDataObject.PraisedList.Count && realCount > 0; i++)
             {
                 PraisedInfo one = FamilyInfoData.Instance.RoleFamilyDataObject.PraisedList[i];
+                if (one.IsPraised)
+                {
+                    continue;
+                }
+                realCount--;
                 one.IsPraised = true;
                 // Written back by index because PraisedInfo may be a value type, in which case
                 // changing the local copy alone would not update the list.

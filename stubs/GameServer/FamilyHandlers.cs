@@ -47,9 +47,10 @@ namespace GameServer
         public long ClanId;
         public List<long> ClanApplies = new List<long>();
         public int ClanBossAttacks, ClanBossBuys;
-        // Members praised today; who praised this role (GameData.RecvClanPlayerData's praised_list).
+        // Members praised today; who praised this role (GameData.RecvClanPlayerData's praised_list); praises returned today.
         public List<long> ClanPraiseOthers = new List<long>();
         public List<ClanPraise> ClanPraisedBy = new List<ClanPraise>();
+        public int ClanPraiseBacks;
         // Worships made; construction chests (levels from 1) taken.
         public int ClanConstructs;
         public List<int> ClanConstructPrizes = new List<int>();
@@ -64,7 +65,7 @@ namespace GameServer
     public static class FamilyHandlers
     {
         // FamilyJoinCreate.NeedGold; member and application limits.
-        public const int CreateGold = 500, MaxMembers = 30, MaxApplies = 3, PraisesADay = 5, ConstructsADay = 1;
+        public const int CreateGold = 500, MaxMembers = 30, MaxApplies = 3, PraisesADay = 5, PraiseBacksADay = 5, ConstructsADay = 1;
 
         public static void Register(Server server)
         {
@@ -176,7 +177,7 @@ namespace GameServer
                 praised[(praised.Count + 1).ToString()] = new Dictionary<string, object> { { "role_id", p.RoleId }, { "is_praise_back", p.Back }, { "time", p.Time } };
             s.Send(eMsgEventID.eMsgEventID_NoticeClanRoleInfo, new Dictionary<string, object>
             {
-                { "rank", me.Rank }, { "praise_back_count", r.ClanPraisedBy.FindAll(p => !p.Back).Count }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
+                { "rank", me.Rank }, { "praise_back_count", PraiseBacksADay - r.ClanPraiseBacks }, { "total_contribution", me.TotalContribution }, { "today_contribution", me.TodayContribution },
                 { "praise_other_count", PraisesADay - r.ClanPraiseOthers.Count }, { "construct_count", ConstructsADay - r.ClanConstructs }, { "get_boss_prize_flag", c.BossCards.Exists(x => x.Owner == r.Id) },
                 { "get_boss_construction_flag", false }, { "construct_prize_record", string.Join(",", r.ClanConstructPrizes) }, { "praise_other_list", string.Join(",", r.ClanPraiseOthers) },
                 { "praised_list", praised },
@@ -487,18 +488,21 @@ namespace GameServer
             s.SendCommon(eMsgRequestType.eRequestFamilyconstruct_prize, result, D());
         }
 
-        // MSG_EVENT_FAMILY_REPLY_HUI_ZAN {target_id}: one praise returned; E_MSG_REQUEST_FAMILY_REPLAY {flag}: all of them
-        // (FamilyReplyZanUIHandle.GetAllMsg reads real_count).
+        // MSG_EVENT_FAMILY_REPLY_HUI_ZAN {target_id}: one praise returned; E_MSG_REQUEST_FAMILY_REPLAY {flag}: all of them,
+        // oldest first, up to the PraiseBacksADay left (FamilyReplyZanUIHandle.GetAllMsg reads real_count).
         static void PraiseBack(Session s, Dictionary<string, object> msg)
         {
             int count = 0;
             lock (s.Server.Players.Lock)
+            {
                 foreach (ClanPraise p in s.Account.Role.ClanPraisedBy)
-                    if (!p.Back && (!msg.ContainsKey("target_id") || p.RoleId.ToString() == (string)msg["target_id"]))
+                    if (!p.Back && count < PraiseBacksADay - s.Account.Role.ClanPraiseBacks && (!msg.ContainsKey("target_id") || p.RoleId.ToString() == (string)msg["target_id"]))
                     {
                         p.Back = true;
                         count++;
                     }
+                s.Account.Role.ClanPraiseBacks += count;
+            }
             s.SendCommon(msg.ContainsKey("target_id") ? eMsgRequestType.clanPraiseBack : eMsgRequestType.clanAutoPraiseBack,
                 count > 0 ? eMsgResponseType.success : eMsgResponseType.illegalParams, new Dictionary<string, object> { { "real_count", count } });
         }

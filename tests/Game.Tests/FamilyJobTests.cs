@@ -212,6 +212,36 @@ public class FamilyJobTests : PlayerRun
         Assert.Equal(saved.Accounts["fam"].Role.Id, Assert.Single(saved.Accounts["mate"].Role.ClanPraisedBy).RoleId);
     }
 
+    // Praised by two members with one return left today, praising all back returns the first only: the hint gives
+    // the server's count and the second row can still be praised back.
+    [Fact]
+    public void PraisingAllBackStopsAtTheReturnsLeft()
+    {
+        World((players, r) =>
+        {
+            r.ClanId = 1;
+            r.ClanPraiseBacks = Stand.FamilyHandlers.PraiseBacksADay - 1;
+            Stand.Clan wolves = new Stand.Clan { Id = 1, Name = "Wolves", Members = { new Stand.ClanMember { RoleId = r.Id, Rank = 4 } } };
+            foreach (string name in new[] { "ann", "bob" })
+            {
+                players.Accounts[name] = GameRun.ReturningPlayer(state, name, "pw1234", name, 20).Accounts[name];
+                players.Accounts[name].Role.ClanId = 1;
+                players.Accounts[name].Role.ClanPraiseOthers.Add(r.Id);
+                wolves.Members.Add(new Stand.ClanMember { RoleId = players.Accounts[name].Role.Id });
+                r.ClanPraisedBy.Add(new Stand.ClanPraise { RoleId = players.Accounts[name].Role.Id, Time = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            }
+            players.Clans.Add(wolves);
+        });
+
+        string[] shown = Play("wait 4s\nclick dating\nwait 1s\nclick oneFamilymemberPanel(Clone)/HuizanButton\nwait 1\nclick HuiZanAll\nwait 1s\nshow");
+
+        int bob = shown[1].IndexOf("replayZanItem(Clone)/PlayerName <dfRichTextLabel> \"bob");
+        Assert.Contains("TipText(Clone)/Text <dfLabel> \"" + string.Format(Str("hui_zan_sucess"), 1) + "\"", shown[1]);
+        Assert.InRange(shown[1].IndexOf("replayZanItem(Clone)/YiZan <dfSprite>"), 0, bob);
+        Assert.InRange(shown[1].IndexOf("replayZanItem(Clone)/Zan <dfButton>"), bob, int.MaxValue);
+        Assert.Equal(new[] { true, false }, Saved().Accounts["fam"].Role.ClanPraisedBy.ConvertAll(p => p.Back));
+    }
+
     // The worship hall opens the worship screen from the family's progress; a silver worship with too little silver
     // gives the code's own hint; a gold worship takes the gold, adds to the family's progress and the member's
     // contribution, and the chest it reaches gives its silver once.
