@@ -348,36 +348,26 @@ public class ItemJobTests : PlayerRun
     }
 
     // With 150 equipment not worn the bag is full: the compose is refused, nothing is taken, and the hint names the full
-    // list and opens it.
+    // list and opens it. The refusal leaves the button usable: closed, the hint comes back with a second click.
     [Fact]
     public void AFullEquipmentBagRefusesTheCompose()
     {
         Player(20, 2011001, 150, 4011002, 1, 1090001, 5);
 
-        string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeButtonOK\nwait 1s\nshow\nclick RightButton\nwait 5\nshow"));
+        string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeButtonOK\nwait 1s\nshow\n" +
+            "click package_full_hint(Clone)/shadow\nwait 2\nshow\nclick ComposeButtonOK\nwait 1s\nshow\nclick RightButton\nwait 5\nshow"));
 
         Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"" + Str("equip_is_max_count") + "\"", shown[1]);
         Assert.Contains("package_full_hint(Clone)/RightButton <dfButton> \"" + Str("jmp_equip") + "\"", shown[1]);
         Assert.Contains("package_full_hint(Clone)/LeftButton <dfButton> \"" + Str("jmp_lianhun") + "\"", shown[1]);
-        Assert.Contains("root_panel/BGNumber <dfLabel> \"150/150\"", shown[2]);
+        Assert.DoesNotContain("package_full_hint(Clone)", shown[2]);
+        Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"" + Str("equip_is_max_count") + "\"", shown[3]);
+        Assert.Contains("root_panel/BGNumber <dfLabel> \"150/150\"", shown[4]);
         Stand.Role r = Saved();
         Assert.Equal(1, Item(r, 4011002)[ItemProp.count]);
         Assert.Equal(5, Item(r, 1090001)[ItemProp.count]);
         Assert.Null(Item(r, 2011002));
         Assert.Equal(50000, r[Prop.silverCoin]);
-    }
-
-    // A refused compose leaves the button usable: closed, the full-bag hint comes back with a second click.
-    [Fact]
-    public void ARefusedComposeCanBeTriedAgain()
-    {
-        Player(20, 2011001, 150, 4011002, 1, 1090001, 5);
-
-        string[] shown = Shown(Play("click daoju\nwait 5\nclick InfoPic\nwait 5\nclick ComposeButtonOK\nwait 1s\n" +
-            "click package_full_hint(Clone)/shadow\nwait 2\nshow\nclick ComposeButtonOK\nwait 1s\nshow"));
-
-        Assert.DoesNotContain("package_full_hint(Clone)", shown[1]);
-        Assert.Contains("package_full_hint(Clone)/Desc <dfLabel> \"" + Str("equip_is_max_count") + "\"", shown[2]);
     }
 
     // A hero's shards show where they come from (the hero source popup: the stage and the shop), and it closes; so does a
